@@ -1,0 +1,290 @@
+/*
+ * Holds the shared value types of the software distribution layer: enums whose numbers are stored
+ * or passed across COM, a sequential-layout struct for multicast options, and a small credential
+ * provider interface. Most members carry explicit values, so the numbers, not the declaration
+ * order, are the contract. Changing one changes how stored rows and callers read it.
+ */
+using System.Data.SqlClient;
+using System.Runtime.InteropServices;
+
+using CyviVia.ManagementSuite.APM;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.Queries;
+using CyviVia.ManagementSuite.SmtpEmail;
+using CyviVia.Scheduler.Interfaces;
+using CyviVia.Shared.RAXfer;
+
+using TaskMachineStatus = CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskMachineStatus;
+using OverallTaskStatus = CyviVia.ManagementSuite.SoftwareDistribution.Business.OverallTaskStatus;
+
+namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
+{
+public interface IAuthProvider
+    {
+        bool GetHttpAuthCredentils(string url, out string username, out string password);
+    }
+
+    public enum HelpTopics
+    {
+        ScheduledTasks = 0,
+        DistributionPackages = 1,
+        DeliveryMethods = 2,
+        DirectoryManager = 3,
+        LDAPTargets = 4,
+        LDAPQueries = 5,
+        Unknown = 6,
+    }
+    public enum DELIVERY_METHODS
+    {
+        UNKNOWN = 0,
+        MULTICAST = 1,
+        PUSH_AND_PULL = 2,
+        PUSH = 3,
+        PULL = 4
+    }
+    
+    public enum REBOOT_OPTIONS
+    {
+        NEVER = 0,
+        IF_NEEDED = 1,
+        ALWAYS = 2,
+    }
+    
+    public enum VIEW_FILTERS
+    {
+        Unfiltered = 0,
+        My = 1,
+        Public = 2,
+        All = 3,
+        User = 4,
+        Group = 5,
+        Published = 6,
+        NonPublished = 7,
+    }
+    
+    public enum TYPES
+    {
+        UNKNOWN = 0,
+        MACINTOSH = 1,
+        MSI = 2,
+        ESWD = 3,
+        GENERIC_EXE = 4,
+        BATCH_FILE = 5,
+        LINUX = 6,
+        THINSTALL = 7,
+        WINDOWS_SCRIPT = 8,
+        POWERSHELL = 9,
+        /// <summary>
+        /// ALL and ALL_LDSM sit far outside the range of real package types. PackageItemCache
+        /// treats ALL as a wildcard matching every type in a group, and PackageCacheItem defaults
+        /// to it.
+        /// </summary>
+        ALL = 3502,
+        ALL_LDSM = 3503
+    }
+
+    #region TaskMachineStatus DB values
+    /// <summary>
+    /// Declaration order differs from value order, so compare by value; Waiting is 0 though it is
+    /// listed fifth.
+    /// </summary>
+    public enum TaskMachineStatus
+    {
+        Done = 2,
+        Failed = 3,
+        Canceled = 8,
+        Busy = 9,
+        Waiting = 0,
+        Active = 4,
+
+        FailedRetrying = 11,
+        /// <summary>
+        /// All has no explicit value, so it takes one more than FailedRetrying = 11, which makes it
+        /// 12. Inserting a member above it or moving it changes that number.
+        /// </summary>
+        All,
+    }
+    #endregion
+
+    #region Overall status DB values
+    /// <summary>
+    /// Values are sparse, 3, 7, 12 and 15. Casting any other int still succeeds and yields an
+    /// unnamed value.
+    /// </summary>
+    public enum OverallTaskStatus
+    {
+        Failed = 3,
+        AllMachinesFailed = 7,
+        ExceptionOccured = 15,
+        AvailableForPull = 12,
+    }
+    #endregion
+
+    public enum TARGET_TYPES
+    {
+        UNKNOWN = 0,
+        QUERY = 1,
+        LADP_QUERY = 2,
+        CLIPBOARD = 3,
+        TARGET_KART = 4,
+        LDAP_KART = 5,
+    }
+
+    public enum BANDWIDTH
+    {
+        ANY = 0,
+        WAN = 1,
+        LAN = 2,
+    }
+
+    public enum TIMEOUT_PERIOD
+    {
+        SECONDS = 0,
+        MINUTES = 1,
+        HOURS = 2
+    }
+
+    public enum DOMAIN_DISCOVERY
+    {
+        //Executes discovery of multicast domain representatives
+        DISCOVER = 0,
+
+        //Executes discovery of multicast domain representatives and saves each representative's subnet and peer id
+        DISCOVER_AND_SAVE_RESULTS = 1,
+
+        //Uses the results of past discoveries
+        USE_SAVED_RESULTS = 2
+    }
+
+    public enum Relationships
+    {
+        Dependent = 0,
+        Conflict = 1
+    }
+
+    public enum SourceType : int
+    {
+        DatabaseQuery = 1,
+        DeviceGroup = 3,
+        LDAPQuery = 2,
+        SingleTarget = 4,
+        StatusOnly = 5,
+        LDAPObject = 100
+    }
+
+    public enum FileReplJobTypeEnum
+    {
+        All = 0,
+        Past = 1,
+        Current = 2,
+        Future = 3,
+        NotScheduled = 4
+    }
+    public enum ReplicatorResultEnum
+    {
+        None = 0,
+        Connecting = 1,
+        Browsing = 2,
+        Copying = 3,
+        Succeeded = 4,
+        Cancelled = 5,
+        Paused = 6,
+        Failed = 7,
+        Queued = 8
+    }
+
+    public enum ReplicatorActionEnum
+    {
+        Continue = 0,
+        Pause = 1,
+        Cancel = 2
+    }
+
+    public enum RUN_AS
+    {
+        System = 0,
+        User = 1
+    }
+
+    public enum TaskState
+    {
+        Active = 0,
+        Succeeded = 1,
+        Failed = 2,
+        Pending = 3,
+        UnScheduled = 4,
+        Apm = 5
+    }
+
+    public enum TaskType
+    {
+        /// <summary>
+        /// Values are implicit, 0 for AllScheduledTasks through 5 for AllPolicyTasks, so reordering
+        /// members renumbers them.
+        /// </summary>
+        AllScheduledTasks,
+        MyTasks,
+        PublicTasks,
+        AllTasks,
+        UserTasks,
+        AllPolicyTasks
+    }
+
+    public enum PackageProgressOption
+    {
+        /// <summary>
+        /// Each value is a separate bit, so options can be combined with bitwise OR. Without
+        /// FlagsAttribute, ToString prints a combination such as 3 as the bare number.
+        /// </summary>
+        HideFeedback = 0x1,
+        DisplayProgress = 0x2
+    }
+
+    public enum TimeoutAction
+    {
+        DeployPackage,
+        Snooze,
+        Cancel
+    }
+
+    public enum TestingModes
+    {
+        None,
+        UNC,
+        HTTP,
+        BOTH,
+    }
+
+    // Struct mapped to multicastdata table record
+    [StructLayout (LayoutKind.Sequential, CharSet = CharSet.Auto)]
+    public struct MULTICAST_OPTIONS_DATA
+    {
+        /// <summary>
+        /// Sequential layout ties the unmanaged layout to field order, so inserting or reordering
+        /// fields shifts the offsets native code sees. The bool field marshals as a 4-byte Win32
+        /// BOOL by default.
+        /// </summary>
+        public int multicastIdn;
+        public int DomainDiscoveryOption;
+        public int MaxThreads;
+        public int FailedMachineLimit;
+        public int DaysInCache;
+        public int DaysInCacheOnRep;
+        public int WANMinSleep;
+        public int WANMaxSleep;
+        public int LocalMinSleep;
+        public int LocalMaxSleep;
+        public bool MCRepWakeOnLAN;
+        public int WakeOnLANSleep;
+    }
+
+    public enum HEAL_OPTIONS
+    {
+        /// <summary>
+        /// Single-bit values like PackageProgressOption, so they can be combined with bitwise OR.
+        /// </summary>
+        HEAL = 0x1,
+        FULL_REINSTALL = 0x2,
+        USER_DECIDE = 0x4
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Kinds of console user, numbered 0 to 3; Unknown is -1.
+ */
+namespace CyviVia.ManagementSuite.UserManagement.Common {
+    public enum ConsoleUserType {
+        Unknown = -1,
+        User=0,
+        Team=1,
+        Group=2,
+        DistributionGroup=3,
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * Powers of two that can be OR-combined: three search scopes plus attribute-scoped query.
+ */
+namespace CyviVia.DirectoryService.Data
+{
+    public enum LdapSavedQueryFlags
+    {
+        IncludeBase = 1,
+        IncludeOneLevel = 2,
+        IncludeSubtree = 4,
+        AttributeScopedQuery = 8
+    }
+}

@@ -1,0 +1,13 @@
+#pragma warning disable 1591
+
+namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.CustJobRemote {
+    using System.Web.Services;
+    using System.Web.Services.Protocols;
+    using System.Xml.Serialization;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.1433")]
+    public delegate void CancelCustomScriptTaskCompletedEventHandler(object sender, CancelCustomScriptTaskCompletedEventArgs e);
+}
+
+#pragma warning restore 1591

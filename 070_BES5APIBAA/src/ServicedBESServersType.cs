@@ -1,0 +1,31 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+namespace BES5API.BAA {
+    /// <remarks/>
+    [XmlIncludeAttribute(typeof(ServicedBESServers))]
+    [GeneratedCodeAttribute("System.Xml", "4.0.30319.1")]
+    [SerializableAttribute()]
+    [DesignerCategoryAttribute("code")]
+    [DebuggerStepThroughAttribute()]
+    [XmlTypeAttribute(Namespace = "http://www.rim.com/com.rim.bes.basplugin.mdss.dto")]
+    public abstract class ServicedBESServersType : BASBaseDTO {
+        
+        private SupportedBES[] supportedBESField;
+        /// <remarks/>
+        [XmlElementAttribute("supportedBES", Order = 0, Form = System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public SupportedBES[] supportedBES {
+            get {
+                return this.supportedBESField;
+            }
+            set {
+                this.supportedBESField = value;
+                this.RaisePropertyChanged("supportedBES");
+            }
+        }
+    }
+}

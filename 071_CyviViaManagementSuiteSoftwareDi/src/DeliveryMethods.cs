@@ -1,0 +1,6 @@
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks;
+
+namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
+{
+}

@@ -1,0 +1,241 @@
+namespace MasterEditor.AndroidDeviceOptionsService {
+    using System.Runtime.Serialization;
+    using System;
+    
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.KnownTypeAttribute(typeof(MasterEditor.AndroidDeviceOptionsService.AndroidDeviceOptionsPayload))]
+    [System.Runtime.Serialization.DataContractAttribute(Name="BasicPayload", Namespace="http://schemas.datacontract.org/2004/07/MasterEditor.Web")]
+    public partial class BasicPayload : object, System.ComponentModel.INotifyPropertyChanged {
+        
+        private string PayloadDescriptionField;
+        
+        private string PayloadDisplayNameField;
+        
+        private string PayloadIdentifierField;
+        
+        private string PayloadOrganizationField;
+        
+        private string PayloadTypeField;
+        
+        private string PayloadUUIDField;
+        
+        private int PayloadVersionField;
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string PayloadDescription {
+            get {
+                return this.PayloadDescriptionField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.PayloadDescriptionField, value) != true)) {
+                    this.PayloadDescriptionField = value;
+                    this.RaisePropertyChanged("PayloadDescription");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string PayloadDisplayName {
+            get {
+                return this.PayloadDisplayNameField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.PayloadDisplayNameField, value) != true)) {
+                    this.PayloadDisplayNameField = value;
+                    this.RaisePropertyChanged("PayloadDisplayName");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string PayloadIdentifier {
+            get {
+                return this.PayloadIdentifierField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.PayloadIdentifierField, value) != true)) {
+                    this.PayloadIdentifierField = value;
+                    this.RaisePropertyChanged("PayloadIdentifier");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string PayloadOrganization {
+            get {
+                return this.PayloadOrganizationField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.PayloadOrganizationField, value) != true)) {
+                    this.PayloadOrganizationField = value;
+                    this.RaisePropertyChanged("PayloadOrganization");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string PayloadType {
+            get {
+                return this.PayloadTypeField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.PayloadTypeField, value) != true)) {
+                    this.PayloadTypeField = value;
+                    this.RaisePropertyChanged("PayloadType");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string PayloadUUID {
+            get {
+                return this.PayloadUUIDField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.PayloadUUIDField, value) != true)) {
+                    this.PayloadUUIDField = value;
+                    this.RaisePropertyChanged("PayloadUUID");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int PayloadVersion {
+            get {
+                return this.PayloadVersionField;
+            }
+            set {
+                if ((this.PayloadVersionField.Equals(value) != true)) {
+                    this.PayloadVersionField = value;
+                    this.RaisePropertyChanged("PayloadVersion");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="AndroidDeviceOptionsPayload", Namespace="http://schemas.datacontract.org/2004/07/MasterEditor.Web.Services.Android")]
+    public partial class AndroidDeviceOptionsPayload : MasterEditor.AndroidDeviceOptionsService.BasicPayload {
+        
+        private MasterPolicyEditorLib.MPEInt DisableCameraField;
+        
+        private MasterPolicyEditorLib.MPEInt EncryptionLevelField;
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public MasterPolicyEditorLib.MPEInt DisableCamera {
+            get {
+                return this.DisableCameraField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.DisableCameraField, value) != true)) {
+                    this.DisableCameraField = value;
+                    this.RaisePropertyChanged("DisableCamera");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public MasterPolicyEditorLib.MPEInt EncryptionLevel {
+            get {
+                return this.EncryptionLevelField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.EncryptionLevelField, value) != true)) {
+                    this.EncryptionLevelField = value;
+                    this.RaisePropertyChanged("EncryptionLevel");
+                }
+            }
+        }
+    }
+}
+namespace MasterEditor.AndroidDeviceOptionsService {
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    public partial class GetPayloadListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        public GetPayloadListCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        public System.Collections.Generic.Dictionary<string, string> Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((System.Collections.Generic.Dictionary<string, string>)(this.results[0]));
+            }
+        }
+    }
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    public partial class GetPayloadCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        public GetPayloadCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        public MasterEditor.AndroidDeviceOptionsService.AndroidDeviceOptionsPayload Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((MasterEditor.AndroidDeviceOptionsService.AndroidDeviceOptionsPayload)(this.results[0]));
+            }
+        }
+    }
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    public partial class UpdatePayloadCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        public UpdatePayloadCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        public int Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((int)(this.results[0]));
+            }
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    public partial class RemovePayloadCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        public RemovePayloadCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        public int Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((int)(this.results[0]));
+            }
+        }
+    }
+}

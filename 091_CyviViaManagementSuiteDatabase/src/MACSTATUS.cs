@@ -1,0 +1,32 @@
+/*
+ * Lists machine task states as named ints. NOCHANGE is -1, the states shared with agents run from
+ * 0 to 9, and the server-only DELAYED and FAILED_RETRYING are 10 and 11.
+ */
+using System.Runtime.InteropServices;
+
+namespace CyviVia.ManagementSuite.Database
+{
+	/// <summary>
+	/// MACSTATUS enumeration.
+	/// </summary>
+	[ComVisible(true)]
+	public enum MACSTATUS
+	{
+		//Shared with server and agents
+		NOCHANGE = -1,
+		WAITING = 0,
+		WORKING = 1,
+		DONE = 2,
+		FAILED = 3,
+		ACTIVE = 4,
+		FAILED_DONTRETRY = 5,
+		INVALID = 6,	//agent attempted to connect with invalid creds
+		UNREACHABLE = 7,//agent unable to connect with server
+		CANCELED = 8,
+		BUSY = 9,
+	
+		//Server side statuses only
+		DELAYED = 10,
+		FAILED_RETRYING = 11
+	};
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Runtime.Serialization;
+using Commands.Public;
+
+namespace Mobile.Business
+{
+    /// <summary>
+    /// Class to define the incomming fault parameter
+    /// </summary>
+    [DataContract]
+    public class FaultInfo
+    {
+        [DataMember]
+        private ResourceStringData _prettyMessage;
+        [DataMember]
+        private string _exceptionString;
+        [DataMember]
+        private string _technicalMessage;
+
+        public FaultInfo(ResourceStringData prettyMessage, string exceptionString, string technicalMessage)
+        {
+            _prettyMessage = prettyMessage;
+            _exceptionString = exceptionString == null ? "" : exceptionString;
+            _technicalMessage = technicalMessage == null ? "" : technicalMessage;
+        }
+
+        /// <summary>
+        /// getter - returns the string resource data
+        /// </summary>
+        public ResourceStringData PrettyMessage
+        {
+            get { return _prettyMessage; }
+        }
+
+        /// <summary>
+        /// getter - returns the exception string
+        /// </summary>
+        public string ExceptionString
+        {
+            get { return _exceptionString; }            
+        }
+
+        /// <summary>
+        /// getter - returns the technical message
+        /// </summary>
+        public string TechnicalMessage
+        {
+            get { return _technicalMessage; }            
+        }
+ 
+    }
+
+    /// <summary>
+    /// Class to define the FaultInfo exceptions
+    /// </summary>
+    [Serializable]
+    public class FaultInfoException : Exception
+    {
+        private FaultInfo _faultInfo;  
+       
+        /// <summary>
+        /// constructor - uses the exception string as the message
+        /// </summary>
+        /// <param name="faultInfo">Faulting info object</param>
+        public FaultInfoException(FaultInfo faultInfo) :
+            base(faultInfo.ExceptionString)
+        {
+            _faultInfo = faultInfo;
+        }
+
+        /// <summary>
+        /// constructor - uses a base class constructor
+        /// </summary>
+        /// <param name="faultInfo">Faulting info object</param>
+        /// <param name="innerException">inner exception to send to the base constructor</param>
+        public FaultInfoException(FaultInfo faultInfo, Exception innerException) : base(faultInfo.TechnicalMessage, innerException)
+        {
+            _faultInfo = faultInfo;
+        }
+
+        /// <summary>
+        /// constructor - uses a base class constructor
+        /// </summary>
+        /// <param name="faultInfo">Faulting info object</param>
+        /// <param name="info">serialization info to send to the base constructor</param>
+        /// <param name="context">streaming context to send to the base constructor</param>
+        public FaultInfoException(FaultInfo faultInfo, SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            _faultInfo = faultInfo;
+        }
+
+        /// <summary>
+        /// public getter - getter to retrieve any FaultInformation
+        /// </summary>
+        public FaultInfo FaultInformation
+        { 
+            get { return _faultInfo; } 
+        }
+    }
+}

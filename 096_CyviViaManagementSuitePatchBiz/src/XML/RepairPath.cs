@@ -1,0 +1,3 @@
+namespace CyviVia.ManagementSuite.PatchBiz.XML
+{
+}
