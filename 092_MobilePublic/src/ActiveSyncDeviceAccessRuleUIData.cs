@@ -5,7 +5,6 @@
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using CommonCMDataObjects;
 
 namespace Mobile.Public {
 	[DataContract]

@@ -6,7 +6,6 @@
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using CommonCMDataObjects;
 
 namespace Mobile.Public {
 	[DataContract]

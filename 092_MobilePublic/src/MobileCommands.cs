@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using CommonCMDataObjects;
 
 namespace Mobile.Public {
 

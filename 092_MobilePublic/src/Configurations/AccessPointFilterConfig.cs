@@ -5,7 +5,6 @@
  * chosen per instance.
  */
 using System.Runtime.Serialization;
-using CommonCMDataObjects;
 
 namespace Mobile.Public.Configurations {
 	[DataContract]

@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using Mobile.Public.Configurations.VPN;
 using Mobile.Public.Configurations.Wifi;
 using Mobile.Public;
-using DeviceConfiguration;
 using System.ComponentModel;
 using System.Xml.Serialization;
 

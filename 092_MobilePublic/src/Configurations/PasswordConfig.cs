@@ -8,7 +8,6 @@ using System;
 using System.Runtime.Serialization;
 using Mobile.Public.Configurations;
 using Mobile.Public;
-using DeviceConfiguration;
 using System.Xml.Serialization;
 
 namespace Mobile.Public.Configurations

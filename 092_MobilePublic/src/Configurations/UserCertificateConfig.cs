@@ -9,7 +9,6 @@ using System.Runtime.Serialization;
 using Mobile.Public.Configurations.VPN;
 using Mobile.Public.Configurations.Wifi;
 using Mobile.Public;
-using DeviceConfiguration;
 using System.Xml.Serialization;
 
 namespace Mobile.Public.Configurations
