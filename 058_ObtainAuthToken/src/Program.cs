@@ -11,6 +11,7 @@ using System;
 using System.Text;
 using System.Net;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using Microsoft.Win32;
 using System.Text.RegularExpressions;
@@ -26,7 +27,7 @@ namespace ObtainAuthToken
     {
         #region "C2DM global vars"
         private const String C2DM_URL = "https://android.apis.google.com/c2dm/send";
-        private const string GoogleAuthUrl = "https://www.google.com/accounts/ClientLogin";
+        private static readonly string GoogleAuthUrl = ConfigurationManager.AppSettings["GoogleAuthUrl"] ?? "https://www.google.com/accounts/ClientLogin";
         private const string PostWebRequest = "POST";
         /// <summary>
         /// ParseForAuthTokenKey searches the sign-in reply for this marker and adds its length to
