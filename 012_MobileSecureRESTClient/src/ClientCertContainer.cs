@@ -137,8 +137,7 @@ namespace Mobile.SecureRESTClient
 
         /// <summary>
         /// opens the Mobility client certificate store in the Windows OS
-        /// cert storage and loads a client certificate; the certificate
-        /// is not added to the store
+        /// cert storage and adds a client certificate to it
         /// </summary>
         /// <param name="filePath">path to PKCS12 certificate file (*.p12)</param>
         /// <param name="passwordFile">path to password file, if null prompts for
@@ -160,6 +159,7 @@ namespace Mobile.SecureRESTClient
                 }
 
             X509Certificate2 cert2Add = new X509Certificate2(filePath, sPass);
+            store.Add(cert2Add);
 
             store.Close();
             }

@@ -143,7 +143,7 @@ namespace Selmelin.SoapCompression
 			{
 				// Try to get our helper utility.
 				result = Type.GetTypeFromProgID("ViaXML2.VXByteStream");
-			} catch { }
+			} catch { result = Type.GetType("ViaXML2.VXByteStream, ViaXML2", false); } // no COM activation (Mono): the managed ViaXML2
 
 			return result;
 		}
@@ -164,7 +164,7 @@ namespace Selmelin.SoapCompression
 			finally
 			{
 				// Release the COM object.
-				if(byteStream != null)
+				if(byteStream != null && Marshal.IsComObject(byteStream))
 					Marshal.ReleaseComObject(byteStream);
 			}
 			return newBuffer;
