@@ -31,6 +31,7 @@ namespace SolraNor
     /// </summary>
     public enum AppRestrictionRating
     {
+        Unknown = -1,
         DontAllow = 0,
         AllowAll = 1000,
 
@@ -86,6 +87,7 @@ namespace SolraNor
     /// </summary>
     public enum MovieRestrictionRating
     {
+        Unknown = -1,
         DontAllow = 0,
         AllowAll = 1000,
 
@@ -161,6 +163,7 @@ namespace SolraNor
     /// </summary>
     public enum TVRestrictionRating
     {
+        Unknown = -1,
         DontAllow = 0,
         AllowAll = 1000,
 

@@ -2,7 +2,6 @@ namespace CyviVia.DataServices {
     using CyviVia.ManagementSuite;
     using System;
     using System.Data;
-    using System.Data.OleDb;
 
     #region Interface definition
 

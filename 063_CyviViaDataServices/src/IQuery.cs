@@ -9,7 +9,6 @@ namespace CyviVia.DataServices {
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Data.OleDb;
 
     #region Interface definition
     public interface IQuery : IDisposable {

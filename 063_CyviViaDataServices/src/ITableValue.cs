@@ -8,7 +8,6 @@ namespace CyviVia.DataServices {
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Data.OleDb;
     using System.Xml;
 
     #region Interface definition

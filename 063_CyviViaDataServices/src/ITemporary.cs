@@ -5,7 +5,6 @@
 namespace CyviVia.DataServices {
     using CyviVia.ManagementSuite;
     using System;
-    using System.Data.OleDb;
 
     #region Interface definition
 

@@ -110,6 +110,12 @@ namespace CyviVia.DataServices.SLM
             // The COM call takes an integer flag: true becomes 1 and false becomes 0.
             this.SLMCOM.CalculateAllCompliance(forceCompliance == true ? 1 : 0);
         }
+
+        public void ResolveComputerGroupRelationships(bool forceCalculation)
+        {
+            this.SLMCOM.SetConnection(this.ConnectionString);
+            this.SLMCOM.ResolveComputerGroupRelationships(forceCalculation == true ? 1 : 0);
+        }
         #endregion
 
         #region internal Methods

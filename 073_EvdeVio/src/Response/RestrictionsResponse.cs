@@ -391,9 +391,9 @@ namespace EvdeVio.Response
             {
                 // Enum.Parse is case-sensitive here, and the stored text is upper-cased first, so
                 // only Region members with all upper-case names can match. A missing entry, an
-                // unmatched name or any other failure returns Region.Default.
+                // unmatched name or any other failure returns Region.None.
                 get { try { return (Region)Enum.Parse(typeof(Region), GetInternalPayload("ratingRegion").GetStringValue("value").ToUpper()); } 
-                    catch { return Region.Default; } }
+                    catch { return Region.None; } }
             }
             #endregion
 
@@ -406,7 +406,7 @@ namespace EvdeVio.Response
                 // Adds the stored integer to the underlying value of RatingRegion and casts the
                 // sum, so the region acts as an offset into AppRestrictionRating. With a region
                 // worth R and a stored 200, the result is R + 200; the cast does not check that
-                // the sum is a named member. When RatingRegion has fallen back to Default, that
+                // the sum is a named member. When RatingRegion has fallen back to None, that
                 // member's value is the offset. A missing or non-integer ratingApps gives Unknown.
                 get { try { return (AppRestrictionRating)(RatingRegion + GetInternalPayload("ratingApps").GetIntValue("value")); } 
                     catch { return AppRestrictionRating.Unknown; } }
@@ -454,15 +454,15 @@ namespace EvdeVio.Response
                         switch (GetInternalPayload("safariAcceptCookies").GetIntValue("value"))
                         {
                             case 2: return RestrictionPayload.AcceptCookies.Always;
-                            case 1: return RestrictionPayload.AcceptCookies.FromCurrentWebSite;
+                            case 1: return RestrictionPayload.AcceptCookies.FromAcceptedSites;
                             case 0: return RestrictionPayload.AcceptCookies.Never;
                             // Any other number throws, and the catch below turns that into
-                            // FromCurrentWebSite, the same result as a missing entry. A caller
+                            // FromAcceptedSites, the same result as a missing entry. A caller
                             // therefore cannot tell a stored 1 from missing or invalid data.
                             default: throw new FormatException("safariAcceptCookies contains an invalid value.");
                         }
                     }
-                    catch { return RestrictionPayload.AcceptCookies.FromCurrentWebSite; }
+                    catch { return RestrictionPayload.AcceptCookies.FromAcceptedSites; }
                 }
             }
             #endregion

@@ -1,0 +1,372 @@
+-- Schema of the suite's database on PostgreSQL (applied by db/start-database.sh; idempotent).
+-- Tables and columns are those the suite's jobs touch, in the plainest form the code reads.
+-- Names are unquoted, so they fold to lower case and match the code's SQL in any case.
+-- Helpers append their tables below, each block headed by the parts that use it.
+
+-- SQL Server's catalog views that the data layer reads (063 OleDbHelper.SchemaOwner and the
+-- existence checks): sysobjects (tables U, views V, procedures P) and sysusers (owner dbo).
+CREATE OR REPLACE VIEW sysusers AS
+    SELECT 1 AS uid, 'dbo'::varchar AS name;
+CREATE OR REPLACE VIEW sysobjects AS
+    SELECT c.oid::int AS id, upper(c.relname)::varchar AS name, 1 AS uid,
+           CASE c.relkind WHEN 'v' THEN 'V' ELSE 'U' END::varchar AS xtype,
+           CASE c.relkind WHEN 'v' THEN 'V' ELSE 'U' END::varchar AS type
+    FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace
+    WHERE n.nspname = current_schema() AND c.relkind IN ('r', 'v', 'p')
+    UNION ALL
+    SELECT p.oid::int, upper(p.proname)::varchar, 1, 'P', 'P'
+    FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace
+    WHERE n.nspname = current_schema();
+
+-- SQL Server's + on strings.
+DO $$ BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '+'
+                   AND oprleft = 'text'::regtype AND oprright = 'text'::regtype) THEN
+        CREATE OPERATOR + (LEFTARG = text, RIGHTARG = text, FUNCTION = textcat);
+    END IF;
+END $$;
+
+-- 006 KeyValue, 083 KeyValue: typed values by application and key.
+CREATE TABLE IF NOT EXISTS keyvalue (
+    keyvalue_idn     serial PRIMARY KEY,
+    applicationname  varchar(255) NOT NULL,
+    keyname          varchar(255) NOT NULL,
+    keytype          int NOT NULL,
+    intvalue         int,
+    stringvalue      varchar(4000),
+    bytevalue        bytea,
+    timestamp        timestamp
+);
+CREATE TABLE IF NOT EXISTS keyvaluestringarray (
+    keyvaluestringarray_idn serial PRIMARY KEY,
+    keyvalue_idn     int NOT NULL,
+    stringvalue      varchar(4000)
+);
+
+-- 063 OleDbHelper.SchemaOwner (the owner of METASYSTEMS is the schema owner); the core's systems.
+CREATE TABLE IF NOT EXISTS metasystems (
+    system_idn          int PRIMARY KEY,
+    systemguid          varchar(64),
+    coreserver          varchar(255),
+    pfilecachemodified  timestamp
+);
+
+-- 045 MEBaseService/MECredentialsService (and 022, 043, 079, 089 read it): the payload editor's
+-- payloads, one row per PayloadUUID, the payload itself serialized and encrypted in PayloadBlob.
+CREATE TABLE IF NOT EXISTS o_mobileprofileconfigitem (
+    payloaduuid          varchar(255) PRIMARY KEY,
+    payloadidentifier    varchar(1024),
+    payloaddisplayname   varchar(255),
+    payloaddescription   varchar(1024),
+    payloadorganization  varchar(255),
+    payloadtype          varchar(255),
+    payloadversion       int,
+    payloadblob          text,
+    modifieddatetime     timestamp
+);
+
+-- 083 Query (saved inventory queries), 040 TranslateQuery, the IDALLib stand-in (GetSQL).
+CREATE TABLE IF NOT EXISTS query (
+    query_idn        serial PRIMARY KEY,
+    consoleuser_idn  int,
+    querytype        int,
+    name             varchar(255),
+    filter           text,
+    querysql         text
+);
+CREATE TABLE IF NOT EXISTS queryfields (
+    queryfields_idn  serial PRIMARY KEY,
+    query_idn        int,
+    bnffields        text,
+    dispname         varchar(255),
+    qualifier        text
+);
+CREATE TABLE IF NOT EXISTS querysort (
+    querysort_idn    serial PRIMARY KEY,
+    query_idn        int,
+    bnfsort          text
+);
+
+-- 090 CreateMetaData/CreateTranslations/Schema.RemoveMetaData and the IDALLib stand-in: the
+-- inventory metadata; each name under DEF (stored form) and one column per language.
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS systemname varchar(255);
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS connectinfo varchar(1024);
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS db varchar(255);
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS mdversion varchar(64);
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS mdmodified timestamp;
+CREATE TABLE IF NOT EXISTS metaobjects (
+    metaobjects_idn  serial PRIMARY KEY,
+    objectname       varchar(255),
+    objtype          int,
+    invdata          int,
+    reltbl           int,
+    def              varchar(255),
+    enu varchar(255), deu varchar(255), fra varchar(255), jpn varchar(255), chs varchar(255),
+    ptb varchar(255), esp varchar(255), cht varchar(255), rus varchar(255), kor varchar(255)
+);
+CREATE TABLE IF NOT EXISTS metaattributes (
+    metaattributes_idn serial PRIMARY KEY,
+    attrname         varchar(255),
+    length           int,
+    datatype         varchar(64),
+    displaymask      varchar(255),
+    def              varchar(255),
+    enu varchar(255), deu varchar(255), fra varchar(255), jpn varchar(255), chs varchar(255),
+    ptb varchar(255), esp varchar(255), cht varchar(255), rus varchar(255), kor varchar(255)
+);
+CREATE TABLE IF NOT EXISTS metaobjrelations (
+    metaobjrelations_idn serial PRIMARY KEY,
+    parentrel_idn    int,
+    metaobjects_idn  int,
+    bitmap           varchar(255)
+);
+CREATE TABLE IF NOT EXISTS metaobjattrrelations (
+    metaobjattrrelations_idn serial PRIMARY KEY,
+    metaattributes_idn   int,
+    metaobjrelations_idn int,
+    pkey             int,
+    tablename        varchar(255),
+    parenttable      varchar(255),
+    relationshiptype int,
+    rollup           int
+);
+CREATE TABLE IF NOT EXISTS metaschemas (
+    xmlfile          varchar(1024)
+);
+
+-- 090 CreateMetaData/CreateValues.AddAdminUser, 083 TableValue: console users and their scopes.
+CREATE TABLE IF NOT EXISTS consoleuser (
+    consoleuser_idn  serial PRIMARY KEY,
+    username         varchar(255),
+    rights           int
+);
+CREATE TABLE IF NOT EXISTS consoleuserscope (
+    consoleuserscope_idn serial PRIMARY KEY,
+    consoleuser_idn  int,
+    scope_idn        int
+);
+
+-- 083 Computer.DeleteDevices through the IDALLib stand-in (which clears every table keyed by
+-- Computer_Idn), the stand-in's GetSQL: inventory devices and one of their components.
+CREATE TABLE IF NOT EXISTS computer (
+    computer_idn     serial PRIMARY KEY,
+    devicename       varchar(255),
+    displayname      varchar(255),
+    type             varchar(255)
+);
+CREATE TABLE IF NOT EXISTS memory (
+    memory_idn       serial PRIMARY KEY,
+    computer_idn     int,
+    bytestotal       int
+);
+
+-- 014 Synchronizer (GetLinkInfo): each linked scheduling database's OLE DB connection and link.
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS connectinfo varchar(1024);
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS linkname varchar(255);
+-- 014 delegated tasks of a rollup core, their files, and the machine logs copied back.
+CREATE TABLE IF NOT EXISTS delegatedtask (
+    delegatedtask_idn   serial PRIMARY KEY,
+    delegatingtask_idn  int,
+    delegatingcorename  varchar(255),
+    taskstatus          int
+);
+CREATE TABLE IF NOT EXISTS delegatedtaskfiles (
+    delegatedtask_idn   int,
+    sourceuri           varchar(1024),
+    destinationpath     varchar(1024),
+    hash                varchar(255)
+);
+CREATE TABLE IF NOT EXISTS distributiontasklog (
+    ld_task_idn         int,
+    computer_idn        int,
+    logdata             text
+);
+-- 088 DBScope (CyviVia.ManagementSuite.Data's generic load and save of EColumn records).
+CREATE TABLE IF NOT EXISTS scope (
+    scope_idn           serial PRIMARY KEY,
+    parentscope_idn     int,
+    directory_idn       int,
+    name                varchar(255),
+    description         varchar(1024),
+    scopetype           int,
+    bnf                 varchar(4000),
+    lastresolution      timestamp
+);
+
+-- 091 TaskApi, Tasks.*, TaskCompletion: scheduled tasks, their configurations and executables,
+-- their target devices and directory objects, and the rows a task's removal clears.
+CREATE TABLE IF NOT EXISTS ld_schedule_exe (
+    ld_schedule_exe_idn serial PRIMARY KEY,
+    exe_name         varchar(255),
+    exe_unc          varchar(1024),
+    exe_clsid        varchar(64)
+);
+CREATE TABLE IF NOT EXISTS ld_task_config (
+    ld_task_config_idn serial PRIMARY KEY,
+    ld_schedule_exe_idn int,
+    cfg_name         varchar(255),
+    cfg_params       bytea
+);
+CREATE TABLE IF NOT EXISTS ld_task (
+    ld_task_idn      serial PRIMARY KEY,
+    task_name        varchar(255),
+    ld_task_config_idn int,
+    task_status      int,
+    task_wake_machines int,
+    next_start       timestamp,
+    last_modified    timestamp,
+    last_start       timestamp,
+    last_end         timestamp,
+    last_status      int,
+    day_week_flags   int,
+    day_month_flags  int,
+    max_retries      int,
+    times_tried      int,
+    consoleuser_idn  int,
+    deliverymethod_idn int,
+    package_idn      int,
+    reschedule_type  int,
+    query_idn        int,
+    query_type       int,
+    ispublic         int,
+    user_customgroup_idn int,
+    common_customgroup_idn int,
+    remote_object_hash varchar(255),
+    remote_object_name varchar(255),
+    lastsavedby      varchar(255),
+    sourcecore       varchar(255),
+    always_run       int,
+    grouptag         varchar(255),
+    notes            varchar(4000),
+    revision         int,
+    syncenabled      int,
+    autostart        int,
+    scopeuser_idn    int,
+    last_reschedule_timet int,
+    skeleton_complete int
+);
+-- The first five columns in this order: TaskMachine.AddComputersToTask fills rows by position.
+CREATE TABLE IF NOT EXISTS ld_task_machine (
+    ld_task_idn      int,
+    computer_idn     int,
+    mac_status       int,
+    mac_retcode      int,
+    mac_woke_up      int,
+    source_type      int,
+    source_idn       int,
+    status_time      timestamp,
+    apm_policy_users_idn int,
+    custom_message   varchar(4000),
+    retcode_message  varchar(4000)
+);
+CREATE TABLE IF NOT EXISTS ld_ldap_targets (
+    ld_ldap_targets_idn serial PRIMARY KEY,
+    ld_task_idn      int,
+    apm_policy_users_idn int,
+    computer_idn     int,
+    ldap_source_type int,
+    ldap_source_idn  int
+);
+CREATE TABLE IF NOT EXISTS apm_policy_users (
+    apm_policy_users_idn serial PRIMARY KEY,
+    user_name        varchar(1024),
+    object_type      int,
+    canonical_name   varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS scheduledqueries (
+    scheduledqueries_idn serial PRIMARY KEY,
+    ld_task_idn      int,
+    query_idn        int,
+    query_type       int
+);
+CREATE TABLE IF NOT EXISTS script (
+    script_idn       serial PRIMARY KEY,
+    filename         varchar(255),
+    scripttype       int,
+    consoleuser_idn  int
+);
+CREATE TABLE IF NOT EXISTS distributiontasklog (ld_task_idn int, computer_idn int);
+CREATE TABLE IF NOT EXISTS ld_task_user (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS ld_task_smtp (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS apmcommandlines (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS taskbnfmacros (ld_task_idn int, bnfmacros text);
+CREATE TABLE IF NOT EXISTS ld_async_reply (ld_task_idn int, instanceid varchar(255), originator varchar(255));
+CREATE TABLE IF NOT EXISTS taskallowedmachines (ld_task_idn int, computer_idn int);
+CREATE TABLE IF NOT EXISTS apmtaskobjects (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS taskcontent (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS taskfiles (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS taskpolicy (ld_task_idn int);
+-- The devices a task lists: the columns the task machine queries read.
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS deviceid varchar(255);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS scantype varchar(255);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS loginname varchar(255);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS netwareaddr varchar(255);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS inventoryserver varchar(255);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS computerlocation varchar(1024);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS ldaplocation varchar(1024);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS primaryowner varchar(255);
+CREATE TABLE IF NOT EXISTS networksoftware (
+    networksoftware_idn serial PRIMARY KEY,
+    computer_idn     int,
+    nicaddress       varchar(64)
+);
+CREATE TABLE IF NOT EXISTS tcp (
+    tcp_idn          serial PRIMARY KEY,
+    computer_idn     int,
+    networksoftware_idn int,
+    address          varchar(64),
+    subnetmask       varchar(64),
+    hostname         varchar(255),
+    netbiosres       varchar(255)
+);
+ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS linkname varchar(255);
+
+-- 091 ScopeApi, TaskScope and the IDALLib stand-in (UserScopeIDs, ResolveScope): scopes, the
+-- devices each one holds, and the console user groups whose scopes a user shares.
+CREATE TABLE IF NOT EXISTS scope (
+    scope_idn        serial PRIMARY KEY,
+    parentscope_idn  int,
+    directory_idn    int,
+    name             varchar(255),
+    description      varchar(1024),
+    scopetype        int,
+    bnf              text,
+    lastresolution   timestamp
+);
+CREATE TABLE IF NOT EXISTS scopecomputer (scope_idn int, computer_idn int);
+CREATE TABLE IF NOT EXISTS consoleusergroup (user_idn int, group_idn int);
+
+-- 091 CoreConfiguration: named core settings.
+CREATE TABLE IF NOT EXISTS coreconfiguration (
+    configurationname  varchar(255),
+    configurationvalue varchar(4000)
+);
+-- 010 EClientManagerConfig (an Exportable of CyviVia.ManagementSuite.Data): the Exportable columns
+-- (Guid, Name, Revision, SyncEnabled, owner, who saved it last and where, Notes) and its own.
+CREATE TABLE IF NOT EXISTS cm_config (
+    cm_config_idn            serial PRIMARY KEY,
+    guid                     varchar(255),
+    name                     varchar(255),
+    revision                 int,
+    syncenabled              int,
+    consoleuser_idn          int,
+    lastsavedby              varchar(255),
+    lastsaveddate            timestamp,
+    sourcecore               varchar(255),
+    notes                    varchar(4000),
+    description              varchar(4000),
+    clientcfgxml             text,
+    addlinktodesktop         int,
+    addlinktostartmenu       int,
+    addlinktoldprogramgroup  int
+);
+
+-- 091 TaskApi.SetMachineAttributeValueStr and InventorySchema through the IDALLib stand-in
+-- (CreateUserDefinedAttribute, SetAttributeHistoryOption): values of user-defined attributes.
+CREATE TABLE IF NOT EXISTS unmodeleddata (
+    unmodeleddata_idn serial PRIMARY KEY,
+    computer_idn     int,
+    metaobjattrrelations_idn int,
+    datastring       varchar(4000)
+);
+ALTER TABLE metaobjattrrelations ADD COLUMN IF NOT EXISTS historyoption int;

@@ -1,0 +1,79 @@
+#!/bin/bash
+# Starts the suite's database server on this machine: PostgreSQL 15 from Debian on 127.0.0.1,
+# with the suite's role and database, the schema of db/schema.sql, and the connection settings
+# in Mono's registry where the suite's DbConnection classes read them.
+# Idempotent: run it before any program or test that opens the database.
+# Settings (environment, optional): SUITE_DB_NAME, SUITE_DB_USER, SUITE_DB_PASSWORD.
+set -euo pipefail
+
+HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
+DB_NAME="${SUITE_DB_NAME:-cyvivia}"
+DB_USER="${SUITE_DB_USER:-cyvivia}"
+DB_PASSWORD="${SUITE_DB_PASSWORD:-cyvivia}"
+PG_VERSION=15
+
+# 1. Install the server when missing (the package lists are refreshed only when needed).
+if ! command -v pg_ctlcluster >/dev/null 2>&1 || [ ! -x "/usr/lib/postgresql/$PG_VERSION/bin/postgres" ]; then
+    export DEBIAN_FRONTEND=noninteractive
+    apt-get install -y -q "postgresql-$PG_VERSION" postgresql-client-common >/dev/null 2>&1 \
+        || { apt-get update -q >/dev/null && apt-get install -y -q "postgresql-$PG_VERSION" >/dev/null; }
+fi
+
+# 2. Start the cluster (no systemd here); it listens on localhost only.
+if ! pg_lsclusters -h | awk -v v="$PG_VERSION" '$1==v && $2=="main"' | grep -q .; then
+    pg_createcluster "$PG_VERSION" main >/dev/null
+fi
+if ! pg_lsclusters -h | awk -v v="$PG_VERSION" '$1==v && $2=="main" {print $4}' | grep -q online; then
+    pg_ctlcluster "$PG_VERSION" main start
+fi
+PORT="$(pg_lsclusters -h | awk -v v="$PG_VERSION" '$1==v && $2=="main" {print $3}')"
+for _ in $(seq 1 30); do
+    su postgres -c "psql -p $PORT -tAc 'select 1'" >/dev/null 2>&1 && break
+    sleep 1
+done
+
+# 3. Role and database (idempotent).
+psql_admin() { su postgres -c "psql -p $PORT -v ON_ERROR_STOP=1 -tAq $*"; }
+if [ "$(psql_admin "-c \"SELECT 1 FROM pg_roles WHERE rolname='$DB_USER'\"")" != "1" ]; then
+    psql_admin "-c \"CREATE ROLE $DB_USER LOGIN PASSWORD '$DB_PASSWORD'\""
+else
+    psql_admin "-c \"ALTER ROLE $DB_USER LOGIN PASSWORD '$DB_PASSWORD'\""
+fi
+if [ "$(psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname='$DB_NAME'\"")" != "1" ]; then
+    su postgres -c "createdb -p $PORT -O $DB_USER $DB_NAME"
+fi
+
+# 4. Schema (the file only holds CREATE ... IF NOT EXISTS / OR REPLACE statements).
+PGOPTIONS="-c client_min_messages=warning" PGPASSWORD="$DB_PASSWORD" psql -h 127.0.0.1 -p "$PORT" -U "$DB_USER" -d "$DB_NAME" \
+    -v ON_ERROR_STOP=1 -q -f "$HERE/schema.sql"
+
+# 5. Connection settings in Mono's registry (HKLM), password stored plain (no "PWD Encrypted").
+REG_ROOT="${MONO_REGISTRY_PATH:-/etc/mono/registry}/LocalMachine"
+# set_reg <key path, backslashes> <value name> <string|int> <data>: replaces one value, keeps the rest.
+set_reg() {
+    local dir file
+    dir="$REG_ROOT/$(echo "$1" | tr '\\' '/' | tr '[:upper:]' '[:lower:]')"
+    file="$dir/values.xml"
+    mkdir -p "$dir"
+    [ -f "$file" ] || printf '<values>\n</values>\n' > "$file"
+    NAME="$2" TYPE="$3" DATA="$4" perl -0pi -e '
+        my ($n, $t, $d) = ($ENV{NAME}, $ENV{TYPE}, $ENV{DATA});
+        for ($d) { s/&/&amp;/g; s/</&lt;/g; s/>/&gt;/g; }
+        s{<value name="\Q$n\E"\s[^>]*>.*?</value>\s*}{}s;
+        s{</values>}{<value name="$n"\ntype="$t">$d</value>\n</values>};' "$file"
+}
+CORE="$(hostname)"
+SOURCE="127.0.0.1"
+[ "$PORT" = "5432" ] || SOURCE="127.0.0.1,$PORT"
+set_reg 'SOFTWARE\CyviVia\ManagementSuite' CoreServer string "$CORE"
+for which in Local Unicode; do
+    key="SOFTWARE\\CyviVia\\ManagementSuite\\Core\\Connections\\$which"
+    set_reg "$key" Server string "$SOURCE"
+    set_reg "$key" Database string "$DB_NAME"
+    set_reg "$key" User string "$DB_USER"
+    set_reg "$key" Password string "$DB_PASSWORD"
+    set_reg "$key" IsOracle string False
+    perl -0pi -e 's{<value name="PWD Encrypted"\s[^>]*>.*?</value>\s*}{}s' \
+        "$REG_ROOT/software/cyvivia/managementsuite/core/connections/$(echo "$which" | tr '[:upper:]' '[:lower:]')/values.xml"
+done
+echo "database $DB_NAME on $SOURCE (port $PORT) ready; core $CORE"
