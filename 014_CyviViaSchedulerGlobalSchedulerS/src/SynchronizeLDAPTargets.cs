@@ -9,6 +9,7 @@ using System.Data;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Database;
+using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
 
 namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 {

@@ -66,7 +66,7 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 			try
 			{
 				commaSepValues = queryFormatter.BuildQuestionMarkStringByNumber(taskIds.Length);
-				whereClause = queryFormatter.Format(Sql.QueryId.GetDelegatedStatusByTaskIds, commaSepValues);
+				whereClause = queryFormatter.Format(Sql.QueryId.GetDelegatedStatusByTaskId, commaSepValues);
 				obj = new object[taskIds.Length + 1];
 				obj[0] = System.Environment.MachineName;
 				// The machine name takes the first marker and the boxed task ids follow, matching

@@ -5,7 +5,6 @@
 using System;
 using System.Xml;
 using System.Data.OleDb;
-using CyviVia.DataServices.Internal;
 
 namespace CyviVia.DataServices.Schema
 {

@@ -120,7 +120,7 @@ namespace CyviVia.DataServices.Schema
 			public List<string> GetColumnsForTable(string tableName)
 			{
 				string owner = _oleDbHelper.SchemaOwner;
-				DataTable metaColumns = _oleDbHelper.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Columns, new Object[] { null, owner, tableName });
+				DataTable metaColumns = _oleDbHelper.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new Object[] { null, owner, tableName });
 
 				List<string> columnList = new List<string>(metaColumns.Rows.Count);
 

@@ -693,7 +693,7 @@ namespace CyviVia.DataServices.Schema
 
             try
             {
-                dataTable = this.OleDbHelper.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Tables,
+                dataTable = this.OleDbHelper.GetOleDbSchemaTable(OleDbSchemaGuid.Tables,
                     new object[] { null, this.OleDbHelper.SchemaOwner, table.Name.ToUpper() });
 
                 if (dataTable.Rows.Count == 0)
@@ -723,7 +723,7 @@ namespace CyviVia.DataServices.Schema
         private void CreateNewTable(Table table)
         {
             CheckOracleIdentityExistence(table);
-            System.Data.OleDb.OleDbTransaction transaction = this.OleDbHelper.GetTransaction();
+            OleDbTransaction transaction = this.OleDbHelper.GetTransaction();
 
             try
             {
@@ -829,7 +829,7 @@ namespace CyviVia.DataServices.Schema
                         int index = -1;
                         sql = "";
 
-                        DataTable columns = this.OleDbHelper.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Columns,
+                        DataTable columns = this.OleDbHelper.GetOleDbSchemaTable(OleDbSchemaGuid.Columns,
                             new object[] { null, this.OleDbHelper.SchemaOwner, table.Name.ToUpper(), column.Name.ToUpper() });
 
                         if (columns.Rows.Count > 0)
@@ -1225,7 +1225,7 @@ namespace CyviVia.DataServices.Schema
             {
                 try
                 {
-                    DataTable myTable = this.OleDbHelper.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Foreign_Keys,
+                    DataTable myTable = this.OleDbHelper.GetOleDbSchemaTable(OleDbSchemaGuid.Foreign_Keys,
                         new object[] { null, this.OleDbHelper.SchemaOwner, table.Name.ToUpper(), null, null, null, null, null, null, null, null, null, null, null, null, fk.Name.ToUpper() });
 
                     if (myTable == null || myTable.Rows.Count == 0)
@@ -1310,7 +1310,7 @@ namespace CyviVia.DataServices.Schema
             {
                 try
                 {
-                    DataTable myTable = this.OleDbHelper.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Indexes,
+                    DataTable myTable = this.OleDbHelper.GetOleDbSchemaTable(OleDbSchemaGuid.Indexes,
                         new object[] { null, this.OleDbHelper.SchemaOwner, index.Name.ToUpper(), null, table.Name.ToUpper() });
 
                     if (myTable.Rows.Count == 0)

@@ -16,7 +16,6 @@ using System.Data.OleDb;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
-using CyviVia.DataServices.Internal;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Security;
@@ -307,7 +306,7 @@ namespace CyviVia.DataServices.Schema
 			if (idx > 0)
                 TranslationsPath = file.Substring(0, idx) + @"LDMAIN\";
             else if (Path.IsPathRooted(file))
-                TranslationsPath = Path.GetDirectoryName(file) + @"\";
+                TranslationsPath = Path.GetDirectoryName(file) + Path.DirectorySeparatorChar;
             else
                 TranslationsPath = Directory.GetCurrentDirectory();
 
@@ -377,7 +376,7 @@ namespace CyviVia.DataServices.Schema
             {
                 Log.Info("Translating the meta data");
 
-                string slashChar = @"\";
+                string slashChar = Path.DirectorySeparatorChar.ToString();
                 // Loads every language's file, not only CurrentLanguage. The language code is the
                 // first three characters after the last backslash, so ...\fratranslations.xml
                 // gives fra.

@@ -21,6 +21,7 @@ namespace CyviVia.ManagementSuite.Database
         DATABASE,
         LDAP,
         DEVICE_GROUP,
+        LDAP_QUERY = LDAP,
     }
 
 

@@ -57,4 +57,14 @@ namespace CyviVia.ManagementSuite.Database
 		{
 		}
 	}
+
+	/// <summary>
+	/// Thrown when a task id names no task.
+	/// </summary>
+	public class TaskNotFoundException : DatabaseException
+	{
+		public TaskNotFoundException() : base( "The task was not found." )
+		{
+		}
+	}
 }

@@ -11,7 +11,6 @@ using System.Runtime.InteropServices;
 using System.Data;
 using System.IO;
 
-using CyviVia.ManagementSuite.ApplicationObject;
 
 namespace CyviVia.ManagementSuite.Database
 {

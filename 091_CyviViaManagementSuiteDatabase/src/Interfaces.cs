@@ -340,7 +340,13 @@ public enum STATUS
 	PULL_AVAILABLE = 12,
 	INVALID = 13,
 	CANCEL_REQUESTED = 14,
-	FAILED_EXCEPTION = 15
+	FAILED_EXCEPTION = 15,
+	ENABLED,
+	DISABLED,
+	/// <summary>
+	/// A task the scheduler has started: the same value as WORKING.
+	/// </summary>
+	STARTED = WORKING
 
 }
 [ComVisible(true)]

@@ -32,16 +32,6 @@ namespace CyviVia.ManagementSuite.Database
 	};
 
 	[ComVisible(true)]
-	public struct USER_APM_DATA
-	{
-		public int obj_root_idn;
-		[MarshalAs(UnmanagedType.BStr)]
-		public string displayName;
-		[MarshalAs(UnmanagedType.BStr)]
-		public string userName;
-	};
-
-	[ComVisible(true)]
 	public struct MACH_APM_DATA
 	{
 		public int obj_root_idn;

@@ -5,7 +5,6 @@
  * RSA public key. Only if both checks pass does it run the executable hidden, waiting up to five
  * seconds. InstallLogStreamWriter writes a pipe-delimited log: the constructor writes a Start
  * line, phase, item and count lines follow, and Close adds an End line.
- * LdapObjectNotFoundException reports a named object that the database lacks.
  */
 using System;
 using System.IO;
@@ -641,16 +640,6 @@ namespace CyviVia.ManagementSuite.Database
 	}
 
 
-    [ComVisible(true)]
-	public class LdapObjectNotFoundException : System.ApplicationException
-	{
-		/// <summary>
-		/// The message is the object name followed by "not found in db", so "Workstations" gives
-		/// "Workstations not found in db"; ComVisible lets COM clients receive the exception too.
-		/// </summary>
-		public LdapObjectNotFoundException(string ldapObjectName) : base(string.Format("{0} not found in db", ldapObjectName)) {
-		}
-	}
 
 
 

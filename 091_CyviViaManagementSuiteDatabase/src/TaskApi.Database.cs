@@ -26,27 +26,6 @@ namespace CyviVia.ManagementSuite.Database
     [System.Runtime.InteropServices.Guid("15953818-9FB7-4d2d-8CE7-B58F7C99AC58")]
     public class TaskApi : ITaskApi
     {
-        [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
-        #pragma warning disable 618
-        private static extern uint GetPrivateProfileString(
-            string sectionName,
-            string lpEntryName,
-            string lpDefault,
-            System.Text.StringBuilder lpReturnedString,
-            uint nSize,
-            string lpFileName);
-        #pragma warning restore 618
-
-        [DllImport("kernel32.dll")]
-        private static extern int GetPrivateProfileInt(
-            string sectionName,
-            string lpEntryName,
-            int nDefault,
-            string lpFileName);
-
         public const string UNASSIGNED_DEVICE_ID = "Unassigned";
         public const string CBA_DISCOVERED = "CBA Discovered";
         public const string USER_ADDED = "User Added";

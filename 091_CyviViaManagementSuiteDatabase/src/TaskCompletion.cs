@@ -18,41 +18,6 @@ using System.Windows;
 namespace CyviVia.ManagementSuite.Database
 {
     /// <summary>
-    /// Task status codes
-    /// </summary>
-    public enum STATUS
-    {
-        /// <summary>
-        /// done all targeted machines either sucessfully or unsucessfully
-        /// </summary>
-        DONEALL,
-
-        /// <summary>
-        /// done some targeted machines either sucessfully or unsucessfully
-        /// </summary>
-        DONEPARTIAL,
-
-        /// <summary>
-        /// done none of the targeted machines
-        /// </summary>
-        DONENONE,
-
-        /// <summary>
-        /// task enabled
-        /// </summary>
-        ENABLED,
-
-        /// <summary>
-        /// task disabled
-        /// </summary>
-        DISABLED,
-        /// <summary>
-        /// invalid task type (used to note detect errors)
-        /// </summary>
-        INVALID
-    }
-
-    /// <summary>
     /// Task API
     /// </summary>
     [ComVisible(true)]
@@ -298,8 +263,7 @@ namespace CyviVia.ManagementSuite.Database
                     }                    
                 }
 
-                // Values follow the enum order: DONEALL is 0, DONEPARTIAL 1, DONENONE 2 and
-                // INVALID 5.
+                // Values are STATUS's: DONEALL 5, DONEPARTIAL 6, DONENONE 7 and INVALID 13.
                 return (int) status;
             }
         }  

@@ -23,7 +23,7 @@ namespace SqlServerOleDb
         private static readonly Regex Top = new Regex(@"\GTOP\s*(?:\(\s*(\d+)\s*\)|(\d+))\s*", RegexOptions.IgnoreCase);
         private static readonly Regex EmptyCall = new Regex(@"\G\s*\(\s*\)");
         private static readonly Regex Call = new Regex(@"\G\s*\(");
-        private static readonly Regex DeleteWithoutFrom = new Regex(@"\G\s+(?!FROM\b)[A-Za-z_\[""#]", RegexOptions.IgnoreCase);
+        private static readonly Regex DeleteWithoutFrom = new Regex(@"\G\s+(?!(?:FROM|CASCADE|NO|SET|RESTRICT)\b)[A-Za-z_\[""#]", RegexOptions.IgnoreCase);
         private static readonly Regex SimpleName = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
 
         public static string Translate(string sql, out int markers)

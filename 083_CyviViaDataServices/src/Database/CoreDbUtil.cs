@@ -1,9 +1,7 @@
 namespace CyviVia.DataServices.Database
 {
-    using System.Data.OleDb;
     using CyviVia.DataServices;
     using CyviVia.ManagementSuite.Diagnostics;
-    using CyviVia.DataServices.OleDb;
 
 	/// <summary>
 	/// Instantiable implementation of ICoreDBUtil.  

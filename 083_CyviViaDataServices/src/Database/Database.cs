@@ -11,7 +11,6 @@ namespace CyviVia.DataServices.Database
 {
 	using System;
 	using System.Data;
-	using System.Data.OleDb;
 	using System.Collections;
 	using System.Diagnostics;
 	using System.Runtime.InteropServices;					// For GUIDs
@@ -19,7 +18,6 @@ namespace CyviVia.DataServices.Database
 	using System.Globalization;
 	using System.Threading;
     using CyviVia.ManagementSuite.Diagnostics;
-    using CyviVia.DataServices.OleDb;
 
 
 	/// <summary>

@@ -8,7 +8,6 @@
  */
 using System;
 using System.Data;
-using CyviVia.DataServices.Interfaces;
 
 namespace CyviVia.DataServices.Database
 {

@@ -13,7 +13,6 @@ namespace CyviVia.DataServices.Database
 {
 	using System;
 	using System.Data;
-	using System.Data.OleDb;
 	using System.Collections;
 	using System.Diagnostics.Contracts;
 	using System.Collections.Generic;

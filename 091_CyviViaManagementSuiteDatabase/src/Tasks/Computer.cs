@@ -34,7 +34,7 @@ namespace CyviVia.ManagementSuite.Database.Tasks
         /// <summary>
         /// Deletes all the devices in the passed in sql. The Devices should be the first column in the data..
         /// </summary>
-        public static void DeleteComputersInSQL(CyviViaDatabase database, string sql, object[] parameters)
+        public static void DeleteComputersInSQL(CyviViaDatabase database, string sql, params object[] parameters)
         {
             DataTable dt = new DataTable();
             ArrayList devices = new ArrayList();

@@ -24,7 +24,7 @@ public class FilterParams {
             _params.Add(o);
     }
 
-    public void AddParams(object[] p) {
+    public void AddParams(params object[] p) {
         if (p != null) {
             foreach (object o in p)
                 AddParam(o);

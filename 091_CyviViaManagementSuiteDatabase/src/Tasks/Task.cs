@@ -16,7 +16,6 @@ using System.Collections;
 using System.Diagnostics; // Managing processes
 using System.Text;
 using System.Windows.Forms;
-using CyviVia.ManagementSuite.Database.QueryData;
 
 namespace CyviVia.ManagementSuite.Database.Tasks
 {

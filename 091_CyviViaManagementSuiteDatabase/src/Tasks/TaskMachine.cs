@@ -1183,11 +1183,11 @@ namespace CyviVia.ManagementSuite.Database.Tasks
             // statement's text.
             if (setStatusForAllMachines)
             {
-                database.ExecuteNonQueryP(TasksSql.TaskMachineSql.UpdateAllMachineStatus, database.Timeout, iStatus, taskid, action.ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid, action.ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid);
+                database.ExecuteNonQueryP(TasksSql.TaskMachineSql.UpdateAllMachineStatus, database.Timeout, iStatus, taskid, ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid, ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid);
             }
             else
             {
-                database.ExecuteNonQueryP(TasksSql.TaskMachineSql.UpdateWaitingMachineStatus, database.Timeout, iStatus, taskid, 0, action.ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid, action.ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid);
+                database.ExecuteNonQueryP(TasksSql.TaskMachineSql.UpdateWaitingMachineStatus, database.Timeout, iStatus, taskid, 0, ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid, ThreadEnumTaskMachines.TaskMachineEnum.StatusOnlyMachineSource, taskid);
             }
         }
 

@@ -1,0 +1,511 @@
+/*
+ * One open connection to the core database and the statements the data layer runs on it. SQL
+ * takes positional ? markers filled from the given values in order. Every statement joins the
+ * transaction opened by BeginTransaction until it is committed or rolled back. Inserts return the
+ * identity of the new row; updates, deletes and single-row reads key on the table's <Table>_Idn
+ * column unless another column is named. Schema files are created and dropped through the data
+ * service's schema component.
+ */
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.OleDb;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using CyviVia.DataServices;
+using CyviVia.ManagementSuite.Diagnostics;
+
+namespace CyviVia.ManagementSuite.Database
+{
+    public class Database : IDisposable
+    {
+        private const string IdentitySuffix = "_Idn";
+        private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        private static ILog _log;
+
+        private readonly string _provider;
+        private readonly string _server;
+        private readonly string _database;
+        private readonly string _user;
+        private readonly string _password;
+        private OleDbConnection _connection;
+        private OleDbTransaction _transaction;
+        private string _coreName;
+        private OleDbConnection _dataServiceConnection;
+        private IDatabase _dataService;
+
+        public Database(string provider, string server, string database, string user, string password)
+        {
+            _provider = provider;
+            _server = server;
+            _database = database;
+            _user = user;
+            _password = password;
+            _coreName = DbConnection.GetCoreName();
+            if (String.IsNullOrEmpty(_coreName))
+                _coreName = Environment.MachineName;
+            Timeout = 30;
+            _connection = new OleDbConnection(ConnectionString);
+            _connection.Open();
+        }
+
+        public static ILog Log
+        {
+            get
+            {
+                if (_log == null)
+                    _log = LogForNet.GetLogger("Database");
+                return _log;
+            }
+        }
+
+        public OleDbConnection Connection { get { return _connection; } }
+
+        public string ConnectionString
+        {
+            get
+            {
+                return String.Format("Provider={0};Data Source={1};Initial Catalog={2};User ID={3};Password={4}",
+                    _provider, _server, _database, _user, _password);
+            }
+        }
+
+        public string CoreName
+        {
+            get { return _coreName; }
+            set { _coreName = value; }
+        }
+
+        public bool IsOracle
+        {
+            get { return _provider != null && _provider.ToLower().Contains("ora"); }
+        }
+
+        public bool IsUnicode { get; set; }
+
+        public bool IsRollup { get; set; }
+
+        public bool IsCore
+        {
+            get { return String.Compare(_coreName, Environment.MachineName, StringComparison.OrdinalIgnoreCase) == 0; }
+        }
+
+        public int Timeout { get; set; }
+
+        /// <summary>
+        /// The schema version the core's database was built with (row 0 of METASYSTEMS).
+        /// </summary>
+        public string CoreVersion
+        {
+            get { return Convert.ToString(ExecuteScalarObject("select MDVERSION from METASYSTEMS where SYSTEM_IDN = 0", null)).Trim(); }
+        }
+
+        /// <summary>
+        /// True while a plain statement still runs on the connection.
+        /// </summary>
+        public bool CanAccess
+        {
+            get
+            {
+                try
+                {
+                    ExecuteScalar("select 1");
+                    return true;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+        }
+
+        public DateTime DatabaseDateNow
+        {
+            get { return GetDate(); }
+        }
+
+        public DateTime GetDate()
+        {
+            return Convert.ToDateTime(ExecuteScalarObject(IsOracle ? "select sysdate from dual" : "select getdate()", new object[0]));
+        }
+
+        /// <summary>
+        /// The schema owner the tables are listed under: the user for Oracle, dbo otherwise.
+        /// </summary>
+        public string GetOwner()
+        {
+            return IsOracle ? _user.ToUpper() : "dbo";
+        }
+
+        public string GetLDMainPath(string fileName)
+        {
+            return Path.Combine(CyviVia.ManagementSuite.Diagnostics.Utility.SetupPath ?? String.Empty, fileName);
+        }
+
+        #region Data service and schema
+
+        public void CreateDataServiceInstance(OleDbConnection connection, string coreName)
+        {
+            _dataServiceConnection = connection;
+            _coreName = coreName;
+            _dataService = null;
+        }
+
+        /// <summary>
+        /// The data service on this connection, made on first use.
+        /// </summary>
+        public IDatabase DataService
+        {
+            get
+            {
+                if (_dataService == null)
+                    _dataService = DBProvider.GetDatabaseInstance(_dataServiceConnection ?? _connection, _coreName);
+                return _dataService;
+            }
+        }
+
+        public void Create(string xmlFile)
+        {
+            DBProvider.GetSchemaInstance().CreateDatabase(xmlFile, ConnectionString);
+        }
+
+        public void DropTablesInXML(string xmlFile)
+        {
+            DBProvider.GetSchemaInstance().DropDatabase(ConnectionString, xmlFile);
+        }
+
+        #endregion
+
+        #region Transactions
+
+        public void BeginTransaction()
+        {
+            _transaction = _connection.BeginTransaction();
+        }
+
+        public void CommitTransaction()
+        {
+            _transaction.Commit();
+            _transaction = null;
+        }
+
+        public void RollbackTransaction()
+        {
+            _transaction.Rollback();
+            _transaction = null;
+        }
+
+        /// <summary>
+        /// Rolls back the open transaction, if any.
+        /// </summary>
+        public void AbortTransaction()
+        {
+            if (_transaction != null)
+                RollbackTransaction();
+        }
+
+        #endregion
+
+        #region Statements
+
+        private OleDbCommand NewCommand(string sql, IEnumerable parameters)
+        {
+            OleDbCommand command = new OleDbCommand(sql, _connection, _transaction);
+            command.CommandTimeout = Timeout;
+            if (parameters != null)
+            {
+                foreach (object value in parameters)
+                {
+                    OleDbParameter parameter = command.CreateParameter();
+                    // An enum goes in as its number, as OLE DB takes it.
+                    parameter.Value = value == null ? DBNull.Value : value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value;
+                    command.Parameters.Add(parameter);
+                }
+            }
+            return command;
+        }
+
+        private DataTable Fill(string sql, IEnumerable parameters)
+        {
+            using (OleDbCommand command = NewCommand(sql, parameters))
+            using (OleDbDataAdapter adapter = new OleDbDataAdapter(command))
+            {
+                DataTable table = new DataTable();
+                adapter.Fill(table);
+                return table;
+            }
+        }
+
+        private static DataRow FirstRow(DataTable table)
+        {
+            return table.Rows.Count > 0 ? table.Rows[0] : null;
+        }
+
+        private object ExecuteScalarObject(string sql, IEnumerable parameters)
+        {
+            using (OleDbCommand command = NewCommand(sql, parameters))
+                return command.ExecuteScalar();
+        }
+
+        private static int ToInt(object value, int defaultValue)
+        {
+            return (value == null || value == DBNull.Value) ? defaultValue : Convert.ToInt32(value);
+        }
+
+        public int ExecuteNonQuery(string sql)
+        {
+            return ExecuteNonQueryP(sql);
+        }
+
+        /// <summary>
+        /// Callers may put a command timeout in seconds before the values (-1 keeps Timeout):
+        /// a leading int followed by an array of values, or with one value more than the statement
+        /// has ? markers, is that timeout.
+        /// </summary>
+        public int ExecuteNonQueryP(string sql, params object[] parameters)
+        {
+            int timeout = Timeout;
+            if (parameters.Length == 2 && parameters[0] is int && parameters[1] is object[])
+            {
+                if ((int)parameters[0] >= 0)
+                    timeout = (int)parameters[0];
+                parameters = (object[])parameters[1];
+            }
+            else if (parameters.Length > 0 && parameters[0] is int && parameters.Length == CountMarkers(sql) + 1)
+            {
+                if ((int)parameters[0] >= 0)
+                    timeout = (int)parameters[0];
+                object[] values = new object[parameters.Length - 1];
+                Array.Copy(parameters, 1, values, 0, values.Length);
+                parameters = values;
+            }
+            using (OleDbCommand command = NewCommand(sql, parameters))
+            {
+                command.CommandTimeout = timeout;
+                return command.ExecuteNonQuery();
+            }
+        }
+
+        private static int CountMarkers(string sql)
+        {
+            int count = 0;
+            bool quoted = false;
+            foreach (char c in sql)
+            {
+                if (c == '\'')
+                    quoted = !quoted;
+                else if (c == '?' && !quoted)
+                    count++;
+            }
+            return count;
+        }
+
+        public int ExecuteNonQueryStringParameters(string sql, ArrayList parameters)
+        {
+            using (OleDbCommand command = NewCommand(sql, parameters))
+                return command.ExecuteNonQuery();
+        }
+
+        public DataTable ExecuteDataTable(string sql)
+        {
+            return Fill(sql, null);
+        }
+
+        public DataTable ExecuteDataTableP(string sql, params object[] parameters)
+        {
+            return Fill(sql, parameters);
+        }
+
+        public DataTable ExecuteDataTableParameters(string sql, ArrayList parameters)
+        {
+            return Fill(sql, parameters);
+        }
+
+        public DataSet ExecuteDataSet(string sql)
+        {
+            DataSet set = new DataSet();
+            set.Tables.Add(Fill(sql, null));
+            return set;
+        }
+
+        public IDataReader ExecuteReaderP(string sql, params object[] parameters)
+        {
+            return NewCommand(sql, parameters).ExecuteReader();
+        }
+
+        public DataRow ExecuteRowP(string sql, params object[] parameters)
+        {
+            return FirstRow(Fill(sql, parameters));
+        }
+
+        public DataRow ExecuteRowParameters(string sql, ArrayList parameters)
+        {
+            return FirstRow(Fill(sql, parameters));
+        }
+
+        /// <summary>
+        /// The row of tableName whose tableName_Idn is identity, or null.
+        /// </summary>
+        public DataRow ExecuteRow(string tableName, int identity)
+        {
+            return ExecuteRowP(String.Format("select * from {0} where {0}{1} = ?", tableName, IdentitySuffix), identity);
+        }
+
+        public int ExecuteScalar(string sql)
+        {
+            return ToInt(ExecuteScalarObject(sql, null), 0);
+        }
+
+        public int ExecuteScalarP(string sql, params object[] parameters)
+        {
+            return ToInt(ExecuteScalarObject(sql, parameters), 0);
+        }
+
+        /// <summary>
+        /// The first column of the first row as an int, or defaultValue when there is none.
+        /// </summary>
+        public int ExecuteScalarP(string sql, int defaultValue, object[] parameters)
+        {
+            return ToInt(ExecuteScalarObject(sql, parameters), defaultValue);
+        }
+
+        /// <summary>
+        /// The first column of the first row as an int, or defaultValue when there is none.
+        /// </summary>
+        public int ExecuteScalarStringParameters(string sql, int defaultValue, ArrayList parameters)
+        {
+            return ToInt(ExecuteScalarObject(sql, parameters), defaultValue);
+        }
+
+        /// <summary>
+        /// Inserts one row and returns its identity.
+        /// </summary>
+        public int ExecuteInsertP(string tableName, string[] columnNames, params object[] columnValues)
+        {
+            StringBuilder markers = new StringBuilder();
+            for (int i = 0; i < columnNames.Length; i++)
+                markers.Append(i == 0 ? "?" : ", ?");
+            string sql = String.Format("insert into {0} ({1}) values ({2})", tableName, String.Join(", ", columnNames), markers);
+            ExecuteNonQueryP(sql, columnValues);
+            return ToInt(ExecuteScalarObject("select @@IDENTITY", null), 0);
+        }
+
+        public int ExecuteInsert(string tableName, string[] columnNames, object[] columnValues)
+        {
+            return ExecuteInsertP(tableName, columnNames, columnValues);
+        }
+
+        public void ExecuteUpdateP(string tableName, string columnName, object columnValue, int identity)
+        {
+            ExecuteUpdateP(tableName, new string[] { columnName }, new object[] { columnValue }, identity);
+        }
+
+        public void ExecuteUpdateP(string tableName, string[] columnNames, object[] columnValues, int identity)
+        {
+            ExecuteUpdateP(tableName, columnNames, columnValues, identity, tableName + IdentitySuffix);
+        }
+
+        public void ExecuteUpdateP(string tableName, string[] columnNames, object[] columnValues, int identity, string identityColumn)
+        {
+            string[] sets = new string[columnNames.Length];
+            for (int i = 0; i < columnNames.Length; i++)
+                sets[i] = columnNames[i] + " = ?";
+            object[] values = new object[columnValues.Length + 1];
+            columnValues.CopyTo(values, 0);
+            values[columnValues.Length] = identity;
+            ExecuteNonQueryP(String.Format("update {0} set {1} where {2} = ?", tableName, String.Join(", ", sets), identityColumn), values);
+        }
+
+        public void ExecuteUpdate(string tableName, string[] columnNames, object[] columnValues, int identity)
+        {
+            ExecuteUpdateP(tableName, columnNames, columnValues, identity);
+        }
+
+        public void ExecuteDelete(string tableName, int identity)
+        {
+            ExecuteNonQueryP(String.Format("delete from {0} where {0}{1} = ?", tableName, IdentitySuffix), identity);
+        }
+
+        public void ExecuteDelete(string tableName, int[] identities)
+        {
+            foreach (int identity in identities)
+                ExecuteDelete(tableName, identity);
+        }
+
+        /// <summary>
+        /// Writes the added rows of table through insertCommand and the changed ones through
+        /// updateCommand; each command parameter takes the row column named as its source column.
+        /// </summary>
+        public void InsertDataTable(DataTable table, OleDbCommand insertCommand)
+        {
+            InsertDataTable(table, insertCommand, null);
+        }
+
+        public void InsertDataTable(DataTable table, OleDbCommand insertCommand, OleDbCommand updateCommand)
+        {
+            using (OleDbDataAdapter adapter = new OleDbDataAdapter())
+            {
+                insertCommand.Connection = _connection;
+                insertCommand.Transaction = _transaction;
+                adapter.InsertCommand = insertCommand;
+                if (updateCommand != null)
+                {
+                    updateCommand.Connection = _connection;
+                    updateCommand.Transaction = _transaction;
+                    adapter.UpdateCommand = updateCommand;
+                }
+                adapter.Update(table);
+            }
+        }
+
+        #endregion
+
+        #region Dates
+
+        public static DateTime TimeTToDateTime(int timeT)
+        {
+            return Epoch.AddSeconds(timeT).ToLocalTime();
+        }
+
+        public static int DateTimeToTimeT(DateTime dateTime)
+        {
+            return (int)(dateTime.ToUniversalTime() - Epoch).TotalSeconds;
+        }
+
+        /// <summary>
+        /// A date as a literal for the given SQL dialect.
+        /// </summary>
+        public static string PrepDateTime(DateTime dateTime, bool isOracle, bool isUnicode)
+        {
+            string text = dateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            if (isOracle)
+                return String.Format("TO_DATE('{0}', 'YYYY-MM-DD HH24:MI:SS')", text);
+            return String.Format(isUnicode ? "N'{0}'" : "'{0}'", text);
+        }
+
+        public string PrepToString(DateTime dateTime)
+        {
+            return PrepDateTime(dateTime, IsOracle, IsUnicode);
+        }
+
+        #endregion
+
+        public void Dispose()
+        {
+            if (_transaction != null)
+                AbortTransaction();
+            if (_dataService != null)
+            {
+                _dataService.Dispose();
+                _dataService = null;
+            }
+            if (_connection != null)
+            {
+                _connection.Dispose();
+                _connection = null;
+            }
+        }
+    }
+}

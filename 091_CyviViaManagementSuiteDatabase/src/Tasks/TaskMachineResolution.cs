@@ -1,0 +1,41 @@
+/*
+ * Records which device a directory (LDAP) target of a task resolved to: one LD_LDAP_TARGETS row
+ * per task, directory object and device. The object's row without a device takes the first
+ * device; further devices get rows of their own.
+ */
+using System;
+
+namespace CyviVia.ManagementSuite.Database.Tasks
+{
+    public class TaskMachineResolution
+    {
+        public bool InsertResolvedMachine(int apmPolicyUsersIdn, int computerIdn, int taskId)
+        {
+            return InsertResolvedMachine(CyviViaDatabase.Get(), apmPolicyUsersIdn, computerIdn, taskId);
+        }
+
+        public bool InsertResolvedMachine(CyviViaDatabase database, int apmPolicyUsersIdn, int computerIdn, int taskId)
+        {
+            try
+            {
+                int resolved = database.ExecuteScalarP("SELECT COUNT(*) FROM LD_LDAP_TARGETS WHERE LD_TASK_IDN = ? AND APM_POLICY_USERS_IDN = ? AND COMPUTER_IDN = ?", taskId, apmPolicyUsersIdn, computerIdn);
+                if (resolved > 0)
+                {
+                    return true;
+                }
+
+                int updated = database.ExecuteNonQueryP("UPDATE LD_LDAP_TARGETS SET COMPUTER_IDN = ? WHERE LD_TASK_IDN = ? AND APM_POLICY_USERS_IDN = ? AND COMPUTER_IDN IS NULL", computerIdn, taskId, apmPolicyUsersIdn);
+                if (updated == 0)
+                {
+                    database.ExecuteNonQueryP("INSERT INTO LD_LDAP_TARGETS (LD_TASK_IDN, APM_POLICY_USERS_IDN, COMPUTER_IDN) VALUES (?, ?, ?)", taskId, apmPolicyUsersIdn, computerIdn);
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                RollingLog.Log(e.ToString());
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,415 @@
+/*
+ * A record that can be exported from one core and imported into another. Besides its own EColumn
+ * members it carries a Guid that names it on every core, a Name, a revision, a sync flag, an owner
+ * (ConsoleUser_Idn), notes and who saved it last and where. It is stored in TableName, keyed by
+ * TableName_Idn, through the generic load and save of DB; subclasses hook in through the On,
+ * Before and After members. Export and import go through XML.
+ * A plain Exportable only remembers which Guid was saved under which ID in the current save pass
+ * (AlreadySavedOrExported), so one record referenced many times in an import is saved once.
+ */
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
+using CyviVia.ManagementSuite.Database;
+
+namespace CyviVia.ManagementSuite.Data
+{
+	public class Exportable : DBSaveable
+	{
+		private int _id;
+		private string _name;
+		private static string _auditSavedBy;
+		private static string _auditSourceCore;
+
+		[EColumn] public string Guid;
+		[EColumn] public int Revision;
+		[EColumn] public SyncEnabledEnum SyncEnabled;
+		[EColumn("ConsoleUser_Idn")] public int? OwnerID;
+		[EColumn] public string LastSavedBy;
+		[EColumn] public DateTime LastSavedDate;
+		[EColumn] public string SourceCore;
+		[EColumn] public string Notes;
+
+		/// <summary>
+		/// When set, saves go to the core through its web service; here every save is direct.
+		/// </summary>
+		public static bool SaveViaWebService;
+
+		public Exportable()
+		{
+		}
+
+		[EColumn]
+		public virtual string Name
+		{
+			get { return _name; }
+			set { _name = value; }
+		}
+
+		[XmlIgnore]
+		public int ID
+		{
+			get { return _id; }
+			set { _id = value; }
+		}
+
+		[XmlIgnore]
+		public int OwnerIDAsInt
+		{
+			get { return OwnerID ?? 0; }
+		}
+
+		[XmlIgnore] public bool MustSaveAtCore;
+		[XmlIgnore] public bool ExportableReadOnly;
+
+		[XmlIgnore]
+		public virtual bool IsSaveable
+		{
+			get { return !ExportableReadOnly; }
+		}
+
+		[XmlIgnore]
+		public string SyncEnabledAsString
+		{
+			get { return GetSyncEnabledAsString(SyncEnabled); }
+		}
+
+		#region Table
+
+		[XmlIgnore]
+		public virtual string TableName
+		{
+			get { return GetType().Name; }
+		}
+
+		[XmlIgnore]
+		public string IDColumn
+		{
+			get { return TableName + "_Idn"; }
+		}
+
+		[XmlIgnore]
+		public string IDColumnName
+		{
+			get { return IDColumn; }
+		}
+
+		[XmlIgnore]
+		public virtual GroupMemberType GroupMemberType
+		{
+			get { return GroupMemberType.Unknown; }
+		}
+
+		/// <summary>
+		/// The select list of the record's columns, its own ones prefixed with the alias e.
+		/// </summary>
+		[XmlIgnore]
+		public string EColumnNamesFormatted
+		{
+			get
+			{
+				StringBuilder sb = new StringBuilder("e." + IDColumn);
+				foreach (EColumnAttribute column in EColumnAttribute.GetColumns(GetType()))
+					sb.Append(", ").Append(column.IsOwnColumn ? "e." + column.Name : column.Name);
+				return sb.ToString();
+			}
+		}
+
+		public string GetEColumnNameForProperty(string memberName)
+		{
+			foreach (EColumnAttribute column in EColumnAttribute.GetColumns(GetType()))
+			{
+				if (column.MemberName == memberName)
+					return column.Name;
+			}
+			return memberName;
+		}
+
+		[XmlIgnore]
+		public virtual string SelectPrefix
+		{
+			get { return String.Format("SELECT {0} FROM {1} e ", EColumnNamesFormatted, TableName); }
+		}
+
+		/// <summary>
+		/// The condition (on alias e) that limits EnumerateInDB to this kind of record; empty for all.
+		/// </summary>
+		[XmlIgnore]
+		public virtual string EnumerateFilter
+		{
+			get { return ""; }
+		}
+
+		[XmlIgnore]
+		public string And_EnumerateFilter
+		{
+			get { return String.IsNullOrEmpty(EnumerateFilter) ? "" : " AND " + EnumerateFilter; }
+		}
+
+		[XmlIgnore]
+		protected virtual string OrderBy
+		{
+			get { return ""; }
+		}
+
+		#endregion
+
+		#region Hooks
+
+		public virtual void OnLoadFromDB(RowHelper rh, DBLoadSaveLevel whatToLoad) { }
+		protected virtual void BeforeSave(DBLoadSaveLevel whatToSave) { }
+		public virtual void BeforeExport() { }
+		public virtual void AfterExport() { }
+		public virtual void AfterImport() { }
+		protected virtual void EnsureGuidsAreInTable() { }
+
+		public virtual Exportable FindDuplicate()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Writes the record's columns: an update when it has an ID, else an insert that sets ID.
+		/// </summary>
+		protected virtual void OnSaveToDB(bool failIfCoresDontMatch, DBLoadSaveLevel whatToSave)
+		{
+			if (failIfCoresDontMatch && ID > 0 && !String.IsNullOrEmpty(SourceCore)
+				&& String.Compare(SourceCore, DB.db.CoreName, true) != 0)
+			{
+				throw new InvalidOperationException(String.Format("{0} {1} belongs to core {2}", TableName, Name, SourceCore));
+			}
+			DB.Save(this);
+		}
+
+		public virtual void OnDeleteFromDB()
+		{
+			if (ID > 0)
+				DB.Delete(this);
+		}
+
+		#endregion
+
+		#region Save and delete
+
+		public string SaveToDB()
+		{
+			return SaveToDB(false, DBLoadSaveLevel.All);
+		}
+
+		public string SaveToDB(DBLoadSaveLevel whatToSave)
+		{
+			return SaveToDB(false, whatToSave);
+		}
+
+		/// <summary>
+		/// Saves the record and returns its Guid. A new record gets a Guid; every save stamps who
+		/// saved it (the import's source when SetAuditInfo was called).
+		/// </summary>
+		public string SaveToDB(bool failIfCoresDontMatch, DBLoadSaveLevel whatToSave)
+		{
+			if (String.IsNullOrEmpty(Guid))
+				Guid = System.Guid.NewGuid().ToString();
+			if (ID <= 0)
+				ID = GetIDFromGuid(GetType(), Guid);
+			LastSavedBy = _auditSavedBy ?? CurrentUserName;
+			SourceCore = _auditSourceCore ?? DB.db.CoreName;
+			LastSavedDate = DateTime.Now;
+			bool wasSaving = ExportableSaveState.SavingToDB;
+			ExportableSaveState.SavingToDB = true;
+			try
+			{
+				BeforeSave(whatToSave);
+				OnSaveToDB(failIfCoresDontMatch, whatToSave);
+			}
+			finally
+			{
+				ExportableSaveState.SavingToDB = wasSaving;
+			}
+			return Guid;
+		}
+
+		public void DeleteFromDB()
+		{
+			OnDeleteFromDB();
+		}
+
+		/// <summary>
+		/// With markSaved false: true when this Guid was saved in the current save pass, and ID is
+		/// then that record's. With markSaved true: records ID under this Guid.
+		/// </summary>
+		public bool AlreadySavedOrExported(bool markSaved)
+		{
+			Dictionary<string, int> saved = ExportableSaveState.Current.SavedGuids;
+			if (markSaved)
+			{
+				saved[Guid] = ID;
+				return true;
+			}
+			int id;
+			if (Guid == null || !saved.TryGetValue(Guid, out id))
+				return false;
+			ID = id;
+			return true;
+		}
+
+		#endregion
+
+		#region Static
+
+		public static string CurrentUserName
+		{
+			get { return Environment.UserDomainName + "\\" + Environment.UserName; }
+		}
+
+		/// <summary>
+		/// Saves that follow are stamped with this user and core instead of the local ones (null
+		/// for the local ones).
+		/// </summary>
+		public static void SetAuditInfo(string lastSavedBy, string sourceCore)
+		{
+			_auditSavedBy = lastSavedBy;
+			_auditSourceCore = sourceCore;
+		}
+
+		public static string GetSyncEnabledAsString(SyncEnabledEnum syncEnabled)
+		{
+			return syncEnabled == SyncEnabledEnum.Yes ? "Yes" : "No";
+		}
+
+		public static Exportable New(Type type)
+		{
+			return (Exportable)Activator.CreateInstance(type, true);
+		}
+
+		public static Exportable GetFromRow(Type type, DataRow row, DBLoadSaveLevel whatToLoad)
+		{
+			Exportable exportable = New(type);
+			DB.FillFromRow(exportable, row, whatToLoad);
+			return exportable;
+		}
+
+		public static List<Exportable> LoadFromDBWithSQL(Type type, string sql, params object[] args)
+		{
+			return LoadFromDBWithSQL(type, DBLoadSaveLevel.All, sql, args);
+		}
+
+		public static List<Exportable> LoadFromDBWithSQL(Type type, DBLoadSaveLevel whatToLoad, string sql, params object[] args)
+		{
+			List<Exportable> list = new List<Exportable>();
+			foreach (DataRow row in DB.db.ExecuteDataTableP(sql, args).Rows)
+				list.Add(GetFromRow(type, row, whatToLoad));
+			return list;
+		}
+
+		public static List<Exportable> LoadFromDBByFilter(Type type, DBLoadSaveLevel whatToLoad, string filter, params object[] args)
+		{
+			Exportable sample = New(type);
+			return LoadFromDBWithSQL(type, whatToLoad, sample.SelectPrefix + "WHERE " + filter + sample.And_EnumerateFilter + sample.OrderByClause, args);
+		}
+
+		public static List<Exportable> LoadFromDBByColumn(Type type, string column, object value)
+		{
+			return LoadFromDBByColumn(type, DBLoadSaveLevel.All, column, value);
+		}
+
+		public static List<Exportable> LoadFromDBByColumn(Type type, DBLoadSaveLevel whatToLoad, string column, object value)
+		{
+			return LoadFromDBByFilter(type, whatToLoad, "e." + column + " = ?", value);
+		}
+
+		public static Exportable LoadFromDB(Type type, int id)
+		{
+			return LoadFromDB(type, DBLoadSaveLevel.All, id);
+		}
+
+		public static Exportable LoadFromDB(Type type, DBLoadSaveLevel whatToLoad, int id)
+		{
+			List<Exportable> list = LoadFromDBByColumn(type, whatToLoad, New(type).IDColumn, id);
+			return list.Count > 0 ? list[0] : null;
+		}
+
+		public static Exportable LoadFromDB(Type type, string guid)
+		{
+			return LoadFromDB(type, DBLoadSaveLevel.All, guid);
+		}
+
+		public static Exportable LoadFromDB(Type type, DBLoadSaveLevel whatToLoad, string guid)
+		{
+			New(type).EnsureGuidsAreInTable();
+			List<Exportable> list = LoadFromDBByColumn(type, whatToLoad, "Guid", guid);
+			return list.Count > 0 ? list[0] : null;
+		}
+
+		public static Exportable LoadFromDBByNameAndOwner(Type type, string name, int? ownerID)
+		{
+			List<Exportable> list = LoadFromDBByFilter(type, DBLoadSaveLevel.All, "e.Name = ? AND e.ConsoleUser_Idn = ?", name, ownerID);
+			return list.Count > 0 ? list[0] : null;
+		}
+
+		public static int GetIDFromGuid(Type type, string guid)
+		{
+			if (String.IsNullOrEmpty(guid))
+				return 0;
+			Exportable sample = New(type);
+			return DB.db.ExecuteScalarP(String.Format("SELECT {0} FROM {1} WHERE Guid = ?", sample.IDColumn, sample.TableName), guid);
+		}
+
+		public static List<Exportable> EnumerateInDB(Type type)
+		{
+			return EnumerateInDB(type, DBLoadSaveLevel.All);
+		}
+
+		public static List<Exportable> EnumerateInDB(Type type, DBLoadSaveLevel whatToLoad)
+		{
+			Exportable sample = New(type);
+			sample.EnsureGuidsAreInTable();
+			string where = String.IsNullOrEmpty(sample.EnumerateFilter) ? "" : "WHERE " + sample.EnumerateFilter;
+			return LoadFromDBWithSQL(type, whatToLoad, sample.SelectPrefix + where + sample.OrderByClause);
+		}
+
+		private string OrderByClause
+		{
+			get { return String.IsNullOrEmpty(OrderBy) ? "" : " ORDER BY " + OrderBy; }
+		}
+
+		#endregion
+
+		#region XML
+
+		public byte[] ExportToByteArray()
+		{
+			BeforeExport();
+			using (MemoryStream stream = new MemoryStream())
+			{
+				new XmlSerializer(GetType()).Serialize(stream, this);
+				AfterExport();
+				return stream.ToArray();
+			}
+		}
+
+		public static Exportable ImportFromByteArray(byte[] bytes, Type type)
+		{
+			using (MemoryStream stream = new MemoryStream(bytes))
+			{
+				Exportable exportable = (Exportable)new XmlSerializer(type).Deserialize(stream);
+				exportable.AfterImport();
+				return exportable;
+			}
+		}
+
+		public static Exportable ImportFromString(string xml, Type type)
+		{
+			using (StringReader reader = new StringReader(xml))
+			{
+				Exportable exportable = (Exportable)new XmlSerializer(type).Deserialize(reader);
+				exportable.AfterImport();
+				return exportable;
+			}
+		}
+
+		#endregion
+	}
+}
