@@ -370,3 +370,10 @@ CREATE TABLE IF NOT EXISTS unmodeleddata (
     datastring       varchar(4000)
 );
 ALTER TABLE metaobjattrrelations ADD COLUMN IF NOT EXISTS historyoption int;
+
+-- 091 LicenseManagerLegacy (IsAuthorized, the authorization record behind every licence answer):
+-- the stored, signed authorization files; none is stored here, so every licence check refuses.
+CREATE TABLE IF NOT EXISTS authorizationfile (
+    authorizationfile_idn serial PRIMARY KEY,
+    contents         bytea
+);

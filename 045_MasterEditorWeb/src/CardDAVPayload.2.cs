@@ -33,5 +33,50 @@ namespace MasterEditor.Web
         public MPEString CardDAVUsername { get; set; }
         [DataMember]
         public MPEBool CardDAVUseSSL { get; set; }  
+
+        /// <summary>
+        /// Account description.
+        /// </summary>
+        [DataMember]
+        public MPEString AccountDescription {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Server hostname
+        /// </summary>
+        [DataMember]
+        public MPEString AccountHostName {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// CardDAV password.
+        /// </summary>
+        [DataMember]
+        public MPEString AccountPassword {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// CardDAV username
+        /// </summary>
+        [DataMember]
+        public MPEString AccountUserName {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Use SSL?
+        /// </summary>
+        [DataMember]
+        public MPEBool UseSSL {
+            get;
+            set;
+        }
     }
 }

@@ -8,7 +8,6 @@
  * lookups and publishes its byte-array GetCredDetails overload as GetDetailsFromByteArr, because
  * WCF rejects duplicate operation names in one contract.
  */
-using Dranenex.CyviVia.Data;
 using MasterEditor.Web.Services;
 using MasterEditor.Web.Services.Android;
 using MasterPolicyEditorLib;

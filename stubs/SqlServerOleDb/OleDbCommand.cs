@@ -93,7 +93,7 @@ namespace SqlServerOleDb
                 if (guard) Savepoint("SAVEPOINT");
                 T result;
                 try { result = Execute(action, dispose, false); }
-                catch (PostgresException e) when (e.SqlState == "42P18" || e.SqlState == "42725")
+                catch (PostgresException e) when (e.SqlState == "42P18" || e.SqlState == "42725" || e.SqlState == "42804")
                 {
                     if (guard) Savepoint("ROLLBACK TO SAVEPOINT");
                     result = Execute(action, dispose, true);

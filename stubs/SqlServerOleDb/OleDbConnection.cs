@@ -81,7 +81,9 @@ namespace SqlServerOleDb
         {
             var source = new DbConnectionStringBuilder { ConnectionString = oleDb };
             if (source.ContainsKey("Host")) return oleDb;
-            var target = new NpgsqlConnectionStringBuilder();
+            // No enlisting in an ambient System.Transactions transaction: the suite opens none, and Mono's
+            // WCF leaves one on a thread that made a WSHttpBinding channel, whose writes would never commit.
+            var target = new NpgsqlConnectionStringBuilder { Enlist = false };
             foreach (string key in source.Keys)
             {
                 string value = Convert.ToString(source[key]);

@@ -26,8 +26,16 @@ namespace SqlServerOleDb
         private static readonly Regex DeleteWithoutFrom = new Regex(@"\G\s+(?!(?:FROM|CASCADE|NO|SET|RESTRICT)\b)[A-Za-z_\[""#]", RegexOptions.IgnoreCase);
         private static readonly Regex SimpleName = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
 
+        // UPDATE ... IF @@ROWCOUNT = 0 INSERT INTO t (cols) VALUES (...): update, else insert.
+        private static readonly Regex UpdateElseInsert = new Regex(@"^\s*(UPDATE\s.*?)\s+IF\s+@@ROWCOUNT\s*=\s*0\s+(INSERT\s+INTO\s+[^(]+\([^)]*\))\s*VALUES\s*\((.*)\)\s*$",
+            RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
         public static string Translate(string sql, out int markers)
         {
+            Match upsert = UpdateElseInsert.Match(sql);
+            if (upsert.Success)
+                sql = "WITH updated AS (" + upsert.Groups[1].Value + " RETURNING 1) " + upsert.Groups[2].Value
+                    + " SELECT " + upsert.Groups[3].Value + " WHERE NOT EXISTS (SELECT 1 FROM updated)";
             var sb = new StringBuilder(sql.Length + 16);
             var limits = new Dictionary<int, string>();
             int depth = 0, i = 0;

@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Activation;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.Net;
+using System.Xml;
 
 
 namespace MasterEditor.Web.Services {
@@ -25,6 +27,11 @@ namespace MasterEditor.Web.Services {
 
                 return (host);
         }
+
+            // The .svc names the service type; Mono's base class leaves this overload unimplemented.
+            public override ServiceHostBase CreateServiceHost(string constructorString, Uri[] baseAddresses) {
+                return CreateServiceHost(typeof(MasterEditorServiceHostFactory).Assembly.GetType(constructorString, true), baseAddresses);
+            }
     }
 
     /// <summary>
@@ -51,6 +58,19 @@ namespace MasterEditor.Web.Services {
         public virtual void ProvideFault(Exception error,
                                          MessageVersion version,
                                          ref Message fault) {
+
+            // Mono hands in no fault, and answers 500 to a message flagged as a fault: build the fault
+            // .NET would (a FaultException keeps its reason) and send it as a plain message body.
+            if (fault == null) {
+                FaultException fe = error as FaultException ?? new FaultException("The server was unable to process the request due to an internal error.");
+                MemoryStream body = new MemoryStream();
+                XmlDictionaryWriter writer = XmlDictionaryWriter.CreateTextWriter(body);
+                MessageFault.CreateFault(new FaultCode("Sender"), fe.Reason).WriteTo(writer, version.Envelope);
+                writer.Flush();
+                body.Position = 0;
+                fault = Message.CreateMessage(version, fe.Action, XmlDictionaryReader.CreateTextReader(body, XmlDictionaryReaderQuotas.Max));
+                fault.Headers.Action = null;
+            }
 
             MessageProperties messageProperties = fault.Properties;
 

@@ -1,0 +1,83 @@
+#!/bin/bash
+# Starts the suite's web host on this machine: one fastcgi-mono-server4 serving every web app of
+# the list below (one site folder and one virtual path each), behind nginx on 127.0.0.1:18080
+# (web/nginx.conf). Installs both from Debian when missing, builds a web app whose output is
+# missing, lays out the site folders afresh from the parts' markup and build output, and
+# (re)starts the servers. Idempotent: a second run restarts the host with the current build.
+# Run db/start-database.sh first for the web apps that open the database.
+set -euo pipefail
+
+HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
+ROOT="$(cd "$HERE/.." && pwd)"
+RUN="${SUITE_WEB_RUN:-$HERE/run}"
+URL="http://127.0.0.1:18080"
+FCGI_SOCKET="tcp:127.0.0.1:19080"
+
+# The web apps: virtual path, part folder(s) holding markup, web.config and the csproj (comma
+# separated when one web app spans several parts; the first holds the csproj), site folder, and
+# a path under the virtual path that answers once the app is up.
+WEB_APPS=(
+    "/MasterEditor  045_MasterEditorWeb/src  MasterEditor  Services/MEConfigService.svc"
+)
+
+# Files of a part that belong on the site (markup, config and static content).
+MARKUP='.*\.\(svc\|asmx\|aspx\|ascx\|asax\|ashx\|master\|config\|html\|htm\|css\|js\|xap\|png\|gif\|jpg\|ico\)'
+
+# 1. Servers from Debian.
+if ! command -v fastcgi-mono-server4 >/dev/null 2>&1 || ! command -v nginx >/dev/null 2>&1; then
+    export DEBIAN_FRONTEND=noninteractive
+    apt-get install -y -q mono-fastcgi-server4 nginx-light >/dev/null 2>&1 \
+        || { apt-get update -q >/dev/null && apt-get install -y -q mono-fastcgi-server4 nginx-light >/dev/null; }
+fi
+
+# 2. A running host is stopped first, so the sites can be laid out again.
+"$HERE/stop-web.sh"
+mkdir -p "$RUN/sites" "$RUN/tmp"
+
+# 3. Site folders: markup beside web.config, assemblies in bin/. The data-service components that
+# 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
+# which is a web app's setup folder.
+applications=""
+for entry in "${WEB_APPS[@]}"; do
+    read -r vpath parts site probe <<< "$entry"
+    dest="$RUN/sites/$site"
+    rm -rf "$dest"
+    mkdir -p "$dest/bin"
+    IFS=',' read -r -a folders <<< "$parts"
+    main="$ROOT/${folders[0]}"
+    if ! ls "$main"/bin/Debug/*.dll >/dev/null 2>&1; then
+        for proj in "$main"/*.csproj; do dotnet build -nologo -v q "$proj" >/dev/null; done
+    fi
+    for folder in "${folders[@]}"; do
+        (cd "$ROOT/$folder" && find . \( -path ./bin -o -path ./obj \) -prune -o -type f -iregex "$MARKUP" -print0 \
+            | xargs -0 -r cp --parents -t "$dest")
+    done
+    cp "$main"/bin/Debug/*.dll "$dest/bin/"
+    cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
+    for dll in "$dest"/bin/CyviVia.DataServices.*.dll; do
+        [ -f "$dll" ] && cp "$dll" "$dest/"
+    done
+    applications="${applications:+$applications,}$vpath:$dest/"
+done
+
+# 4. fastcgi-mono-server4 (Mono's ASP.NET) and nginx, each recording its process id.
+nohup fastcgi-mono-server4 "/applications=$applications" "/socket=$FCGI_SOCKET" \
+    > "$RUN/fastcgi.log" 2>&1 < /dev/null &
+echo $! > "$RUN/fastcgi.pid"
+nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"
+
+# 5. Wait until each web app answers (the first request compiles the site).
+for entry in "${WEB_APPS[@]}"; do
+    read -r vpath parts site probe <<< "$entry"
+    code=000
+    for _ in $(seq 1 120); do
+        code="$(curl -s -o /dev/null -w '%{http_code}' "$URL$vpath/$probe" || true)"
+        [ "$code" = "200" ] && break
+        sleep 1
+    done
+    if [ "$code" != "200" ]; then
+        echo "web app $vpath did not answer (HTTP $code); see $RUN/fastcgi.log" >&2
+        exit 1
+    fi
+    echo "web app $vpath ready at $URL$vpath/"
+done

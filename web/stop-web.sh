@@ -1,0 +1,19 @@
+#!/bin/bash
+# Stops the web host that web/start-web.sh started (nginx and fastcgi-mono-server4), by the
+# process ids it recorded in its run folder. Does nothing when they are not running.
+set -u
+HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
+RUN="${SUITE_WEB_RUN:-$HERE/run}"
+
+for name in nginx fastcgi; do
+    pidfile="$RUN/$name.pid"
+    [ -f "$pidfile" ] || continue
+    pid="$(cat "$pidfile" 2>/dev/null || true)"
+    if [ -n "$pid" ] && kill -0 "$pid" 2>/dev/null; then
+        kill "$pid" 2>/dev/null || true
+        for _ in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.2; done
+        kill -0 "$pid" 2>/dev/null && kill -9 "$pid" 2>/dev/null
+    fi
+    rm -f "$pidfile"
+done
+exit 0
