@@ -7,7 +7,6 @@
  */
 using System;
 using System.Runtime.InteropServices;
-using CyviVia.ManagementSuite.Licensing;
 
 namespace CyviVia.ManagementSuite.Database
 {
@@ -62,7 +61,7 @@ namespace CyviVia.ManagementSuite.Database
 		/// </summary>
 		byte[] GetAuthorizationDocumentAsByteArray(); 
 
-		CyviVia.ManagementSuite.Licensing.License GetLicense(string featureName, string version);
+		License GetLicense(string featureName, string version);
 
 		bool IsAuthorized { get; }
 
@@ -88,7 +87,7 @@ namespace CyviVia.ManagementSuite.Database
 		/// Returns every Product in one array, so callers get the whole set at once rather than
 		/// enumerating them.
 		/// </summary>
-		CyviVia.ManagementSuite.Licensing.Product[] Products { get; }
+		Product[] Products { get; }
 
 		/// <summary>
 		/// Usage documents pass as plain strings: ReportUsage returns a string, StoreUsage accepts

@@ -413,10 +413,10 @@ namespace CyviVia.ManagementSuite.Database
     public class Ldpgp
     {
         /// <summary>
-        /// An RSA public key in XML form, used for both signature checks; the signature files in
-        /// the target folder must match it.
+        /// An RSA public key in XML form, used for both signature checks and by Encrypto for the
+        /// licensing log; the signature files in the target folder must match it.
         /// </summary>
-        private static string CyviviaPublicKey = @"<RSAKeyValue><Modulus>xVcGDFF2xOpQuamMnjMKXgyfJlW0sO5zfW96tQfLaW/S91LGlXHuSf/OorQA4kCflyKkFhJ1OUktwI71rxl9py/ZXTfKQolenP+uvYukYDDwJ7oaKFQc25+TXfkppxZ6TtLaqzBSqnf5xWKeRY4DDXAf90d7MtLkfxIvqZu1kMQIKASiPlmOoPoWRCSa+8FmuPWM8uPWqx3Hy3sIxM5KfiHChtnzdrcR3eeP1pANrAzqUIeekx+qbl6QT1fv00TXrKqN88KP44wJdjNndmbbmjtIEMciUsf2qWyA35o2+mCPlVSE12Z/d1FeyEUbI6ydSUCn9YrGPTkjAoRv9rNIfQ==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+        internal static string CyviviaPublicKey = @"<RSAKeyValue><Modulus>xVcGDFF2xOpQuamMnjMKXgyfJlW0sO5zfW96tQfLaW/S91LGlXHuSf/OorQA4kCflyKkFhJ1OUktwI71rxl9py/ZXTfKQolenP+uvYukYDDwJ7oaKFQc25+TXfkppxZ6TtLaqzBSqnf5xWKeRY4DDXAf90d7MtLkfxIvqZu1kMQIKASiPlmOoPoWRCSa+8FmuPWM8uPWqx3Hy3sIxM5KfiHChtnzdrcR3eeP1pANrAzqUIeekx+qbl6QT1fv00TXrKqN88KP44wJdjNndmbbmjtIEMciUsf2qWyA35o2+mCPlVSE12Z/d1FeyEUbI6ydSUCn9YrGPTkjAoRv9rNIfQ==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
 
         /// <summary>
         /// Throws away the diagnostic text; the overload with debug returns the check and exit

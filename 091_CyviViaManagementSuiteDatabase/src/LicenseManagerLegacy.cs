@@ -14,7 +14,6 @@ using System.Xml;
 using System.Data;
 using System.IO;
 
-using CyviVia.ManagementSuite.ApplicationObject;
 using CyviVia.ManagementSuite.Diagnostics;
 using Dranenex.AMP.Licensing;
 
