@@ -4,19 +4,43 @@
 -- Helpers append their tables below, each block headed by the parts that use it.
 
 -- SQL Server's catalog views that the data layer reads (063 OleDbHelper.SchemaOwner and the
--- existence checks): sysobjects (tables U, views V, procedures P) and sysusers (owner dbo).
+-- existence checks, 090 Schema.GetIdentityColumn): sysobjects (tables U, views V, procedures P),
+-- syscolumns (status 0x80 marks an identity or serial column) and sysusers (owner dbo); for 063's
+-- foreign-key lookup, sys.foreign_keys, sys.schemas and sys.sysobjects. Names compare without
+-- case, as SQL Server's do (citext); views made before that are made anew.
+CREATE EXTENSION IF NOT EXISTS citext;
+DO $$ BEGIN
+    IF (SELECT atttypid FROM pg_attribute WHERE attrelid = to_regclass('sysobjects') AND attname = 'name') <> 'citext'::regtype THEN
+        DROP VIEW sysobjects CASCADE;
+    END IF;
+END $$;
 CREATE OR REPLACE VIEW sysusers AS
     SELECT 1 AS uid, 'dbo'::varchar AS name;
 CREATE OR REPLACE VIEW sysobjects AS
-    SELECT c.oid::int AS id, upper(c.relname)::varchar AS name, 1 AS uid,
+    SELECT c.oid::int AS id, upper(c.relname)::citext AS name, 1 AS uid,
            CASE c.relkind WHEN 'v' THEN 'V' ELSE 'U' END::varchar AS xtype,
            CASE c.relkind WHEN 'v' THEN 'V' ELSE 'U' END::varchar AS type
     FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace
     WHERE n.nspname = current_schema() AND c.relkind IN ('r', 'v', 'p')
     UNION ALL
-    SELECT p.oid::int, upper(p.proname)::varchar, 1, 'P', 'P'
+    SELECT p.oid::int, upper(p.proname)::citext, 1, 'P', 'P'
     FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace
     WHERE n.nspname = current_schema();
+CREATE OR REPLACE VIEW syscolumns AS
+    SELECT a.attrelid::int AS id, upper(a.attname)::citext AS name,
+           CASE WHEN a.attidentity <> '' OR pg_get_expr(d.adbin, d.adrelid) LIKE 'nextval(%' THEN 128 ELSE 0 END AS status
+    FROM pg_attribute a JOIN sysobjects o ON o.id = a.attrelid
+         LEFT JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum
+    WHERE a.attnum > 0 AND NOT a.attisdropped;
+CREATE SCHEMA IF NOT EXISTS sys;
+CREATE OR REPLACE VIEW sys.schemas AS
+    SELECT 1 AS schema_id, 'dbo'::citext AS name;
+CREATE OR REPLACE VIEW sys.sysobjects AS
+    SELECT * FROM sysobjects;
+CREATE OR REPLACE VIEW sys.foreign_keys AS
+    SELECT upper(conname)::citext AS name, 'F'::varchar AS type, conrelid::int AS parent_object_id,
+           confrelid::int AS referenced_object_id
+    FROM pg_constraint WHERE contype = 'f' AND connamespace = current_schema()::regnamespace;
 
 -- SQL Server's + on strings.
 DO $$ BEGIN
@@ -377,3 +401,171 @@ CREATE TABLE IF NOT EXISTS authorizationfile (
     authorizationfile_idn serial PRIMARY KEY,
     contents         bytea
 );
+
+-- CyviVia.ManagementSuite.Data entities (ETask, ECustomGroup, EAgentBehavior, EReturnCodeTemplate,
+-- EQuery, EScript, DBConsoleUser): each Exportable's table carries the common columns (Guid, Name,
+-- Revision, SyncEnabled, owner ConsoleUser_Idn, LastSavedBy, LastSavedDate, SourceCore, Notes).
+ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS reschedule_type_gui int DEFAULT -1;
+CREATE TABLE IF NOT EXISTS customgroup (
+    customgroup_idn  serial PRIMARY KEY
+);
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS parentcustomgroup_idn int;
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS type int;
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS revision int;
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS customgrouppackage (customgroup_idn int, member_idn int);
+CREATE TABLE IF NOT EXISTS agentbehavior (
+    agentbehavior_idn serial PRIMARY KEY
+);
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS behaviortype int;
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS behaviorxml text;
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS revision int;
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE agentbehavior ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS returncodetemplate (
+    returncodetemplate_idn serial PRIMARY KEY
+);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS type int;
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS revision int;
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS returncodemapping (
+    returncodemapping_idn serial PRIMARY KEY
+);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS returncodetemplate_idn int;
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS returncode varchar(255);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS maptocode int;
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS enuname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS deuname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS franame varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS jpnname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS chsname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS chtname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS ptbname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS espname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS rusname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS korname varchar(255);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS enudescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS deudescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS fradescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS jpndescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS chsdescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS chtdescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS ptbdescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS espdescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS rusdescription varchar(1024);
+ALTER TABLE returncodetemplate ADD COLUMN IF NOT EXISTS kordescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS enudescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS deudescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS fradescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS jpndescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS chsdescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS chtdescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS ptbdescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS espdescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS rusdescription varchar(1024);
+ALTER TABLE returncodemapping ADD COLUMN IF NOT EXISTS kordescription varchar(1024);
+CREATE TABLE IF NOT EXISTS package (
+    package_idn      serial PRIMARY KEY
+);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS returncodetemplate_idn int;
+ALTER TABLE query ADD COLUMN IF NOT EXISTS lastresolveddate timestamp;
+ALTER TABLE script ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE query ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE query ADD COLUMN IF NOT EXISTS revision int;
+ALTER TABLE query ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE query ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE query ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE query ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE query ADD COLUMN IF NOT EXISTS notes varchar(4000);
+ALTER TABLE script ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE script ADD COLUMN IF NOT EXISTS revision int;
+ALTER TABLE script ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE script ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE script ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE script ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE script ADD COLUMN IF NOT EXISTS notes varchar(4000);
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS displayname varchar(255);
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS email varchar(255);
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS adrights int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS groups varchar(4000);
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS usertype int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS lastlogin timestamp;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS usetimefilter int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS starthour timestamp;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS stophour timestamp;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS zoned int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onmonday int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS ontuesday int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onwednesday int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onthursday int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onfriday int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onsaturday int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onsunday int;
+
+-- 015/061 DirectoryManager, 091 APMAPI: directory servers, saved directory queries (type 2),
+-- the policy targets that use a query (looked up before a query is deleted), and the RBA
+-- directory rows (ActiveDirectory, its groups and scopes) removed with a server.
+CREATE TABLE IF NOT EXISTS apm_ldap_server (
+    apm_ldap_server_idn serial PRIMARY KEY,
+    ldap_server_url  varchar(1024),
+    ldap_security    int,
+    ldap_username    varchar(1024),
+    ldap_password    varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS apm_policy_query (
+    apm_policy_query_idn serial PRIMARY KEY,
+    query_type       int,
+    query_name       varchar(255),
+    ldap_server_dbid int,
+    querycmd         text,
+    queryroot        varchar(1024),
+    queryflags       int
+);
+CREATE TABLE IF NOT EXISTS apm_policy_cfg (apm_policy_cfg_idn serial PRIMARY KEY);
+ALTER TABLE apm_policy_cfg ADD COLUMN IF NOT EXISTS policy_name varchar(255);
+ALTER TABLE apm_policy_cfg ADD COLUMN IF NOT EXISTS policy_info varchar(4000);
+ALTER TABLE apm_policy_cfg ADD COLUMN IF NOT EXISTS policy_cmd_line varchar(4000);
+CREATE TABLE IF NOT EXISTS apm_tg_policies (apm_tg_policies_idn serial PRIMARY KEY);
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS apm_policy_cfg_idn int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS ldap_query_dbid int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_type int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_frequency int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_interval int;
+CREATE TABLE IF NOT EXISTS activedirectory (
+    activedirectory_idn serial PRIMARY KEY,
+    servicepath      varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS activedirectorygroup (
+    activedirectorygroup_idn serial PRIMARY KEY,
+    activedirectory_idn int
+);
+CREATE TABLE IF NOT EXISTS activedirectoryscope (
+    activedirectoryscope_idn serial PRIMARY KEY,
+    activedirectorygroup_idn int,
+    scope_idn        int
+);
+-- 096 CustomVulnerabilityGroup: the vulnerabilities linked to each custom vulnerability group.
+CREATE TABLE IF NOT EXISTS customgroupvuln (customgroup_idn int, member_idn int);

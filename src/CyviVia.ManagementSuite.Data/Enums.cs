@@ -17,7 +17,7 @@ namespace CyviVia.ManagementSuite.Data
 	public enum GroupMemberType
 	{
 		Unknown = 0,
-		Package = 1,
+		Package = 10,
 		PACKAGE = Package,
 		TaskUser = 2,
 		GroupTasks = 3,
@@ -63,6 +63,7 @@ namespace CyviVia.ManagementSuite.Data
 		IntelligentUpdate = 21,
 		DesktopManager = 22,
 		ReplicationBehavior = 23,
+		Agent8021x = 24,
 		DM_Push = 100,
 		Unicast = DM_Push,
 		DM_Pull = 101,

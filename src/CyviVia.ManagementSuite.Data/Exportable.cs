@@ -6,6 +6,8 @@
  * Before and After members. Export and import go through XML.
  * A plain Exportable only remembers which Guid was saved under which ID in the current save pass
  * (AlreadySavedOrExported), so one record referenced many times in an import is saved once.
+ * A save first reads the stored version of the record (_previousExportable); Owner is the owner's
+ * console user name, and Groups the custom groups the record is linked to by SaveGroupMembership.
  */
 using System;
 using System.Collections.Generic;
@@ -63,6 +65,45 @@ namespace CyviVia.ManagementSuite.Data
 		}
 
 		[XmlIgnore] public bool MustSaveAtCore;
+		private string _owner;
+
+		/// <summary>
+		/// Paths of the custom groups the record belongs to (group names from the root down,
+		/// joined by \u0005); SaveGroupMembership links the record to them.
+		/// </summary>
+		public List<string> Groups;
+
+		/// <summary>
+		/// The record as stored before the save in progress (null for a new record).
+		/// </summary>
+		protected Exportable _previousExportable;
+
+		/// <summary>
+		/// The owner's console user name, read from ConsoleUser on first use unless set.
+		/// </summary>
+		[XmlIgnore]
+		public string Owner
+		{
+			get
+			{
+				if (_owner == null && OwnerID > 0)
+				{
+					DataRow row = DB.db.ExecuteRowP("SELECT UserName FROM ConsoleUser WHERE ConsoleUser_Idn = ?", OwnerID.Value);
+					_owner = RowHelper.GetString(row, "UserName", "");
+				}
+				return _owner;
+			}
+			set { _owner = value; }
+		}
+
+		/// <summary>
+		/// False for a record kept outside the database (a file, a group made on the fly): saving
+		/// it then looks up no row.
+		/// </summary>
+		protected virtual bool IsStoredInTable
+		{
+			get { return true; }
+		}
 		[XmlIgnore] public bool ExportableReadOnly;
 
 		[XmlIgnore]
@@ -150,6 +191,12 @@ namespace CyviVia.ManagementSuite.Data
 		}
 
 		[XmlIgnore]
+		public string Where_EnumerateFilter
+		{
+			get { return String.IsNullOrEmpty(EnumerateFilter) ? "" : " WHERE " + EnumerateFilter; }
+		}
+
+		[XmlIgnore]
 		protected virtual string OrderBy
 		{
 			get { return ""; }
@@ -212,8 +259,9 @@ namespace CyviVia.ManagementSuite.Data
 		{
 			if (String.IsNullOrEmpty(Guid))
 				Guid = System.Guid.NewGuid().ToString();
-			if (ID <= 0)
+			if (ID <= 0 && IsStoredInTable)
 				ID = GetIDFromGuid(GetType(), Guid);
+			_previousExportable = ID > 0 && IsStoredInTable ? LoadFromDB(GetType(), DBLoadSaveLevel.HeaderRecord, ID) : null;
 			LastSavedBy = _auditSavedBy ?? CurrentUserName;
 			SourceCore = _auditSourceCore ?? DB.db.CoreName;
 			LastSavedDate = DateTime.Now;
@@ -234,6 +282,52 @@ namespace CyviVia.ManagementSuite.Data
 		public void DeleteFromDB()
 		{
 			OnDeleteFromDB();
+		}
+
+		/// <summary>
+		/// Fills the record from a row of its table, as a load does.
+		/// </summary>
+		public void LoadFromRow(DataRow row, DBLoadSaveLevel whatToLoad)
+		{
+			DB.FillFromRow(this, row, whatToLoad);
+		}
+
+		/// <summary>
+		/// Takes the ID of the stored record with this Guid (0 when there is none).
+		/// </summary>
+		public void LoadID()
+		{
+			ID = GetIDFromGuid(GetType(), Guid);
+		}
+
+		/// <summary>
+		/// Appends " (2)", " (3)"... to Name while another record of this kind and owner holds it.
+		/// True when the name was changed.
+		/// </summary>
+		public virtual bool MakeNameUnique()
+		{
+			string baseName = Name;
+			string sql = String.Format("SELECT e.{0} FROM {1} e WHERE e.{2} = ? AND e.{0} <> ? AND e.ConsoleUser_Idn {3}{4}",
+				IDColumn, TableName, GetEColumnNameForProperty("Name"), OwnerID.HasValue ? "= ?" : "IS NULL", And_EnumerateFilter);
+			for (int i = 2; DB.db.ExecuteDataTableP(sql, OwnerID.HasValue ? new object[] { Name, ID, OwnerID.Value } : new object[] { Name, ID }).Rows.Count > 0; i++)
+				Name = String.Format("{0} ({1})", baseName, i);
+			return Name != baseName;
+		}
+
+		/// <summary>
+		/// Links the saved record to each group named in Groups, under its owner's root of the
+		/// record's kind; with createMissingGroups, groups of the path not found are made.
+		/// </summary>
+		public void SaveGroupMembership(bool createMissingGroups)
+		{
+			if (Groups == null || ID <= 0)
+				return;
+			foreach (string path in Groups)
+			{
+				ECustomGroup group = ECustomGroup.FindPath(GroupMemberType, OwnerIDAsInt, path, createMissingGroups);
+				if (group != null)
+					group.AddMember(this);
+			}
 		}
 
 		/// <summary>
@@ -360,6 +454,20 @@ namespace CyviVia.ManagementSuite.Data
 		public static List<Exportable> EnumerateInDB(Type type)
 		{
 			return EnumerateInDB(type, DBLoadSaveLevel.All);
+		}
+
+		/// <summary>
+		/// The stored records of this record's kind, as its own EnumerateFilter selects them.
+		/// </summary>
+		public List<Exportable> EnumerateInDB()
+		{
+			return EnumerateInDB(DBLoadSaveLevel.All);
+		}
+
+		public List<Exportable> EnumerateInDB(DBLoadSaveLevel whatToLoad)
+		{
+			EnsureGuidsAreInTable();
+			return LoadFromDBWithSQL(GetType(), whatToLoad, SelectPrefix + Where_EnumerateFilter + OrderByClause);
 		}
 
 		public static List<Exportable> EnumerateInDB(Type type, DBLoadSaveLevel whatToLoad)

@@ -48,6 +48,11 @@ namespace CyviVia.ManagementSuite.Data
 			get { return _exportableTypes; }
 		}
 
+		protected override bool IsStoredInTable
+		{
+			get { return false; }
+		}
+
 		/// <summary>
 		/// The container has no row of its own: saving it saves each item.
 		/// </summary>
