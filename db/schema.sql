@@ -569,3 +569,298 @@ CREATE TABLE IF NOT EXISTS activedirectoryscope (
 );
 -- 096 CustomVulnerabilityGroup: the vulnerabilities linked to each custom vulnerability group.
 CREATE TABLE IF NOT EXISTS customgroupvuln (customgroup_idn int, member_idn int);
+
+-- 043 MobileBusinessDatabase, 095 MobileBusiness, 075 MobileWcfService, 033 MobileMDMSecure:
+-- mobile devices in inventory, the mobile command queue and supporting data, AD entries with their
+-- policies and exceptions, device policies, configurations, iOS settings, connection rules,
+-- mailbox exceptions and rule lists, Android OEM PINs and keys, tenants.
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS recorddate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS lastupdinvsvr timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS model varchar(255);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS domainname varchar(255);
+CREATE TABLE IF NOT EXISTS operating_system (
+    operating_system_idn serial PRIMARY KEY,
+    computer_idn     int,
+    ostype           varchar(255)
+);
+CREATE TABLE IF NOT EXISTS mobiledeviceattributes (
+    mobiledeviceattributes_idn serial PRIMARY KEY,
+    computer_idn     int,
+    mobileidentity   varchar(255),
+    deviceid         varchar(255),
+    imei             varchar(255),
+    smtpaddress      varchar(255),
+    type             varchar(255),
+    model            varchar(255),
+    modeloriginal    varchar(255),
+    operatingsystem  varchar(255),
+    operatingsystemversion varchar(255),
+    operatingsystemlanguage varchar(255),
+    friendlyname     varchar(255),
+    phonenumber      varchar(255),
+    protocol         varchar(255),
+    firstsynctime    timestamp,
+    lastsyncattempttime timestamp,
+    lastsynctime     timestamp,
+    wipesenttime     timestamp,
+    wiperequesttime  timestamp,
+    wipeacktime      timestamp,
+    lastpingheartbeat bigint,
+    servertype       varchar(255),
+    managmentserver  varchar(255),
+    wipestate        varchar(255),
+    ownership        varchar(255),
+    carrier          varchar(255),
+    simid            varchar(255),
+    managed          int
+);
+CREATE TABLE IF NOT EXISTS o_mobileidentity (
+    o_mobileidentity_idn serial PRIMARY KEY,
+    computer_idn     int,
+    deviceid         varchar(255),
+    easid            varchar(255),
+    phonenumber      varchar(255),
+    mdmdevicetoken   varchar(1024),
+    managed          int
+);
+CREATE TABLE IF NOT EXISTS mobilecommand (
+    mobilecommand_idn serial PRIMARY KEY,
+    type             varchar(255),
+    data             text,
+    guid             varchar(64),
+    owner            varchar(255),
+    createdon        timestamp,
+    state            int,
+    failed           int,
+    exceptionstring  text,
+    returneddata     text,
+    resourcestringdata text,
+    logdata          text,
+    finishedon       timestamp
+);
+CREATE TABLE IF NOT EXISTS mobilesupportingdata (
+    mobilesupportingdata_idn serial PRIMARY KEY,
+    keyname          varchar(255),
+    value            text
+);
+CREATE TABLE IF NOT EXISTS mobilityadentrydata (
+    mobilityadentrydata_idn serial PRIMARY KEY,
+    name             varchar(255),
+    domainserver     varchar(255),
+    distinguishedname varchar(1024),
+    type             varchar(64),
+    emailaddress     varchar(255)
+);
+CREATE TABLE IF NOT EXISTS mobilityadentrypolicies (
+    mobilityadentrypolicies_idn serial PRIMARY KEY,
+    mobilityadentrydata_idn int,
+    mobiledevicepolicysettings_idn int
+);
+CREATE TABLE IF NOT EXISTS mobilityadentryexceptions (
+    mobilityadentryexceptions_idn serial PRIMARY KEY,
+    mobilityadentrydata_idn int,
+    mobilemailboxexception_idn int
+);
+CREATE TABLE IF NOT EXISTS mobiledevicepolicysettings (
+    mobiledevicepolicysettings_idn serial PRIMARY KEY,
+    policyname       varchar(255),
+    policyrank       int,
+    policydescription varchar(1024),
+    lastmodified     timestamp,
+    configidssetxml  text
+);
+CREATE TABLE IF NOT EXISTS mobilepolicyconfigassoc (
+    mobilepolicyconfigassoc_idn serial PRIMARY KEY,
+    mobiledevicepolicysettings_idn int,
+    mobiledeviceconfigsettings_idn int,
+    mobiledevicegeneralpayload_id varchar(255)
+);
+CREATE TABLE IF NOT EXISTS mobiledeviceconfigsettings (
+    mobiledeviceconfigsettings_idn serial PRIMARY KEY,
+    deviceconfigname varchar(255),
+    deviceconfigtypename varchar(255),
+    multipleallowedperpolicy int,
+    deviceconfigxml  text,
+    deviceconfigtype int
+);
+CREATE TABLE IF NOT EXISTS o_mobileprofileconfiginfo (
+    o_mobileprofileconfiginfo_idn serial PRIMARY KEY,
+    payloadtype      varchar(255),
+    payloados        varchar(64),
+    maxpayloads      int
+);
+CREATE TABLE IF NOT EXISTS mobileiossettings (
+    mobileiossettings_idn serial PRIMARY KEY,
+    name             varchar(255),
+    signprofile      int,
+    encryptprofile   int,
+    usercanremoveprofile int,
+    requirepassword  int,
+    password         varchar(255),
+    rootcertuuid     varchar(255),
+    signcertuuid     varchar(255),
+    encryptcertuuid  varchar(255)
+);
+CREATE TABLE IF NOT EXISTS mobilepolicyiosassoc (
+    mobilepolicyiosassoc_idn serial PRIMARY KEY,
+    mobileiossettings_idn int,
+    mobiledevicepolicysettings_idn int
+);
+CREATE TABLE IF NOT EXISTS mobileiosenrollment (
+    mobileiosenrollment_idn serial PRIMARY KEY,
+    name             varchar(255),
+    description      varchar(1024),
+    organization     varchar(255),
+    pushcertsubject  varchar(1024),
+    usedevapns       int,
+    cryptocredentialuuid varchar(255)
+);
+CREATE TABLE IF NOT EXISTS mobileenrollconfigassoc (
+    mobileenrollconfigassoc_idn serial PRIMARY KEY,
+    mobileiosenrollment_idn int,
+    mobiledevicegeneralpayload_id varchar(255)
+);
+CREATE TABLE IF NOT EXISTS mobileconnectionrule (
+    mobileconnectionrule_idn serial PRIMARY KEY,
+    connectionruleblocktype varchar(64),
+    connectionruleemailaddress varchar(255),
+    connectionrulemdmserver varchar(255),
+    connectionrulegrandfather varchar(64)
+);
+CREATE TABLE IF NOT EXISTS mobileconnectiondevice (
+    mobileconnectiondevice_idn serial PRIMARY KEY,
+    devicename       varchar(255),
+    description      varchar(1024),
+    enabled          int
+);
+CREATE TABLE IF NOT EXISTS mobiledevidconnectionrule (
+    mobiledevidconnectionrule_idn serial PRIMARY KEY,
+    mobiledeviceidentity varchar(255),
+    permission       varchar(64),
+    mobilityadentrydata_idn int
+);
+CREATE TABLE IF NOT EXISTS mobilemailboxexception (
+    mobilemailboxexception_idn serial PRIMARY KEY,
+    exceptionname    varchar(255),
+    servertype       varchar(64),
+    exceptiontype    int
+);
+CREATE TABLE IF NOT EXISTS mobilemailboxrulelist (
+    mobilemailboxrulelist_idn serial PRIMARY KEY,
+    mobilemailboxexception_idn int,
+    deviceid         varchar(255),
+    permission       varchar(64)
+);
+CREATE TABLE IF NOT EXISTS mobilepins (
+    mobilepins_idn   serial PRIMARY KEY,
+    pin              varchar(64),
+    creationdate     timestamp,
+    username         varchar(255),
+    ldapname         varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS mobilekeys (
+    mobilekeys_idn   serial PRIMARY KEY,
+    publickeyhash    varchar(255),
+    publickeyxml     text,
+    ldapname         varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS mobiletenant (
+    mobiletenant_idn serial PRIMARY KEY,
+    tenantname       varchar(255),
+    mdmidentity      varchar(255)
+);
+
+-- 008/047/088 user management: console users with their weekly time window and directory identity
+-- (USERTYPE 0 user, 1 team, 2 security group, 3 distribution group), teams, roles (CustomGroup
+-- TYPE 19) with their members and permissions, the permission definitions and rights, and the
+-- licence links that filter definitions. Int columns default to 0, as the row readers need numbers.
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS email varchar(255) DEFAULT '';
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS adrights int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS usetimefilter int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS starthour timestamp;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS stophour timestamp;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onmonday int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS ontuesday int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onwednesday int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onthursday int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS onfriday int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS zoned int DEFAULT 0;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS usertype int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS lastlogin timestamp;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS groups varchar(4000) DEFAULT '';
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS objectsid varchar(255) DEFAULT '';
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS apm_ldap_server_idn int;
+ALTER TABLE consoleuser ADD COLUMN IF NOT EXISTS displayname varchar(255) DEFAULT '';
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS readonly int;
+-- The row readers need numbers in these older columns too (SQL Server's NOT NULL DEFAULT 0).
+ALTER TABLE consoleuser ALTER COLUMN rights SET DEFAULT 0;
+ALTER TABLE scope ALTER COLUMN parentscope_idn SET DEFAULT 0;
+ALTER TABLE scope ALTER COLUMN directory_idn SET DEFAULT 0;
+ALTER TABLE scope ALTER COLUMN scopetype SET DEFAULT 0;
+CREATE TABLE IF NOT EXISTS teamconsoleuser (
+    teamconsoleuser_idn serial PRIMARY KEY,
+    consoleuser_idn  int,
+    parentconsoleuser_idn int
+);
+CREATE TABLE IF NOT EXISTS teamusergroups (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS teams (team_idn int);
+CREATE TABLE IF NOT EXISTS customgroupconsoleuser (
+    customgroupconsoleuser_idn serial PRIMARY KEY,
+    customgroup_idn  int,
+    member_idn       int
+);
+CREATE TABLE IF NOT EXISTS customgrouppermission (
+    customgrouppermission_idn serial PRIMARY KEY,
+    customgroup_idn  int,
+    member_idn       int
+);
+CREATE TABLE IF NOT EXISTS permission (
+    permission_idn   serial PRIMARY KEY,
+    permissiondefinition_idn int
+);
+CREATE TABLE IF NOT EXISTS permissionright (
+    permissionright_idn serial PRIMARY KEY,
+    permission_idn   int,
+    ldright_idn      int
+);
+CREATE TABLE IF NOT EXISTS permissiongroup (
+    permissiongroup_idn serial PRIMARY KEY,
+    name             varchar(255),
+    id               int
+);
+CREATE TABLE IF NOT EXISTS permissiondefinition (
+    permissiondefinition_idn serial PRIMARY KEY,
+    permissiongroup_idn int,
+    name             varchar(255),
+    id               int
+);
+CREATE TABLE IF NOT EXISTS ldright (
+    ldright_idn      serial PRIMARY KEY,
+    name             varchar(255),
+    id               int
+);
+CREATE TABLE IF NOT EXISTS permissiondefinitionright (
+    permissiondefinitionright_idn serial PRIMARY KEY,
+    permissiondefinition_idn int,
+    ldright_idn      int
+);
+CREATE TABLE IF NOT EXISTS licensedfeature (
+    licensedfeature_idn serial PRIMARY KEY,
+    name             varchar(255)
+);
+CREATE TABLE IF NOT EXISTS licenserestriction (
+    licenserestriction_idn serial PRIMARY KEY,
+    name             varchar(255)
+);
+CREATE TABLE IF NOT EXISTS requiredlicensedfeature (
+    requiredlicensedfeature_idn serial PRIMARY KEY,
+    customgroup_idn  int,
+    permissiondefinition_idn int,
+    licensedfeature_idn int
+);
+CREATE TABLE IF NOT EXISTS requiredlicrestriction (
+    requiredlicrestriction_idn serial PRIMARY KEY,
+    customgroup_idn  int,
+    permissiondefinition_idn int,
+    licenserestriction_idn int
+);

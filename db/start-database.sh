@@ -76,4 +76,11 @@ for which in Local Unicode; do
     perl -0pi -e 's{<value name="PWD Encrypted"\s[^>]*>.*?</value>\s*}{}s' \
         "$REG_ROOT/software/cyvivia/managementsuite/core/connections/$(echo "$which" | tr '[:upper:]' '[:lower:]')/values.xml"
 done
+# 6. Row 0 of METASYSTEMS: this core, with the OLE DB connection string its data layer reads back
+#    (on a real core the schema builder writes it).
+PGPASSWORD="$DB_PASSWORD" psql -h 127.0.0.1 -p "$PORT" -U "$DB_USER" -d "$DB_NAME" -v ON_ERROR_STOP=1 -q \
+    -v core="${CORE^^}" -v connect="Provider=SQLOLEDB;Data Source=$SOURCE;Initial Catalog=$DB_NAME;User ID=$DB_USER;Password=$DB_PASSWORD" <<'SQL'
+INSERT INTO metasystems (system_idn, systemname, coreserver, connectinfo) VALUES (0, :'core', :'core', :'connect')
+    ON CONFLICT (system_idn) DO UPDATE SET connectinfo = EXCLUDED.connectinfo;
+SQL
 echo "database $DB_NAME on $SOURCE (port $PORT) ready; core $CORE"

@@ -1278,7 +1278,7 @@ namespace CyviVia.DataServices.Schema
         {
             // The Table_Constraints restrictions are ordered constraint catalog, schema and name,
             // then table catalog, schema and name; the names are passed as given, not upper-cased.
-            DataTable myTable = this.OleDbHelper.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Table_Constraints,
+            DataTable myTable = this.OleDbHelper.GetOleDbSchemaTable(OleDbSchemaGuid.Table_Constraints,
                 new object[] { null, null, constraintName, null, this.OleDbHelper.SchemaOwner, tableName });
             return myTable.Rows.Count;
         }

@@ -7,9 +7,9 @@ using Npgsql;
 namespace SqlServerOleDb
 {
     /// <summary>
-    /// OLE DB schema rowsets (Tables, Columns, Procedures, Indexes) from the server's catalog, in
-    /// the current schema, reported as SQL Server's dbo with upper-case names. Restrictions follow
-    /// the OLE DB order; names compare without case.
+    /// OLE DB schema rowsets (Tables, Columns, Procedures, Indexes, Table_Constraints) from the
+    /// server's catalog, in the current schema, reported as SQL Server's dbo with upper-case names.
+    /// Restrictions follow the OLE DB order; names compare without case.
     /// </summary>
     internal static class SchemaRowsets
     {
@@ -61,6 +61,18 @@ namespace SqlServerOleDb
                         AND ($1::text IS NULL OR lower(i.relname) = lower($1))
                         AND ($2::text IS NULL OR lower(t.relname) = lower($2))
                       ORDER BY 3, 4, 7", At(restrictions, 2), At(restrictions, 4));
+            if (schema == OleDbSchemaGuid.Table_Constraints)
+                return Query(connection, "Table_Constraints",
+                    @"SELECT current_database() AS CONSTRAINT_CATALOG, 'dbo' AS CONSTRAINT_SCHEMA, upper(constraint_name) AS CONSTRAINT_NAME,
+                             current_database() AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, upper(table_name) AS TABLE_NAME,
+                             constraint_type::text AS CONSTRAINT_TYPE, is_deferrable = 'YES' AS IS_DEFERRABLE,
+                             initially_deferred = 'YES' AS INITIALLY_DEFERRED, NULL::text AS DESCRIPTION
+                      FROM information_schema.table_constraints WHERE table_schema = current_schema()
+                        AND constraint_name NOT LIKE '%_not_null'
+                        AND ($1::text IS NULL OR lower(constraint_name) = lower($1))
+                        AND ($2::text IS NULL OR lower(table_name) = lower($2))
+                        AND ($3::text IS NULL OR upper($3) = constraint_type)
+                      ORDER BY 6, 3", At(restrictions, 2), At(restrictions, 5), At(restrictions, 6));
             throw new ArgumentException("The " + schema + " OleDbSchemaGuid is not a supported schema by the provider.");
         }
 

@@ -9,10 +9,16 @@ namespace Tests.DataServicesSchema
     [Collection("DataServices database")]
     public class SchemaTests
     {
-        private const string Xml = @"<schema>
+        private const string Xml = @"<schema version=""9.0"">
   <table name=""SchemaProbe"">
-    <column name=""SchemaProbe_Idn"" type=""int"" null=""no"" />
-    <column name=""Name"" type=""varchar(50)"" />
+    <column name=""SchemaProbe_Idn"" type=""int"" identity=""yes"" />
+    <column name=""Name"" type=""varchar(50)"" null=""no"" />
+    <column name=""Notes"" type=""varchar(max)"" />
+    <column name=""Memo"" type=""text"" />
+    <column name=""Added"" type=""datetime"" default=""GETDATE()"" />
+    <column name=""Icon"" type=""image"" />
+    <column name=""Hash"" type=""binary(16)"" />
+    <column name=""Flag"" type=""bit"" default=""0"" />
     <primaryKey><primaryKeyColumn column=""SchemaProbe_Idn"" /></primaryKey>
   </table>
 </schema>";
@@ -22,7 +28,7 @@ namespace Tests.DataServicesSchema
             return new DbConnection(DbConnection.GetCoreName()).ConnectionString;
         }
 
-        [Fact(Skip = "Needs the SqlServerOleDb stand-in to take SQL Server DDL: SET ANSI_PADDING, identity, nvarchar/datetime/image types, 0x80 literals")]
+        [Fact]
         public void CreateDatabaseBuildsTablesFromXmlAndAnswersSchemaQuestions()
         {
             string cs = ConnectionString();
@@ -32,7 +38,7 @@ namespace Tests.DataServicesSchema
             {
                 schema.InitializeConnection(cs);
                 if (schema.DoesTableExist("SchemaProbe")) schema.DropTable("SchemaProbe");
-                schema.SetSchemaValues(new Dictionary<string, string> { { "IsUnicode", "false" } });
+                schema.SetSchemaValues(new Dictionary<string, string> { { "IsUnicode", "true" } });
                 schema.CreateDatabase(file, cs);
 
                 schema.InitializeConnection(cs);
@@ -40,6 +46,7 @@ namespace Tests.DataServicesSchema
                 Assert.True(schema.DoesColumnExist("SchemaProbe", "Name"));
                 Assert.False(schema.DoesColumnExist("SchemaProbe", "Missing"));
                 Assert.True(schema.TableExists(cs, "SchemaProbe"));
+                Assert.Equal("SchemaProbe_Idn", schema.GetIdentityColumn("SchemaProbe"), true);
             }
             File.Delete(file);
         }

@@ -1,0 +1,23 @@
+using System;
+using CyviVia.DataServices;
+using Xunit;
+
+namespace Tests.DataServicesDatabase
+{
+    [Collection("DataServices database")]
+    public class DatabaseTests
+    {
+        [Fact]
+        public void ExecuteInsertReturnsTheIdentityOfTheNewRow()
+        {
+            using (IDatabase db = DBProvider.GetDatabaseInstance())
+            {
+                int idn = db.ExecuteInsert("Computer", new[] { "DeviceName", "DisplayName" }, new object[] { "insert probe", null });
+
+                Assert.True(idn > 0);
+                Assert.Equal("insert probe", db.ExecuteScalar("SELECT DeviceName FROM Computer WHERE Computer_Idn = ?", idn));
+                db.ExecuteNonQuery("DELETE FROM Computer WHERE Computer_Idn = ?", idn);
+            }
+        }
+    }
+}
