@@ -39,13 +39,13 @@ namespace MasterEditor
         /// it and stores it on the entry's Tag, so RemoveAllErrorTypeFromStatusPanel can filter by
         /// it.
         /// </summary>
-        public enum OSIErrorType { Info = 0, Warning, Error, Debug };
+        public enum ZENBEVIAErrorType { Info = 0, Warning, Error, Debug };
         /// <summary>
         /// Has the same signature as AddErrorToStatusPanel. MainPage_NodePopoulated hands an
         /// instance of it to each payload's context, so code holding only the context can add
         /// status panel entries.
         /// </summary>
-        public delegate void LogErrorToUser(String p, OSIErrorType oSIErrorType);
+        public delegate void LogErrorToUser(String p, ZENBEVIAErrorType oSIErrorType);
         /// <summary>
         /// Has the same signature as RemoveAllErrorsFromStatusPanel and is handed to payload
         /// contexts in the same way.
@@ -155,7 +155,7 @@ namespace MasterEditor
 
                 // The warning is only informational; the editor carries on with the defaults
                 // above.
-                this.AddErrorToStatusPanel("Unable to connect to Configuration Manager Service.  Default feature set enabled. ", OSIErrorType.Warning );
+                this.AddErrorToStatusPanel("Unable to connect to Configuration Manager Service.  Default feature set enabled. ", ZENBEVIAErrorType.Warning );
             }
 
             // Set on both the success and fallback paths before any node is created.
@@ -723,7 +723,7 @@ namespace MasterEditor
             // Only failures are reported; a successful update leaves the status panel unchanged.
             if (e.Error != null)
             {
-                AddErrorToStatusPanel(e.Error.Message, OSIErrorType.Error);
+                AddErrorToStatusPanel(e.Error.Message, ZENBEVIAErrorType.Error);
             }
         }
 
@@ -793,7 +793,7 @@ namespace MasterEditor
             {
                 // Fetch errors are reported, and the loading window below is closed on both the
                 // success and failure paths.
-                AddErrorToStatusPanel(e.Error.Message, OSIErrorType.Error);
+                AddErrorToStatusPanel(e.Error.Message, ZENBEVIAErrorType.Error);
             }
 
             // Node data is populated, lets stop blocking user input
@@ -849,7 +849,7 @@ namespace MasterEditor
             }
             else
             {
-                AddErrorToStatusPanel(e.Error.Message, OSIErrorType.Error);
+                AddErrorToStatusPanel(e.Error.Message, ZENBEVIAErrorType.Error);
             }
 
             // Node data is populated, lets stop blocking user input
@@ -934,7 +934,7 @@ namespace MasterEditor
         {
             if (e.Error != null)
             {
-                AddErrorToStatusPanel("Node deletion encountered an error: " + e.Error.Message, OSIErrorType.Error);
+                AddErrorToStatusPanel("Node deletion encountered an error: " + e.Error.Message, ZENBEVIAErrorType.Error);
             }
 
             // Select the parent node
@@ -947,7 +947,7 @@ namespace MasterEditor
         /// holding an icon, the wrapped message and a close button. Nothing happens if pnlStatus
         /// cannot be found.
         /// </summary>
-        public void AddErrorToStatusPanel(String p, OSIErrorType oSIErrorType)
+        public void AddErrorToStatusPanel(String p, ZENBEVIAErrorType oSIErrorType)
         {
             StackPanel errorPanel = (StackPanel)FindName("pnlStatus");
 
@@ -964,11 +964,11 @@ namespace MasterEditor
                 GradientStop tGradStop1 = new GradientStop();
                 // Debug is grey, Error is red, Warning is yellow, and any other value, including
                 // Info, is blue.
-                tGradStop1.Color = ((oSIErrorType == OSIErrorType.Debug)
+                tGradStop1.Color = ((oSIErrorType == ZENBEVIAErrorType.Debug)
                     ? Colors.Gray
-                    : ((oSIErrorType == OSIErrorType.Error)
+                    : ((oSIErrorType == ZENBEVIAErrorType.Error)
                         ? Colors.Red
-                        : ((oSIErrorType == OSIErrorType.Warning)
+                        : ((oSIErrorType == ZENBEVIAErrorType.Warning)
                             ? Colors.Yellow
                             : Colors.Blue)));
                 tGradStop1.Offset = 0.0;
@@ -997,11 +997,11 @@ namespace MasterEditor
                 {
                     Width = 20,
                     Height = 20,
-                    Source = ((oSIErrorType == OSIErrorType.Debug)
+                    Source = ((oSIErrorType == ZENBEVIAErrorType.Debug)
                         ? new BitmapImage(new Uri("icons/Symbol Black Error.png", UriKind.Relative))
-                        : ((oSIErrorType == OSIErrorType.Error)
+                        : ((oSIErrorType == ZENBEVIAErrorType.Error)
                             ? new BitmapImage(new Uri("icons/Symbol Red Error.png", UriKind.Relative))
-                            : ((oSIErrorType == OSIErrorType.Warning)
+                            : ((oSIErrorType == ZENBEVIAErrorType.Warning)
                                 ? new BitmapImage(new Uri("icons/Symbol Blue Error.png", UriKind.Relative))
                                 : new BitmapImage(new Uri("icons/Symbol Green Error.png", UriKind.Relative))))),
                     Margin = new Thickness(0, 0, 5, 0)
@@ -1077,7 +1077,7 @@ namespace MasterEditor
         /// Cleaa out all error messages of a certain type; used for clearing "blue messages"
         /// </summary>
         /// <param name="oSIErrorType"></param>
-        public void RemoveAllErrorTypeFromStatusPanel(OSIErrorType oSIErrorType)
+        public void RemoveAllErrorTypeFromStatusPanel(ZENBEVIAErrorType oSIErrorType)
         {
             StackPanel errorPanel = (StackPanel)FindName("pnlStatus");
 
@@ -1090,10 +1090,10 @@ namespace MasterEditor
                 {
                     if (item is Border)
                     {
-                        if ((item as Border).Tag is OSIErrorType)
+                        if ((item as Border).Tag is ZENBEVIAErrorType)
                         {
                             // remove from itemsource backing list
-                            if (((OSIErrorType)(item as Border).Tag).Equals(oSIErrorType))
+                            if (((ZENBEVIAErrorType)(item as Border).Tag).Equals(oSIErrorType))
                             {
                                 errorPanel.Children.Remove(item);
                             }

@@ -18,6 +18,7 @@ using MasterEditor.ProvisioningProfileService;
 using MasterEditor.SubscribedCalsService;
 using MasterEditor.VPNService;
 using MasterEditor.WifiService;
+using MasterEditor.WebClipsService;
 using MasterEditor.AndroidPasscodeService;
 using MasterEditor.AndroidDeviceOptionsService;
 namespace MasterEditor

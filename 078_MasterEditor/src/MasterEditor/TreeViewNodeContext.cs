@@ -7,7 +7,7 @@
 using System;
 using System.Windows;
 
-namespace MasterEditor
+namespace MasterEditor.TreeViewObjects
 {
     public class TreeViewNodeContext
     {

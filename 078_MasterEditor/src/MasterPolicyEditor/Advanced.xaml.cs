@@ -22,6 +22,7 @@ using ComponentArt.Silverlight.UI.Navigation;
 
 using MasterEditor;
 using MasterEditor.Validation;
+using OSIValidation = MasterEditor.Validation.ZENBEVIAValidation;
 using MasterEditor.AdvancedService;
 using MasterEditor.TreeViewObjects;
 using MasterPolicyEditorLib;

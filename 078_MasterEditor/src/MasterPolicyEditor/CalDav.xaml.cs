@@ -20,6 +20,7 @@ namespace MasterPolicyEditor
     
     using MasterEditor;
     using MasterEditor.Validation;
+    using OSIValidation = MasterEditor.Validation.ZENBEVIAValidation;
     using MasterEditor.TreeViewObjects;
     using MasterEditor.CalDAVService;
     using ComponentArt.Silverlight.UI.Navigation;
@@ -32,7 +33,7 @@ namespace MasterPolicyEditor
         /// Set only by OnNavigatedTo from the session; nearly every handler dereferences it, so it
         /// must be set before the page is used.
         /// </summary>
-        private MasterEditor.TreeViewNodeContext context = null;
+        private MasterEditor.TreeViewObjects.TreeViewNodeContext context = null;
         /// <summary>
         /// The context's state controller; while it is null, SetPageDirty does nothing at all.
         /// </summary>

@@ -18,7 +18,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using MasterEditor;
 using MasterEditor.Validation;
-using MasterEditor.BindableWrappers;
 using ComponentArt.Silverlight.UI.Navigation;
 using MasterEditor.CredentialsService;
 using MasterEditor.TreeViewObjects;

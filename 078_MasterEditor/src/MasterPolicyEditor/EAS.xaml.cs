@@ -23,7 +23,9 @@ using MasterEditor;
 using MasterEditor.TreeViewObjects;
 using MasterEditor.EASService;
 using MasterEditor.CredentialsService;
+using BasicPayload = MasterEditor.EASService.BasicPayload;
 using MasterEditor.Validation;
+using OSIValidation = MasterEditor.Validation.ZENBEVIAValidation;
 
 namespace MasterPolicyEditor
 {
@@ -161,7 +163,7 @@ namespace MasterPolicyEditor
             String user = tbEasUser.Text.Trim().Replace("\\","");
             if (tbEasDomain.Text.Contains('\\') || tbEasUser.Text.Contains('\\'))
             {
-                context.LogErrorToUser("Domain and User entries cannot contain backslashes (\\).  These have been removed.", MainPage.OSIErrorType.Warning);
+                context.LogErrorToUser("Domain and User entries cannot contain backslashes (\\).  These have been removed.", MainPage.ZENBEVIAErrorType.Warning);
                 
                 // The TextChanged handlers are detached while the cleaned text is written back, so
                 // this correction does not mark the page dirty.

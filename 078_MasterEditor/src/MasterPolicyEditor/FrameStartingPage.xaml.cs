@@ -13,6 +13,7 @@ using System.Windows.Media.Imaging;
 using ComponentArt.Silverlight.UI.Navigation;
 using System.Windows.Media.Effects;
 using MasterEditor;
+using MasterEditor.TreeViewObjects;
 
 namespace MasterPolicyEditor
 {

@@ -15,6 +15,7 @@ using ComponentArt.Silverlight.UI.Navigation;
 using MasterEditor;
 using MasterEditor.TreeViewObjects;
 using MasterEditor.Validation;
+using OSIValidation = MasterEditor.Validation.ZENBEVIAValidation;
 using MasterPolicyEditor;
 using LDAPService = MasterEditor.LDAPService;
 using TreeView = ComponentArt.Silverlight.UI.Navigation.TreeView;

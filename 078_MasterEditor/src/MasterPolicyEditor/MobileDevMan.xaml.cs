@@ -25,6 +25,7 @@ using ComponentArt.Silverlight.UI.Layout;
 using System.Windows.Navigation;
 using MasterEditor;
 using MasterEditor.Validation;
+using OSIValidation = MasterEditor.Validation.ZENBEVIAValidation;
 using System.Windows.Controls.Data.Input;
 using System.Text;
 using MasterPolicyEditorLib;
@@ -267,7 +268,7 @@ namespace MasterPolicyEditor
             //If there is an error, report it to the user
             if( e.Error != null )
             {
-                LogErrrorToUser("Error while getting Identity Certificates: " + e.Error.Message, MainPage.OSIErrorType.Error);
+                LogErrrorToUser("Error while getting Identity Certificates: " + e.Error.Message, MainPage.ZENBEVIAErrorType.Error);
             }
         }
 
@@ -313,7 +314,7 @@ namespace MasterPolicyEditor
              {
                   // The return skips the missing-identity check below, because a failed SCEP
                   // request does not show that the UUID is gone.
-                  LogErrrorToUser("Error while gathering SCEP server list: " + e.Error.Message, MainPage.OSIErrorType.Error);
+                  LogErrrorToUser("Error while gathering SCEP server list: " + e.Error.Message, MainPage.ZENBEVIAErrorType.Error);
                   // Past this point both lists have loaded, or the credential list failed while
                   // the SCEP list succeeded.
                   return;
@@ -326,7 +327,7 @@ namespace MasterPolicyEditor
                  StringBuilder warningBuilder= new StringBuilder("The Credential or SCEP server with UUID of ");
                  warningBuilder.Append( (string)thePayload.IdentityCertificateUUID );
                  warningBuilder.Append(" no longer exists.  This credential reference will be removed when a save is performed.");
-                 LogErrrorToUser(warningBuilder.ToString(), MainPage.OSIErrorType.Warning);
+                 LogErrrorToUser(warningBuilder.ToString(), MainPage.ZENBEVIAErrorType.Warning);
                  SetPageDirty(true);
              }
         }
@@ -335,7 +336,7 @@ namespace MasterPolicyEditor
         /// Sends the message to the main page's status panel. If there is no root visual the
         /// message is dropped without notice.
         /// </summary>
-        private void LogErrrorToUser(string sErr, MainPage.OSIErrorType eType)
+        private void LogErrrorToUser(string sErr, MainPage.ZENBEVIAErrorType eType)
         {
             MainPage mainPage = (MainPage)Application.Current.RootVisual;
 

@@ -16,6 +16,7 @@ using System.Windows.Navigation;
 using MasterEditor;
 using MasterEditor.TreeViewObjects;
 using MasterEditor.Validation;
+using OSIValidation = MasterEditor.Validation.ZENBEVIAValidation;
 using ComponentArt.Silverlight.UI;
 using ComponentArt.Silverlight.UI.Layout;
 using RestrictionsService = MasterEditor.RestrictionsService;

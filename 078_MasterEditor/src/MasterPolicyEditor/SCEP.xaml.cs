@@ -15,13 +15,13 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using MasterEditor;
-using MasterEditor.Controls;
 using ComponentArt.Silverlight.UI.Navigation;
 using ComponentArt.Silverlight;
 using ComponentArt.Silverlight.UI;
-using MasterEditor.Controls.DataEntry;
 using MasterEditor.Validation;
+using OSIValidation = MasterEditor.Validation.ZENBEVIAValidation;
 using MasterEditor.SCEPService;
+using MasterEditor.TreeViewObjects;
 
 namespace MasterPolicyEditor
 {

@@ -21,6 +21,8 @@ using MasterEditor.Validation;
 using MasterEditor.VPNService;
 using MasterEditor.CredentialsService;
 using MasterEditor.SCEPService;
+using BasicPayload = MasterEditor.VPNService.BasicPayload;
+using GetPayloadListCompletedEventArgs = MasterEditor.SCEPService.GetPayloadListCompletedEventArgs;
 using ComponentArt.Silverlight.UI.Navigation;
 using MasterPolicyEditorLib;
 
@@ -42,7 +44,7 @@ namespace MasterPolicyEditor
         /// StateController, AssociatedNode and error list, so every handler after navigation
         /// assumes it has been set.
         /// </summary>
-        MasterEditor.TreeViewNodeContext context;
+        MasterEditor.TreeViewObjects.TreeViewNodeContext context;
         /// <summary>
         /// Save and Cancel belong to the parent tree view, not to this page. They are found by name
         /// on navigation, their Click handlers are attached there, and OnNavigatedFrom detaches

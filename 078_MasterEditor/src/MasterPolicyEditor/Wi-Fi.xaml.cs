@@ -27,6 +27,10 @@ using MasterEditor.Validation;
 using MasterEditor.WifiService;
 using Window = ComponentArt.Silverlight.UI.Layout.Window;
 using TreeView = ComponentArt.Silverlight.UI.Navigation.TreeView;
+using CredentialsService = MasterEditor.CredentialsService;
+using SCEPService = MasterEditor.SCEPService;
+using BasicPayload = MasterEditor.WifiService.BasicPayload;
+using GetPayloadListCompletedEventArgs = MasterEditor.SCEPService.GetPayloadListCompletedEventArgs;
 
 #endregion
 
@@ -147,7 +151,7 @@ namespace MasterPolicyEditor
                 tbName.Text = payload.PayloadDisplayName;
                 tbDesc.Text = payload.PayloadDescription;
                 // A null or empty SSID is shown as an empty box.
-                tbWifiServiceId.Text = (string.IsNullOrEmpty(payload.SSID)) ? "" : payload.SSID;
+                tbWifiServiceId.Text = (string.IsNullOrEmpty(payload.SSID)) ? "" : (string)payload.SSID;
                 cbWifiHiddenNetwork.IsChecked = payload.HiddenNetwork;
                 // The combo box lists every value of the encryption enum; its SelectedItem is
                 // bound two-way to EnumVal through the converter, so setting DataContext both
@@ -155,7 +159,7 @@ namespace MasterPolicyEditor
                 // the password and enterprise sections.
                 comboBoxWifiSecurityType.ItemsSource = Converters.EnumValueCache.GetValues(payload.EncryptionType.EnumVal.GetType());
                 comboBoxWifiSecurityType.DataContext = payload.EncryptionType;
-                tbWifiPwd.Password = (string.IsNullOrEmpty(payload.Password)) ? "" : payload.Password;
+                tbWifiPwd.Password = (string.IsNullOrEmpty(payload.Password)) ? "" : (string)payload.Password;
 
                 //EAP Client Configuration
                 cbEapTLS.IsChecked = payload.EAPClientConfig.TLS;

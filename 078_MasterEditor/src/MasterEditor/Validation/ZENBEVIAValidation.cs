@@ -10,6 +10,7 @@
 using System;
 using System.Linq;
 using System.Windows.Media;
+using MasterEditor.TreeViewObjects;
 
 namespace MasterEditor.Validation
 {
@@ -18,6 +19,15 @@ namespace MasterEditor.Validation
     /// </summary>
     public static class ZENBEVIAValidation
     {
+        /// <summary>
+        /// Called before a page is filled with another payload. The checks keep no list of the
+        /// text boxes they marked (each restores the border its caller passes in), so nothing
+        /// is left to clear.
+        /// </summary>
+        public static void ClearTextBoxPropertyList()
+        {
+        }
+
         /// <summary>
         /// Validate a TextBox isn't empty and updates user on error
         /// </summary>

@@ -1,0 +1,145 @@
+/*
+ * Represents one certificate enrolment (SCEP) payload in the editor tree and passes its load, save, delete and list
+ * actions to the SCEP service, like the other payload nodes: the constructor builds a default
+ * payload with a new UUID (also the node's Name) and keeps it, inside a TreeViewNodeContext, in
+ * Tag; each completion handler detaches itself, wraps the outcome in the editor's event args and
+ * raises the base-class event.
+ */
+using System;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using ComponentArt.Silverlight.UI.Navigation;
+using MasterEditor.SCEPService;
+using MasterPolicyEditorLib;
+
+namespace MasterEditor.TreeViewObjects.iOs
+{
+    public class SCEPTreeViewNode : MasterEditorTreeViewNode
+    {
+        /// <summary>
+        /// Shared by every node of this kind; the first constructor call creates it.
+        /// </summary>
+        private static MESCEPServiceClient pes;
+
+        public SCEPTreeViewNode()
+        {
+            IconSource = new BitmapImage(new Uri("Icons/SCEP.png", UriKind.Relative));
+
+            if (pes == null)
+            {
+                pes = ServiceClientNegotiator.GetSCEPServiceClient(Application.Current.Host.Source);
+                pes.Endpoint.Address = ServiceClientNegotiator.GetEndpointAddress(pes.Endpoint.Address, DevicePlatformType.iOs);
+            }
+
+            SCEPPayload payload = new SCEPPayload();
+            payload.PayloadDisplayName = "New SCEP";
+            payload.PayloadUUID = Guid.NewGuid().ToString();
+            payload.PayloadDescription = "";
+            payload.PayloadOrganization = "";
+            payload.PayloadType = "com.apple.security.scep";
+            payload.PayloadVersion = 1;
+            payload.PayloadIdentifier = payload.PayloadType + "-" + payload.PayloadUUID;
+
+            payload.PayloadContent = new SCEPPayload.SCEPSettingsPayload();
+            payload.PayloadContent.URL = new MPEString();
+            payload.PayloadContent.Name = new MPEString();
+            payload.PayloadContent.Subject = new MPEString();
+            payload.PayloadContent.Challenge = new MPEString();
+            payload.PayloadContent.CAFingerprint = new MPEString();
+            payload.PayloadContent.KeyType = new MPEString("RSA");
+            payload.PayloadContent.KeySize = new MPEEnum<SCEPPayload.SCEPSettingsPayload.KeySizes>(SCEPPayload.SCEPSettingsPayload.KeySizes.B1024);
+            payload.PayloadContent.KeyUsage = new MPEEnum<SCEPPayload.SCEPSettingsPayload.KeyUsages>(SCEPPayload.SCEPSettingsPayload.KeyUsages.None);
+            payload.PayloadContent.AltNameType = new MPEEnum<SCEPPayload.SCEPSettingsPayload.SubjectAltName.SubjectAltNameTypes>(SCEPPayload.SCEPSettingsPayload.SubjectAltName.SubjectAltNameTypes.None);
+            payload.PayloadContent.SubjAltName = new SCEPPayload.SCEPSettingsPayload.SubjectAltName();
+            payload.PayloadContent.SubjAltName.DNSName = new MPEString();
+            payload.PayloadContent.SubjAltName.NTPrincipalName = new MPEString();
+            payload.PayloadContent.SubjAltName.RFC822Name = new MPEString();
+            payload.PayloadContent.SubjAltName.UniformResourceIdentifier = new MPEString();
+
+            Name = payload.PayloadUUID;
+            Text = payload.PayloadDisplayName;
+
+            TreeViewNodeContext context = new TreeViewNodeContext();
+            context.PageDescriptor = "";
+            context.AssociatedNode = this;
+            context.AmountOfPossibleChildren = 0;
+            context.Payload = payload;
+            Tag = context;
+        }
+
+        /// <summary>
+        /// Added under the selected node when it is a root section, else beside it.
+        /// </summary>
+        public override void CreateNewNode(TreeView tree)
+        {
+            (tree.SelectedNode.ParentNode ?? tree.SelectedNode).Items.Add(this);
+            OnNodeCreated(new EventArgs());
+        }
+
+        public override void RemoveNode()
+        {
+            if (!String.IsNullOrEmpty(Name))
+            {
+                pes.RemovePayloadCompleted += pes_RemovePayloadCompleted;
+                pes.RemovePayloadAsync(Name);
+            }
+        }
+
+        public override void PopulateNode()
+        {
+            if (!String.IsNullOrEmpty(Name))
+            {
+                pes.GetPayloadCompleted += pes_GetPayloadCompleted;
+                pes.GetPayloadAsync(Name);
+            }
+        }
+
+        public override void UpdateNode()
+        {
+            if (Tag != null)
+            {
+                pes.UpdatePayloadCompleted += pes_UpdatePayloadCompleted;
+                pes.UpdatePayloadAsync((SCEPPayload)((TreeViewNodeContext)Tag).Payload);
+            }
+        }
+
+        public override void GetNodeList()
+        {
+            pes.GetPayloadListCompleted += pes_GetPayloadListCompleted;
+            pes.GetPayloadListAsync();
+        }
+
+        private void pes_GetPayloadListCompleted(object sender, GetPayloadListCompletedEventArgs e)
+        {
+            pes.GetPayloadListCompleted -= pes_GetPayloadListCompleted;
+            OnNodeListGathered(new MEGetPayloadListCompletedEventArgs(new object[] { e.Error == null ? e.Result : null }, e.Error, e.Cancelled, e.UserState));
+        }
+
+        private void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
+        {
+            pes.RemovePayloadCompleted -= pes_RemovePayloadCompleted;
+            OnNodeRemoved(new MERemovePayloadCompletedEventArgs(new object[] { e.Error == null ? (object)e.Result : null }, e.Error, e.Cancelled, e.UserState));
+        }
+
+        private void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
+        {
+            pes.UpdatePayloadCompleted -= pes_UpdatePayloadCompleted;
+            OnNodeUpdated(new MEUpdatePayloadCompletedEventArgs(new object[] { e.Error == null ? (object)e.Result : null }, e.Error, e.Cancelled, e.UserState));
+        }
+
+        /// <summary>
+        /// Without an error, a node the service returns nothing for (one never saved) is shown
+        /// from its own payload.
+        /// </summary>
+        private void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
+        {
+            pes.GetPayloadCompleted -= pes_GetPayloadCompleted;
+            object payload = null;
+            if (e.Error == null)
+            {
+                payload = (!e.Cancelled ? e.Result : null) ?? ((TreeViewNodeContext)Tag).Payload;
+            }
+            OnNodePopulated(new MEGetPayloadCompletedEventArgs(new object[] { payload }, e.Error, e.Cancelled, e.UserState));
+        }
+    }
+}
