@@ -864,3 +864,55 @@ CREATE TABLE IF NOT EXISTS requiredlicrestriction (
     permissiondefinition_idn int,
     licenserestriction_idn int
 );
+
+-- 088 Users (reassign a console user's objects to another user, or delete them with the user): the
+-- further tables that hold a user's objects (by ConsoleUser_Idn or OWNING_USER_IDN), the members of
+-- the user's custom groups, and the rows that hang off the user's tasks, queries and scripts.
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE ld_task_user ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS pre_req_query_idn int;
+CREATE TABLE IF NOT EXISTS alerthandlerconfigs (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS alertactionfilters (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS alertrulesets (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS clientconfig (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS dashboardwidget (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS dashboardcfg (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS deliverymethod (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS exportable (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS layout (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS lp_guilink (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS monitorlogfilerules (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS monitorrules (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS preferredserver (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS report (consoleuser_idn int, query_idn int);
+CREATE TABLE IF NOT EXISTS webdefcolumn (consoleuser_idn int, query_idn int);
+CREATE TABLE IF NOT EXISTS vulnerability (consoleuser_idn int);
+CREATE TABLE IF NOT EXISTS customgroupcolumnset (customgroup_idn int, member_idn int);
+CREATE TABLE IF NOT EXISTS customgroupcomputer (customgroup_idn int, member_idn int);
+CREATE TABLE IF NOT EXISTS customgroupquery (customgroup_idn int, member_idn int);
+CREATE TABLE IF NOT EXISTS customgroupreport (customgroup_idn int, member_idn int);
+CREATE TABLE IF NOT EXISTS customgroupscript (customgroup_idn int, member_idn int);
+CREATE TABLE IF NOT EXISTS customgroupdynamic (customgroup_idn int, member_idn int);
+CREATE TABLE IF NOT EXISTS osdsettings (script_idn int);
+CREATE TABLE IF NOT EXISTS proxytask (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS upgradedpolicies (ld_task_idn int);
+CREATE TABLE IF NOT EXISTS scheduledqueriestemp (query_idn int);
+CREATE TABLE IF NOT EXISTS slm_computergroup (queryid int);
+CREATE TABLE IF NOT EXISTS prov_template_def (
+    prov_template_def_idn serial PRIMARY KEY,
+    name             varchar(255),
+    owning_user_idn  int
+);
+CREATE TABLE IF NOT EXISTS prov_template_rel (prov_template_def_idn int);
+CREATE TABLE IF NOT EXISTS prov_action_order (prov_template_def_idn int);
+CREATE TABLE IF NOT EXISTS prov_presentation_node (entry_type int, entry_idn int);
+CREATE TABLE IF NOT EXISTS pwm_policy_def (
+    pwm_policy_def_idn serial PRIMARY KEY,
+    name             varchar(255),
+    owning_user_idn  int
+);
+CREATE TABLE IF NOT EXISTS pwm_policy_scheme_rel (pwm_policy_def_idn int);
+CREATE TABLE IF NOT EXISTS pwm_scheme_def (owning_user_idn int);
+CREATE TABLE IF NOT EXISTS pwm_end_process (owning_user_idn int);
+CREATE TABLE IF NOT EXISTS pwm_user_record (consoleuser_idn int);

@@ -9,5 +9,6 @@ namespace CyviVia.ManagementSuite.UserManagement.Common {
         Deploy = 2,
         EditPublic = 3,
         Administrator = 4,
+        ManageRights = Administrator,
     }
 }

@@ -8,5 +8,13 @@ namespace CyviVia.ManagementSuite.UserManagement.Common {
         Team=1,
         Group=2,
         DistributionGroup=3,
+        // The same kinds under the names the business and directory layers use.
+        NOTSET = Unknown,
+        LocalUser = User,
+        Ldap = User,
+        ActiveDirectoryGroup = Group,
+        SLG = Group,
+        DirectoryGroup = DistributionGroup,
+        DLG = DistributionGroup,
     }
 }

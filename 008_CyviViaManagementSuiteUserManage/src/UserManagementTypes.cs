@@ -65,6 +65,43 @@ namespace CyviVia.ManagementSuite.UserManagement.Common
         vPro = 34,
         ReportDesigner = 35,
         ContentReplication = 36,
-        MobileManagement = 37
+        MobileManagement = 37,
+
+        // The same permissions under the names the business layer's rights map uses.
+        DeviceManagement = AddOrDeleteDevices,
+        DeviceReporting = DeviceMonitoring,
+        DeviceSecuritySettings = ManageLocalUsersAndGroups,
+        DeviceGroups = ManagePublicDeviceGroups,
+        DeviceDiscovery = UnmanagedDeviceDiscovery,
+        RemoteMessaging = Chat,
+        RemoteExecute = ExecutePrograms,
+        RemoteReboot = Reboot,
+        RemoteFileTransfer = TransferFiles,
+        ServiceAccessControl = NetworkAccessControl,
+        SoftwareBasedPatchManagement = PatchAndCompliance,
+        SecurityConfiguration = SecurityConfigurations,
+        SoftwareDistributionPackages = DeliveryMethods,
+        ActiveDirectory = DirectoryManagement,
+        SoftwareDistribution = DistributionPackages,
+        TaskMacro = ManageScripts,
+        HandheldApplication = ThinClient,
+        LDInstaller = OSDProvisioning,
+        PublicQueries = PublicQueryManagement,
+        ReapplyScopes = RefreshScopes,
+        ServiceLevelMonitoring = SoftwareLicenseMonitoring,
+        Reporting = Reports,
+        Mobile = MobileManagement
+    };
+
+    /// <summary>
+    /// Ids of the remote control permission definitions that a time restriction takes away.
+    /// </summary>
+    public enum UMPermissionDefinitionIdn
+    {
+        CONSOLE_MANAGE_REMOTE_CONTROL = CannedPermissions.RemoteControl,
+        CONSOLE_MANAGE_REMOTE_CONTROL_EXCLUDE_USER = 38,
+        CONSOLE_MANAGE_REMOTE_CONTROL_INVITE = 39,
+        CONSOLE_MANAGE_REMOTE_CONTROL_REPLACE_INVITED_REQUESTER = 40,
+        CONSOLE_MANAGE_REMOTE_CONTROL_VIEW_INVITEE_SCREEN = 41
     };
 }

@@ -215,7 +215,7 @@ namespace CyviVia.DirectoryService.Data {
                 // When no server record is found for the id, nothing inside this block runs. The
                 // instance then keeps a null connection and an empty host, still gets the id, and
                 // is cached.
-                if (apmapi.GetLdapServer(directoryIdn, ref ldapServer)) {
+                if (apmapi.GetLdapServer(directoryIdn, out ldapServer)) {
                     // The decrypted password goes to GetServer for the domain lookup and into the
                     // credential below; it is not kept in a field.
                     string password = drmanapi.DecryptPassword(ldapServer.ldap_user_passwd);

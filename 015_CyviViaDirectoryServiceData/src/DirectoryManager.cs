@@ -187,7 +187,7 @@ namespace CyviVia.DirectoryService.Data
                     LDAP_SERVER_DATA ldap = new LDAP_SERVER_DATA();
                     // GetLdapServer fills the struct by reference and returns false when the id
                     // isn't found; only the URL is passed back out.
-                    if (api.GetLdapServer(directoryId, ref ldap))
+                    if (api.GetLdapServer(directoryId, out ldap))
                     {
                         server = ldap.urlData;
                         okay = true;
@@ -220,9 +220,9 @@ namespace CyviVia.DirectoryService.Data
                     // either returns false; iter is reused by reference, so each step overwrites
                     // the previous record.
                     for (
-                        bool finished = !api.FindFirstQuery(ref iter);
+                        bool finished = !api.FindFirstQuery(out iter);
                         !finished;
-                        finished = !api.FindNextQuery(ref iter))
+                        finished = !api.FindNextQuery(out iter))
                     {
                         if (iter.ldap_server_id == directoryId)
                         {
@@ -312,7 +312,7 @@ namespace CyviVia.DirectoryService.Data
                 QUERY_APM_DATA exists = new QUERY_APM_DATA();
                 // Name uniqueness is checked against every stored query, not only those for
                 // serverId, so the same name can't be saved under two servers.
-                if (!api.GetQueryByName(name, ref exists))
+                if (!api.GetQueryByName(name, out exists))
                 {
                     QUERY_APM_DATA add = new QUERY_APM_DATA();
                     // An id of -1 marks a new record, and type 2 is the value that GetQueries,
@@ -351,9 +351,9 @@ namespace CyviVia.DirectoryService.Data
                 APMAPI api = new APMAPI(db);
                 QUERY_APM_DATA iter = new QUERY_APM_DATA();
                 for(
-                    bool finished = !api.FindFirstQuery(ref iter);
+                    bool finished = !api.FindFirstQuery(out iter);
                     !finished;
-                    finished = !api.FindNextQuery(ref iter))
+                    finished = !api.FindNextQuery(out iter))
                 {
                     // Keeps only type-2 queries whose server id matches. For example, with
                     // directoryId 5, a type-2 query on server 5 is kept, while a type-2 query on
@@ -383,9 +383,9 @@ namespace CyviVia.DirectoryService.Data
 				APMAPI api = new APMAPI(db);
                 QUERY_APM_DATA iter = new QUERY_APM_DATA();
                 for (
-                    bool finished = !api.FindFirstQuery(ref iter);
+                    bool finished = !api.FindFirstQuery(out iter);
                     !finished;
-                    finished = !api.FindNextQuery(ref iter))
+                    finished = !api.FindNextQuery(out iter))
                 {
                     if (iter.query_type == 2 )
                     {
@@ -434,7 +434,7 @@ namespace CyviVia.DirectoryService.Data
                 // Reads the stored record into a fresh struct and copies its root, filter text,
                 // name and server id into the out parameters.
                 QUERY_APM_DATA query = new QUERY_APM_DATA();
-                api.GetQuery(queryId, ref query);
+                api.GetQuery(queryId, out query);
                 queryRootData = query.queryRootData;
                 queryData = query.queryData;
                 queryName = query.query_name;
@@ -457,7 +457,7 @@ namespace CyviVia.DirectoryService.Data
                 QUERY_APM_DATA query = new QUERY_APM_DATA();
                 // A read-modify-write: the whole record is loaded and only the name and filter
                 // text are changed, so the server id, root and type survive the ModifyQuery call.
-                api.GetQuery(queryId, ref query);
+                api.GetQuery(queryId, out query);
                 query.query_name = queryName;
                 query.queryData = queryData;
                 api.ModifyQuery(query);

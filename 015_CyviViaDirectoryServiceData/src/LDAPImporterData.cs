@@ -142,7 +142,7 @@ namespace CyviVia.DirectoryService.Data
 					apmapi = new CyviVia.ManagementSuite.Database.APMAPI( db );
 					}
 				// check conflick
-				if (!(apmapi.GetQueryByName( m_queryApmData.query_name, ref apmdata )))
+				if (!(apmapi.GetQueryByName( m_queryApmData.query_name, out apmdata )))
 					{	// no conflict
 					// Reached only when no stored query has this name; apmdata only receives that
 					// lookup and is not used further.
@@ -210,7 +210,7 @@ namespace CyviVia.DirectoryService.Data
 					apmapi = new CyviVia.ManagementSuite.Database.APMAPI( db );
 					}
 				// check that id is valid
-				if (apmapi.GetQuery( m_queryApmData.queryid, ref apmdata))
+				if (apmapi.GetQuery( m_queryApmData.queryid, out apmdata))
 					{
 					// valid id
 					bool modSuccess = apmapi.ModifyQuery( m_queryApmData );
@@ -257,7 +257,7 @@ namespace CyviVia.DirectoryService.Data
 			// id above zero, and the link attribute rule. With queryIdValid true the id must be
 			// above zero; with false, -1 is also accepted. Example: a new object with id -1, name
 			// "Sales", a root and server 3 passes with false but fails with true.
-			if( m_queryApmData.query_type == (int)CyviVia.ManagementSuite.Database.APM_QUERY_TYPE.Ldap
+			if( m_queryApmData.query_type == (int)CyviVia.ManagementSuite.Database.APM_QUERY_TYPE.LDAP
 				&& m_queryApmData.query_name != null
 				&& m_queryApmData.query_name.Length > 0
 				&& ((!queryIdValid && m_queryApmData.queryid == -1 ) || // not added id
@@ -368,7 +368,7 @@ namespace CyviVia.DirectoryService.Data
 					CyviVia.ManagementSuite.Database.APMAPI qry = new CyviVia.ManagementSuite.Database.APMAPI( database);
 					CyviVia.ManagementSuite.Database.QUERY_APM_DATA qryData = default(CyviVia.ManagementSuite.Database.QUERY_APM_DATA);
 					// get query by name...
-					bool success = qry.GetQueryByName( queryName, ref qryData );
+					bool success = qry.GetQueryByName( queryName, out qryData );
 					if (success)
 						{
 						retval = qry.DeleteQuery( qryData.queryid );
@@ -425,7 +425,7 @@ namespace CyviVia.DirectoryService.Data
 					CyviVia.ManagementSuite.Database.APMAPI qry = new CyviVia.ManagementSuite.Database.APMAPI( database);
 					CyviVia.ManagementSuite.Database.QUERY_APM_DATA qryData = default(CyviVia.ManagementSuite.Database.QUERY_APM_DATA);
 					// get query by name...
-					bool success = qry.GetQueryByName( oldQueryName, ref qryData );
+					bool success = qry.GetQueryByName( oldQueryName, out qryData );
 					if (success)
 						{
 						// The record found under the old name keeps its id, so ModifyQuery renames
@@ -486,7 +486,7 @@ namespace CyviVia.DirectoryService.Data
 			{
 			LdapSavedQueryData newQueryInfo = null;
 			// A record of any other query type gives null.
-			if (stdQueryData.query_type == (int)CyviVia.ManagementSuite.Database.APM_QUERY_TYPE.Ldap)
+			if (stdQueryData.query_type == (int)CyviVia.ManagementSuite.Database.APM_QUERY_TYPE.LDAP)
 				{
 				try
 					{
@@ -532,9 +532,9 @@ namespace CyviVia.DirectoryService.Data
 			// All four checks must pass: the query exists with a positive id, and its LDAP server
 			// record exists with a positive id. Otherwise null is returned and no extension
 			// columns are read.
-			if (	qapi.GetQuery( queryId, ref stdQueryData ) &&
+			if (	qapi.GetQuery( queryId, out stdQueryData ) &&
 					stdQueryData.queryid > 0 &&
-					qapi.GetLdapServer( stdQueryData.ldap_server_id, ref server) &&
+					qapi.GetLdapServer( stdQueryData.ldap_server_id, out server) &&
 					server.ldap_server_id > 0 )
 				{ // server is still in cyvivia console database, we can do fast query
 				// timeout if this IS a really long operation...
@@ -569,7 +569,7 @@ namespace CyviVia.DirectoryService.Data
 			CyviVia.ManagementSuite.Database.APMAPI qapi = new CyviVia.ManagementSuite.Database.APMAPI( db );
 
 			// std queries allow only one name of a given type (thank you)
-			if (qapi.GetQueryByName (queryName, ref stdQueryData))
+			if (qapi.GetQueryByName (queryName, out stdQueryData))
 				{
 				// Unlike NewFromQueryId, this path does not check the LDAP server record; a name
 				// not found gives null.

@@ -11,6 +11,8 @@ using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.UserManagement.Common.Containers;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Database;
+using IPermission = CyviVia.ManagementSuite.UserManagement.Common.IPermission;
+using PermissionDefinition = CyviVia.ManagementSuite.UserManagement.Common.Containers.PermissionDefinition;
 
 namespace CyviVia.ManagementSuite.Authentication
 {

@@ -11,8 +11,8 @@ using System.Collections.Specialized;
 using System.Xml;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-using UserManagement.Business;
-using UserManagement.Common;
+using CyviVia.ManagementSuite.UserManagement.Business;
+using CyviVia.ManagementSuite.UserManagement.Common;
 
 namespace CyviVia.ManagementSuite.MBSDK
 {

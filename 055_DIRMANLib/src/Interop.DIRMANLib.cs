@@ -574,7 +574,7 @@ namespace DIRMANLib {
     [TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl)]
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces("DIRMANLib._DDirManEvents\0\0")]
-    public class DirManClass : _DDirMan, DirMan, _DDirManEvents_Event {
+    public partial class DirManClass : _DDirMan, DirMan, _DDirManEvents_Event {
         /// <summary>
         /// These DispIds must match both _DDirMan and the component, because dispatch calls are
         /// resolved by ID, not by method name.

@@ -3,7 +3,6 @@
  */
 using System.Data.OleDb;
 using System.DirectoryServices;
-using DRMANAPILib;
 using CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.DirectoryService.Business

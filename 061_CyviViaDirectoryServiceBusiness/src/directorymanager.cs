@@ -895,7 +895,7 @@ namespace CyviVia.DirectoryService.Business
 					case "computer":
 					case "ncpserver":
 					case "ldapserver":
-						return LDAP_OBJECT_TYPE.DEVICE;
+						return LDAP_OBJECT_TYPE.MACHINE;
 				}
 			}
 
@@ -1001,7 +1001,7 @@ namespace CyviVia.DirectoryService.Business
         {
             string server = String.Empty;
             var db = CyviViaDatabase.Get();
-            DataRow row = db.ExecuteRow("SELECT ServicePath FROM ActiveDirectory");
+            DataRow row = db.ExecuteRowP("SELECT ServicePath FROM ActiveDirectory");
             if (row != null)
             {
                 server = row["ServicePath"].ToString();

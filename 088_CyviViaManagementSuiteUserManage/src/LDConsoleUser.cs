@@ -266,7 +266,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// account can be stored with several SIDs. Only a brand-new user who resolves to at least
         /// one permission is inserted, into scope 1 through Add.
         /// </summary>
-        public static List<PermissionDefinition> GetRights(string objectSid, bool enforceTimeRestrictions)
+        public static List<Common.Containers.PermissionDefinition> GetRights(string objectSid, bool enforceTimeRestrictions)
         {
             // Only the empty string is rejected here. A malformed SID fails later, in the
             // SecurityIdentifier constructor.
@@ -287,7 +287,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
                 // Starts empty, so a new user with no rights gets an empty list back and is never
                 // stored.
-                List<PermissionDefinition> permDefList = new List<PermissionDefinition>();
+                List<Common.Containers.PermissionDefinition> permDefList = new List<Common.Containers.PermissionDefinition>();
 
                 // however, this user still may exist if they're represented in as more than one sid in the database
                 user = GetByUserName(username);
@@ -348,7 +348,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// Loads the user by Idn and throws a plain Exception when no row exists. Unlike the SID
         /// overload, it never adds a user.
         /// </summary>
-        public static List<PermissionDefinition> GetRights(int consoleUserIdn, bool enforceTimeRestrictions)
+        public static List<Common.Containers.PermissionDefinition> GetRights(int consoleUserIdn, bool enforceTimeRestrictions)
         {
             // attempt to find this user in the ConsoleUser table
             ConsoleUser user = new ConsoleUser();
@@ -370,7 +370,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// Uses the flags already on user, including EnforceTimeRestrictions, and does no lookup by
         /// SID.
         /// </summary>
-        public static List<PermissionDefinition> GetRights(ConsoleUser user)
+        public static List<Common.Containers.PermissionDefinition> GetRights(ConsoleUser user)
         {
             return GetAllRights(user);
         }
@@ -1022,7 +1022,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// Roles come from GetRoles with rights populated, reusing user.GroupsList when it is
         /// present.
         /// </summary>
-        private static List<PermissionDefinition> GetAllRights(ConsoleUser user)
+        private static List<Common.Containers.PermissionDefinition> GetAllRights(ConsoleUser user)
         {
             List<Role> roles = GetRoles(user, true);
             return GetAllRights(user, roles);
@@ -1034,9 +1034,9 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// before the rest are appended. For roles R1 {P1,P2} and R2 {P2,P3}, the result is
         /// P1,P2,P3, and R2.Permissions is left holding only P3.
         /// </summary>
-        private static List<PermissionDefinition> GetAllRights(ConsoleUser user, List<Role> roles)
+        private static List<Common.Containers.PermissionDefinition> GetAllRights(ConsoleUser user, List<Role> roles)
         {
-            List<PermissionDefinition> permissions = new List<PermissionDefinition>();
+            List<Common.Containers.PermissionDefinition> permissions = new List<Common.Containers.PermissionDefinition>();
 
             foreach (Role role in roles)
             {
@@ -1051,10 +1051,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                 {
                     // The loop runs over a copy because matches are removed from role.Permissions
                     // inside it.
-                    List<PermissionDefinition> tempPerms = new List<PermissionDefinition>(role.Permissions);
-                    foreach (PermissionDefinition currentPerm in tempPerms)
+                    List<Common.Containers.PermissionDefinition> tempPerms = new List<Common.Containers.PermissionDefinition>(role.Permissions);
+                    foreach (Common.Containers.PermissionDefinition currentPerm in tempPerms)
                     {
-                        List<PermissionDefinition> foundPerms = permissions.FindAll(currentPerm.StringCompare);
+                        List<Common.Containers.PermissionDefinition> foundPerms = permissions.FindAll(currentPerm.StringCompare);
                         if (foundPerms.Count > 0)
                         {
                             role.Permissions.Remove(currentPerm);
@@ -1477,9 +1477,9 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// Otherwise, any single required permission whose right is set is enough, so the params
         /// list works as an OR. An empty list without that entry returns false.
         /// </summary>
-        public static bool CheckRights(List<PermissionDefinition> userPermissions, params IPermission[] requiredPermissions)
+        public static bool CheckRights(List<Common.Containers.PermissionDefinition> userPermissions, params IPermission[] requiredPermissions)
         {
-            PermissionDefinition SuiteAdministrator = PermissionDefinition.FindFirstInListByPermissionID(1, userPermissions);
+            Common.Containers.PermissionDefinition SuiteAdministrator = Common.Containers.PermissionDefinition.FindFirstInListByPermissionID(1, userPermissions);
             if (SuiteAdministrator != null && SuiteAdministrator.IsRightSet(4))
             {
                 Database.RollingLog.LogDebug("CheckRights returning true: administrator right found");
@@ -1488,8 +1488,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
             foreach (IPermission requiredPerm in requiredPermissions)
             {
-                List<PermissionDefinition> permDefs = PermissionDefinition.FindInListByPermissionID(requiredPerm.PermissionID, userPermissions);
-                foreach (PermissionDefinition userPerm in permDefs)
+                List<Common.Containers.PermissionDefinition> permDefs = Common.Containers.PermissionDefinition.FindInListByPermissionID(requiredPerm.PermissionID, userPermissions);
+                foreach (Common.Containers.PermissionDefinition userPerm in permDefs)
                 {
                     if (userPerm != null &&
                         userPerm.IsRightSet(requiredPerm.RightID))
@@ -1510,7 +1510,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// </summary>
         public static bool CheckUserPermission(int consoleUserIdn, int permissionId, int rightId, bool enforceTimeRestrictions)
         {
-            List<PermissionDefinition> perms = GetRights(consoleUserIdn, enforceTimeRestrictions);
+            List<Common.Containers.PermissionDefinition> perms = GetRights(consoleUserIdn, enforceTimeRestrictions);
             GenericPermission checkPerm = new GenericPermission(permissionId, rightId);
 
             return CheckRights(perms, checkPerm);

@@ -274,7 +274,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         public static List<CyviVia.ManagementSuite.UserManagement.Common.Containers.Role> GetRoles(bool populateContainers)
         {
             List<CyviVia.ManagementSuite.UserManagement.Common.Containers.Role> result = new List<CyviVia.ManagementSuite.UserManagement.Common.Containers.Role>();
-            List<CyviVia.ManagementSuite.UserManagement.Common.Containers.CustomGroup> list = UMCustomGroup.GetByType(Common.GroupType.ROLE);
+            List<CyviVia.ManagementSuite.UserManagement.Common.Containers.CustomGroup> list = UMCustomGroup.GetByType(Common.GroupType.Role);
             foreach (CyviVia.ManagementSuite.UserManagement.Common.Containers.CustomGroup cg in list)
             {
                 Role role = new Role(cg);
@@ -506,16 +506,16 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// Returns a filtered copy in which the five remote control definition ids below are
         /// dropped and all other entries keep their order. A null input gives null.
         /// </summary>
-        private static List<PermissionDefinition> RemoveRemoteControlPermissions(List<PermissionDefinition> perms)
+        private static List<Common.Containers.PermissionDefinition> RemoveRemoteControlPermissions(List<Common.Containers.PermissionDefinition> perms)
         {
-            List<PermissionDefinition> result = null;
+            List<Common.Containers.PermissionDefinition> result = null;
 
             if (perms != null)
             {
                 // Removal works on a copy while the loop enumerates the original, because removing
                 // from a List<T> inside its own foreach throws InvalidOperationException.
-                result = new List<PermissionDefinition>(perms);
-                foreach (PermissionDefinition p in perms)
+                result = new List<Common.Containers.PermissionDefinition>(perms);
+                foreach (Common.Containers.PermissionDefinition p in perms)
                 {
                     switch (p.Id)
                     {

@@ -72,14 +72,14 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
         public static List<Scope> GetUserScopes(ConsoleUser user, List<ConsoleUser> groups)
         {
-            List<ConsoleUserScope> scopes = new List<ConsoleUserScope>();
+            List<Common.Containers.ConsoleUserScope> scopes = new List<Common.Containers.ConsoleUserScope>();
             List<Scope> allScopes = LDScope.GetAll();
             scopes = ConsoleUserScope.GetByConsoleUserIdn(user.Idn);
             List<Scope> returnScopes = new List<Scope>();
             // Each link row is matched to the scope with the same Idn. A row with no matching
             // scope adds nothing, and duplicates are not removed; for example, links to scopes 3
             // and 7 when only scope 3 exists give one entry.
-            foreach (ConsoleUserScope ccusc in scopes)
+            foreach (Common.Containers.ConsoleUserScope ccusc in scopes)
             {
                 foreach (Scope s in allScopes)
                 {

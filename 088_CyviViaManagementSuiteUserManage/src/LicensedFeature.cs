@@ -9,7 +9,6 @@ using CyviVia.ManagementSuite.UserManagement.Common.Containers;
 using CyviVia.ManagementSuite.KeyValue;
 using CyviVia.ManagementSuite.UserManagement.Data.Containers;
 using CyviVia.ManagementSuite.UserManagement.Data;
-using CyviVia.ManagementSuite.Data.Auxiliary;
 using CyviVia.ManagementSuite.Data;
 using System.Data.OleDb;
 using System.Data.Common;

@@ -13,6 +13,7 @@ using CyviVia.ManagementSuite.UserManagement.Common.Containers;
 using CyviVia.ManagementSuite.UserManagement.Data;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Database;
+using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
 
 namespace CyviVia.ManagementSuite.UserManagement.Business
 {

@@ -19,7 +19,6 @@ using CyviVia.ManagementSuite.Database;
 using System.Xml.Serialization;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.UserManagement.Common.Containers;
-using CyviVia.ManagementSuite.UserManagement.Common.Enums;
 
 namespace CyviVia.ManagementSuite.UserManagement.Business
 {

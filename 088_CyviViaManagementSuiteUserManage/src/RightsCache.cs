@@ -45,7 +45,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// </summary>
         /// <param name="objectSid">Security identifier of the ConsoleUser for which to return permissions</param>
         /// <returns>List of PermissionDefinitions as provided by the database</returns>
-        public static List<PermissionDefinition> GetRights(string objectSid)
+        public static List<Common.Containers.PermissionDefinition> GetRights(string objectSid)
         {
             // A cached entry is returned as is, so callers share the same list object the cache
             // holds.
@@ -130,7 +130,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                     // A user with no rights gets an empty placeholder that is not cached, so every
                     // call for that identifier goes back to the database.
                     user = new ConsoleUser();
-                    user.RightsList = new List<PermissionDefinition>();                    
+                    user.RightsList = new List<Common.Containers.PermissionDefinition>();                    
                     return user;
                 }
             }

@@ -21,7 +21,7 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using Strings = CyviVia.ManagementSuite.FileReplBiz.Strings;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.WinConsole.Tools.CoreSync;
-using UserManagement.Business;
+using CyviVia.ManagementSuite.UserManagement.Business;
 using System.ComponentModel;
 using IDALLib;
 using CyviVia.ManagementSuite.WinConsole;

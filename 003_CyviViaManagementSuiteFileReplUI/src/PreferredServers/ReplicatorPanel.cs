@@ -10,7 +10,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using UserManagement.Business;
+using CyviVia.ManagementSuite.UserManagement.Business;
 
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.FileReplBiz;

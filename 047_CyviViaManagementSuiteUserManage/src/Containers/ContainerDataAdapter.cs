@@ -337,7 +337,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             return new T().PopulateFromRow<T>(dr);
         }
 
-        public void Delete<T>(int[] idns) where T : CyviVia.ManagementSuite.UserManagement.Common.Containers.IContainer
+        public void Delete<T>(params int[] idns) where T : CyviVia.ManagementSuite.UserManagement.Common.Containers.IContainer
         {
             // add retry management
             for (int r = 0; ; r++)

@@ -13,8 +13,8 @@ using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Authentication;
-using UserManagement.Common;
-using UserManagement.Business;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.UserManagement.Business;
 
 
 namespace core.secure

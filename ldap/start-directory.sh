@@ -1,0 +1,76 @@
+#!/bin/bash
+# Starts the LDAP directory server the suite's directory jobs use: Debian's slapd on
+# 127.0.0.1:389 (and the local ldapi socket), base dc=suite,dc=test, administrator
+# cn=admin,dc=suite,dc=test, with the account schema of ldap/schema.ldif and the users, groups
+# and computers of ldap/directory.ldif. Installs slapd and ldap-utils (preseeded, no prompts) when
+# missing. No systemd: slapd is started directly. Idempotent: run it before any program or test
+# that uses the directory; a second run leaves a running server and its data as they are.
+# Settings (environment, optional): SUITE_LDAP_PASSWORD (administrator password).
+set -euo pipefail
+
+HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
+DOMAIN="suite.test"
+BASE="dc=suite,dc=test"
+ADMIN="cn=admin,$BASE"
+PASSWORD="${SUITE_LDAP_PASSWORD:-DirAdmin1}"
+URL="ldap://127.0.0.1:389"
+
+preseed() {
+    debconf-set-selections <<EOF
+slapd slapd/no_configuration boolean false
+slapd slapd/domain string $DOMAIN
+slapd shared/organization string Suite
+slapd slapd/password1 password $PASSWORD
+slapd slapd/password2 password $PASSWORD
+slapd slapd/purge_database boolean true
+slapd slapd/move_old_database boolean true
+EOF
+}
+answering() { ldapsearch -x -H "$URL" -b "" -s base -LLL namingContexts 2>/dev/null; }
+stop_slapd() {
+    local pid
+    for pid in $(pidof slapd || true); do kill "$pid"; done
+    for _ in $(seq 1 20); do pidof slapd >/dev/null || return 0; sleep 0.5; done
+}
+
+# 1. slapd and the command-line tools from Debian, configured for our base.
+export DEBIAN_FRONTEND=noninteractive
+if ! command -v slapd >/dev/null 2>&1 && [ ! -x /usr/sbin/slapd ] || ! command -v ldapadd >/dev/null 2>&1; then
+    preseed
+    apt-get install -y -q slapd ldap-utils >/dev/null 2>&1 \
+        || { apt-get update -q >/dev/null && apt-get install -y -q slapd ldap-utils >/dev/null; }
+fi
+
+# 2. A server configured for another base (an earlier install) is set up again for ours.
+if ! grep -rqs "olcSuffix: $BASE" /etc/ldap/slapd.d/; then
+    stop_slapd
+    preseed
+    dpkg-reconfigure -f noninteractive slapd >/dev/null 2>&1
+fi
+
+# 3. Start slapd on 127.0.0.1 unless it already answers there.
+if ! answering | grep -qi "$BASE"; then
+    stop_slapd
+    mkdir -p /var/run/slapd && chown openldap:openldap /var/run/slapd
+    /usr/sbin/slapd -h "$URL/ ldapi:///" -u openldap -g openldap -F /etc/ldap/slapd.d
+    for _ in $(seq 1 30); do answering | grep -qi "$BASE" && break; sleep 0.5; done
+    answering | grep -qi "$BASE" || { echo "slapd did not start" >&2; exit 1; }
+fi
+
+# 4. The account schema (cn=config, through the local socket as root).
+if ! ldapsearch -Q -Y EXTERNAL -H ldapi:/// -b cn=schema,cn=config -LLL "(cn={*}accounts)" dn 2>/dev/null | grep -q accounts; then
+    ldapadd -Q -Y EXTERNAL -H ldapi:/// -f "$HERE/schema.ldif" >/dev/null
+fi
+
+# 5. The administrator password, then the directory's entries (those present are kept).
+ldapmodify -Q -Y EXTERNAL -H ldapi:/// >/dev/null <<EOF
+dn: olcDatabase={1}mdb,cn=config
+changetype: modify
+replace: olcRootPW
+olcRootPW: $(slappasswd -s "$PASSWORD")
+EOF
+rc=0
+ldapadd -c -x -H "$URL" -D "$ADMIN" -w "$PASSWORD" -f "$HERE/directory.ldif" >/dev/null 2>&1 || rc=$?
+[ "$rc" = 0 ] || [ "$rc" = 68 ] || { echo "loading directory.ldif failed (ldapadd rc=$rc)" >&2; exit 1; }
+
+echo "directory $BASE on $URL ready; administrator $ADMIN"

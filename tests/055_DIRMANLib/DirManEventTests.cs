@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices.ComTypes;
+using DIRMANLib;
+using Xunit;
+
+namespace Tests.DirManLib
+{
+    /// <summary>
+    /// The component itself is a native ActiveX control that is not here; its events are followed
+    /// from subscription through the event provider to a connection point that records the sinks.
+    /// </summary>
+    public class DirManEventTests
+    {
+        private sealed class ConnectionPoint : IConnectionPointContainer, IConnectionPoint
+        {
+            public readonly List<Guid> Asked = new List<Guid>();
+            public readonly Dictionary<int, _DDirManEvents_SinkHelper> Sinks = new Dictionary<int, _DDirManEvents_SinkHelper>();
+            private int _cookie;
+
+            public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) { Asked.Add(riid); ppCP = this; }
+            public void Advise(object pUnkSink, out int pdwCookie) { pdwCookie = ++_cookie; Sinks[pdwCookie] = (_DDirManEvents_SinkHelper)pUnkSink; }
+            public void Unadvise(int dwCookie) { Sinks.Remove(dwCookie); }
+            public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) { throw new NotSupportedException(); }
+            public void GetConnectionInterface(out Guid pIID) { throw new NotSupportedException(); }
+            public void GetConnectionPointContainer(out IConnectionPointContainer ppCPC) { ppCPC = this; }
+            public void EnumConnections(out IEnumConnections ppEnum) { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void EachSubscriptionAdvisesASinkThatForwardsOnlyItsOwnEvent()
+        {
+            ConnectionPoint component = new ConnectionPoint();
+            Type providerType = typeof(DirManClass).Assembly.GetType("DIRMANLib._DDirManEvents_EventProvider");
+            _DDirManEvents_Event events = (_DDirManEvents_Event)Activator.CreateInstance(providerType, new object[] { component });
+            List<string> statuses = new List<string>();
+            _DDirManEvents_StatusEventHandler onStatus = s => statuses.Add(s);
+
+            events.add_Status(onStatus);
+            events.add_GetDatabasePointer((ref int db) => db = 42);
+            int pointer = 0;
+            foreach (_DDirManEvents_SinkHelper sink in component.Sinks.Values)
+            {
+                sink.Status("Ready");
+                sink.GetDatabasePointer(ref pointer);
+            }
+            events.remove_Status(onStatus);
+            foreach (_DDirManEvents_SinkHelper sink in component.Sinks.Values) sink.Status("Gone");
+
+            Assert.Equal(new[] { "Ready" }, statuses.ToArray());
+            Assert.Equal(42, pointer);
+            Assert.Equal(new[] { typeof(_DDirManEvents).GUID }, component.Asked.ToArray());
+            Assert.Equal(new[] { 2 }, new List<int>(component.Sinks.Keys).ToArray());
+        }
+    }
+}
