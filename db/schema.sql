@@ -343,6 +343,15 @@ CREATE TABLE IF NOT EXISTS tcp (
     hostname         varchar(255),
     netbiosres       varchar(255)
 );
+-- 091 TaskApi.UpdateMachineInDb (a device found by the console's agent discovery): its adapter.
+CREATE TABLE IF NOT EXISTS boundadapter (
+    boundadapter_idn serial PRIMARY KEY,
+    computer_idn     int,
+    networksoftware_idn int,
+    physaddress      varchar(64),
+    adapterno        int,
+    subnetmask       varchar(64)
+);
 ALTER TABLE metasystems ADD COLUMN IF NOT EXISTS linkname varchar(255);
 
 -- 091 ScopeApi, TaskScope and the IDALLib stand-in (UserScopeIDs, ResolveScope): scopes, the

@@ -10,10 +10,9 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.UserManagement.WinConsole.Plugins;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.Diagnostics;
-using CyviVia.ManagementSuite.WinConsole.Global;
+using static CyviVia.ManagementSuite.WinConsole.Global;
 using CyviVia.ManagementSuite.WinConsole.Users;
 
 namespace CyviVia.ManagementSuite.WinConsole.Tools
@@ -74,15 +73,15 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
                 int canView = 0;
                 int canEdit = 0;
                 int canDepoly = 0;
-                if (CheckRBARight(DALSALORRights.QDV_Allow_View_Data_Form_List))
+                if (CheckRBARight(DALSALORRights.CustomDataFormsView))
                 {
                     canView = 1;
                 }
-                if (CheckRBARight(DALSALORRights.QDV_Allow_Edit_Data_Form_List))
+                if (CheckRBARight(DALSALORRights.CustomDataFormsEdit))
                 {
                     canEdit = 1;
                 }
-                if (CheckRBARight(DALSALORRights.QDV_Allow_Deploy_Data_Form_List))
+                if (CheckRBARight(DALSALORRights.CustomDataFormsDeploy))
                 {
                     canDepoly = 1;
                 }

@@ -3,7 +3,7 @@
  * current user's rights and, if the check fails, calls the control with all-zero arguments. After
  * that it passes keyboard messages to the control unless Alt is held.
  */
-using CyviVia.ManagementSuite.WinConsole.Global;
+using static CyviVia.ManagementSuite.WinConsole.Global;
 using CyviVia.ManagementSuite.UserManagement.Business;
 
 namespace CyviVia.ManagementSuite.WinConsole.Tools
@@ -30,7 +30,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
 			{
 				// CheckRights receives a default-valued right and the boot-menu deploy right; the
 				// call on the control runs only when the check returns false.
-				if (!Global.MainForm.NTUser.CheckRights( new DALSALORRights[] { default(DALSALORRights), DALSALORRights.CBS_Deploy_Boot_Menu }))
+				if (!Global.MainForm.NTUser.CheckRights( new DALSALORRights[] { default(DALSALORRights), DALSALORRights.OSDeploymentDeploy }))
 				// CBBootMenuSetDeployPermission(0, 0, 0)   =  All
 				{
 					this.axPxemenu2.AxPreTranslateMessage(0, 0, 0, 0);

@@ -9,6 +9,7 @@
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Diagnostics;
+using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
 
 namespace CyviVia.ManagementSuite.WinConsole.Tools.AgentDiscovery
 {

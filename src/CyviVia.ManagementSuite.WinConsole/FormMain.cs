@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Authentication;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.Diagnostics;
+using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
+using CyviVia.ManagementSuite.UserManagement.Business;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.UserManagement.Common.Containers;
+using CyviVia.ManagementSuite.WinConsole.Plugins;
+using CyviVia.ManagementSuite.WinConsole.Tools;
+using CyviVia.ManagementSuite.WinConsole.Users;
+
+namespace CyviVia.ManagementSuite.WinConsole
+{
+    /// <summary>
+    /// The console's main window: it signs a console user in to the core database, lists the
+    /// tools the user may open and hosts the open tool windows. Tools are found by type name in
+    /// this assembly or in the tool assemblies beside it.
+    /// </summary>
+    public class FormMain : Form
+    {
+        /// <summary>
+        /// The sign-in used here: it reads the user and rights from the core database. The default
+        /// sign-in asks the core's web service, which is not served here.
+        /// </summary>
+        public const string AuthenticationName = "CyviVia Default Unattended Authentication";
+
+        /// <summary>The tools: type name, assembly file (empty for this one), caption.</summary>
+        private static readonly string[][] ToolTable =
+        {
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.CustomDataForms", "", "Custom data forms" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.PxeMenuForm", "", "PXE boot menu" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.Alerts.AlertHistoryForm", "", "Alert history" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.AlertFilterSettings", "", "Alert filter settings" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.AgentDiscovery.AgentDiscoveryForm", "", "Agent discovery" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.OSDWizard", "", "OS deployment script wizard" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.SDWizard", "", "Custom script wizard" },
+            new[] { "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.TaskSchedulerForm", "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.dll", "Scheduled tasks" },
+            new[] { "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackageManagerForm", "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.dll", "Distribution packages" },
+            new[] { "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.DeliveryMethodForm", "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.dll", "Delivery methods" },
+            new[] { "CyviVia.ManagementSuite.FileReplUI.FileReplForm", "CyviVia.ManagementSuite.FileReplUI.dll", "Content replication" },
+            new[] { "Mobile.WinUI.MobilityPluginForm", "Mobile.WinUI.dll", "Mobile devices" },
+            new[] { "Mobile.WinUI.MobilePolicyPluginForm", "Mobile.WinUI.dll", "Mobile policies" },
+        };
+
+        private static readonly List<ToolForm> _openTools = new List<ToolForm>();
+
+        private readonly ListView _toolList = new ListView();
+        private readonly StatusBar _statusBar = new StatusBar();
+        private NTUser _ntUser;
+        private User _user;
+        private string _currentCore = string.Empty;
+        private bool _shouldInitNetwork = true;
+
+        public bool showCMP;
+
+        /// <summary>Tools to open once the window shows (the command line's type names).</summary>
+        public readonly List<string> StartTools = new List<string>();
+
+        public FormMain()
+        {
+            Text = Global.ApplicationTitle;
+            Name = "FormMain";
+            Width = 1000;
+            Height = 700;
+            IsMdiContainer = true;
+            _toolList.Dock = DockStyle.Left;
+            _toolList.Width = 230;
+            _toolList.View = View.Details;
+            _toolList.FullRowSelect = true;
+            _toolList.HeaderStyle = ColumnHeaderStyle.Nonclickable;
+            _toolList.Columns.Add("Tools", 220);
+            _toolList.ItemActivate += delegate
+            {
+                if (_toolList.SelectedItems.Count > 0)
+                    OpenTool((string)_toolList.SelectedItems[0].Tag);
+            };
+            Controls.Add(_toolList);
+            Controls.Add(_statusBar);
+        }
+
+        public static FormMain CreateFormMain()
+        {
+            Global.MainForm = new FormMain();
+            return Global.MainForm;
+        }
+
+        /// <summary>False when the window is made for its sign-in only: the tool list is not filled.</summary>
+        public bool ShouldInitNetwork
+        {
+            get { return _shouldInitNetwork; }
+            set { _shouldInitNetwork = value; }
+        }
+
+        public NTUser NTUser
+        {
+            get { return _ntUser; }
+        }
+
+        public User User
+        {
+            get { return _user; }
+        }
+
+        public string CurrentCore
+        {
+            get { return _currentCore; }
+        }
+
+        public ListView ToolList
+        {
+            get { return _toolList; }
+        }
+
+        /// <summary>
+        /// Opens the core database from the registry settings and signs the console user in: a
+        /// SID, or a console user name; none means the account the console runs under.
+        /// </summary>
+        public bool Login(string user)
+        {
+            try
+            {
+                if (!CyviViaDatabase.IsOpen && !CyviViaDatabase.OpenFromRegistry())
+                {
+                    RollingLog.Log("Sign-in failed: no core database settings");
+                    return false;
+                }
+                _currentCore = CyviViaDatabase.Get().CoreName;
+                DefaultCredential credential = new DefaultCredential();
+                credential.CoreName = _currentCore;
+                string name = string.IsNullOrEmpty(user) ? Environment.UserDomainName + "\\" + Environment.UserName : user;
+                if (name.StartsWith("S-1-", StringComparison.OrdinalIgnoreCase))
+                {
+                    credential.UserName = name;
+                }
+                else
+                {
+                    ConsoleUser consoleUser = LDConsoleUser.GetByUserName(name);
+                    if (consoleUser == null)
+                    {
+                        RollingLog.Log("Sign-in failed: {0} is not a console user", name);
+                        return false;
+                    }
+                    credential.Tag = consoleUser.Idn;
+                }
+                IAuthPlugin plugin = AuthFactory.GetAuthPlugin(AuthenticationName, credential);
+                ResolutionFactory.authPlugin = plugin;
+                _ntUser = new NTUser(plugin);
+                _user = new User(plugin.GetUser());
+                ShowStatus(null);
+                RollingLog.Log("{0} signed in to {1}", _ntUser.UserName, _currentCore);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                RollingLog.Log("Sign-in failed: {0}", ex.Message);
+                return false;
+            }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (_shouldInitNetwork)
+                InitNetwork();
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            foreach (string tool in StartTools)
+                OpenTool(tool);
+        }
+
+        /// <summary>Lists the tools whose type is here and that the user may open.</summary>
+        public void InitNetwork()
+        {
+            _toolList.Items.Clear();
+            foreach (string[] tool in ToolTable)
+            {
+                Type type = FindToolType(tool[0]);
+                if (type != null && MayOpen(type))
+                {
+                    ListViewItem item = new ListViewItem(tool[2]);
+                    item.Tag = type.FullName;
+                    _toolList.Items.Add(item);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens a tool the way its kind is opened: a tool window is shown in the console, a
+        /// dialog modally, a wizard or settings dialog through its interface.
+        /// </summary>
+        public object OpenTool(string typeName)
+        {
+            Type type = FindToolType(typeName);
+            if (type == null || !MayOpen(type))
+                return null;
+            if (typeof(ToolForm).IsAssignableFrom(type))
+                return GetTool(type.FullName);
+            object tool = Activator.CreateInstance(type);
+            if (tool is IAlertFilterSettings)
+            {
+                ((IAlertFilterSettings)tool).DisplaySettingsDialog(Global.ApplicationTitle, Resources.GetString("AlertFilter.Caption") ?? "Alert filter settings");
+            }
+            else if (tool is IOSDWizard)
+            {
+                string scriptName;
+                if (((IOSDWizard)tool).CreateNewScript(out scriptName))
+                    RollingLog.Log("OS deployment script {0} created", scriptName);
+            }
+            else if (tool is ISDMakIni)
+            {
+                string scriptName = string.Empty;
+                if (((ISDMakIni)tool).CreateCustomScript(ref scriptName))
+                    RollingLog.Log("Custom script {0} created", scriptName);
+            }
+            else if (tool is Form)
+            {
+                ((Form)tool).ShowDialog(this);
+            }
+            if (tool is IDisposable)
+                ((IDisposable)tool).Dispose();
+            return tool;
+        }
+
+        public static ToolForm GetTool(string typeName)
+        {
+            return GetTool(typeName, true, true);
+        }
+
+        /// <summary>
+        /// The open tool of that type (full or short name); when none is open and create is set,
+        /// a new one, if the user may open it. show brings it up.
+        /// </summary>
+        public static ToolForm GetTool(string typeName, bool show, bool create)
+        {
+            foreach (ToolForm open in _openTools)
+            {
+                if (IsNamed(open.GetType(), typeName))
+                {
+                    if (show)
+                    {
+                        open.Show();
+                        open.Activate();
+                    }
+                    return open;
+                }
+            }
+            if (!create)
+                return null;
+            Type type = FindToolType(typeName);
+            if (type == null || !typeof(ToolForm).IsAssignableFrom(type) || !MayOpen(type))
+                return null;
+            ToolForm tool = (ToolForm)Activator.CreateInstance(type);
+            _openTools.Add(tool);
+            tool.Disposed += delegate { _openTools.Remove(tool); };
+            if (Global.MainForm != null && Global.MainForm.IsMdiContainer && !Global.MainForm.IsDisposed)
+                tool.MdiParent = Global.MainForm;
+            tool.Initialize();
+            if (show)
+                tool.Show();
+            return tool;
+        }
+
+        internal void ShowStatus(string text)
+        {
+            _statusBar.Text = string.IsNullOrEmpty(text) && _ntUser != null ? string.Format("{0} on {1}", _ntUser.UserName, _currentCore) : text;
+        }
+
+        public void CloseTool(string typeName)
+        {
+            ToolForm tool = GetTool(typeName, false, false);
+            if (tool != null)
+                tool.Close();
+        }
+
+        private static bool IsNamed(Type type, string name)
+        {
+            return type.FullName == name || type.Name == name;
+        }
+
+        /// <summary>The type in the loaded assemblies, else in the tool assemblies beside the console.</summary>
+        private static Type FindToolType(string typeName)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type type = assembly.GetType(typeName);
+                if (type != null)
+                    return type;
+            }
+            foreach (string[] tool in ToolTable)
+            {
+                if (tool[1].Length == 0 || (tool[0] != typeName && !tool[0].EndsWith("." + typeName)))
+                    continue;
+                string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, tool[1]);
+                if (!File.Exists(file))
+                    continue;
+                try
+                {
+                    return Assembly.LoadFrom(file).GetType(tool[0]);
+                }
+                catch (Exception ex)
+                {
+                    RollingLog.Log("Tool {0} could not be loaded: {1}", tool[0], ex.Message);
+                }
+            }
+            foreach (string[] tool in ToolTable)
+            {
+                if (tool[1].Length == 0 && tool[0].EndsWith("." + typeName))
+                    return typeof(FormMain).Assembly.GetType(tool[0]);
+            }
+            return null;
+        }
+
+        /// <summary>A tool's own checks: its static VerifyRights(IAuthPlugin) and IsLicenseAuthorized().</summary>
+        private static bool MayOpen(Type type)
+        {
+            try
+            {
+                MethodInfo rights = type.GetMethod("VerifyRights", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(IAuthPlugin) }, null);
+                if (rights != null)
+                {
+                    IAuthPlugin plugin = Global.MainForm != null && Global.MainForm.NTUser != null ? Global.MainForm.NTUser.AuthPlugin : null;
+                    if (!(bool)rights.Invoke(null, new object[] { plugin }))
+                        return false;
+                }
+                MethodInfo licence = type.GetMethod("IsLicenseAuthorized", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+                return licence == null || (bool)licence.Invoke(null, null);
+            }
+            catch (Exception ex)
+            {
+                RollingLog.Log("Checking whether {0} may open failed: {1}", type.FullName, ex.InnerException != null ? ex.InnerException.Message : ex.Message);
+                return false;
+            }
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            foreach (ToolForm tool in _openTools.ToArray())
+                tool.Close();
+            base.OnFormClosing(e);
+        }
+    }
+}

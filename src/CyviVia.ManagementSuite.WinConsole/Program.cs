@@ -1,0 +1,28 @@
+using System;
+using System.Windows.Forms;
+
+namespace CyviVia.ManagementSuite.WinConsole
+{
+    public static class Program
+    {
+        /// <summary>
+        /// CyviVia.ManagementSuite.WinConsole.exe [console user] [tool type name...]: signs the
+        /// user in (none: the account it runs under), then shows the console with those tools open.
+        /// </summary>
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            FormMain main = FormMain.CreateFormMain();
+            if (!main.Login(args.Length > 0 ? args[0] : null))
+            {
+                Console.Error.WriteLine("Sign-in failed; see the log for the reason.");
+                return 1;
+            }
+            for (int i = 1; i < args.Length; i++)
+                main.StartTools.Add(args[i]);
+            Application.Run(main);
+            return 0;
+        }
+    }
+}

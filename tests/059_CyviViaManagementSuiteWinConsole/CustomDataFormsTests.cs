@@ -1,0 +1,65 @@
+using System;
+using System.Windows.Forms;
+using AxLDCCFGLib;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.WinConsole;
+using CyviVia.ManagementSuite.WinConsole.Tools;
+using Tests.UserManagementBusiness;
+using Tests.WinConsoleHost;
+using Xunit;
+using SchedulerTool = CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.TaskSchedulerForm;
+
+namespace Tests.WinConsoleTools
+{
+    /// <summary>Needs the database of db/start-database.sh and an X display.</summary>
+    [Collection("SuiteDatabase")]
+    public class CustomDataFormsTests
+    {
+        private static Message KeyDown()
+        {
+            return Message.Create(IntPtr.Zero, 0x100, (IntPtr)0x41, IntPtr.Zero);
+        }
+
+        [Fact]
+        public void HandsTheSignedInUsersDataFormRightsToTheControlAtEachMessage()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.CustomDataForms, CannedRights.View, CannedRights.Deploy));
+            CustomDataForms tool = (CustomDataForms)FormMain.GetTool("CyviVia.ManagementSuite.WinConsole.Tools.CustomDataForms", false, true);
+            try
+            {
+                AxLDccfg control = ConsoleSession.Find<AxLDccfg>(tool);
+                Message message = KeyDown();
+                Assert.False(tool.PreProcessMessage(ref message));
+                Assert.Equal(new[] { 1, 0, 1 }, new[] { control.AllowView, control.AllowEdit, control.AllowDeploy });
+                Assert.Equal(new uint[] { 0, 0x100, 0x41, 0 }, control.LastMessage);
+
+                ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Administrator, CannedRights.ManageRights));
+                tool.PreProcessMessage(ref message);
+                Assert.Equal(new[] { 1, 1, 1 }, new[] { control.AllowView, control.AllowEdit, control.AllowDeploy });
+            }
+            finally
+            {
+                tool.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AScheduledFormsTaskIsSelectedInTheScheduledTasksTool()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.CustomDataForms, CannedRights.View));
+            CustomDataForms tool = (CustomDataForms)FormMain.GetTool("CyviVia.ManagementSuite.WinConsole.Tools.CustomDataForms", false, true);
+            try
+            {
+                ConsoleSession.Find<AxLDccfg>(tool).RaiseOnRefreshTasklog(tool, new _DLDccfgEvents_RefreshTasklogEvent(42));
+
+                SchedulerTool scheduler = (SchedulerTool)FormMain.GetTool(typeof(SchedulerTool).FullName, false, false);
+                Assert.Equal(new[] { 42 }, scheduler.Selected);
+                scheduler.Dispose();
+            }
+            finally
+            {
+                tool.Dispose();
+            }
+        }
+    }
+}
