@@ -18,6 +18,9 @@ FCGI_SOCKET="tcp:127.0.0.1:19080"
 # a path under the virtual path that answers once the app is up.
 WEB_APPS=(
     "/MasterEditor  045_MasterEditorWeb/src  MasterEditor  Services/MEConfigService.svc"
+    "/BrateLin  005_BrateLin/src  BrateLin  RegisterDevice.aspx?device_id=00probe"
+    "/SelraRia  019_SelraRia/src  SelraRia  RegisterDevice.aspx"
+    "/LDAndroidWebService  026_AthenaAndroidDataTypes/src/LDAndroidWebService  LDAndroidWebService  AssetInventoryService.asmx"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
@@ -54,6 +57,7 @@ for entry in "${WEB_APPS[@]}"; do
     done
     cp "$main"/bin/Debug/*.dll "$dest/bin/"
     cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
+    cp "$main"/bin/Debug/*.so "$dest/bin/" 2>/dev/null || true
     for dll in "$dest"/bin/CyviVia.DataServices.*.dll; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
@@ -61,7 +65,18 @@ for entry in "${WEB_APPS[@]}"; do
 done
 
 # 4. fastcgi-mono-server4 (Mono's ASP.NET) and nginx, each recording its process id.
-nohup fastcgi-mono-server4 "/applications=$applications" "/socket=$FCGI_SOCKET" \
+# Mono's WinForms, which 091's DbConnection touches (its wait cursor), needs an X display: a
+# private Xvfb when installed.
+if command -v Xvfb >/dev/null 2>&1; then
+    nohup Xvfb :18 -nolisten tcp > "$RUN/xvfb.log" 2>&1 < /dev/null &
+    echo $! > "$RUN/xvfb.pid"
+    export DISPLAY=:18
+fi
+# Native stand-ins (.so) that web apps map DLLs to are found in their sites' bin folders.
+export LD_LIBRARY_PATH="$(ls -d "$RUN"/sites/*/bin | paste -sd:)${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+# Windows paths (backslashes) of the web apps map to files (MONO_IOMAP); event log entries go to
+# Mono's local event log (/var/lib/mono/eventlog).
+MONO_IOMAP=all MONO_EVENTLOG_TYPE=local nohup fastcgi-mono-server4 "/applications=$applications" "/socket=$FCGI_SOCKET" \
     > "$RUN/fastcgi.log" 2>&1 < /dev/null &
 echo $! > "$RUN/fastcgi.pid"
 nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"

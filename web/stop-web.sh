@@ -1,11 +1,11 @@
 #!/bin/bash
-# Stops the web host that web/start-web.sh started (nginx and fastcgi-mono-server4), by the
+# Stops the web host that web/start-web.sh started (nginx, fastcgi-mono-server4, Xvfb), by the
 # process ids it recorded in its run folder. Does nothing when they are not running.
 set -u
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 RUN="${SUITE_WEB_RUN:-$HERE/run}"
 
-for name in nginx fastcgi; do
+for name in nginx fastcgi xvfb; do
     pidfile="$RUN/$name.pid"
     [ -f "$pidfile" ] || continue
     pid="$(cat "$pidfile" 2>/dev/null || true)"

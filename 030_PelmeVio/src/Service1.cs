@@ -20,7 +20,6 @@ using System.Timers;
 using System.Reflection;
 using PelmeVio.iOSAthenaInfoDataTypes;
 using PelmeVio.AndroidAthenaInfoDataTypes;
-using VistaDB.DDA;
 using VistaDB.Provider;
 
 using System.Data.Sql;

@@ -596,7 +596,7 @@ namespace LDAndroidWebService
                     System.Net.Mail.MailMessage mailMsg = new System.Net.Mail.MailMessage(toAddress, fromAddress);
                     mailMsg.Subject = "Athena Error";
                     string emailBody = "<strong>Athena Error</strong><br>" + msg + " -> " + element + "<p><strong>Device</strong><br>" + device;
-                    System.Net.Mail.AlternateView a1 = new System.Net.Mail.AlternateView(emailBody, "text/html");
+                    System.Net.Mail.AlternateView a1 = System.Net.Mail.AlternateView.CreateAlternateViewFromString(emailBody, null, "text/html");
                     mailMsg.AlternateViews.Add(a1);
                     System.Net.Mail.SmtpClient smtpClient = new System.Net.Mail.SmtpClient(ConfigurationManager.AppSettings["SmtpServer"]);
                     smtpClient.Send(mailMsg);

@@ -7,6 +7,7 @@
  * GetCertificates result reports ErrorCode 0. SaveInformation writes one row per certificate into
  * a single message and posts it.
  */
+using CyviViaMMCommon = PelmeVio;
 namespace PelmeVio.CertificateInfoDataTypes
 {
     using System;

@@ -13,8 +13,6 @@ using System.Text;
 using System.Security;
 using System.Runtime.ConstrainedExecution;
 using System.Configuration.Install;
-using EvdeVioNamespace;
-using SolraNorNamespace;
 using VistaDB;
 using VistaDB.Provider;
 

@@ -10,8 +10,6 @@ using System.Xml.Serialization;
 using System.Web;
 using System.Runtime.ConstrainedExecution;
 using System.Configuration.Install;
-using EvdeVioNamespace;
-using SolraNorNamespace;
 using System.IO.Compression;
 using VistaDB;
 using VistaDB.Provider;

@@ -4,6 +4,7 @@
  * identifier choice, the per-sample check and logging follow the same sequence as the certificate
  * exporter, with GetProcessListEx as the checked result and one row per process.
  */
+using CyviViaMMCommon = PelmeVio;
 namespace PelmeVio.ProcessInfoDataTypes
 {
     using System;

@@ -7,6 +7,7 @@
  * sample, one per protocol, each carrying a single row of counters, and posts them one after
  * another. No state is kept between calls; everything lives in locals.
  */
+using CyviViaMMCommon = PelmeVio;
 namespace PelmeVio.StatisticInfoDataTypes
 {
     using System;

@@ -12,7 +12,6 @@ using System.Text;
 using System.Xml;
 using VistaDB;
 using VistaDB.Diagnostic;
-using VistaDB.DDA;
 using VistaDB.Provider;
 using System.Data;
 using System.Data.Common;

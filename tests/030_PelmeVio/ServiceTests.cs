@@ -1,0 +1,148 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Messaging;
+using PelmeVio;
+using Tests.AthenaAndroidDataTypes;
+using Tests.BrateLin;
+using Xunit;
+
+namespace Tests.PelmeVio
+{
+    /// <summary>
+    /// The mobile management service (030) taking messages from the real inbound queue through
+    /// Service1.ProcessMessage, reading the device rows the pages stored and posting scans to the
+    /// collector stand-in; its event log entries and mail.
+    /// </summary>
+    public class ServiceTests
+    {
+        static readonly Service1 service = Create();
+
+        /// <summary>
+        /// Builds the service as mono-service does, with its settings. Under mono-service the README
+        /// sets MONO_IOMAP=all, so the Windows paths the service builds (folder + "\ServiceSettings.config",
+        /// "\iOSDeviceType.txt") find its files; here the files are laid down under those very names.
+        /// Event log entries go to Mono's local event log, as for the running service.
+        /// </summary>
+        static Service1 Create()
+        {
+            DeviceServices.Ensure();
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local");
+            string bin = Path.GetDirectoryName(typeof(Service1).Assembly.Location);
+            string dir = Path.Combine(Path.GetTempPath(), "PelmeVioTests");
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(bin, "ServiceSettings.config"), dir + @"\ServiceSettings.config", true);
+            File.Copy(Path.Combine(bin, "ServiceSettings.config"), Path.Combine(dir, "ServiceSettings.config"), true); // XmlDocument.Load reads the name as a URI
+            File.Copy(Path.Combine(bin, "iOSDeviceType.txt"), bin + @"\iOSDeviceType.txt", true);
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
+            try { return new Service1(); }
+            finally { Directory.SetCurrentDirectory(cwd); }
+        }
+
+        static void Send(string label, string deviceId)
+        {
+            using (var q = new MessageQueue(DeviceServices.InboundQueue, QueueAccessMode.SendAndReceive))
+                q.Send(new Message { Formatter = new XmlMessageFormatter(new[] { typeof(string) }), Label = label, Body = deviceId, AppSpecific = 0 });
+        }
+
+        /// <summary>Takes the device's message off the inbound queue and has the service process it; returns the scan posted.</summary>
+        static string Process(string deviceId)
+        {
+            DateTime since = DateTime.UtcNow;
+            Message m = DeviceServices.Receive(DeviceServices.InboundQueue, deviceId);
+            Assert.NotNull(m);
+            service.ProcessMessage(m);
+            return DeviceServices.Scan("Device ID = " + deviceId + "\r\n", since);
+        }
+
+        [Fact]
+        public void Android_inventory_from_the_queue_is_posted_as_one_scan()
+        {
+            string id = "05" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            RegisterDeviceTests.Enrol(id);
+            AssetInventoryServiceTests.RecordAll(id);
+            string scan = Process(id);
+            Assert.NotNull(scan);
+            Assert.Contains("Primary Owner = jdoe\r\n", scan);
+            Assert.Contains("Mobile Identification - Serial Number = SER-" + id + "\r\n", scan);
+            Assert.Contains("Mobile Identification - Agent Status = Enrolled\r\n", scan);
+            Assert.Contains("Processor - Type = armv7\r\n", scan);
+            Assert.Contains("Battery - Percent Available = 85%\r\n", scan);
+            Assert.Contains("Memory - Storage Total = 2048\r\n", scan);
+            Assert.DoesNotContain("Owner Email", scan);
+        }
+
+        [Fact]
+        public void Ios_enrolment_from_the_queue_is_posted_with_owner_and_computed_enrolment()
+        {
+            string id = "04" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Tests.SelraRia.RegisterDeviceTests.Enrol(id);
+            string scan = Process(id);
+            Assert.NotNull(scan);
+            Assert.Contains("Owner Email = jsmith@example.com\r\n", scan);
+            Assert.Contains("Model = iPhone 4\r\n", scan);
+            Assert.Contains("Mobile Identification - Enrolled = 1\r\n", scan);
+            Assert.Contains("Mobile Identification - Agent Status = Enrolled\r\n", scan);
+            Assert.Contains("Memory - Storage Total = 15259\r\n", scan);
+            Assert.Contains("Battery - Percent Available = 85.00%\r\n", scan);
+        }
+
+        [Theory]
+        [InlineData("IosEnroll-WELVAVEX.", true, "0")]
+        [InlineData("iOS-", false, "1")]
+        public void Jailbroken_device_is_flagged_and_only_an_enrolment_label_recomputes_enrolled(string label, bool ownerEmail, string enrolled)
+        {
+            string id = "04" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            System.Net.HttpStatusCode status;
+            Tests.SelraRia.RegisterDeviceTests.Post(Tests.SelraRia.RegisterDeviceTests.Asset(id, jailbreak: "yes"), out status);
+            DeviceServices.Receive(DeviceServices.InboundQueue, id);
+            Send(label + id, id);
+            string scan = Process(id);
+            Assert.NotNull(scan);
+            Assert.Equal(ownerEmail, scan.Contains("Owner Email = "));
+            Assert.Contains("Mobile Identification - Enrolled = " + enrolled + "\r\n", scan);
+            Assert.Contains("Mobile Identification - Agent Status = ** JAILBROKEN **\r\n", scan);
+        }
+
+        [Theory]
+        [InlineData("Unknown-", "Failed processing: Unknown-")]
+        [InlineData("Android-", "Failure to process file - Android-")]
+        public void Message_that_cannot_be_exported_is_logged_as_failed(string label, string entry)
+        {
+            DateTime since = DateTime.UtcNow;
+            string id = "05" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Send(label + id, id);
+            Assert.Null(Process(id));
+            Assert.NotNull(DeviceServices.EventEntry(entry + id, since));
+        }
+
+        [Fact]
+        public void Exporting_logs_an_error_to_the_event_log_and_mails_it()
+        {
+            DateTime since = DateTime.UtcNow;
+            string id = Guid.NewGuid().ToString("N");
+            Exporting.LogException(new Exception("scan refused"), id, "Error", "102", "PostCGI: Request error", "John's phone", "10.0.0.5", "ANDROIDINFO");
+            string entry = DeviceServices.EventEntry("Device: " + id, since);
+            Assert.NotNull(entry);
+            Assert.Contains("EntryType: " + (int)EventLogEntryType.Error, entry);
+            Assert.Contains("Module: ANDROIDINFO", entry);
+            Assert.Contains("PostCGI: Request error : scan refused", entry);
+            string mail = DeviceServices.Mail(id, since);
+            Assert.NotNull(mail);
+            Assert.Contains("X-Envelope-To: <services@vendor.example>", mail);
+            Assert.Contains("scan refused -> PostCGI: Request error", mail);
+        }
+
+        [Fact]
+        public void Adapter_export_without_adapter_results_is_logged_and_rethrown()
+        {
+            Assert.NotNull(service);
+            DateTime since = DateTime.UtcNow;
+            string id = Guid.NewGuid().ToString("N");
+            var sample = new global::PelmeVio.AdapterInfoDataTypes.Sample { DeviceID = id, GetAdapters = new global::PelmeVio.AdapterInfoDataTypes.GetAdaptersMethod() };
+            Assert.Throws<NullReferenceException>(() => global::PelmeVio.AdapterInfoDataTypes.ExportToLMM.LogAdapterInfo(new[] { sample }));
+            Assert.Contains("Log Data Missing AdapterInfo", DeviceServices.EventEntry("Device: " + id, since));
+        }
+    }
+}
