@@ -925,3 +925,19 @@ CREATE TABLE IF NOT EXISTS pwm_policy_scheme_rel (pwm_policy_def_idn int);
 CREATE TABLE IF NOT EXISTS pwm_scheme_def (owning_user_idn int);
 CREATE TABLE IF NOT EXISTS pwm_end_process (owning_user_idn int);
 CREATE TABLE IF NOT EXISTS pwm_user_record (consoleuser_idn int);
+
+-- 025 MobileCommandService, 046 SyvoNix: the device identity columns their lookups read.
+ALTER TABLE o_mobileidentity ADD COLUMN IF NOT EXISTS platformtype int;
+ALTER TABLE o_mobileidentity ADD COLUMN IF NOT EXISTS udid varchar(255);
+ALTER TABLE o_mobileidentity ADD COLUMN IF NOT EXISTS userid varchar(255);
+ALTER TABLE o_mobileidentity ADD COLUMN IF NOT EXISTS mdmmagic varchar(255);
+ALTER TABLE o_mobileidentity ADD COLUMN IF NOT EXISTS mdmlockoutcode varchar(1024);
+ALTER TABLE o_mobileidentity ADD COLUMN IF NOT EXISTS registered int;
+ALTER TABLE o_mobileidentity ADD COLUMN IF NOT EXISTS managmentserver varchar(255);
+CREATE TABLE IF NOT EXISTS o_mobileiosprofile (
+    o_mobileiosprofile_idn serial PRIMARY KEY,
+    computer_idn     int,
+    profileuuid      varchar(255),
+    payloadidentifier varchar(255),
+    payloaduuid      varchar(255)
+);

@@ -18,6 +18,8 @@ FCGI_SOCKET="tcp:127.0.0.1:19080"
 # a path under the virtual path that answers once the app is up.
 WEB_APPS=(
     "/MasterEditor  045_MasterEditorWeb/src  MasterEditor  Services/MEConfigService.svc"
+    "/CyviVia/Mobility  075_MobileWcfService/src  Mobility  MobileWebService.svc/WindowsAuthSvc"
+    "/cyvivia/Mobile.MDMSecure  033_MobileMDMSecure/src  MDMSecure  MDMSecureWebService.svc/DeviceHasEnrolledIdn?ComputerIdn=0"
     "/BrateLin  005_BrateLin/src  BrateLin  RegisterDevice.aspx?device_id=00probe"
     "/SelraRia  019_SelraRia/src  SelraRia  RegisterDevice.aspx"
     "/LDAndroidWebService  026_AthenaAndroidDataTypes/src/LDAndroidWebService  LDAndroidWebService  AssetInventoryService.asmx"

@@ -309,7 +309,7 @@ namespace Mobile.MDMSecureClient
 
         public iOSEnrollmentSettings MDMEnrollmentSettings(int enrollmentIdentity)
         {
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(String.Format("https://{0}/cyvivia/Mobile.MDMSecure/MDMSecureWebService.svc/MDMEnrollmentSettings?enrollmentIdentity={1}", GetCoreName(), 0));
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(String.Format("https://{0}/cyvivia/Mobile.MDMSecure/MDMSecureWebService.svc/MDMEnrollmentSettings?enrollmentIdentity={1}", GetCoreName(), enrollmentIdentity));
             HttpWebResponse response;
             Stream output = GetHttpResponseStream("GET", request, out response);
 

@@ -1,10 +1,7 @@
 namespace Mobile.MDMSecure
 {
-    using Mobile.Public.Body;
-    using Mobile.Public.Feeds;
     using Mobile.Public.Profiles;
     using Mobile.Public.Configurations;
-    using Mobile.Public.Enrollments;
 
     using System;
     using System.ServiceModel;

@@ -3,6 +3,7 @@ namespace Mobile.MDMSecure
     using Mobile.Business.Database;
     using Mobile.Business;
     using Mobile.Diagnostics;
+    using RollingLog = Mobile.Diagnostics.RollingLog;
     using Mobile.Public.Profiles;
     using Mobile.Public.Configurations;
     using Mobile.WcfService;

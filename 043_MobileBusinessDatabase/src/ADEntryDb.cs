@@ -14,7 +14,6 @@ using CyviVia.DataServices;
 using System.Data;
 
 using Mobile.Public;
-using Mobile.Public.Data;
 
 namespace Mobile.Business.Database
 {

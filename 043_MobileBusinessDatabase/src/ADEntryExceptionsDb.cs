@@ -106,12 +106,12 @@ namespace Mobile.Business.Database
 						// with Group accepts both.
 						if(candiate.EntryType == "user")
 						{
-							if( (filter & ADTypeFilter.User )!= 0 )
+							if( (filter & ADTypeFilter.Users )!= 0 )
 							{
 								validIdentities.Add(identity);
 							}
 						}
-						else if((filter & ADTypeFilter.Group) != 0)
+						else if((filter & ADTypeFilter.Groups) != 0)
 						{
 							validIdentities.Add( identity );
 						}

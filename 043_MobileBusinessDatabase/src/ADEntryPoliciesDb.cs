@@ -67,7 +67,7 @@ namespace Mobile.Business.Database
 		}
 
 		/// <summary>
-		/// With BOTH, every assigned entry id is returned with no further queries; otherwise each
+		/// With All, every assigned entry id is returned with no further queries; otherwise each
 		/// id is loaded through ADEntryDb, one lookup per row.
 		/// </summary>
 		public int[] GetIdentitiesWithPolicy(ADTypeFilter filter)
@@ -81,29 +81,29 @@ namespace Mobile.Business.Database
 				{
 					DataRowHelper data = new DataRowHelper(rawData);
 					int id = data.GetInt("MobilityADEntryData_Idn", 0);
-					if (filter == ADTypeFilter.BOTH)
+					if (filter == ADTypeFilter.All)
 						ids.Add(id);
 					else
 					{
 						IADEntryDb adEntryDb = Mobile.Business.Database.ADEntryDb.GetInstance();
 						ADEntry entry = adEntryDb.Get(id);
 						// Any EntryType other than user is treated as a group. For example, with
-						// filter USER a group entry gives filter & GROUP equal to 0, which differs
-						// from GROUP, so that entry is skipped.
+						// filter Users a group entry gives filter & Groups equal to 0, which differs
+						// from Groups, so that entry is skipped.
 						if (entry.EntryType == "user")
 						{
 							//mask off user bits
-							int mask = (int)(filter & ADTypeFilter.USER);
+							int mask = (int)(filter & ADTypeFilter.Users);
 							//add if we are filtering user
-							if (mask == (int)ADTypeFilter.USER)
+							if (mask == (int)ADTypeFilter.Users)
 								ids.Add(id);
 						}
 						else
 						{
 							//mask off group bits
-							int mask = (int)(filter & ADTypeFilter.GROUP);
+							int mask = (int)(filter & ADTypeFilter.Groups);
 							//add if we are filtering group
-							if (mask == (int)ADTypeFilter.GROUP)
+							if (mask == (int)ADTypeFilter.Groups)
 								ids.Add(id);
 						}
 					}

@@ -1,6 +1,6 @@
 /*
  * Keeps a queue of background commands in MobileCommand and a key/value store in
- * MobileSupportingData. A command is inserted as Queued with a new GUID, can be moved to
+ * MobileSupportingData. A command is inserted as Unprocessed with a new GUID, can be moved to
  * InProgress, and is finally marked Finished with its status data. All the read methods build a
  * WHERE clause and parameter list and pass them to GetCommandsWithWhere, which maps each row to a
  * Command. Each operation opens its own database instance through GetDatabase and disposes it.
@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Mobile.Public.Data;
 using Commands.Public;
 using CyviVia.DataServices;
 using System.Data;
@@ -81,7 +80,7 @@ namespace Mobile.Business.Database
 					{"Guid", guid},
 					{"Owner", owner},
 					{"CreatedOn", DateTime.UtcNow},
-					{"State", CommandState.Queued},
+					{"State", CommandState.Unprocessed},
 					{"Failed", false},
 					{"ExceptionString", null},
 					{"ReturnedData", null},
@@ -191,8 +190,8 @@ namespace Mobile.Business.Database
 		public Command[] GetUnprocessedCommandsAndMarkInProgress(string[] typesToGet)
 		{
 			// Commands are read first and marked one by one afterwards, so the returned objects
-			// still report State Queued.
-			Command[] commands = GetCommandsInStateOfTypes(CommandState.Queued, typesToGet);
+			// still report State Unprocessed.
+			Command[] commands = GetCommandsInStateOfTypes(CommandState.Unprocessed, typesToGet);
 			foreach (var command in commands)
 			{
 				MarkCommandInProgress(command.GUID);
@@ -334,7 +333,7 @@ namespace Mobile.Business.Database
 					int numExisting = System.Convert.ToInt32(result);
 					if (numExisting == 0)
 					{
-						database.ExecuteInsert("MobileSupportingData", new[] {"KeyName", "Value"}, keys[i], values[i]);
+						database.ExecuteInsert("MobileSupportingData", new[] {"KeyName", "Value"}, new object[] {keys[i], values[i]});
 					}
 					else
 					{

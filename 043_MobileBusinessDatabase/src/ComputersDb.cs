@@ -34,7 +34,7 @@ namespace Mobile.Business.Database
         }
 
         /// <summary>
-        /// Lists each distinct owner address of devices whose Ownership is not Corporate, sorted
+        /// Lists each distinct owner address of devices whose Ownership is not Unowned, sorted
         /// ascending.
         /// </summary>
         public string[] GetUserNames()
@@ -46,12 +46,12 @@ namespace Mobile.Business.Database
                 // The Ownership test is a plain <> comparison with no IS NULL branch, so standard
                 // SQL treats it as unknown for rows whose Ownership is NULL. Those addresses are
                 // therefore left out here, although the device-list queries below keep such rows.
-                // The Corporate enum name is bound as the single ? parameter.
+                // The Unowned enum name is bound as the single ? parameter.
                 DataTable dt =
                     db.ExecuteDataTable(@"SELECT DISTINCT mda.SMTPAddress 
 										FROM MobileDeviceAttributes mda 
                                                         WHERE mda.Ownership <> ?
-										ORDER BY mda.SMTPAddress ASC", Mobile.Public.DeviceOwnership.Corporate.ToString());
+										ORDER BY mda.SMTPAddress ASC", Mobile.Public.DeviceOwnership.Unowned.ToString());
 
                 List<string> userList = new List<string>();
 
@@ -70,7 +70,7 @@ namespace Mobile.Business.Database
         }        
 
         /// <summary>
-        /// Maps owner addresses to Computer_Idn values with no ownership or OS filter, so corporate
+        /// Maps owner addresses to Computer_Idn values with no ownership or OS filter, so unowned
         /// devices are included, and an address with three devices yields three ids.
         /// </summary>
         public int[] GetComputerIdnsForUserNames(string[] userNames)
@@ -107,7 +107,7 @@ namespace Mobile.Business.Database
         }
 
         /// <summary>
-        /// Returns every non-corporate device for one owner address; rows with NULL Ownership are
+        /// Returns every owned device for one owner address; rows with NULL Ownership are
         /// kept by the explicit IS NULL branch.
         /// </summary>
         public Mobile.Public.DeviceUIData[] GetDeviceDatasForUserName(string userName)
@@ -115,7 +115,7 @@ namespace Mobile.Business.Database
 
             // The fragment must carry the mda-to-os and mda-to-c join conditions, because
             // GetDeviceUIDatas lists the three tables without joins. The address stays a bound ?
-            // parameter, while the Corporate text is spliced in as a quoted literal that compares
+            // parameter, while the Unowned text is spliced in as a quoted literal that compares
             // against the same string.
             string whereConditions = string.Format(
                 @"mda.SMTPAddress = ? 
@@ -125,7 +125,7 @@ namespace Mobile.Business.Database
                                          mda.Computer_Idn = os.Computer_Idn 
                                          AND 
                                          mda.Computer_Idn = c.Computer_Idn",
-                Mobile.Public.DeviceOwnership.Corporate.ToString());
+                Mobile.Public.DeviceOwnership.Unowned.ToString());
             // userName becomes the only element of the params array and fills the single ?
             // placeholder.
             return GetDeviceUIDatas(whereConditions, userName);
@@ -133,7 +133,7 @@ namespace Mobile.Business.Database
 
         /// <summary>
         /// Same batched owner lookup as GetDeviceDatasForUserNames, narrowed to rows whose
-        /// Computer.ScanType is 'Agentless Mobile' and whose OSType is 'Android'; corporate devices
+        /// Computer.ScanType is 'Agentless Mobile' and whose OSType is 'Android'; unowned devices
         /// are excluded and NULL ownership is kept.
         /// </summary>
         public Mobile.Public.DeviceUIData[] GetAndroidEASDeviceDatasForUserNames(string[] userNames)
@@ -160,7 +160,7 @@ namespace Mobile.Business.Database
                                                 AND 
                                                 mda.Computer_Idn = c.Computer_Idn",
                                                data.InClauseText,
-                                               Mobile.Public.DeviceOwnership.Corporate.ToString()
+                                               Mobile.Public.DeviceOwnership.Unowned.ToString()
                                                );
                 // Each batch opens its own database handle inside GetDeviceUIDatas, so 120
                 // addresses mean three separate queries, with results appended in batch order.
@@ -175,7 +175,7 @@ namespace Mobile.Business.Database
         }
 
         /// <summary>
-        /// Returns all non-corporate devices for a list of owner addresses, querying in IN-clause
+        /// Returns all owned devices for a list of owner addresses, querying in IN-clause
         /// batches of up to 50 and joining the per-batch arrays; rows with NULL Ownership are kept.
         /// </summary>
         public Mobile.Public.DeviceUIData[] GetDeviceDatasForUserNames(string[] userNames)
@@ -196,7 +196,7 @@ namespace Mobile.Business.Database
                                                 AND 
                                                 mda.Computer_Idn = c.Computer_Idn",
                                                data.InClauseText,
-                                               Mobile.Public.DeviceOwnership.Corporate.ToString()
+                                               Mobile.Public.DeviceOwnership.Unowned.ToString()
                                                );
                 Mobile.Public.DeviceUIData[] deviceDatas =
                             GetDeviceUIDatas(whereConditions, data.Parameters);
@@ -210,7 +210,7 @@ namespace Mobile.Business.Database
 
         /// <summary>
         /// Looks up one device by Computer.DeviceId, not by the attribute-table DeviceID that is
-        /// exposed as EASID. No ownership test is applied, so corporate devices can be returned.
+        /// exposed as EASID. No ownership test is applied, so unowned devices can be returned.
         /// </summary>
         public Mobile.Public.DeviceUIData GetDevicesUIByEASID(string EASID)
         {
@@ -235,7 +235,7 @@ namespace Mobile.Business.Database
         }
 
         /// <summary>
-        /// Returns non-corporate devices whose Computer.RecordDate is later than the given value.
+        /// Returns owned devices whose Computer.RecordDate is later than the given value.
         /// The comparison is strict, so a device recorded at exactly that instant is excluded. The
         /// value is bound as given, so it must be in the same time base as RecordDate.
         /// </summary>
@@ -250,7 +250,7 @@ namespace Mobile.Business.Database
                                       mda.Computer_Idn = os.Computer_Idn";
             // The two arguments fill the two ? placeholders in textual order: first RecordDate,
             // then Ownership.
-            return GetDeviceUIDatas(whereConditions, utcDateTime, Mobile.Public.DeviceOwnership.Corporate.ToString());
+            return GetDeviceUIDatas(whereConditions, utcDateTime, Mobile.Public.DeviceOwnership.Unowned.ToString());
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Mobile.Business.Database
         }
 
         /// <summary>
-        /// Returns the devices whose Ownership equals Corporate, which is exactly the set the other
+        /// Returns the devices whose Ownership equals Unowned, which is exactly the set the other
         /// list queries exclude.
         /// </summary>
         public Mobile.Public.DeviceUIData[] GetDevicesNotOwned()
@@ -284,7 +284,7 @@ namespace Mobile.Business.Database
                                     AND 
                                     mda.computer_idn = os.computer_idn";
 
-            Mobile.Public.DeviceUIData[] devices = GetDeviceUIDatas(whereConditions, Mobile.Public.DeviceOwnership.Corporate.ToString()); ;
+            Mobile.Public.DeviceUIData[] devices = GetDeviceUIDatas(whereConditions, Mobile.Public.DeviceOwnership.Unowned.ToString()); ;
             return devices;
         }
 
@@ -340,8 +340,8 @@ namespace Mobile.Business.Database
 
         public Mobile.Public.DeviceUIData[] GetDevicesAboutToBeWiped()
         {
-            // Lists non-corporate devices whose WipeState text is the Requested name.
-            return GetDevicesInWipeState(Mobile.Public.DeviceWipeState.Requested);
+            // Lists owned devices whose WipeState text is the PendingWipe name.
+            return GetDevicesInWipeState(Mobile.Public.DeviceWipeState.PendingWipe);
         }
 
         public Mobile.Public.DeviceUIData[] GetDevicesThatHaveBeenWiped()
@@ -351,7 +351,7 @@ namespace Mobile.Business.Database
 
         /// <summary>
         /// Shared body for the two wipe-state lists. The enum name is bound as the WipeState text,
-        /// so the column must hold the exact enum name spelling. Corporate devices are filtered out
+        /// so the column must hold the exact enum name spelling. Unowned devices are filtered out
         /// and NULL ownership is kept.
         /// </summary>
         private Mobile.Public.DeviceUIData[] GetDevicesInWipeState(Mobile.Public.DeviceWipeState state)
@@ -364,7 +364,7 @@ namespace Mobile.Business.Database
                                              AND 
                                              mda.computer_idn = os.computer_idn",
                                                                         state.ToString(),
-                                                                        Mobile.Public.DeviceOwnership.Corporate.ToString()
+                                                                        Mobile.Public.DeviceOwnership.Unowned.ToString()
                                                                         );
 
             return devices;
@@ -838,7 +838,7 @@ namespace Mobile.Business.Database
                 DataRowHelper helper = new DataRowHelper(row);
                 Mobile.Public.DeviceUIData data = new Mobile.Public.DeviceUIData();
                 // The second argument of each helper call is the fallback chosen for that column:
-                // 0 for ids, null for text, and the Unknown, UnknownOS, UnknownType or NotWiped
+                // 0 for ids, null for text, and the Unknown, MobileDevice or None
                 // enum members.
                 data.Computer_Idn = helper.GetInt("Computer_Idn", 0);
                 data.FirstSeenOn = helper.GetDateTime("RecordDate");
@@ -846,8 +846,8 @@ namespace Mobile.Business.Database
                 // DeviceID comes from Computer.DeviceID, while EASID below comes from
                 // MobileDeviceAttributes.DeviceID through the alias.
                 data.DeviceID = helper.GetString("DeviceID", null);
-                data.OS = helper.GetEnum<Mobile.Public.Device.OperatingSystems>("OSType", Mobile.Public.Device.OperatingSystems.UnknownOS, true);
-                data.Type = helper.GetEnum<Mobile.Public.Device.Types>("Type", Mobile.Public.Device.Types.UnknownType);
+                data.OS = helper.GetEnum<Mobile.Public.Device.OperatingSystems>("OSType", Mobile.Public.Device.OperatingSystems.Unknown, true);
+                data.Type = helper.GetEnum<Mobile.Public.Device.Types>("Type", Mobile.Public.Device.Types.MobileDevice);
                 data.Model = helper.GetString("Model", null);
                 // Owner is Computer.PrimaryOwner, which is separate from the SMTPAddress on the
                 // attribute row.
@@ -859,18 +859,18 @@ namespace Mobile.Business.Database
                 data.LastSyncTime = helper.GetDateTime("LastSyncTime");
                 data.ServerType = helper.GetEnum<Mobile.Public.ServerTypes>("ServerType", Mobile.Public.ServerTypes.Unknown);
                 // For rows whose ScanType equals "Mobile Agent" under the case-sensitive
-                // CompareTo, the stored ServerType is replaced by MobileAgent and LastSyncTime by
+                // CompareTo, the stored ServerType is replaced by MDM and LastSyncTime by
                 // the LastUpdInvSvr scan time already read into LastScanned.
                 if ((helper.GetString("ScanType", null).CompareTo("Mobile Agent") == 0))
                 {
-                    data.ServerType = Mobile.Public.ServerTypes.MobileAgent;
+                    data.ServerType = Mobile.Public.ServerTypes.MDM;
                     data.LastSyncTime = data.LastScanned;
                 }
                 data.Carrier = helper.GetString("Carrier", null);
-                data.WipeState = helper.GetEnum<Mobile.Public.DeviceWipeState>("WipeState", Mobile.Public.DeviceWipeState.NotWiped);
+                data.WipeState = helper.GetEnum<Mobile.Public.DeviceWipeState>("WipeState", Mobile.Public.DeviceWipeState.None);
                 data.Ownership = helper.GetEnum<Mobile.Public.DeviceOwnership>("Ownership", Mobile.Public.DeviceOwnership.Unknown);
                 data.ManagedDevice = helper.GetInt("Managed", (int)0);
-                data.WipeState = helper.GetEnum<Mobile.Public.DeviceWipeState>("WipeState", Mobile.Public.DeviceWipeState.NotWiped);
+                data.WipeState = helper.GetEnum<Mobile.Public.DeviceWipeState>("WipeState", Mobile.Public.DeviceWipeState.None);
                 data.Ownership = helper.GetEnum<Mobile.Public.DeviceOwnership>("Ownership", Mobile.Public.DeviceOwnership.Unknown);
                 data.EASID = helper.GetString("EASID", null);
 
@@ -951,7 +951,7 @@ namespace Mobile.Business.Database
             // assigned to Identity below.
             Mobile.Public.Device device = new Mobile.Public.Device(helper.GetString("MobileIdentity", null));
             device.DeviceID = helper.GetString("DeviceID", null);
-            device.Type = helper.GetEnum<Mobile.Public.Device.Types>("Computer_Type", Mobile.Public.Device.Types.UnknownType);
+            device.Type = helper.GetEnum<Mobile.Public.Device.Types>("Computer_Type", Mobile.Public.Device.Types.MobileDevice);
             device.LastPingHeartbeat = helper.GetUInt("LastPingHeartBeat", 0);
             device.Carrier = helper.GetString("Carrier", null);
             device.FirstSyncTime = helper.GetDateTime("FirstSyncTime");
@@ -979,9 +979,9 @@ namespace Mobile.Business.Database
             device.WipeAckTime = helper.GetDateTime("WipeAckTime");
             device.WipeRequestTime = helper.GetDateTime("WipeRequestTime");
             device.WipeSentTime = helper.GetDateTime("WipeSentTime");
-            device.WipeState = helper.GetEnum<Mobile.Public.DeviceWipeState>("WipeState", Mobile.Public.DeviceWipeState.NotWiped);
+            device.WipeState = helper.GetEnum<Mobile.Public.DeviceWipeState>("WipeState", Mobile.Public.DeviceWipeState.None);
             device.ManagedDevice = helper.GetInt("Managed", (int)0);
-            device.OperatingSystem = helper.GetEnum<Mobile.Public.Device.OperatingSystems>("OSType", Mobile.Public.Device.OperatingSystems.UnknownOS, true);
+            device.OperatingSystem = helper.GetEnum<Mobile.Public.Device.OperatingSystems>("OSType", Mobile.Public.Device.OperatingSystems.Unknown, true);
 
             return device;
         }

@@ -40,11 +40,11 @@ namespace Mobile.Business.Database
 						string activeSyncId = Convert.ToString(objMobileIdentity).Trim();
 						if (Regex.IsMatch(activeSyncId, @"\A.+@.+\..+\\.+-.+-.+", RegexOptions.IgnoreCase))
 						{
-							returnString = ServerTypes.DOMINO_EXCHANGE.ToString();
+							returnString = "DOMINO_EXCHANGE";
 						}
 						else if (Regex.IsMatch(activeSyncId, @"\A.+/.+/.+/.+/.+", RegexOptions.IgnoreCase))
 						{
-							returnString = ServerTypes.NOTES.ToString();
+							returnString = "NOTES";
 						}
 					}
 				}

@@ -908,42 +908,42 @@ namespace Mobile.Business.Database
         public List<GeneralDeviceConfigInfo> GetCertificatePayloads(CertificatePayloadTypes.PayloadType type)
         {
             List<GeneralDeviceConfigInfo> payloads = new List<GeneralDeviceConfigInfo>();
-            if (!type.Equals(CertificatePayloadTypes.PayloadType.None))
+            if (!type.Equals(CertificatePayloadTypes.PayloadType.NONE))
             {
                 string cmd = @"SELECT * FROM O_MobileProfileConfigItem WHERE ";
                 List<string> typeValues= new List<string>();
 
                 // Each branch appends as many placeholders as values it adds, and the values are
                 // passed in that order. Adding a new type means extending both together.
-                if (type.Equals(CertificatePayloadTypes.PayloadType.CertificateAuthority))
+                if (type.Equals(CertificatePayloadTypes.PayloadType.ROOT))
                 {
                     cmd += "PayloadType = ?";
                     typeValues.Add("com.apple.security.root");
                 }
-                else if (type.Equals(CertificatePayloadTypes.PayloadType.PublicKeyEncryption))
+                else if (type.Equals(CertificatePayloadTypes.PayloadType.PKCS1))
                 {
                     cmd += "PayloadType = ?";
                     typeValues.Add("com.apple.security.pkcs1");
                 }
-                else if (type.Equals(CertificatePayloadTypes.PayloadType.PublicKeyStore))
+                else if (type.Equals(CertificatePayloadTypes.PayloadType.PKCS12))
                 {
                     cmd += "PayloadType = ?";
                     typeValues.Add("com.apple.security.pkcs12");
                 }
-                else if (type.Equals(CertificatePayloadTypes.PayloadType.ScepCertificate))
+                else if (type.Equals(CertificatePayloadTypes.PayloadType.SCEP))
                 {
                     cmd += "PayloadType = ?";
                     typeValues.Add("com.apple.security.scep");
                 }
-                else if (type.Equals(CertificatePayloadTypes.PayloadType.PublicKeyAll))
+                else if (type.Equals(CertificatePayloadTypes.PayloadType.ENROLLMENT))
                 {
-                    // PublicKeyAll covers the SCEP and PKCS#12 types. PublicKeyInfrastructure
+                    // ENROLLMENT covers the SCEP and PKCS#12 types. ALL
                     // covers those plus the root and PKCS#1 types.
                     cmd += "PayloadType = ? OR PayloadType = ?";
                     typeValues.Add("com.apple.security.scep");
                     typeValues.Add("com.apple.security.pkcs12");
                 }
-                else if (type.Equals(CertificatePayloadTypes.PayloadType.PublicKeyInfrastructure))
+                else if (type.Equals(CertificatePayloadTypes.PayloadType.ALL))
                 {
                     cmd += "PayloadType = ? OR PayloadType = ? OR PayloadType = ? OR PayloadType = ?";
                     typeValues.Add("com.apple.security.root");

@@ -14,7 +14,6 @@ using System.Text;
 using CyviVia.DataServices;
 using System.Data;
 
-using Mobile.Enumerations;
 
 
 namespace Mobile.Business.Database

@@ -10,7 +10,6 @@ using System.Text;
 using CyviVia.DataServices;
 using System.Data;
 
-using Mobile.Enumerations;
 
 namespace Mobile.Business.Database
 {

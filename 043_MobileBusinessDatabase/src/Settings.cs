@@ -8,6 +8,7 @@
  */
 using System;
 using Mobile.Diagnostics;
+using RollingLog = Mobile.Diagnostics.RollingLog;
 using CyviVia.DataServices;
 using System.Data;
 using CyviVia.ManagementSuite.Database;
@@ -58,7 +59,7 @@ namespace Mobile.Business.Database
 			retData.exeid = -1;
 			RollingLog.Log("GetDiscoverySnapin: calling FindSnaping");
 			SNAPIN_DATA data = new SNAPIN_DATA();
-			if (taskapi.FindSnapin(DiscoverySnapinName, ref data))
+			if (taskapi.FindSnapin(DiscoverySnapinName, out data))
 			{
 				RollingLog.Log("GetDiscoverySnapin: FindSnaping returned true");
 				retData = data;
@@ -68,7 +69,7 @@ namespace Mobile.Business.Database
 				RollingLog.Log("GetDiscoverySnapin: FindSnaping returned false");
 				RollingLog.Log("GetDiscoverySnapin: calling RegisterTaskSnapin");
 				RegisterTaskSnapin(DiscoverySnapinName, DiscoverySnapinFileName);
-				if (taskapi.FindSnapin(DiscoverySnapinName, ref data))
+				if (taskapi.FindSnapin(DiscoverySnapinName, out data))
 				{
 					RollingLog.Log("GetDiscoverySnapin: FindSnaping returned true");
 					retData = data;
@@ -93,7 +94,7 @@ namespace Mobile.Business.Database
 			retData.exeid = -1;
 			RollingLog.Log("GetCustJobSnapin: calling FindSnaping");
 			SNAPIN_DATA data = new SNAPIN_DATA();
-			if (taskapi.FindSnapin("Execute INI Script", ref data))
+			if (taskapi.FindSnapin("Execute INI Script", out data))
 			{
 				RollingLog.Log("GetCustJobSnapin: FindSnaping returned true");
 				retData = data;
@@ -137,7 +138,7 @@ namespace Mobile.Business.Database
 			bool found = false;
 
 			taskData = new TASK_DATA();
-			if (api.FindFirstTask(ref currentTask))
+			if (api.FindFirstTask(out currentTask))
 			{
 				RollingLog.Log("FindTaskByName find first found {0}:{1}", currentTask.taskid, currentTask.taskName);
 				taskData = new TASK_DATA();
@@ -146,7 +147,7 @@ namespace Mobile.Business.Database
 					found = true;
 					taskData = currentTask;
 				}
-				while (!found && api.FindNextTask(ref currentTask))
+				while (!found && api.FindNextTask(out currentTask))
 				{
 					RollingLog.Log("FindTaskByName find next found {0}:{1}", currentTask.taskid, currentTask.taskName);
 					if (currentTask.taskName == name)
@@ -192,7 +193,7 @@ namespace Mobile.Business.Database
 				// consoleuserid is set on the stored record.
 				taskData.taskid = api.AddTask(taskData);
 				RollingLog.Log("UpdateTaskByName added task id {0}", taskData.taskid);
-				api.FindTask(taskData.taskid, ref existingTask);
+				api.FindTask(taskData.taskid, out existingTask);
 				RollingLog.Log("UpdateTaskByName got back task with user id {0}", existingTask.consoleuserid);
 				RollingLog.Log("UpdateTaskByName modifying task id {0}", taskData.taskid);
 				existingTask.consoleuserid = taskData.consoleuserid;

@@ -41,7 +41,7 @@ namespace Mobile.WcfService
         public ErrorCodes UploadDeviceDiscovery(List<Device> presentDevices, string HandlerName, string HandlerVersion)
         {
             RollingLog.Log("UploadDeviceDiscovery Enter");
-            ErrorCodes retVal = ErrorCodes.LogFileAccess;
+            ErrorCodes retVal = ErrorCodes.DataFormatError;
 
             try
             {
@@ -80,7 +80,7 @@ namespace Mobile.WcfService
                                 {
                                     var mFactory = MobileFactory.Get();
                                     var device = mFactory.ComputersDb.GetDevice(existingDevice.Computer_Idn);
-                                    device.Ownership = DeviceOwnership.UnOwned;
+                                    device.Ownership = DeviceOwnership.Unowned;
                                     presentDevices.Add(device);//add to the dataset for future writing.
                                 }
                                 catch (Exception ex)
@@ -178,7 +178,7 @@ namespace Mobile.WcfService
                 RollingLog.Log("UploadDevice Writing to inventory");
                 if (!DeviceWriter.WriteToInventory(device, HandlerName, HandlerVersion))
                 {
-                    retVal = ErrorCodes.LogFileAccess;
+                    retVal = ErrorCodes.DataFormatError;
                 }
             }
             RollingLog.Log("UploadDevice exit");
@@ -267,7 +267,7 @@ namespace Mobile.WcfService
                 //Moved the use of ServiceSecurityContext.Current.WindowsIdentity.Name into a variable
                 //to fix LE-33475 - Service console crashes on .NET 4
                 string userName =
-                    OperationContext.Current.ServiceSecurityContext.WindowsIdentity.Name;
+                    CallerIdentity.Name;
 
                 int user = Users.GetConsoleUserIdnFromName(userName);
                 if (LDConsoleUser.CheckUserPermission(user, (int)action, (int)rights, false))
@@ -288,17 +288,17 @@ namespace Mobile.WcfService
 
         private Boolean CanWipe()
         {
-            return CanDoAction(MobileRBAConstants.Permissions.MobileWipe, MobileRBAConstants.Rights.Allow);
+            return CanDoAction(MobileRBAConstants.Permissions.Wipe, MobileRBAConstants.Rights.Edit);
         }
 
         private Boolean CanRemovePartnership()
         {
-            return CanDoAction(MobileRBAConstants.Permissions.MobileRemovePartnership, MobileRBAConstants.Rights.Allow);
+            return CanDoAction(MobileRBAConstants.Permissions.RemovePartnership, MobileRBAConstants.Rights.Edit);
         }
 
         private Boolean CanSetConnectionPolicy()
         {
-            return CanDoAction(MobileRBAConstants.Permissions.MobileSetConnectionPolicy, MobileRBAConstants.Rights.Allow);
+            return CanDoAction(MobileRBAConstants.Permissions.SetConnectionPolicy, MobileRBAConstants.Rights.Edit);
         }
 
         private Boolean CanSet()
@@ -309,11 +309,11 @@ namespace Mobile.WcfService
                 //Moved the use of ServiceSecurityContext.Current.WindowsIdentity.Name into a variable
                 //to fix LE-33475 - Service console crashes on .NET 4
                 string userName =
-                    OperationContext.Current.ServiceSecurityContext.WindowsIdentity.Name;
+                    CallerIdentity.Name;
 
                 int user = Users.GetConsoleUserIdnFromName(userName);
-                if (LDConsoleUser.CheckUserPermission(user, (int)MobileRBAConstants.Permissions.MobileSettings, 
-                                                            (int)MobileRBAConstants.Rights.Allow, false))
+                if (LDConsoleUser.CheckUserPermission(user, (int)MobileRBAConstants.Permissions.Mobility, 
+                                                            (int)MobileRBAConstants.Rights.Edit, false))
                 {
                     hasPerm = true;
                 }
@@ -368,7 +368,7 @@ namespace Mobile.WcfService
 
             switch (serverType)
             {
-                case ServerTypes.BES5:
+                case ServerTypes.BES:
                     PushCommand(MobileCommand.CreateCommand<WipeDeviceCommandData>(deviceToWipe, "Mobile.WipeDevice.BES5"));
                     break;
                 case ServerTypes.Exchange2007:
@@ -966,11 +966,11 @@ namespace Mobile.WcfService
             {
                 case RecentlyDiscoveredInterval.Day:
                     return 1;
-                case RecentlyDiscoveredInterval.Quarter:
+                case RecentlyDiscoveredInterval.NinetyDays:
                     return 90;
-                case RecentlyDiscoveredInterval.Month:
+                case RecentlyDiscoveredInterval.SixtyDays:
                     return 60;
-                case RecentlyDiscoveredInterval.Last30Days:
+                case RecentlyDiscoveredInterval.ThirtyDays:
                     return 30;
                 case RecentlyDiscoveredInterval.TwoWeeks:
                     return 14;
@@ -1086,7 +1086,7 @@ namespace Mobile.WcfService
         {
             IADEntryPoliciesDb aDEntryPoliciesDb = this.GetADEntryPoliciesDb();
             int policyID = -1;
-            aDEntryPoliciesDb.FindPolicy(adIdentity, out policyID);
+            aDEntryPoliciesDb.FindPolicy(adIdentity, ref policyID);
             return policyID;
         }
 
@@ -1100,7 +1100,7 @@ namespace Mobile.WcfService
         {
             IADEntryDb aDEntryDb = this.GetADEntryDb();
             int aDEntryId = 0;
-            if (aDEntryDb.Find(entry.DistinguishedName, out aDEntryId) == false)
+            if (aDEntryDb.Find(entry.DistinguishedName, ref aDEntryId) == false)
             {
                 aDEntryId = aDEntryDb.Add(entry);
             }
@@ -1200,7 +1200,7 @@ namespace Mobile.WcfService
                     RollingLog.Log("Mobility:DeviceHasEnrolled Got Block Type");
                     //LE-33893 yesterday we added the ability to have profiles applied without ActiveSync blocking.  
                     //so if we check blocking type and we are at no-blocking we need to do nothing special.
-                    if (blockType.CompareTo(EnumBlockType.white_list.ToString()) == 0)
+                    if (blockType.CompareTo(EnumBlockType.AllowSelected.ToString()) == 0)
                     {
                         RollingLog.Log("Mobility:DeviceHasEnrolled Getting device record");
                         var devicesArray = this.GetDevicesForComputerIds(new[] { deviceIdentity });
@@ -1247,7 +1247,7 @@ namespace Mobile.WcfService
             var blockType = this.GetBlockType();
             if (blockType != null)
             {
-                if (blockType.CompareTo(EnumBlockType.white_list.ToString()) == 0)
+                if (blockType.CompareTo(EnumBlockType.AllowSelected.ToString()) == 0)
                 {
                     var devicesArray = this.GetDevicesForComputerIds(new[] { deviceIdentity });
                     if (devicesArray != null && devicesArray.Length == 1)
@@ -1472,10 +1472,10 @@ namespace Mobile.WcfService
             exceptionsDb.SetException(identity, exceptionID);
         }
 
-        public bool FindException(int identity, out int exceptionID)
+        public bool FindException(int identity, ref int exceptionID)
         {
             IADEntryExceptionsDb exceptionsDb = this.GetADEntryExceptionsDb();
-            return exceptionsDb.FindException(identity, out exceptionID);
+            return exceptionsDb.FindException(identity, ref exceptionID);
         }
 
         public void DeleteException(int identity)

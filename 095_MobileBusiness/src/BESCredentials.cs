@@ -16,7 +16,6 @@ using System.IO;
 using System.Xml;
 using System.Security;
 using System.Net.NetworkInformation;
-using Alligator.Mobile.Commands.Library;
 using Mobile.Public;
 using Mobile.Business;
 using Mobile.Business.Database;

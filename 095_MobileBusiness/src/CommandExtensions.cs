@@ -51,7 +51,7 @@ namespace Mobile.Business
                 case "Mobile.GetDevices.BES5":
                 case "Mobile.WipeDevice.BES5":                
                 case "Mobile.CancelWipeDevice.BES5":
-                    data.ServerType = ServerTypes.BES5;
+                    data.ServerType = ServerTypes.BES;
                     break;
             }
 

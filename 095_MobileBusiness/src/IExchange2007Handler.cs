@@ -1,7 +1,6 @@
 using System.Management.Automation;
 using System.Security;
 using System.Management.Automation.Runspaces;
-using Alligator.Mobile.Commands.Library;
 using Mobile.Business;
 using Mobile.Public;
 

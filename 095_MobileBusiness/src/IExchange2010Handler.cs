@@ -6,7 +6,6 @@ using Mobile.Public;
 using Mobile.Business;
 using Mobile.Business.Database;
 
-using Alligator.Mobile.Commands.Library;
 
 namespace Mobile.Business
 {

@@ -1,7 +1,6 @@
 /*
  * Contract for a device object that receives the enrollment notice and merges in another Device.
  */
-using Alligator.Mobile.Commands.Library;
 using Mobile.Public;
 
 namespace Mobile.Business

@@ -7,9 +7,7 @@
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using System.Security;
-using Alligator.Mobile.Commands.Library;
 using Mobile.Business.Database;
-using Mobile.Business.Database.Settings;
 using Mobile.Public;
 
 namespace Mobile.Business

@@ -80,9 +80,9 @@ namespace Mobile.Business {
                 }
             } else {
                 int adEntryIdentity = 0;
-                if (ADEntryDb.GetInstance().Find(distinguishedName, out adEntryIdentity)) {
+                if (ADEntryDb.GetInstance().Find(distinguishedName, ref adEntryIdentity)) {
                     IADEntryPoliciesDb adEntryPoliciesDb = ADEntryPoliciesDb.GetInstance();
-                    if (adEntryPoliciesDb.FindPolicy(adEntryIdentity, out policyID)) {
+                    if (adEntryPoliciesDb.FindPolicy(adEntryIdentity, ref policyID)) {
                         return true;
                     }
                 }
@@ -145,12 +145,12 @@ namespace Mobile.Business {
         }
 
         /// <summary>
-        /// The filter is Device_computer, so integer payload IDs are skipped and only string IDs
+        /// The filter is General, so integer payload IDs are skipped and only string IDs
         /// are loaded; every entry returned therefore carries GeneralConfigData.
         /// </summary>
         private List<GeneralDeviceConfigInfo> GetPayloads(HashSet<object> payloadIds) {
             var generalDeviceConfigInfos = new List<GeneralDeviceConfigInfo>();
-            var payloads = this.GetConfigurations(payloadIds, null, null, null, null, null, DeviceConfigInfo.PayloadSource.TargetDevice.Device_computer);
+            var payloads = this.GetConfigurations(payloadIds, null, null, null, null, null, DeviceConfigInfo.PayloadSource.TargetDevice.General);
             foreach (var payload in payloads) {
                 generalDeviceConfigInfos.Add(payload.GeneralConfigData); 
             }
@@ -284,12 +284,12 @@ namespace Mobile.Business {
         }
         
         /// <summary>
-        /// The policy is loaded with the Device_computer filter, so GeneralPayloads holds only the
+        /// The policy is loaded with the General filter, so GeneralPayloads holds only the
         /// string-identified general payloads (see GetPayloads). The iOS settings are read
         /// separately by the same ID.
         /// </summary>
         public GeneralDeviceProfile GetPolicy(int profileIdentity) {
-            MobileDevicePolicy mdm = DevicePolicySettingsDb.GetInstance().GetDevicePolicy(profileIdentity, DeviceConfigInfo.PayloadSource.TargetDevice.Device_computer);
+            MobileDevicePolicy mdm = DevicePolicySettingsDb.GetInstance().GetDevicePolicy(profileIdentity, DeviceConfigInfo.PayloadSource.TargetDevice.General);
             GeneralDeviceProfile gdp = new GeneralDeviceProfile();
             gdp.ID = profileIdentity;
             gdp.Name = mdm.Name;
@@ -421,8 +421,8 @@ namespace Mobile.Business {
             int[] adEntryIds = adEntryDB.GetIdentities();
             foreach (int adEntryId in adEntryIds) {
                 string distinguishedName = adEntryDB.GetDistinguishedName(adEntryId);
-                int policyID;
-                if (adEntryPolicyDB.FindPolicy(adEntryId, out policyID)) {
+                int policyID = 0;
+                if (adEntryPolicyDB.FindPolicy(adEntryId, ref policyID)) {
                     groupToPolicyMap.Add(distinguishedName.ToUpper(), policyID);
                 }
             }
@@ -520,8 +520,8 @@ namespace Mobile.Business {
 
         /// <summary>
         /// Payload IDs are mixed: integers name device configurations and strings name general
-        /// payloads. Integer IDs are loaded unless the filter is Device_computer, and string IDs
-        /// unless it is Device_targetSystem; any other filter loads both. An empty set returns an
+        /// payloads. Integer IDs are loaded unless the filter is General, and string IDs
+        /// unless it is ThinkSlate; any other filter loads both. An empty set returns an
         /// empty list without resolving a security provider.
         /// </summary>
         private List<ConfigData> GetConfigurations(HashSet<object> payloadIds, string domainName, string adUserName, string adPassword, string distinguishedName, ISecurityProvider securityProvider, DeviceConfigInfo.PayloadSource.TargetDevice targetDeviceFilter) {
@@ -537,9 +537,9 @@ namespace Mobile.Business {
 
                 ConfigData configDataToAdd;
                 foreach (object idOrName in payloadIds) {
-                    if (idOrName is int && !targetDeviceFilter.Equals(DeviceConfigInfo.PayloadSource.TargetDevice.Device_computer)) {
+                    if (idOrName is int && !targetDeviceFilter.Equals(DeviceConfigInfo.PayloadSource.TargetDevice.General)) {
                         configDataToAdd = new ConfigData();
-                        configDataToAdd.Config = deviceConfigSettingsDb.GetEvritraDeviceConfig((int)idOrName, securityProvider, ref deviceConfigInfo);
+                        configDataToAdd.Config = deviceConfigSettingsDb.GetEvritraDeviceConfig((int)idOrName, securityProvider, out deviceConfigInfo);
                         configDataToAdd.ConfigName = deviceConfigInfo.Name;
                         configDataToAdd.ConfigType = deviceConfigInfo.ConfigType;
                         configDataToAdd.ConfigSource = deviceConfigInfo.ConfigDevice;
@@ -548,13 +548,13 @@ namespace Mobile.Business {
                         // distinguished name, so overloads that pass null skip it.
                         if (configDataToAdd.ConfigType == "ConfigType_UserCertificate" && !string.IsNullOrEmpty(distinguishedName)) {
                             var userCertData = (UserCertificateConfig)configDataToAdd.Config;
-                            if (userCertData.CertLocationData.CertLocation == CertificateLocationData.CertificateLocation.AD_STORE) {
+                            if (userCertData.CertLocationData.CertLocation == CertificateLocationData.CertificateLocation.ActiveDirectoryUserCert) {
                                 configDataToAdd.CertDataAsString = LDAPQuerier.CertDataAsStringForUser(domainName, adUserName, adPassword, distinguishedName);
                             }
                         }
 
                         lp.Add(configDataToAdd);
-                    } else if (idOrName is string && !targetDeviceFilter.Equals(DeviceConfigInfo.PayloadSource.TargetDevice.Device_targetSystem)) {
+                    } else if (idOrName is string && !targetDeviceFilter.Equals(DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate)) {
                         configDataToAdd = new ConfigData();
                         configDataToAdd.GeneralConfigData = deviceConfigSettingsDb.GetGeneralDeviceConfigInfo((string) idOrName);
                         lp.Add(configDataToAdd);

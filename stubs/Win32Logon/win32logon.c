@@ -1,4 +1,4 @@
-/* Stand-in for Windows advapi32.dll LogonUser and kernel32.dll CloseHandle: LogonUser checks a local Unix account's password
+/* Stand-in for Windows advapi32.dll LogonUser (W and A forms) and kernel32.dll CloseHandle: LogonUser checks a local Unix account's password
    (shadow, crypt) and gives its uid as the token, the form Mono's WindowsIdentity takes; CloseHandle has nothing to close. */
 #include <crypt.h>
 #include <errno.h>
@@ -49,4 +49,29 @@ int LogonUser(const uint16_t *username, const uint16_t *domain, const uint16_t *
 int CloseHandle(intptr_t handle)
 {
 	return 1;
+}
+
+/* The ANSI form, for callers that declare LogonUser without CharSet.Unicode: Mono passes their
+   strings as UTF-8 (mapped with a dllentry to this name). */
+static void from_utf8(const unsigned char *s, uint16_t *out, size_t size)
+{
+	size_t n = 0;
+	for (; s != NULL && *s != 0 && n + 1 < size; n++) {
+		if (*s < 0x80) out[n] = *s++;
+		else if (*s < 0xE0 && s[1] != 0) { out[n] = (uint16_t)(((s[0] & 0x1F) << 6) | (s[1] & 0x3F)); s += 2; }
+		else if (s[1] != 0 && s[2] != 0) { out[n] = (uint16_t)(((s[0] & 0x0F) << 12) | ((s[1] & 0x3F) << 6) | (s[2] & 0x3F)); s += 3; }
+		else break;
+	}
+	out[n] = 0;
+}
+
+int LogonUserA(const char *username, const char *domain, const char *password, int logonType, int logonProvider, intptr_t *token)
+{
+	uint16_t name[256], pass[256];
+	int ok;
+	from_utf8((const unsigned char *)username, name, 256);
+	from_utf8((const unsigned char *)password, pass, 256);
+	ok = LogonUser(name, NULL, pass, logonType, logonProvider, token);
+	memset(pass, 0, sizeof pass);
+	return ok;
 }

@@ -89,6 +89,11 @@ namespace CyviVia.DataServices.Database
 					_oleDbHelper.Dispose();
 					_oleDbHelper = null;
 				}
+				if (_schema != null)
+				{
+					_schema.Dispose();
+					_schema = null;
+				}
 			}
 		}
 

@@ -117,12 +117,12 @@ namespace Mobile.Business.AndroidOem
         protected virtual void GetConfigForUser(string distinguishedName, out string policyName, out List<ConfigData> configurationData)
         {
             IUserPolicyLookup userPolicyLookup = UserPolicyLookup.GetInstance();
-            if (!userPolicyLookup.GetConfigurations(distinguishedName, out policyName, out configurationData))
+            if (!userPolicyLookup.GetConfigurations(distinguishedName, out policyName, out configurationData, null, Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate))
             {
                 var devicePolicyDb = DevicePolicySettingsDb.GetInstance();
                 int policyID = devicePolicyDb.GetDefaultPolicyID();
                 policyName = devicePolicyDb.GetDevicePolicyName(policyID);
-                configurationData = userPolicyLookup.GetConfigurations(policyID);
+                configurationData = userPolicyLookup.GetConfigurations(policyID, null, Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate);
             }
         }
 

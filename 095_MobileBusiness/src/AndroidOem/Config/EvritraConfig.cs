@@ -207,10 +207,10 @@ namespace Mobile.Business.AndroidOem.Config
 
                         switch (wpa2Config.KeyManagementType)
                         {
-                            case KeyManagement.WPA_8021X:
+                            case KeyManagement.IEEE8021X:
                                 wpa2ConfigType.keymgmt = keymgmttype.IEEE8021X;
                                 break;
-                            case KeyManagement.WPA_ENTERPRISE:
+                            case KeyManagement.WPA_EAP:
                                 wpa2ConfigType.keymgmt = keymgmttype.WPA_EAP;
                                 break;
                             case KeyManagement.WPA_PSK:
@@ -322,7 +322,7 @@ namespace Mobile.Business.AndroidOem.Config
                         // Shared and any value not listed here both map to Shared authentication.
                         switch(Wifi8021xConfig.AuthenticationAlgo)
                         {
-                            case W8021xConfig.AuthenticationAlgorithm.Leap:
+                            case W8021xConfig.AuthenticationAlgorithm.LEAP:
                                 Wifi8021xConfigType.AuthenticationAlgorithm = authenticationalgorthimtype.LEAP;
                                 break;
                             case W8021xConfig.AuthenticationAlgorithm.Open:
@@ -339,10 +339,10 @@ namespace Mobile.Business.AndroidOem.Config
                         // WPA_EAP, IEEE8021X.
                         switch(Wifi8021xConfig.KeyManagementType)
                         {
-                            case KeyManagement.WPA_8021X:
+                            case KeyManagement.IEEE8021X:
                                 Wifi8021xConfigType.keymgmt = keymgmttype.IEEE8021X;
                                 break;
-                            case KeyManagement.WPA_ENTERPRISE:
+                            case KeyManagement.WPA_EAP:
                                 Wifi8021xConfigType.keymgmt = keymgmttype.WPA_EAP;
                                 break;
                             case KeyManagement.WPA_PSK:
@@ -376,7 +376,7 @@ namespace Mobile.Business.AndroidOem.Config
                             case W8021xConfig.GroupCipher.TKIP:
                                 Wifi8021xConfigType.groupCipher = groupciphertype.TKIP;
                                 break;
-                            case W8021xConfig.GroupCipher.Wep104:
+                            case W8021xConfig.GroupCipher.WEP104:
                                 Wifi8021xConfigType.groupCipher = groupciphertype.WEP104;
                                 break;
                             default:
@@ -550,7 +550,7 @@ namespace Mobile.Business.AndroidOem.Config
                         // ItemElementName tells XmlSerializer which element to write Item under:
                         // encoded writes the entry's certificate data string, and any other
                         // location writes the file name.
-                        if (userCertificateConfig.CertLocationData.CertLocation == CertificateLocationData.CertificateLocation.Encoded)
+                        if (userCertificateConfig.CertLocationData.CertLocation == CertificateLocationData.CertificateLocation.ActiveDirectoryUserCert)
                         {
                             userCertConfig.ItemElementName = ItemChoiceType.encoded;
                             userCertConfig.Item = config.CertDataAsString;
@@ -622,37 +622,37 @@ namespace Mobile.Business.AndroidOem.Config
                         List<ItemsChoiceType1> deviceControlOptionsNames = new List<ItemsChoiceType1>();
                         List<controloptiontype> deviceControlOptions = new List<controloptiontype>();
                         
-                        deviceControlOptions.Add(deviceControlConfig.AllowBluetooth ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowBluetooth ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.Bluetooth);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowCamera ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowCamera ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.Camera);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowDataRoaming ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowDataRoaming ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.DataRoaming);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowMic ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowMic ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.Mic);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowMicroUSBPort ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowMicroUSBPort ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.MicroUSBPort);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowSDCardSlot ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowSDCardSlot ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.SDCardSlot);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowUnknownSources ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowUnknownSources ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.UnknownSources);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowUSBDebugging ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowUSBDebugging ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.USBDebugging);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowUSBPort ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowUSBPort ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.USBPort);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowWifi ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowWifi ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.Wifi);
 
-                        deviceControlOptions.Add(deviceControlConfig.AllowHDMI ? controloptiontype.enabled : controloptiontype.disabled);
+                        deviceControlOptions.Add(deviceControlConfig.AllowHDMI ? controloptiontype.Allow : controloptiontype.Block);
                         deviceControlOptionsNames.Add(ItemsChoiceType1.HDMI);
 
                         // The lists are copied into arrays only after every pair is added, so both
@@ -672,10 +672,10 @@ namespace Mobile.Business.AndroidOem.Config
                         List<ItemsChoiceType2> securityOptionsNames = new List<ItemsChoiceType2>();
                         List<securitypolicyoptiontype> securityOptions = new List<securitypolicyoptiontype>();
 
-                        securityOptions.Add(sConfig.RequireADScreenLock ? securitypolicyoptiontype.enabled : securitypolicyoptiontype.disabled);
+                        securityOptions.Add(sConfig.RequireADScreenLock ? securitypolicyoptiontype.Required : securitypolicyoptiontype.Notrequired);
                         securityOptionsNames.Add(ItemsChoiceType2.ADScreenLock);
 
-                        securityOptions.Add(sConfig.RequireSDCardEncryption ? securitypolicyoptiontype.enabled : securitypolicyoptiontype.disabled);
+                        securityOptions.Add(sConfig.RequireSDCardEncryption ? securitypolicyoptiontype.Required : securitypolicyoptiontype.Notrequired);
                         securityOptionsNames.Add(ItemsChoiceType2.SDCardEncryption);
                         
                         securitypolicytype securityConfig = new securitypolicytype();
@@ -686,7 +686,7 @@ namespace Mobile.Business.AndroidOem.Config
 
                         // The SD card encryption value is also added as a bare option value to the
                         // Android policy list, apart from the security block.
-                        androidPolicySettings.Add(sConfig.RequireSDCardEncryption ? securitypolicyoptiontype.enabled : securitypolicyoptiontype.disabled);
+                        androidPolicySettings.Add(sConfig.RequireSDCardEncryption ? securitypolicyoptiontype.Required : securitypolicyoptiontype.Notrequired);
                         break;
 
                     // Allowed and denied access points go into one filter element; the choice enum

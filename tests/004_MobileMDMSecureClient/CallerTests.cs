@@ -1,0 +1,139 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Microsoft.Win32;
+using Mobile.Business.Database;
+using Mobile.MDMSecureClient;
+using Mobile.Public;
+using Mobile.Public.Profiles;
+using Tests.MobileBusinessDatabasePart;
+using Tests.MobileWcfServicePart;
+using Xunit;
+
+namespace Tests.MDMSecureClientPart
+{
+    /// <summary>
+    /// 004's Caller asking the MDM secure service (033) on the web host over HTTPS with the run's
+    /// client certificate (mobility/start-mobility.sh: LDWM CoreServer, MDMClientCert and the
+    /// certificates in Mono's machine stores), with devices, policies and directory users made here.
+    /// </summary>
+    [Collection("Mobility database")]
+    public class CallerTests : IDisposable
+    {
+        const string AliceDn = "cn=alice,ou=People,dc=suite,dc=test";
+        readonly string deviceId = "mdm-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+        readonly string payload = Guid.NewGuid().ToString();
+        readonly int device, policy, entry, ldapServer;
+        readonly IDevicePolicySettingsDb policies = DevicePolicySettingsDb.GetInstance("Default", "Default");
+
+        public CallerTests()
+        {
+            MobilityHost.EnsureRunning();
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\CyviVia\Mobility"))
+                key.SetValue("MDMClientCert", "Mobility Test CA");
+            // The directory of ldap/start-directory.sh, as the directory manager lists it.
+            MobileDb.Execute("INSERT INTO APM_LDAP_SERVER (LDAP_SERVER_URL, LDAP_USERNAME, LDAP_PASSWORD) VALUES (?, ?, ?)",
+                "LDAP://127.0.0.1", "cn=admin,dc=suite,dc=test", new Interop.DRMANAPILib.drmanapiclassClass().EncryptPassword("DirAdmin1"));
+            ldapServer = Convert.ToInt32(MobileDb.Scalar("SELECT MAX(APM_LDAP_SERVER_IDN) FROM APM_LDAP_SERVER"));
+            MobileDb.Execute("INSERT INTO O_MobileProfileConfigItem (PayloadUUID, PayloadIdentifier, PayloadDisplayName, PayloadType, PayloadVersion, PayloadBlob) VALUES (?, ?, ?, ?, ?, ?)",
+                payload, "com.suite.wifi." + payload, "Office Wi-Fi", "com.apple.wifi.managed", 1, "blob");
+            var p = new MobileDevicePolicy { Name = "MDM " + payload, Description = "tests", Rank = -1 };
+            p.ConfigurationIDs.Add(payload);
+            policy = policies.AddDevicePolicy(p);
+            entry = ADEntryDb.GetInstance().Add(new ADEntry("suite.test", AliceDn, "alice", "user"));
+            ADEntryPoliciesDb.GetInstance().SetPolicy(entry, policy);
+            device = MobileDb.AddDevice(deviceId, "IOS", "alice@suite.test", scanType: "Mobile Agent", mdmToken: "token-" + deviceId);
+        }
+
+        public void Dispose()
+        {
+            policies.DeleteDevicePolicy(policy);
+            ADEntryDb.GetInstance().Delete(entry);
+            MobileDb.DeleteDevice(device);
+            MobileDb.Execute("DELETE FROM O_MobileProfileConfigItem WHERE PayloadUUID = ?", payload);
+            MobileDb.Execute("DELETE FROM APM_LDAP_SERVER WHERE APM_LDAP_SERVER_IDN = ?", ldapServer);
+        }
+
+        [Fact]
+        public void A_device_gets_the_profile_of_its_directory_user()
+        {
+            Caller caller = Caller.GetCaller();
+
+            Assert.Equal(new[] { policy }, caller.MDMDeviceProfileIDs(deviceId).ProfileIDs);
+            GeneralDeviceProfile profile = Assert.Single(caller.MDMDeviceProfiles(deviceId).ProfileList);
+            Assert.Equal("MDM " + payload, profile.Name);
+            Assert.Equal("Office Wi-Fi", Assert.Single(profile.GeneralPayloads).PayloadDisplayName);
+            Assert.Equal("MDM " + payload, caller.MDMDeviceProfile(policy).Name);
+            Assert.Equal("com.suite.wifi." + payload, caller.MDMGeneralPayload(payload).PayloadIdentifier);
+            Assert.Empty(caller.MDMDeviceProfiles("unknown-device").ProfileList);
+        }
+
+        [Fact]
+        public void The_enrolment_settings_asked_for_come_back()
+        {
+            MobileDb.Execute("INSERT INTO MobileIOSEnrollment (Name, Organization) VALUES (?, ?)", "First " + payload, "Suite");
+            MobileDb.Execute("INSERT INTO MobileIOSEnrollment (Name, Organization) VALUES (?, ?)", "Second " + payload, "Suite");
+            int second = Convert.ToInt32(MobileDb.Scalar("SELECT MobileIOSEnrollment_Idn FROM MobileIOSEnrollment WHERE Name = ?", "Second " + payload));
+            try
+            {
+                Assert.Equal("Second " + payload, Caller.GetCaller().MDMEnrollmentSettings(second).Name);
+            }
+            finally { MobileDb.Execute("DELETE FROM MobileIOSEnrollment WHERE Name LIKE ?", "% " + payload); }
+        }
+
+        [Fact]
+        public void Enrolment_white_lists_an_agent_device_when_only_selected_devices_may_connect()
+        {
+            IConnectionRuleDb rules = ConnectionRuleDb.GetInstance();
+            string blockType = rules.GetBlockType();
+            rules.SetBlockType(EnumBlockType.AllowSelected.ToString());
+            try
+            {
+                Caller caller = Caller.GetCaller();
+                Assert.True(caller.DeviceHasEnrolled(deviceId));
+                Assert.True(caller.DeviceHasEnrolledIdn(device));
+                Assert.False(caller.DeviceHasEnrolled("unknown-device"));
+                Assert.True(caller.DeviceHasUnEnrolled(deviceId));
+            }
+            finally { rules.SetBlockType(blockType); }
+            Assert.Contains(CommandsDb.GetInstance().GetAllCommands(), c => c.Type == "Mobile.AddActiveSyncDevicesToWhiteList.Exchange2010" && c.Data.Contains(deviceId));
+        }
+
+        [Fact]
+        public void Unmanaging_clears_the_flag_and_tells_the_command_server()
+        {
+            // The post goes to https://<core>/MobileCommandService/ (025's web app) through the TLS
+            // front, which logs each request; 033 sends it without a Content-Type, so the front
+            // answers 415 (as .NET's WCF would) and the log line has no body.
+            string posted = "\"POST /MobileCommandService/MobileCommandService.svc/UnmanageDevice HTTP/1.1\"";
+            string log = System.IO.Path.Combine(MobilityHost.Root, "web", "run", "mobility-access.log");
+            Func<int> posts = () => System.IO.File.Exists(log) ? ReadShared(log).Split('\n').Count(line => line.Contains(posted)) : 0;
+            MobilityHost.EnsureRunning();
+            int before = posts();
+
+            string token = "token-" + deviceId;
+            Caller.GetCaller().UnManage(token);
+
+            Assert.Equal(0, Convert.ToInt32(MobileDb.Scalar("SELECT Managed FROM O_MobileIdentity WHERE MdmDeviceToken = ?", token)));
+            for (int i = 0; i < 50 && posts() == before; i++)
+                Thread.Sleep(100);
+            Assert.Equal(before + 1, posts());
+        }
+
+        static string ReadShared(string path)
+        {
+            using (var stream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
+            using (var reader = new System.IO.StreamReader(stream))
+                return reader.ReadToEnd();
+        }
+
+        [Fact]
+        public void The_service_refuses_a_client_without_a_certificate_of_the_run()
+        {
+            var request = (HttpWebRequest)WebRequest.Create(MobilityHost.Https + "/cyvivia/Mobile.MDMSecure/MDMSecureWebService.svc/DeviceHasEnrolled?deviceId=" + deviceId);
+            var e = Assert.Throws<WebException>(() => request.GetResponse());
+            Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)e.Response).StatusCode);
+        }
+    }
+}
