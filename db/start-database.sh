@@ -32,6 +32,16 @@ for _ in $(seq 1 30); do
     sleep 1
 done
 
+# The test run and the web host together hold more pooled connections than the default 100.
+if [ "$(su postgres -c "psql -p $PORT -tAc 'show max_connections'")" -lt 500 ]; then
+    su postgres -c "psql -p $PORT -qc 'ALTER SYSTEM SET max_connections = 500'"
+    pg_ctlcluster "$PG_VERSION" main restart
+    for _ in $(seq 1 30); do
+        su postgres -c "psql -p $PORT -tAc 'select 1'" >/dev/null 2>&1 && break
+        sleep 1
+    done
+fi
+
 # 3. Role and database (idempotent).
 psql_admin() { su postgres -c "psql -p $PORT -v ON_ERROR_STOP=1 -tAq $*"; }
 if [ "$(psql_admin "-c \"SELECT 1 FROM pg_roles WHERE rolname='$DB_USER'\"")" != "1" ]; then

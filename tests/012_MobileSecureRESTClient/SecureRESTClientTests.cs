@@ -90,6 +90,7 @@ namespace Tests.SecureRESTClientPart
             X509Certificate2 clientPublic = new X509Certificate2(Client.RawData);
             InStore(StoreName.My, new[] { Other, clientPublic }, () =>
             {
+                object before = Registry.LocalMachine.CreateSubKey(MobilityKey).GetValue("MDMClientCert");
                 try
                 {
                     SetIssuer("Tests012 CA");
@@ -101,7 +102,7 @@ namespace Tests.SecureRESTClientPart
                     Assert.Contains(all.Cast<X509Certificate>(), c => c.GetCertHashString() == Other.GetCertHashString());
                     Assert.Contains(all.Cast<X509Certificate>(), c => c.GetCertHashString() == Client.GetCertHashString());
                 }
-                finally { SetIssuer(null); }
+                finally { SetIssuer((string)before); }
             });
         }
 

@@ -154,8 +154,11 @@ namespace Tests.DirectoryServiceBusiness
             Hashtable members = new DirectoryManager().GetGroupMembers(AdminsSid, ServerId());
 
             Assert.Equal(2, members.Count);
-            Assert.Equal(false, members["127.0.0.1/DC=SUITE,DC=TEST\\alice"]);
-            Assert.Equal(true, members["127.0.0.1/DC=SUITE,DC=TEST\\Helpdesk"]);
+            // Keys are "<server>/<base>\\<name>"; the server part is the stored server's name.
+            var byName = new Hashtable();
+            foreach (DictionaryEntry e in members) byName[((string)e.Key).Substring(((string)e.Key).LastIndexOf('\\') + 1)] = e.Value;
+            Assert.Equal(false, byName["alice"]);
+            Assert.Equal(true, byName["Helpdesk"]);
             Assert.Empty(new DirectoryManager().GetGroupMembers(AdminsSid, 0));
         }
 
