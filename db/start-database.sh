@@ -58,20 +58,7 @@ PGOPTIONS="-c client_min_messages=warning" PGPASSWORD="$DB_PASSWORD" psql -h 127
     -v ON_ERROR_STOP=1 -q -f "$HERE/schema.sql"
 
 # 5. Connection settings in Mono's registry (HKLM), password stored plain (no "PWD Encrypted").
-REG_ROOT="${MONO_REGISTRY_PATH:-/etc/mono/registry}/LocalMachine"
-# set_reg <key path, backslashes> <value name> <string|int> <data>: replaces one value, keeps the rest.
-set_reg() {
-    local dir file
-    dir="$REG_ROOT/$(echo "$1" | tr '\\' '/' | tr '[:upper:]' '[:lower:]')"
-    file="$dir/values.xml"
-    mkdir -p "$dir"
-    [ -f "$file" ] || printf '<values>\n</values>\n' > "$file"
-    NAME="$2" TYPE="$3" DATA="$4" perl -0pi -e '
-        my ($n, $t, $d) = ($ENV{NAME}, $ENV{TYPE}, $ENV{DATA});
-        for ($d) { s/&/&amp;/g; s/</&lt;/g; s/>/&gt;/g; }
-        s{<value name="\Q$n\E"\s[^>]*>.*?</value>\s*}{}s;
-        s{</values>}{<value name="$n"\ntype="$t">$d</value>\n</values>};' "$file"
-}
+. "$HERE/set-reg.sh"
 CORE="$(hostname)"
 SOURCE="127.0.0.1"
 [ "$PORT" = "5432" ] || SOURCE="127.0.0.1,$PORT"

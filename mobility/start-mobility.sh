@@ -63,19 +63,7 @@ openssl x509 -in "$CERTS/server.crt" -outform der -out "$MACHINE_STORE/certs/Tru
 certmgr -add -c -m -p "$PFX_PASSWORD" My "$CERTS/client.p12" >/dev/null
 
 # 3. Registry values, in Mono's registry (HKLM); set_reg <key> <name> <string|int> <data>.
-REG_ROOT="${MONO_REGISTRY_PATH:-/etc/mono/registry}/LocalMachine"
-set_reg() {
-    local dir file
-    dir="$REG_ROOT/$(echo "$1" | tr '\\' '/' | tr '[:upper:]' '[:lower:]')"
-    file="$dir/values.xml"
-    mkdir -p "$dir"
-    [ -f "$file" ] || printf '<values>\n</values>\n' > "$file"
-    NAME="$2" TYPE="$3" DATA="$4" perl -0pi -e '
-        my ($n, $t, $d) = ($ENV{NAME}, $ENV{TYPE}, $ENV{DATA});
-        for ($d) { s/&/&amp;/g; s/</&lt;/g; s/>/&gt;/g; }
-        s{<value name="\Q$n\E"\s[^>]*>.*?</value>\s*}{}s;
-        s{</values>}{<value name="$n"\ntype="$t">$d</value>\n</values>};' "$file"
-}
+. "$ROOT/db/set-reg.sh"
 MOBILITY='SOFTWARE\CyviVia\Mobility'
 set_reg "$MOBILITY" ServerURL string "https://localhost/CyviVia/Mobility/MobileWebService.svc"
 set_reg "$MOBILITY" MDMClientCert string "$CA_NAME"
