@@ -60,6 +60,11 @@ MACHINE_STORE=/usr/share/.mono
 mkdir -p "$MACHINE_STORE/new-certs/Trust" "$MACHINE_STORE/certs/TrustedPeople"
 cp "$CERTS/ca.crt" "$MACHINE_STORE/new-certs/Trust/$(openssl x509 -in "$CERTS/ca.crt" -noout -subject_hash).0"
 openssl x509 -in "$CERTS/server.crt" -outform der -out "$MACHINE_STORE/certs/TrustedPeople/mobility-server.cer"
+# Client certificates of earlier runs' CAs bear the same issuer name, which the client picks by:
+# drop them, so only this run's certificate is found.
+for f in "$MACHINE_STORE"/certs/My/*.cer; do
+    [ -f "$f" ] && openssl x509 -inform der -in "$f" -noout -issuer 2>/dev/null | grep -q "CN *= *$CA_NAME\$" && rm -f "$f"
+done
 certmgr -add -c -m -p "$PFX_PASSWORD" My "$CERTS/client.p12" >/dev/null
 
 # 3. Registry values, in Mono's registry (HKLM); set_reg <key> <name> <string|int> <data>.
