@@ -55,8 +55,12 @@ fi
 
 # 2. Mono's machine certificate stores (Mono's TLS looks trusted roots up in new-certs/Trust by
 # subject hash; certmgr has no TrustedPeople store, whose folder takes the file as it is).
-certmgr -add -c -m Trust "$CERTS/ca.crt" >/dev/null
 MACHINE_STORE=/usr/share/.mono
+# Earlier runs' test CAs bear the same name: drop them before this run's CA is trusted.
+for f in "$MACHINE_STORE"/certs/Trust/*.cer; do
+    [ -f "$f" ] && openssl x509 -inform der -in "$f" -noout -subject 2>/dev/null | grep -q "CN *= *$CA_NAME\$" && rm -f "$f"
+done
+certmgr -add -c -m Trust "$CERTS/ca.crt" >/dev/null
 mkdir -p "$MACHINE_STORE/new-certs/Trust" "$MACHINE_STORE/certs/TrustedPeople"
 cp "$CERTS/ca.crt" "$MACHINE_STORE/new-certs/Trust/$(openssl x509 -in "$CERTS/ca.crt" -noout -subject_hash).0"
 openssl x509 -in "$CERTS/server.crt" -outform der -out "$MACHINE_STORE/certs/TrustedPeople/mobility-server.cer"
