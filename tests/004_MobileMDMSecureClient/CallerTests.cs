@@ -32,6 +32,9 @@ namespace Tests.MDMSecureClientPart
             MobilityHost.EnsureRunning();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\CyviVia\Mobility"))
                 key.SetValue("MDMClientCert", "Mobility Test CA");
+            // Mono hands a kept connection to the core (from a test without certificates) on to the next request.
+            string core = (string)Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Intel\CyviVia\LDWM").GetValue("CoreServer");
+            ServicePointManager.FindServicePoint(new Uri("https://" + core)).CloseConnectionGroup("");
             // The directory of ldap/start-directory.sh, as the directory manager lists it.
             MobileDb.Execute("INSERT INTO APM_LDAP_SERVER (LDAP_SERVER_URL, LDAP_USERNAME, LDAP_PASSWORD) VALUES (?, ?, ?)",
                 "LDAP://127.0.0.1", "cn=admin,dc=suite,dc=test", new Interop.DRMANAPILib.drmanapiclassClass().EncryptPassword("DirAdmin1"));
