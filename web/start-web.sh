@@ -11,11 +11,13 @@ HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 ROOT="$(cd "$HERE/.." && pwd)"
 RUN="${SUITE_WEB_RUN:-$HERE/run}"
 URL="http://127.0.0.1:18080"
-FCGI_SOCKET="tcp:127.0.0.1:19080"
+FCGI_PORT=19080
 
 # The web apps: virtual path, part folder(s) holding markup, web.config and the csproj (comma
-# separated when one web app spans several parts; the first holds the csproj), site folder, and
-# a path under the virtual path that answers once the app is up.
+# separated when one web app spans several parts; the first holds the csproj), site folder, a
+# path under the virtual path that answers once the app is up, and, for a web app that needs a
+# fastcgi-mono-server4 of its own, its port (web/nginx.conf passes its path there): 042 loads the
+# native SQLite of System.Data.SQLite, which fails in a process that holds Mono's (stubs/VistaDB).
 WEB_APPS=(
     "/MasterEditor  045_MasterEditorWeb/src  MasterEditor  Services/MEConfigService.svc"
     "/CyviVia/Mobility  075_MobileWcfService/src  Mobility  MobileWebService.svc/WindowsAuthSvc"
@@ -23,10 +25,17 @@ WEB_APPS=(
     "/BrateLin  005_BrateLin/src  BrateLin  RegisterDevice.aspx?device_id=00probe"
     "/SelraRia  019_SelraRia/src  SelraRia  RegisterDevice.aspx"
     "/LDAndroidWebService  026_AthenaAndroidDataTypes/src/LDAndroidWebService  LDAndroidWebService  AssetInventoryService.asmx"
+    "/mplocal  042_SelmelinCommandWS/src,060_SelmelinCommandWS/src  mplocal  iOSCommandWS.asmx  19081"
+    "/APNSWS  050_SelmelinAPNSWS/src  APNSWS  APNSWS.asmx"
+    "/SyvoNix  046_SyvoNix/src  SyvoNix  LDData.asmx"
+    "/MobileCommandService  025_MobileCommandService/src  MobileCommandService  MobileCommandService.svc/GetRightClickMenu?deviceId=none"
+    "/LDC2DMRegister  035_LDC2DMRegister/src  LDC2DMRegister  RegisterDevice.aspx"
+    "/AndroidConfig  089_AndroidConfig/src  AndroidConfig  androidconfig.aspx?deviceid=probe&update=1"
+    "/AthenaMobileConfig  022_AthenaMobileConfig/src  AthenaMobileConfig  ready.html"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
-MARKUP='.*\.\(svc\|asmx\|aspx\|ascx\|asax\|ashx\|master\|config\|html\|htm\|css\|js\|xap\|png\|gif\|jpg\|ico\)'
+MARKUP='.*\.\(svc\|asmx\|aspx\|ascx\|asax\|ashx\|master\|config\|html\|htm\|css\|js\|xap\|png\|gif\|jpg\|ico\|xml\)'
 
 # 1. Servers from Debian.
 if ! command -v fastcgi-mono-server4 >/dev/null 2>&1 || ! command -v nginx >/dev/null 2>&1; then
@@ -42,9 +51,10 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 # 3. Site folders: markup beside web.config, assemblies in bin/. The data-service components that
 # 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
 # which is a web app's setup folder.
-applications=""
+declare -A applications
 for entry in "${WEB_APPS[@]}"; do
-    read -r vpath parts site probe <<< "$entry"
+    read -r vpath parts site probe port <<< "$entry"
+    port="${port:-$FCGI_PORT}"
     dest="$RUN/sites/$site"
     rm -rf "$dest"
     mkdir -p "$dest/bin"
@@ -63,7 +73,7 @@ for entry in "${WEB_APPS[@]}"; do
     for dll in "$dest"/bin/CyviVia.DataServices.*.dll; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
-    applications="${applications:+$applications,}$vpath:$dest/"
+    applications[$port]="${applications[$port]:+${applications[$port]},}$vpath:$dest/"
 done
 
 # 4. fastcgi-mono-server4 (Mono's ASP.NET) and nginx, each recording its process id.
@@ -78,14 +88,17 @@ fi
 export LD_LIBRARY_PATH="$(ls -d "$RUN"/sites/*/bin | paste -sd:)${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 # Windows paths (backslashes) of the web apps map to files (MONO_IOMAP); event log entries go to
 # Mono's local event log (/var/lib/mono/eventlog).
-MONO_IOMAP=all MONO_EVENTLOG_TYPE=local nohup fastcgi-mono-server4 "/applications=$applications" "/socket=$FCGI_SOCKET" \
-    > "$RUN/fastcgi.log" 2>&1 < /dev/null &
-echo $! > "$RUN/fastcgi.pid"
+for port in "${!applications[@]}"; do
+    name=fastcgi; [ "$port" = "$FCGI_PORT" ] || name="fastcgi-$port"
+    MONO_IOMAP=all MONO_EVENTLOG_TYPE=local nohup fastcgi-mono-server4 "/applications=${applications[$port]}" "/socket=tcp:127.0.0.1:$port" \
+        > "$RUN/$name.log" 2>&1 < /dev/null &
+    echo $! > "$RUN/$name.pid"
+done
 nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"
 
 # 5. Wait until each web app answers (the first request compiles the site).
 for entry in "${WEB_APPS[@]}"; do
-    read -r vpath parts site probe <<< "$entry"
+    read -r vpath parts site probe port <<< "$entry"
     code=000
     for _ in $(seq 1 120); do
         code="$(curl -s -o /dev/null -w '%{http_code}' "$URL$vpath/$probe" || true)"
@@ -93,7 +106,7 @@ for entry in "${WEB_APPS[@]}"; do
         sleep 1
     done
     if [ "$code" != "200" ]; then
-        echo "web app $vpath did not answer (HTTP $code); see $RUN/fastcgi.log" >&2
+        echo "web app $vpath did not answer (HTTP $code); see $RUN/fastcgi*.log" >&2
         exit 1
     fi
     echo "web app $vpath ready at $URL$vpath/"

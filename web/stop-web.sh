@@ -5,8 +5,7 @@ set -u
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 RUN="${SUITE_WEB_RUN:-$HERE/run}"
 
-for name in nginx fastcgi xvfb; do
-    pidfile="$RUN/$name.pid"
+for pidfile in "$RUN"/nginx.pid "$RUN"/fastcgi*.pid "$RUN"/xvfb.pid; do
     [ -f "$pidfile" ] || continue
     pid="$(cat "$pidfile" 2>/dev/null || true)"
     if [ -n "$pid" ] && kill -0 "$pid" 2>/dev/null; then

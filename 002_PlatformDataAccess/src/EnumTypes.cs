@@ -31,5 +31,13 @@ namespace PlatformDataAccess
         UNMANAGE_AND_PUSH,
         RESET_AGENT,
         DELETE_ALL_COMMANDS,
+
+        // Android agent command names, sent by name.
+        policy_wipe,
+        policy_lock,
+        policy,
+        collector,
+        updater,
+        unmanage,
     }
 }

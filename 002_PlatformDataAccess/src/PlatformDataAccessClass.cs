@@ -447,7 +447,7 @@ namespace PlatformDataAccess
                         ms.Position = 0;
                         CredentialsPayload cPayload = (CredentialsPayload)serializer.ReadObject(ms);
                         var cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(cPayload.Certificate,
-                                                                                                        cPayload.Password as string);
+                                                                                                        cPayload.Password?.Value);
                         ppr.Thumbprint = cert.Thumbprint;
 
                         Certificates.Add(CertUUID, ppr);

@@ -42,7 +42,7 @@ namespace MobileCommandService
 
         [WebGet(UriTemplate = "GetRightClickMenu?deviceId={deviceId}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         [OperationContract]
-        private Dictionary<string, KeyValuePair<int, bool>> GetRightClickMenu(string deviceId)
+        public Dictionary<string, KeyValuePair<int, bool>> GetRightClickMenu(string deviceId)
         {
             LogToErrorFile("Starting GetRightClickMenu action.", DebugLevel.Debug);
             Dictionary<string, KeyValuePair<int, bool>> menu = null;
@@ -90,7 +90,7 @@ namespace MobileCommandService
 
         [WebInvoke(Method = "POST", BodyStyle = WebMessageBodyStyle.Wrapped, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         [OperationContract]
-        private void ExecuteRightClickMenu(Stream stream)
+        public void ExecuteRightClickMenu(Stream stream)
         {
             LogToErrorFile("Starting ExecuteRightClickMenu Action.", DebugLevel.Debug);
             try
@@ -196,7 +196,7 @@ namespace MobileCommandService
         }
         [WebInvoke(Method = "POST", BodyStyle = WebMessageBodyStyle.Wrapped, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         [OperationContract]
-        private void UnmanageDevice(string mdmToken)
+        public void UnmanageDevice(string mdmToken)
         {
             LogToErrorFile("Starting UnmanageDevice Action.", DebugLevel.Debug);
         }

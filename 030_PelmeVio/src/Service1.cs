@@ -371,7 +371,7 @@ namespace PelmeVio
 
                     // The enumerator only peeks, so messages over the limit stay in the queue;
                     // only the chosen message is removed, by ReceiveById.
-                    MessageEnumerator enumer = m_procMSMQ.GetMessageEnumerator2();
+                    MessageEnumerator enumer = QueueReceive.GetMessageEnumerator2(m_procMSMQ);
                     String MessageId = "";
                     bool ok = false;
 
@@ -397,6 +397,7 @@ namespace PelmeVio
                             WriteLog(LogType.ERROR, "Exception enumerating inprocess queue: " + exp.Message, EventLogEntryType.Error, 99);
                         }
                     }
+                    enumer.Dispose();
 
                     if (MessageId.Length > 0)
                     {
@@ -684,7 +685,7 @@ namespace PelmeVio
                 // MessageQueue.Exists accepts path names, not format names.
                 if (!m_inboundMessageQueuePath.ToLower().StartsWith(@"formatname"))
                 {
-                    if (!MessageQueue.Exists(m_inboundMessageQueuePath))
+                    if (!QueueReceive.Exists(m_inboundMessageQueuePath))
                     {
                         WriteLog(LogType.ERROR, "InboundMessageQueuePath - Queue does not exist: " + m_inboundMessageQueuePath + ", service disabled.", EventLogEntryType.Error, 2);
                         ThreadStartTimer.Enabled = true;
@@ -704,7 +705,7 @@ namespace PelmeVio
             {
                 if (!m_inprocessMessageQueuePath.ToLower().StartsWith(@"formatname"))
                 {
-                    if (!MessageQueue.Exists(m_inprocessMessageQueuePath))
+                    if (!QueueReceive.Exists(m_inprocessMessageQueuePath))
                     {
                         WriteLog(LogType.ERROR, "InProcessMessageQueuePath - Queue does not exist: " + m_inprocessMessageQueuePath + ", service disabled.", EventLogEntryType.Error, 2);
                         ThreadStartTimer.Enabled = true;
@@ -739,13 +740,13 @@ namespace PelmeVio
                 return;
             }
 
-            if (!m_inMSMQ.CanRead)
+            if (!QueueReceive.CanRead(m_inMSMQ))
             {
                 WriteLog(LogType.ERROR, "Queue cannot be read: " + m_inboundMessageQueuePath + " - Service is disabled ...", EventLogEntryType.Error, 3);
                 ThreadStartTimer.Enabled = true;
                 return;
             }
-            if (!m_procMSMQ.CanRead)
+            if (!QueueReceive.CanRead(m_procMSMQ))
             {
                 WriteLog(LogType.ERROR, "Queue cannot be read: " + m_inprocessMessageQueuePath + " - Service is disabled ...", EventLogEntryType.Error, 3);
                 ThreadStartTimer.Enabled = true;
@@ -761,7 +762,7 @@ namespace PelmeVio
             m_inMSMQ.ReceiveCompleted += new ReceiveCompletedEventHandler(inmsmq_ReceiveCompleted);
             // Only one receive is pending at a time, because the completion handler starts the
             // next BeginReceive after handing this one to a worker.
-            m_inMSMQ.BeginReceive();
+            QueueReceive.BeginReceive(m_inMSMQ, inmsmq_ReceiveCompleted);
         }
 
         /// <summary>
@@ -791,7 +792,7 @@ namespace PelmeVio
                     bgw.RunWorkerAsync(warg);
                 }
             }
-            m_inMSMQ.BeginReceive();
+            QueueReceive.BeginReceive(m_inMSMQ, inmsmq_ReceiveCompleted);
         }
 
     }

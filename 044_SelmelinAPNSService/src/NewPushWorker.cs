@@ -150,7 +150,7 @@ namespace Selmelin.APNSService
             while (m_bInternalStop == false)
             {
                 // Check we have read access
-                if (m_pushMessageQueue.CanRead == false)
+                if (QueueReceive.CanRead(m_pushMessageQueue) == false)
                 {
                     // This loop runs at most once: it either stops on missing read permission or
                     // arms the handler and breaks.
@@ -170,7 +170,7 @@ namespace Selmelin.APNSService
                 Log(LogLevel.Debug, "First BeginReceive...");
                 // Only this call starts receiving; after that, each completed receive starts the
                 // next one itself.
-                m_pushMessageQueue.BeginReceive();
+                QueueReceive.BeginReceive(m_pushMessageQueue, pushqueue_ReceiveCompleted);
                 break;
             }
 
@@ -426,7 +426,7 @@ namespace Selmelin.APNSService
             if (m_serviceStarted == true)
             {
                 Log(LogLevel.Trace, "BeginReceive.");
-                m_pushMessageQueue.BeginReceive();
+                QueueReceive.BeginReceive(m_pushMessageQueue, pushqueue_ReceiveCompleted);
             }
             else
             {

@@ -38,7 +38,7 @@ namespace Selmelin.CommandWS
                 platformtype, deviceid, commandid, args );
             try
             {
-                DemandCommand cmd = new DemandCommand( platformtype, deviceid, commandid, args );
+                DemandCommand_2 cmd = new DemandCommand_2( platformtype, deviceid, commandid, args );
                 MessageQueue queue = GetMessageQueue();
                 queue.Send(cmd);
             }
@@ -71,7 +71,7 @@ namespace Selmelin.CommandWS
             try
             {
                 String [] argList = ArgSplit( args );
-                DemandCommand cmd = new DemandCommand(platformtype, deviceid, commandid, argList);
+                DemandCommand_2 cmd = new DemandCommand_2(platformtype, deviceid, commandid, argList);
                 MessageQueue queue = GetMessageQueue();
                 queue.Send(cmd);
             }
@@ -347,7 +347,8 @@ namespace Selmelin.CommandWS
             //
             try
             {
-                if (MessageQueue.Exists(msgQueueName))
+                // Mono's MSMQ (its RabbitMQ provider) answers false to Exists for every queue.
+                if (MessageQueue.Exists(msgQueueName) || Type.GetType("Mono.Runtime") != null)
                 {
                     retVal = new MessageQueue(msgQueueName);
                 }

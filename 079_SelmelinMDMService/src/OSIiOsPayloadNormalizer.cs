@@ -25,7 +25,7 @@ namespace Selmelin.MDM.Service
     /// Holds only stateless static methods: nothing is cached between calls, so each result depends
     /// only on its argument and the objects reachable from it.
     /// </summary>
-    internal static class OSIiOsPayloadNormalizer
+    public static class OSIiOsPayloadNormalizer
     {
         /// <summary>
         /// Maps the editor's encryption choice onto the three-way Any/WEP/WPA target setting. For
@@ -49,40 +49,40 @@ namespace Selmelin.MDM.Service
             normalizedPayload.PayloadDescription = payload.PayloadDescription;
             normalizedPayload.SSID = payload.SSID;
 
-            // Set only by the three choices EapOnlyAny, WEP40Hex and WPA2MixedEnterprise. It
+            // Set only by the three choices Any_Enterprise, WEP_Enterprise and WPA_WPA2_Enterprise. It
             // decides whether the EAP block near the end of the method is built at all.
             var eclRequired = false;
 
             // EnumVal is cast to the editor's own enum so each case can name an editor choice.
             // Several editor choices collapse onto one target value and differ only in
             // eclRequired.
-            switch ((MasterEditor.Web.WifiPayload.EncryptionTypes)payload.EncryptionType.EnumVal)
+            switch ((MasterEditor.Web.WifiPayload.Encryption)payload.EncryptionType.EnumVal)
             {
                 //OSIAnyEncryption
-                case MasterEditor.Web.WifiPayload.EncryptionTypes.EapOnlyAny:
+                case MasterEditor.Web.WifiPayload.Encryption.Any_Enterprise:
                     eclRequired = true;
                     normalizedPayload.EncryptionType = WiFiPayload.Encryption.Any;
                     break;
-                // The editor's None still maps to Any, not to Encryption.None, so the password
+                // The editor's Any_Personal maps to Any, not to Encryption.None, so the password
                 // copy below still runs for it.
-                case MasterEditor.Web.WifiPayload.EncryptionTypes.None:
+                case MasterEditor.Web.WifiPayload.Encryption.Any_Personal:
                     normalizedPayload.EncryptionType = WiFiPayload.Encryption.Any;
                     break;
 
                 //OSIWEP
-                case MasterEditor.Web.WifiPayload.EncryptionTypes.WEP:
+                case MasterEditor.Web.WifiPayload.Encryption.WEP:
                     normalizedPayload.EncryptionType = WiFiPayload.Encryption.WEP;
                     break;
-                case MasterEditor.Web.WifiPayload.EncryptionTypes.WEP40Hex:
+                case MasterEditor.Web.WifiPayload.Encryption.WEP_Enterprise:
                     eclRequired = true;
                     normalizedPayload.EncryptionType = WiFiPayload.Encryption.WEP;
                     break;
 
                 //OSIWPA
-                case MasterEditor.Web.WifiPayload.EncryptionTypes.WPAPSK:    
+                case MasterEditor.Web.WifiPayload.Encryption.WPA_WPA2:    
                     normalizedPayload.EncryptionType = WiFiPayload.Encryption.WPA;
                     break;
-                case MasterEditor.Web.WifiPayload.EncryptionTypes.WPA2MixedEnterprise:
+                case MasterEditor.Web.WifiPayload.Encryption.WPA_WPA2_Enterprise:
                     eclRequired = true;
                     normalizedPayload.EncryptionType = WiFiPayload.Encryption.WPA;
                     break;
@@ -251,15 +251,15 @@ namespace Selmelin.MDM.Service
             normalizedPayload.ForceEncryptedBackup = payload.ForceEncryptedBackup;
             // The region and the three media ratings are each cast from EnumVal by numeric value
             // and copied independently, with no check that a rating belongs to the chosen region.
-            normalizedPayload.RatingRegion = (RestrictionPayload.RatingRegions)payload.RatingRegion.EnumVal;
-            normalizedPayload.RatingApps = (RestrictionPayload.AppRating)payload.RatingApps.EnumVal;
-            normalizedPayload.RatingMovies = (RestrictionPayload.MovieRating)payload.RatingMovies.EnumVal;
-            normalizedPayload.RatingTVShows = (RestrictionPayload.TVShowRating)payload.RatingTVShows.EnumVal;
+            normalizedPayload.RatingRegion = (SolraNor.Region)payload.RatingRegion.EnumVal;
+            normalizedPayload.RatingApps = (AppRestrictionRating)payload.RatingApps.EnumVal;
+            normalizedPayload.RatingMovies = (MovieRestrictionRating)payload.RatingMovies.EnumVal;
+            normalizedPayload.RatingTVShows = (TVRestrictionRating)payload.RatingTVShows.EnumVal;
             // Uses the same assign-and-test pattern as the camera flag. The cookie setting inside
             // is cast from EnumVal like the ratings.
             if (normalizedPayload.AllowSafari = payload.AllowSafari)
             {
-                normalizedPayload.SafariAcceptCookies = (RestrictionPayload.CookieSetting)payload.SafariAcceptCookies.EnumVal;
+                normalizedPayload.SafariAcceptCookies = (RestrictionPayload.AcceptCookies)payload.SafariAcceptCookies.EnumVal;
                 normalizedPayload.SafariAllowAutoFill = payload.SafariAllowAutoFill;
                 normalizedPayload.SafariAllowJavaScript = payload.SafariAllowJavaScript;
                 normalizedPayload.SafariAllowPopups = payload.SafariAllowPopups;
@@ -291,7 +291,7 @@ namespace Selmelin.MDM.Service
             normalizedPayload.Host = payload.Host;
             // The sync window is cast from EnumVal by numeric value, so the editor and target
             // enums need matching numbering.
-            normalizedPayload.MailNumberOfPastDaysToSync = (EASPayload.MailNumberOfPastDaysToSyncTimes)payload.MailNumberOfPastDaysToSync.EnumVal;
+            normalizedPayload.MailNumberOfPastDaysToSync = (EASPayload.SyncDays)payload.MailNumberOfPastDaysToSync.EnumVal;
             if (!string.IsNullOrEmpty(payload.Password))
             {
                 normalizedPayload.Password = payload.Password;
@@ -342,7 +342,7 @@ namespace Selmelin.MDM.Service
             normalizedPayload.EmailAccountName = payload.EmailAccountName;
             normalizedPayload.EmailAccountType = (EmailPayload.AccountType)payload.EmailAccountType.EnumVal;
             normalizedPayload.EmailAddress = payload.EmailAddress;
-            normalizedPayload.IncomingMailServerAuthentication = (EmailPayload.EmailAuthenticationSetting)payload.IncomingMailServerAuthentication.EnumVal;
+            normalizedPayload.IncomingMailServerAuthentication = (EmailPayload.AuthType)payload.IncomingMailServerAuthentication.EnumVal;
             normalizedPayload.IncomingMailServerHostName = payload.IncomingMailServerHostName;
             // Any other account type leaves the path prefix at the target's default.
             if (normalizedPayload.EmailAccountType == EmailPayload.AccountType.IMAP)
@@ -359,7 +359,7 @@ namespace Selmelin.MDM.Service
             {
                 normalizedPayload.IncomingPassword = payload.IncomingPassword;
             }
-            normalizedPayload.OutgoingMailServerAuthentication = (EmailPayload.EmailAuthenticationSetting)payload.OutgoingMailServerAuthentication.EnumVal;
+            normalizedPayload.OutgoingMailServerAuthentication = (EmailPayload.AuthType)payload.OutgoingMailServerAuthentication.EnumVal;
             normalizedPayload.OutgoingMailServerHostName = payload.OutgoingMailServerHostName;
             normalizedPayload.OutgoingMailServerPortNumber = (ushort)payload.OutgoingMailServerPortNumber;
             if (!string.IsNullOrEmpty(payload.OutgoingMailServerUsername))
@@ -480,7 +480,7 @@ namespace Selmelin.MDM.Service
                     setting.LDAPSearchSettingDescription = item.LDAPSearchSettingDescription;
                     // The scope passes EnumVal through without a cast, unlike the other enum
                     // fields in this class.
-                    setting.LDAPSearchSettingScope = item.LDAPSearchSettingScope.EnumVal;
+                    setting.LDAPSearchSettingScope = (LDAPPayload.LDAPSearchSetting.LDAPScope)item.LDAPSearchSettingScope.EnumVal;
                     setting.LDAPSearchSettingSearchBase = item.LDAPSearchSettingSearchBase;
                     list.Add(setting);
                 }
@@ -736,13 +736,13 @@ namespace Selmelin.MDM.Service
             // none of them.
             switch (payload.PayloadContent.AltNameType.EnumVal)
             {
-                case MasterEditor.Web.SCEPPayload.SCEPSettingsPayload.SubjectAltNameTypes.DNSName:
+                case MasterEditor.Web.SCEPPayload.SCEPSettingsPayload.SubjectAltNameTypes.DNS:
                     altName.DNSName = payload.PayloadContent.SubjAltName.DNSName;
                     break;
-                case MasterEditor.Web.SCEPPayload.SCEPSettingsPayload.SubjectAltNameTypes.RFC822Name:
+                case MasterEditor.Web.SCEPPayload.SCEPSettingsPayload.SubjectAltNameTypes.RFC_822:
                     altName.RFC822Name = payload.PayloadContent.SubjAltName.RFC822Name;
                     break;
-                case MasterEditor.Web.SCEPPayload.SCEPSettingsPayload.SubjectAltNameTypes.UniformResourceIdentifier:
+                case MasterEditor.Web.SCEPPayload.SCEPSettingsPayload.SubjectAltNameTypes.URI:
                     altName.UniformResourceIdentifier = payload.PayloadContent.SubjAltName.UniformResourceIdentifier;
                     break;
             }
@@ -851,7 +851,7 @@ namespace Selmelin.MDM.Service
 
             // VPNType is assigned directly rather than through EnumVal, and every later branch
             // tests the copied value, not the editor's.
-            normalizedPayload.VPNType = payload.VPNType;
+            normalizedPayload.VPNType = (VPNPayload.VPNTypes)payload.VPNType;
             normalizedPayload.UserDefinedName = payload.UserDefinedName;
 
             var normalizedIPv4Payload = new VPNPayload.IPv4Payload();
@@ -887,7 +887,7 @@ namespace Selmelin.MDM.Service
             // Auto configuration type.
             normalizedProxiesPayload.ProxyAutoConfigEnable = payload.Proxies.ProxyAutoConfigEnable;
             normalizedProxiesPayload.ProxyAutoDiscoveryEnable = payload.Proxies.ProxyAutoDiscoveryEnable;
-            if (payload.Proxies.ProxyConfigType.Equals(MasterEditor.Web.VPNPayload.ProxiesPayload.ProxyConfigTypes.Auto))
+            if (payload.Proxies.ProxyConfigType.Equals(MasterEditor.Web.VPNPayload.ProxiesPayload.ProxyConfigTypes.Automatic))
             {
                 normalizedProxiesPayload.ProxyAutoConfigURLString = payload.Proxies.ProxyAutoConfigURLString;
             }
@@ -978,9 +978,9 @@ namespace Selmelin.MDM.Service
                     List<string> retry = new List<string>();
                     foreach (var item in payload.IPSec.OnDemandVPNEntryList)
                     {
-                        if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.IPSecPayload.OnDemandVPNEntryActions.VPNNeverConnect))
+                        if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.IPSecPayload.OnDemandVPNEntryActions.NeverEstablish))
                             never.Add(item.RemoteAddress);
-                        else if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.IPSecPayload.OnDemandVPNEntryActions.VPNOnDemandRetry))
+                        else if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.IPSecPayload.OnDemandVPNEntryActions.EstablishIfNeeded))
                             retry.Add(item.RemoteAddress);
                         else
                             always.Add(item.RemoteAddress);
@@ -1014,10 +1014,10 @@ namespace Selmelin.MDM.Service
 
             // A Vendor VPN carries a sub-type, an EVPN block and a vendor configuration. The
             // custom sub-type also takes its identifier from the vendor configuration.
-            if (normalizedPayload.VPNType.Equals(VPNPayload.VPNTypes.Vendor))
+            if (normalizedPayload.VPNType.Equals(VPNPayload.VPNTypes.VPN))
             {
-                normalizedPayload.VPNSubType = payload.VPNSubType;
-                if (normalizedPayload.VPNSubType.Equals(VPNPayload.VPNSubTypes.custom))
+                normalizedPayload.VPNSubType = (VPNPayload.VPNSubTypes)payload.VPNSubType;
+                if (normalizedPayload.VPNSubType.Equals(VPNPayload.VPNSubTypes.Custom))
                 {
                     normalizedPayload.CustomVPNSubTypeIdentifier = payload.VendorConfig.Identifier;
                 }
@@ -1046,9 +1046,9 @@ namespace Selmelin.MDM.Service
                 List<string> retry = new List<string>();
                 foreach (var item in payload.EVPN.OnDemandVPNEntryList)
                 {
-                    if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.EVPNPayload.OnDemandVPNEntryActions.VPNNeverConnect))
+                    if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.EVPNPayload.OnDemandVPNEntryActions.NeverEstablish))
                         never.Add(item.RemoteAddress);
-                    else if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.EVPNPayload.OnDemandVPNEntryActions.VPNOnDemandRetry))
+                    else if (item.VPNDemandAction.Equals(MasterEditor.Web.VPNPayload.EVPNPayload.OnDemandVPNEntryActions.EstablishIfNeeded))
                         retry.Add(item.RemoteAddress);
                     else
                         always.Add(item.RemoteAddress);
@@ -1072,7 +1072,7 @@ namespace Selmelin.MDM.Service
                 
                 // Group, realm and role are copied for every vendor kind except Citrix, which
                 // leaves these three at their defaults.
-                if (!payload.VPNAllType.Equals(MasterEditor.Web.VPNPayload.VPNAllTypes.Citrix))
+                if (!payload.VPNAllType.ToString().Equals("Citrix"))
                 {
                     normalizedVendorConfigPayload.Group = payload.VendorConfig.Group;
                     normalizedVendorConfigPayload.Realm = payload.VendorConfig.Realm;

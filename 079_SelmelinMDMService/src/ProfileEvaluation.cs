@@ -13,16 +13,23 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using CommandClassLibrary;
 using CommandQueueAccess;
-using CommandQueueFramework.Utilities;
-using DpsLibrary.AppMgmt;
 using NLog;
 using SolraNor;
 using PlatformDataAccess;
 using MasterEditor.Web;
 using System.Runtime.Serialization;
 using System.Security.Cryptography.X509Certificates;
+using AdvancedPayload = MasterEditor.Web.AdvancedPayload;
+using CalDAVPayload = MasterEditor.Web.CalDAVPayload;
+using CardDAVPayload = MasterEditor.Web.CardDAVPayload;
+using EASPayload = MasterEditor.Web.EASPayload;
+using EmailPayload = MasterEditor.Web.EmailPayload;
+using LDAPPayload = MasterEditor.Web.LDAPPayload;
+using SCEPPayload = MasterEditor.Web.SCEPPayload;
+using PasscodePayload = MasterEditor.Web.PasscodePayload;
+using VPNPayload = MasterEditor.Web.VPNPayload;
+using WebClipsPayload = MasterEditor.Web.WebClipsPayload;
 
 namespace Selmelin.MDM.Service
 {
@@ -281,7 +288,7 @@ namespace Selmelin.MDM.Service
                     // while the remaining payloads are still added.
                     try
                     {
-                        BasicPayload convertedPayload = ConvertContentDetail(payload, dInfo);
+                        SolraNor.BasicPayload convertedPayload = ConvertContentDetail(payload, dInfo);
                         if (convertedPayload != null)
                         {
                             Log(LogLevel.Debug, "adding payload for " + payload.PayloadType);
@@ -435,10 +442,10 @@ namespace Selmelin.MDM.Service
         /// dInfo.UserId. The result then goes through OSIiOsPayloadNormalizer, and the stored
         /// PayloadIdentifier is copied onto the converted object.
         /// </summary>
-        private BasicPayload ConvertContentDetail(ProfilePayload payload, DeviceInfo dInfo)
+        private SolraNor.BasicPayload ConvertContentDetail(ProfilePayload payload, DeviceInfo dInfo)
         {
             // Get concrete payload objects by payload type
-            BasicPayload convertedPayload = null;
+            SolraNor.BasicPayload convertedPayload = null;
             try
             {
                 Log(LogLevel.Debug, 

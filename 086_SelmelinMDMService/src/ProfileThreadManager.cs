@@ -15,13 +15,9 @@ using System.Threading;
 using CommandQueueAccess;
 using Selmelin.MDM.Service.APNSWebRef;
 using PlatformDataAccess;
-using OSIMasterPolicyUtility;
 using EvdeVio;
 using NLog;
-using OSIXMLConversion;
 using Selmelin.MDM.Service.Properties;
-using OSIPolicyUtils;
-using MasterEditor.Web.Lib;
 using SolraNor;
 
 namespace Selmelin.MDM.Service {

@@ -144,7 +144,7 @@ namespace Selmelin.C2DMService {
             {
                 // Without read access no receive could ever complete, so the worker stops instead
                 // of idling.
-                if (!m_pushMessageQueue.CanRead)
+                if (!QueueReceive.CanRead(m_pushMessageQueue))
                 {
                     Log(LogLevel.Error, "CanRead permission of queue not set.");
                     Log(LogLevel.Info, "Internal Stop");
@@ -161,7 +161,7 @@ namespace Selmelin.C2DMService {
                     Log(LogLevel.Debug, @"First BeginReceive...");
                     // Only this first receive is started here; every later one is started at the
                     // end of the handler.
-                    m_pushMessageQueue.BeginReceive();
+                    QueueReceive.BeginReceive(m_pushMessageQueue, pushqueue_ReceiveCompleted);
                 }
 
             }
@@ -303,7 +303,7 @@ namespace Selmelin.C2DMService {
             if (m_serviceStarted)
             {
                 Log(LogLevel.Trace, @"BeginReceive.");
-                m_pushMessageQueue.BeginReceive();
+                QueueReceive.BeginReceive(m_pushMessageQueue, pushqueue_ReceiveCompleted);
             }
             else
             {
@@ -510,7 +510,7 @@ namespace Selmelin.C2DMService {
                     // registration_id=.
                     string postData = String.Format("registration_id={0}", HttpUtility.UrlEncode(String.Empty));
 
-                    WebRequest request = WebRequest.Create(String.Format("http://localhost/athenaservices/LD-C2DMRegister.aspx?device_id={0}", deviceid));
+                    WebRequest request = WebRequest.Create(String.Format("{0}?device_id={1}", Settings.Default.C2DMRegisterURL, deviceid));
                     request.Method = "POST";
                     request.Timeout = 30000;
                     request.ContentType = "application/x-www-form-urlencoded";
@@ -520,6 +520,8 @@ namespace Selmelin.C2DMService {
                         byte[] bytes = Encoding.ASCII.GetBytes(postData);
                         post.Write(bytes, 0, bytes.Length);
                     }
+                    // The buffered body goes out only when the response is asked for.
+                    request.GetResponse().Close();
                 }
             }
             catch

@@ -1,7 +1,7 @@
 // System.DirectoryServices.DirectoryEntry as the suite calls it, for LDAP:// paths, over the
 // stand-in's LdapConnection. Values keep their type (binary attributes stay byte arrays), a
-// group's "Members" method lists its member entries, and tokenGroups is worked out from group
-// membership when the server does not compute it.
+// group's "Members" method lists its member entries, and tokenGroups and memberOf are worked out
+// from group membership when the server does not compute them.
 using System.Collections;
 using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
@@ -28,6 +28,9 @@ namespace System.DirectoryServices
             Username = username;
             Password = password;
         }
+
+        /// <summary>The bind is a simple bind with the given account whatever the authentication type.</summary>
+        public DirectoryEntry(string path, string username, string password, AuthenticationTypes authenticationType) : this(path, username, password) { }
 
         /// <summary>Wraps an entry handed out by Invoke("Members").</summary>
         public DirectoryEntry(object adsObject)
@@ -75,6 +78,17 @@ namespace System.DirectoryServices
             }
         }
 
+        /// <summary>The container one level up; the entry itself must exist on the server.</summary>
+        public DirectoryEntry Parent
+        {
+            get
+            {
+                Fetch("1.1");
+                int comma = _dn.IndexOf(',');
+                return new DirectoryEntry(PathOf(comma < 0 ? "" : _dn.Substring(comma + 1)), Username, Password);
+            }
+        }
+
         public PropertyCollection Properties
         {
             get
@@ -88,6 +102,14 @@ namespace System.DirectoryServices
         {
             _properties = new PropertyCollection();
             Load(Fetch("*"));
+            if (_dn.Length > 0 && _properties["memberOf"].Count == 0)
+            {
+                using (LdapConnection conn = Connect())
+                {
+                    SearchRequest req = new SearchRequest(NamingContext(conn), "(member=" + EscapeFilter(_dn) + ")", SearchScope.Subtree, "1.1");
+                    foreach (SearchResultEntry g in ((SearchResponse)conn.SendRequest(req)).Entries) _properties["memberOf"].Add(g.DistinguishedName);
+                }
+            }
         }
 
         public void RefreshCache(string[] propertyNames)
@@ -182,7 +204,7 @@ namespace System.DirectoryServices
                 }
                 catch (DirectoryOperationException e)
                 {
-                    throw new COMException("There is no such object on the server. " + e.Message, unchecked((int)0x80072030));
+                    throw new DirectoryServicesCOMException("There is no such object on the server. " + e.Message, unchecked((int)0x80072030));
                 }
             }
         }
@@ -247,6 +269,13 @@ namespace System.DirectoryServices
             foreach (byte b in bytes) sb.Append(b.ToString("x2"));
             return sb.ToString();
         }
+    }
+
+    public enum AuthenticationTypes { None = 0, Secure = 1 }
+
+    public class DirectoryServicesCOMException : COMException
+    {
+        public DirectoryServicesCOMException(string message, int errorCode) : base(message, errorCode) { }
     }
 
     public class PropertyCollection : IEnumerable

@@ -114,6 +114,14 @@ namespace SqlServerOleDb
             if (State == ConnectionState.Open) throw new InvalidOperationException("The connection is already Open (state=Open).");
             if (Inner == null) Inner = new NpgsqlConnection(ToNpgsql(_connectionString));
             try { Inner.Open(); }
+            catch (NpgsqlException e) when (e.Message.Contains("pool has been exhausted"))
+            {
+                // As the framework's pools do, take back the connections of objects dropped unclosed (see Dispose).
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                try { Inner.Open(); }
+                catch (NpgsqlException again) { throw new OleDbException(again); }
+            }
             catch (NpgsqlException e) { throw new OleDbException(e); }
         }
 
@@ -178,7 +186,8 @@ namespace SqlServerOleDb
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && Inner != null) { Inner.Dispose(); Inner = null; }
+            // Finalized unclosed, the connection goes back to the pool (not at shutdown, when the pool goes too).
+            if (Inner != null && (disposing || !Environment.HasShutdownStarted)) { Inner.Dispose(); Inner = null; }
             base.Dispose(disposing);
         }
     }

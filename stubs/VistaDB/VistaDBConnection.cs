@@ -40,7 +40,8 @@ namespace VistaDB.Provider
             if (!System.IO.File.Exists(file.ToString()))
                 throw new VistaDBDataTableException("Database file not found: " + file, null);
             Inner = Factory.CreateConnection();
-            Inner.ConnectionString = "Data Source=" + file;
+            // No enlisting in an ambient transaction, which Mono's WCF leaves on a thread (its writes would never commit).
+            Inner.ConnectionString = "Data Source=" + file + ";Enlist=N";
             Inner.Open();
         }
 

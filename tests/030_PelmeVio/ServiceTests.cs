@@ -11,12 +11,22 @@ namespace Tests.PelmeVio
 {
     /// <summary>
     /// The mobile management service (030) taking messages from the real inbound queue through
-    /// Service1.ProcessMessage, reading the device rows the pages stored and posting scans to the
-    /// collector stand-in; its event log entries and mail.
+    /// Service1.ProcessMessage, and from its own test queue through its started loop, reading the
+    /// device rows the pages stored and posting scans to the collector stand-in; its event log
+    /// entries and mail.
     /// </summary>
     public class ServiceTests
     {
-        static readonly Service1 service = Create();
+        /// <summary>Inbound queue of the service the tests start: Create points its settings there, away from the shared queues.</summary>
+        const string ServiceInbound = @".\Private$\PelmeVioTests";
+        static readonly StartableService service = Create();
+
+        /// <summary>The service with the start and stop mono-service calls.</summary>
+        class StartableService : Service1
+        {
+            public void Start() { OnStart(new string[0]); }
+            public void End() { OnStop(); }
+        }
 
         /// <summary>
         /// Builds the service as mono-service does, with its settings. Under mono-service the README
@@ -24,19 +34,20 @@ namespace Tests.PelmeVio
         /// "\iOSDeviceType.txt") find its files; here the files are laid down under those very names.
         /// Event log entries go to Mono's local event log, as for the running service.
         /// </summary>
-        static Service1 Create()
+        static StartableService Create()
         {
             DeviceServices.Ensure();
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local");
             string bin = Path.GetDirectoryName(typeof(Service1).Assembly.Location);
             string dir = Path.Combine(Path.GetTempPath(), "PelmeVioTests");
             Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(bin, "ServiceSettings.config"), dir + @"\ServiceSettings.config", true);
-            File.Copy(Path.Combine(bin, "ServiceSettings.config"), Path.Combine(dir, "ServiceSettings.config"), true); // XmlDocument.Load reads the name as a URI
+            string settings = File.ReadAllText(Path.Combine(bin, "ServiceSettings.config")).Replace(@"Private$\CyviVia", @"Private$\PelmeVioTests");
+            File.WriteAllText(dir + @"\ServiceSettings.config", settings);
+            File.WriteAllText(Path.Combine(dir, "ServiceSettings.config"), settings); // XmlDocument.Load reads the name as a URI
             File.Copy(Path.Combine(bin, "iOSDeviceType.txt"), bin + @"\iOSDeviceType.txt", true);
             string cwd = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(dir);
-            try { return new Service1(); }
+            try { return new StartableService(); }
             finally { Directory.SetCurrentDirectory(cwd); }
         }
 
@@ -73,12 +84,20 @@ namespace Tests.PelmeVio
             Assert.DoesNotContain("Owner Email", scan);
         }
 
+        /// <summary>The message 019 queued, moved to the started service's own inbound queue, is taken by its loop.</summary>
         [Fact]
-        public void Ios_enrolment_from_the_queue_is_posted_with_owner_and_computed_enrolment()
+        public void Ios_enrolment_queued_for_the_started_service_is_posted_with_owner_and_computed_enrolment()
         {
             string id = "04" + Guid.NewGuid().ToString("N").Substring(0, 10);
             Tests.SelraRia.RegisterDeviceTests.Enrol(id);
-            string scan = Process(id);
+            Message queued = DeviceServices.Receive(DeviceServices.InboundQueue, id);
+            DateTime since = DateTime.UtcNow;
+            using (var q = new MessageQueue(ServiceInbound, QueueAccessMode.SendAndReceive))
+                q.Send(queued);
+            service.Start();
+            string scan;
+            try { scan = DeviceServices.Scan("Device ID = " + id + "\r\n", since) ?? DeviceServices.Scan("Device ID = " + id + "\r\n", since); }
+            finally { service.End(); }
             Assert.NotNull(scan);
             Assert.Contains("Owner Email = jsmith@example.com\r\n", scan);
             Assert.Contains("Model = iPhone 4\r\n", scan);

@@ -28,6 +28,7 @@ namespace Tests.MobileBusinessPart
     {
         const string ExchangeUser = @"SUITE\exadmin", ExchangePassword = "Exchange2010!";
         const string BesHost = "localhost:18445", BesUser = @"SUITE\besadmin", BesPassword = "BesAdmin5!";
+        const string DirAdmin = "cn=admin,dc=suite,dc=test", HelpdeskDn = "cn=Helpdesk,ou=Groups,dc=suite,dc=test";
 
         static MobileBusinessTests() { Tests.MobileWcfServicePart.MobilityHost.EnsureRunning(); }
 
@@ -115,13 +116,16 @@ namespace Tests.MobileBusinessPart
         }
 
         [Fact]
-        public void A_user_gets_the_policy_of_its_own_entry_or_else_the_default()
+        public void A_user_gets_the_policy_of_its_own_entry_else_of_its_group_else_the_default()
         {
             IDevicePolicySettingsDb policies = DevicePolicySettingsDb.GetInstance("Default", "Default");
             int policy = policies.AddDevicePolicy(new MobileDevicePolicy { Name = Unique("Lookup "), Description = "tests", Rank = -1 });
             string dn = "CN=" + Unique("user") + ",OU=People,DC=suite,DC=test";
             int entry = ADEntryDb.GetInstance().Add(new ADEntry("suite.test", dn, "user", "user"));
             ADEntryPoliciesDb.GetInstance().SetPolicy(entry, policy);
+            // The directory of ldap/start-directory.sh: bob is a member of Helpdesk, carol of a group without a policy.
+            int group = ADEntryDb.GetInstance().Add(new ADEntry("suite.test", HelpdeskDn, "Helpdesk", "group"));
+            ADEntryPoliciesDb.GetInstance().SetPolicy(group, policy);
             try
             {
                 IUserPolicyLookup lookup = UserPolicyLookup.GetInstance();
@@ -135,11 +139,17 @@ namespace Tests.MobileBusinessPart
                 // A domain root has no groups to inherit from: the default policy applies.
                 Assert.True(lookup.LookupPolicy("suite.test", "reader", "pw", "DC=suite,DC=test", out found, out inheritedFrom));
                 Assert.Equal(policies.GetDefaultPolicyID(), found);
+                Assert.True(lookup.LookupPolicy("127.0.0.1", DirAdmin, "DirAdmin1", "cn=bob,ou=People,dc=suite,dc=test", out found, out inheritedFrom));
+                Assert.Equal(policy, found);
+                Assert.Equal(HelpdeskDn, inheritedFrom);
+                Assert.True(lookup.LookupPolicy("127.0.0.1", DirAdmin, "DirAdmin1", "cn=carol,ou=People,dc=suite,dc=test", out found, out inheritedFrom));
+                Assert.Equal(policies.GetDefaultPolicyID(), found);
             }
             finally
             {
                 policies.DeleteDevicePolicy(policy);
                 ADEntryDb.GetInstance().Delete(entry);
+                ADEntryDb.GetInstance().Delete(group);
             }
         }
 

@@ -1,7 +1,7 @@
 /*
- * Exposes three read-only application-scoped settings through one shared instance: the message
- * queue path the push worker listens on, the C2DM send endpoint it posts to, and the LocalMachine
- * registry subkey path that holds the sender's auth token. Each getter reads its value from the
+ * Exposes four read-only application-scoped settings through one shared instance: the message
+ * queue path the push worker listens on, the C2DM send endpoint it posts to, the device
+ * registration page it clears registrations on, and the LocalMachine registry subkey path that holds the sender's auth token. Each getter reads its value from the
  * application configuration and falls back to the attribute default when none is configured.
  */
 namespace Selmelin.C2DMService.Properties {
@@ -38,6 +38,15 @@ namespace Selmelin.C2DMService.Properties {
         public string C2DM_URL {
             get {
                 return ((string)(this["C2DM_URL"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost/athenaservices/LD-C2DMRegister.aspx")]
+        public string C2DMRegisterURL {
+            get {
+                return ((string)(this["C2DMRegisterURL"]));
             }
         }
         

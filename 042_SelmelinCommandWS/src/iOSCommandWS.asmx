@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Selmelin.CommandWS.iOSCommandWS, Selmelin.CommandWS" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Selmelin.APNSWS.APNSWS, Selmelin.APNSWS" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="Selmelin.CommandWS.DemandCommandWS, Selmelin.CommandWS" %>

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using PlatformDataAccess;
+using Selmelin.CommandClassLibrary;
+using Selmelin.MDM.Service;
+using Tests.PlatformDataAccess002;
+using Tests.SelmelinMDMService;
+using Xunit;
+
+namespace Tests.SelmelinMDMService079
+{
+    [Collection("MDM stores")]
+    public class DemandCommandTests
+    {
+        /// <summary>Runs one on-demand request through the service's worker, as its manager does.</summary>
+        static void RunWorker(object request)
+        {
+            // The type 002's loader finds beside the library (test runs shadow-copy each assembly apart).
+            PlatformDataAccessClass.PlatformDataAccessType = typeof(MimeRix);
+            Type worker = typeof(InventoryThreadManager).Assembly.GetType("Selmelin.MDM.Service.DemandCommandWorkerThread");
+            var done = new AutoResetEvent(false);
+            object w = Activator.CreateInstance(worker, 1, done, request, "");
+            Assert.True((bool)worker.GetMethod("Start").Invoke(w, new[] { request }));
+            Assert.True(done.WaitOne(20000));
+        }
+
+        [Fact]
+        public void RealtimeLock_ReplacesQueuedLock_AndPushesTheDevice()
+        {
+            using (var stores = new MdmStores())
+            {
+                RunWorker(new DemandCommand("udid-1", "tok", "magic", "RealTime", "Lock"));
+                RunWorker(new DemandCommand("udid-1", "tok", "magic", "RealTime", "Lock"));
+
+                Assert.Equal(new[] { "udid-1|REALTIME|LOCK|20|QUEUED" }, stores.Commands());
+                Assert.Equal(2, stores.PushBodies().Count);
+                Assert.Contains("<Udid>udid-1</Udid>", stores.PushBodies()[0]);
+                Assert.Contains("<Magic>magic</Magic>", stores.PushBodies()[0]);
+            }
+        }
+
+        [Fact]
+        public void DeleteAll_EmptiesTheDevicesQueue_WithoutPush()
+        {
+            using (var stores = new MdmStores())
+            {
+                RunWorker(new DemandCommand("udid-1", "tok", "magic", "INVENTORY", ""));
+                RunWorker(new DemandCommand("udid-2", "tok", "magic", "REALTIME", "WIPE"));
+                Assert.Equal(8, stores.Commands().Count);
+
+                RunWorker(new DemandCommand("udid-1", "tok", "magic", "DELETEALL", ""));
+
+                Assert.Equal(new[] { "udid-2|REALTIME|WIPE|10|QUEUED" }, stores.Commands());
+                Assert.Equal(2, stores.PushBodies().Count);
+            }
+        }
+
+        [Fact]
+        public void ProfileEvaluation_RemovesUnwantedProfile_ThenAsksForInventory()
+        {
+            var store = new FakeDeviceStore();
+            store.Installed.Add(FakeDeviceStore.Profile("old", "Athena+LD+++old+1+0+t", false));
+            Type type = typeof(InventoryThreadManager).Assembly.GetType("Selmelin.MDM.Service.ProfileEvaluation");
+            object evaluation = Activator.CreateInstance(type, new object[] { null });
+            type.GetProperty("DataAccess").SetValue(evaluation, store);
+
+            var commands = (List<CommandQueueAccess.iOSCommand>)type.GetMethod("CreateProfileCommandsForDevice", new[] { typeof(DeviceInfo) })
+                .Invoke(evaluation, new object[] { new DeviceInfo { DeviceId = "d1", Udid = "udid-1" } });
+
+            Assert.Equal("POLICY|REMOVEPROFILE|50", commands[0].CommandType + "|" + commands[0].CommandSubType + "|" + commands[0].Priority);
+            Assert.Contains("<string>old</string>", commands[0].Command);
+            Assert.Contains(commands.Skip(1), c => c.CommandType == "POSTPOLICYINVENTORY" && c.CommandSubType == "PROFILELIST");
+        }
+    }
+}

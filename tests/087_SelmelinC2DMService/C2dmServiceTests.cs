@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Messaging;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using C2dmSend;
+using Microsoft.Win32;
+using Selmelin.CommandClassLibrary;
+using Xunit;
+
+namespace Tests.C2dmService
+{
+    /// <summary>
+    /// 087 SelmelinC2DMService run under mono-service with its own settings: a C2DM command put on its
+    /// queue is posted to the C2DM stand-in with the sender token from the registry, and the newer
+    /// token the stand-in hands back replaces it there.
+    /// </summary>
+    public class C2dmServiceTests : IDisposable
+    {
+        const string Queue = @".\Private$\C2dmQueueTest", RegKey = @"Software\Selmelin Software\Athena\AndroidAuthTokenTest";
+        readonly string dir = Path.Combine(Path.GetTempPath(), "c2dm-" + Guid.NewGuid().ToString("N"));
+        readonly string record;
+
+        public C2dmServiceTests()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (root != null && !Directory.Exists(Path.Combine(root, "087_SelmelinC2DMService", "src"))) root = Path.GetDirectoryName(root);
+            root = root ?? Environment.GetEnvironmentVariable("SUITE_ROOT");
+            string bin = Path.Combine(root, "087_SelmelinC2DMService", "src", "bin", "Debug");
+            Directory.CreateDirectory(dir);
+            foreach (string f in Directory.GetFiles(bin)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            record = Path.Combine(dir, "pushes.txt");
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            new C2dmSendServer(port, record, "NEW-TOKEN").Start();
+
+            string config = Path.Combine(dir, "SelmelinC2DMService.exe.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace(@".\Private$\C2dmQueue<", Queue + "<")
+                .Replace("http://127.0.0.1:18087/", "http://127.0.0.1:" + port + "/").Replace(@"\AndroidAuthToken<", @"\AndroidAuthTokenTest<"));
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegKey))
+            {
+                key.SetValue("", "sender@example.com");
+                key.SetValue("sender@example.com", "OLD-TOKEN");
+            }
+            using (var q = new MessageQueue(Queue, QueueAccessMode.SendAndReceive))
+                q.Send(new C2dmCommand("dev-1", "reg-1", "collapse-1", "wipe now", null));
+
+            var start = new ProcessStartInfo("mono-service", "-l:" + dir + "/svc.lock -d:" + dir + " SelmelinC2DMService.exe") { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local";
+            using (Process p = Process.Start(start)) p.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            string lockFile = Path.Combine(dir, "svc.lock");
+            if (!File.Exists(lockFile)) return;
+            // SIGTERM runs OnStop; the RabbitMQ client's threads keep Mono's process alive after it.
+            string pid = File.ReadAllText(lockFile).Trim();
+            using (Process p = Process.Start("kill", pid)) p.WaitForExit();
+            Thread.Sleep(3000);
+            using (Process p = Process.Start("kill", "-9 " + pid)) p.WaitForExit();
+        }
+
+        static bool Within(int seconds, Func<bool> condition)
+        {
+            for (int i = 0; i < seconds * 4; i++, Thread.Sleep(250))
+                if (condition()) return true;
+            return false;
+        }
+
+        [Fact]
+        public void QueuedCommandIsPushedWithTheRegistryTokenWhichTheServersNewTokenThenReplaces()
+        {
+            Assert.True(Within(30, () => File.Exists(record) && File.ReadAllText(record).Length > 0), "no push reached the C2DM stand-in");
+            Assert.Equal("reg-1\tcollapse-1\twipe now\tOLD-TOKEN", File.ReadAllLines(record).Single());
+            Assert.True(Within(10, () =>
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegKey))
+                    return (string)key.GetValue("sender@example.com") == "NEW-TOKEN";
+            }));
+        }
+    }
+}
