@@ -1,6 +1,8 @@
 using System;
+using System.Messaging;
 using System.Net;
 using CyviVia.DataServices;
+using Selmelin.CommandClassLibrary;
 using Tests.SelmelinCommandWS;
 using Xunit;
 
@@ -31,6 +33,23 @@ namespace Tests.MobileCommandService
             string android = new WebClient().DownloadString(MdmWeb.BaseUrl + Svc + "GetRightClickMenu?deviceId=" + NewDevice(5));
             Assert.Contains("ContextMenu_RemovePasscode", android);
             Assert.DoesNotContain("ContextMenu_ForceCheckin", android);
+        }
+
+        [Fact]
+        public void AClickedActionGoesToTheCommandWebServiceAndIsQueued()
+        {
+            string id = NewDevice(4);
+            MdmWeb.Drain(@".\Private$\DemandCommand");
+            // As 053's console plug-in posts it: the JSON as text, read by the service as a raw stream.
+            var client = new WebClient();
+            client.Headers["Content-type"] = "application/text";
+            client.UploadString(MdmWeb.BaseUrl + Svc + "ExecuteRightClickMenu", "{\"operationId\":2,\"deviceId\":\"" + id + "\"}");
+
+            using (Message m = MdmWeb.Receive(@".\Private$\DemandCommand", typeof(DemandCommand), typeof(DemandCommand_2)))
+            {
+                var cmd = Assert.IsType<DemandCommand>(Assert.IsType<Message>(m).Body);
+                Assert.Equal(new[] { "udid-" + id, "RealTime", "Lock" }, new[] { cmd.UDID, cmd.CommandType, cmd.CommandSubType });
+            }
         }
     }
 }
