@@ -36,7 +36,8 @@ PFX_PASSWORD="mobility"
 CORE="$(hostname)"
 mkdir -p "$CERTS" "$ROOT/web/run"
 
-# 1. Certificates (kept across runs).
+# 1. Certificates (kept across runs); a client key with a short part is made again.
+. "$HERE/short-key-part.sh"
 if [ ! -f "$CERTS/client.p12" ]; then
     (
         cd "$CERTS"
@@ -45,7 +46,8 @@ if [ ! -f "$CERTS/client.p12" ]; then
         openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout server.key -out server.csr 2>/dev/null
         printf 'subjectAltName=DNS:localhost,DNS:%s,IP:127.0.0.1\nextendedKeyUsage=serverAuth\n' "$CORE" > server.ext
         openssl x509 -req -in server.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 3650 -extfile server.ext -out server.crt 2>/dev/null
-        openssl req -newkey rsa:2048 -nodes -subj "/CN=mdm-client" -keyout client.key -out client.csr 2>/dev/null
+        until openssl req -newkey rsa:2048 -nodes -subj "/CN=mdm-client" -keyout client.key -out client.csr 2>/dev/null \
+            && ! short_key_part client.key; do :; done
         printf 'extendedKeyUsage=clientAuth\n' > client.ext
         openssl x509 -req -in client.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 3650 -extfile client.ext -out client.crt 2>/dev/null
         # Mono reads only the older PKCS#12 encryption.

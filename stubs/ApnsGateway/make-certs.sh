@@ -7,6 +7,7 @@
 # existing certificates are kept.
 set -euo pipefail
 DIR="${1:-$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)/run}"
+. "$(dirname "${BASH_SOURCE[0]}")/../../mobility/short-key-part.sh"
 mkdir -p "$DIR" && cd "$DIR"
 if [ ! -f client.thumbprint ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=APNs stand-in CA" -keyout ca.key -out ca.crt 2>/dev/null
@@ -14,7 +15,8 @@ if [ ! -f client.thumbprint ]; then
     printf 'subjectAltName=DNS:localhost,IP:127.0.0.1\nextendedKeyUsage=serverAuth\n' > server.ext
     openssl x509 -req -in server.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 3650 -extfile server.ext -out server.crt 2>/dev/null
     openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -in server.crt -inkey server.key -passout pass:apns -out server.pfx
-    openssl req -newkey rsa:2048 -nodes -subj "/CN=APNs push client" -keyout client.key -out client.csr 2>/dev/null
+    until openssl req -newkey rsa:2048 -nodes -subj "/CN=APNs push client" -keyout client.key -out client.csr 2>/dev/null \
+        && ! short_key_part client.key; do :; done
     printf 'extendedKeyUsage=clientAuth\n' > client.ext
     openssl x509 -req -in client.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 3650 -extfile client.ext -out client.crt 2>/dev/null
     openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -in client.crt -inkey client.key -passout pass:apns -out client.p12
