@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 
@@ -17,7 +18,11 @@ namespace Tests.CertPermsPart
 
         public TestCertificate(bool withKey)
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048);
+            // Mono's store leaves off a key with a part a byte short (a leading zero): such a key is made again.
+            RSACryptoServiceProvider rsa;
+            RSAParameters p;
+            do { rsa = new RSACryptoServiceProvider(2048); p = rsa.ExportParameters(true); }
+            while (new[] { p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ }.Any(part => part[0] == 0));
             Type builderType = MonoSecurity.GetType("Mono.Security.X509.X509CertificateBuilder");
             object builder = Activator.CreateInstance(builderType, (byte)3);
             Action<string, object> set = (name, value) => builderType.GetProperty(name).SetValue(builder, value);
