@@ -32,7 +32,6 @@ namespace CyviVia.ManagementSuite.Database
         private readonly string _password;
         private OleDbConnection _connection;
         private OleDbTransaction _transaction;
-        private int _transactionDepth;
         private string _coreName;
         private OleDbConnection _dataServiceConnection;
         private IDatabase _dataService;
@@ -181,35 +180,21 @@ namespace CyviVia.ManagementSuite.Database
 
         #region Transactions
 
-        /// <summary>
-        /// Transactions nest, as callers begin one inside another (096's scan results): only the
-        /// outermost begin opens one and only the outermost commit commits; a rollback at any depth
-        /// rolls the whole transaction back, and the commits still pending after it do nothing.
-        /// </summary>
         public void BeginTransaction()
         {
-            if (_transactionDepth == 0)
-                _transaction = _connection.BeginTransaction();
-            _transactionDepth++;
+            _transaction = _connection.BeginTransaction();
         }
 
         public void CommitTransaction()
         {
-            if (_transactionDepth > 0 && --_transactionDepth == 0)
-            {
-                _transaction.Commit();
-                _transaction = null;
-            }
+            _transaction.Commit();
+            _transaction = null;
         }
 
         public void RollbackTransaction()
         {
-            if (_transactionDepth > 0)
-            {
-                _transactionDepth = 0;
-                _transaction.Rollback();
-                _transaction = null;
-            }
+            _transaction.Rollback();
+            _transaction = null;
         }
 
         /// <summary>
@@ -231,10 +216,8 @@ namespace CyviVia.ManagementSuite.Database
             command.CommandTimeout = Timeout;
             if (parameters != null)
             {
-                foreach (object item in parameters)
+                foreach (object value in parameters)
                 {
-                    // Callers also pass ready OleDbParameter objects: their values are bound.
-                    object value = item is OleDbParameter ? ((OleDbParameter)item).Value : item;
                     OleDbParameter parameter = command.CreateParameter();
                     // An enum goes in as its number, as OLE DB takes it.
                     parameter.Value = value == null ? DBNull.Value : value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value;

@@ -17,9 +17,7 @@ namespace Mobile.Public
         [EnumMember]
         Unowned,
         [EnumMember]
-        Owned,
-        [EnumMember]
-        Stolen
+        Owned
     }
 
     public enum DeviceWipeState
@@ -29,9 +27,7 @@ namespace Mobile.Public
         [EnumMember]
         PendingWipe,
         [EnumMember]
-        Wiped,
-        [EnumMember]
-        WipeBlocked
+        Wiped
     }
 
     /// <summary>
@@ -45,7 +41,6 @@ namespace Mobile.Public
         /// <summary>
         /// All equals 3, with both flags set.
         /// </summary>
-        All = Groups | Users,
-        BuiltInEntries = 0x4
+        All = Groups | Users
     }
 }

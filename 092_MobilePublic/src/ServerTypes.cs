@@ -25,9 +25,6 @@ namespace Mobile.Public
         MDM,
 
         [EnumMember]
-        BES,
-
-        [EnumMember]
-        Traveler
+        BES
     }
 }

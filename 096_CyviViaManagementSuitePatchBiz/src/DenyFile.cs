@@ -12,6 +12,7 @@ using Microsoft.Win32;
 using System.Security;
 
 using CyviVia.ManagementSuite;
+using CyviVia.Core.Alerting;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
 

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.Migration;
 
 using System.IO;
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using Microsoft.Win32;
 using CyviVia.ManagementSuite.PatchBiz;
+using CyviVia.ManagementSuite.PatchBiz.InventoryScan;
 using CyviVia.ManagementSuite.PatchBiz.XML;
 
 namespace CyviVia.ManagementSuite.PatchBiz

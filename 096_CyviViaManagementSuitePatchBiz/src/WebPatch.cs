@@ -131,7 +131,7 @@ public class WebPatch
             if (_corename == null)
             {
                 TaskApi taskApi = new TaskApi();
-                taskApi.GetCoreServerName(out _corename);
+                taskApi.GetCoreServerName(ref _corename);
             }
             return _corename;
         }

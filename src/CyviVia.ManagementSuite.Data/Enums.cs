@@ -39,11 +39,9 @@ namespace CyviVia.ManagementSuite.Data
 		FullAntiVirusClient = 4,
 		VirusWipe = 5,
 		VulScan = 6,
-		// The default behavior of each product area (patch scanning, spyware, antivirus, security)
-		// is one of the behavior types that have a default profile.
-		IsPatch = Agent,
-		IsSpyware = Compliance,
-		IsSecurity = EndpointSecurity,
+		IsPatch = VulScan,
+		IsSpyware = 7,
+		IsSecurity = 8,
 		Compliance = 9,
 		CustomVariable = 10,
 		CV = CustomVariable,
@@ -62,7 +60,7 @@ namespace CyviVia.ManagementSuite.Data
 		TrustedFileList = 19,
 		BehaviorTypeTrustedFileList = TrustedFileList,
 		EndpointSecurity = 20,
-		IntelligentUpdate = EndpointSecurity,
+		IntelligentUpdate = 21,
 		DesktopManager = 22,
 		ReplicationBehavior = 23,
 		Agent8021x = 24,

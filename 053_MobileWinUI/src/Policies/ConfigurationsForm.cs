@@ -8,7 +8,6 @@
  */
 using System;
 using Mobile.Public.Configurations;
-using Wifi = Mobile.Public.Configurations.Wifi;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Reflection;
@@ -237,7 +236,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message);
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
@@ -275,7 +274,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message);
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
@@ -301,7 +300,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message);
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
@@ -319,7 +318,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message);
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Mobile.WinUI.Framework;
 using Mobile.Public;
+using CyviVia.ManagementSuite.Localization;
 using System.Windows.Forms;
 
 namespace Mobile.WinUI.Policies

@@ -62,7 +62,7 @@ namespace Mobile.WinUI.Policies
                 // returns WPA_PSK.
                 switch (keyManagement)
                 {
-                    case KeyManagement.None:
+                    case KeyManagement.NONE:
                         return services.GetLocalizedString("Value_None");
 
                     case KeyManagement.WPA_EAP:
@@ -121,7 +121,7 @@ namespace Mobile.WinUI.Policies
                 // earlier enum value would win.
                 if (valueString == services.GetLocalizedString("Value_None"))
                 {
-                    return KeyManagement.None;
+                    return KeyManagement.NONE;
                 }
                 else if (valueString == services.GetLocalizedString("Value_KeyManagementWPA_EAP"))
                 {

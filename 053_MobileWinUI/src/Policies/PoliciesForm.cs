@@ -16,6 +16,7 @@ using Mobile.WinUI.Framework;
 using Mobile.Public.Configurations;
 using System.Linq;
 using Mobile.WinUI.Policies.Athena;
+using Mobile.WinUI.Configurations;
 
 namespace Mobile.WinUI.Policies
 {
@@ -152,13 +153,13 @@ namespace Mobile.WinUI.Policies
             IMobileServices services = MobileServices.GetInstance();
             switch (targetedDeviceEnum)
             {
-                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.General:
+                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.AndroidDevices:
                     targetedDevice = services.GetLocalizedString("TargetDevice_General");
                     break;
-                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate:
+                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.iOSDevices:
                     targetedDevice = services.GetLocalizedString("TargetDevice_ThinkSlate");
                     break;
-                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.All:
+                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.Unknown:
                 default:
                     targetedDevice = services.GetLocalizedString("TargetDevice_Unknown");
                     break;
@@ -349,7 +350,7 @@ namespace Mobile.WinUI.Policies
             int[] policyIDs = _webService.GetDevicePolicyIdentities(_prettyDefaultPolicyName, _prettyDefaultPolicyDescription);
             foreach (int id in policyIDs)
             {
-                var item = new PolicyListBoxItem(id, _webService.GetDevicePolicy(id, _prettyDefaultPolicyName, _prettyDefaultPolicyDescription, Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.All));
+                var item = new PolicyListBoxItem(id, _webService.GetDevicePolicy(id, _prettyDefaultPolicyName, _prettyDefaultPolicyDescription, Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.Unknown));
                 policiesLB.Items.Add(item);
             }
 
@@ -433,7 +434,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -466,7 +467,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -534,7 +535,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -567,7 +568,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -688,7 +689,7 @@ namespace Mobile.WinUI.Policies
                     e.Item.Checked = !e.Item.Checked;
                     _initialized = wasInitialized;
 
-                    System.Windows.Forms.MessageBox.Show(ex.ToString());
+                    System.Windows.MessageBox.Show(ex.ToString());
                 }
             }
         }
@@ -725,7 +726,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -751,7 +752,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.MessageBox.Show(ex.ToString());
             }
         }
 

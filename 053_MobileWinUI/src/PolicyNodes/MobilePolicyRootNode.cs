@@ -7,7 +7,9 @@
 using System;
 using System.Collections.Generic;
 using CyviVia.ManagementSuite.WinConsole;
+using Mobile.WinUI.Dalagent;
 using Mobile.WinUI.Framework;
+using Mobile.WinUI.Queries;
 
 namespace Mobile.WinUI.PolicyNodes
 {
@@ -42,7 +44,7 @@ namespace Mobile.WinUI.PolicyNodes
 
         public int ImageIndex
         {
-            get { return (int)Icons.IconsIndex.MobilePoliciesTopNode; }
+            get { return (int)TreeListImageEnum.Policies; }
         }
 
         public int SelectedImageIndex

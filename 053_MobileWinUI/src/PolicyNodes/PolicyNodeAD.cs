@@ -12,6 +12,7 @@ using System.Collections;
 using Mobile.WinUI.Framework;
 using Mobile.WinUI.Policies;
 using CyviVia.ManagementSuite.WinConsole;
+using DirectoryManager.Business;
 using Mobile.Public;
 namespace Mobile.WinUI.PolicyNodes
 {

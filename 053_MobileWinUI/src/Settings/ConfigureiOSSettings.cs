@@ -13,9 +13,11 @@ using System.Windows.Forms;
 
 using Mobile.Public;
 using Mobile.Public.Configurations;
+using Mobile.Public.Generic;
 using Mobile.Public.IOSSettings;
 using Mobile.Public.Profiles;
 using Mobile.WinUI.Framework;
+using Mobile.WinUI.IPhone.Profiles;
 using Mobile.WinUI.Policies;
 using Mobile.WinUI.Policies.Athena;
 
@@ -127,7 +129,7 @@ namespace Mobile.WinUI.Settings
         /// </summary>
         private void GetRootCertOptions( )
         {
-            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.ROOT );
+            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PT_ROOT );
             foreach ( GeneralDeviceConfigInfo gdc in lst )
             {
                 rootCertCB.Items.Add( new PayloadInfo { DisplayName = gdc.PayloadDisplayName, UUID = gdc.PayloadUUID } );
@@ -136,7 +138,7 @@ namespace Mobile.WinUI.Settings
 
         private void GetSignCertOptions( )
         {
-            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PKCS12 );
+            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PT_SIGN );
             foreach ( GeneralDeviceConfigInfo gdc in lst )
             {
                 signCertCB.Items.Add( new PayloadInfo { DisplayName = gdc.PayloadDisplayName, UUID = gdc.PayloadUUID } ); ;
@@ -145,7 +147,7 @@ namespace Mobile.WinUI.Settings
 
         private void GetEncryptCertOptions( )
         {
-            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PKCS1 );
+            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PT_ENC );
             foreach ( GeneralDeviceConfigInfo gdc in lst )
             {
                 encryptCertCB.Items.Add( new PayloadInfo { DisplayName = gdc.PayloadDisplayName, UUID = gdc.PayloadUUID } );

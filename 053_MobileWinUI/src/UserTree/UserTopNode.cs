@@ -10,10 +10,17 @@ using Mobile.Public;
 using System.Collections;
 using Mobile.WinUI.Framework;
 using CyviVia.ManagementSuite.WinConsole;
+using Mobile.WinUI.Configurations;
 using Mobile.WinUI.Policies;
+using CyviVia.ManagementSuite.ComponentLibrary;
 using System.Windows;
+using Mobile.WinUI.ThinkPadDevices;
+using Mobile.Public.ThinkPad;
 using System.Resources;
 using System.Linq;
+using Mobile.WinUI.Passwords;
+using Mobile.WinUI.DeviceConfig;
+using Mobile.WinUI.Logging;
 
 namespace Mobile.WinUI.UserTree
 {
@@ -46,7 +53,7 @@ namespace Mobile.WinUI.UserTree
         {
             get
             {
-                return (int)Icons.IconsIndex.UsersFolder;
+                return (int)ImageItem.UserTopNode;
             }
         }
 
@@ -105,7 +112,7 @@ namespace Mobile.WinUI.UserTree
 
         public void GetColumns(AddColumnDelegate addColumnDelegate)
         {
-            DeviceListNode.AddDefaultColumns(addColumnDelegate, showOwner: true);
+            DeviceListNode.AddDefaultColumns(addColumnDelegate, ShowUserColumn: true);
         }
 
         public bool DeleteSupported()

@@ -25,8 +25,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
             Log = 2,
             Block = 3,
             Auto = Automatic,
-            Automatic = 4,
-            Unprotected = Off
+            Automatic = 4
         }
 
         #region SaveToFile

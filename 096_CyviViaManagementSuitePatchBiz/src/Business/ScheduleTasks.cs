@@ -7,6 +7,7 @@
  * message. Group repair instead builds an APM policy configuration, upgrades it into a package,
  * and triggers the fix.
  */
+using UserManagement.Business;
 using System;
 using System.Data;
 using System.Text;
@@ -15,9 +16,8 @@ using CyviVia.ManagementSuite.PatchBiz.Tasks;
 using CyviVia.ManagementSuite.PatchBiz.AgentBehaviors;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
-#if SWD_BUSINESS
+using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.ApmUpgrade;
-#endif
 
 namespace CyviVia.ManagementSuite.PatchBiz.Business
 {
@@ -83,7 +83,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 				string error = "";
 				// The API's last exception text is added to the message to explain why AddTask
 				// failed.
-				api.GetLastException(out error);
+				api.GetLastException(ref error);
 				throw new System.Exception(PatchResources.GetString("MessageText.AddTaskFailed") + "\n" + error);
 			}
 
@@ -135,11 +135,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 
 			// The fix is triggered only when the upgrade returns a positive package ID, and that
 			// ID is returned either way.
-#if SWD_BUSINESS
 			int packageId = UpgradeApm.UpgradeOne(true, pol_cfg.polcfgid, consoleUserId);
-#else
-			int packageId = 0;
-#endif
 			
 			// Trigger the fix
 			if (packageId > 0)
@@ -211,7 +207,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 			if (td.taskid < 0)
 			{
 				string error = "";
-				api.GetLastException(out error);
+				api.GetLastException(ref error);
 				throw new System.Exception(PatchResources.GetString("MessageText.AddTaskFailed") + "\n" + error);
 			}
 
@@ -233,7 +229,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 			
 			TaskApi api = new TaskApi();
 			// Find the snapin. 
-			if (!api.FindSnapin("Update Vulnerability Information", out snAppInData))
+			if (!api.FindSnapin("Update Vulnerability Information", ref snAppInData))
 			{
 				// Can't find it, so register it
 				if (!api.RegisterTaskSnapin("Update Vulnerability Information", "vaminer.exe", "NO TARGETS"))	
@@ -241,7 +237,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 					throw new System.Exception(PatchResources.GetString("MessageText.TaskCreateFailed"));
 				}
 				// Find again
-				if (!api.FindSnapin("Update Vulnerability Information", out snAppInData))
+				if (!api.FindSnapin("Update Vulnerability Information", ref snAppInData))
 				{
 					throw new System.Exception(PatchResources.GetString("MessageText.TaskCreateFailed"));
 				}
@@ -284,10 +280,10 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 		{
 			TaskApi api = new TaskApi();
 			SNAPIN_DATA data = new SNAPIN_DATA();
-			if (!api.FindSnapin("Patch Management", out data))
+			if (!api.FindSnapin("Patch Management", ref data))
 			{
 				api.RegisterTaskSnapin("Patch Management", "ScheduledTaskHandler.exe", "{1DB1F5C8-D49A-46A0-8F08-A7E4D54E1CEF}");
-				if (!api.FindSnapin("Patch Management", out data))
+				if (!api.FindSnapin("Patch Management", ref data))
 					return 0;
 			}
 			return data.exeid;

@@ -2,6 +2,8 @@ using System;
 
 using System.Xml;
 using System.Xml.Serialization;
+using CyviVia.ManagementSuite.Patches;
+using CyviVia.ManagementSuite.WeblinkExport;
 
 namespace CyviVia.ManagementSuite.PatchBiz.XML
 {

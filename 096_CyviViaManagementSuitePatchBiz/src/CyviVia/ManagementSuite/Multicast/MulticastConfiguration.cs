@@ -33,7 +33,7 @@ namespace CyviVia.ManagementSuite.Multicast
 
 			String coreServer = Environment.MachineName;
 
-			taskApi.GetCoreServerName( out coreServer );
+			taskApi.GetCoreServerName( ref coreServer );
 
 			if ( coreServer == Environment.MachineName )
 			{
