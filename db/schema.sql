@@ -941,3 +941,191 @@ CREATE TABLE IF NOT EXISTS o_mobileiosprofile (
     payloadidentifier varchar(255),
     payloaduuid      varchar(255)
 );
+
+-- ===== 096 patchbiz: patch settings, vulnerability definitions and patches, scan results and
+-- their counts, definition filters, HIPS events.
+CREATE TABLE IF NOT EXISTS patchsettings (
+    patchsettings_idn serial PRIMARY KEY,
+    name              varchar(255),
+    value             text
+);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS vulnerability_idn serial;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS vul_id varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS lang varchar(16);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS type int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS status int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS severity int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS title varchar(1024);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS description text;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS summary text;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS publishdate timestamp;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS cve_id varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS cvss varchar(64);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS moreinfourl varchar(1024);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS faqurl varchar(1024);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS vendor varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS syncenabled int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS fixable int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS canrunsilent int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS compliance int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS category varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS supercededstate int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS alert int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS autofix int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS hascustomvars int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS hash varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS approvedhash varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS revision int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS cyviviarevision int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS notes text;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS lastserialized timestamp;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS vulnerabilityleanxml bytea;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS scanned int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS detected int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS repaired int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS repairfailures int DEFAULT 0;
+ALTER TABLE vulnerability ADD COLUMN IF NOT EXISTS notscannedcount int DEFAULT 0;
+CREATE TABLE IF NOT EXISTS patch (
+    patch_idn         serial PRIMARY KEY,
+    vulnerability_idn int,
+    uniquefilename    varchar(255),
+    name              varchar(255),
+    url               varchar(1024),
+    ignore            int DEFAULT 0,
+    hash              varchar(255),
+    size              int,
+    comments          text,
+    commands          bytea,
+    canrunsilent      int,
+    canbeuninstalled  int,
+    download          int,
+    supercededbyvulid varchar(255)
+);
+CREATE TABLE IF NOT EXISTS platform (
+    platform_idn serial PRIMARY KEY,
+    name         varchar(255),
+    fileprefix   varchar(64),
+    prefix       varchar(64)
+);
+CREATE TABLE IF NOT EXISTS patchtoplatform (patch_idn int, platform_idn int);
+CREATE TABLE IF NOT EXISTS cvdetected (
+    cvdetected_idn        serial PRIMARY KEY,
+    computer_idn          int,
+    vulnerability_idn     int,
+    patch                 varchar(255),
+    datedetected          timestamp,
+    reason                text,
+    expected              text,
+    found                 text,
+    patchdetected         int,
+    patchinstallsucceeded int
+);
+CREATE TABLE IF NOT EXISTS computervulnerability (
+    computervulnerability_idn serial PRIMARY KEY,
+    computer_idn          int,
+    vul_id                varchar(255),
+    lang                  varchar(16),
+    detected              int,
+    reason                text,
+    expected              text,
+    found                 text,
+    patch                 varchar(255),
+    datedetected          timestamp,
+    patchinstallsucceeded int,
+    patchdetected         int,
+    lastscandate          timestamp,
+    patchinstallstatus    text,
+    patchinstalldate      timestamp
+);
+CREATE TABLE IF NOT EXISTS vulcountsscoped (
+    vulnerability_idn int,
+    scope_idn         int,
+    scanned           int,
+    detected          int,
+    repaired          int,
+    repairfailures    int,
+    notscannedcount   int
+);
+CREATE TABLE IF NOT EXISTS definitionfilter (
+    definitionfilter_idn serial PRIMARY KEY,
+    type      int,
+    severity  int,
+    status    int,
+    autofix   int,
+    groupname varchar(255)
+);
+CREATE TABLE IF NOT EXISTS hipsaction (
+    hipsaction_idn serial PRIMARY KEY,
+    computer_idn   int,
+    actiontaken    varchar(255),
+    actioncode     int,
+    actiondate     timestamp,
+    application    varchar(1024),
+    hash           varchar(255),
+    type           int,
+    filesize       bigint,
+    filedate       timestamp,
+    fileversion    varchar(255),
+    configguid     varchar(255)
+);
+CREATE TABLE IF NOT EXISTS cvresults (
+    cvresults_idn serial PRIMARY KEY,
+    computer_idn  int,
+    lastscandate  timestamp,
+    platform_idn  int,
+    results       bytea
+);
+CREATE TABLE IF NOT EXISTS patchtask (
+    patchtask_idn serial PRIMARY KEY,
+    tasktype      int,
+    message       text,
+    requestdate   timestamp,
+    param1        varchar(255),
+    param2        varchar(255),
+    param3        varchar(255)
+);
+ALTER TABLE patchtask ADD COLUMN IF NOT EXISTS param1 varchar(255);
+ALTER TABLE patchtask ADD COLUMN IF NOT EXISTS param2 varchar(255);
+ALTER TABLE patchtask ADD COLUMN IF NOT EXISTS param3 varchar(255);
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS valastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS spywarelastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS securitylastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS updatelastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS userdefinedlastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS blockedlastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS patchswlastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS patchdriverslastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS patchavlastscandate timestamp;
+ALTER TABLE computer ADD COLUMN IF NOT EXISTS compliancelastscandate timestamp;
+CREATE TABLE IF NOT EXISTS patchaudittrail (
+    patchaudittrail_idn serial PRIMARY KEY,
+    eventtype  int,
+    succeeded  boolean,
+    eventdata1 int,
+    eventdata2 int,
+    eventdate  timestamp,
+    message    text,
+    workflow   text
+);
+ALTER TABLE apm_policy_cfg ADD COLUMN IF NOT EXISTS policy_guid varchar(255);
+ALTER TABLE apm_policy_cfg ADD COLUMN IF NOT EXISTS policy_pkg_type varchar(255);
+ALTER TABLE apm_policy_cfg ADD COLUMN IF NOT EXISTS policy_cat varchar(255);
+CREATE TABLE IF NOT EXISTS vulseverity (
+    severity_id int PRIMARY KEY,
+    displayname varchar(255)
+);
+INSERT INTO vulseverity (severity_id, displayname) VALUES (0, 'Service Pack'), (1, 'Critical'), (2, 'High'),
+    (3, 'Medium'), (4, 'Low'), (5, 'Not Applicable'), (6, 'Unknown') ON CONFLICT DO NOTHING;
+CREATE TABLE IF NOT EXISTS dashboardvulstrending (dashboardvulstrending_idn serial PRIMARY KEY, severity varchar(255), percentage varchar(16));
+CREATE TABLE IF NOT EXISTS dashboardspywaretrending (dashboardspywaretrending_idn serial PRIMARY KEY, severity varchar(255), percentage varchar(16));
+CREATE TABLE IF NOT EXISTS dashboardthreatstrending (dashboardthreatstrending_idn serial PRIMARY KEY, severity varchar(255), percentage varchar(16));
+-- ===== end of 096
+-- ===== 076 VAMiner: the trend history written by the trend and upgrade jobs
+CREATE TABLE IF NOT EXISTS patchtrend (patchtrend_idn serial PRIMARY KEY, vulnerability_idn int, detected int, scanned int,
+    notscannedcount int, repaired int, repairfailures int, logdate timestamp);
+CREATE TABLE IF NOT EXISTS patchtrendcompcounts (patchtrendcompcounts_idn serial PRIMARY KEY, logdate timestamp, severity int,
+    type int, detectedcount int, scannedcount int, notscannedcount int);
+-- ===== end of 076

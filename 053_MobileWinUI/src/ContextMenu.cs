@@ -9,9 +9,7 @@
 using System;
 using CyviVia.ManagementSuite.WinConsole;
 using System.Windows.Forms;
-using CyviVia.ManagementSuite.DALSALOR;
 using CyviVia.ManagementSuite.Diagnostics;
-using Mobile.WinUI.Properties;
 using Mobile.Public;
 
 namespace Mobile.WinUI

@@ -26,8 +26,8 @@ namespace Mobile.WinUI
             // Paths are resolved beside the executing assembly, so the working directory does not
             // matter.
             var assemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            var mobileBmpDir = Path.Combine(assemblyPath, @"resources\Mobility\bmps\");
-            var discoveryBmpDir = Path.Combine(assemblyPath, @"resources\Discovery\bmps\");
+            var mobileBmpDir = Path.Combine(assemblyPath, "resources", "Mobility", "bmps");
+            var discoveryBmpDir = Path.Combine(assemblyPath, "resources", "Discovery", "bmps");
 
             // IconsIndex starts at 1, so position 0 is blank and index 0 shows nothing.
             _imageList.Images.Add(BlankImage);
@@ -131,16 +131,16 @@ namespace Mobile.WinUI
         {
             switch (data.OS)
             {
-                case Device.OperatingSystems.android: 
+                case Device.OperatingSystems.Android: 
                     return (int)IconsIndex.Android;
-                case Device.OperatingSystems.Blackberry:
+                case Device.OperatingSystems.BlackBerry:
                     return (int)IconsIndex.Blackberry;
-                case Device.OperatingSystems.ios:
+                case Device.OperatingSystems.IOS:
                     switch (data.Type)
                     {
                         case Device.Types.Tablet:
                             return (int)IconsIndex.IPad;
-                        case Device.Types.Phone:
+                        case Device.Types.MobileDevice:
                         default:
                             return (int)IconsIndex.IPhone;
                     }

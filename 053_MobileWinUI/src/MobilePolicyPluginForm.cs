@@ -166,7 +166,7 @@ namespace Mobile.WinUI
             // 
             this._helpButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
             resources.ApplyResources(this._helpButton, "_helpButton");
-            this._helpButton.Image = global::Mobile.WinUI.Properties.Resources.help18blue;
+            this._helpButton.Image = global::Mobile.WinUI.Resources.help18blue;
             this._helpButton.Name = "_helpButton";
             this._helpButton.Click += new System.EventHandler(this._helpButton_Click);
             // 

@@ -17,7 +17,6 @@ using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.Diagnostics;
-using Mobile.WSInterop;
 using Mobile.Public;
 
 namespace Mobile.WinUI
@@ -148,7 +147,7 @@ namespace Mobile.WinUI
             // 
             this._helpButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
             resources.ApplyResources(this._helpButton, "_helpButton");
-            this._helpButton.Image = global::Mobile.WinUI.Properties.Resources.help18blue;
+            this._helpButton.Image = global::Mobile.WinUI.Resources.help18blue;
             this._helpButton.Name = "_helpButton";
             this._helpButton.Click += new System.EventHandler(this._helpButton_Click);
             // 

@@ -9,8 +9,6 @@ using System.Linq;
 using System.Text;
 using System.Reflection;
 using CyviVia.Localization;
-using CyviVia.ManagementSuite.WinConsole.Localization;
-using CyviVia.ManagementSuite.Diagnostics.File;
 using CyviVia.ManagementSuite.Diagnostics;
 using Commands.Public;
 

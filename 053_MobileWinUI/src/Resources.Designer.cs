@@ -57,6 +57,20 @@ namespace Mobile.WinUI {
             }
         }
 
+        internal static System.Drawing.Bitmap help18blue {
+            get {
+                object obj = ResourceManager.GetObject("help18blue", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+
+        internal static System.Drawing.Bitmap microsoft_exchange_server {
+            get {
+                object obj = ResourceManager.GetObject("microsoft_exchange_server", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+
         internal static string CB_None_Selected_Item {
             get {
                 return ResourceManager.GetString("CB_None_Selected_Item", resourceCulture);

@@ -86,8 +86,8 @@ namespace VAMiner
 							TASK_DATA taskInfo = new TASK_DATA();
 							TASK_CFG_DATA taskConfig = new TASK_CFG_DATA();
 
-							if (taskApi.FindTask(taskIdValue, ref taskInfo) &&
-								taskApi.FindTaskConfiguration(taskInfo.cfgid, ref taskConfig))
+							if (taskApi.FindTask(taskIdValue, out taskInfo) &&
+								taskApi.FindTaskConfiguration(taskInfo.cfgid, out taskConfig))
 							{
 								string taskParam = Encoding.UTF8.GetString(taskConfig.sParams);
 								handling.AutoClose = true;
@@ -116,7 +116,7 @@ namespace VAMiner
 						handling.PromptForSettings = false;
 						// Options that set WhatToUpdate overwrite one another, so the last such
 						// option on the command line wins.
-						handling.WhatToUpdate = PatchSourceIO.WhatToUpdate.AllVulnerabilityInformation;
+						handling.WhatToUpdate = PatchSourceIO.WhatToUpdate.Everything;
 					}
 					// Update only detected patches
 					else if (arg.ToLower().CompareTo("patchesonly") == 0 ||
@@ -124,14 +124,14 @@ namespace VAMiner
 						arg.ToLower().CompareTo("downloadpatches") == 0)
 					{
 						handling.PromptForSettings = false;
-						handling.WhatToUpdate = PatchSourceIO.WhatToUpdate.PatchBinaries;
+						handling.WhatToUpdate = PatchSourceIO.WhatToUpdate.PatchesOnly;
 					}
 					// Update only detected patches in detailed mode (not silent)
 					else if (arg.ToLower().CompareTo("detectedonly") == 0 ||
 						arg.ToLower().CompareTo("detected") == 0)
 					{
 						verboseOperation = true;
-						handling.WhatToUpdate = PatchSourceIO.WhatToUpdate.PatchBinaries;
+						handling.WhatToUpdate = PatchSourceIO.WhatToUpdate.PatchesOnly;
 					}
 					// Update only patches for the specific group
 					else if (arg.ToLower().StartsWith("group="))
@@ -231,7 +231,7 @@ namespace VAMiner
 				// Group and verbose choices are only packed when patch binaries are the target.
 				// This replaces any import path set earlier, because WhatToUpdate has already been
 				// overwritten.
-				if (handling.WhatToUpdate == PatchSourceIO.WhatToUpdate.PatchBinaries)
+				if (handling.WhatToUpdate == PatchSourceIO.WhatToUpdate.PatchesOnly)
 					handling.ContextSpecificParameters = new PatchesOnlyInfo(groupId, verboseOperation);
 
 				handling.Execute(shouldUI);

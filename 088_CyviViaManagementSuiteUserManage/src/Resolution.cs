@@ -44,7 +44,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
     public enum DALSALORRights
     {
         /// <summary>
-        /// Values run from 0 to 98 with none repeated. Giving a new member a number already in use
+        /// Values run from 0 to 103 with none repeated. Giving a new member a number already in use
         /// would make two names share one integer.
         /// </summary>
         [XmlEnum("Administrator"), Description("CyviVia Management Suite/Administrator")]
@@ -294,7 +294,17 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// members with new numbers at the end leaves every earlier value unchanged.
         /// </summary>
         [XmlEnum("DeviceManagement/ManageLocalUsersAndGroups/Deploy"), Description("CyviVia Management Suite/Device management/Manage local users and groups/Deploy")]
-            ManageLocalUsersAndGroupsDeploy = 98
+            ManageLocalUsersAndGroupsDeploy = 98,
+        [XmlEnum("RightsManager"), Description("CyviVia Management Suite/Rights manager")]
+            RightsManager = 99,
+        [XmlEnum("VulnerabilityPolicies/AdministratorManages"), Description("CyviVia Management Suite/Vulnerability policies/Administrator manages")]
+            VulnerabilityPolicies_AdministratorManages = 100,
+        [XmlEnum("VulnerabilityPolicies/OwnerManages"), Description("CyviVia Management Suite/Vulnerability policies/Owner manages")]
+            VulnerabilityPolicies_OwnerManages = 101,
+        [XmlEnum("SecurityPolicies/AdministratorManages"), Description("CyviVia Management Suite/Security policies/Administrator manages")]
+            SecPolicyAdminMgsPol = 102,
+        [XmlEnum("SecurityPolicies/OwnerManages"), Description("CyviVia Management Suite/Security policies/Owner manages")]
+            SecPolicyOwnerMgsPol = 103
     }
 
     /// <summary>

@@ -32,6 +32,7 @@ namespace CyviVia.ManagementSuite.Database
         private readonly string _password;
         private OleDbConnection _connection;
         private OleDbTransaction _transaction;
+        private int _transactionDepth;
         private string _coreName;
         private OleDbConnection _dataServiceConnection;
         private IDatabase _dataService;
@@ -180,21 +181,35 @@ namespace CyviVia.ManagementSuite.Database
 
         #region Transactions
 
+        /// <summary>
+        /// Transactions nest, as callers begin one inside another (096's scan results): only the
+        /// outermost begin opens one and only the outermost commit commits; a rollback at any depth
+        /// rolls the whole transaction back, and the commits still pending after it do nothing.
+        /// </summary>
         public void BeginTransaction()
         {
-            _transaction = _connection.BeginTransaction();
+            if (_transactionDepth == 0)
+                _transaction = _connection.BeginTransaction();
+            _transactionDepth++;
         }
 
         public void CommitTransaction()
         {
-            _transaction.Commit();
-            _transaction = null;
+            if (_transactionDepth > 0 && --_transactionDepth == 0)
+            {
+                _transaction.Commit();
+                _transaction = null;
+            }
         }
 
         public void RollbackTransaction()
         {
-            _transaction.Rollback();
-            _transaction = null;
+            if (_transactionDepth > 0)
+            {
+                _transactionDepth = 0;
+                _transaction.Rollback();
+                _transaction = null;
+            }
         }
 
         /// <summary>
@@ -216,8 +231,10 @@ namespace CyviVia.ManagementSuite.Database
             command.CommandTimeout = Timeout;
             if (parameters != null)
             {
-                foreach (object value in parameters)
+                foreach (object item in parameters)
                 {
+                    // Callers also pass ready OleDbParameter objects: their values are bound.
+                    object value = item is OleDbParameter ? ((OleDbParameter)item).Value : item;
                     OleDbParameter parameter = command.CreateParameter();
                     // An enum goes in as its number, as OLE DB takes it.
                     parameter.Value = value == null ? DBNull.Value : value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value;

@@ -17,7 +17,9 @@ namespace Mobile.Public
         [EnumMember]
         Unowned,
         [EnumMember]
-        Owned
+        Owned,
+        [EnumMember]
+        Stolen
     }
 
     public enum DeviceWipeState
@@ -27,7 +29,9 @@ namespace Mobile.Public
         [EnumMember]
         PendingWipe,
         [EnumMember]
-        Wiped
+        Wiped,
+        [EnumMember]
+        WipeBlocked
     }
 
     /// <summary>
@@ -41,6 +45,7 @@ namespace Mobile.Public
         /// <summary>
         /// All equals 3, with both flags set.
         /// </summary>
-        All = Groups | Users
+        All = Groups | Users,
+        BuiltInEntries = 0x4
     }
 }

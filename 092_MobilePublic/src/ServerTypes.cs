@@ -25,6 +25,9 @@ namespace Mobile.Public
         MDM,
 
         [EnumMember]
-        BES
+        BES,
+
+        [EnumMember]
+        Traveler
     }
 }

@@ -22,7 +22,7 @@ using DictStrCVRes = System.Collections.Generic.Dictionary<string, CyviVia.Manag
 
 namespace CyviVia.ManagementSuite.PatchBiz
 {
-	public class CVResults
+	public partial class CVResults
 	{
 		/// <summary>
 		/// Maps each vulnerability type to a Computer date column and a quoted display name. Each

@@ -12,7 +12,6 @@ using Microsoft.Win32;
 using System.Security;
 
 using CyviVia.ManagementSuite;
-using CyviVia.Core.Alerting;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
 

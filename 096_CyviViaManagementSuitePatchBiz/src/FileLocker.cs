@@ -11,7 +11,6 @@ using System.Text;
 using System.Threading;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
-using CyviVia.ManagementSuite.Migration;
 
 using System.IO;
 

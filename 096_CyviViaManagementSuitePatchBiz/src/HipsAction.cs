@@ -17,9 +17,7 @@ using CyviVia.ManagementSuite.PatchBiz.XML;
 using CyviVia.ManagementSuite.PatchBiz.AgentBehaviors;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
-using CyviVia.ManagementSuite.ApmUpgrade;
 using CyviVia.ManagementSuite.Reporting;
-using CyviVia.ManagementSuite.UserManagement;
 using DALSALOR = CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.ManagementSuite.PatchBiz

@@ -187,7 +187,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
         /// RequiresRebootAsString builds its resource key from the enum name, for example
         /// "RequiresReboot.RUnknown" for this default.
         /// </summary>
-        public CyviVia.ManagementSuite.Data.RebootEnum Reboot = CyviVia.ManagementSuite.Data.RebootEnum.RUnknown;
+        public RebootEnum Reboot = RebootEnum.RUnknown;
         public string Expected = "";
         public string Found = "";
         /// <summary>

@@ -26,7 +26,7 @@ namespace CyviVia.ManagementSuite.PatchBiz {
 	/// Each instance mirrors one Patch row plus joined Vulnerability columns; ID stays -1 until
 	/// Fill or SaveNew sets it, and most lookups check ID &gt; 0 before querying.
 	/// </summary>
-	public class Patch {
+	public partial class Patch {
 		/// <summary>
 		/// The root name matches the element XmlSerializer writes for CommandsContainer, so a blob
 		/// holding only a Commands array also deserializes here, with the other members left null.
@@ -488,7 +488,7 @@ namespace CyviVia.ManagementSuite.PatchBiz {
 
 		public bool HasAutoDownloadableFile {
 			get {
-				return (HasDownloadableFile && Download == Patch.DownloadEnum.DAuto);;
+				return (HasDownloadableFile && Download == DownloadEnum.DAuto);;
 			}
 		}
 

@@ -12,7 +12,6 @@ using System.Collections;
 
 using CyviVia;
 using CyviVia.ManagementSuite.Database;
-using CyviVia.ManagementSuite.Migration;
 using CyviVia.ManagementSuite.Data;
 
 using CyviVia.ManagementSuite.PatchBiz;

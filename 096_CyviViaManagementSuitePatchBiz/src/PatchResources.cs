@@ -12,7 +12,6 @@ using System.Globalization;
 using System.Resources;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
-using Console = CyviVia.ManagementSuite.Diagnostics.Console;
 using Thread = System.Threading.Thread;
 
 namespace CyviVia.ManagementSuite.PatchBiz

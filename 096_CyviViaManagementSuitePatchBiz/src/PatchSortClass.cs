@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using Microsoft.Win32;
 using CyviVia.ManagementSuite.PatchBiz;
-using CyviVia.ManagementSuite.PatchBiz.InventoryScan;
 using CyviVia.ManagementSuite.PatchBiz.XML;
 
 namespace CyviVia.ManagementSuite.PatchBiz

@@ -11,7 +11,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using CyviVia.ManagementSuite.Migration;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
 

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
-using UserManagement.Business;
 
 namespace CyviVia.ManagementSuite.PatchBiz
 {
@@ -468,7 +467,6 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			try
 			{
 				CyviViaDatabase db = DB.db;
-				db.LogExceptions = false;
 
 				DataTable oldRows = db.ExecuteDataTable( "SELECT * FROM PatchTrendVulCounts ORDER BY LogDate" );
 				if ( oldRows == null )

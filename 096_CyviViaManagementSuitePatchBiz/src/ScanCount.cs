@@ -5,7 +5,6 @@ using System;
 using System.Resources;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.PatchBiz.AgentBehaviors;
-using CyviVia.ManagementSuite.RBAC;
 
 namespace CyviVia.ManagementSuite.PatchBiz
 {

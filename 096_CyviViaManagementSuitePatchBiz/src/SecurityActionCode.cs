@@ -2,9 +2,9 @@
  * Numbers the kinds of security alert: file, registry, process, library, hook and executable
  * breaches; network connect, bind and mail attempts; blocked storage, volumes, devices and optical
  * drives; shadow copy events; and configuration refresh. Every value is an explicit int from 100
- * to 125, and 101 has no member. Casting 101 or 0 therefore gives an unnamed value: Enum.IsDefined
- * rejects it and ToString prints a bare number. default(SecurityActionCode) is 0, so it matches no
- * member.
+ * to 125; 101 is the whitelist agent's unknown-file alert. Casting 0 gives an unnamed value:
+ * Enum.IsDefined rejects it and ToString prints a bare number. default(SecurityActionCode) is 0, so
+ * it matches no member.
  */
 namespace CyviVia.ManagementSuite.PatchBiz
 {
@@ -17,6 +17,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		/// file breach
 		/// </summary>
 		VIGMODE_ALERT_FILE_BREACH = 100,
+		WhiteListAgentUnknownFile = 101,
 		/// <summary>
 		/// net connect
 		/// </summary>

@@ -23,6 +23,9 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		/// <summary>
 		/// 84 has no summary. Its explicit value keeps the numbering stable.
 		/// </summary>
-		VIGMODE_REACT_FORCE_LEARN = 84
+		VIGMODE_REACT_FORCE_LEARN = 84,
+		// HIPS learning: certification learns as LEARN does, whitelist learning as FORCE_LEARN.
+		HIPS_CERTIFICATION = VIGMODE_REACT_LEARN,
+		HIPS_WHITELIST = VIGMODE_REACT_FORCE_LEARN
 	}
 }

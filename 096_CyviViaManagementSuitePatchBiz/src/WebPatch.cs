@@ -131,7 +131,7 @@ public class WebPatch
             if (_corename == null)
             {
                 TaskApi taskApi = new TaskApi();
-                taskApi.GetCoreServerName(ref _corename);
+                taskApi.GetCoreServerName(out _corename);
             }
             return _corename;
         }

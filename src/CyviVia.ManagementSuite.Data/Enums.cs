@@ -39,9 +39,11 @@ namespace CyviVia.ManagementSuite.Data
 		FullAntiVirusClient = 4,
 		VirusWipe = 5,
 		VulScan = 6,
-		IsPatch = VulScan,
-		IsSpyware = 7,
-		IsSecurity = 8,
+		// The default behavior of each product area (patch scanning, spyware, antivirus, security)
+		// is one of the behavior types that have a default profile.
+		IsPatch = Agent,
+		IsSpyware = Compliance,
+		IsSecurity = EndpointSecurity,
 		Compliance = 9,
 		CustomVariable = 10,
 		CV = CustomVariable,
@@ -60,7 +62,7 @@ namespace CyviVia.ManagementSuite.Data
 		TrustedFileList = 19,
 		BehaviorTypeTrustedFileList = TrustedFileList,
 		EndpointSecurity = 20,
-		IntelligentUpdate = 21,
+		IntelligentUpdate = EndpointSecurity,
 		DesktopManager = 22,
 		ReplicationBehavior = 23,
 		Agent8021x = 24,

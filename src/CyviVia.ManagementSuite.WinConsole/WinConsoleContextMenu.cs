@@ -95,6 +95,15 @@ namespace CyviVia.ManagementSuite.WinConsole
             return item;
         }
 
+        public WinConsoleMenuItem Add(string name, EventHandler handler, bool visible, bool enabled, bool isChecked, bool radioCheck = false)
+        {
+            WinConsoleMenuItem item = Add(name, handler, false, enabled);
+            item.Visible = visible;
+            item.Checked = isChecked;
+            item.RadioCheck = radioCheck;
+            return item;
+        }
+
         public WinConsoleMenuItem Add(string name, MenuItem[] items)
         {
             WinConsoleMenuItem item = new WinConsoleMenuItem(name, null, false, true);

@@ -141,6 +141,30 @@ namespace System.DirectoryServices
         public void Close() { }
         public void Dispose() { }
 
+        /// <summary>DirectorySearcher's query: the entries under this one that match the filter.</summary>
+        internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit)
+        {
+            using (LdapConnection conn = Connect())
+            {
+                SearchRequest req = new SearchRequest(_dn, filter, scope, "1.1");
+                req.SizeLimit = sizeLimit;
+                try
+                {
+                    return ((SearchResponse)conn.SendRequest(req)).Entries;
+                }
+                catch (DirectoryOperationException e)
+                {
+                    if (e.Response is SearchResponse && ((SearchResponse)e.Response).Entries.Count > 0) return ((SearchResponse)e.Response).Entries;
+                    throw;
+                }
+            }
+        }
+
+        internal string PathOfEntry(string dn)
+        {
+            return PathOf(dn);
+        }
+
         /// <summary>SIDs of every group this entry belongs to, directly or through other groups.</summary>
         private List<byte[]> TokenGroups()
         {

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Windows;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.Commands;
 using Mobile.WinUI.Commands;
 using Mobile.WinUI.Framework;
 

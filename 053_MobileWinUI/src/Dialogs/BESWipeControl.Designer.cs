@@ -42,7 +42,7 @@ namespace Mobile.WinUI.Dialogs
             // pictureBox1
             // 
             this.pictureBox1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.pictureBox1.Image = global::Mobile.WinUI.Properties.Resources.blackberry_server_legal2;
+            this.pictureBox1.Image = global::Mobile.WinUI.Resources.blackberry_server_legal2;
             resources.ApplyResources(this.pictureBox1, "pictureBox1");
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.TabStop = false;

@@ -37,7 +37,7 @@ namespace Mobile.WinUI.Dialogs
             // pictureBox2
             // 
             this.pictureBox2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.pictureBox2.Image = global::Mobile.WinUI.Properties.Resources.microsoft_exchange_server;
+            this.pictureBox2.Image = global::Mobile.WinUI.Resources.microsoft_exchange_server;
             resources.ApplyResources(this.pictureBox2, "pictureBox2");
             this.pictureBox2.Name = "pictureBox2";
             this.pictureBox2.TabStop = false;

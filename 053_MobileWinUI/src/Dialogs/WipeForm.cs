@@ -93,7 +93,7 @@ namespace Mobile.WinUI.Dialogs
                 {
                     numberOfBESDevices++;
                 }
-                else if ( device.ServerType == ServerTypes.ActiveSync )
+                else if ( device.ServerType == ServerTypes.Exchange )
                 {
                     numberOfExchangeDevices++;
                 }

@@ -143,7 +143,7 @@ namespace Mobile.WinUI.Policies
 			// The icons are loaded from a resources folder beside the executing assembly; if a
 			// file is missing, the Bitmap constructor throws and the model is not created.
 			string exeLoc = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			string bitmapDir = Path.Combine(exeLoc, "resources\\Mobility\\bmps\\");
+			string bitmapDir = Path.Combine(exeLoc, "resources", "Mobility", "bmps") + Path.DirectorySeparatorChar;
 			_userBitmap = new Bitmap(bitmapDir + "user.png");
 			_groupBitmap = new Bitmap(bitmapDir + "groups.png");
 

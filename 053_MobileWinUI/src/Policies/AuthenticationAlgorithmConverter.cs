@@ -10,7 +10,7 @@ using System.Globalization;
 using System.Collections.Generic;
 
 using Mobile.WinUI.Framework;
-using Mobile.Public.Configurations.Wifi.W8021xConfig;
+using static Mobile.Public.Configurations.Wifi.W8021xConfig;
 
 namespace Mobile.WinUI.Policies
 {

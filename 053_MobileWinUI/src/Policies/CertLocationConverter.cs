@@ -46,7 +46,7 @@ namespace Mobile.WinUI.Policies
                 else if (value is CertificateLocationData)
                 {
                     CertificateLocationData data = (CertificateLocationData)value;
-                    if (data.CertLocation == CertificateLocationData.CertificateLocation.ActiveDirectory)
+                    if (data.CertLocation == CertificateLocationData.CertificateLocation.ActiveDirectoryUserCert)
                     {
                         return _activeDirectoryLocationText;
                     }

@@ -114,10 +114,10 @@ namespace Mobile.WinUI.Policies
                 var message = string.Format(template, _webService.GetDeviceConfigName(configToDelete));
                 var caption = _services.GetLocalizedString("Message_DefaultCaption");
                 // Both System.Windows and System.Windows.Forms are imported, so MessageBox is
-                // fully qualified to choose the WPF dialog and its MessageBoxResult values.
-                var result = System.Windows.MessageBox.Show(message, caption, MessageBoxButton.YesNo);
+                // fully qualified; the Windows Forms dialog, since WPF's does not run here.
+                var result = System.Windows.Forms.MessageBox.Show(message, caption, MessageBoxButtons.YesNo);
 
-                if (result == MessageBoxResult.No)
+                if (result == DialogResult.No)
                 {
                     return false;
                 }
@@ -192,7 +192,7 @@ namespace Mobile.WinUI.Policies
             foreach (var policyID in policyIDs)
             {
                 var policy = _webService.GetDevicePolicy(policyID, _prettyDefaultPolicyName, _prettyDefaultPolicyDescription,
-                    DeviceConfigInfo.PayloadSource.TargetDevice);
+                    DeviceConfigInfo.PayloadSource.TargetDevice.All);
 
                 if (policy.ConfigurationIDs.Contains(configID))
                 {
@@ -203,9 +203,9 @@ namespace Mobile.WinUI.Policies
                         var template = _services.GetLocalizedString("Message_ConfigNameUsedInPolicies");
                         var message = string.Format(template, configID is int ? _webService.GetDeviceConfigName((int)configID) : _webService.GetDeviceGeneralConfigName((string)configID));
                         var caption = _services.GetLocalizedString("Message_DefaultCaption");
-                        var result = System.Windows.MessageBox.Show(message, caption, MessageBoxButton.YesNo);
+                        var result = System.Windows.Forms.MessageBox.Show(message, caption, MessageBoxButtons.YesNo);
 
-                        if (result == MessageBoxResult.No)
+                        if (result == DialogResult.No)
                         {
                             return false;
                         }
@@ -308,7 +308,7 @@ namespace Mobile.WinUI.Policies
                     // deleting A and B; A's pass leaves {B, C}, and B's pass takes that cached
                     // copy and leaves {C}.
                     var policy = policiesToModify.ContainsKey(policyID) ? policiesToModify[policyID] : _webService.GetDevicePolicy(policyID, _prettyDefaultPolicyName, _prettyDefaultPolicyDescription,
-                        DeviceConfigInfo.PayloadSource.TargetDevice);
+                        DeviceConfigInfo.PayloadSource.TargetDevice.All);
 
                     if (policy.ConfigurationIDs.Contains(configID))
                     {
@@ -355,7 +355,7 @@ namespace Mobile.WinUI.Policies
                 configNamesTemplate = configNamesTemplate + "\n" + configName;
             }
 
-            if (System.Windows.MessageBox.Show(configNamesTemplate, caption, MessageBoxButton.YesNo) == MessageBoxResult.No)
+            if (System.Windows.Forms.MessageBox.Show(configNamesTemplate, caption, MessageBoxButtons.YesNo) == DialogResult.No)
             {
                 return false;
             }

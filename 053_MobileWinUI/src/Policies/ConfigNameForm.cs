@@ -81,7 +81,7 @@ namespace Mobile.WinUI.Policies
            if (configNameTB.Text.Length == 0)
            {
                string caption = _services.GetLocalizedString("Message_DefaultCaption");
-               System.Windows.MessageBox.Show(_services.GetLocalizedString("Message_ConfigNameMustNotBeEmpty"),caption);
+               System.Windows.Forms.MessageBox.Show(_services.GetLocalizedString("Message_ConfigNameMustNotBeEmpty"),caption);
                configNameTB.SelectAll();
                configNameTB.Focus();
                // Returning without setting DialogResult keeps the dialog open, with the text
@@ -92,7 +92,7 @@ namespace Mobile.WinUI.Policies
            if (CheckConfigNameDuplicated())
            {
                string caption = _services.GetLocalizedString("Message_DefaultCaption");
-               System.Windows.MessageBox.Show(_services.GetLocalizedString("Message_ConfigNameDuplicated"),caption);
+               System.Windows.Forms.MessageBox.Show(_services.GetLocalizedString("Message_ConfigNameDuplicated"),caption);
                configNameTB.SelectAll();
                configNameTB.Focus();
                return;

@@ -8,6 +8,7 @@
  */
 using System;
 using Mobile.Public.Configurations;
+using Wifi = Mobile.Public.Configurations.Wifi;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Reflection;
@@ -236,7 +237,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 
@@ -274,7 +275,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 
@@ -300,7 +301,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 
@@ -318,7 +319,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Mobile.WinUI.Framework;
 using Mobile.Public;
-using CyviVia.ManagementSuite.Localization;
 using System.Windows.Forms;
 
 namespace Mobile.WinUI.Policies

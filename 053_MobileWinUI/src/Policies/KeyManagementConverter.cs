@@ -62,7 +62,7 @@ namespace Mobile.WinUI.Policies
                 // returns WPA_PSK.
                 switch (keyManagement)
                 {
-                    case KeyManagement.NONE:
+                    case KeyManagement.None:
                         return services.GetLocalizedString("Value_None");
 
                     case KeyManagement.WPA_EAP:
@@ -121,7 +121,7 @@ namespace Mobile.WinUI.Policies
                 // earlier enum value would win.
                 if (valueString == services.GetLocalizedString("Value_None"))
                 {
-                    return KeyManagement.NONE;
+                    return KeyManagement.None;
                 }
                 else if (valueString == services.GetLocalizedString("Value_KeyManagementWPA_EAP"))
                 {

@@ -41,7 +41,7 @@ namespace Mobile.WinUI.Policies
                 IMobileServices services = MobileServices.GetInstance();
                 switch ( pq )
                 {
-                case PasswordQuality.Undefined:
+                case PasswordQuality.Unspecified:
                     return services.GetLocalizedString( "Value_PasswordQualityUnspecified" );
                 case PasswordQuality.Something:
                     return services.GetLocalizedString( "Value_PasswordQualitySomething" );
@@ -49,7 +49,7 @@ namespace Mobile.WinUI.Policies
                     return services.GetLocalizedString( "Value_PasswordQualityNumeric" );
                 case PasswordQuality.Alphabetic:
                     return services.GetLocalizedString( "Value_PasswordQualityAlphabetic" );
-                case PasswordQuality.AlphaNumeric:
+                case PasswordQuality.AlphaNumberic:
                     return services.GetLocalizedString( "Value_PasswordQualityAlphaNumeric" );
                 case PasswordQuality.Complex:
                     return services.GetLocalizedString( "Value_PasswordQualityComplex" );
@@ -80,7 +80,7 @@ namespace Mobile.WinUI.Policies
                 IMobileServices services = MobileServices.GetInstance();
                 string s = (string)value;
                 if ( s == services.GetLocalizedString( "Value_PasswordQualityUnspecified" ) )
-                    return PasswordQuality.Undefined;
+                    return PasswordQuality.Unspecified;
                 if ( s == services.GetLocalizedString( "Value_PasswordQualitySomething" ) )
                     return PasswordQuality.Something;
                 if ( s == services.GetLocalizedString( "Value_PasswordQualityNumeric" ) )
@@ -88,7 +88,7 @@ namespace Mobile.WinUI.Policies
                 if ( s == services.GetLocalizedString( "Value_PasswordQualityAlphabetic" ) )
                     return PasswordQuality.Alphabetic;
                 if ( s == services.GetLocalizedString( "Value_PasswordQualityAlphaNumeric" ) )
-                    return PasswordQuality.AlphaNumeric;
+                    return PasswordQuality.AlphaNumberic;
                 if ( s == services.GetLocalizedString( "Value_PasswordQualityComplex" ) )
                     return PasswordQuality.Complex;
                 throw new Exception( string.Format( "Unexpected password quality description {0}", s ) );

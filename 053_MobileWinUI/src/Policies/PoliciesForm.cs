@@ -16,7 +16,6 @@ using Mobile.WinUI.Framework;
 using Mobile.Public.Configurations;
 using System.Linq;
 using Mobile.WinUI.Policies.Athena;
-using Mobile.WinUI.Configurations;
 
 namespace Mobile.WinUI.Policies
 {
@@ -153,13 +152,13 @@ namespace Mobile.WinUI.Policies
             IMobileServices services = MobileServices.GetInstance();
             switch (targetedDeviceEnum)
             {
-                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.AndroidDevices:
+                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.General:
                     targetedDevice = services.GetLocalizedString("TargetDevice_General");
                     break;
-                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.iOSDevices:
+                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate:
                     targetedDevice = services.GetLocalizedString("TargetDevice_ThinkSlate");
                     break;
-                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.Unknown:
+                case Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.All:
                 default:
                     targetedDevice = services.GetLocalizedString("TargetDevice_Unknown");
                     break;
@@ -350,7 +349,7 @@ namespace Mobile.WinUI.Policies
             int[] policyIDs = _webService.GetDevicePolicyIdentities(_prettyDefaultPolicyName, _prettyDefaultPolicyDescription);
             foreach (int id in policyIDs)
             {
-                var item = new PolicyListBoxItem(id, _webService.GetDevicePolicy(id, _prettyDefaultPolicyName, _prettyDefaultPolicyDescription, Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.Unknown));
+                var item = new PolicyListBoxItem(id, _webService.GetDevicePolicy(id, _prettyDefaultPolicyName, _prettyDefaultPolicyDescription, Mobile.Public.Configurations.DeviceConfigInfo.PayloadSource.TargetDevice.All));
                 policiesLB.Items.Add(item);
             }
 
@@ -434,7 +433,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -467,7 +466,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -535,7 +534,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -568,7 +567,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -689,7 +688,7 @@ namespace Mobile.WinUI.Policies
                     e.Item.Checked = !e.Item.Checked;
                     _initialized = wasInitialized;
 
-                    System.Windows.MessageBox.Show(ex.ToString());
+                    System.Windows.Forms.MessageBox.Show(ex.ToString());
                 }
             }
         }
@@ -726,7 +725,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -752,7 +751,7 @@ namespace Mobile.WinUI.Policies
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
             }
         }
 

@@ -58,7 +58,7 @@ namespace Mobile.WinUI.Policies
             if (policyNameTB.Text.Length == 0)
             {
                 string title = _services.GetLocalizedString("Message_DefaultCaption");
-                System.Windows.MessageBox.Show(_services.GetLocalizedString("Message_PolicyNameMustNotBeEmpty"), title);
+                System.Windows.Forms.MessageBox.Show(_services.GetLocalizedString("Message_PolicyNameMustNotBeEmpty"), title);
                 // Selecting the text and focusing the box lets the user retype at once; returning
                 // without a DialogResult keeps the dialog open.
                 policyNameTB.SelectAll();
@@ -69,7 +69,7 @@ namespace Mobile.WinUI.Policies
             if (CheckPolicyNameDuplicated())
             {
                 string title = _services.GetLocalizedString("Message_DefaultCaption");
-                System.Windows.MessageBox.Show(_services.GetLocalizedString("Message_PolicyNameDuplicated"), title);
+                System.Windows.Forms.MessageBox.Show(_services.GetLocalizedString("Message_PolicyNameDuplicated"), title);
                 policyNameTB.SelectAll();
                 policyNameTB.Focus();
                 return;

@@ -11,7 +11,7 @@ using System.Globalization;
 using System.Collections.Generic;
 
 using Mobile.WinUI.Framework;
-using Mobile.Public.Configurations.Wifi.W8021xConfig;
+using static Mobile.Public.Configurations.Wifi.W8021xConfig;
 
 namespace Mobile.WinUI.Policies
 {
@@ -41,7 +41,7 @@ namespace Mobile.WinUI.Policies
                 {
                     // WPA2 is shown with the resource key named for RSN, and ConvertFrom maps that
                     // same text back to WPA2.
-                    case Protocol.WPA2:
+                    case Protocol.RSN:
                         return services.GetLocalizedString("Value_ProtocolRSN");
 
                     case Protocol.WPA:
@@ -83,7 +83,7 @@ namespace Mobile.WinUI.Policies
                 // below.
                 if (protocolDescription == services.GetLocalizedString("Value_ProtocolRSN"))
                 {
-                    return Protocol.WPA2;
+                    return Protocol.RSN;
                 }
                 else if (protocolDescription == services.GetLocalizedString("Value_ProtocolWPA"))
                 {

@@ -6,6 +6,7 @@
  * selection type through GetDeviceConfigIdentity. Every conversion and list request calls the web
  * service, so nothing is cached between calls.
  */
+using Mobile.Public;
 using Mobile.Public.Configurations;
 using Mobile.WinUI.Framework;
 using System;

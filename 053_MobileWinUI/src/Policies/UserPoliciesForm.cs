@@ -710,7 +710,7 @@ namespace Mobile.WinUI.Policies
                 MenuItem editPolicyMenuItem = new MenuItem(_services.GetLocalizedString("ContextMenu_EditPolicy"));
                 editPolicyMenuItem.Click += new EventHandler(this.editPolicyMenuItem_Click);
 
-                ContextMenu contextMenu = new ContextMenu();
+                System.Windows.Forms.ContextMenu contextMenu = new System.Windows.Forms.ContextMenu();
                 contextMenu.MenuItems.AddRange(new MenuItem[] { changePolicyMenuItem, editPolicyMenuItem });
                 contextMenu.Show(treeView, new Point(e.X, e.Y));
             }

@@ -13,15 +13,9 @@ using System.Linq;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.WinConsole;
-using Mobile.WinUI.Dalagent;
 using Mobile.WinUI.Framework;
-using Mobile.WinUI.Queries;
 using Mobile.Business;
-using Mobile.WinUI.SharedSmartGroupQueryControl;
-using Mobile.WinUI.Wizards;
-using Mobile.WinUI.Wizards.ConfigurationSources;
 using Mobile.Public;
-using Mobile.WinUI.Wizards.Configurations;
 using Mobile.WinUI.Policies;
 
 namespace Mobile.WinUI.PolicyNodes
@@ -66,7 +60,7 @@ namespace Mobile.WinUI.PolicyNodes
 
         public int ImageIndex
         {
-            get { return (int)TreeListImageEnum.MobilePolicy; }
+            get { return (int)Icons.IconsIndex.MobilePoliciesGroupNode; }
         }
 
         public int SelectedImageIndex

@@ -8,9 +8,7 @@
 using System;
 using System.Collections.Generic;
 using Mobile.WinUI.Framework;
-using Mobile.WinUI.Tree;
 using Mobile.Public;
-using Mobile.WinUI.Properties;
 using CyviVia.ManagementSuite.WinConsole;
 using System.Linq;
 

@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinConsole.PackageStudio;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using Mobile.Business;
 using System.Windows.Forms.Design;
@@ -22,7 +21,6 @@ using Mobile.WinUI.Framework;
 using Mobile.WinUI.PolicyNodes;
 using Mobile.Public.Configurations;
 using Mobile.Public;
-using Mobile.Public.Configurations.Evritra;
 
 namespace Mobile.WinUI.PolicyNodes
 {
@@ -63,7 +61,7 @@ namespace Mobile.WinUI.PolicyNodes
                 EvritraDeviceConfigInfo evritraConfig = policyWebService.GetEvritraDeviceConfigInfo((int)_configID);
                 _configName = evritraConfig.Name;
                 _configType = _services.GetLocalizedString(evritraConfig.ConfigType);
-                _configSource = DeviceConfigInfo.PayloadSource.TargetDevice.Evritra;
+                _configSource = DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate;
                 _configRawType = "";
             }
             else if (_configID is string)
@@ -116,7 +114,7 @@ namespace Mobile.WinUI.PolicyNodes
                 else if (_configRawType.Contains("com.rim")) { retVal = services.GetLocalizedString("TargetDevice_RIM"); }
                 else {  retVal = services.GetLocalizedString("TargetDevice_Unknown"); }
             }
-            else if (_configSource == DeviceConfigInfo.PayloadSource.TargetDevice.Evritra) {
+            else if (_configSource == DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate) {
                 retVal = services.GetLocalizedString("TargetDevice_ThinkSlate");
             }
             else { retVal = services.GetLocalizedString("TargetDevice_Unknown"); }
@@ -214,7 +212,7 @@ namespace Mobile.WinUI.PolicyNodes
                     // Only the first selected node decides which dialog opens. Int-keyed
                     // configurations open ConfigurationsForm with their name; all others open the
                     // container dialog. Both paths refresh the window afterwards.
-                    if (((DeviceConfigInfo.PayloadSource.TargetDevice)(nodel[0] as ConfigurationNode)._configSource).Equals(DeviceConfigInfo.PayloadSource.TargetDevice.Evritra))
+                    if (((DeviceConfigInfo.PayloadSource.TargetDevice)(nodel[0] as ConfigurationNode)._configSource).Equals(DeviceConfigInfo.PayloadSource.TargetDevice.ThinkSlate))
                     {
                         Policies.ConfigurationsForm edForm = new Policies.ConfigurationsForm(_services, nodel[0].Name);
                         edForm.ShowDialog();

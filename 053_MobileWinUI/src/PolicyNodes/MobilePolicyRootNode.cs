@@ -7,9 +7,7 @@
 using System;
 using System.Collections.Generic;
 using CyviVia.ManagementSuite.WinConsole;
-using Mobile.WinUI.Dalagent;
 using Mobile.WinUI.Framework;
-using Mobile.WinUI.Queries;
 
 namespace Mobile.WinUI.PolicyNodes
 {
@@ -44,7 +42,7 @@ namespace Mobile.WinUI.PolicyNodes
 
         public int ImageIndex
         {
-            get { return (int)TreeListImageEnum.Policies; }
+            get { return (int)Icons.IconsIndex.MobilePoliciesTopNode; }
         }
 
         public int SelectedImageIndex

@@ -12,7 +12,6 @@ using System.Collections;
 using Mobile.WinUI.Framework;
 using Mobile.WinUI.Policies;
 using CyviVia.ManagementSuite.WinConsole;
-using DirectoryManager.Business;
 using Mobile.Public;
 namespace Mobile.WinUI.PolicyNodes
 {

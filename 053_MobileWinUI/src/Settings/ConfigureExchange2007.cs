@@ -6,9 +6,9 @@
  */
 using System;
 using System.Windows.Forms;
-using Configure_Dialog;
 using Mobile.WinUI.Framework;
 using Mobile.Public;
+using static Mobile.WinUI.Settings.Configure_Dialog;
 using CyviVia.ManagementSuite.Database;
 using Mobile.Business;
 

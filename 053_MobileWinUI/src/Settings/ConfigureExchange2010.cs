@@ -236,13 +236,13 @@ namespace Mobile.WinUI.Settings
                     // and, when the checkbox is enabled, grandfathering.
                     if (allAllowRBtn.Checked == true)
                     {
-                        _webService.SetBlockType(EnumBlockType.NonBlock.ToString());
+                        _webService.SetBlockType(EnumBlockType.Allow.ToString());
                         _webService.SetGrandfather("False");
                     }
                     else
                     {
                         if (managedAllowRBtn.Checked == true)
-                            _webService.SetBlockType(EnumBlockType.WhiteList.ToString());
+                            _webService.SetBlockType(EnumBlockType.OnlyManaged.ToString());
                         else if (noAllowRBtn.Checked == true)
                             _webService.SetBlockType(EnumBlockType.Block.ToString());
 
@@ -264,13 +264,13 @@ namespace Mobile.WinUI.Settings
                     }
                     catch (Exception ex)
                     {
-                        System.Windows.MessageBox.Show(ex.Message);
+                        System.Windows.Forms.MessageBox.Show(ex.Message);
                     }
 
                 }
                 catch (Exception ex)
                 {
-                    System.Windows.MessageBox.Show(ex.Message);
+                    System.Windows.Forms.MessageBox.Show(ex.Message);
                 }
             }
             // Reached after any save attempt that passed validation, including one that showed
@@ -402,7 +402,7 @@ namespace Mobile.WinUI.Settings
                    noAllowRBtn.Checked = true;
                    serverHelpTB.Text = _mdmServer;
                }
-               else if (_blockType == EnumBlockType.WhiteList.ToString())
+               else if (_blockType == EnumBlockType.OnlyManaged.ToString())
                {
                    allAllowRBtn.Checked = false;
                    managedAllowRBtn.Checked = true;
@@ -419,7 +419,7 @@ namespace Mobile.WinUI.Settings
             catch (Exception ex)
             {
                 // After a failure the controls keep whatever state they had before this call.
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
 
@@ -432,7 +432,7 @@ namespace Mobile.WinUI.Settings
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
             
         }
@@ -447,7 +447,7 @@ namespace Mobile.WinUI.Settings
                 // and then always CheckApprovedDeviceList; allow-all sends one.
                 if (allAllowRBtn.Checked == true)
                 {
-                    accessLevel.Access = ActiveSyncOrganizationSettingsData.AccessLevel.NonBlock;
+                    accessLevel.Access = ActiveSyncOrganizationSettingsData.AccessLevel.Allow;
                     _webService.PushSetActiveSyncOrganizationSettingsRequest(accessLevel, ServerTypes.Exchange);
                 }
                 else
@@ -459,17 +459,17 @@ namespace Mobile.WinUI.Settings
                     }
                     else if (managedAllowRBtn.Checked == true)
                     {
-                        accessLevel.Access = ActiveSyncOrganizationSettingsData.AccessLevel.WhiteList;
+                        accessLevel.Access = ActiveSyncOrganizationSettingsData.AccessLevel.OnlyManaged;
                         _webService.PushSetActiveSyncOrganizationSettingsRequest(accessLevel, ServerTypes.Exchange);
                     }
 
-                    accessLevel.Access = ActiveSyncOrganizationSettingsData.AccessLevel.CheckApprovedDeviceList;
+                    accessLevel.Access = ActiveSyncOrganizationSettingsData.AccessLevel.AllowSelected;
                     _webService.PushSetActiveSyncOrganizationSettingsRequest(accessLevel, ServerTypes.Exchange);
                 }
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
                 // The first failing request stops the rest, and false is returned after the
                 // message.
                 return false;
@@ -509,7 +509,7 @@ namespace Mobile.WinUI.Settings
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
                 return false;
             }
             return true;

@@ -149,7 +149,7 @@ namespace Mobile.WinUI.Settings
                 UUID = String.Empty
             });
             List<GeneralDeviceConfigInfo> availcerts = _services.GetMobileWSInstance()
-                .GetCertificatePayloads(Mobile.Public.Profiles.CertificatePayloadTypes.PayloadType.iOS);
+                .GetCertificatePayloads(Mobile.Public.Profiles.CertificatePayloadTypes.PayloadType.ENROLLMENT);
             // Index 0 is set while None is the only entry, so None is selected whatever the sort
             // order; the index-changed handler this fires only sets Dirty, because _initialized is
             // false.

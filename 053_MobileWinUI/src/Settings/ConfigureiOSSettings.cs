@@ -13,11 +13,9 @@ using System.Windows.Forms;
 
 using Mobile.Public;
 using Mobile.Public.Configurations;
-using Mobile.Public.Generic;
 using Mobile.Public.IOSSettings;
 using Mobile.Public.Profiles;
 using Mobile.WinUI.Framework;
-using Mobile.WinUI.IPhone.Profiles;
 using Mobile.WinUI.Policies;
 using Mobile.WinUI.Policies.Athena;
 
@@ -129,7 +127,7 @@ namespace Mobile.WinUI.Settings
         /// </summary>
         private void GetRootCertOptions( )
         {
-            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PT_ROOT );
+            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.ROOT );
             foreach ( GeneralDeviceConfigInfo gdc in lst )
             {
                 rootCertCB.Items.Add( new PayloadInfo { DisplayName = gdc.PayloadDisplayName, UUID = gdc.PayloadUUID } );
@@ -138,7 +136,7 @@ namespace Mobile.WinUI.Settings
 
         private void GetSignCertOptions( )
         {
-            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PT_SIGN );
+            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PKCS12 );
             foreach ( GeneralDeviceConfigInfo gdc in lst )
             {
                 signCertCB.Items.Add( new PayloadInfo { DisplayName = gdc.PayloadDisplayName, UUID = gdc.PayloadUUID } ); ;
@@ -147,7 +145,7 @@ namespace Mobile.WinUI.Settings
 
         private void GetEncryptCertOptions( )
         {
-            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PT_ENC );
+            List<GeneralDeviceConfigInfo> lst = _services.GetMobileWSInstance().GetCertificatePayloads( CertificatePayloadTypes.PayloadType.PKCS1 );
             foreach ( GeneralDeviceConfigInfo gdc in lst )
             {
                 encryptCertCB.Items.Add( new PayloadInfo { DisplayName = gdc.PayloadDisplayName, UUID = gdc.PayloadUUID } );

@@ -10,11 +10,7 @@ using System.Collections.Generic;
 
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinConsole.Filter;
-using CyviVia.ManagementSuite.WinConsole.License;
-using CyviVia.ManagementSuite.WinConsole.DB;
 
-using Mobile.WSInterop;
 using Mobile.WinUI.UserTree;
 using Mobile.WinUI.Framework;
 

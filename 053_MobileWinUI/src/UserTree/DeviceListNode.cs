@@ -23,7 +23,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel.Web;
 using Mobile.Business;
-using UserManagement.Business;
 using Mobile.WinUI.Framework;
 
 namespace Mobile.WinUI.UserTree
@@ -205,7 +204,7 @@ namespace Mobile.WinUI.UserTree
             menu.Add(propertiesString, 
                 new System.EventHandler(this.HandleProperties), true, true, false);
 
-            menu.DefaultItem = propertiesString;
+            menu.DefaultItem = menu.Find(propertiesString);
 
             if (_services.RightCheckDeleteDevice())
                 menu.Add("@" + _services.GetLocalizedString("ContextMenu_Delete"),
@@ -378,7 +377,7 @@ namespace Mobile.WinUI.UserTree
                     RollingLog.Log("DeviceListNode:ContextMenuMap:Handler: {0},{1},{2},{3}", m_itemName, m_itemContext, m_destructive, e.Nodes[0].GetType());
                 if (e != null && e.bFirstHandler && e.Nodes != null)
                 {
-                    MobileWS ws = m_services.GetMobileWSInstance();
+                    IMobileWebService ws = m_services.GetMobileWSInstance();
                     IMobileTreeListNode[] nodes = null;
                     nodes = m_services.GetTreeNodes(e);
                     DeviceUIData[] devices = nodes.Select((node) => (node as DeviceListNode)._data).ToArray();
@@ -433,7 +432,7 @@ namespace Mobile.WinUI.UserTree
             bool rightClickValid = false;
 
             // For Selmelin users only, don't bother for other server types.
-            if (_data.ServerType == ServerTypes.Selmelin)
+            if (_data.ServerType == ServerTypes.MDM)
             {
                 Dictionary<string, KeyValuePair<int, bool>> options = GetRightClickOptionsFromSelmelin(deviceId);
                 if (_services.RightCheckWipeDevice() && options != null)
@@ -487,8 +486,8 @@ namespace Mobile.WinUI.UserTree
                         break;
                 }
 
-                // Don't show unblock menu item if the block type is EnumBlockType.AllDevices
-                if (_services.GetMobileWSInstance().GetBlockType().CompareTo(EnumBlockType.AllDevices.ToString()) != 0)
+                // Don't show unblock menu item if the block type is EnumBlockType.Block
+                if (_services.GetMobileWSInstance().GetBlockType().CompareTo(EnumBlockType.Block.ToString()) != 0)
                     menu.Add("@" + _services.GetLocalizedString("ContextMenu_Unblock_EAS"),
                              new System.EventHandler(this.UnblockHandler), true, true, false, false);
             }
@@ -539,20 +538,20 @@ namespace Mobile.WinUI.UserTree
                 return MenuChoice.None;
 
             // See if we have to give the option to do a fresh wipe on this device.
-            if (_data.WipeState == DeviceWipeState.NoWipe)
+            if (_data.WipeState == DeviceWipeState.None)
             {
                 // A NoWipe device on any other server type falls through to the checks below,
                 // which also return None for it.
-                if (_data.ServerType == ServerTypes.ExchangeServer || _data.ServerType == ServerTypes.IPhone)
+                if (_data.ServerType == ServerTypes.Exchange || _data.ServerType == ServerTypes.MDM)
                     return MenuChoice.EASWipe;
-                else if (_data.ServerType == ServerTypes.BlackberryServer)
+                else if (_data.ServerType == ServerTypes.BES)
                     return MenuChoice.BESWipe;
             }
 
             // Otherwise... see if we need to give the cancel option.
-            if (_data.ServerType == ServerTypes.ExchangeServer || _data.ServerType == ServerTypes.IPhone)
+            if (_data.ServerType == ServerTypes.Exchange || _data.ServerType == ServerTypes.MDM)
             {
-                if (_data.WipeState == DeviceWipeState.BeingWiped || _data.WipeState == DeviceWipeState.WipeBlocked)
+                if (_data.WipeState == DeviceWipeState.PendingWipe || _data.WipeState == DeviceWipeState.WipeBlocked)
                 {
                     if (_data.WipeState == DeviceWipeState.WipeBlocked)
                         return MenuChoice.RemovePartnership;

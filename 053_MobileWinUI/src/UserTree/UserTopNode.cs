@@ -10,17 +10,10 @@ using Mobile.Public;
 using System.Collections;
 using Mobile.WinUI.Framework;
 using CyviVia.ManagementSuite.WinConsole;
-using Mobile.WinUI.Configurations;
 using Mobile.WinUI.Policies;
-using CyviVia.ManagementSuite.ComponentLibrary;
 using System.Windows;
-using Mobile.WinUI.ThinkPadDevices;
-using Mobile.Public.ThinkPad;
 using System.Resources;
 using System.Linq;
-using Mobile.WinUI.Passwords;
-using Mobile.WinUI.DeviceConfig;
-using Mobile.WinUI.Logging;
 
 namespace Mobile.WinUI.UserTree
 {
@@ -53,7 +46,7 @@ namespace Mobile.WinUI.UserTree
         {
             get
             {
-                return (int)ImageItem.UserTopNode;
+                return (int)Icons.IconsIndex.UsersFolder;
             }
         }
 
@@ -112,7 +105,7 @@ namespace Mobile.WinUI.UserTree
 
         public void GetColumns(AddColumnDelegate addColumnDelegate)
         {
-            DeviceListNode.AddDefaultColumns(addColumnDelegate, ShowUserColumn: true);
+            DeviceListNode.AddDefaultColumns(addColumnDelegate, showOwner: true);
         }
 
         public bool DeleteSupported()

@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;             
 using System.Runtime.InteropServices;
 using CyviVia.ManagementSuite.Database;
-using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Data;
 

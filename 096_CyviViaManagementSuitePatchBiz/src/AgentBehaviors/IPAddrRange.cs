@@ -7,7 +7,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
     {
         internal static bool ParseIpv4Address(string str, ref UInt32 address)
         {
-            IPAddress ipaddr = IPAddress.Parse(str);
+            System.Net.IPAddress ipaddr = System.Net.IPAddress.Parse(str);
             Byte[] octets = ipaddr.GetAddressBytes();
             address = (((UInt32)octets[0]) << 24) | (((UInt32)octets[1]) << 16)
                 | (((UInt32)octets[2]) << 8) | octets[3];

@@ -25,7 +25,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
             Log = 2,
             Block = 3,
             Auto = Automatic,
-            Automatic = 4
+            Automatic = 4,
+            Unprotected = Off
         }
 
         #region SaveToFile

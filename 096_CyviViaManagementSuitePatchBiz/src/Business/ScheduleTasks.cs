@@ -7,7 +7,6 @@
  * message. Group repair instead builds an APM policy configuration, upgrades it into a package,
  * and triggers the fix.
  */
-using UserManagement.Business;
 using System;
 using System.Data;
 using System.Text;
@@ -16,8 +15,9 @@ using CyviVia.ManagementSuite.PatchBiz.Tasks;
 using CyviVia.ManagementSuite.PatchBiz.AgentBehaviors;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
-using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+#if SWD_BUSINESS
 using CyviVia.ManagementSuite.ApmUpgrade;
+#endif
 
 namespace CyviVia.ManagementSuite.PatchBiz.Business
 {
@@ -83,7 +83,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 				string error = "";
 				// The API's last exception text is added to the message to explain why AddTask
 				// failed.
-				api.GetLastException(ref error);
+				api.GetLastException(out error);
 				throw new System.Exception(PatchResources.GetString("MessageText.AddTaskFailed") + "\n" + error);
 			}
 
@@ -135,7 +135,11 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 
 			// The fix is triggered only when the upgrade returns a positive package ID, and that
 			// ID is returned either way.
+#if SWD_BUSINESS
 			int packageId = UpgradeApm.UpgradeOne(true, pol_cfg.polcfgid, consoleUserId);
+#else
+			int packageId = 0;
+#endif
 			
 			// Trigger the fix
 			if (packageId > 0)
@@ -207,7 +211,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 			if (td.taskid < 0)
 			{
 				string error = "";
-				api.GetLastException(ref error);
+				api.GetLastException(out error);
 				throw new System.Exception(PatchResources.GetString("MessageText.AddTaskFailed") + "\n" + error);
 			}
 
@@ -229,7 +233,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 			
 			TaskApi api = new TaskApi();
 			// Find the snapin. 
-			if (!api.FindSnapin("Update Vulnerability Information", ref snAppInData))
+			if (!api.FindSnapin("Update Vulnerability Information", out snAppInData))
 			{
 				// Can't find it, so register it
 				if (!api.RegisterTaskSnapin("Update Vulnerability Information", "vaminer.exe", "NO TARGETS"))	
@@ -237,7 +241,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 					throw new System.Exception(PatchResources.GetString("MessageText.TaskCreateFailed"));
 				}
 				// Find again
-				if (!api.FindSnapin("Update Vulnerability Information", ref snAppInData))
+				if (!api.FindSnapin("Update Vulnerability Information", out snAppInData))
 				{
 					throw new System.Exception(PatchResources.GetString("MessageText.TaskCreateFailed"));
 				}
@@ -280,10 +284,10 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 		{
 			TaskApi api = new TaskApi();
 			SNAPIN_DATA data = new SNAPIN_DATA();
-			if (!api.FindSnapin("Patch Management", ref data))
+			if (!api.FindSnapin("Patch Management", out data))
 			{
 				api.RegisterTaskSnapin("Patch Management", "ScheduledTaskHandler.exe", "{1DB1F5C8-D49A-46A0-8F08-A7E4D54E1CEF}");
-				if (!api.FindSnapin("Patch Management", ref data))
+				if (!api.FindSnapin("Patch Management", out data))
 					return 0;
 			}
 			return data.exeid;

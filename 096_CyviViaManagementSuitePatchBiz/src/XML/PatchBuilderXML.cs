@@ -2,8 +2,6 @@ using System;
 
 using System.Xml;
 using System.Xml.Serialization;
-using CyviVia.ManagementSuite.Patches;
-using CyviVia.ManagementSuite.WeblinkExport;
 
 namespace CyviVia.ManagementSuite.PatchBiz.XML
 {

@@ -17,10 +17,7 @@ using System.Transactions;
 using System.Security.Cryptography.X509Certificates;
 
 using CyviVia.ManagementSuite.Database;
-using DatabaseUtil = CyviVia.ManagementSuite.Database.Util;
-using IDALApi;
 using CyviVia.ManagementSuite;
-using CyviVia.ManagementSuite.Alerting;
 using CyviVia.ManagementSuite.Data;
 
 

@@ -13,7 +13,6 @@ using System.Security.Cryptography.X509Certificates;
 using ICSharpCode.SharpZipLib.Zip;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
-using PatchSources = CyviVia.ManagementSuite.PatchBiz.XML.Sources;
 
 namespace CyviVia.ManagementSuite.PatchBiz.XML
 {

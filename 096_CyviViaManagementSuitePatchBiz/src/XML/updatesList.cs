@@ -6,7 +6,6 @@ using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using System.Web;
 using CyviVia.ManagementSuite.PatchBiz.Antivirus;
-using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 
 namespace CyviVia.ManagementSuite.PatchBiz.XML
 {

@@ -33,7 +33,7 @@ namespace CyviVia.ManagementSuite.Multicast
 
 			String coreServer = Environment.MachineName;
 
-			taskApi.GetCoreServerName( ref coreServer );
+			taskApi.GetCoreServerName( out coreServer );
 
 			if ( coreServer == Environment.MachineName )
 			{

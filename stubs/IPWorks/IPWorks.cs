@@ -1,0 +1,131 @@
+// Stand-in for nsoftware IPWorks: the Http and Ftp members patchbiz calls, done with System.Net.
+using System;
+using System.IO;
+using System.Net;
+
+namespace nsoftware.IPWorks
+{
+    public class IPWorksException : Exception
+    {
+        public IPWorksException(string message, Exception inner) : base(message, inner) { }
+    }
+
+    public class Http : IDisposable
+    {
+        public string ProxyServer, ProxyUser, ProxyPassword, OtherHeaders, LocalFile;
+        public int ProxyPort;
+
+        public Http(string runtimeLicense) { }
+
+        /// <summary>Fetches the URL into LocalFile, through the proxy when one is set.</summary>
+        public void Get(string url)
+        {
+            try
+            {
+                using (WebClient wc = new WebClient())
+                {
+                    if (!string.IsNullOrEmpty(ProxyServer))
+                    {
+                        WebProxy proxy = new WebProxy(ProxyServer, ProxyPort);
+                        if (!string.IsNullOrEmpty(ProxyUser))
+                            proxy.Credentials = new NetworkCredential(ProxyUser, ProxyPassword);
+                        wc.Proxy = proxy;
+                    }
+                    wc.DownloadFile(url, LocalFile);
+                }
+            }
+            catch (WebException e) { throw new IPWorksException(e.Message, e); }
+        }
+
+        public void Dispose() { }
+    }
+
+    public enum FtpTransferModes { tmDefault, tmASCII, tmBinary }
+    public enum FtpFirewallTypes { fwNone, fwTunnel, fwSOCKS4, fwSOCKS5 }
+
+    public class FtpDirListEventArgs : EventArgs
+    {
+        public string DirEntry, FileName;
+        public long FileSize;
+    }
+
+    public class FtpTransferEventArgs : EventArgs
+    {
+        public long BytesTransferred;
+        public byte[] TextB;
+    }
+
+    public class Ftp : IDisposable
+    {
+        public delegate void OnDirListHandler(object sender, FtpDirListEventArgs e);
+        public delegate void OnTransferHandler(object sender, FtpTransferEventArgs e);
+        public event OnDirListHandler OnDirList;
+        public event OnTransferHandler OnTransfer;
+
+        public bool Passive;
+        public string User, Password, RemoteHost, RemotePath, RemoteFile, LocalFile;
+        public FtpTransferModes TransferMode;
+        public FtpFirewallTypes FirewallType;
+        public string FirewallHost, FirewallUser, FirewallPassword;
+        public int FirewallPort;
+
+        public Ftp(string runtimeLicense) { }
+
+        string Url { get { return "ftp://" + RemoteHost + "/" + (RemotePath ?? "").Trim('/') + "/" + RemoteFile; } }
+
+        FtpWebRequest Request(string method)
+        {
+            FtpWebRequest r = (FtpWebRequest)WebRequest.Create(Url);
+            r.Method = method;
+            r.UsePassive = Passive;
+            r.UseBinary = TransferMode != FtpTransferModes.tmASCII;
+            r.Credentials = new NetworkCredential(User, Password);
+            return r;
+        }
+
+        public void Logon() { }
+        public void Logoff() { }
+
+        /// <summary>Reports the remote file's size through OnDirList.</summary>
+        public void ListDirectoryLong()
+        {
+            try
+            {
+                FtpWebRequest r = Request(WebRequestMethods.Ftp.GetFileSize);
+                using (FtpWebResponse resp = (FtpWebResponse)r.GetResponse())
+                {
+                    if (OnDirList != null)
+                        OnDirList(this, new FtpDirListEventArgs { FileName = RemoteFile, DirEntry = RemoteFile, FileSize = resp.ContentLength });
+                }
+            }
+            catch (WebException e) { throw new IPWorksException(e.Message, e); }
+        }
+
+        /// <summary>Downloads RemoteFile, handing each block to OnTransfer (or into LocalFile when set).</summary>
+        public void Download()
+        {
+            try
+            {
+                using (WebResponse resp = Request(WebRequestMethods.Ftp.DownloadFile).GetResponse())
+                using (Stream s = resp.GetResponseStream())
+                using (Stream local = string.IsNullOrEmpty(LocalFile) ? null : File.Create(LocalFile))
+                {
+                    byte[] buf = new byte[65536];
+                    long total = 0;
+                    int n;
+                    while ((n = s.Read(buf, 0, buf.Length)) > 0)
+                    {
+                        total += n;
+                        byte[] block = new byte[n];
+                        Array.Copy(buf, block, n);
+                        if (local != null) local.Write(block, 0, n);
+                        if (OnTransfer != null) OnTransfer(this, new FtpTransferEventArgs { BytesTransferred = total, TextB = block });
+                    }
+                }
+            }
+            catch (WebException e) { throw new IPWorksException(e.Message, e); }
+        }
+
+        public void Dispose() { }
+    }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.PatchBiz;
+using Xunit;
+
+namespace Tests.VAMinerPart
+{
+    /// <summary>
+    /// VAMiner.exe under mono with the database of db/start-database.sh. The exit codes are those
+    /// of the tool: 5 success, 3 failure.
+    /// </summary>
+    [Collection("SuiteDatabase")]
+    public class VAMinerTests
+    {
+        private readonly CyviViaDatabase _db = CyviViaDatabase.Get();
+
+        /// <summary>Runs the tool and returns its exit code.</summary>
+        internal static int Run(params string[] args)
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VAMiner.exe");
+            var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args)) { UseShellExecute = false };
+            using (Process p = Process.Start(start))
+            {
+                Assert.True(p.WaitForExit(180000));
+                return p.ExitCode;
+            }
+        }
+
+        internal static string TempPath(string name)
+        {
+            return Path.Combine(Path.GetTempPath(), "tests076-" + Guid.NewGuid().ToString("N") + "-" + name);
+        }
+
+        /// <summary>Serves the files (path to text) on 127.0.0.1 until disposed; url is the root.</summary>
+        private static HttpListener Serve(Hashtable files, out string url)
+        {
+            url = "http://127.0.0.1:" + (18990 + new Random().Next(9)) + "/";
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    try
+                    {
+                        HttpListenerContext c = listener.GetContext();
+                        string text = (string)files[c.Request.Url.AbsolutePath.TrimStart('/')];
+                        byte[] body = Encoding.UTF8.GetBytes(text ?? "");
+                        c.Response.StatusCode = text == null ? 404 : 200;
+                        c.Response.ContentLength64 = body.Length;
+                        c.Response.OutputStream.Write(body, 0, body.Length);
+                        c.Response.Close();
+                    }
+                    catch { }
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        [Fact]
+        public void An_update_saves_the_definitions_of_the_patch_source()
+        {
+            string id = "T076-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Hashtable files = new Hashtable();
+            files["vul/index.xml"] = "<VulnerabilityTOC><Entries><E>V_INTL_" + id + ".xml</E></Entries></VulnerabilityTOC>";
+            files["vul/V_INTL_" + id + ".xml"] = "<Vulnerability Lang=\"INTL\" Vul_ID=\"" + id + "\" T=\"0\" Severity=\"2\"><Title>Imported</Title></Vulnerability>";
+            string url, saved = PatchSettings.GetStringValue("patchsources.xml");
+            using (Serve(files, out url))
+            {
+                PatchSources sources = new PatchSources { AutoDownloadDetectedOnly = false };
+                sources.VulnerabilitySites.Add(new PatchSource { URL = url, DescriptionResourceID = "Local site", Enabled = true });
+                sources.VulnerabilityInfoRelativePathsPreLicenseCheck.Add(new PatchSource { URL = "vul/", DescriptionResourceID = "Local definitions", Enabled = true });
+                Assert.True(sources.Serialize());
+                files["ENU_PatchSources902.xml"] = PatchSettings.GetStringValue("patchsources.xml");
+                try
+                {
+                    Assert.Equal(5, Run("/noui", "/noprompt", "/autoclose"));
+                    Assert.Equal("Imported", Vulnerability.Find(id, "INTL").Title);
+                }
+                finally
+                {
+                    PatchSettings.SetStringValue("patchsources.xml", saved ?? "");
+                }
+            }
+        }
+
+        private string NewVulnerability(int status)
+        {
+            string vulId = "T076-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            _db.ExecuteInsertP("Vulnerability", new[] { "Vul_ID", "Lang", "Title", "Status", "Alert", "AutoFix", "Compliance", "Severity", "Type" },
+                vulId, "ENU", vulId, status, 0, 0, 0, 1, 0);
+            return vulId;
+        }
+
+        private int Status(string vulId)
+        {
+            return _db.ExecuteScalarP("SELECT Status FROM Vulnerability WHERE Vul_ID = ?", vulId);
+        }
+
+        [Fact]
+        public void A_task_runs_the_options_stored_in_its_configuration()
+        {
+            string vulId = NewVulnerability(1);
+            string file = TempPath("statuses.xml");
+            TaskApi api = new TaskApi();
+            int exe = _db.ExecuteInsertP("LD_SCHEDULE_EXE", new[] { "EXE_NAME", "EXE_UNC" }, "VAMiner " + vulId, "VAMiner.exe");
+            int cfg = api.AddTaskConfiguration(new TASK_CFG_DATA { exeid = exe, szCfgName = "cfg", sParams = Encoding.UTF8.GetBytes("exportstatus=" + file) });
+            int taskId = api.AddTask(new TASK_DATA { taskName = vulId, cfgid = cfg });
+            try
+            {
+                Assert.Equal(5, Run("/taskid=" + taskId));
+                Assert.Contains("Vul_ID=\"" + vulId + "\"", File.ReadAllText(file));
+            }
+            finally
+            {
+                api.DeleteTask(taskId);
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void A_status_import_sets_the_statuses_of_the_file_and_fails_on_a_missing_file()
+        {
+            string vulId = NewVulnerability(1);
+            string file = TempPath("statuses.xml");
+            File.WriteAllText(file, "<VulnerabilityStatusesXML><Statuses><S Vul_ID=\"" + vulId +
+                "\" Lang=\"ENU\" Alert=\"false\" AutoFix=\"false\" Compliance=\"false\" Status=\"Disabled\" /></Statuses></VulnerabilityStatusesXML>");
+            try
+            {
+                Assert.Equal(5, Run("/noui", "importstatus=" + file));
+                Assert.Equal(0, Status(vulId));
+                Assert.Equal(3, Run("/noui", "importstatus=" + file + ".missing"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void Trend_stores_todays_counts_and_removes_older_history()
+        {
+            NewVulnerability(1);
+            DateTime old = DateTime.Now.AddDays(-60);
+            _db.ExecuteInsertP("PatchTrendCompCounts", new[] { "Severity", "Type", "LogDate" }, 1, 0, old);
+            Assert.Equal(5, Run("/noui", "trend=30"));
+            Assert.Equal(0, _db.ExecuteScalarP("SELECT COUNT(*) FROM PatchTrendCompCounts WHERE LogDate < ?", DateTime.Now.AddDays(-30)));
+            Assert.True(_db.ExecuteScalarP("SELECT COUNT(*) FROM PatchTrend WHERE LogDate > ?", DateTime.Now.AddMinutes(-5)) > 0);
+        }
+    }
+}
