@@ -39,11 +39,6 @@ namespace CyviVia.ManagementSuite.Data
 		FullAntiVirusClient = 4,
 		VirusWipe = 5,
 		VulScan = 6,
-		// The default behavior of each product area (patch scanning, spyware, antivirus, security)
-		// is one of the behavior types that have a default profile.
-		IsPatch = Agent,
-		IsSpyware = Compliance,
-		IsSecurity = EndpointSecurity,
 		Compliance = 9,
 		CustomVariable = 10,
 		CV = CustomVariable,
@@ -63,6 +58,12 @@ namespace CyviVia.ManagementSuite.Data
 		BehaviorTypeTrustedFileList = TrustedFileList,
 		EndpointSecurity = 20,
 		IntelligentUpdate = EndpointSecurity,
+		// Aliases come after the names they stand for, so that a value is written under its own name.
+		// The default behavior of each product area (patch scanning, spyware, antivirus, security)
+		// is one of the behavior types that have a default profile.
+		IsPatch = Agent,
+		IsSpyware = Compliance,
+		IsSecurity = EndpointSecurity,
 		DesktopManager = 22,
 		ReplicationBehavior = 23,
 		Agent8021x = 24,

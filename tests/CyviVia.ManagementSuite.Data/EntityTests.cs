@@ -31,7 +31,7 @@ namespace Tests.ManagementSuiteData
             behavior.SaveToDB();
             Assert.True(File.Exists(behavior.FilePath));
 
-            EAgentBehavior loaded = (EAgentBehavior)Exportable.LoadFromDB(typeof(EAgentBehavior), behavior.Guid);
+            EAgentBehavior loaded = (EAgentBehavior)Exportable.LoadFromDB(behavior.GetType(), behavior.Guid);
             Assert.Equal(BehaviorTypeEnum.Compliance, loaded.BehaviorType);
             Assert.Equal(0, loaded.CompareNameValuePairs(behavior));
             Assert.Equal(90, loaded.GetIntValue("autoclosetimeout"));
