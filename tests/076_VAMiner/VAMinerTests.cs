@@ -3,6 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using CyviVia.ManagementSuite.Database;
@@ -37,29 +38,35 @@ namespace Tests.VAMinerPart
             return Path.Combine(Path.GetTempPath(), "tests076-" + Guid.NewGuid().ToString("N") + "-" + name);
         }
 
-        /// <summary>Serves the files (path to text) on 127.0.0.1 until disposed; url is the root.</summary>
-        private static HttpListener Serve(Hashtable files, out string url)
+        /// <summary>
+        /// Serves the files (path to text) on 127.0.0.1 until stopped; url is the root. One connection
+        /// at a time on a thread of its own, each closed after its answer.
+        /// </summary>
+        private static TcpListener Serve(Hashtable files, out string url)
         {
-            url = "http://127.0.0.1:" + (18990 + new Random().Next(9)) + "/";
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(url);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
+            url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
             new Thread(() =>
             {
-                while (listener.IsListening)
+                try
                 {
-                    try
-                    {
-                        HttpListenerContext c = listener.GetContext();
-                        string text = (string)files[c.Request.Url.AbsolutePath.TrimStart('/')];
-                        byte[] body = Encoding.UTF8.GetBytes(text ?? "");
-                        c.Response.StatusCode = text == null ? 404 : 200;
-                        c.Response.ContentLength64 = body.Length;
-                        c.Response.OutputStream.Write(body, 0, body.Length);
-                        c.Response.Close();
-                    }
-                    catch { }
+                    while (true)
+                        using (TcpClient client = listener.AcceptTcpClient())
+                        {
+                            NetworkStream stream = client.GetStream();
+                            StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                            string[] request = (reader.ReadLine() ?? "GET / HTTP/1.0").Split(' ');
+                            for (string line = reader.ReadLine(); !string.IsNullOrEmpty(line); line = reader.ReadLine()) { }
+                            string text = (string)files[request[1].Split('?')[0].TrimStart('/')];
+                            byte[] body = Encoding.UTF8.GetBytes(text ?? "");
+                            byte[] head = Encoding.ASCII.GetBytes((text == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") +
+                                "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                            stream.Write(head, 0, head.Length);
+                            stream.Write(body, 0, body.Length);
+                        }
                 }
+                catch (Exception) { } // stopped
             }) { IsBackground = true }.Start();
             return listener;
         }
@@ -72,7 +79,8 @@ namespace Tests.VAMinerPart
             files["vul/index.xml"] = "<VulnerabilityTOC><Entries><E>V_INTL_" + id + ".xml</E></Entries></VulnerabilityTOC>";
             files["vul/V_INTL_" + id + ".xml"] = "<Vulnerability Lang=\"INTL\" Vul_ID=\"" + id + "\" T=\"0\" Severity=\"2\"><Title>Imported</Title></Vulnerability>";
             string url, saved = PatchSettings.GetStringValue("patchsources.xml");
-            using (Serve(files, out url))
+            TcpListener listener = Serve(files, out url);
+            try
             {
                 PatchSources sources = new PatchSources { AutoDownloadDetectedOnly = false };
                 sources.VulnerabilitySites.Add(new PatchSource { URL = url, DescriptionResourceID = "Local site", Enabled = true });
@@ -88,6 +96,10 @@ namespace Tests.VAMinerPart
                 {
                     PatchSettings.SetStringValue("patchsources.xml", saved ?? "");
                 }
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 
