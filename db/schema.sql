@@ -996,13 +996,34 @@ CREATE TABLE IF NOT EXISTS patch (
     url               varchar(1024),
     ignore            int DEFAULT 0,
     hash              varchar(255),
-    size              int,
+    filesize          bigint,
     comments          text,
     commands          bytea,
-    canrunsilent      int,
-    canbeuninstalled  int,
+    canrunsilent      int DEFAULT 0,
+    uninstallable     boolean,
     download          int,
+    reboot            int,
     supercededbyvulid varchar(255)
+);
+-- the file and registry rows of a patch before 8.2 SP1, moved into its commands by the upgrade
+CREATE TABLE IF NOT EXISTS va_file (
+    va_file_idn serial PRIMARY KEY,
+    patch_idn   int,
+    path        varchar(1024),
+    checksum    varchar(255),
+    version     varchar(255),
+    commandid   varchar(64),
+    flags       varchar(64),
+    filedate    timestamp,
+    filesize    int
+);
+CREATE TABLE IF NOT EXISTS va_registry (
+    va_registry_idn serial PRIMARY KEY,
+    patch_idn       int,
+    regkey          varchar(1024),
+    name            varchar(255),
+    value           text,
+    commandid       varchar(64)
 );
 CREATE TABLE IF NOT EXISTS platform (
     platform_idn serial PRIMARY KEY,

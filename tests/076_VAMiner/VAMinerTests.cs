@@ -157,6 +157,22 @@ namespace Tests.VAMinerPart
         }
 
         [Fact]
+        public void An_upgrade_moves_the_legacy_files_and_keys_of_a_patch_into_its_definition()
+        {
+            string vulId = NewVulnerability(1);
+            int vul = _db.ExecuteScalarP("SELECT Vulnerability_Idn FROM Vulnerability WHERE Vul_ID = ?", vulId);
+            int patch = _db.ExecuteInsertP("Patch", new[] { "Vulnerability_Idn", "UniqueFilename", "Name", "Ignore" }, vul, vulId + ".exe", vulId, 0);
+            _db.ExecuteInsertP("VA_File", new[] { "Patch_Idn", "Path", "Version" }, patch, "%WINDIR%\\" + vulId + ".dll", "1.2");
+            _db.ExecuteInsertP("VA_Registry", new[] { "Patch_Idn", "RegKey", "Name" }, patch, "HKLM\\Software\\" + vulId, "Installed");
+            Assert.Equal(5, Run("/noui", "upgrade=8.6.1"));
+            Assert.Equal(0, _db.ExecuteScalarP("SELECT COUNT(*) FROM VA_File WHERE Patch_Idn = ?", patch));
+            Assert.Equal(0, _db.ExecuteScalarP("SELECT COUNT(*) FROM VA_Registry WHERE Patch_Idn = ?", patch));
+            Patch upgraded = new Patch(patch);
+            Assert.Equal("%WINDIR%\\" + vulId + ".dll", ((CyviVia.ManagementSuite.PatchBiz.XML.VA_File)Assert.Single(upgraded.GetAssociatedFiles())).Path);
+            Assert.Equal("Installed", ((VA_Registry)Assert.Single(upgraded.GetAssociatedRegKeys())).Name);
+        }
+
+        [Fact]
         public void Trend_stores_todays_counts_and_removes_older_history()
         {
             NewVulnerability(1);
