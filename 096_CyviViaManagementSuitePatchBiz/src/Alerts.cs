@@ -31,6 +31,19 @@ namespace CyviVia.ManagementSuite.PatchBiz
                 sb.AppendFormat(" {0}={1}", p.Key, p.Value);
             RollingLog.Log(sb.ToString());
         }
+
+        /// <summary>Raises the named alert with one pair per gathered item, if any, and empties the list.</summary>
+        internal static void RaiseGathered(string name, string key, List<string> items)
+        {
+            if (items.Count > 0)
+            {
+                Alert a = new Alert(name);
+                foreach (string i in items)
+                    a.AddPair(key, i);
+                a.RaiseAlert();
+            }
+            items.Clear();
+        }
     }
 
     /// <summary>Collects the patches and agent updates whose download failed; one alert per update run.</summary>
@@ -53,14 +66,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 
         public void RaiseAlert()
         {
-            if (_failed.Count > 0)
-            {
-                Alert a = new Alert("internal.dalsalor.SPM.PatchDownloadFailed");
-                foreach (string f in _failed)
-                    a.AddPair("Failed", f);
-                a.RaiseAlert();
-            }
-            _failed.Clear();
+            Alert.RaiseGathered("internal.dalsalor.SPM.PatchDownloadFailed", "Failed", _failed);
         }
     }
 
@@ -76,14 +82,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 
         public static void RaiseAlert()
         {
-            if (_items.Count > 0)
-            {
-                Alert a = new Alert("internal.dalsalor.SPM.HashesDidntMatch");
-                foreach (string i in _items)
-                    a.AddPair("File", i);
-                a.RaiseAlert();
-            }
-            _items.Clear();
+            Alert.RaiseGathered("internal.dalsalor.SPM.HashesDidntMatch", "File", _items);
         }
     }
 
@@ -96,14 +95,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 
         public static void RaiseAlert()
         {
-            if (_items.Count > 0)
-            {
-                Alert a = new Alert("internal.dalsalor.SPM.SignaturesDidntMatch");
-                foreach (string i in _items)
-                    a.AddPair("File", i);
-                a.RaiseAlert();
-            }
-            _items.Clear();
+            Alert.RaiseGathered("internal.dalsalor.SPM.SignaturesDidntMatch", "File", _items);
         }
     }
 }
