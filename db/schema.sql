@@ -942,8 +942,9 @@ CREATE TABLE IF NOT EXISTS o_mobileiosprofile (
     payloaduuid      varchar(255)
 );
 
--- ===== 096 patchbiz: patch settings, vulnerability definitions and patches, scan results and
--- their counts, definition filters, HIPS events.
+-- ===== 096 patchbiz: patch settings, vulnerability definitions, patches and their products, scan
+-- results and their counts, install history, definition filters, antivirus files, HIPS,
+-- device-control and firewall events.
 CREATE TABLE IF NOT EXISTS patchsettings (
     patchsettings_idn serial PRIMARY KEY,
     name              varchar(255),
@@ -1032,6 +1033,60 @@ CREATE TABLE IF NOT EXISTS platform (
     prefix       varchar(64)
 );
 CREATE TABLE IF NOT EXISTS patchtoplatform (patch_idn int, platform_idn int);
+-- the products a patch applies to, with their detection rules in the XML blob
+CREATE TABLE IF NOT EXISTS patchproduct (
+    patchproduct_idn serial PRIMARY KEY,
+    prod_id          varchar(255),
+    name             varchar(255),
+    vendor           varchar(255),
+    version          varchar(255),
+    revision         int,
+    lastserialized   timestamp,
+    patchproductxml  bytea,
+    hash             varchar(255),
+    approvedhash     varchar(255)
+);
+CREATE TABLE IF NOT EXISTS patchtopatchproduct (
+    patchtopatchproduct_idn serial PRIMARY KEY,
+    patch_idn        int,
+    patchproduct_idn int
+);
+-- install results and antivirus events reported for a computer (type 80: antivirus)
+CREATE TABLE IF NOT EXISTS patchhistory (
+    patchhistory_idn serial PRIMARY KEY,
+    computer_idn     int,
+    patch            varchar(255),
+    actioncode       int,
+    actiondate       timestamp,
+    message          text,
+    type             int,
+    currentuser      varchar(255)
+);
+-- denied file names (FileSize -1)
+CREATE TABLE IF NOT EXISTS fileinfo (
+    fileinfo_idn serial PRIMARY KEY,
+    filename     varchar(255),
+    filesize     int,
+    title        varchar(255),
+    patchaction  int
+);
+CREATE TABLE IF NOT EXISTS infectedfiles (
+    infectedfiles_idn serial PRIMARY KEY,
+    computer_idn      int,
+    path              varchar(256),
+    virus             varchar(256),
+    failure           varchar(256)
+);
+CREATE TABLE IF NOT EXISTS quarantinedfiles (
+    quarantinedfiles_idn serial PRIMARY KEY,
+    computer_idn         int,
+    filename             varchar(256),
+    status               int,
+    virus                varchar(256),
+    originallocation     varchar(256),
+    guidfilename         varchar(256),
+    quarantinedate       timestamp
+);
 CREATE TABLE IF NOT EXISTS cvdetected (
     cvdetected_idn        serial PRIMARY KEY,
     computer_idn          int,
@@ -1090,6 +1145,38 @@ CREATE TABLE IF NOT EXISTS hipsaction (
     filesize       bigint,
     filedate       timestamp,
     fileversion    varchar(255),
+    configguid     varchar(255)
+);
+CREATE TABLE IF NOT EXISTS devicecontrolaction (
+    devicecontrolaction_idn serial PRIMARY KEY,
+    computer_idn   int,
+    description    varchar(1024),
+    hardwareid     varchar(1024),
+    service        varchar(255),
+    deviceclass    varchar(255),
+    enumerator     varchar(255),
+    vendorid       varchar(255),
+    deviceid       varchar(255),
+    volumeserial   varchar(255),
+    actioncode     int,
+    actiondate     timestamp,
+    actiontype     int,
+    username       varchar(255),
+    configguid     varchar(255)
+);
+CREATE TABLE IF NOT EXISTS cyviviafirewallaction (
+    cyviviafirewallaction_idn serial PRIMARY KEY,
+    computer_idn   int,
+    actiontaken    varchar(255),
+    actioncode     int,
+    actiondate     timestamp,
+    application    varchar(1024),
+    hash           varchar(255),
+    type           int,
+    filesize       bigint,
+    filedate       timestamp,
+    fileversion    varchar(255),
+    username       varchar(255),
     configguid     varchar(255)
 );
 CREATE TABLE IF NOT EXISTS cvresults (

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.PatchBiz;
 using CyviVia.ManagementSuite.PatchBiz.XML;
 using Xunit;
@@ -30,6 +31,27 @@ namespace Tests.PatchBiz
             Assert.Equal(Vulnerability.Statuses.Enabled, v.Status);
             Assert.Equal("Downloaded", v.Title);
             Assert.Null(Vulnerability.Find(id, "DEU"));
+            Directory.Delete(source, true);
+        }
+
+        [Fact]
+        public void APatchOfASavedDefinitionIsLinkedToItsProductUntilTheDefinitionIsRemoved()
+        {
+            string id = "P096-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string source = Path.Combine(Path.GetTempPath(), id) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(source);
+            File.WriteAllText(source + "index.xml", "<VulnerabilityTOC><Entries><E>V_INTL_" + id + ".xml</E></Entries></VulnerabilityTOC>");
+            File.WriteAllText(source + "V_INTL_" + id + ".xml", "<Vulnerability Lang=\"INTL\" Vul_ID=\"" + id + "\" T=\"0\" Severity=\"2\"><Title>With product</Title>" +
+                "<Patches><Patch UniqueFilename=\"" + id + ".exe\"><Products><ID>" + id + "</ID></Products></Patch></Patches></Vulnerability>");
+            PatchProduct product = new PatchProduct(id, "Product " + id, "Vendor096", "1.0");
+            Assert.True(product.Save());
+
+            Assert.True(new VulnerabilityLoader("Local source").Load(source, new ArrayList(), new ArrayList()));
+
+            PatchProduct linked = (PatchProduct)Assert.Single(Patch.Find(id, id + ".exe", "INTL").GetAssociatedProducts());
+            Assert.Equal(new object[] { id, "Vendor096" }, new object[] { linked.Prod_ID, linked.Vendor });
+            Assert.True(Vulnerability.Find(id, "INTL").RemoveFromDB());
+            Assert.Equal(0, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM PatchToPatchProduct WHERE PatchProduct_Idn = ?", product.ID));
             Directory.Delete(source, true);
         }
     }

@@ -39,5 +39,23 @@ namespace Tests.PatchBiz
             Assert.All(fresh.Rows.Cast<System.Data.DataRow>(), r => Assert.EndsWith("%", r["Percentage"].ToString()));
             Assert.Same(fresh, Dashboard.DashboardSeverityLevels(DB.db, PatchReportType.Vulnerability, false));
         }
+
+        [Fact]
+        public void TheInfectedComputersDashboardCountsAComputerWithAnAntivirusEventToday()
+        {
+            string id = "A096-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int computer = DB.db.ExecuteInsertP("Computer", new[] { "DeviceName", "DisplayName" }, id, id);
+            int before = InfectedToday();
+
+            Patch.SetPatchInstallStatus(computer, "EICAR-" + id, "Deleted", 15, 0, 80);
+
+            Assert.Equal(before + 1, InfectedToday());
+        }
+
+        static int InfectedToday()
+        {
+            var rows = Dashboard.GetVirusesOverLastXDays(DB.db, PatchReportUnit.Day, PatchLineGraphReport.ComputerInfected, true).Rows;
+            return rows.Count == 0 ? 0 : (int)rows[0][10];
+        }
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.PatchBiz;
 using Action = CyviVia.ManagementSuite.PatchBiz.XML.Action;
@@ -19,6 +21,25 @@ namespace Tests.PatchBiz
             HipsAction.RecordActions(DB.db, computer, new List<Action> { a });
 
             Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM HipsAction WHERE Computer_Idn = ? AND ActionCode = ?", computer, (int)SecurityActionCode.VIGMODE_ALERT_FILE_BREACH));
+        }
+
+        [Fact]
+        public void TheAntivirusDeviceAndFirewallEventsOfAComputerAreEachRecordedInTheirPlace()
+        {
+            string id = "E096-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int computer = DB.db.ExecuteInsertP("Computer", new[] { "DeviceName", "DisplayName" }, id, id);
+            int now = CyviVia.ManagementSuite.Database.Database.DateTimeToTimeT(DateTime.Now);
+            Action virus = new Action { name = "EICAR-" + id, status = "Deleted", code = 15, type = 80, date = now, user = "bob" };
+            Action device = new Action { name = "Stick", status = "USB\\VID_1|USB|USBSTOR|USB|VID_1|PID_2", code = (int)SecurityActionCode.VIGMODE_ALERT_DEVICE_BLOCKED, type = (int)SecurityActionType.VIGMODE_REACT_DENY, date = now, configguid = "none" };
+            Action firewall = new Action { name = "Blocked", status = "c:\\app.exe|0123abcd|100|0|1.0", code = (int)SecurityActionCode.VIGMODE_ALERT_NET_CONNECT, type = (int)SecurityActionType.VIGMODE_REACT_DENY, date = now, configguid = "none" };
+
+            Patch.UpdateActionHistory(computer, out int avEvents, new[] { virus, device, firewall });
+
+            Assert.Equal(1, avEvents);
+            PatchInstallRecord record = (PatchInstallRecord)Assert.Single(PatchInstallRecord.GetPatchInstallRecords(computer, Vulnerability.VulnerabilityType.AllTypes));
+            Assert.Equal(new object[] { virus.name, 80, "bob" }, new object[] { record.Patch, record.Type, record.CurrentUser });
+            Assert.Single(DeviceControlAction.GetBlockedDevices(SecurityActionCode.VIGMODE_ALERT_DEVICE_BLOCKED, null).Cast<DeviceControlAction>(), d => d.Computer_Idn == computer && d.DeviceClass == "USB");
+            Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM CyviViaFirewallAction WHERE Computer_Idn = ? AND Application = ? AND Hash = ?", computer, "c:\\app.exe", "0123abcd"));
         }
     }
 }
