@@ -225,6 +225,9 @@ CREATE TABLE IF NOT EXISTS ld_schedule_exe (
     exe_unc          varchar(1024),
     exe_clsid        varchar(64)
 );
+-- The custom-job snap-in that 043's recurring mobile discovery schedules its task with (by name).
+INSERT INTO ld_schedule_exe (exe_name) SELECT 'Execute INI Script'
+    WHERE NOT EXISTS (SELECT 1 FROM ld_schedule_exe WHERE exe_name = 'Execute INI Script');
 CREATE TABLE IF NOT EXISTS ld_task_config (
     ld_task_config_idn serial PRIMARY KEY,
     ld_schedule_exe_idn int,

@@ -10,9 +10,9 @@
 #     retry settings) and SOFTWARE\Intel\CyviVia\LDWM CoreServer, pointing at this machine;
 #  4. the web host's fronts on the core's own ports (web/run/mobility-tls.conf, included by
 #     web/nginx.conf): HTTPS on port 443 of 127.0.0.1 and of the addresses the core name leads to,
-#     for the web apps (client certificate required under /cyvivia/Mobile.MDMSecure/; posts to
-#     /MobileCommandService/ without a Content-Type answered 415 here; requests logged with their
-#     bodies in web/run/mobility-access.log); HTTP on port 80 of the same addresses for the web apps and the core's
+#     for the web apps (client certificate required under /cyvivia/Mobile.MDMSecure/; a body sent
+#     without a Content-Type goes on as application/octet-stream, as .NET's web endpoints read it;
+#     requests logged with their bodies in web/run/mobility-access.log); HTTP on port 80 of the same addresses for the web apps and the core's
 #     inventory collector (the stand-in on 127.0.0.1:9592); HTTPS on 127.0.0.1:18445 for the
 #     BlackBerry stand-in;
 #  5. the stand-ins of stubs/MobilityServers: Exchange 2010 remote PowerShell on 127.0.0.1:18446
@@ -21,6 +21,9 @@
 # before or after. Settings (environment, optional): SUITE_EXCHANGE_USER, SUITE_EXCHANGE_PASSWORD,
 # SUITE_BES_USER, SUITE_BES_PASSWORD (the one account each stand-in accepts).
 set -euo pipefail
+# The servers started here keep none of the caller's descriptors: a lock that flock(1) holds for
+# the caller would otherwise stay held for as long as they run.
+for fd in /proc/$$/fd/*; do fd="${fd##*/}"; [ "$fd" -gt 2 ] && [ "$fd" -lt 255 ] && eval "exec $fd>&-" || true; done
 
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 ROOT="$(cd "$HERE/.." && pwd)"
@@ -98,6 +101,7 @@ done
 cat > "$ROOT/web/run/mobility-tls.conf" <<CONF
 # Made by mobility/start-mobility.sh: HTTPS in front of the web host and the mobility stand-ins.
 log_format mobility '\$time_iso8601 \$status "\$request" \$request_body';
+map "\$content_type:\$http_content_length" \$mobility_content_type { "~^:[1-9]" application/octet-stream; default \$content_type; }
 server {
     $listen
     server_name localhost $CORE;
@@ -107,16 +111,12 @@ server {
     ssl_verify_client optional;
     access_log mobility-access.log mobility;
     proxy_set_header Host 127.0.0.1:18080;
+    proxy_set_header Content-Type \$mobility_content_type;
     location / {
         proxy_pass http://127.0.0.1:18080;
     }
     location /cyvivia/Mobile.MDMSecure/ {
         if (\$ssl_client_verify != SUCCESS) { return 403; }
-        proxy_pass http://127.0.0.1:18080;
-    }
-    location /MobileCommandService/ {
-        # A post without a Content-Type ends Mono's WCF host; .NET answers it with 415.
-        if (\$content_type = "") { return 415; }
         proxy_pass http://127.0.0.1:18080;
     }
 }

@@ -6,6 +6,9 @@
 # (re)starts the servers. Idempotent: a second run restarts the host with the current build.
 # Run db/start-database.sh first for the web apps that open the database.
 set -euo pipefail
+# The servers started here keep none of the caller's descriptors: a lock that flock(1) holds for
+# the caller would otherwise stay held for as long as they run.
+for fd in /proc/$$/fd/*; do fd="${fd##*/}"; [ "$fd" -gt 2 ] && [ "$fd" -lt 255 ] && eval "exec $fd>&-" || true; done
 
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 ROOT="$(cd "$HERE/.." && pwd)"
@@ -20,7 +23,7 @@ FCGI_PORT=19080
 # native SQLite of System.Data.SQLite, which fails in a process that holds Mono's (stubs/VistaDB).
 WEB_APPS=(
     "/MasterEditor  045_MasterEditorWeb/src  MasterEditor  Services/MEConfigService.svc"
-    "/CyviVia/Mobility  075_MobileWcfService/src  Mobility  MobileWebService.svc/WindowsAuthSvc"
+    "/CyviVia/Mobility  075_MobileWcfService/src  Mobility  MobileWebService.svc/GetBlockType"
     "/cyvivia/Mobile.MDMSecure  033_MobileMDMSecure/src  MDMSecure  MDMSecureWebService.svc/DeviceHasEnrolledIdn?ComputerIdn=0"
     "/BrateLin  005_BrateLin/src  BrateLin  RegisterDevice.aspx?device_id=00probe"
     "/SelraRia  019_SelraRia/src  SelraRia  RegisterDevice.aspx"
@@ -52,6 +55,11 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 # 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
 # which is a web app's setup folder.
 declare -A applications
+# IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
+# app's path, in whatever case it comes, on to the app under its own spelling.
+mkdir -p "$HERE/run"
+LOCATIONS="$HERE/run/web-apps.locations"
+echo "# Made by web/start-web.sh: the web apps' paths in any letter case." > "$LOCATIONS"
 for entry in "${WEB_APPS[@]}"; do
     read -r vpath parts site probe port <<< "$entry"
     port="${port:-$FCGI_PORT}"
@@ -74,6 +82,16 @@ for entry in "${WEB_APPS[@]}"; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
     applications[$port]="${applications[$port]:+${applications[$port]},}$vpath:$dest/"
+    pattern="$(printf '%s' "$vpath" | sed 's/[.]/\\./g')"
+    cat >> "$LOCATIONS" <<LOCATION
+location ~* ^$pattern(/|\$) {
+    rewrite (?i)^$pattern(.*)\$ $vpath\$1 break;
+    fastcgi_pass 127.0.0.1:$port;
+    include /etc/nginx/fastcgi_params;
+    fastcgi_param PATH_INFO "";
+    fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+}
+LOCATION
 done
 
 # 4. fastcgi-mono-server4 (Mono's ASP.NET) and nginx, each recording its process id.

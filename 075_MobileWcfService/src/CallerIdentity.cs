@@ -1,14 +1,15 @@
-using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.Security.Principal;
+using System.ServiceModel;
+using System.Web;
 
 namespace Mobile.WcfService
 {
     /// <summary>
-    /// The account a call runs for, as the rights checks name it: the caller's Windows identity
-    /// where the channel carries one. Mono's WCF carries none (no Windows authentication, and no
-    /// ServiceSecurityContext.WindowsIdentity); there the service's own account stands in, as
-    /// PushCommand does for a call without a security context.
+    /// The account a call runs for, as the rights checks name it: the caller's account that the web
+    /// server's Windows authentication handed to the request (HttpContext.User; here the stand-in of
+    /// stubs/WindowsAuthentication). Mono's WCF carries no ServiceSecurityContext.WindowsIdentity; the
+    /// request's HttpContext stays in its request context. A call without an account is anonymous
+    /// (an empty name, as .NET's anonymous Windows identity), which has no console rights.
     /// </summary>
     internal static class CallerIdentity
     {
@@ -16,13 +17,16 @@ namespace Mobile.WcfService
         {
             get
             {
-                MessageProperties properties = OperationContext.Current.IncomingMessageProperties;
-                if (properties.Security == null)
-                {
-                    return WindowsIdentity.GetCurrent().Name;
-                }
-                return properties.Security.ServiceSecurityContext.WindowsIdentity.Name;
+                object context = Property(Property(OperationContext.Current.RequestContext, "Context"), "Source");
+                IPrincipal user = context is HttpContext ? ((HttpContext)context).User : null;
+                return user != null && user.Identity.IsAuthenticated ? user.Identity.Name : string.Empty;
             }
+        }
+
+        private static object Property(object target, string name)
+        {
+            System.Reflection.PropertyInfo property = target == null ? null : target.GetType().GetProperty(name);
+            return property == null ? null : property.GetValue(target, null);
         }
     }
 }

@@ -8,7 +8,11 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Web;
+using System.Web;
 using System.Web.Compilation;
+using System.Xml;
+using System.Xml.Linq;
+using CyviVia.ManagementSuite.Diagnostics;
 
 namespace Mobile.WcfService
 {
@@ -16,7 +20,8 @@ namespace Mobile.WcfService
     /// Builds the REST host (WebServiceHost) for the service named in a .svc file: the mobile web
     /// service and the MDM secure service. Mono's stock factories leave
     /// CreateServiceHost(string, Uri[]) unimplemented. The host also keeps Mono's WCF from ending
-    /// the shared web host on an empty or unreadable request, a void reply or a fault.
+    /// the shared web host on an empty or unreadable request, a void reply or a fault, logs the
+    /// faults, and reads and writes wrapped JSON bodies as .NET does.
     /// </summary>
     public class MobileWebServiceHostFactory : ServiceHostFactory
     {
@@ -28,7 +33,11 @@ namespace Mobile.WcfService
             // and base address), with an encoder that also takes an empty POST body.
             foreach (Uri address in baseAddresses)
                 foreach (Type contract in serviceType.GetInterfaces().Where(i => i.IsDefined(typeof(ServiceContractAttribute), false)))
-                    host.AddServiceEndpoint(contract, EmptyBodyEncodingElement.Binding(address), address);
+                {
+                    ServiceEndpoint endpoint = host.AddServiceEndpoint(contract, EmptyBodyEncodingElement.Binding(address), address);
+                    endpoint.Behaviors.Add(new WebHttpBehavior());
+                    endpoint.Behaviors.Add(new WrappedJsonBehavior());
+                }
             host.Description.Behaviors.Add(new EmptyReplyBehavior());
             host.Description.Behaviors.Add(new ErrorReplyBehavior());
             return host;
@@ -194,6 +203,7 @@ namespace Mobile.WcfService
 
             public bool HandleError(Exception error)
             {
+                RollingLog.Log("Fault of the web service: {0}", error);
                 // Mono sends no reply at all when a handler claims the error, so it never does.
                 return false;
             }
@@ -225,9 +235,8 @@ namespace Mobile.WcfService
             {
                 foreach (OperationDescription op in description.Endpoints.SelectMany(e => e.Contract.Operations))
                 {
-                    WebGetAttribute get = (WebGetAttribute)op.SyncMethod.GetCustomAttributes(typeof(WebGetAttribute), false).FirstOrDefault();
-                    WebInvokeAttribute invoke = (WebInvokeAttribute)op.SyncMethod.GetCustomAttributes(typeof(WebInvokeAttribute), false).FirstOrDefault();
-                    WebMessageBodyStyle style = get != null ? get.BodyStyle : invoke != null ? invoke.BodyStyle : WebMessageBodyStyle.Bare;
+                    string template;
+                    WebMessageBodyStyle style = BodyStyle(op, out template);
                     if (op.SyncMethod.ReturnType == typeof(void) && (style == WebMessageBodyStyle.Bare || style == WebMessageBodyStyle.WrappedRequest))
                         _voidBareOperations.Add(op.Name);
                 }
@@ -250,6 +259,132 @@ namespace Mobile.WcfService
                 if (!reply.Properties.TryGetValue(HttpResponseMessageProperty.Name, out property))
                     reply.Properties[HttpResponseMessageProperty.Name] = property = new HttpResponseMessageProperty();
                 ((HttpResponseMessageProperty)property).SuppressEntityBody = true;
+            }
+        }
+
+        /// <summary>The body style and the UriTemplate of an operation's WebGet or WebInvoke.</summary>
+        private static WebMessageBodyStyle BodyStyle(OperationDescription op, out string template)
+        {
+            WebGetAttribute get = (WebGetAttribute)op.SyncMethod.GetCustomAttributes(typeof(WebGetAttribute), false).FirstOrDefault();
+            WebInvokeAttribute invoke = (WebInvokeAttribute)op.SyncMethod.GetCustomAttributes(typeof(WebInvokeAttribute), false).FirstOrDefault();
+            template = get != null ? get.UriTemplate : invoke != null ? invoke.UriTemplate : null;
+            return get != null ? get.BodyStyle : invoke != null ? invoke.BodyStyle : WebMessageBodyStyle.Bare;
+        }
+
+        /// <summary>Puts the WrappedJsonFormatter in front of the webHttp formatter of the operations it serves.</summary>
+        private class WrappedJsonBehavior : IEndpointBehavior
+        {
+            public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection parameters) { }
+
+            public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime runtime) { }
+
+            public void Validate(ServiceEndpoint endpoint) { }
+
+            public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher dispatcher)
+            {
+                foreach (OperationDescription op in endpoint.Contract.Operations)
+                {
+                    string template;
+                    WebMessageBodyStyle style = BodyStyle(op, out template);
+                    if (style != WebMessageBodyStyle.Bare)
+                    {
+                        DispatchOperation dispatch = dispatcher.DispatchRuntime.Operations[op.Name];
+                        dispatch.Formatter = new WrappedJsonFormatter(dispatch.Formatter, op, style, template);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads and writes wrapped JSON bodies as .NET's web endpoint does where Mono's formatter
+        /// falls short: Mono unescapes the whole query before it splits it, so a value holding '=' or
+        /// '&amp;' (a distinguished name) is cut; it reads one parameter only from a wrapped body; and
+        /// its replies leave out the out and ref parameters. A parameter comes from the query, by its
+        /// name in the UriTemplate, or else from the wrapped body; a reply with out or ref parameters
+        /// carries the result as "&lt;operation&gt;Result" and each of them by its name.
+        /// </summary>
+        private class WrappedJsonFormatter : IDispatchMessageFormatter
+        {
+            private readonly IDispatchMessageFormatter _inner;
+            private readonly OperationDescription _operation;
+            private readonly bool _wrappedRequest;
+            private readonly bool _wrappedReply;
+            private readonly Dictionary<string, string> _queryNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+            public WrappedJsonFormatter(IDispatchMessageFormatter inner, OperationDescription operation, WebMessageBodyStyle style, string template)
+            {
+                _inner = inner;
+                _operation = operation;
+                _wrappedRequest = style == WebMessageBodyStyle.Wrapped || style == WebMessageBodyStyle.WrappedRequest;
+                _wrappedReply = style == WebMessageBodyStyle.Wrapped || style == WebMessageBodyStyle.WrappedResponse;
+                foreach (MessagePartDescription part in operation.Messages[0].Body.Parts)
+                    _queryNames[part.Name] = part.Name;
+                if (template != null && template.Contains("?"))
+                    foreach (string[] pair in template.Substring(template.IndexOf('?') + 1).Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2))
+                        _queryNames[pair[1].Trim('{', '}')] = pair[0];
+            }
+
+            public void DeserializeRequest(Message message, object[] parameters)
+            {
+                object format;
+                if (!_wrappedRequest || (!message.IsEmpty && (!message.Properties.TryGetValue(WebBodyFormatMessageProperty.Name, out format)
+                    || ((WebBodyFormatMessageProperty)format).Format != WebContentFormat.Json)))
+                {
+                    _inner.DeserializeRequest(message, parameters);
+                    return;
+                }
+                System.Collections.Specialized.NameValueCollection query = HttpUtility.ParseQueryString(message.Headers.To.Query);
+                XElement body = message.IsEmpty ? null : XElement.Load(message.GetReaderAtBodyContents());
+                QueryStringConverter converter = new QueryStringConverter();
+                for (int i = 0; i < parameters.Length; i++)
+                {
+                    MessagePartDescription part = _operation.Messages[0].Body.Parts[i];
+                    string value = query[_queryNames[part.Name]];
+                    XElement member = body == null ? null : body.Element(part.Name);
+                    if (value != null)
+                        parameters[i] = converter.ConvertStringToValue(value, part.Type);
+                    else if (member != null)
+                        parameters[i] = Serializer(part).ReadObject(member.CreateReader());
+                }
+            }
+
+            public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
+            {
+                MessageDescription output = _operation.Messages[1];
+                if (!_wrappedReply || output.Body.Parts.Count == 0)
+                    return _inner.SerializeReply(messageVersion, parameters, result);
+                Message reply = Message.CreateMessage(messageVersion, null, new JsonBody(writer =>
+                {
+                    writer.WriteStartElement("root");
+                    writer.WriteAttributeString("type", "object");
+                    if (output.Body.ReturnValue != null && output.Body.ReturnValue.Type != typeof(void))
+                        Serializer(output.Body.ReturnValue).WriteObject(writer, result);
+                    for (int i = 0; i < output.Body.Parts.Count; i++)
+                        Serializer(output.Body.Parts[i]).WriteObject(writer, parameters[i]);
+                    writer.WriteEndElement();
+                }));
+                reply.Properties[WebBodyFormatMessageProperty.Name] = new WebBodyFormatMessageProperty(WebContentFormat.Json);
+                var response = new HttpResponseMessageProperty();
+                response.Headers[System.Net.HttpResponseHeader.ContentType] = "application/json; charset=utf-8";
+                reply.Properties[HttpResponseMessageProperty.Name] = response;
+                return reply;
+            }
+
+            private System.Runtime.Serialization.Json.DataContractJsonSerializer Serializer(MessagePartDescription part)
+            {
+                return new System.Runtime.Serialization.Json.DataContractJsonSerializer(part.Type, part.Name, _operation.KnownTypes);
+            }
+
+            private class JsonBody : BodyWriter
+            {
+                private readonly Action<XmlDictionaryWriter> _write;
+
+                public JsonBody(Action<XmlDictionaryWriter> write) : base(true) { _write = write; }
+
+                protected override void OnWriteBodyContents(XmlDictionaryWriter writer)
+                {
+                    _write(writer);
+                }
             }
         }
     }

@@ -78,6 +78,16 @@ namespace System.DirectoryServices
             }
         }
 
+        /// <summary>The bound object, as ADSI binds to it: the entry must exist and the account be accepted.</summary>
+        public object NativeObject
+        {
+            get
+            {
+                Fetch("1.1");
+                return this;
+            }
+        }
+
         /// <summary>The container one level up; the entry itself must exist on the server.</summary>
         public DirectoryEntry Parent
         {
@@ -142,11 +152,11 @@ namespace System.DirectoryServices
         public void Dispose() { }
 
         /// <summary>DirectorySearcher's query: the entries under this one that match the filter.</summary>
-        internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit)
+        internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit, params string[] attributes)
         {
             using (LdapConnection conn = Connect())
             {
-                SearchRequest req = new SearchRequest(_dn, filter, scope, "1.1");
+                SearchRequest req = new SearchRequest(_dn, filter, scope, attributes.Length > 0 ? attributes : new[] { "1.1" });
                 req.SizeLimit = sizeLimit;
                 try
                 {
@@ -236,7 +246,7 @@ namespace System.DirectoryServices
         private LdapConnection Connect()
         {
             Parse();
-            NetworkCredential cred = string.IsNullOrEmpty(Username) ? null : new NetworkCredential(Username, Password);
+            NetworkCredential cred = string.IsNullOrEmpty(Username) ? null : new NetworkCredential(AccountDn(Username), Password);
             LdapConnection conn = new LdapConnection(new LdapDirectoryIdentifier(_host, _port), cred, cred == null ? AuthType.Anonymous : AuthType.Basic);
             try
             {
@@ -249,6 +259,23 @@ namespace System.DirectoryServices
                 throw new COMException("The server is not operational.", unchecked((int)0x8007203A));
             }
             return conn;
+        }
+
+        /// <summary>
+        /// The DN to bind with for a logon name that is none (user@domain, DOMAIN\user or a bare
+        /// name, which a Windows domain controller takes): the account of that user principal or
+        /// account name, found anonymously; the name itself when none is found.
+        /// </summary>
+        private string AccountDn(string name)
+        {
+            if (name.IndexOf('=') >= 0) return name;
+            string account = name.Substring(name.IndexOf('\\') + 1);
+            using (LdapConnection conn = new LdapConnection(new LdapDirectoryIdentifier(_host, _port), null, AuthType.Anonymous))
+            {
+                SearchRequest req = new SearchRequest(NamingContext(conn), "(|(userPrincipalName=" + EscapeFilter(account) + ")(sAMAccountName=" + EscapeFilter(account) + "))", SearchScope.Subtree, "1.1");
+                SearchResultEntryCollection found = ((SearchResponse)conn.SendRequest(req)).Entries;
+                return found.Count == 1 ? found[0].DistinguishedName : name;
+            }
         }
 
         private void Parse()

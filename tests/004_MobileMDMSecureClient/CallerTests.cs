@@ -107,21 +107,22 @@ namespace Tests.MDMSecureClientPart
         public void Unmanaging_clears_the_flag_and_tells_the_command_server()
         {
             // The post goes to https://<core>/MobileCommandService/ (025's web app) through the TLS
-            // front, which logs each request; 033 sends it without a Content-Type, so the front
-            // answers 415 (as .NET's WCF would) and the log line has no body.
-            string posted = "\"POST /MobileCommandService/MobileCommandService.svc/UnmanageDevice HTTP/1.1\"";
-            string log = System.IO.Path.Combine(MobilityHost.Root, "web", "run", "mobility-access.log");
-            Func<int> posts = () => System.IO.File.Exists(log) ? ReadShared(log).Split('\n').Count(line => line.Contains(posted)) : 0;
-            MobilityHost.EnsureRunning();
-            int before = posts();
-
+            // front, which logs each request with its status and body; 033 sends the token without
+            // a Content-Type, which reaches the service as raw bytes, as on .NET: its JSON operation
+            // answers 400, and the web host goes on serving.
             string token = "token-" + deviceId;
+            string posted = "\"POST /MobileCommandService/MobileCommandService.svc/UnmanageDevice HTTP/1.1\" " + token;
+            string log = System.IO.Path.Combine(MobilityHost.WebRun, "mobility-access.log");
+            Func<string[]> posts = () => System.IO.File.Exists(log) ? ReadShared(log).Split('\n').Where(line => line.Contains(posted)).ToArray() : new string[0];
+            MobilityHost.EnsureRunning();
+
             Caller.GetCaller().UnManage(token);
 
             Assert.Equal(0, Convert.ToInt32(MobileDb.Scalar("SELECT Managed FROM O_MobileIdentity WHERE MdmDeviceToken = ?", token)));
-            for (int i = 0; i < 50 && posts() == before; i++)
+            for (int i = 0; i < 50 && posts().Length == 0; i++)
                 Thread.Sleep(100);
-            Assert.Equal(before + 1, posts());
+            Assert.Contains(" 400 ", Assert.Single(posts()));
+            Assert.NotNull(MobilityHost.Get("http://127.0.0.1:18080/MobileCommandService/MobileCommandService.svc/GetRightClickMenu?deviceId=none"));
         }
 
         static string ReadShared(string path)

@@ -139,10 +139,28 @@ namespace Tests.BrateLin
         }
 
         /// <summary>Whether the core's WindowsAuthSvc (the core named in the registry) answers over https.</summary>
-        public static bool CoreSignInAnswers(string core)
+        /// <summary>The core's side of the pages' sign-in too: the mobility server's HTTPS front (075's WindowsAuthSvc).</summary>
+        public static void EnsureCore()
         {
-            try { new WebClient().DownloadString("https://" + core + "/cyvivia/Mobility/MobileWebService.svc/WindowsAuthSvc"); return true; }
-            catch (WebException) { return false; }
+            Ensure();
+            Tests.MobileWcfServicePart.MobilityHost.EnsureRunning();
+        }
+
+        /// <summary>
+        /// Runs the call in an application domain whose settings are those of a web app's web.config
+        /// (a path under the repository), as the page reads them on the web host; returns the result
+        /// it leaves in the domain's data "result".
+        /// </summary>
+        public static object WithSettingsOf(string webConfig, CrossAppDomainDelegate call)
+        {
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(Tests.MobileWcfServicePart.MobilityHost.Root, webConfig) };
+            AppDomain domain = AppDomain.CreateDomain(webConfig, null, setup);
+            try
+            {
+                domain.DoCallBack(call);
+                return domain.GetData("result");
+            }
+            finally { AppDomain.Unload(domain); }
         }
 
         static bool Answers(int port)

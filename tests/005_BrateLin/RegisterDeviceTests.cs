@@ -59,7 +59,7 @@ namespace Tests.BrateLin
             Assert.EndsWith("androidconfig.aspx?deviceid=" + id, (string)done.Element("file").Attribute("source"));
 
             string[] row = DeviceServices.Query("SELECT UserID, Domain, CAST(PlatformType AS TEXT), CAST(Enrolled AS TEXT), EASID, Email, AuthToken FROM Device WHERE DeviceID = @DeviceID", id, 7)[0];
-            Assert.Equal(new[] { "jdoe", "CYVIVIA", "5", "1", "A-" + id, "jdoe@example.com" }, new[] { row[0], row[1], row[2], row[3], row[4], row[5] });
+            Assert.Equal(new[] { "jdoe", "SUITE", "5", "1", "A-" + id, "jdoe@example.com" }, new[] { row[0], row[1], row[2], row[3], row[4], row[5] });
             Guid token;
             Assert.True(Guid.TryParse(row[6], out token));
             XElement stored = XElement.Parse(Inventory(id));
@@ -125,12 +125,19 @@ namespace Tests.BrateLin
         }
 
         [Fact]
-        public void Core_sign_in_succeeds_exactly_when_the_cores_WindowsAuthSvc_answers()
+        public void Core_sign_in_takes_a_directory_account_and_refuses_a_wrong_password()
         {
-            DeviceServices.Ensure();
-            string core = global::BrateLin.RegisterDevice.GetCoreServerName();
-            Assert.NotEqual("", core);
-            Assert.Equal(DeviceServices.CoreSignInAnswers(core), new global::BrateLin.RegisterDevice().CyviViaAuthenticateADUser("CYVIVIA", "jdoe", "pw"));
+            DeviceServices.EnsureCore();
+            Assert.NotEqual("", global::BrateLin.RegisterDevice.GetCoreServerName());
+            Assert.True(new global::BrateLin.RegisterDevice().CyviViaAuthenticateADUser("SUITE", "alice", "Passw0rd"));
+            Assert.False(new global::BrateLin.RegisterDevice().CyviViaAuthenticateADUser("SUITE", "alice", "wrong"));
+        }
+
+        [Fact]
+        public void Directory_sign_in_with_the_pages_settings_binds_as_the_user_and_refuses_a_wrong_password()
+        {
+            Assert.Equal(new[] { true, false }, DeviceServices.WithSettingsOf("005_BrateLin/src/web.config", () => AppDomain.CurrentDomain.SetData("result",
+                new[] { new global::BrateLin.RegisterDevice().AuthenticateADUser("", "alice", "Passw0rd"), new global::BrateLin.RegisterDevice().AuthenticateADUser("", "alice", "wrong") })));
         }
     }
 }

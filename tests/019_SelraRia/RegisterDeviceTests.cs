@@ -119,11 +119,18 @@ namespace Tests.SelraRia
         }
 
         [Fact]
-        public void Core_sign_in_succeeds_exactly_when_the_cores_WindowsAuthSvc_answers()
+        public void Core_sign_in_takes_a_directory_account_and_refuses_a_wrong_password()
         {
-            DeviceServices.Ensure();
-            string core = global::SelraRia.RegisterDevice.GetCoreServerName();
-            Assert.Equal(DeviceServices.CoreSignInAnswers(core), new global::SelraRia.RegisterDevice().CyviViaAuthenticateADUser("CYVIVIA", "jsmith", "pw"));
+            DeviceServices.EnsureCore();
+            Assert.True(new global::SelraRia.RegisterDevice().CyviViaAuthenticateADUser("SUITE", "bob", "Passw0rd"));
+            Assert.False(new global::SelraRia.RegisterDevice().CyviViaAuthenticateADUser("SUITE", "bob", "wrong"));
+        }
+
+        [Fact]
+        public void Directory_sign_in_with_the_pages_settings_binds_as_the_user_and_refuses_a_wrong_password()
+        {
+            Assert.Equal(new[] { true, false }, DeviceServices.WithSettingsOf("019_SelraRia/src/web.config", () => AppDomain.CurrentDomain.SetData("result",
+                new[] { new global::SelraRia.RegisterDevice().AuthenticateADUser("", "bob", "Passw0rd"), new global::SelraRia.RegisterDevice().AuthenticateADUser("", "bob", "wrong") })));
         }
     }
 }

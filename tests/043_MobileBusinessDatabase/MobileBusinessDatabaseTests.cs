@@ -163,10 +163,8 @@ namespace Tests.MobileBusinessDatabasePart
         [Fact]
         public void Recurring_discovery_is_scheduled_as_one_task_per_name()
         {
+            // With the "Execute INI Script" snap-in that db/schema.sql seeds.
             string task = Unique("Mobile discovery ");
-            Assert.Equal(-1, new Mobile.Business.Database.Settings().ScheduleRecurringDiscovery(task, 1));
-
-            MobileDb.Execute("INSERT INTO LD_SCHEDULE_EXE (EXE_NAME, EXE_UNC) VALUES (?, ?)", "Execute INI Script", "sdclient.exe");
             try
             {
                 int id = new Mobile.Business.Database.Settings().ScheduleRecurringDiscovery(task, 1);
@@ -176,7 +174,6 @@ namespace Tests.MobileBusinessDatabasePart
             }
             finally
             {
-                MobileDb.Execute("DELETE FROM LD_SCHEDULE_EXE WHERE EXE_NAME = ?", "Execute INI Script");
                 MobileDb.Execute("DELETE FROM LD_TASK WHERE TASK_NAME = ?", task);
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using Mobile.Business.Database;
 using Mobile.Public;
 using Mobile.Public.Configurations;
@@ -80,17 +81,21 @@ namespace Tests.MobileWcfServicePart
         }
 
         [Fact]
-        public void Wipe_and_cancel_wipe_are_queued_only_with_the_right()
+        public void Wipe_and_cancel_wipe_are_queued_only_for_a_caller_with_the_right()
         {
             int idn = Device("IOS", Unique("owner") + "@suite.test");
-            MobilityHost.Post<object>("PushWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn });
+            // The web server asks for the caller's account and refuses a wrong password.
+            Assert.Equal(HttpStatusCode.Unauthorized, MobilityHost.Refusal(() => MobilityHost.Post<object>("PushWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn })));
+            Assert.Equal(HttpStatusCode.Unauthorized, MobilityHost.Refusal(() => MobilityHost.Post<object>("PushWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn }, MobilityHost.Account("alice", "wrong"))));
+            using (new WebHostRights(MobileRBAConstants.Permissions.Wipe))
+                MobilityHost.Post<object>("PushWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn }, MobilityHost.Account("carol"));
             Assert.Empty(QueuedTypes(idn));
 
-            using (new WebHostRights(MobileRBAConstants.Permissions.Wipe))
+            using (new WebHostRights(@"SUITE\alice", MobileRBAConstants.Permissions.Wipe))
             {
-                MobilityHost.Post<object>("PushWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn });
-                MobilityHost.Post<object>("PushCancelWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn });
-                MobilityHost.Post<object>("PushRemovePartnershipRequestUsingComputerIdns", "computerIdns", new[] { idn });
+                MobilityHost.Post<object>("PushWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn }, MobilityHost.Account("alice"));
+                MobilityHost.Post<object>("PushCancelWipeDeviceRequestUsingComputerIdns", "computerIdns", new[] { idn }, MobilityHost.Account("alice"));
+                MobilityHost.Post<object>("PushRemovePartnershipRequestUsingComputerIdns", "computerIdns", new[] { idn }, MobilityHost.Account("alice"));
             }
             Assert.Equal(new[] { "Mobile.CancelWipeDevice.Exchange2010", "Mobile.WipeDevice.Exchange2010" }, QueuedTypes(idn));
             string deviceId = (string)MobileDb.Scalar("SELECT DeviceID FROM MobileDeviceAttributes WHERE Computer_Idn = ?", idn);
@@ -109,6 +114,9 @@ namespace Tests.MobileWcfServicePart
                 MobileDevicePolicy loaded = ws.GetDevicePolicy(id, "Default", "Default", DeviceConfigInfo.PayloadSource.TargetDevice.All);
                 Assert.Equal(policy.Name, loaded.Name);
                 Assert.Equal(new object[] { config }, loaded.ConfigurationIDs.ToArray());
+                // A void operation's reply carries its out parameters by name.
+                DeviceConfigInfo configurations = MobilityHost.Member<DeviceConfigInfo>(MobilityHost.PostRaw("GetDeviceConfigurations", "{}"), "info");
+                Assert.Contains(configurations.EvritraConfigList, c => c.Identity == config);
 
                 var entry = new ADEntry("suite.test", "CN=" + Unique("user") + ",OU=People,DC=suite,DC=test", "user", "user");
                 MobilityHost.Post<object>("SetADEntryPolicy?policyID=" + id, "entry", entry);
@@ -183,9 +191,11 @@ namespace Tests.MobileWcfServicePart
                 var entry = new ADEntry("suite.test", "CN=" + Unique("group") + ",OU=Groups,DC=suite,DC=test", "group", "group");
                 int entryId = ADEntryDb.GetInstance().Add(entry);
                 ws.SetException(entryId, exception);
-                // Mono's WCF sends no ref or out values back: only the result is checked.
+                // The ref parameter comes back beside the result (Mono's REST client reads only the result).
+                byte[] reply = MobilityHost.GetRaw("FindException?identity=" + entryId + "&exceptionID=0");
+                Assert.True(MobilityHost.Member<bool>(reply, "FindExceptionResult"));
+                Assert.Equal(exception, MobilityHost.Member<int>(reply, "exceptionID"));
                 int found = 0;
-                Assert.True(ws.FindException(entryId, ref found));
                 Assert.Contains(entryId, MobilityHost.Post<int[]>("GetIdentitiesWithException?filter=Groups", null, null));
                 Assert.DoesNotContain(entryId, MobilityHost.Post<int[]>("GetIdentitiesWithException?filter=Users", null, null));
                 ws.DeleteAllWithExceptionID(exception);
@@ -201,15 +211,16 @@ namespace Tests.MobileWcfServicePart
         }
 
         [Fact]
-        public void Credentials_are_stored_with_the_settings_right_and_checked_against_the_servers()
+        public void Credentials_are_stored_for_a_caller_with_the_settings_right_and_checked_against_the_servers()
         {
-            ws.StoreExchange2010Credentials("localhost:18446", @"SUITE\exadmin", "Exchange2010!");
+            string store = "StoreExchange2010Credentials?serverName=localhost:18446&userName=" + Uri.EscapeDataString(@"SUITE\exadmin") + "&password=" + Uri.EscapeDataString("Exchange2010!");
+            MobilityHost.GetRaw(store, MobilityHost.Account("carol"));
             Assert.NotEqual("exadmin", ws.GetExchange2010Credentials().UserName);
             var bes = new Credentials("localhost:18445", "localhost:18445", @"SUITE\besadmin", "BesAdmin5!".ToSecureString());
-            using (new WebHostRights(MobileRBAConstants.Permissions.Mobility))
+            using (new WebHostRights(@"SUITE\alice", MobileRBAConstants.Permissions.Mobility))
             {
-                ws.StoreExchange2010Credentials("localhost:18446", @"SUITE\exadmin", "Exchange2010!");
-                MobilityHost.Post<object>("StoreBESCredentials", "Creds", new[] { bes });
+                MobilityHost.GetRaw(store, MobilityHost.Account("alice"));
+                MobilityHost.Post<object>("StoreBESCredentials", "Creds", new[] { bes }, MobilityHost.Account("alice"));
             }
             try
             {
@@ -249,28 +260,50 @@ namespace Tests.MobileWcfServicePart
                 Assert.Equal(new[] { "Mobile.AddActiveSyncDevicesToWhiteList.Exchange2010", "Mobile.RemoveActiveSyncDevicesFromWhiteList.Exchange2010" }, QueuedTypes(easId));
             }
             finally { ws.SetBlockType(blockType); }
-            Assert.Equal("Success", ws.WindowsAuthSvc());
             var service = new Mobile.WcfService.MobileWebService();
             Assert.True(service.CanEnroll("any device"));
             service.UnEnroll(idn);
         }
 
         [Fact]
-        public void Recurring_discovery_is_scheduled_only_with_the_settings_right()
+        public void Recurring_discovery_is_scheduled_only_for_a_caller_with_the_settings_right()
         {
             string task = Unique("Mobile discovery ");
-            MobileDb.Execute("INSERT INTO LD_SCHEDULE_EXE (EXE_NAME, EXE_UNC) VALUES (?, ?)", "Execute INI Script", "sdclient.exe");
+            string schedule = "ScheduleRecurringDiscovery?taskName=" + Uri.EscapeDataString(task) + "&userId=1";
             try
             {
-                Assert.Equal(-1, ws.ScheduleRecurringDiscovery(task, 1));
-                using (new WebHostRights(MobileRBAConstants.Permissions.Mobility))
-                    Assert.True(ws.ScheduleRecurringDiscovery(task, 1) > 0);
+                Assert.Equal(-1, MobilityHost.Member<int>(MobilityHost.GetRaw(schedule, MobilityHost.Account("carol")), "ScheduleRecurringDiscoveryResult"));
+                using (new WebHostRights(@"SUITE\alice", MobileRBAConstants.Permissions.Mobility))
+                    Assert.True(MobilityHost.Member<int>(MobilityHost.GetRaw(schedule, MobilityHost.Account("alice")), "ScheduleRecurringDiscoveryResult") > 0);
                 Assert.Equal(task, MobileDb.Scalar("SELECT TASK_NAME FROM LD_TASK WHERE TASK_NAME = ?", task));
             }
             finally
             {
-                MobileDb.Execute("DELETE FROM LD_SCHEDULE_EXE WHERE EXE_NAME = ?", "Execute INI Script");
                 MobileDb.Execute("DELETE FROM LD_TASK WHERE TASK_NAME = ?", task);
+            }
+        }
+
+        [Fact]
+        public void A_directory_users_policy_is_found_through_its_group_with_directory_credentials()
+        {
+            const string helpdesk = "cn=Helpdesk,ou=Groups,dc=suite,dc=test";
+            var policy = new MobileDevicePolicy { Name = Unique("Policy "), Description = "tests", Rank = -1 };
+            int id = MobilityHost.Post<int>("AddDevicePolicy?prettyDefaultPolicyName=Default&prettyDefaultPolicyDescription=Default", "policy", policy);
+            int group = ADEntryDb.GetInstance().Add(new ADEntry("suite.test", helpdesk, "Helpdesk", "group"));
+            try
+            {
+                ADEntryPoliciesDb.GetInstance().SetPolicy(group, id);
+                // The console's form: the simple parameters in the query, the map in the body.
+                byte[] reply = MobilityHost.PostRaw("GetPolicyName?domainName=127.0.0.1&userName=" + Uri.EscapeDataString("cn=admin,dc=suite,dc=test") + "&password=DirAdmin1&distinguishedName="
+                    + Uri.EscapeDataString("cn=bob,ou=People,dc=suite,dc=test") + "&prettyDefaultPolicyName=Default&prettyDefaultPolicyDescription=Default", "{\"distinguishedNameToPolicyMap\":null}");
+                Assert.True(MobilityHost.Member<bool>(reply, "GetPolicyNameResult"));
+                Assert.Equal(policy.Name, MobilityHost.Member<string>(reply, "policyName"));
+                Assert.Equal(helpdesk, MobilityHost.Member<string>(reply, "inheritedFrom"), StringComparer.OrdinalIgnoreCase);
+            }
+            finally
+            {
+                ADEntryDb.GetInstance().Delete(group);
+                ws.DeleteDevicePolicy(id, "Default", "Default");
             }
         }
 
@@ -280,7 +313,8 @@ namespace Tests.MobileWcfServicePart
             // A config whose __type names no known contract fails in the service's deserializer.
             var ex = Assert.Throws<System.Net.WebException>(() => MobilityHost.PostRaw("AddDeviceConfig?configName=" + Unique("bad"), "{\"config\":{\"__type\":\"NoSuchConfig:Mobile.Public\"}}"));
             Assert.Equal(System.Net.HttpStatusCode.InternalServerError, ((System.Net.HttpWebResponse)ex.Response).StatusCode);
-            Assert.Equal("Success", MobilityHost.Post<string>("WindowsAuthSvc", null, null));
+            Assert.Contains("NoSuchConfig", System.IO.File.ReadAllText(System.IO.Path.Combine(MobilityHost.WebRun, "sites", "Mobility", "log", "Mobile.WcfService.log")));
+            Assert.NotNull(MobilityHost.Post<string>("GetBlockType", null, null));
         }
     }
 }

@@ -10,8 +10,8 @@ using Biz = CyviVia.ManagementSuite.UserManagement.Business;
 namespace Tests.MobileWcfServicePart
 {
     /// <summary>
-    /// Console rights of the account the mobile web service checks: under Mono the web host's own
-    /// account (the tests run under it too). A role granting the given mobility permissions with the
+    /// Console rights of an account the mobile web service checks (the caller's account; by default
+    /// the account the tests run under). A role granting the given mobility permissions with the
     /// Edit right is made for it; Dispose deletes the role.
     /// </summary>
     public sealed class WebHostRights : IDisposable
@@ -19,9 +19,12 @@ namespace Tests.MobileWcfServicePart
         private readonly Role role;
 
         public WebHostRights(params MobileRBAConstants.Permissions[] permissions)
+            : this(WindowsIdentity.GetCurrent().Name, permissions)
         {
-            // The service looks the bare account name up first.
-            string name = WindowsIdentity.GetCurrent().Name;
+        }
+
+        public WebHostRights(string name, params MobileRBAConstants.Permissions[] permissions)
+        {
             int idn = Convert.ToInt32(MobileDb.Scalar("SELECT ConsoleUser_Idn FROM ConsoleUser WHERE UserName = ?", name) ?? 0);
             if (idn <= 0)
                 idn = Biz.LDConsoleUser.Add(new ConsoleUser { Username = name, Objectsid = "S-1-5-21-7500-8500-9500-" + Environment.TickCount % 100000, Usertype = (int)ConsoleUserType.LocalUser }).Idn;
