@@ -151,6 +151,16 @@ namespace Tests.BrateLin
         /// (a path under the repository), as the page reads them on the web host; returns the result
         /// it leaves in the domain's data "result".
         /// </summary>
+        /// <summary>
+        /// A page object for a call that reads the page's settings: made without its constructor,
+        /// which would start System.Web here, whose own configuration (no web app's) then answers
+        /// the settings in place of the application domain's.
+        /// </summary>
+        public static T Page<T>()
+        {
+            return (T)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(T));
+        }
+
         public static object WithSettingsOf(string webConfig, CrossAppDomainDelegate call)
         {
             var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(Tests.MobileWcfServicePart.MobilityHost.Root, webConfig) };

@@ -137,7 +137,7 @@ namespace Tests.BrateLin
         public void Directory_sign_in_with_the_pages_settings_binds_as_the_user_and_refuses_a_wrong_password()
         {
             Assert.Equal(new[] { true, false }, DeviceServices.WithSettingsOf("005_BrateLin/src/web.config", () => AppDomain.CurrentDomain.SetData("result",
-                new[] { new global::BrateLin.RegisterDevice().AuthenticateADUser("", "alice", "Passw0rd"), new global::BrateLin.RegisterDevice().AuthenticateADUser("", "alice", "wrong") })));
+                new[] { DeviceServices.Page<global::BrateLin.RegisterDevice>().AuthenticateADUser("", "alice", "Passw0rd"), DeviceServices.Page<global::BrateLin.RegisterDevice>().AuthenticateADUser("", "alice", "wrong") })));
         }
     }
 }

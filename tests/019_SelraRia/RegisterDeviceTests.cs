@@ -130,7 +130,7 @@ namespace Tests.SelraRia
         public void Directory_sign_in_with_the_pages_settings_binds_as_the_user_and_refuses_a_wrong_password()
         {
             Assert.Equal(new[] { true, false }, DeviceServices.WithSettingsOf("019_SelraRia/src/web.config", () => AppDomain.CurrentDomain.SetData("result",
-                new[] { new global::SelraRia.RegisterDevice().AuthenticateADUser("", "bob", "Passw0rd"), new global::SelraRia.RegisterDevice().AuthenticateADUser("", "bob", "wrong") })));
+                new[] { DeviceServices.Page<global::SelraRia.RegisterDevice>().AuthenticateADUser("", "bob", "Passw0rd"), DeviceServices.Page<global::SelraRia.RegisterDevice>().AuthenticateADUser("", "bob", "wrong") })));
         }
     }
 }
