@@ -11,7 +11,6 @@ using System.ServiceModel.Web;
 using System.Web;
 using System.Web.Compilation;
 using System.Xml;
-using System.Xml.Linq;
 using CyviVia.ManagementSuite.Diagnostics;
 
 namespace Mobile.WcfService
@@ -333,18 +332,27 @@ namespace Mobile.WcfService
                     _inner.DeserializeRequest(message, parameters);
                     return;
                 }
+                MessagePartDescriptionCollection parts = _operation.Messages[0].Body.Parts;
+                if (!message.IsEmpty)
+                {
+                    XmlDictionaryReader body = message.GetReaderAtBodyContents();
+                    body.ReadStartElement("root");
+                    while (body.IsStartElement())
+                    {
+                        MessagePartDescription part = parts.FirstOrDefault(p => p.Name == body.LocalName);
+                        if (part == null)
+                            body.Skip();
+                        else
+                            parameters[parts.IndexOf(part)] = Serializer(part).ReadObject(body, true);
+                    }
+                }
                 System.Collections.Specialized.NameValueCollection query = HttpUtility.ParseQueryString(message.Headers.To.Query);
-                XElement body = message.IsEmpty ? null : XElement.Load(message.GetReaderAtBodyContents());
                 QueryStringConverter converter = new QueryStringConverter();
                 for (int i = 0; i < parameters.Length; i++)
                 {
-                    MessagePartDescription part = _operation.Messages[0].Body.Parts[i];
-                    string value = query[_queryNames[part.Name]];
-                    XElement member = body == null ? null : body.Element(part.Name);
+                    string value = query[_queryNames[parts[i].Name]];
                     if (value != null)
-                        parameters[i] = converter.ConvertStringToValue(value, part.Type);
-                    else if (member != null)
-                        parameters[i] = Serializer(part).ReadObject(member.CreateReader());
+                        parameters[i] = converter.ConvertStringToValue(value, parts[i].Type);
                 }
             }
 

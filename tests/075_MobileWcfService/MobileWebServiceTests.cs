@@ -191,15 +191,16 @@ namespace Tests.MobileWcfServicePart
                 var entry = new ADEntry("suite.test", "CN=" + Unique("group") + ",OU=Groups,DC=suite,DC=test", "group", "group");
                 int entryId = ADEntryDb.GetInstance().Add(entry);
                 ws.SetException(entryId, exception);
-                // The ref parameter comes back beside the result (Mono's REST client reads only the result).
-                byte[] reply = MobilityHost.GetRaw("FindException?identity=" + entryId + "&exceptionID=0");
+                // The ref parameter comes back beside the result, as .NET's wrapped JSON carries it
+                // (which Mono's REST client cannot read).
+                string find = "FindException?identity=" + entryId + "&exceptionID=0";
+                byte[] reply = MobilityHost.GetRaw(find);
                 Assert.True(MobilityHost.Member<bool>(reply, "FindExceptionResult"));
                 Assert.Equal(exception, MobilityHost.Member<int>(reply, "exceptionID"));
-                int found = 0;
                 Assert.Contains(entryId, MobilityHost.Post<int[]>("GetIdentitiesWithException?filter=Groups", null, null));
                 Assert.DoesNotContain(entryId, MobilityHost.Post<int[]>("GetIdentitiesWithException?filter=Users", null, null));
                 ws.DeleteAllWithExceptionID(exception);
-                Assert.False(ws.FindException(entryId, ref found));
+                Assert.False(MobilityHost.Member<bool>(MobilityHost.GetRaw(find), "FindExceptionResult"));
                 ADEntryDb.GetInstance().Delete(entryId);
             }
             finally
