@@ -303,8 +303,8 @@ namespace Tests.MobileWcfServicePart
             }
             finally
             {
+                DevicePolicySettingsDb.GetInstance("Default", "Default").DeleteDevicePolicy(id);
                 ADEntryDb.GetInstance().Delete(group);
-                ws.DeleteDevicePolicy(id, "Default", "Default");
             }
         }
 
