@@ -18,8 +18,8 @@ namespace CyviVia.ManagementSuite.WinConsole
 {
     /// <summary>
     /// The console's main window: it signs a console user in to the core database, lists the
-    /// tools the user may open and hosts the open tool windows. Tools are found by type name in
-    /// this assembly or in the tool assemblies beside it.
+    /// tools the user may open and hosts the open tool windows. The tools are those of its tool
+    /// table, found by type name in this assembly or in the tool assemblies beside it.
     /// </summary>
     public class FormMain : Form
     {
@@ -285,21 +285,24 @@ namespace CyviVia.ManagementSuite.WinConsole
             return type.FullName == name || type.Name == name;
         }
 
-        /// <summary>The type in the loaded assemblies, else in the tool assemblies beside the console.</summary>
+        /// <summary>
+        /// The type of a tool of the tool table named by its full or short name: in the loaded
+        /// assemblies, else in its tool assembly beside the console. No other type is a tool.
+        /// </summary>
         private static Type FindToolType(string typeName)
         {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type type = assembly.GetType(typeName);
-                if (type != null)
-                    return type;
-            }
             foreach (string[] tool in ToolTable)
             {
-                if (tool[1].Length == 0 || (tool[0] != typeName && !tool[0].EndsWith("." + typeName)))
+                if (tool[0] != typeName && !tool[0].EndsWith("." + typeName))
                     continue;
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type type = assembly.GetType(tool[0]);
+                    if (type != null)
+                        return type;
+                }
                 string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, tool[1]);
-                if (!File.Exists(file))
+                if (tool[1].Length == 0 || !File.Exists(file))
                     continue;
                 try
                 {
@@ -309,11 +312,6 @@ namespace CyviVia.ManagementSuite.WinConsole
                 {
                     RollingLog.Log("Tool {0} could not be loaded: {1}", tool[0], ex.Message);
                 }
-            }
-            foreach (string[] tool in ToolTable)
-            {
-                if (tool[1].Length == 0 && tool[0].EndsWith("." + typeName))
-                    return typeof(FormMain).Assembly.GetType(tool[0]);
             }
             return null;
         }

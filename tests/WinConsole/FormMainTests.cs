@@ -9,15 +9,6 @@ using Xunit;
 
 namespace Tests.WinConsoleHost
 {
-    /// <summary>A tool whose own rights check refuses everyone.</summary>
-    public class RefusingTool : ToolForm
-    {
-        public static bool VerifyRights(IAuthPlugin authPlugin)
-        {
-            return authPlugin != null && authPlugin.CheckRights(new DALSALORPermission(DALSALORRights.Administrator));
-        }
-    }
-
     /// <summary>Needs the database of db/start-database.sh and an X display.</summary>
     [Collection("SuiteDatabase")]
     public class FormMainTests
@@ -56,18 +47,6 @@ namespace Tests.WinConsoleHost
             }
             Assert.Null(FormMain.GetTool("PxeMenuForm", false, false));
             Assert.Null(FormMain.GetTool("No.Such.Tool"));
-        }
-
-        [Fact]
-        public void AToolsOwnRightsCheckDecidesWhetherItOpens()
-        {
-            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Reports, CannedRights.View));
-            Assert.Null(FormMain.GetTool(typeof(RefusingTool).FullName, false, true));
-
-            main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Administrator, CannedRights.ManageRights));
-            ToolForm tool = FormMain.GetTool(typeof(RefusingTool).FullName, false, true);
-            Assert.IsType<RefusingTool>(tool);
-            tool.Dispose();
         }
 
         [Fact]
