@@ -73,14 +73,27 @@ namespace CyviVia.DirectoryService.UI
         {
             if (url.Trim().Length == 0)
                 return;
-            _manager.AddLDAPServer(ConnectionString, url.Trim(), userName, password);
+            Run(delegate { _manager.AddLDAPServer(ConnectionString, url.Trim(), userName, password); });
             LoadServers();
         }
 
         public void RemoveServer(int directoryId)
         {
-            _manager.DeleteLDAPServer(ConnectionString, directoryId);
+            Run(delegate { _manager.DeleteLDAPServer(ConnectionString, directoryId); });
             LoadServers();
+        }
+
+        /// <summary>Runs a change; the business layer's refusal (a server already listed, ...) is shown to the user.</summary>
+        private void Run(MethodInvoker change)
+        {
+            try
+            {
+                change();
+            }
+            catch (Business.FriendlyException ex)
+            {
+                MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Tests.WinConsoleHost
             return main;
         }
 
-        /// <summary>Runs the action on the first open form of that name once a modal loop shows it.</summary>
+        /// <summary>Runs the action on the first open form of that name (or type name) once a modal loop shows it.</summary>
         internal static void WhenShown(string formName, Action<Form> action)
         {
             Timer timer = new Timer { Interval = 100 };
@@ -30,7 +30,7 @@ namespace Tests.WinConsoleHost
             {
                 foreach (Form form in Application.OpenForms)
                 {
-                    if (form.Name == formName && form.Visible)
+                    if ((form.Name == formName || form.GetType().Name == formName) && form.Visible)
                     {
                         timer.Stop();
                         timer.Dispose();
