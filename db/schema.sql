@@ -1237,3 +1237,16 @@ CREATE TABLE IF NOT EXISTS patchtrend (patchtrend_idn serial PRIMARY KEY, vulner
 CREATE TABLE IF NOT EXISTS patchtrendcompcounts (patchtrendcompcounts_idn serial PRIMARY KEY, logdate timestamp, severity int,
     type int, detectedcount int, scannedcount int, notscannedcount int);
 -- ===== end of 076
+-- ===== 059 console: the alert history its AlertHistoryForm lists (stubs/ConsoleActiveX), one row per raised alert:
+-- the alert's name (as 049 and 096 raise them, e.g. internal.dalsalor.UDD.UnmanagedDeviceFound), its severity, the
+-- core and device it came from and its name=value pairs.
+CREATE TABLE IF NOT EXISTS alertlog (
+    alertlog_idn serial PRIMARY KEY,
+    alerttime    timestamp NOT NULL DEFAULT now(),
+    alertname    varchar(255) NOT NULL,
+    severity     int NOT NULL DEFAULT 0,
+    corename     varchar(255),
+    devicename   varchar(255),
+    pairs        text
+);
+-- ===== end of 059

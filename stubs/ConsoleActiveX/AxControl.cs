@@ -5,11 +5,11 @@ namespace ConsoleActiveX
 {
     /// <summary>
     /// What the generated AxHost wrappers give their forms: the persisted OcxState, designer
-    /// initialisation and the keyboard pre-translation call. The control draws its name only.
+    /// initialisation and the keyboard pre-translation call. The control shows its name (its caption).
     /// </summary>
     public class AxControl : UserControl, ISupportInitialize
     {
-        private readonly Label caption = new Label();
+        protected readonly Label caption = new Label();
 
         public AxControl(string text)
         {

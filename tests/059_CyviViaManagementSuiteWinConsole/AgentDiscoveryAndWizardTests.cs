@@ -1,7 +1,10 @@
 using System.Data;
+using System.IO;
 using System.Windows.Forms;
 using AxCBADISCLib;
 using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole.Tools.AgentDiscovery;
 using Tests.UserManagementBusiness;
@@ -85,6 +88,30 @@ namespace Tests.WinConsoleTools
             Assert.True(wizard.CreateWin32CustomScript(ref script, ref taskId, "admin", "secret"));
             Assert.Equal("Office install", script);
             Assert.Equal(12, taskId);
+        }
+
+        [Fact]
+        public void TheCustomScriptWizardWritesTheScriptItIsAskedFor()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Reports, CannedRights.View));
+            string name = UmData.Unique("Inventory");
+            string file = Path.Combine(CyviVia.ManagementSuite.Data.DB.SetupPath, "Scripts", name + ".ini");
+            try
+            {
+                ConsoleSession.WhenShown("WizardDialog", form =>
+                {
+                    form.Controls.Find("scriptName", true)[0].Text = name;
+                    form.Controls.Find("commands", true)[0].Text = "ipconfig /all\r\n\r\nhostname";
+                    ((Button)form.AcceptButton).PerformClick();
+                });
+                Assert.IsType<SDWizard>(main.OpenTool("SDWizard"));
+                Assert.Equal(new[] { "; Custom script written by the custom script wizard", "[MACHINES_WIN]", "REMEXEC0=ipconfig /all", "REMEXEC1=hostname" },
+                    File.ReadAllLines(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

@@ -1,12 +1,15 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using AxAlertHistoryLib;
 using AxPXEMENULib;
+using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole.Tools.Alerts;
 using Tests.UserManagementBusiness;
+using Microsoft.Win32;
 using Tests.WinConsoleHost;
 using Xunit;
 
@@ -16,6 +19,8 @@ namespace Tests.WinConsoleTools
     [Collection("SuiteDatabase")]
     public class PxeMenuAndAlertTests
     {
+        private const string FilterKey = @"Software\CyviVia\ManagementSuite\AlertFilter";
+
         [Fact]
         public void TheBootMenuControlIsCalledWithZeroesOnlyForAUserWithoutTheDeployRight()
         {
@@ -34,20 +39,23 @@ namespace Tests.WinConsoleTools
             }
         }
 
-        [Fact]
-        public void TheAlertHistoryToolOpensLaidOutFromItsResourcesAndOffersMessagesToItsControl()
+        private static void Alert(string name, int daysAgo, string device)
         {
-            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Alerting, CannedRights.View));
+            CyviViaDatabase.Get().ExecuteNonQueryP("INSERT INTO AlertLog (AlertTime, AlertName, Severity, CoreName, DeviceName, Pairs) VALUES (?, ?, ?, ?, ?, ?)",
+                DateTime.Now.AddDays(-daysAgo), name, 1, Global.Core, device, "NumberDevices=3");
+        }
+
+        /// <summary>The rows the alert history tool lists, opened as the console opens it.</summary>
+        private static string[][] Listed(string prefix)
+        {
             ToolForm tool = FormMain.GetTool("AlertHistoryForm", true, true);
             try
             {
                 Assert.IsType<AlertHistoryForm>(tool);
-                Assert.Equal("Alert history", tool.Text);
-                AxAlertHistory control = ConsoleSession.Find<AxAlertHistory>(tool);
-                Assert.Equal(DockStyle.Fill, control.Dock);
-                Message message = Message.Create((IntPtr)5, 0x100, (IntPtr)0x09, IntPtr.Zero);
-                Assert.False(tool.PreProcessMessage(ref message));
-                Assert.Equal(new uint[] { 5, 0x100, 9, 0 }, control.LastMessage);
+                Assert.Equal(DockStyle.Fill, ConsoleSession.Find<AxAlertHistory>(tool).Dock);
+                return ConsoleSession.Find<ListView>(tool).Items.Cast<ListViewItem>()
+                    .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray())
+                    .Where(row => row[1].StartsWith(prefix)).ToArray();
             }
             finally
             {
@@ -56,15 +64,65 @@ namespace Tests.WinConsoleTools
         }
 
         [Fact]
-        public void TheAlertFilterSettingsAnswerOkOrCancelAsTheDialogIsClosed()
+        public void TheAlertHistoryListsTheStoredAlertsNewestFirst()
         {
-            using (AlertFilterSettings settings = new AlertFilterSettings())
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Alerting, CannedRights.View));
+            main.Show();
+            string prefix = UmData.Unique("internal.test.History");
+            Registry.CurrentUser.DeleteSubKeyTree(FilterKey, false);
+            try
             {
-                Assert.False(settings.Enabled);
-                ConsoleSession.WhenShown("AlertFilterSettingsDialog", form => ((Button)form.AcceptButton).PerformClick());
-                Assert.Equal(1, settings.DisplaySettingsDialog("Console", "Alert filters"));
-                ConsoleSession.WhenShown("AlertFilterSettingsDialog", form => ((Button)form.CancelButton).PerformClick());
-                Assert.Equal(2, settings.DisplaySettingsDialog("Console", "Alert filters"));
+                Alert(prefix + ".Older", 2, "PC01");
+                Alert(prefix + ".Newer", 0, "PC02");
+
+                string[][] rows = Listed(prefix);
+                Assert.Equal(new[] { prefix + ".Newer", prefix + ".Older" }, rows.Select(r => r[1]));
+                Assert.Equal(new[] { prefix + ".Newer", "1", "PC02", Global.Core, "NumberDevices=3" }, rows[0].Skip(1));
+            }
+            finally
+            {
+                main.Close();
+                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM AlertLog WHERE AlertName LIKE ?", prefix + "%");
+            }
+        }
+
+        [Fact]
+        public void TheAlertFilterSavesWhatTheHistoryListsAndCancelKeepsIt()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Alerting, CannedRights.View));
+            main.Show();
+            string prefix = UmData.Unique("internal.test.Filter");
+            try
+            {
+                Alert(prefix + ".Disk", 0, "PC01");
+                Alert(prefix + ".Disk", 10, "PC02");
+                Alert(prefix + ".Virus", 0, "PC03");
+
+                ConsoleSession.WhenShown("AlertFilterSettingsDialog", form =>
+                {
+                    form.Controls.Find("alertName", true)[0].Text = (prefix + ".DISK").Substring(9);
+                    ((NumericUpDown)form.Controls.Find("days", true)[0]).Value = 7;
+                    ((Button)form.AcceptButton).PerformClick();
+                });
+                Assert.IsType<AlertFilterSettings>(main.OpenTool("AlertFilterSettings"));
+                Assert.Equal(new[] { "PC01" }, Listed(prefix).Select(r => r[3]));
+
+                using (AlertFilterSettings settings = new AlertFilterSettings())
+                {
+                    ConsoleSession.WhenShown("AlertFilterSettingsDialog", form =>
+                    {
+                        form.Controls.Find("alertName", true)[0].Text = "";
+                        ((Button)form.CancelButton).PerformClick();
+                    });
+                    Assert.Equal(2, settings.DisplaySettingsDialog("Console", "Alert filters"));
+                }
+                Assert.Equal(new[] { "PC01" }, Listed(prefix).Select(r => r[3]));
+            }
+            finally
+            {
+                main.Close();
+                Registry.CurrentUser.DeleteSubKeyTree(FilterKey, false);
+                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM AlertLog WHERE AlertName LIKE ?", prefix + "%");
             }
         }
     }
