@@ -80,4 +80,9 @@ PGPASSWORD="$DB_PASSWORD" psql -h 127.0.0.1 -p "$PORT" -U "$DB_USER" -d "$DB_NAM
 INSERT INTO metasystems (system_idn, systemname, coreserver, connectinfo) VALUES (0, :'core', :'core', :'connect')
     ON CONFLICT (system_idn) DO UPDATE SET connectinfo = EXCLUDED.connectinfo;
 SQL
+# 7. The core's ldlogon share, \\<core>\ldlogon, as a folder of this machine: programs run with
+#    MONO_IOMAP=all reach it as /<core>/ldlogon, and Mono opens it as a file URI without its host,
+#    as /ldlogon; the first is a link to the second.
+mkdir -p /ldlogon "/$CORE"
+[ -e "/$CORE/ldlogon" ] || ln -s /ldlogon "/$CORE/ldlogon"
 echo "database $DB_NAME on $SOURCE (port $PORT) ready; core $CORE"

@@ -57,14 +57,14 @@ namespace CyviVia.ManagementSuite.PatchBiz
         /// <summary>
         /// Maps a file path to its hash file by inserting an LDHashDir folder before the file name
         /// and appending .hash.xml, e.g. \\srv\share\a\x.exe gives
-        /// \\srv\share\a\LDHashDir\x.exe.hash.xml. The slice from lastSlash keeps its backslash, so
-        /// folder and name join with exactly one. LDHashDir is created if absent, even when the
-        /// path is only being looked up.
+        /// \\srv\share\a\LDHashDir\x.exe.hash.xml. The slice from the last backslash or slash keeps
+        /// that separator, so folder and name join with exactly one. LDHashDir is created if absent,
+        /// even when the path is only being looked up.
         /// </summary>
         protected static string GetPathForHashFileFromFilePath(string strUNCPath)
         {
             string strHashFile = "";
-            int lastSlash = strUNCPath.LastIndexOf('\\');
+            int lastSlash = strUNCPath.LastIndexOfAny(new char[] { '\\', '/' });
             strHashFile = strUNCPath.Substring(0, lastSlash + 1) + "LDHashDir" + strUNCPath.Substring(lastSlash) + ".hash.xml";
 
             //Make sure we have the correct directories for the location
@@ -116,13 +116,13 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		/// </summary>
 		public static string GetHashForSingleFile( string strFileName )
 		{
-            // A path that neither starts with a backslash nor has a character at index 1 that is a
-            // colon is treated as relative and prefixed with GlobalBiz.LDLogon by plain
+            // A path that neither starts with a backslash or slash nor has a character at index 1
+            // that is a colon is treated as relative and prefixed with GlobalBiz.LDLogon by plain
             // concatenation, so the cache key and the hash-file location both use the prefixed
             // form.
             string strUNCPath = strFileName;
             //If UNC path has been specified.  This usually means that it's on another core.
-            if (!strUNCPath.StartsWith(@"\") && strUNCPath[1] != ':')
+            if (!strUNCPath.StartsWith(@"\") && !strUNCPath.StartsWith("/") && strUNCPath[1] != ':')
                 strUNCPath = GlobalBiz.LDLogon + strFileName;
 
             string strFileCheckSum = "";

@@ -175,16 +175,39 @@ namespace CyviVia.ManagementSuite.PatchBiz
     }
 
     /// <summary>
-    /// Used around a run that rewrites many ComputerVulnerability rows; PostgreSQL keeps its
-    /// indexes up to date itself, so there is nothing to switch off and on here.
+    /// Used around a run that rewrites many ComputerVulnerability rows: Disable takes the table's
+    /// indexes off (those not behind a key or constraint), and Dispose builds them again. The
+    /// database here is PostgreSQL, which cannot switch an index off: each is dropped and made
+    /// again from its definition.
     /// </summary>
     public class ComputerVulnerabilityIndexDisabler : IDisposable
     {
-        public void Disable() { }
-        public void Dispose() { }
+        List<string> _disabled = new List<string>();
+
+        public void Disable()
+        {
+            foreach (DataRow row in DB.db.ExecuteDataTable(@"SELECT indexname, indexdef FROM pg_indexes WHERE schemaname = current_schema() AND tablename = 'computervulnerability'
+                AND indexname NOT IN (SELECT conname FROM pg_constraint)").Rows)
+            {
+                DB.db.ExecuteNonQuery("DROP INDEX " + row["indexname"]);
+                _disabled.Add(row["indexdef"].ToString());
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (string index in _disabled)
+                DB.db.ExecuteNonQuery(index);
+            _disabled.Clear();
+        }
     }
 
-    /// <summary>Detected vulnerabilities counted per core.</summary>
+    /// <summary>
+    /// Critical and high definitions scanned for and detected, counted per core: one row per core
+    /// of MetaSystems, this core first, holding the counts in the column order
+    /// Dashboard.ConvertVulnerabilitiesByCore reads. Each computer counts for the core that its
+    /// Computer_Idn names.
+    /// </summary>
     public class VulnerabilitiesByCore
     {
         CyviViaDatabase _db;
@@ -194,11 +217,32 @@ namespace CyviVia.ManagementSuite.PatchBiz
         public DataTable GetResultsAsTable()
         {
             DataTable t = new DataTable();
-            t.Columns.Add("Core", typeof(string));
-            t.Columns.Add("Detected", typeof(int));
-            int detected = _db.ExecuteScalarP("SELECT COUNT(DISTINCT Vulnerability_Idn) FROM CVDetected");
-            foreach (string core in new MetaSystemsHelper(_db).GetCoreNames())
-                t.Rows.Add(core, detected);
+            t.Columns.Add("coreserver", typeof(string));
+            foreach (string column in new[] { "CriticalScannedCount", "CriticalDetectedCount", "HighScannedCount", "HighDetectedCount" })
+                t.Columns.Add(column, typeof(int));
+            MetaSystemsHelper helper = new MetaSystemsHelper(_db);
+            Hashtable rows = new Hashtable();
+            foreach (string core in helper.GetCoreNames())
+                rows[core] = t.Rows.Add(core, 0, 0, 0, 0);
+            DataTable definitions = _db.ExecuteDataTable("SELECT DISTINCT Vul_ID, Severity FROM Vulnerability WHERE Status = 1 AND Severity IN (1, 2)");
+            foreach (int idn in CVResults.GetAllComputerIdnsFromCVResults())
+            {
+                string core = helper.GetCorenameFromComputerIdn((uint)idn);
+                CVResults results = core == null ? null : CVResults.Find(idn);
+                if (results == null || rows[core] == null)
+                    continue;
+                DataRow row = (DataRow)rows[core];
+                foreach (DataRow definition in definitions.Rows)
+                {
+                    bool detected, patchDetected;
+                    if (!results.GetScanInfo(definition["Vul_ID"].ToString().Trim(), out detected, out patchDetected))
+                        continue;
+                    int column = Convert.ToInt32(definition["Severity"]) == 1 ? 1 : 3;
+                    row[column] = (int)row[column] + 1;
+                    if (detected)
+                        row[column + 1] = (int)row[column + 1] + 1;
+                }
+            }
             return t;
         }
     }

@@ -86,16 +86,24 @@ namespace nsoftware.IPWorks
         public void Logon() { }
         public void Logoff() { }
 
-        /// <summary>Reports the remote file's size through OnDirList.</summary>
+        /// <summary>
+        /// Lists RemoteFile in RemotePath (LIST, in ls -l form) and reports each entry with its name
+        /// and size through OnDirList.
+        /// </summary>
         public void ListDirectoryLong()
         {
             try
             {
-                FtpWebRequest r = Request(WebRequestMethods.Ftp.GetFileSize);
-                using (FtpWebResponse resp = (FtpWebResponse)r.GetResponse())
+                using (WebResponse resp = Request(WebRequestMethods.Ftp.ListDirectoryDetails).GetResponse())
+                using (StreamReader reader = new StreamReader(resp.GetResponseStream()))
                 {
-                    if (OnDirList != null)
-                        OnDirList(this, new FtpDirListEventArgs { FileName = RemoteFile, DirEntry = RemoteFile, FileSize = resp.ContentLength });
+                    for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                    {
+                        string[] f = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        long size;
+                        if (f.Length >= 9 && long.TryParse(f[4], out size) && OnDirList != null)
+                            OnDirList(this, new FtpDirListEventArgs { DirEntry = line, FileName = f[f.Length - 1], FileSize = size });
+                    }
                 }
             }
             catch (WebException e) { throw new IPWorksException(e.Message, e); }

@@ -1184,9 +1184,10 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 				RollingLog.Log("Using vulscan.exe to generate spyware.xml and signatures.xml...");
 				ProgressEvent.TriggerEvent(ProgressEventTypes.Informational, ExtractingMessage);
 				// vulscan.exe is started from LDLogonPath with SpywarePath filled into the
-				// command. WaitForExit blocks until it ends, since both its exit code and the CCP
+				// command, without its trailing backslash, which would escape the closing quote.
+				// WaitForExit blocks until it ends, since both its exit code and the CCP
 				// file are needed next.
-				using (Process ceapiProcess = Process.Start(Path.Combine(LDLogonPath, "vulscan.exe"), String.Format(DumpSpywareCommand, SpywarePath)))
+				using (Process ceapiProcess = Process.Start(Path.Combine(LDLogonPath, "vulscan.exe"), String.Format(DumpSpywareCommand, SpywarePath.TrimEnd('\\'))))
 				{
 					ceapiProcess.WaitForExit();
 

@@ -338,6 +338,20 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 
             _sLastErrorString = "";
             length = -1;
+            if (inpath.ToLower().StartsWith("ftp:"))
+            {
+                // An ftp request is not an HttpWebRequest: it is read through the FTP client.
+                try
+                {
+                    return WebRequest.Create(inpath).GetResponse().GetResponseStream();
+                }
+                catch (Exception e)
+                {
+                    _sLastErrorString = string.Format(PatchResources.GetStringNoMessage("Patch.WebConnectionFailed"), inpath, e.Message);
+                    RollingLog.Log("GetStreamForPath {0} failed {1}", inpath, e.Message);
+                    return null;
+                }
+            }
             if(IsURL(inpath))
             {
                 int i, nError;
