@@ -8,6 +8,10 @@ using System.Text;
 using System.Threading;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.PatchBiz;
+using CyviVia.ManagementSuite.UserManagement.Business;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.UserManagement.Common.Containers;
+using Tests.UserManagementBusiness;
 using Xunit;
 
 namespace Tests.VAMinerPart
@@ -24,13 +28,29 @@ namespace Tests.VAMinerPart
         /// <summary>Runs the tool and returns its exit code.</summary>
         internal static int Run(params string[] args)
         {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VAMiner.exe");
-            var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args)) { UseShellExecute = false };
-            using (Process p = Process.Start(start))
+            return RunLogged(null, args);
+        }
+
+        static int RunLogged(string logRoot, params string[] args)
+        {
+            using (Process p = Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VAMiner.exe"), logRoot, args))
             {
                 Assert.True(p.WaitForExit(180000));
                 return p.ExitCode;
             }
+        }
+
+        /// <summary>
+        /// Starts the tool as the README does (MONO_IOMAP=all: the code's Windows paths map to this
+        /// machine's), logging under logRoot/log when given.
+        /// </summary>
+        static Process Start(string exe, string logRoot, params string[] args)
+        {
+            var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args)) { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (logRoot != null)
+                start.EnvironmentVariables["CYVIVIA_LOG_PATH"] = logRoot;
+            return Process.Start(start);
         }
 
         internal static string TempPath(string name)
@@ -71,35 +91,171 @@ namespace Tests.VAMinerPart
             return listener;
         }
 
-        [Fact]
-        public void An_update_saves_the_definitions_of_the_patch_source()
+        /// <summary>Serves the folder on 127.0.0.1 with Debian's pyftpdlib (anonymous, read-only) until killed.</summary>
+        private static Process ServeFtp(string root, out string url)
         {
-            string id = "T076-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            Process ftp = Process.Start(new ProcessStartInfo("/bin/sh", "-c \"exec /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p " + port + " -d '" + root + "' >/dev/null 2>&1\"") { UseShellExecute = false });
+            for (int i = 0; ; i++)
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port))
+                        break;
+                }
+                catch (SocketException)
+                {
+                    Assert.True(i < 100, "pyftpdlib did not start");
+                    Thread.Sleep(100);
+                }
+            url = "ftp://127.0.0.1:" + port + "/";
+            return ftp;
+        }
+
+        static string Definition(string id, string patch, string hash)
+        {
+            return "<Vulnerability Lang=\"INTL\" Vul_ID=\"" + id + "\" T=\"0\" Severity=\"2\"><Title>" + id + "</Title>" +
+                "<Patches><Patch UniqueFilename=\"" + patch + "\" Hash=\"" + hash + "\" Download=\"DAuto\" /></Patches></Vulnerability>";
+        }
+
+        static string Md5(string text)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return Convert.ToBase64String(md5.ComputeHash(Encoding.UTF8.GetBytes(text)));
+        }
+
+        /// <summary>The patch source settings of one site with the definitions under vul/, stored as the tool reads them.</summary>
+        static string SaveSources(string site, string patchDir)
+        {
+            PatchSources sources = new PatchSources { AutoDownload = true, AutoDownloadDetectedOnly = false, PatchDir = patchDir };
+            sources.VulnerabilitySites.Add(new PatchSource { URL = site, DescriptionResourceID = "Local site", Enabled = true });
+            sources.VulnerabilityInfoRelativePathsPreLicenseCheck.Add(new PatchSource { URL = "vul/", DescriptionResourceID = "Local definitions", Enabled = true });
+            Assert.True(sources.Serialize());
+            return PatchSettings.GetStringValue("patchsources.xml");
+        }
+
+        [Fact]
+        public void Updates_from_an_http_and_an_ftp_source_keep_the_definitions_detections_and_patches_of_the_first()
+        {
+            string id = "T076-" + Guid.NewGuid().ToString("N").Substring(0, 12), ftpId = id + "F";
+            string patches = TempPath("patch"), ftpRoot = TempPath("ftp"), logs = TempPath("logs");
+            Directory.CreateDirectory(Path.Combine(ftpRoot, "vul"));
             Hashtable files = new Hashtable();
             files["vul/index.xml"] = "<VulnerabilityTOC><Entries><E>V_INTL_" + id + ".xml</E></Entries></VulnerabilityTOC>";
-            files["vul/V_INTL_" + id + ".xml"] = "<Vulnerability Lang=\"INTL\" Vul_ID=\"" + id + "\" T=\"0\" Severity=\"2\"><Title>Imported</Title></Vulnerability>";
+            files["vul/V_INTL_" + id + ".xml"] = Definition(id, id + ".exe", Md5("patch " + id));
+            files[id + ".exe"] = "patch " + id;
+            File.WriteAllText(Path.Combine(ftpRoot, "vul/index.xml"), "<VulnerabilityTOC><Entries><E>V_INTL_" + ftpId + ".xml</E></Entries></VulnerabilityTOC>");
+            File.WriteAllText(Path.Combine(ftpRoot, "vul/V_INTL_" + ftpId + ".xml"), Definition(ftpId, ftpId + ".exe", Md5("patch " + ftpId)));
+            File.WriteAllText(Path.Combine(ftpRoot, ftpId + ".exe"), "patch " + ftpId);
+            File.WriteAllText(Path.Combine(ftpRoot, id + ".exe"), "patch " + id);
+            string url, ftpUrl, saved = PatchSettings.GetStringValue("patchsources.xml");
+            TcpListener listener = Serve(files, out url);
+            Process ftp = ServeFtp(ftpRoot, out ftpUrl);
+            try
+            {
+                files["ENU_PatchSources902.xml"] = SaveSources(url, patches);
+                Assert.Equal(5, RunLogged(logs, "/noui", "/noprompt", "/autoclose"));
+                Vulnerability first = Vulnerability.Find(id, "INTL");
+                Assert.Equal("patch " + id, File.ReadAllText(Path.Combine(patches, id + ".exe")));
+                _db.ExecuteInsertP("CVDetected", new[] { "Computer_Idn", "Vulnerability_Idn", "Patch" }, 76, first.ID, id + ".exe");
+                File.WriteAllText(Path.Combine(ftpRoot, "ENU_PatchSources902.xml"), SaveSources(ftpUrl, patches));
+
+                Assert.Equal(5, RunLogged(logs, "/noui", "/noprompt", "/autoclose"));
+                Vulnerability second = Vulnerability.Find(ftpId, "INTL");
+                Assert.Equal("patch " + ftpId, File.ReadAllText(Path.Combine(patches, ftpId + ".exe")));
+
+                // The patches of both again: the ones in the patch folder with their hash are not fetched.
+                CustomVulnerabilityGroup group = CustomVulnerabilityGroup.GetRoot().NewGroup(id);
+                Assert.True(group.NewMember(first) && group.NewMember(second));
+                File.SetLastWriteTime(Path.Combine(patches, id + ".exe"), DateTime.Now.AddDays(-1));
+                DateTime kept = File.GetLastWriteTime(Path.Combine(patches, id + ".exe"));
+                Assert.Equal(5, RunLogged(logs, "/noui", "patchesonly", "group=" + group.ID, "/autoclose"));
+                Assert.Equal(kept, File.GetLastWriteTime(Path.Combine(patches, id + ".exe")));
+
+                ftp.Kill();
+                Assert.Equal(3, RunLogged(logs, "/noui", "/noprompt", "/autoclose"));
+                Assert.Equal(first.ID, Vulnerability.Find(id, "INTL").ID);
+                Assert.Equal(second.ID, Vulnerability.Find(ftpId, "INTL").ID);
+                Assert.Equal(1, _db.ExecuteScalarP("SELECT COUNT(*) FROM CVDetected WHERE Vulnerability_Idn = ?", first.ID));
+                Assert.DoesNotContain("String not found", File.ReadAllText(Path.Combine(logs, "log", "vaminer.details.log")));
+            }
+            finally
+            {
+                PatchSettings.SetStringValue("patchsources.xml", saved ?? "");
+                listener.Stop();
+                if (!ftp.HasExited)
+                    ftp.Kill();
+                ftp.WaitForExit();
+                ftp.Dispose();
+            }
+        }
+
+        [Fact]
+        public void A_spyware_update_stores_the_threats_that_the_scanner_dumps_from_the_content_files()
+        {
+            string id = "S076-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            // A new engine version each run, so the content files of earlier runs are replaced.
+            uint version = (uint)(DateTime.UtcNow - new DateTime(2020, 1, 1)).TotalSeconds;
+            string content = "core." + version + ".0.aawdef";
+            Hashtable files = new Hashtable();
+            files["vul/CEAPI_COMP.xml"] = "<Compatibility />";
+            files["vul/pubKey.dat"] = "key";
+            files["vul/ceapi.dat"] = "<CEAPI><Definitions><File URI=\"" + content + "\" CoreVersion=\"" + version + "\" UpdateVersion=\"0\" /></Definitions></CEAPI>";
+            files["vul/" + content] = "<Threats><Threat ID=\"" + id + "\"><TAC>6</TAC><Category>Adware</Category><Description>Shows ads</Description></Threat></Threats>";
             string url, saved = PatchSettings.GetStringValue("patchsources.xml");
             TcpListener listener = Serve(files, out url);
             try
             {
-                PatchSources sources = new PatchSources { AutoDownloadDetectedOnly = false };
-                sources.VulnerabilitySites.Add(new PatchSource { URL = url, DescriptionResourceID = "Local site", Enabled = true });
-                sources.VulnerabilityInfoRelativePathsPreLicenseCheck.Add(new PatchSource { URL = "vul/", DescriptionResourceID = "Local definitions", Enabled = true });
-                Assert.True(sources.Serialize());
-                files["ENU_PatchSources902.xml"] = PatchSettings.GetStringValue("patchsources.xml");
-                try
-                {
-                    Assert.Equal(5, Run("/noui", "/noprompt", "/autoclose"));
-                    Assert.Equal("Imported", Vulnerability.Find(id, "INTL").Title);
-                }
-                finally
-                {
-                    PatchSettings.SetStringValue("patchsources.xml", saved ?? "");
-                }
+                files["ENU_PatchSources902.xml"] = SaveSources(url, TempPath("patch"));
+                Assert.Equal(5, Run("/noui", "/noprompt", "/autoclose"));
+                Vulnerability threat = Vulnerability.Find(id, "INTL");
+                Assert.Equal(new object[] { Vulnerability.VulnerabilityType.Spyware, "Adware", "Shows ads", 2 },
+                    new object[] { threat.Type, threat.Category, threat.Description, threat.SeverityCode });
+                Assert.NotNull(CyviVia.ManagementSuite.PatchBiz.XML.VulnerabilityLeanXML.Deserialize(threat.ID));
             }
             finally
             {
+                PatchSettings.SetStringValue("patchsources.xml", saved ?? "");
                 listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void A_user_whose_rights_come_through_a_directory_group_signs_in()
+        {
+            string logs = TempPath("logs");
+            ConsoleUser group = LDConsoleUser.Add(new ConsoleUser { Username = UmData.Unique(@"SUITE\Console Admins"), Objectsid = "S-1-5-21-1000-2000-3000-1201",
+                Usertype = (int)ConsoleUserType.ActiveDirectoryGroup, ApmLdapServerIdn = GroupTests.DirectoryId() });
+            LDRole.AddMember(UmData.NewRole("VAMiner users", UmData.Definition(CannedPermissions.Alerting, CannedRights.View)), group.Idn);
+            // The account the tool runs under, as bob of the directory, who is in Console Admins through Helpdesk.
+            string account = Environment.UserDomainName + "\\" + Environment.UserName;
+            _db.ExecuteNonQueryP("DELETE FROM ConsoleUser WHERE UserName = ?", account);
+            ConsoleUser user = LDConsoleUser.Add(new ConsoleUser { Username = account,
+                Objectsid = "S-1-5-21-1000-2000-3000-1102", Usertype = (int)ConsoleUserType.LocalUser, ApmLdapServerIdn = GroupTests.DirectoryId() });
+            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../076_VAMiner/src/bin/Debug/VAMiner.exe"));
+            using (Process p = Start(exe, logs, "/noui"))
+            {
+                try
+                {
+                    // Signed in, the tool shows its download settings and waits.
+                    string log = "";
+                    for (int i = 0; i < 600 && !log.Contains("signed in") && !log.Contains("Sign-in failed") && !p.HasExited; i++)
+                    {
+                        Thread.Sleep(100);
+                        if (File.Exists(Path.Combine(logs, "log", "vaminer.details.log")))
+                            log = File.ReadAllText(Path.Combine(logs, "log", "vaminer.details.log"));
+                    }
+                    Assert.Contains(" signed in to ", log);
+                }
+                finally
+                {
+                    if (!p.HasExited)
+                        p.Kill();
+                    p.WaitForExit();
+                    _db.ExecuteNonQueryP("DELETE FROM ConsoleUser WHERE ConsoleUser_Idn = ?", user.Idn);
+                }
             }
         }
 

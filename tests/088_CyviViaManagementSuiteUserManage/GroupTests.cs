@@ -20,7 +20,7 @@ namespace Tests.UserManagementBusiness
         private const string ConsoleAdminsSid = "S-1-5-21-1000-2000-3000-1201";
         private const string BobSid = "S-1-5-21-1000-2000-3000-1102";
 
-        private static int DirectoryId()
+        internal static int DirectoryId()
         {
             string cs = CyviViaDatabase.Get().ConnectionString;
             DirectoryManager dm = new DirectoryManager();

@@ -52,6 +52,38 @@ namespace Tests.PatchBiz
             Assert.Equal(before + 1, InfectedToday());
         }
 
+        [Fact]
+        public void TheVulnerabilitiesByCoreDashboardCountsTheCriticalAndHighScansOfEachCoresComputers()
+        {
+            string id = "K096-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            // A linked core; the Computer_Idn of each of its computers carries its System_Idn.
+            int system = new Random().Next(2, 1000) << 21;
+            DB.db.ExecuteNonQueryP("INSERT INTO METASYSTEMS (SYSTEM_IDN, CORESERVER) VALUES (?,?)", system, id);
+            try
+            {
+                int computer = system + 96;
+                DB.db.ExecuteNonQueryP("INSERT INTO Computer (Computer_Idn, DeviceName, DisplayName) VALUES (?,?,?)", computer, id, id);
+                foreach (int severity in new[] { 1, 2 })
+                {
+                    int vul = DB.db.ExecuteInsertP("Vulnerability", new[] { "Vul_ID", "Lang", "Type", "Status", "Severity", "PublishDate" }, id + severity, "INTL", 0, 1, severity, DateTime.Now);
+                    DB.db.ExecuteInsertP("Patch", new[] { "Vulnerability_Idn", "UniqueFilename", "Name", "Ignore" }, vul, id + severity + ".exe", id, 0);
+                }
+                VulnerabilityCache.ClearCache();
+                Assert.True(CVResults.ProcessScanResults(computer, "win10", "ENU", DateTime.Now, "0", new[] {
+                    new VulScanResult(computer, id + 1, "INTL", true, id + "1.exe", Vulnerability.PatchDetectedEnum.PDNo),
+                    new VulScanResult(computer, id + 2, "INTL", false, id + "2.exe", Vulnerability.PatchDetectedEnum.PDYes) }));
+
+                Dashboard.GetVulnerabilitiesByCoreTable(DB.db, null, null, true);
+
+                System.Data.DataRow core = Dashboard.GetVulnerabilitiesByCore(DB.db, null, null).Rows.Cast<System.Data.DataRow>().Single(r => (string)r["LabelName"] == id);
+                Assert.Equal(new object[] { 1, 1, 1, 0 }, new[] { core["Val0"], core["Val1"], core["Val2"], core["Val3"] });
+            }
+            finally
+            {
+                DB.db.ExecuteNonQueryP("DELETE FROM METASYSTEMS WHERE SYSTEM_IDN = ?", system);
+            }
+        }
+
         static int InfectedToday()
         {
             var rows = Dashboard.GetVirusesOverLastXDays(DB.db, PatchReportUnit.Day, PatchLineGraphReport.ComputerInfected, true).Rows;
