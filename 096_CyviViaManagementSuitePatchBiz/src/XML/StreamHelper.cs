@@ -340,10 +340,19 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
             length = -1;
             if (inpath.ToLower().StartsWith("ftp:"))
             {
-                // An ftp request is not an HttpWebRequest: it is read through the FTP client.
+                // An ftp request is not an HttpWebRequest: the file is read whole through the FTP
+                // client, whose transfer then ends whatever the caller reads.
                 try
                 {
-                    return WebRequest.Create(inpath).GetResponse().GetResponseStream();
+                    using (WebResponse response = WebRequest.Create(inpath).GetResponse())
+                    using (Stream s = response.GetResponseStream())
+                    {
+                        MemoryStream m = new MemoryStream();
+                        s.CopyTo(m);
+                        m.Position = 0;
+                        length = m.Length;
+                        return m;
+                    }
                 }
                 catch (Exception e)
                 {
