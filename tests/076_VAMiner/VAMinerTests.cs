@@ -189,6 +189,8 @@ namespace Tests.VAMinerPart
                     ftp.Kill();
                 ftp.WaitForExit();
                 ftp.Dispose();
+                foreach (string folder in new[] { patches, ftpRoot, logs })
+                    Directory.Delete(folder, true);
             }
         }
 
@@ -255,6 +257,7 @@ namespace Tests.VAMinerPart
                         p.Kill();
                     p.WaitForExit();
                     _db.ExecuteNonQueryP("DELETE FROM ConsoleUser WHERE ConsoleUser_Idn = ?", user.Idn);
+                    Directory.Delete(logs, true);
                 }
             }
         }
