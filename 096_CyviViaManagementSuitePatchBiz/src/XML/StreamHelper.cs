@@ -338,6 +338,29 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 
             _sLastErrorString = "";
             length = -1;
+            if (inpath.ToLower().StartsWith("ftp:"))
+            {
+                // An ftp request is not an HttpWebRequest: the file is read whole through the FTP
+                // client, whose transfer then ends whatever the caller reads.
+                try
+                {
+                    using (WebResponse response = WebRequest.Create(inpath).GetResponse())
+                    using (Stream s = response.GetResponseStream())
+                    {
+                        MemoryStream m = new MemoryStream();
+                        s.CopyTo(m);
+                        m.Position = 0;
+                        length = m.Length;
+                        return m;
+                    }
+                }
+                catch (Exception e)
+                {
+                    _sLastErrorString = string.Format(PatchResources.GetStringNoMessage("Patch.WebConnectionFailed"), inpath, e.Message);
+                    RollingLog.Log("GetStreamForPath {0} failed {1}", inpath, e.Message);
+                    return null;
+                }
+            }
             if(IsURL(inpath))
             {
                 int i, nError;
