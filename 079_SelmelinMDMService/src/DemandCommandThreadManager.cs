@@ -8,6 +8,8 @@ using System;
 using System.Messaging;
 using System.Security.Principal;
 using System.Threading;
+using System.Xml;
+using System.Xml.Serialization;
 using NLog;
 using Selmelin.CommandClassLibrary;
 using Selmelin.MDM.Service.Properties;
@@ -22,6 +24,13 @@ namespace Selmelin.MDM.Service
         /// Shared by every worker for Android pushes.
         /// </summary>
         internal static MessageQueue _mq_C2dmCommand;
+
+        /// <summary>
+        /// The two request types the queue carries. Mono's XmlMessageFormatter tries each of its
+        /// types where the one before it stopped reading the body, so there it reads only the
+        /// first; the body is read here as the type whose root element it holds.
+        /// </summary>
+        static readonly XmlSerializer[] _RequestSerializers = { new XmlSerializer(typeof(DemandCommand)), new XmlSerializer(typeof(DemandCommand_2)) };
 
         Thread _DemandInternalThread;
         ManualResetEvent _DemandStopEvent = new ManualResetEvent(false);
@@ -45,13 +54,12 @@ namespace Selmelin.MDM.Service
         void ThreadCallBack()
         {
             MessageQueue requests = new MessageQueue(Settings.Default.DemandCommandQueue);
-            requests.Formatter = new XmlMessageFormatter(new Type[] { typeof(DemandCommand), typeof(DemandCommand_2) });
             while (!_DemandStopEvent.WaitOne(0, false))
             {
                 object workitem;
                 try
                 {
-                    workitem = requests.Receive(TimeSpan.FromSeconds(2)).Body;
+                    workitem = ReadRequest(requests.Receive(TimeSpan.FromSeconds(2)));
                 }
                 catch (MessageQueueException)
                 {
@@ -70,6 +78,18 @@ namespace Selmelin.MDM.Service
             }
             requests.Close();
             Log(LogLevel.Info, "DemandCommandThread: Stopping.");
+        }
+
+        static object ReadRequest(Message message)
+        {
+            foreach (XmlSerializer serializer in _RequestSerializers)
+            {
+                message.BodyStream.Position = 0;
+                using (XmlReader reader = XmlReader.Create(message.BodyStream))
+                    if (serializer.CanDeserialize(reader))
+                        return serializer.Deserialize(reader);
+            }
+            throw new InvalidOperationException("The message body is neither a DemandCommand nor a DemandCommand_2.");
         }
 
         public bool Start()

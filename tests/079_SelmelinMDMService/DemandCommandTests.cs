@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Messaging;
 using System.Threading;
 using PlatformDataAccess;
 using Selmelin.CommandClassLibrary;
@@ -24,6 +25,50 @@ namespace Tests.SelmelinMDMService079
             object w = Activator.CreateInstance(worker, 1, done, request, "");
             Assert.True((bool)worker.GetMethod("Start").Invoke(w, new[] { request }));
             Assert.True(done.WaitOne(20000));
+        }
+
+        /// <summary>
+        /// The service's demand-command loop on queues of the test's own: a numbered Android lock
+        /// (DemandCommand_2, as 060's Command queues it) goes out as the device's C2DM push, and the
+        /// iOS lock after it (DemandCommand) is queued for the device, both off the one queue.
+        /// </summary>
+        [Fact]
+        public void Manager_takes_both_request_types_off_the_demand_queue()
+        {
+            const string demand = @".\Private$\DemandCommandTest079", c2dm = @".\Private$\C2dmQueueTest079";
+            var settings = (System.Configuration.SettingsBase)typeof(InventoryThreadManager).Assembly
+                .GetType("Selmelin.MDM.Service.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["DemandCommandQueue"] = demand;
+            settings["C2DMQueue"] = c2dm;
+            using (var stores = new MdmStores())
+            using (var requests = new MessageQueue(demand, QueueAccessMode.SendAndReceive))
+            using (var pushes = new MessageQueue(c2dm, QueueAccessMode.SendAndReceive))
+            {
+                foreach (MessageQueue q in new[] { requests, pushes })
+                    try { while (true) q.Receive(TimeSpan.FromMilliseconds(300)).Dispose(); }
+                    catch (MessageQueueException) { }
+                PlatformDataAccessClass.PlatformDataAccessType = typeof(MimeRix);
+                PlatformDataAccessClass.Instance = new MimeRix();
+                stores.AddDevice("and-1", "udid-and", 5, 1);
+                requests.Send(new DemandCommand_2(5, "and-1", 2, null));
+                requests.Send(new DemandCommand("udid-1", "tok", "magic", "RealTime", "Lock"));
+                var manager = new DemandCommandThreadManager();
+                manager.Start();
+                C2dmCommand push;
+                try
+                {
+                    pushes.Formatter = new XmlMessageFormatter(new[] { typeof(C2dmCommand) });
+                    push = (C2dmCommand)pushes.Receive(TimeSpan.FromSeconds(20)).Body;
+                    Assert.True(MdmStores.WaitFor(() => stores.Commands().Count > 0));
+                }
+                finally
+                {
+                    manager.Stop();
+                    manager.Stopped();
+                }
+                Assert.Equal(new[] { "and-1", "agent-and-1", "policy_lock", "policy lock" }, new[] { push.DeviceId, push.DeviceRegistrationId, push.CollapseKey, push.Payload });
+                Assert.Equal(new[] { "udid-1|REALTIME|LOCK|20|QUEUED" }, stores.Commands());
+            }
         }
 
         [Fact]
