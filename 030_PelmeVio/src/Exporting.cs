@@ -139,9 +139,14 @@ namespace PelmeVio
             return returnstring;
         }
 
+        /// <summary>
+        /// Posts an event message (the XML reports and statuses built here and in the exports) to
+        /// the collector as WriteDeviceInfoToInventory posts a scan, with the same arguments, and
+        /// returns the reply; a failed request is logged and rethrown there.
+        /// </summary>
         public static string HttpPostEvent(string parameters, string deviceId, string ipAddr, String deviceName, string moduleName)
         {
-            string response = null;
+            string response = WriteDeviceInfoToInventory(parameters, deviceId, ipAddr, deviceName, moduleName);
             return response;
         }
         /// <summary>
@@ -634,21 +639,66 @@ namespace PelmeVio
             }
         }
 
+        /// <summary>
+        /// The Log*Status methods post the status of a device (the type, event id and description
+        /// their callers log) as an event message through HttpPostEvent, the device keyed as the
+        /// site-server reports below key it: by device id, with its iOS or EAS id beside it, or by
+        /// its EAS id alone. As those reports do, they swallow every failure, so a status that
+        /// cannot be posted never stops the exception logging that calls them.
+        /// </summary>
         public static void LogStatus(string device, string type, string eventid, string description, string deviceName, string ipAddr, string moduleName)
         {
+            PostStatus(StatusKey("mobile.deviceid", device), device, type, eventid, description, deviceName, ipAddr, moduleName);
         }
         public static void LogiOSStatus(string device, string type, string eventid, string description, string deviceName, string ipAddr, string moduleName, string altid)
         {
+            PostStatus(StatusKey("mobile.deviceid", device) + StatusKey("mobile.iosid", altid), device, type, eventid, description, deviceName, ipAddr, moduleName);
         }
         public static void LogiOSMdmStatus(string device, string type, string eventid, string description, string deviceName, string ipAddr, string moduleName)
         {
+            PostStatus(StatusKey("mobile.iosid", device), device, type, eventid, description, deviceName, ipAddr, moduleName);
         }
         public static void LogiOSMdm2Status(string device, string type, string eventid, string description, string deviceName, string ipAddr, string moduleName, string altid)
         {
+            PostStatus(StatusKey("mobile.iosid", device) + StatusKey("mobile.easid", altid), device, type, eventid, description, deviceName, ipAddr, moduleName);
         }
 
         public static void LogEASStatus(string device, string type, string eventid, string description, string deviceName, string ipAddr, string moduleName)
         {
+            PostStatus(StatusKey("mobile.easid", device), device, type, eventid, description, deviceName, ipAddr, moduleName);
+        }
+
+        private static string StatusKey(string name, string value)
+        {
+            return "<key name=\"" + name + "\" value=\"" + System.Security.SecurityElement.Escape(value) + "\" />";
+        }
+
+        private static void PostStatus(string keys, string device, string type, string eventid, string description, string deviceName, string ipAddr, string moduleName)
+        {
+            try
+            {
+                StringBuilder sb = new StringBuilder();
+                sb.Append("<?xml version=\"1.0\" ?>");
+                sb.Append("<message>");
+                sb.Append("<to>31e0e971-d779-446e-aa2b-8f3861962ea0</to>");
+                sb.Append("<subject>Mobile Device Status</subject>");
+                sb.Append("<from>");
+                sb.Append("<resource typeGuid=\"{d2ba7488-3c95-4ca0-b73f-b0d23e607bd1}\">" + keys + "</resource>");
+                sb.Append("</from>");
+                sb.Append("<dateCreated>" + System.DateTime.Now.ToUniversalTime().ToString("s") + "</dateCreated>");
+                sb.Append("<dateSent>" + System.DateTime.Now.ToUniversalTime().ToString("s") + "</dateSent>");
+                sb.Append("<body>");
+                sb.Append("<status type=\"" + System.Security.SecurityElement.Escape(type) + "\" eventId=\"" + System.Security.SecurityElement.Escape(eventid) + "\" ");
+                sb.Append("module=\"" + System.Security.SecurityElement.Escape(moduleName) + "\" name=\"" + System.Security.SecurityElement.Escape(deviceName) + "\" ");
+                sb.Append("ip=\"" + System.Security.SecurityElement.Escape(ipAddr) + "\">" + System.Security.SecurityElement.Escape(description) + "</status>");
+                sb.Append("</body>");
+                sb.Append("</message>");
+
+                Exporting.HttpPostEvent(sb.ToString(), device, ipAddr, deviceName, moduleName);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>

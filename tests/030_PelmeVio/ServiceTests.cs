@@ -153,6 +153,22 @@ namespace Tests.PelmeVio
             Assert.Contains("scan refused -> PostCGI: Request error", mail);
         }
 
+        /// <summary>An error on the iOS path goes to the collector as the device's status event, keyed by its ids, and is mailed.</summary>
+        [Fact]
+        public void Ios_error_is_posted_to_the_collector_as_the_devices_status_and_mailed()
+        {
+            Assert.NotNull(service);
+            DateTime since = DateTime.UtcNow;
+            string id = Guid.NewGuid().ToString("N");
+            Exporting.LogiOSException(new Exception("no row"), id, "Error", "102", "iOSAthenaInfo-ReadFileInfo() Exception", id, id, "iOSINFO", "alt-" + id);
+            string status = DeviceServices.Scan("<key name=\"mobile.iosid\" value=\"alt-" + id + "\" />", since);
+            Assert.NotNull(status);
+            Assert.Contains("<key name=\"mobile.deviceid\" value=\"" + id + "\" />", status);
+            Assert.Contains("<status type=\"Error\" eventId=\"102\" module=\"iOSINFO\"", status);
+            Assert.Contains(">iOSAthenaInfo-ReadFileInfo() Exception-no row</status>", status);
+            Assert.NotNull(DeviceServices.Mail(id, since));
+        }
+
         [Fact]
         public void Adapter_export_without_adapter_results_is_logged_and_rethrown()
         {
