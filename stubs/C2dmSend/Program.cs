@@ -15,6 +15,9 @@ namespace C2dmSend
     /// key, data.data and the auth token, tab separated. No auth gives 401, no registration id gives
     /// "Error=MissingRegistration", else "id=0:n". When started with a current token, a push signed
     /// with another token is still taken and the reply carries Update-Client-Auth with the current one.
+    /// A registration id listed in the gone file (one a line, optionally followed by a space and the
+    /// error, NotRegistered when none is given) is answered "Error=NotRegistered" (or the error
+    /// listed, such as InvalidRegistration) and its push is not recorded.
     /// </summary>
     public class C2dmSendServer
     {
@@ -22,12 +25,14 @@ namespace C2dmSend
         private readonly HttpListener listener = new HttpListener();
         private readonly string recordFile;
         private readonly string currentToken;
+        private readonly string goneFile;
         private int count;
 
-        public C2dmSendServer(int port, string recordFile, string currentToken)
+        public C2dmSendServer(int port, string recordFile, string currentToken, string goneFile = null)
         {
             this.recordFile = recordFile;
             this.currentToken = currentToken;
+            this.goneFile = goneFile;
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
@@ -75,9 +80,14 @@ namespace C2dmSend
                 using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                     body = reader.ReadToEnd();
                 NameValueCollection form = HttpUtility.ParseQueryString(body);
+                string gone = Gone(form["registration_id"]);
                 if (string.IsNullOrEmpty(form["registration_id"]))
                 {
                     reply = "Error=MissingRegistration\n";
+                }
+                else if (gone != null)
+                {
+                    reply = "Error=" + gone + "\n";
                 }
                 else
                 {
@@ -96,20 +106,34 @@ namespace C2dmSend
             context.Response.OutputStream.Write(data, 0, data.Length);
             context.Response.Close();
         }
+
+        /// <summary>The error the gone file lists for a registration id, or null.</summary>
+        private string Gone(string registrationId)
+        {
+            if (goneFile == null || !File.Exists(goneFile) || string.IsNullOrEmpty(registrationId))
+                return null;
+            foreach (string line in File.ReadAllLines(goneFile))
+            {
+                string[] fields = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length > 0 && fields[0] == registrationId)
+                    return fields.Length > 1 ? fields[1] : "NotRegistered";
+            }
+            return null;
+        }
     }
 
     internal static class Program
     {
-        /// <summary>Arguments: record-file [port [current-token]]; the port defaults to 18087.</summary>
+        /// <summary>Arguments: record-file [port [current-token [gone-file]]]; the port defaults to 18087.</summary>
         private static int Main(string[] args)
         {
             if (args.Length < 1)
             {
-                Console.WriteLine("usage: C2dmSend.exe record-file [port [current-token]]");
+                Console.WriteLine("usage: C2dmSend.exe record-file [port [current-token [gone-file]]]");
                 return 1;
             }
             int port = args.Length > 1 ? int.Parse(args[1]) : 18087;
-            new C2dmSendServer(port, args[0], args.Length > 2 ? args[2] : null).Start();
+            new C2dmSendServer(port, args[0], args.Length > 2 && args[2].Length > 0 ? args[2] : null, args.Length > 3 ? args[3] : null).Start();
             Console.WriteLine("C2DM send stand-in on http://127.0.0.1:" + port + C2dmSendServer.Path);
             Thread.Sleep(Timeout.Infinite);
             return 0;
