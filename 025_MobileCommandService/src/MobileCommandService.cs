@@ -40,6 +40,12 @@ namespace MobileCommandService
             DELETE_ALL_COMMANDS         //Deletes all the commands queued for the device.
         }
 
+        // The command id 060's Command takes for each DEVICE_OPERATION (060's AthenaCommandType,
+        // the numbers the MDM service reads): check-in 9, inventory 4, lock 2, remove passcode 3,
+        // unmanage 6, policies 5, wipe 1, reset passcode 3, unmanage and push 7, reset agent 8,
+        // delete all 10.
+        private static readonly int[] DemandCommandIds = { 9, 4, 2, 3, 6, 5, 1, 3, 7, 8, 10 };
+
         [WebGet(UriTemplate = "GetRightClickMenu?deviceId={deviceId}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         [OperationContract]
         public Dictionary<string, KeyValuePair<int, bool>> GetRightClickMenu(string deviceId)
@@ -174,7 +180,7 @@ namespace MobileCommandService
                         }
                         if (info.DeviceType.Equals(DEVICE_TYPE.Android))
                         {
-                            demandCommandObj.CommandAsync((int)info.DeviceType, info.DeviceId, obj.operationId, null);
+                            demandCommandObj.CommandAsync((int)info.DeviceType, info.DeviceId, DemandCommandIds[obj.operationId], null);
                         }
 
                             LogToErrorFile("Successfully completed Async call for operation: " + operation, DebugLevel.Debug);
@@ -199,6 +205,21 @@ namespace MobileCommandService
         public void UnmanageDevice(string mdmToken)
         {
             LogToErrorFile("Starting UnmanageDevice Action.", DebugLevel.Debug);
+            // The device of the token (033 posts it once it has marked the device unmanaged) is
+            // unmanaged through the command web service, as its context menu's Unmanage does.
+            DataTable oList = DBProvider.GetDatabaseInstance().ExecuteDataTable("SELECT DeviceID FROM O_MobileIdentity WHERE MdmDeviceToken = ?", new object[] { mdmToken });
+            if (oList != null && oList.Rows.Count == 1)
+            {
+                MemoryStream request = new MemoryStream();
+                new DataContractJsonSerializer(typeof(ExecuteRightClickMembers)).WriteObject(request,
+                    new ExecuteRightClickMembers { deviceId = oList.Rows[0]["DeviceID"].ToString(), operationId = (int)DEVICE_OPERATION.UNMANAGE });
+                request.Position = 0;
+                ExecuteRightClickMenu(request);
+            }
+            else
+            {
+                LogToErrorFile("UnmanageDevice: no single device holds the token.");
+            }
         }
 
         private class DeviceInfo
