@@ -1237,3 +1237,13 @@ CREATE TABLE IF NOT EXISTS patchtrend (patchtrend_idn serial PRIMARY KEY, vulner
 CREATE TABLE IF NOT EXISTS patchtrendcompcounts (patchtrendcompcounts_idn serial PRIMARY KEY, logdate timestamp, severity int,
     type int, detectedcount int, scannedcount int, notscannedcount int);
 -- ===== end of 076
+-- ===== 046 SyvoNix GetInventoryProvisionProfiles: the provisioning profiles each device's inventory
+-- lists, and the editor's payloads under the name the service reads them (the payloads 045 stores).
+CREATE TABLE IF NOT EXISTS o_mobileiosprovisioningprofile (
+    o_mobileiosprovisioningprofile_idn serial PRIMARY KEY,
+    computer_idn     int,
+    profileuuid      varchar(255)
+);
+CREATE OR REPLACE VIEW o_profileconfigitem AS
+    SELECT payloaduuid, payloadtype, payloaddisplayname FROM o_mobileprofileconfigitem;
+-- ===== end of 046

@@ -220,8 +220,8 @@ namespace SyvoNix
 
                     DataRow row = dtable.Rows[i];
 
-                    profileInfo.ProfileIdentifier = row["ProfileIdentifier"].ToString();
-                    profileInfo.ProfileUUID = row["ProfileUUID"].ToString();
+                    profileInfo.ProfileIdentifier = row["PayloadIdentifier"].ToString();
+                    profileInfo.ProfileUUID = row["PayloadUUID"].ToString();
                     profileInfo.Signed = profileInfo.ProfileUUID.StartsWith("Athena+LD+S+");
                     profileList.Add(profileInfo);
                 }
@@ -265,7 +265,10 @@ namespace SyvoNix
         [WebMethod]
         public int SetDeviceUnmanaged(string token)
         {
-            return 0;
+            // The device holding the MDM token is no longer managed nor registered; answers the
+            // number of devices changed.
+            DataServices ds = new DataServices();
+            return ds.DB.ExecuteNonQuery("UPDATE O_MobileIdentity SET Managed=0, Registered=0 WHERE MdmDeviceToken=?", token);
         }
         #endregion
     }
