@@ -16,29 +16,37 @@ namespace Tests.C2dmService
     /// <summary>
     /// 087 SelmelinC2DMService run under mono-service with its own settings: a C2DM command put on its
     /// queue is posted to the C2DM stand-in with the sender token from the registry, and the newer
-    /// token the stand-in hands back replaces it there.
+    /// token the stand-in hands back replaces it there; a registration the stand-in reports gone is
+    /// cleared through 035's page on the web host.
     /// </summary>
     public class C2dmServiceTests : IDisposable
     {
         const string Queue = @".\Private$\C2dmQueueTest", RegKey = @"Software\Selmelin Software\Athena\AndroidAuthTokenTest";
         readonly string dir = Path.Combine(Path.GetTempPath(), "c2dm-" + Guid.NewGuid().ToString("N"));
-        readonly string record;
+        string record, gone;
 
-        public C2dmServiceTests()
+        static string Root()
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (root != null && !Directory.Exists(Path.Combine(root, "087_SelmelinC2DMService", "src"))) root = Path.GetDirectoryName(root);
-            root = root ?? Environment.GetEnvironmentVariable("SUITE_ROOT");
-            string bin = Path.Combine(root, "087_SelmelinC2DMService", "src", "bin", "Debug");
+            return root ?? Environment.GetEnvironmentVariable("SUITE_ROOT");
+        }
+
+        /// <summary>Starts the stand-in and the service, with the command on the service's queue.</summary>
+        void Start(C2dmCommand command)
+        {
+            string bin = Path.Combine(Root(), "087_SelmelinC2DMService", "src", "bin", "Debug");
             Directory.CreateDirectory(dir);
             foreach (string f in Directory.GetFiles(bin)) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
             record = Path.Combine(dir, "pushes.txt");
+            gone = Path.Combine(dir, "gone.txt");
+            File.WriteAllText(gone, "reg-gone\n");
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            new C2dmSendServer(port, record, "NEW-TOKEN").Start();
+            new C2dmSendServer(port, record, "NEW-TOKEN", gone).Start();
 
             string config = Path.Combine(dir, "SelmelinC2DMService.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace(@".\Private$\C2dmQueue<", Queue + "<")
@@ -49,7 +57,7 @@ namespace Tests.C2dmService
                 key.SetValue("sender@example.com", "OLD-TOKEN");
             }
             using (var q = new MessageQueue(Queue, QueueAccessMode.SendAndReceive))
-                q.Send(new C2dmCommand("dev-1", "reg-1", "collapse-1", "wipe now", null));
+                q.Send(command);
 
             var start = new ProcessStartInfo("mono-service", "-l:" + dir + "/svc.lock -d:" + dir + " SelmelinC2DMService.exe") { UseShellExecute = false };
             start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local";
@@ -77,6 +85,7 @@ namespace Tests.C2dmService
         [Fact]
         public void QueuedCommandIsPushedWithTheRegistryTokenWhichTheServersNewTokenThenReplaces()
         {
+            Start(new C2dmCommand("dev-1", "reg-1", "collapse-1", "wipe now", null));
             Assert.True(Within(30, () => File.Exists(record) && File.ReadAllText(record).Length > 0), "no push reached the C2DM stand-in");
             Assert.Equal("reg-1\tcollapse-1\twipe now\tOLD-TOKEN", File.ReadAllLines(record).Single());
             Assert.True(Within(10, () =>
@@ -84,6 +93,21 @@ namespace Tests.C2dmService
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegKey))
                     return (string)key.GetValue("sender@example.com") == "NEW-TOKEN";
             }));
+        }
+
+        /// <summary>
+        /// A push the stand-in answers Error=NotRegistered has the device's registration cleared
+        /// through 035's page (its C2DMRegisterURL on the web host): the page takes the post.
+        /// </summary>
+        [Fact]
+        public void RegistrationReportedGoneIsClearedThrough035()
+        {
+            string device = "dev-" + Guid.NewGuid().ToString("N");
+            string log = Path.Combine(Environment.GetEnvironmentVariable("SUITE_WEB_RUN") ?? Path.Combine(Root(), "web", "run"), "nginx-access.log");
+            Start(new C2dmCommand(device, "reg-gone", "collapse-1", "lock now", null));
+            Assert.True(Within(30, () => File.Exists(log) && File.ReadAllLines(log).Any(l => l.Contains("\"POST /LDC2DMRegister/RegisterDevice.aspx?device_id=" + device + " HTTP/1.1\" 200 "))),
+                "no clearing of " + device + " reached 035");
+            Assert.False(File.Exists(record) && File.ReadAllText(record).Contains("reg-gone"));
         }
     }
 }
