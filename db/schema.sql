@@ -1250,3 +1250,13 @@ CREATE TABLE IF NOT EXISTS alertlog (
     pairs        text
 );
 -- ===== end of 059
+-- ===== 046 SyvoNix GetInventoryProvisionProfiles: the provisioning profiles each device's inventory
+-- lists, and the editor's payloads under the name the service reads them (the payloads 045 stores).
+CREATE TABLE IF NOT EXISTS o_mobileiosprovisioningprofile (
+    o_mobileiosprovisioningprofile_idn serial PRIMARY KEY,
+    computer_idn     int,
+    profileuuid      varchar(255)
+);
+CREATE OR REPLACE VIEW o_profileconfigitem AS
+    SELECT payloaduuid, payloadtype, payloaddisplayname FROM o_mobileprofileconfigitem;
+-- ===== end of 046
