@@ -13,23 +13,38 @@ DO $$ BEGIN
     IF (SELECT atttypid FROM pg_attribute WHERE attrelid = to_regclass('sysobjects') AND attname = 'name') <> 'citext'::regtype THEN
         DROP VIEW sysobjects CASCADE;
     END IF;
+    -- made before it listed constraints and defaults (parent_obj): made anew with them
+    IF to_regclass('sysobjects') IS NOT NULL AND NOT EXISTS (SELECT 1 FROM pg_attribute WHERE attrelid = to_regclass('sysobjects') AND attname = 'parent_obj') THEN
+        DROP VIEW sysobjects CASCADE;
+    END IF;
 END $$;
 CREATE OR REPLACE VIEW sysusers AS
     SELECT 1 AS uid, 'dbo'::varchar AS name;
 CREATE OR REPLACE VIEW sysobjects AS
     SELECT c.oid::int AS id, upper(c.relname)::citext AS name, 1 AS uid,
            CASE c.relkind WHEN 'v' THEN 'V' ELSE 'U' END::varchar AS xtype,
-           CASE c.relkind WHEN 'v' THEN 'V' ELSE 'U' END::varchar AS type
+           CASE c.relkind WHEN 'v' THEN 'V' ELSE 'U' END::varchar AS type, 0 AS parent_obj
     FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace
     WHERE n.nspname = current_schema() AND c.relkind IN ('r', 'v', 'p')
     UNION ALL
-    SELECT p.oid::int, upper(p.proname)::citext, 1, 'P', 'P'
+    SELECT p.oid::int, upper(p.proname)::citext, 1, 'P', 'P', 0
     FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace
-    WHERE n.nspname = current_schema();
+    WHERE n.nspname = current_schema()
+    -- (18) constraints (primary key PK, unique UQ, foreign key F) and column defaults (D) under their table
+    UNION ALL
+    SELECT c.oid::int, upper(c.conname)::citext, 1, x.t, x.t, c.conrelid::int
+    FROM pg_constraint c JOIN (VALUES ('p', 'PK'), ('u', 'UQ'), ('f', 'F')) x(k, t) ON x.k = c.contype
+    WHERE c.connamespace = current_schema()::regnamespace
+    UNION ALL
+    SELECT d.oid::int, upper('DF_' || r.relname || '_' || a.attname)::citext, 1, 'D', 'D', d.adrelid::int
+    FROM pg_attrdef d JOIN pg_class r ON r.oid = d.adrelid
+         JOIN pg_attribute a ON a.attrelid = d.adrelid AND a.attnum = d.adnum
+    WHERE r.relnamespace = current_schema()::regnamespace AND pg_get_expr(d.adbin, d.adrelid) NOT LIKE 'nextval(%';
 CREATE OR REPLACE VIEW syscolumns AS
     SELECT a.attrelid::int AS id, upper(a.attname)::citext AS name,
-           CASE WHEN a.attidentity <> '' OR pg_get_expr(d.adbin, d.adrelid) LIKE 'nextval(%' THEN 128 ELSE 0 END AS status
-    FROM pg_attribute a JOIN sysobjects o ON o.id = a.attrelid
+           CASE WHEN a.attidentity <> '' OR pg_get_expr(d.adbin, d.adrelid) LIKE 'nextval(%' THEN 128 ELSE 0 END AS status,
+           CASE WHEN pg_get_expr(d.adbin, d.adrelid) NOT LIKE 'nextval(%' THEN d.oid::int ELSE 0 END AS cdefault
+    FROM pg_attribute a JOIN sysobjects o ON o.id = a.attrelid AND o.xtype IN ('U', 'V')
          LEFT JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum
     WHERE a.attnum > 0 AND NOT a.attisdropped;
 CREATE SCHEMA IF NOT EXISTS sys;
@@ -39,7 +54,10 @@ CREATE OR REPLACE VIEW sys.sysobjects AS
     SELECT * FROM sysobjects;
 CREATE OR REPLACE VIEW sys.foreign_keys AS
     SELECT upper(conname)::citext AS name, 'F'::varchar AS type, conrelid::int AS parent_object_id,
-           confrelid::int AS referenced_object_id
+           confrelid::int AS referenced_object_id,
+           -- (18) 040 SchemaGeneration: its id and actions (0 no action, 1 cascade, 2 set null, 3 set default)
+           oid::int AS object_id, strpos('acnd', confdeltype) - 1 AS delete_referential_action,
+           strpos('acnd', confupdtype) - 1 AS update_referential_action
     FROM pg_constraint WHERE contype = 'f' AND connamespace = current_schema()::regnamespace;
 
 -- SQL Server's + on strings.
@@ -1237,3 +1255,306 @@ CREATE TABLE IF NOT EXISTS patchtrend (patchtrend_idn serial PRIMARY KEY, vulner
 CREATE TABLE IF NOT EXISTS patchtrendcompcounts (patchtrendcompcounts_idn serial PRIMARY KEY, logdate timestamp, severity int,
     type int, detectedcount int, scannedcount int, notscannedcount int);
 -- ===== end of 076
+-- ===== 18: data layer and users
+-- 091 UnManagedApi (InsertUnmanagedDevice, ConvertToUnManagedDevice, TranslateUnManagedIds): devices
+-- found on the network but not managed, in device groups; group 000000 holds computers.
+CREATE TABLE IF NOT EXISTS devicegroupinfo (
+    devicegroupinfo_idn serial PRIMARY KEY,
+    groupname        varchar(255),
+    groupid          varchar(255),
+    devicegroupcomment varchar(1024),
+    devicegroupinfo_mask int
+);
+INSERT INTO devicegroupinfo (groupname, groupid) SELECT 'Computers', '000000'
+    WHERE NOT EXISTS (SELECT 1 FROM devicegroupinfo WHERE groupid = '000000');
+CREATE TABLE IF NOT EXISTS unmanagednodes (
+    unmanagednodes_idn serial PRIMARY KEY,
+    nodename         varchar(255),
+    devicegroupinfo_idn int,
+    ipaddress        varchar(64),
+    subnetmask       varchar(64),
+    physaddress      varchar(90),
+    osname           varchar(255),
+    cbapresent       varchar(10),
+    currentuser      varchar(255),
+    workgroup        varchar(255),
+    firstscantime    timestamp,
+    lastscantime     timestamp,
+    numberofscan     int
+);
+-- 091 DbApi (SetCurrentPxeReps, FindFirstCurrentPxeRep) and TaskApi: the PXE representatives
+-- of the holding queue; the CyviVia inventory component (client path, PXE status).
+CREATE TABLE IF NOT EXISTS pxeholdingqueue (
+    pxeholdingqueue_idn serial PRIMARY KEY,
+    computer_idn     int
+);
+CREATE TABLE IF NOT EXISTS cyvivia (
+    cyvivia_idn      serial PRIMARY KEY,
+    computer_idn     int,
+    clientpath       varchar(1024),
+    pxestatus        varchar(255)
+);
+CREATE TABLE IF NOT EXISTS pxemenu (
+    pxemenu_idn      serial PRIMARY KEY,
+    pxemenuparent_idn int DEFAULT 0,
+    pxemenuname      varchar(255),
+    pxemenumascript_guid varchar(255)
+);
+-- 091 APMAPI: policy targets (name, creation date, target type and the queries or device group
+-- they use), the users and machines of each target, policy status per object, machine names.
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_name varchar(255);
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_date_created timestamp;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS target_type int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS mach_query_dbid int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS device_group_dbid int DEFAULT 0;
+CREATE TABLE IF NOT EXISTS apm_pol_tg_users (
+    apm_tg_policies_idn  int,
+    apm_policy_users_idn int
+);
+CREATE TABLE IF NOT EXISTS apm_pol_tg_machs (
+    apm_tg_policies_idn  int,
+    object_root_idn      int
+);
+CREATE TABLE IF NOT EXISTS apm_policy_status (
+    apm_policy_status_idn serial PRIMARY KEY,
+    apm_policy_cfg_idn   int,
+    object_root_idn      int,
+    apm_policy_users_idn int,
+    status_date          timestamp,
+    policy_status        int
+);
+-- Filled by INSERT ... SELECT of four columns, which SQL Server gives the columns after the identity.
+CREATE TABLE IF NOT EXISTS apm_policy_mach_names (
+    computer_idn     int,
+    computerlocation varchar(1024),
+    devicename       varchar(255),
+    canonical_name   varchar(1024),
+    apm_policy_mach_names_idn serial
+);
+ALTER TABLE apm_policy_query ADD COLUMN IF NOT EXISTS queryattr varchar(255);
+-- 091 Tasks: delegated tasks' machine status and BNF macros, task checkpoints, scripts' own
+-- columns, custom scripts, software-healing packages and events.
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS skeletoncomplete int DEFAULT 0;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS processingcheckpoint timestamp;
+ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS processing_checkpoint timestamp;
+CREATE TABLE IF NOT EXISTS delegatedstatus (
+    delegatedstatus_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    computer_idn     int,
+    machinestatus    int,
+    machineretcode   int,
+    statustime       timestamp,
+    custommessage    varchar(4000),
+    apm_policy_users_idn int
+);
+CREATE TABLE IF NOT EXISTS delegatedbnfmacros (
+    delegatedtask_idn int,
+    bnfmacros        text
+);
+ALTER TABLE script ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE script ADD COLUMN IF NOT EXISTS private int DEFAULT 0;
+CREATE TABLE IF NOT EXISTS custom_script (
+    custom_script_idn serial PRIMARY KEY,
+    script_filename  varchar(255),
+    script_contents  text
+);
+CREATE TABLE IF NOT EXISTS eswd_packages (
+    eswd_packages_idn serial PRIMARY KEY,
+    name             varchar(255),
+    source           varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS eswd_heal_events (
+    eswd_heal_events_idn serial PRIMARY KEY,
+    object_idn       int,
+    eswd_package_id  int,
+    event_code       int,
+    event_time       timestamp,
+    command_line     varchar(4000),
+    system_error     int
+);
+ALTER TABLE distributiontasklog ADD COLUMN IF NOT EXISTS distributiontasklog_idn serial;
+ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS query_type int;
+ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS target_idn int;
+ALTER TABLE boundadapter ADD COLUMN IF NOT EXISTS ipaddress varchar(64);
+ALTER TABLE operating_system ADD COLUMN IF NOT EXISTS version varchar(255);
+-- 091 ClientDirectoryMacros, 096 TaskHelper/AgentBehavior/Patch: scanner files, antivirus
+-- products, agent behaviour state, certificate issuers, computers not yet scanned.
+CREATE TABLE IF NOT EXISTS scanner_files (
+    scanner_files_idn serial PRIMARY KEY,
+    computer_idn     int,
+    filename         varchar(255),
+    filepath         varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS antivirus (
+    antivirus_idn    serial PRIMARY KEY,
+    computer_idn     int,
+    productname      varchar(255),
+    pubdate          timestamp
+);
+CREATE TABLE IF NOT EXISTS behaviorinfo (
+    behaviorinfo_idn serial PRIMARY KEY,
+    computer_idn     int,
+    lastcontactdate  timestamp,
+    agentbehavior    varchar(255),
+    agentbehaviorid  int,
+    agentbehaviorrevision int,
+    avsettings       varchar(255),
+    avsettingsid     int,
+    avsettingsrevision int,
+    custvarsettings  varchar(255),
+    custvarsettingsid int,
+    custvarsettingsrevision int,
+    compliancesettingsid int DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS caissuer (
+    caissuer_idn     serial PRIMARY KEY,
+    subjectname      varchar(1024),
+    active           int DEFAULT 0,
+    application      varchar(255)
+);
+CREATE TABLE IF NOT EXISTS vulnerability2 (
+    vulnerability_idn int,
+    notscannedcomputeridns text
+);
+-- 040 TranslateData's follow-up steps and 090 CreateTranslations: the rows they rewrite.
+CREATE TABLE IF NOT EXISTS lpm_data (lpm_data_idn serial PRIMARY KEY, url varchar(1024));
+CREATE TABLE IF NOT EXISTS product (product_idn serial PRIMARY KEY, action int);
+CREATE TABLE IF NOT EXISTS productfile (productfile_idn serial PRIMARY KEY, fileinfo_idn int);
+CREATE TABLE IF NOT EXISTS fileinfoinstance (fileinfoinstance_idn serial PRIMARY KEY, fileinfo_idn int);
+CREATE TABLE IF NOT EXISTS rcaction (rcaction_idn serial PRIMARY KEY, name varchar(255), localized varchar(255));
+ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS groupname varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS uninstall_idn int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS bytesavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS pagetotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS pageavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS sysheapsize int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS pagemaxsize int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS pageavail2 int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS virttotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS virtavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS convtotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS convavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS exttotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS extavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS xmstotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS xmsavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS emstotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS emsavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS storagetotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS storageavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS ramtotal int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS ramavail int;
+ALTER TABLE memory ADD COLUMN IF NOT EXISTS memdynamic int;
+-- 047/088 console users: the number columns the row reader parses read 0 when a row is added with a
+-- name only (the later DEFAULT clauses above never applied to columns added before them), as SQL
+-- Server's NOT NULL DEFAULT 0 gives them.
+DO $$
+DECLARE c text;
+BEGIN
+    FOREACH c IN ARRAY ARRAY['rights', 'adrights', 'usetimefilter', 'onsunday', 'onmonday', 'ontuesday', 'onwednesday',
+                             'onthursday', 'onfriday', 'onsaturday', 'zoned'] LOOP
+        EXECUTE format('ALTER TABLE consoleuser ALTER COLUMN %I SET DEFAULT 0', c);
+        EXECUTE format('UPDATE consoleuser SET %I = 0 WHERE %I IS NULL', c, c);
+    END LOOP;
+END $$;
+-- 040 SchemaGeneration.GetCreateTableSQL, 063 OleDbHelper (constraint, index and foreign-key
+-- lookups): SQL Server's catalog views of tables, columns (types under SQL Server's names, lengths
+-- in bytes, nvarchar 2 a character, -1 for max), defaults, indexes and their columns, foreign-key
+-- columns and views, and the functions SCHEMA_NAME, COL_NAME, OBJECT_ID; tinyint for its casts.
+DO $$ BEGIN
+    IF to_regtype('tinyint') IS NULL THEN CREATE DOMAIN tinyint AS smallint; END IF;
+END $$;
+CREATE OR REPLACE FUNCTION schema_name(int) RETURNS citext AS $$ SELECT 'dbo'::citext $$ LANGUAGE sql STABLE;
+CREATE OR REPLACE FUNCTION col_name(int, int) RETURNS citext AS $$
+    SELECT upper(attname)::citext FROM pg_attribute WHERE attrelid = $1::oid AND attnum = $2 AND NOT attisdropped
+$$ LANGUAGE sql STABLE;
+CREATE OR REPLACE FUNCTION object_id(text) RETURNS int AS $$
+    SELECT c.oid::int FROM pg_class c WHERE c.relnamespace = current_schema()::regnamespace
+        AND c.relname = lower(regexp_replace(replace(replace($1, '[', ''), ']', ''), '^.*\.', ''))
+$$ LANGUAGE sql STABLE;
+CREATE OR REPLACE VIEW sys.tables AS
+    SELECT c.oid::int AS object_id, upper(c.relname)::citext AS name, 1 AS schema_id, 'U'::varchar AS type
+    FROM pg_class c WHERE c.relnamespace = current_schema()::regnamespace AND c.relkind IN ('r', 'p');
+CREATE OR REPLACE VIEW sys.all_views AS
+    SELECT c.oid::int AS object_id, upper(c.relname)::citext AS name, 1 AS schema_id, 'V'::varchar AS type
+    FROM pg_class c WHERE c.relnamespace = current_schema()::regnamespace AND c.relkind = 'v';
+CREATE OR REPLACE VIEW sys.sql_modules AS
+    SELECT c.oid::int AS object_id, 'CREATE VIEW ' || upper(c.relname) || ' AS ' || pg_get_viewdef(c.oid) AS definition
+    FROM pg_class c WHERE c.relnamespace = current_schema()::regnamespace AND c.relkind = 'v';
+CREATE OR REPLACE VIEW sys.system_sql_modules AS
+    SELECT object_id, definition FROM sys.sql_modules WHERE false;
+CREATE OR REPLACE VIEW sys.objects AS
+    SELECT id AS object_id, name, xtype AS type, 1 AS schema_id, parent_obj AS parent_object_id FROM sysobjects;
+CREATE OR REPLACE VIEW sys.types AS
+    SELECT t.oid::int AS user_type_id, t.oid::int AS system_type_id,
+           (CASE b.typname WHEN 'int4' THEN 'int' WHEN 'int8' THEN 'bigint' WHEN 'int2' THEN 'smallint' WHEN 'bool' THEN 'bit'
+                WHEN 'timestamp' THEN 'datetime' WHEN 'timestamptz' THEN 'datetime' WHEN 'date' THEN 'datetime'
+                WHEN 'bytea' THEN 'image' WHEN 'float8' THEN 'float' WHEN 'float4' THEN 'real' WHEN 'numeric' THEN 'numeric'
+                WHEN 'uuid' THEN 'uniqueidentifier' WHEN 'bpchar' THEN 'nchar' ELSE 'nvarchar' END)::citext AS name
+    FROM pg_type t JOIN pg_type b ON b.oid = CASE t.typtype WHEN 'd' THEN t.typbasetype ELSE t.oid END;
+CREATE OR REPLACE VIEW sys.all_columns AS
+    SELECT a.attrelid::int AS object_id, a.attnum::int AS column_id, upper(a.attname)::citext AS name,
+           a.atttypid::int AS user_type_id, a.atttypid::int AS system_type_id,
+           (CASE WHEN b.typname IN ('varchar', 'bpchar') AND a.atttypmod > 4 THEN 2 * (a.atttypmod - 4)
+                 WHEN b.typlen < 0 AND b.typname <> 'bytea' THEN -1 ELSE abs(b.typlen) END)::smallint AS max_length,
+           (a.attidentity <> '' OR coalesce(pg_get_expr(d.adbin, d.adrelid) LIKE 'nextval(%', false)) AS is_identity,
+           NOT a.attnotnull AS is_nullable,
+           CASE WHEN pg_get_expr(d.adbin, d.adrelid) NOT LIKE 'nextval(%' THEN d.oid::int ELSE 0 END AS default_object_id
+    FROM pg_attribute a JOIN pg_class r ON r.oid = a.attrelid
+         JOIN pg_type t ON t.oid = a.atttypid JOIN pg_type b ON b.oid = CASE t.typtype WHEN 'd' THEN t.typbasetype ELSE t.oid END
+         LEFT JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum
+    WHERE r.relnamespace = current_schema()::regnamespace AND r.relkind IN ('r', 'p', 'v') AND a.attnum > 0 AND NOT a.attisdropped;
+CREATE OR REPLACE VIEW sys.columns AS
+    SELECT * FROM sys.all_columns;
+CREATE OR REPLACE VIEW sys.default_constraints AS
+    SELECT d.oid::int AS object_id, upper('DF_' || r.relname || '_' || a.attname)::citext AS name, d.adrelid::int AS parent_object_id,
+           d.adnum::int AS parent_column_id, '(' || pg_get_expr(d.adbin, d.adrelid) || ')' AS definition
+    FROM pg_attrdef d JOIN pg_class r ON r.oid = d.adrelid JOIN pg_attribute a ON a.attrelid = d.adrelid AND a.attnum = d.adnum
+    WHERE r.relnamespace = current_schema()::regnamespace AND pg_get_expr(d.adbin, d.adrelid) NOT LIKE 'nextval(%';
+CREATE OR REPLACE VIEW sys.indexes AS
+    SELECT x.indrelid::int AS object_id, x.indexrelid::int AS index_id, upper(i.relname)::citext AS name,
+           (CASE WHEN x.indisprimary THEN 1 ELSE 2 END)::smallint AS type, x.indisunique AS is_unique,
+           x.indisprimary AS is_primary_key, false AS is_hypothetical,
+           EXISTS (SELECT 1 FROM pg_constraint c WHERE c.conindid = x.indexrelid AND c.contype = 'u') AS is_unique_constraint
+    FROM pg_index x JOIN pg_class i ON i.oid = x.indexrelid WHERE i.relnamespace = current_schema()::regnamespace;
+CREATE OR REPLACE VIEW sys.index_columns AS
+    SELECT x.indrelid::int AS object_id, x.indexrelid::int AS index_id, k.attnum::int AS column_id,
+           (CASE WHEN k.n <= x.indnkeyatts THEN k.n ELSE 0 END)::smallint AS key_ordinal, 0::smallint AS partition_ordinal,
+           k.n > x.indnkeyatts AS is_included_column
+    FROM pg_index x JOIN pg_class i ON i.oid = x.indexrelid CROSS JOIN LATERAL unnest(x.indkey) WITH ORDINALITY AS k(attnum, n)
+    WHERE i.relnamespace = current_schema()::regnamespace;
+CREATE OR REPLACE VIEW sys.foreign_key_columns AS
+    SELECT c.oid::int AS constraint_object_id, k.n::int AS constraint_column_id, c.conrelid::int AS parent_object_id,
+           k.a::int AS parent_column_id, c.confrelid::int AS referenced_object_id, k.b::int AS referenced_column_id
+    FROM pg_constraint c CROSS JOIN LATERAL unnest(c.conkey, c.confkey) WITH ORDINALITY AS k(a, b, n)
+    WHERE c.contype = 'f' AND c.connamespace = current_schema()::regnamespace;
+CREATE OR REPLACE VIEW sys.sysconstraints AS
+    SELECT id AS constid, parent_obj AS id, 0 AS colid FROM sysobjects WHERE xtype IN ('PK', 'UQ', 'F', 'D');
+CREATE OR REPLACE VIEW sysforeignkeys AS
+    SELECT constraint_object_id AS constid, parent_object_id AS fkeyid, referenced_object_id AS rkeyid,
+           parent_column_id::smallint AS fkey, referenced_column_id::smallint AS rkey, constraint_column_id::smallint AS keyno
+    FROM sys.foreign_key_columns;
+-- SQL Server's default collation compares text without case (047 ConsoleUserAdapter finds a user by
+-- name whatever its case): every character column is citext. ci_text converts those of the tables
+-- given; db/start-database.sh runs it on all tables and adds the event trigger that runs it on each
+-- table made or altered later (by this file or by the suite's own DDL).
+CREATE OR REPLACE FUNCTION ci_text(tables oid[]) RETURNS void AS $$
+DECLARE r record;
+BEGIN
+    FOR r IN SELECT c.oid, string_agg(format('ALTER COLUMN %I TYPE citext', a.attname), ', ') AS alters
+             FROM pg_class c JOIN pg_attribute a ON a.attrelid = c.oid
+             WHERE c.oid = ANY (tables) AND c.relnamespace = current_schema()::regnamespace AND c.relkind IN ('r', 'p')
+               AND a.attnum > 0 AND NOT a.attisdropped AND a.atttypid IN ('varchar'::regtype, 'text'::regtype)
+             GROUP BY c.oid LOOP
+        BEGIN
+            EXECUTE format('ALTER TABLE %s %s', r.oid::regclass, r.alters);
+        EXCEPTION WHEN others THEN
+            RAISE NOTICE 'the text of % keeps its case: %', r.oid::regclass, SQLERRM;
+        END;
+    END LOOP;
+END $$ LANGUAGE plpgsql;
+CREATE OR REPLACE FUNCTION ci_text_on_ddl() RETURNS event_trigger AS $$
+BEGIN
+    PERFORM ci_text(ARRAY(SELECT objid FROM pg_event_trigger_ddl_commands() WHERE object_type = 'table'));
+END $$ LANGUAGE plpgsql;
+-- ===== end of 18

@@ -57,6 +57,19 @@ fi
 PGOPTIONS="-c client_min_messages=warning" PGPASSWORD="$DB_PASSWORD" psql -h 127.0.0.1 -p "$PORT" -U "$DB_USER" -d "$DB_NAME" \
     -v ON_ERROR_STOP=1 -q -f "$HERE/schema.sql"
 
+# 4b. SQL Server's default collation: text compares without case. The character columns become citext
+#     (db/schema.sql's ci_text), now and, through an event trigger, in each table made or altered later.
+PGPASSWORD="$DB_PASSWORD" psql -h 127.0.0.1 -p "$PORT" -U "$DB_USER" -d "$DB_NAME" -v ON_ERROR_STOP=1 -q \
+    -c "SELECT ci_text(ARRAY(SELECT oid FROM pg_class WHERE relnamespace = current_schema()::regnamespace))" >/dev/null
+su postgres -c "psql -p $PORT -d $DB_NAME -v ON_ERROR_STOP=1 -q" <<'SQL'
+DO $$ BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_event_trigger WHERE evtname = 'ci_text') THEN
+        CREATE EVENT TRIGGER ci_text ON ddl_command_end WHEN TAG IN ('CREATE TABLE', 'ALTER TABLE', 'CREATE TABLE AS', 'SELECT INTO')
+            EXECUTE FUNCTION ci_text_on_ddl();
+    END IF;
+END $$;
+SQL
+
 # 5. Connection settings in Mono's registry (HKLM), password stored plain (no "PWD Encrypted").
 . "$HERE/set-reg.sh"
 CORE="$(hostname)"

@@ -1,10 +1,11 @@
 #!/bin/bash
 # Starts the LDAP directory server the suite's directory jobs use: Debian's slapd on
 # 127.0.0.1:389 (and the local ldapi socket), base dc=suite,dc=test, administrator
-# cn=admin,dc=suite,dc=test, with the account schema of ldap/schema.ldif and the users, groups
-# and computers of ldap/directory.ldif. Installs slapd and ldap-utils (preseeded, no prompts) when
-# missing. No systemd: slapd is started directly. Idempotent: run it before any program or test
-# that uses the directory; a second run leaves a running server and its data as they are.
+# cn=admin,dc=suite,dc=test, with the account schema of ldap/schema.ldif and ldap/partitions.ldif
+# and the users, groups, computers and the domain's cross-reference of ldap/directory.ldif.
+# Installs slapd and ldap-utils (preseeded, no prompts) when missing. No systemd: slapd is
+# started directly. Idempotent: run it before any program or test that uses the directory; a
+# second run leaves a running server and its data as they are.
 # Settings (environment, optional): SUITE_LDAP_PASSWORD (administrator password).
 set -euo pipefail
 
@@ -60,6 +61,21 @@ fi
 # 4. The account schema (cn=config, through the local socket as root).
 if ! ldapsearch -Q -Y EXTERNAL -H ldapi:/// -b cn=schema,cn=config -LLL "(cn={*}accounts)" dn 2>/dev/null | grep -q accounts; then
     ldapadd -Q -Y EXTERNAL -H ldapi:/// -f "$HERE/schema.ldif" >/dev/null
+fi
+
+# 4b. The partitions schema of ldap/partitions.ldif, and the root entry's name of the configuration
+#     partition (configurationNamingContext, as Active Directory's root entry gives it).
+if ! ldapsearch -Q -Y EXTERNAL -H ldapi:/// -b cn=schema,cn=config -LLL "(cn={*}partitions)" dn 2>/dev/null | grep -q partitions; then
+    ldapadd -Q -Y EXTERNAL -H ldapi:/// -f "$HERE/partitions.ldif" >/dev/null
+fi
+printf 'dn:\nconfigurationNamingContext: cn=Configuration,%s\n' "$BASE" > /etc/ldap/suite-rootdse.ldif
+if ! ldapsearch -Q -Y EXTERNAL -H ldapi:/// -b cn=config -s base -LLL olcRootDSE 2>/dev/null | grep -q olcRootDSE; then
+    ldapmodify -Q -Y EXTERNAL -H ldapi:/// >/dev/null <<EOF
+dn: cn=config
+changetype: modify
+add: olcRootDSE
+olcRootDSE: /etc/ldap/suite-rootdse.ldif
+EOF
 fi
 
 # 5. The administrator password, then the directory's entries (those present are kept).

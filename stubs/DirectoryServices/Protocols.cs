@@ -344,8 +344,8 @@ namespace System.DirectoryServices.Protocols
 
     /// <summary>
     /// An LDAP session with one server. Every bind is a simple bind with the credential's user name
-    /// (a DN, or DOMAIN\user when a domain is given) and password, whatever AuthType says: that is
-    /// what an LDAP server without a Windows security layer takes.
+    /// (a DN, or DOMAIN\user when a domain is given; DOMAIN\dn binds as the dn) and password,
+    /// whatever AuthType says: that is what an LDAP server without a Windows security layer takes.
     /// </summary>
     public class LdapConnection : DirectoryConnection, IDisposable
     {
@@ -388,6 +388,9 @@ namespace System.DirectoryServices.Protocols
             {
                 user = string.IsNullOrEmpty(newCredential.Domain) ? newCredential.UserName ?? "" : newCredential.Domain + "\\" + newCredential.UserName;
                 password = newCredential.Password ?? "";
+                // DOMAIN\<dn>: the domain is what a Windows domain controller reads; this server takes the DN.
+                int slash = user.IndexOf('\\');
+                if (slash >= 0 && user.IndexOf('=') > slash) user = user.Substring(slash + 1);
             }
             WireResult r = Wire().Wait(Wire().SendBind(user, password), Timeout);
             if (r.Code != 0)

@@ -75,9 +75,10 @@ namespace IDALLib
         }
 
         /// <summary>
-        /// The SELECT for a query: the root component's key and each field's column, the tables
-        /// of other components joined on the root's key, the filter's paths as columns and its
-        /// double-quoted values as literals, and the sort fields as the order.
+        /// The SELECT for a query, whose names are in this object's language: the root component's
+        /// key and each field's column, the tables of other components joined on the root's key,
+        /// the filter's paths as columns and its double-quoted values as literals, and the sort
+        /// fields as the order.
         /// </summary>
         public string GetSQL(string conStr, string filter, ref object sortList, ref object columnTypes, ref object fields, int limit)
         {
@@ -186,11 +187,18 @@ namespace IDALLib
             return name;
         }
 
-        /// <summary>The table or column a component or attribute name (stored form) stands for.</summary>
-        private static string Stored(OleDbConnection connection, string table, string column, string name)
+        /// <summary>
+        /// The table or column a component or attribute name stands for: the name as this object's
+        /// language writes it, else its stored form (DEF).
+        /// </summary>
+        private string Stored(OleDbConnection connection, string table, string column, string name)
         {
-            object found = Scalar(connection, string.Format("SELECT {0} FROM {1} WHERE UPPER(DEF) = ?", column, table), name.ToUpperInvariant());
-            return found != null && found != DBNull.Value && found.ToString().Length > 0 ? found.ToString() : name.Replace(" ", "");
+            foreach (string source in LanguagePattern.IsMatch(language ?? "") ? new[] { language, "DEF" } : new[] { "DEF" })
+            {
+                object found = Scalar(connection, string.Format("SELECT {0} FROM {1} WHERE UPPER({2}) = ?", column, table, source), name.ToUpperInvariant());
+                if (found != null && found != DBNull.Value && found.ToString().Length > 0) return found.ToString();
+            }
+            return name.Replace(" ", "");
         }
 
         private static object Scalar(OleDbConnection connection, string sql, object value)

@@ -11,7 +11,8 @@ namespace SqlServerOleDb
     /// A SQL Server command run on PostgreSQL: the text is adapted by <see cref="SqlDialect"/> at
     /// execution, and the parameters bind by position to the ? markers, as OLE DB binds them.
     /// Values go as untyped text literals, so the server converts them to the column's type the
-    /// way SQL Server converts implicitly; binary values go as bytea.
+    /// way SQL Server converts implicitly; binary values go as bytea. An empty string given for a
+    /// date is SQL Server's 1900-01-01.
     /// </summary>
     public sealed class OleDbCommand : DbCommand, ICloneable
     {
@@ -98,6 +99,11 @@ namespace SqlServerOleDb
                     if (guard) Savepoint("ROLLBACK TO SAVEPOINT");
                     result = Execute(action, dispose, true);
                 }
+                catch (PostgresException e) when (e.SqlState == "22007" && HasBlankValue())
+                {
+                    if (guard) Savepoint("ROLLBACK TO SAVEPOINT");
+                    result = Execute(action, dispose, false, true);
+                }
                 if (guard && dispose) Savepoint("RELEASE SAVEPOINT");
                 return result;
             }
@@ -114,18 +120,52 @@ namespace SqlServerOleDb
                 command.ExecuteNonQuery();
         }
 
-        private T Execute<T>(Func<NpgsqlCommand, T> action, bool dispose, bool typed)
+        /// <summary>
+        /// Runs the command; with blankDates, an empty or blank string given for a date or time
+        /// parameter goes as 1900-01-01, the date SQL Server stores for it.
+        /// </summary>
+        private T Execute<T>(Func<NpgsqlCommand, T> action, bool dispose, bool typed, bool blankDates = false)
         {
             int markers;
             string text = CommandType == CommandType.StoredProcedure
                 ? StoredProcedureCall(out markers)
                 : SqlDialect.Translate(CommandText ?? "", out markers);
+            string[] types = blankDates ? ParameterTypes(text) : new string[0];
             var command = new NpgsqlCommand(text, _connection.Inner) { CommandTimeout = CommandTimeout };
             if (Transaction != null && Transaction.Inner.Connection != null) command.Transaction = Transaction.Inner;
             for (int i = 0; i < markers && i < _parameters.Count; i++)
-                command.Parameters.Add(ToNpgsql(_parameters[i], typed));
+            {
+                OleDbParameter p = _parameters[i];
+                if (i < types.Length && (types[i].StartsWith("timestamp") || types[i] == "date") && p.Value is string && ((string)p.Value).Trim().Length == 0)
+                    p = new OleDbParameter(p.ParameterName, new DateTime(1900, 1, 1));
+                command.Parameters.Add(ToNpgsql(p, typed));
+            }
             if (!dispose) return action(command);
             using (command) return action(command);
+        }
+
+        private bool HasBlankValue()
+        {
+            foreach (OleDbParameter p in _parameters)
+                if (p.Value is string && ((string)p.Value).Trim().Length == 0) return true;
+            return false;
+        }
+
+        /// <summary>The type the server gives each $n of the statement (as it prepares it).</summary>
+        private string[] ParameterTypes(string text)
+        {
+            using (var prepare = new NpgsqlCommand("PREPARE oledb_types AS " + text, _connection.Inner))
+                prepare.ExecuteNonQuery();
+            try
+            {
+                using (var read = new NpgsqlCommand("SELECT parameter_types::text[] FROM pg_prepared_statements WHERE name = 'oledb_types'", _connection.Inner))
+                    return (string[])read.ExecuteScalar();
+            }
+            finally
+            {
+                using (var deallocate = new NpgsqlCommand("DEALLOCATE oledb_types", _connection.Inner))
+                    deallocate.ExecuteNonQuery();
+            }
         }
 
         private string StoredProcedureCall(out int markers)

@@ -16,7 +16,8 @@ namespace SqlServerOleDb
     /// a column name become PostgreSQL's (identity, nvarchar(n|MAX), nchar, ntext, datetime, image,
     /// binary(n), tinyint, bit).
     /// LIKE compares without case, as SQL Server's default collation does. String + string is
-    /// an operator of the schema (db/schema.sql).
+    /// an operator of the schema (db/schema.sql). A column alias in single quotes ('ID', after AS
+    /// or in ORDER BY) becomes a quoted name.
     /// </summary>
     internal static class SqlDialect
     {
@@ -56,6 +57,7 @@ namespace SqlServerOleDb
             int depth = 0, i = 0;
             bool ddl = TableDdl.IsMatch(sql);
             string previous = null; // the word before, in DDL: a type follows a column name or type
+            int orderBy = -1; // the depth of the ORDER BY clause being read
             markers = 0;
             while (i < sql.Length)
             {
@@ -66,7 +68,11 @@ namespace SqlServerOleDb
                 if (c == '\'')
                 {
                     end = EndOfQuoted(sql, i, '\'');
-                    sb.Append(sql, i, end - i);
+                    // SQL Server takes a column alias in quotes ('ID'), and the same quotes name it in ORDER BY.
+                    if (previous == "AS" || orderBy == depth && (previous == "BY" || LastSignificant(sb) == ','))
+                        sb.Append('"').Append(sql.Substring(i + 1, Math.Max(0, end - i - 2)).Replace("''", "'").Replace("\"", "\"\"")).Append('"');
+                    else
+                        sb.Append(sql, i, end - i);
                     i = end;
                 }
                 else if (c == '-' && next == '-' || c == '/' && next == '*')
@@ -104,6 +110,7 @@ namespace SqlServerOleDb
                 {
                     if (c != '(') CloseLimit(sb, limits, depth);
                     depth += c == '(' ? 1 : c == ')' ? -1 : 0;
+                    if (c != '(' && (c == ';' || depth < orderBy)) orderBy = -1;
                     sb.Append(c);
                     previous = null;
                     i++;
@@ -173,6 +180,9 @@ namespace SqlServerOleDb
                         case "LIKE":
                             word = "ILIKE";
                             break;
+                        case "BY":
+                            if (previous == "ORDER") orderBy = depth;
+                            break;
                         case "DELETE":
                             if (DeleteWithoutFrom.Match(sql, end).Success) word += " FROM";
                             break;
@@ -192,6 +202,13 @@ namespace SqlServerOleDb
             }
             CloseLimit(sb, limits, depth);
             return sb.ToString();
+        }
+
+        private static char LastSignificant(StringBuilder sb)
+        {
+            int i = sb.Length - 1;
+            while (i >= 0 && char.IsWhiteSpace(sb[i])) i--;
+            return i < 0 ? '\0' : sb[i];
         }
 
         private static int EndOfQuoted(string sql, int start, char quote)

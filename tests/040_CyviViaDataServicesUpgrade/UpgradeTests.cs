@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using CyviVia.DataServices;
 using Xunit;
 
@@ -33,6 +34,45 @@ namespace Tests.DataServicesUpgrade
                 Assert.Equal("\"Computer\".\"Memory\".\"Bytes Total\" >= 2", db.ExecuteScalar("SELECT FILTER FROM QUERY WHERE QUERY_IDN = ?", memoryQuery));
                 Assert.Equal("\"Computer\".\"Type\" = \"2048\"", db.ExecuteScalar("SELECT FILTER FROM QUERY WHERE QUERY_IDN = ?", otherQuery));
             }
+        }
+
+        /// <summary>
+        /// The statements that recreate a custom table (what the upgrade runs on the new database),
+        /// from the catalog: columns with identity and defaults, primary key, unique and foreign
+        /// keys, then the other indexes; run after the table is dropped, they make it again.
+        /// </summary>
+        [Fact]
+        public void GetCreateTableSqlRecreatesATableFromTheCatalog()
+        {
+            OleDbHelper helper = new OleDbHelper();
+            using (IUpgrade upgrade = DBProvider.GetUpgradeInstance())
+            {
+                Assert.True(helper.Initialize(ConnectionString()));
+                helper.ExecuteNonQuery("DROP TABLE IF EXISTS GENPROBE");
+                helper.ExecuteNonQuery("DROP TABLE IF EXISTS GENPROBEPARENT");
+                helper.ExecuteNonQuery("CREATE TABLE GENPROBEPARENT (GENPROBEPARENT_IDN int IDENTITY(1,1) NOT NULL PRIMARY KEY)");
+                helper.ExecuteNonQuery("CREATE TABLE GENPROBE (GENPROBE_IDN int IDENTITY(1,1) NOT NULL, NAME nvarchar(50) NOT NULL, CODE int, PARENT_IDN int, ADDED datetime DEFAULT GETDATE(), "
+                    + "CONSTRAINT PK_GENPROBE PRIMARY KEY (GENPROBE_IDN), CONSTRAINT UQ_GENPROBE_CODE UNIQUE (CODE), "
+                    + "CONSTRAINT FK_GENPROBE_PARENT FOREIGN KEY (PARENT_IDN) REFERENCES GENPROBEPARENT (GENPROBEPARENT_IDN) ON DELETE CASCADE)");
+                helper.ExecuteNonQuery("CREATE INDEX IX_GENPROBE_NAME ON GENPROBE (NAME, CODE)");
+                Type generation = upgrade.GetType().Assembly.GetType("CyviVia.DataServices.Upgrade.SchemaGeneration");
+
+                ArrayList statements = (ArrayList)generation.GetMethod("GetCreateTableSQL").Invoke(Activator.CreateInstance(generation, true), new object[] { helper, "GenProbe" });
+
+                Assert.Equal(new object[] {
+                    "CREATE TABLE GenProbe (GENPROBE_IDN int IDENTITY NOT NULL, NAME NVARCHAR(max) NOT NULL, CODE int, PARENT_IDN int, ADDED datetime DEFAULT (LOCALTIMESTAMP), "
+                    + "CONSTRAINT PK_GENPROBE PRIMARY KEY (GENPROBE_IDN), CONSTRAINT UQ_GENPROBE_CODE UNIQUE (CODE), "
+                    + "CONSTRAINT FK_GENPROBE_PARENT FOREIGN KEY (PARENT_IDN) REFERENCES GENPROBEPARENT (GENPROBEPARENT_IDN) ON DELETE CASCADE)",
+                    "CREATE INDEX IX_GENPROBE_NAME ON GenProbe(NAME, CODE)" }, statements.ToArray());
+                helper.ExecuteNonQuery("DROP TABLE GENPROBE");
+                foreach (string sql in statements)
+                    helper.ExecuteNonQuery(sql);
+                helper.ExecuteNonQuery("INSERT INTO GENPROBE (NAME) VALUES (?)", "again");
+                Assert.Equal(1, Convert.ToInt32(helper.ExecuteScalar("SELECT COUNT(*) FROM GENPROBE WHERE ADDED IS NOT NULL AND GENPROBE_IDN = 1")));
+                helper.ExecuteNonQuery("DROP TABLE GENPROBE");
+                helper.ExecuteNonQuery("DROP TABLE GENPROBEPARENT");
+            }
+            helper.Dispose();
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.DirManLib
 {
     /// <summary>
-    /// The component itself is a native ActiveX control that is not here; its events are followed
+    /// The component is the ActiveX stand-in of stubs/ConsoleActiveX; its events are also followed
     /// from subscription through the event provider to a connection point that records the sinks.
     /// </summary>
     public class DirManEventTests
@@ -25,6 +25,22 @@ namespace Tests.DirManLib
             public void GetConnectionInterface(out Guid pIID) { throw new NotSupportedException(); }
             public void GetConnectionPointContainer(out IConnectionPointContainer ppCPC) { ppCPC = this; }
             public void EnumConnections(out IEnumConnections ppEnum) { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void TheCreatedComponentAsksForTheDatabaseAndReportsItsStatusOnItsFirstUpdate()
+        {
+            DirManClass dirMan = new DirManClass();
+            Type providerType = typeof(DirManClass).Assembly.GetType("DIRMANLib._DDirManEvents_EventProvider");
+            _DDirManEvents_Event events = (_DDirManEvents_Event)Activator.CreateInstance(providerType, new object[] { dirMan });
+            List<string> raised = new List<string>();
+            events.add_GetDatabasePointer((ref int db) => { raised.Add("database " + db); db = 42; });
+            events.add_Status(s => raised.Add(s));
+
+            dirMan.OnInitialUpdate(0);
+
+            Assert.Equal(new[] { "database 0", "Directory manager ready" }, raised.ToArray());
+            Assert.Equal(0, dirMan.GetSharedMenu());
         }
 
         [Fact]

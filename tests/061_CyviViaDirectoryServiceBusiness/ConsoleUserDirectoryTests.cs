@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.DirectoryServices.AccountManagement;
 using CyviVia.DirectoryService.Business;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.UserManagement.Business;
@@ -67,6 +68,18 @@ namespace Tests.DirectoryServiceBusiness
             Assert.Equal(new[] { HelpdeskSid, AdminsSid }, sids.ToArray());
             Assert.Equal("S-1-5-21-1000-2000-3000-1102", bob.Principal.Sid.Value);
             Assert.Empty(new DirectoryManager().GetGroupMembershipSids(new ConsoleUser { Username = @"SUITE\nobody", Objectsid = "S-1-5-21-1-2-3-4", ApmLdapServerIdn = ServerId() }));
+        }
+
+        [Fact]
+        public void ADirectoryConnectionNamesItsAccountInTheDomainsNetBiosName()
+        {
+            DirectoryManager manager = new DirectoryManager();
+
+            Principal alice = manager.GetPrincipal(AliceSid, IdentityType.Sid, ServerId());
+
+            Assert.Equal("SUITE", manager.GetDomainNetBIOSName(Url));
+            Assert.Equal(@"SUITE\" + Admin, alice.Context.UserName);
+            Assert.Equal("alice", alice.SamAccountName);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Linq;
 using CyviVia.DataServices;
 using Xunit;
 
@@ -43,6 +44,27 @@ namespace Tests.DataServicesDatabase
                 DataTable fields = Rows("SELECT BNFFIELDS FROM QUERYFIELDS WHERE QUERY_IDN = ? ORDER BY QUERYFIELDS_IDN", id);
                 Assert.Equal(new object[] { "\"Computer\".\"Device Name\"", "\"Computer\".\"Type\"" }, new[] { fields.Rows[0][0], fields.Rows[1][0] });
                 Assert.Single(Rows("SELECT * FROM QUERYSORT WHERE QUERY_IDN = ?", id).Rows);
+            }
+        }
+
+        [Fact]
+        public void AQuerySavedInTheConsolesLanguageRunsAsSaved()
+        {
+            string device = "enu-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            int computer;
+            using (IDatabase db = DBProvider.GetDatabaseInstance())
+            {
+                db.ExecuteNonQuery("DELETE FROM METAATTRIBUTES WHERE DEF = ?", "Device Name");
+                db.ExecuteNonQuery("INSERT INTO METAATTRIBUTES (ATTRNAME, DEF, ENU) VALUES (?, ?, ?)", "DeviceName", "Device Name", "Name of Device");
+                computer = db.ExecuteInsert("Computer", new[] { "DeviceName" }, new object[] { device });
+            }
+            using (IQuery query = DBProvider.GetQueryInstance())
+            {
+                int id = query.SaveQuery(ConnectionString(), -1, "probe " + device, "\"Computer\".\"Name of Device\" = \"" + device + "\"",
+                    new ArrayList { "\"Computer\".\"Name of Device\"" }, new ArrayList());
+
+                DataTable found = Rows(Rows("SELECT QUERYSQL FROM QUERY WHERE QUERY_IDN = ?", id).Rows[0][0].ToString());
+                Assert.Equal(new object[] { computer, device }, found.Rows.Cast<DataRow>().Single().ItemArray);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using CyviVia.DataServices;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests.DataServicesSchema
@@ -51,6 +52,20 @@ namespace Tests.DataServicesSchema
             File.Delete(file);
         }
     
+
+        [Fact]
+        public void TheCoresRegistrySettingsWithTheirStoredPasswordOpenTheDatabase()
+        {
+            CyviVia.DataServices.Schema.DbConnection settings = new CyviVia.DataServices.Schema.DbConnection(Environment.MachineName);
+
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(settings.RootRegistryKey + @"\Local"))
+                Assert.Equal(key.GetValue("Password"), settings.password);
+            using (SqlServerOleDb.OleDbConnection connection = new SqlServerOleDb.OleDbConnection(settings.ConnectionString))
+            {
+                connection.Open();
+                Assert.Equal(settings.database, connection.Database);
+            }
+        }
 
         [Fact]
         public void SchemaQuestionsAnswerFromTheDatabaseCatalog()
