@@ -1292,8 +1292,10 @@ CREATE TABLE IF NOT EXISTS cyvivia (
     cyvivia_idn      serial PRIMARY KEY,
     computer_idn     int,
     clientpath       varchar(1024),
-    pxestatus        varchar(255)
+    pxestatus        varchar(255),
+    proxyid          int
 );
+ALTER TABLE cyvivia ADD COLUMN IF NOT EXISTS proxyid int;
 CREATE TABLE IF NOT EXISTS pxemenu (
     pxemenu_idn      serial PRIMARY KEY,
     pxemenuparent_idn int DEFAULT 0,
@@ -1530,6 +1532,12 @@ CREATE OR REPLACE VIEW sys.foreign_key_columns AS
     WHERE c.contype = 'f' AND c.connamespace = current_schema()::regnamespace;
 CREATE OR REPLACE VIEW sys.sysconstraints AS
     SELECT id AS constid, parent_obj AS id, 0 AS colid FROM sysobjects WHERE xtype IN ('PK', 'UQ', 'F', 'D');
+-- 063 OleDbHelper's administrator check and 096 PatchSourceIO's blob-size check: the server's logins
+-- (sysadmin for a superuser) and settings (no replication size limit on text here).
+CREATE OR REPLACE VIEW sys.syslogins AS
+    SELECT oid::int AS sid, rolname::citext AS name, CASE WHEN rolsuper THEN 1 ELSE 0 END AS sysadmin FROM pg_roles;
+CREATE OR REPLACE VIEW sys.configurations AS
+    SELECT 'max text repl size (B)'::citext AS name, 2147483647 AS value;
 CREATE OR REPLACE VIEW sysforeignkeys AS
     SELECT constraint_object_id AS constid, parent_object_id AS fkeyid, referenced_object_id AS rkeyid,
            parent_column_id::smallint AS fkey, referenced_column_id::smallint AS rkey, constraint_column_id::smallint AS keyno

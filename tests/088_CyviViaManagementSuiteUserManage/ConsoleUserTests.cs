@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.UserManagement.Business;
@@ -56,6 +57,8 @@ namespace Tests.UserManagementBusiness
             RightsCache.RemoveUser(AliceSid);
             ConsoleUser group = LDConsoleUser.Add(new ConsoleUser { Username = UmData.Unique(@"SUITE\Console Admins"), Objectsid = AdminsSid, Usertype = (int)ConsoleUserType.ActiveDirectoryGroup, ApmLdapServerIdn = directory });
             LDRole.AddMember(UmData.NewRole("Report readers", UmData.Definition(CannedPermissions.Reports, CannedRights.View)), group.Idn);
+            // The directory groups earlier tests loaded stay cached for seconds, without the one added here.
+            typeof(LDConsoleUser).GetField("cachedGroups", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             ConsoleUser alice = RightsCache.GetUser(AliceSid);
 
