@@ -1547,7 +1547,7 @@ CREATE OR REPLACE VIEW sysforeignkeys AS
 -- given; db/start-database.sh runs it on all tables and adds the event trigger that runs it on each
 -- table made or altered later (by this file or by the suite's own DDL).
 CREATE OR REPLACE FUNCTION ci_text(tables oid[]) RETURNS void AS $$
-DECLARE r record;
+DECLARE r record; v oid; views text[]; definition text;
 BEGIN
     FOR r IN SELECT c.oid, string_agg(format('ALTER COLUMN %I TYPE citext', a.attname), ', ') AS alters
              FROM pg_class c JOIN pg_attribute a ON a.attrelid = c.oid
@@ -1555,7 +1555,18 @@ BEGIN
                AND a.attnum > 0 AND NOT a.attisdropped AND a.atttypid IN ('varchar'::regtype, 'text'::regtype)
              GROUP BY c.oid LOOP
         BEGIN
+            -- The views on the table (PostgreSQL keeps the type of a column they show) are made anew around the change.
+            views := ARRAY(SELECT format('CREATE VIEW %s AS %s', w.ev_class::regclass, pg_get_viewdef(w.ev_class))
+                           FROM pg_depend d JOIN pg_rewrite w ON w.oid = d.objid
+                           WHERE d.refobjid = r.oid AND w.ev_class <> r.oid GROUP BY w.ev_class);
+            FOR v IN SELECT DISTINCT w.ev_class FROM pg_depend d JOIN pg_rewrite w ON w.oid = d.objid
+                     WHERE d.refobjid = r.oid AND w.ev_class <> r.oid LOOP
+                EXECUTE format('DROP VIEW %s', v::regclass);
+            END LOOP;
             EXECUTE format('ALTER TABLE %s %s', r.oid::regclass, r.alters);
+            FOREACH definition IN ARRAY views LOOP
+                EXECUTE definition;
+            END LOOP;
         EXCEPTION WHEN others THEN
             RAISE NOTICE 'the text of % keeps its case: %', r.oid::regclass, SQLERRM;
         END;
