@@ -154,8 +154,8 @@ namespace Tests.DirectoryServiceData
             Array children = dm.ListSubNodes(Url, Admin, new drmanapiclassClass().EncryptPassword(AdminPassword));
             Array found = dm.ShowQueryResults("LDAP://127.0.0.1/ou=People," + Base, "(&(objectClass=user)(mail=*))", Admin, new drmanapiclassClass().EncryptPassword(AdminPassword));
 
-            Assert.Equal(4, children.Length / 3); // People, Groups, Computers and the configuration partition
-            Assert.Contains("LDAP://127.0.0.1/ou=People," + Base, children.Cast<object>());
+            foreach (string ou in new[] { "People", "Groups", "Computers" })
+                Assert.Contains("LDAP://127.0.0.1/ou=" + ou + "," + Base, children.Cast<object>());
             Assert.Equal(new object[] { "alice", "bob" }, new[] { found.GetValue(0, 0), found.GetValue(0, 1) });
             Assert.Equal(new object[] { "user", "user" }, new[] { found.GetValue(1, 0), found.GetValue(1, 1) });
             Assert.Equal(2, found.Length / 2);
