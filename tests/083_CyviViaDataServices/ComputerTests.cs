@@ -14,10 +14,9 @@ namespace Tests.DataServicesDatabase
             int gone, kept;
             using (IDatabase db = DBProvider.GetDatabaseInstance())
             {
-                db.ExecuteNonQuery("INSERT INTO Computer (DeviceName) VALUES (?)", "gone");
-                gone = Convert.ToInt32(db.ExecuteScalar("SELECT MAX(Computer_Idn) FROM Computer"));
-                db.ExecuteNonQuery("INSERT INTO Computer (DeviceName) VALUES (?)", "kept");
-                kept = Convert.ToInt32(db.ExecuteScalar("SELECT MAX(Computer_Idn) FROM Computer"));
+                // The identities of these inserts (other tests add computers at the same time).
+                gone = db.ExecuteInsert("Computer", new[] { "DeviceName" }, new object[] { "gone" });
+                kept = db.ExecuteInsert("Computer", new[] { "DeviceName" }, new object[] { "kept" });
                 db.ExecuteNonQuery("INSERT INTO Memory (Computer_Idn, BytesTotal) VALUES (?, ?)", gone, 512);
                 db.ExecuteNonQuery("INSERT INTO Memory (Computer_Idn, BytesTotal) VALUES (?, ?)", kept, 512);
             }
