@@ -9,7 +9,7 @@ using MasterPolicyEditorLib;
 namespace MasterEditor.CardDAVService
 {
     [DataContract(Name = "BasicPayload", Namespace = "http://schemas.datacontract.org/2004/07/MasterEditor.Web")]
-    public class BasicPayload : PayloadHeader
+    public class BasicPayload : WifiService.BasicPayload
     {
     }
 

@@ -8,9 +8,21 @@ using MasterPolicyEditorLib;
 
 namespace MasterEditor.WifiService
 {
+    /// <summary>
+    /// The members every payload contract of the services starts with (045's BasicPayload). The
+    /// BasicPayload of each service reference written here derives from this one, so the editor
+    /// reads any of their payloads as a Wi-Fi BasicPayload, as MainPage does.
+    /// </summary>
     [DataContract(Name = "BasicPayload", Namespace = "http://schemas.datacontract.org/2004/07/MasterEditor.Web")]
-    public class BasicPayload : PayloadHeader
+    public class BasicPayload
     {
+        [DataMember] public string PayloadDescription { get; set; }
+        [DataMember] public string PayloadDisplayName { get; set; }
+        [DataMember] public string PayloadIdentifier { get; set; }
+        [DataMember] public string PayloadOrganization { get; set; }
+        [DataMember] public string PayloadType { get; set; }
+        [DataMember] public string PayloadUUID { get; set; }
+        [DataMember] public int PayloadVersion { get; set; }
     }
 
     [DataContract]
