@@ -108,7 +108,9 @@ namespace System.Windows.Controls
     {
         string text = "";
 
-        /// <summary>Setting a different text raises TextChanged.</summary>
+        /// <summary>Setting a different text raises TextChanged as Silverlight does: later, from
+        /// the dispatcher, and only for a box that is loaded (not while its page is being
+        /// navigated to).</summary>
         public string Text
         {
             get { return text; }
@@ -117,7 +119,7 @@ namespace System.Windows.Controls
                 value = value ?? "";
                 if (value == text) return;
                 text = value;
-                TextChanged?.Invoke(this, new TextChangedEventArgs { OriginalSource = this });
+                if (IsLoaded) Dispatch(() => TextChanged?.Invoke(this, new TextChangedEventArgs { OriginalSource = this }));
             }
         }
 
@@ -129,7 +131,7 @@ namespace System.Windows.Controls
     {
         string password = "";
 
-        /// <summary>Setting a different password raises PasswordChanged.</summary>
+        /// <summary>Setting a different password raises PasswordChanged, for a box that is loaded.</summary>
         public string Password
         {
             get { return password; }
@@ -138,7 +140,7 @@ namespace System.Windows.Controls
                 value = value ?? "";
                 if (value == password) return;
                 password = value;
-                PasswordChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+                if (IsLoaded) PasswordChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
             }
         }
 
@@ -220,6 +222,9 @@ namespace System.Windows.Controls
     /// <summary>A page shown in a Frame; the frame tells it when it is navigated to and from.</summary>
     public class Page : UserControl
     {
+        /// <summary>Set by the frame from navigation until the page is loaded.</summary>
+        internal bool Loading { get; set; }
+
         protected internal virtual void OnNavigatedTo(NavigationEventArgs e) { }
         protected internal virtual void OnNavigatedFrom(NavigationEventArgs e) { }
     }
@@ -257,18 +262,30 @@ namespace System.Windows.Controls
             NavigationEventArgs e = new NavigationEventArgs(page, uri);
             if (old != null) old.OnNavigatedFrom(e);
             CurrentSource = uri;
+            page.Loading = true;
             Content = page;
             page.OnNavigatedTo(e);
+            // As in Silverlight, the page is loaded after OnNavigatedTo, from the dispatcher.
+            Dispatch(() => page.Loading = false);
         }
     }
 
-    /// <summary>A file chooser with no user to choose: the dialog ends without a file.</summary>
+    /// <summary>A file chooser with no user to choose: the dialog answers with the file that whoever
+    /// runs the application names in ChosenFile, or ends without a file while none is named.</summary>
     public class OpenFileDialog
     {
+        /// <summary>The path the next dialogs answer with (not a Silverlight member).</summary>
+        public static string ChosenFile { get; set; }
+
         public string Filter { get; set; }
         public bool Multiselect { get; set; }
         public FileInfo File { get; private set; }
-        public bool? ShowDialog() { return false; }
+
+        public bool? ShowDialog()
+        {
+            File = ChosenFile == null ? null : new FileInfo(ChosenFile);
+            return File != null;
+        }
     }
 }
 

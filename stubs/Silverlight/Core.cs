@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -218,6 +220,26 @@ namespace System.Windows
         {
             FrameworkElement e = child as FrameworkElement;
             if (e != null) e.Parent = null;
+        }
+
+        /// <summary>Loaded unless it is on a page that is still being navigated to.</summary>
+        internal bool IsLoaded
+        {
+            get
+            {
+                for (FrameworkElement e = this; e != null; e = e.Parent as FrameworkElement)
+                    if (e is Page && ((Page)e).Loading) return false;
+                return true;
+            }
+        }
+
+        /// <summary>Runs an action later from the dispatcher: the synchronization context of the
+        /// calling thread (the UI thread's), or at once where there is none.</summary>
+        protected internal static void Dispatch(Action action)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            if (context == null) action();
+            else context.Post(state => action(), null);
         }
 
         protected internal void RaiseLostFocus() { LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
