@@ -51,6 +51,9 @@ namespace SqlServerOleDb
 
         public override int ExecuteNonQuery()
         {
+            // SQL Server counts the rows of each statement of the batch, the update's or the insert's.
+            if (CommandType == CommandType.Text && SqlDialect.IsUpdateElseInsert(CommandText ?? ""))
+                return Convert.ToInt32(ExecuteScalar(), CultureInfo.InvariantCulture);
             return Run(c => c.ExecuteNonQuery());
         }
 
