@@ -158,8 +158,9 @@ namespace Mobile.SecureRESTClient
                 throw new Exception("Could not find password file or file is empty.");
                 }
 
-            X509Certificate2 cert2Add = new X509Certificate2(filePath, sPass);
+            X509Certificate2 cert2Add = new X509Certificate2(filePath, sPass, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
             store.Add(cert2Add);
+            MonoMachineStore.KeepPrivateKey(_LDClientCertStore, cert2Add);
 
             store.Close();
             }
