@@ -1,10 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Security;
+using System.Reflection;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Win32;
 using Mobile.SecureRESTClient;
+using Tests.MobileWcfServicePart;
 using Xunit;
 
 namespace Tests.SecureRESTClientPart
@@ -106,23 +111,68 @@ namespace Tests.SecureRESTClientPart
             });
         }
 
+        /// <summary>
+        /// A client certificate of the run's test CA (mobility/start-mobility.sh), imported into the
+        /// "CyviVia Mobility" store, keeps its key there: from the store it authenticates to the MDM
+        /// secure service (033) on the HTTPS front, which requires a client certificate.
+        /// </summary>
         [Fact]
-        public void AddClientCertToStoreImportsThePfxIntoTheMobilityStore()
+        public void AddClientCertToStoreImportsThePfxWithTheKeyThatAuthenticatesToTheMdmService()
         {
+            MobilityHost.EnsureRunning();
             string dir = Path.Combine(Path.GetTempPath(), "tests012-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             X509Store store = new X509Store("CyviVia Mobility", StoreLocation.LocalMachine);
+            X509Certificate2 imported = null;
             try
             {
-                File.WriteAllBytes(Path.Combine(dir, "client.p12"), ClientPfx);
-                File.WriteAllText(Path.Combine(dir, "pass.txt"), "secret");
+                string certs = Path.Combine(MobilityHost.Root, "mobility", "run", "certs");
+                Bash(dir, ". '" + Path.Combine(MobilityHost.Root, "mobility", "short-key-part.sh") + "'; "
+                    + "until openssl req -newkey rsa:2048 -nodes -subj /CN=tests012-import -keyout k.pem -out c.csr 2>/dev/null && ! short_key_part k.pem; do :; done; "
+                    + "printf 'extendedKeyUsage=clientAuth\\n' > c.ext; "
+                    + "openssl x509 -req -in c.csr -CA '" + certs + "/ca.crt' -CAkey '" + certs + "/ca.key' -set_serial 0x" + Guid.NewGuid().ToString("N") + " -days 2 -extfile c.ext -out c.crt 2>/dev/null; "
+                    + "openssl pkcs12 -export -legacy -in c.crt -inkey k.pem -out client.p12 -passout pass:secret; printf secret > pass.txt");
+                string thumbprint = new X509Certificate2(Path.Combine(dir, "client.p12"), "secret").Thumbprint;
+
                 new SecureRESTClient().AddClientCertToStore(Path.Combine(dir, "client.p12"), Path.Combine(dir, "pass.txt"));
 
                 store.Open(OpenFlags.ReadWrite);
-                X509Certificate2Collection found = store.Certificates.Find(X509FindType.FindByThumbprint, Client.Thumbprint, false);
-                store.Remove(Assert.Single(found.Cast<X509Certificate2>()));
+                imported = Assert.Single(store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false).Cast<X509Certificate2>());
+                var request = (HttpWebRequest)WebRequest.Create(MobilityHost.Https + "/cyvivia/Mobile.MDMSecure/MDMSecureWebService.svc/DeviceHasEnrolledIdn?ComputerIdn=0");
+                request.ConnectionGroupName = thumbprint;
+                request.ServerCertificateValidationCallback = SecureRESTClient.ValidateCert;
+                request.ClientCertificates.Add(imported);
+                using (var response = (HttpWebResponse)request.GetResponse())
+                    Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             }
-            finally { store.Close(); Directory.Delete(dir, true); }
+            finally
+            {
+                if (imported != null)
+                {
+                    store.Remove(imported);
+                    DropKey(imported);
+                }
+                store.Close();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        static void Bash(string dir, string script)
+        {
+            File.WriteAllText(Path.Combine(dir, "make.sh"), script);
+            using (Process p = Process.Start(new ProcessStartInfo("bash", "make.sh") { WorkingDirectory = dir, UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
+        /// <summary>Drops the key Mono keeps apart for a machine store's certificate, in the container named by its hash.</summary>
+        static void DropKey(X509Certificate2 cert)
+        {
+            Assembly security = Assembly.Load("Mono.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
+            object monoCert = Activator.CreateInstance(security.GetType("Mono.Security.X509.X509Certificate"), cert.RawData);
+            byte[] hash = (byte[])monoCert.GetType().GetProperty("Hash").GetValue(monoCert, null);
+            var container = new CspParameters { KeyContainerName = BitConverter.ToString(hash).Replace("-", ""), Flags = CspProviderFlags.UseMachineKeyStore };
+            using (var key = new RSACryptoServiceProvider(container))
+                key.PersistKeyInCsp = false;
         }
 
         [Fact]

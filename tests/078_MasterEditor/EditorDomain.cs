@@ -61,6 +61,13 @@ namespace Tests.MasterEditorApp
             }
         }
 
+        /// <summary>Delivers what the dispatcher holds so far, as it does between two actions of the user.</summary>
+        public static void Settle()
+        {
+            KeyValuePair<SendOrPostCallback, object> item;
+            while (UiThread.Queue.TryTake(out item)) item.Key(item.Value);
+        }
+
         /// <summary>Starts the editor from its package address on the web host; returns its main page
         /// once the trees are built.</summary>
         public static MainPage Start()

@@ -48,7 +48,9 @@ namespace Tests.MasterEditorApp
                 Page editor = (Page)frame.Content;
                 Button save = (Button)page.FindName("btnSave");
 
+                EditorDomain.Settle();
                 ((TextBox)editor.FindName("tbName")).Text = " ";
+                EditorDomain.Settle();
                 save.PerformClick();
                 string refused = string.Join("|", StatusPanel(page));
 
@@ -56,6 +58,7 @@ namespace Tests.MasterEditorApp
                 node.NodeUpdated += (s, e) => saved = e.Error == null;
                 ((TextBox)editor.FindName("tbName")).Text = "Team calendar";
                 ((TextBox)editor.FindName("tbCalDavHostName")).Text = "cal.example.com";
+                EditorDomain.Settle();
                 save.PerformClick();
                 EditorDomain.Pump(() => saved);
                 string stored = SoapClient.Result("iOs/MECalDavService.svc", "IMECalDavService", "GetPayload", "<itemGuid>" + node.Name + "</itemGuid>").ToString();
