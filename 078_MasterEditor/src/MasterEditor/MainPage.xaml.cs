@@ -528,7 +528,7 @@ namespace MasterEditor
             Window dirtyWindow = (Window)FindName("DirtyNotificationWindow");
             dirtyWindow.IsOpen = false;
 
-            ((MasterEditorTreeViewNode) tviOs.SelectedNode).Text = ((MasterEditor.WifiService.BasicPayload)(((TreeViewNodeContext)((FrameworkElement)tviOs.SelectedNode).Tag).Payload)).PayloadDisplayName;
+            ((MasterEditorTreeViewNode) tviOs.SelectedNode).Text = ((dynamic)(((TreeViewNodeContext)((FrameworkElement)tviOs.SelectedNode).Tag).Payload)).PayloadDisplayName;
 
             // Save changes
             m_pageState.SetDirty(false);
