@@ -82,6 +82,10 @@ set_reg "$MOBILITY" MDMClientCert string "$CA_NAME"
 set_reg "$MOBILITY" NumberRetriesThumpCommandsService int 1
 set_reg "$MOBILITY" WaitMSBetweenThumpRetries int 100
 set_reg 'SOFTWARE\Intel\CyviVia\LDWM' CoreServer string "$CORE"
+# The Exchange 2007 management snap-in (stubs/SystemManagementAutomation) manages the Exchange stand-in.
+set_reg 'SOFTWARE\Microsoft\Exchange\v8.0\AdminTools' ServerUri string "http://localhost:18446/powershell"
+set_reg 'SOFTWARE\Microsoft\Exchange\v8.0\AdminTools' UserName string "$EXCHANGE_USER"
+set_reg 'SOFTWARE\Microsoft\Exchange\v8.0\AdminTools' Password string "$EXCHANGE_PASSWORD"
 
 # 4. The web host's fronts (nginx includes web/run/*.conf); requests go on to its HTTP side
 # under the one address the web apps answer to.

@@ -992,11 +992,11 @@ namespace Mobile.HandlerServiceLib
             }
             else if(!d.WipeAckTime.HasValue)
             {
-                d.WipeState = DeviceWipeState.WipePending;
+                d.WipeState = DeviceWipeState.PendingWipe;
             }
             else
             {
-                d.WipeState = DeviceWipeState.WipeCompleted;
+                d.WipeState = DeviceWipeState.Wiped;
             }
             return d;
         }

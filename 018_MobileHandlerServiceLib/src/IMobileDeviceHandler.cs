@@ -15,7 +15,7 @@ namespace Mobile.HandlerServiceLib
     /// The Namespace becomes the XML namespace of the contract's messages and metadata, so changing
     /// it breaks clients built against it.
     /// </summary>
-    [ServiceContract(Namespace = "http://contracts.vendor.example")]
+    [ServiceContract(Namespace = "http://CyviVia.com")]
     public interface IMobileDeviceHandler
     {
         [OperationContract]

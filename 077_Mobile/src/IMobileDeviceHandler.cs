@@ -35,7 +35,7 @@ public interface IMobileDeviceHandler
     [System.ServiceModel.OperationContractAttribute(Action="http://CyviVia.com/IMobileDeviceHandler/SetMailboxActiveSyncPermission", ReplyAction="http://CyviVia.com/IMobileDeviceHandler/SetMailboxActiveSyncPermissionResponse")]
     [System.ServiceModel.FaultContractAttribute(typeof(Mobile.Business.FaultInfo), Action="http://CyviVia.com/IMobileDeviceHandler/SetMailboxActiveSyncPermissionFaultInfoFault" +
         "", Name="FaultInfo", Namespace="http://schemas.datacontract.org/2004/07/Mobile.Business")]
-    void SetMailboxActiveSyncPermission(Mobile.Public.ActiveSyncAllowedData data);
+    void SetMailboxActiveSyncPermission(Mobile.Public.MailboxData data, bool allow);
     
     [System.ServiceModel.OperationContractAttribute(Action="http://CyviVia.com/IMobileDeviceHandler/GetMailboxActiveSyncDeviceWhiteList", ReplyAction="http://CyviVia.com/IMobileDeviceHandler/GetMailboxActiveSyncDeviceWhiteListResponse")]
     [System.ServiceModel.FaultContractAttribute(typeof(Mobile.Business.FaultInfo), Action="http://CyviVia.com/IMobileDeviceHandler/GetMailboxActiveSyncDeviceWhiteListFaultInfoFault", Name="FaultInfo", Namespace="http://schemas.datacontract.org/2004/07/Mobile.Business")]
@@ -44,7 +44,7 @@ public interface IMobileDeviceHandler
     [System.ServiceModel.OperationContractAttribute(Action="http://CyviVia.com/IMobileDeviceHandler/SetMailboxActiveSyncDeviceWhiteList", ReplyAction="http://CyviVia.com/IMobileDeviceHandler/SetMailboxActiveSyncDeviceWhiteListResponse")]
     [System.ServiceModel.FaultContractAttribute(typeof(Mobile.Business.FaultInfo), Action="http://CyviVia.com/IMobileDeviceHandler/SetMailboxActiveSyncDeviceWhiteListFaultInfoFa" +
         "ult", Name="FaultInfo", Namespace="http://schemas.datacontract.org/2004/07/Mobile.Business")]
-    void SetMailboxActiveSyncDeviceWhiteList(Mobile.Public.DeviceListData allowedDeviceIDs);
+    void SetMailboxActiveSyncDeviceWhiteList(Mobile.Public.MailboxData data, Mobile.Public.DeviceListData allowedDeviceIDs);
     
     [System.ServiceModel.OperationContractAttribute(Action="http://CyviVia.com/IMobileDeviceHandler/AddActiveSyncDevicesToWhiteList", ReplyAction="http://CyviVia.com/IMobileDeviceHandler/AddActiveSyncDevicesToWhiteListResponse")]
     [System.ServiceModel.FaultContractAttribute(typeof(Mobile.Business.FaultInfo), Action="http://CyviVia.com/IMobileDeviceHandler/AddActiveSyncDevicesToWhiteListFaultInfoFau" +

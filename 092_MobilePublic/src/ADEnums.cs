@@ -19,7 +19,22 @@ namespace Mobile.Public
         [EnumMember]
         Owned,
         [EnumMember]
-        Stolen
+        Stolen,
+        // The ownership the device handlers (077, 018) report.
+        [EnumMember]
+        None,
+        [EnumMember]
+        Available,
+        [EnumMember]
+        UsedForEmail,
+        [EnumMember]
+        Corporate,
+        [EnumMember]
+        CorporateIndividual,
+        [EnumMember]
+        Managed,
+        [EnumMember]
+        Unmanaged
     }
 
     public enum DeviceWipeState

@@ -171,7 +171,9 @@ namespace Mobile.Public
             [EnumMember]
             MobileDevice = 0,
             [EnumMember]
-            Tablet
+            Tablet,
+            [EnumMember]
+            BES
         }
 
         /// <summary>

@@ -215,7 +215,11 @@ namespace Mobile.Public {
             Block = 1,
             OnlyManaged = 2,
             Quarantine = 3,
-            AllowSelected = 4
+            AllowSelected = 4,
+            // The levels of 077's Exchange 2010 organization settings.
+            Quarantine_New_Devices = 5,
+            Quarantine_All_Devices = 6,
+            Allow_Managed_Devices_New = 7
         }
 
 		[DataMember]

@@ -17,6 +17,14 @@ namespace Mobile.Business
         [DataMember]
         private string _technicalMessage;
 
+        /// <summary>
+        /// The form 018's handler service raises its faults with: no technical message.
+        /// </summary>
+        public FaultInfo(ResourceStringData prettyMessage, string exceptionString)
+            : this(prettyMessage, exceptionString, null)
+        {
+        }
+
         public FaultInfo(ResourceStringData prettyMessage, string exceptionString, string technicalMessage)
         {
             _prettyMessage = prettyMessage;

@@ -37,3 +37,15 @@ namespace Mobile.Diagnostics
 		}
 	}
 }
+
+namespace Mobile.Diagnostics
+{
+	/// <summary>The folder the mobile parts' logs and dumps are written to.</summary>
+	public static class Configuration
+	{
+		public static string LogFolder
+		{
+			get { return System.IO.Path.Combine(CyviVia.ManagementSuite.Diagnostics.Utility.GetLogPath(), "log"); }
+		}
+	}
+}

@@ -95,10 +95,11 @@ namespace MobilityServers
 
     /// <summary>
     /// The remote PowerShell endpoint of an Exchange 2010 client access server (/powershell): a
-    /// shell is created for the one account it is started with (DOMAIN\user, case-insensitive,
-    /// and its password); any other credential gets 401.
+    /// shell is created, and pipelines run (ExchangeOrganization.cs), for the one account it is
+    /// started with (DOMAIN\user, case-insensitive, and its password); any other credential gets
+    /// 401. Devices sync through /Microsoft-Server-ActiveSync.
     /// </summary>
-    public class ExchangePowerShellServer : Server
+    public partial class ExchangePowerShellServer : Server
     {
         private readonly string user;
         private readonly string password;
@@ -113,10 +114,14 @@ namespace MobilityServers
         {
             string givenUser, givenPassword;
             BasicCredentials(request, out givenUser, out givenPassword);
-            if (request.Url.AbsolutePath.TrimEnd('/') != "/powershell")
+            if (request.Url.AbsolutePath.TrimEnd('/') == "/Microsoft-Server-ActiveSync")
+                SyncDevice(request, response);
+            else if (request.Url.AbsolutePath.TrimEnd('/') != "/powershell")
                 Reply(response, 404, "text/plain", "Not found");
             else if (!string.Equals(givenUser, user, StringComparison.OrdinalIgnoreCase) || givenPassword != password)
                 Challenge(response, "powershell");
+            else if (XDocument.Parse(body).Root.Name.LocalName == "Pipeline")
+                Reply(response, 200, "application/soap+xml;charset=UTF-8", RunPipeline(XDocument.Parse(body).Root).ToString(SaveOptions.DisableFormatting));
             else
                 Reply(response, 200, "application/soap+xml;charset=UTF-8", "<Shell ShellId=\"" + Guid.NewGuid().ToString().ToUpperInvariant() + "\"/>");
         }
@@ -126,10 +131,12 @@ namespace MobilityServers
     /// The BlackBerry administration web service: the utility endpoint (/baaws/core/wsutil) lists
     /// two authenticators (1, the service's own; 2, Active Directory) and encodes a user name for
     /// one of them; the core endpoint (/baaws/core/ws) answers test only to basic authorization
-    /// with the encoded name of the one account it is started with ([DOMAIN\]user) and its password.
-    /// Calls are read by element name; replies carry unqualified elements, as Mono's client reads them.
+    /// with the encoded name of the one account it is started with ([DOMAIN\]user) and its password,
+    /// and to the user, device and wipe calls of BlackBerryUsers.cs; handhelds activate through
+    /// /activation. Calls are read by element name; replies carry unqualified elements, as Mono's
+    /// client reads them.
     /// </summary>
-    public class BlackBerryAdminServer : Server
+    public partial class BlackBerryAdminServer : Server
     {
         private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         private readonly string encodedUser;
@@ -151,6 +158,11 @@ namespace MobilityServers
         protected override void Handle(HttpListenerRequest request, string body, HttpListenerResponse response)
         {
             string path = request.Url.AbsolutePath;
+            if (path == "/activation")
+            {
+                Activate(request, response);
+                return;
+            }
             XElement call = request.HttpMethod == "POST" ? XDocument.Parse(body).Root.Element(Soap + "Body").Elements().First() : null;
             if (path == "/baaws/core/wsutil" && call != null)
             {
@@ -172,7 +184,7 @@ namespace MobilityServers
                     Challenge(response, "baaws");
                 else if (call != null && call.Name.LocalName == "test")
                     Answer(response, new XElement("testResponse"));
-                else
+                else if (call == null || !AnswerUserCall(call, response))
                     Reply(response, 500, "text/plain", "Unknown operation");
             }
             else

@@ -52,7 +52,7 @@ namespace Mobile.Handler
         {
             // The same value, turned into text, is written into each Device's ServerType by
             // BlackberryUserToMobileDevice.
-            get { return Mobile.Public.ServerTypes.BesServer5; }
+            get { return Mobile.Public.ServerTypes.BES; }
         }
 
 
@@ -207,11 +207,11 @@ namespace Mobile.Handler
                     present.Ownership = DeviceOwnership.CorporateIndividual;
                     // ServerType is stored as the enum's name text, and Type and OperatingSystem
                     // are the same fixed values for every device this handler produces.
-                    present.ServerType = ServerTypes.BesServer5.ToString();
+                    present.ServerType = ServerTypes.BES.ToString();
 
                     // hardcoded for this version  5
                     present.Type = Device.Types.BES;
-                    present.OperatingSystem = Device.OperatingSystems.BlackBeryOS;
+                    present.OperatingSystem = Device.OperatingSystems.BlackBerry;
 
                     // The same fallback order holds for PIN, Model and PhoneNumber: a non-empty
                     // value on the device record wins, otherwise a non-empty BAS value, otherwise
@@ -628,7 +628,7 @@ namespace Mobile.Handler
                     {
                         //
                         // at this point you should monitor IsKillHandheldPending until it terminates.
-                        returnDevice.WipeState = DeviceWipeState.Pending;
+                        returnDevice.WipeState = DeviceWipeState.PendingWipe;
                         // The request time is local time, from DateTime.Now.
                         returnDevice.WipeRequestTime = DateTime.Now;
 
@@ -774,7 +774,7 @@ namespace Mobile.Handler
                         {
                             // Success resets WipeState to Normal, while Ownership and
                             // WipeRequestTime keep their earlier values.
-                            returnDevice.WipeState = DeviceWipeState.Normal;
+                            returnDevice.WipeState = DeviceWipeState.None;
 
                             RollingLog.Log("BES5Handler:CancelWipeDevice killHandheld returned SUCCESS");
                         }

@@ -26,7 +26,7 @@ using Mobile.Public;
 
 namespace Mobile.Handler
 {
-	public class Exchange2007Handler : IExchange2007Handler
+	public partial class Exchange2007Handler : IExchange2007Handler
 	{
 		#region IHandler Members
 
@@ -44,7 +44,7 @@ namespace Mobile.Handler
 
 		public ServerTypes Name
 		{
-			get { return ServerTypes.exchange2007; }
+			get { return ServerTypes.Exchange2007; }
 		}
 
 		string IHandler.Version
@@ -545,7 +545,7 @@ namespace Mobile.Handler
 				try
 				{
 					IncreaseTimeout();
-					_client.SetMailboxActiveSyncPermission(data);
+					_client.SetMailboxActiveSyncPermission(data.MailboxInfo, data.ActiveSyncAllowed);
 				}
 				catch (FaultException<FaultInfo> ex)
 				{
@@ -581,7 +581,7 @@ namespace Mobile.Handler
 				try
 				{
 					IncreaseTimeout();
-					_client.SetMailboxActiveSyncDeviceWhiteList(allowedDeviceIDs);
+					_client.SetMailboxActiveSyncDeviceWhiteList(allowedDeviceIDs.MailboxInfo, allowedDeviceIDs);
 				}
 				catch (FaultException<FaultInfo> ex)
 				{

@@ -397,7 +397,7 @@ namespace Mobile.Handler
             #endregion
 
             #region Specific Handling
-            DeviceIdentityConnectionRuleDb instance = DeviceIdentityConnectionRuleDb.GetInstance();
+            IDeviceIdentityConnectionRuleDb instance = DeviceIdentityConnectionRuleDb.GetInstance();
             IADEntryDb xEntryDb = new ADEntryDb();
             IADEntryExceptionsDb adExceptions = ADEntryExceptionsDb.GetInstance();
             MailboxRuleListDb mailboxExceptions = new MailboxRuleListDb();
@@ -1166,15 +1166,15 @@ namespace Mobile.Handler
             device.ServerType = ServerTypes.Exchange2010.ToString();
             if (DateTime.Compare(device.WipeRequestTime.Value, Exchange2010Handler._defaultTime) == 0)
             {
-                device.WipeState = DeviceWipeState.NotRequested;
+                device.WipeState = DeviceWipeState.None;
             }
             else if (DateTime.Compare(device.WipeAckTime.Value, Exchange2010Handler._defaultTime) == 0)
             {
-                device.WipeState = DeviceWipeState.Requested;
+                device.WipeState = DeviceWipeState.PendingWipe;
             }
             else
             {
-                device.WipeState = DeviceWipeState.WipeAck;
+                device.WipeState = DeviceWipeState.Wiped;
             }
             return device;
         }
