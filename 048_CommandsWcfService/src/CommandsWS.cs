@@ -156,19 +156,17 @@ namespace Commands.WcfService
                         setACSPermission2010Data.MailboxInfo.Creds = Exchange2010Credentials.GetExchangeCredentials(supportingData);
                         MobileCommand.ResaveCommandData<ActiveSyncAllowedData>(command, setACSPermission2010Data);
                         break;
-                    // The two SetMailboxActiveSyncDeviceWhiteList cases read different payload
-                    // types. Here it is DeviceListData with credentials on MailboxInfo; the 2010
-                    // case uses AddToWhiteListData with top-level Creds. Each case must match the
-                    // payload the command was created with.
+                    // Both SetMailboxActiveSyncDeviceWhiteList cases read the DeviceListData that
+                    // the mobile web service queues them with, credentials on MailboxInfo.
                     case "Mobile.SetMailboxActiveSyncDeviceWhiteList.Exchange2007":
                         var setMailboxWhiteList2007Data = (DeviceListData)mobileCommand.AsDeviceListData();
                         setMailboxWhiteList2007Data.MailboxInfo.Creds = Exchange2007Credentials.GetExchangeCredentials(supportingData);
                         MobileCommand.ResaveCommandData<DeviceListData>(command, setMailboxWhiteList2007Data);
                         break;
                     case "Mobile.SetMailboxActiveSyncDeviceWhiteList.Exchange2010":
-                        var setMailboxWhiteList2010Data = (AddToWhiteListData)mobileCommand.AsAddToWhiteListData();
-                        setMailboxWhiteList2010Data.Creds = Exchange2010Credentials.GetExchangeCredentials(supportingData);
-                        MobileCommand.ResaveCommandData<AddToWhiteListData>(command, setMailboxWhiteList2010Data);
+                        var setMailboxWhiteList2010Data = (DeviceListData)mobileCommand.AsDeviceListData();
+                        setMailboxWhiteList2010Data.MailboxInfo.Creds = Exchange2010Credentials.GetExchangeCredentials(supportingData);
+                        MobileCommand.ResaveCommandData<DeviceListData>(command, setMailboxWhiteList2010Data);
                         break;
                     case "Mobile.AllowAllActiveSyncDevices.Exchange2007":
                         // For these types the whole payload is a Credentials object, and it is
@@ -182,8 +180,7 @@ namespace Commands.WcfService
                         allowAllActiveSyncDevices2010Data = Exchange2010Credentials.GetExchangeCredentials(supportingData);
                         MobileCommand.ResaveCommandData<Credentials>(command, allowAllActiveSyncDevices2010Data);
                         break;
-                    // The pairing is the reverse of the SetMailboxActiveSyncDeviceWhiteList cases:
-                    // here 2007 uses AddToWhiteListData and 2010 uses DeviceListData.
+                    // Here 2007 uses AddToWhiteListData and 2010 uses DeviceListData.
                     case "Mobile.AddActiveSyncDevicesToWhiteList.Exchange2007":
                         var addToWhiteList2007Data = (AddToWhiteListData)mobileCommand.AsAddToWhiteListData();
                         addToWhiteList2007Data.Creds = Exchange2007Credentials.GetExchangeCredentials(supportingData);

@@ -1,0 +1,196 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Security.Principal;
+using System.Xml.Serialization;
+using Commands.Public;
+using Commands.Service;
+using Mobile.Business;
+using Mobile.Handler;
+using Mobile.Handlers.GetDevices;
+using Mobile.Public;
+using Tests.CommandsServicePart;
+using Tests.MobileBusinessDatabasePart;
+using Tests.ToolboxPart;
+using Xunit;
+using Command = Commands.Public.Command;
+
+namespace Tests.MobilePart
+{
+    /// <summary>
+    /// 077's routers and handlers against the Exchange and BlackBerry stand-ins (mobility/start-
+    /// mobility.sh) with the database; the BlackBerry wipe runs in 011's tests, through the service.
+    /// </summary>
+    [Collection("Commands registry")]
+    public class MobileHandlersTests
+    {
+        const string IPhone = "Apple-iPhone3C1/902.176";
+
+        public MobileHandlersTests() { CommandsChain.EnsureReady(); }
+
+        static string DeviceId() { return "T27" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant(); }
+
+        /// <summary>What the dispatcher gives a router: the command's data, and what the router saves.</summary>
+        class RouterServices : IProcessCommandServices
+        {
+            private readonly Command _command;
+            public string ReturnedData, LogData;
+            public ResourceStringData UIString;
+
+            public RouterServices(Command command) { _command = command; }
+
+            public void SaveReturnedData<T>(T data) where T : class
+            {
+                var text = new StringWriter();
+                new XmlSerializer(typeof(T)).Serialize(text, data);
+                ReturnedData = text.ToString();
+            }
+
+            public void SaveLogData(string logData) { LogData = logData; }
+            public void SaveUIString(ResourceStringData resourceString) { UIString = resourceString; }
+
+            public T GetCommandData<T>() where T : class
+            {
+                return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(_command.Data));
+            }
+
+            public string Type { get { return _command.Type; } }
+            public string Guid { get { return _command.GUID; } }
+            public string Owner { get { return _command.Owner; } }
+        }
+
+        [Fact]
+        public void Device_model_is_identified_from_the_user_agent_by_the_shipped_definitions()
+        {
+            var scraper = new DeviceInfoScraper(Path.Combine(CommandsChain.Bin, DeviceInfoScraper.DefaultDefinitionsFileName));
+
+            DeviceDefinition phone = scraper.IdentifyDevice(null, "SmartPhone", "X1", null, IPhone, null);
+            Assert.Equal("iPhone", phone.Model);
+            Assert.Equal(Device.OperatingSystems.IOS, phone.OS);
+            DeviceDefinition tablet = scraper.IdentifyDevice(null, "SmartPhone", "X2", null, "Apple-iPad2C1/812.1", null);
+            Assert.Equal(Device.Types.Tablet, tablet.Type);
+            // Nothing known: the catch-all entry.
+            DeviceDefinition other = scraper.IdentifyDevice("", "", "X3", "", "Unknown/1.0", "");
+            Assert.Equal(Device.OperatingSystems.Unknown, other.OS);
+            Assert.Null(other.Model);
+        }
+
+        /// <summary>
+        /// GetDevicesHelper with the Exchange 2010 handler and 075's service object in place of the
+        /// HTTPS client (Mono's REST client cannot send UploadDeviceDiscovery's several body
+        /// parameters): the mailbox's synced device is found, identified and stored.
+        /// </summary>
+        [Fact]
+        public void Discovery_finds_the_Exchange_2010_devices_and_uploads_them()
+        {
+            using (var mailbox = new ExchangeMailbox())
+            {
+                string id = DeviceId();
+                Assert.Equal(200, mailbox.Sync(id, "iPhone", IPhone));
+                var services = new RouterServices(MobileCommand.CreateCommand(new GetDevicesCommandData { Creds = new[] { CommandsChain.ExchangeCredentials() } }, "Mobile.GetDevices.Exchange2010"));
+                try
+                {
+                    GetDevicesHelper.Run(new Exchange2010Handler(), services, new Mobile.WcfService.MobileWebService());
+
+                    var results = (GetDevicesCommandResults)new XmlSerializer(typeof(GetDevicesCommandResults)).Deserialize(new StringReader(services.ReturnedData));
+                    Assert.Equal(ServerTypes.Exchange2010, results.CommonResults.HandlerName);
+                    Assert.True(results.NumberDevicesDiscovered >= 1);
+                    Assert.Equal("Result_Succeeded", services.UIString.ResxIdFormat);
+                    Assert.Equal(mailbox.Smtp, MobileDb.Scalar("SELECT SMTPAddress FROM MobileDeviceAttributes WHERE DeviceID = ?", id));
+                }
+                finally
+                {
+                    object idn = MobileDb.Scalar("SELECT Computer_Idn FROM MobileDeviceAttributes WHERE DeviceID = ?", id);
+                    if (idn != null) MobileDb.DeleteDevice(Convert.ToInt32(idn));
+                }
+            }
+        }
+
+        /// <summary>The partnership removal run by Commands.Service.exe /child, the command on its standard input.</summary>
+        [Fact]
+        public void Child_removes_an_Exchange_2010_partnership()
+        {
+            using (var mailbox = new ExchangeMailbox())
+            {
+                string id = DeviceId(), logs = Path.Combine(Path.GetTempPath(), "t27-" + id);
+                mailbox.Sync(id, "iPhone", IPhone);
+                string identity = (string)mailbox.Devices().Single().Properties["Identity"].Value;
+                Command command = MobileCommand.CreateCommand(new RemovePartnershipCommandData
+                {
+                    DeviceToRemove = new Device(identity) { SMTPAddress = mailbox.Smtp, DeviceID = id },
+                    Creds = CommandsChain.ExchangeCredentials()
+                }, "Mobile.RemovePartnership.Exchange2010");
+                command.GUID = Guid.NewGuid().ToString();
+                try
+                {
+                    CommandsChain.RunChild(command, logs);
+                    Assert.Empty(mailbox.Devices());
+                }
+                finally { if (Directory.Exists(logs)) Directory.Delete(logs, true); }
+            }
+        }
+
+        /// <summary>
+        /// A whitelist change queued as 075 queues it, claimed with its credentials by 048 and
+        /// dispatched to its router; the result goes back to 048 as the child reports it.
+        /// </summary>
+        [Fact]
+        public void Whitelist_change_is_run_on_the_mailbox_and_reported_finished()
+        {
+            string owner = "t27-" + Guid.NewGuid().ToString("N"), type = "Mobile.SetMailboxActiveSyncDeviceWhiteList.Exchange2010";
+            using (var mailbox = new ExchangeMailbox())
+            {
+                string id = DeviceId();
+                mailbox.Sync(id, "iPhone", IPhone);
+                CommandsChain.StoreCredentials();
+                try
+                {
+                    CommandsChain.Queue(new DeviceListData(new MailboxData(mailbox.Smtp, null), new[] { id }), type, owner);
+                    var ws = new Commands.WcfService.CommandsWS();
+                    Command command = Assert.Single(ws.GetUnprocessedCommandsAndMarkInProgress(new[] { type }), c => c.Owner == owner);
+
+                    new CommandDispatcher(new RouterLoader()).Dispatch(command, block => block(ws));
+
+                    Command finished = Assert.Single(CommandsChain.CommandsOf(owner));
+                    Assert.Equal(CommandState.Finished, finished.State);
+                    Assert.False(finished.Failed, finished.ExceptionString);
+                    var allowed = (ICollection)((System.Management.Automation.PSObject)mailbox.CasMailbox().Properties["ActiveSyncAllowedDeviceIDs"].Value).BaseObject;
+                    Assert.Equal(new[] { id }, allowed.Cast<string>());
+                }
+                finally
+                {
+                    CommandsChain.DeleteCommandsOf(owner);
+                    CommandsChain.DeleteCredentials();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The Exchange 2007 router's permission change goes through Mobile.HandlerService.exe,
+        /// which the launcher starts as the run-as account (CreateProcessWithLogonW): a refused
+        /// logon ends it there; with the account's password the service is started, and under Mono
+        /// the launcher stops when it gives the account rights on its ready and quit events (Mono
+        /// maps no account name to a Windows SID). The mailbox is left as it was.
+        /// </summary>
+        [Fact]
+        public void Exchange_2007_permission_goes_to_the_handler_service_started_as_the_run_as_account()
+        {
+            using (var mailbox = new ExchangeMailbox())
+            using (var account = new LocalAccount())
+            {
+                Func<string, Exception> change = password => Record.Exception(() => new Mobile.Handlers.SetMailboxActiveSyncPermission.Exchange2007().ProcessCommand(
+                    new RouterServices(MobileCommand.CreateCommand(new ActiveSyncAllowedData(
+                        new MailboxData(mailbox.Smtp, new Credentials("", "", LocalAccount.Name, CommandsChain.Secure(password))), false),
+                        "Mobile.SetMailboxActiveSyncPermission.Exchange2007"))));
+
+                Assert.Equal(1326, Assert.IsType<Win32Exception>(change("wrong")).NativeErrorCode);
+                Exception stop = change(account.Password);
+                Assert.IsType<IdentityNotMappedException>(stop);
+                Assert.Contains("CreatePermissionedEvent", stop.StackTrace);
+                Assert.True((bool)mailbox.CasMailbox().Properties["ActiveSyncEnabled"].Value);
+            }
+        }
+    }
+}
