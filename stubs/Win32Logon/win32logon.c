@@ -11,6 +11,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <grp.h>
+#include <sys/wait.h>
 #include <unistd.h>
 
 #define ERROR_LOGON_FAILURE 1326
@@ -136,10 +137,37 @@ int CreateProcessWithLogonW(const uint16_t *username, const uint16_t *domain, co
 		args[n++] = "mono";
 	for (int i = 0; i < argc; i++) args[n++] = argv[i];
 	args[n] = NULL;
-	pid = fork();
-	if (pid < 0)
+	/* The process is started through an intermediate one that ends at once, so that it belongs to init (which reaps it when it ends), not to
+	   the caller, as a Windows process belongs to none; its id comes back through a pipe. */
+	int ids[2];
+	pid_t intermediate;
+	if (pipe(ids) != 0)
 		return 0;
-	if (pid == 0) {
+	intermediate = fork();
+	if (intermediate < 0)
+		return 0;
+	if (intermediate != 0) {
+		close(ids[1]);
+		if (read(ids[0], &pid, sizeof pid) != sizeof pid)
+			pid = -1;
+		close(ids[0]);
+		waitpid(intermediate, NULL, 0);
+		if (pid < 0)
+			return 0;
+		processInformation->hProcess = pid;
+		processInformation->hThread = pid;
+		processInformation->dwProcessId = pid;
+		processInformation->dwThreadId = pid;
+		return 1;
+	}
+	close(ids[0]);
+	pid = fork();
+	if (pid != 0) {
+		if (write(ids[1], &pid, sizeof pid) != sizeof pid)
+			_exit(1);
+		_exit(0);
+	}
+	{
 		char *env[] = { NULL, NULL, NULL, NULL, "PATH=/usr/local/bin:/usr/bin:/bin", NULL };
 		char home[4200], user[300], logname[300], shell[4200];
 		snprintf(home, sizeof home, "HOME=%s", pw->pw_dir);
@@ -151,12 +179,8 @@ int CreateProcessWithLogonW(const uint16_t *username, const uint16_t *domain, co
 			_exit(127);
 		if (chdir(folder[0] != 0 ? folder : pw->pw_dir) != 0 && chdir("/") != 0)
 			_exit(127);
+		close(ids[1]);
 		execvpe(args[0], args, env);
 		_exit(127);
 	}
-	processInformation->hProcess = pid;
-	processInformation->hThread = pid;
-	processInformation->dwProcessId = pid;
-	processInformation->dwThreadId = pid;
-	return 1;
 }

@@ -118,7 +118,7 @@ namespace Tests.CommandsServicePart
                     Thread.Sleep(2000);
 
                     mailbox.Sync("T27DEV" + owner.Substring(4, 6), "iPhone", "Apple-iPhone3C1/902.176");
-                    var device = new Device { DeviceID = handheld.Pin, ManagmentServer = CommandsChain.BesServer };
+                    var device = new Device(handheld.Pin) { DeviceID = handheld.Pin, ManagmentServer = CommandsChain.BesServer };
                     string[] guids =
                     {
                         CommandsChain.Queue(new GetDevicesCommandData(), "Mobile.GetDevices.Exchange2010", owner),

@@ -33,7 +33,7 @@ namespace Tests.CommandsWcfServicePart
             try
             {
                 CommandsChain.Queue(new GetDevicesCommandData(), types[0], owner);
-                CommandsChain.Queue(new WipeDeviceCommandData(new Device { DeviceID = "PIN1", ManagmentServer = CommandsChain.BesServer }, null), types[1], owner);
+                CommandsChain.Queue(new WipeDeviceCommandData(new Device("PIN1") { DeviceID = "PIN1", ManagmentServer = CommandsChain.BesServer }, null), types[1], owner);
                 CommandsChain.Queue(new DeviceListData(new MailboxData("t27@suite.test", null), new[] { "DEV1" }), types[2], owner);
                 var ws = new CommandsWS();
 

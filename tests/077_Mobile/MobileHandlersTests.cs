@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Principal;
+using System.Threading;
 using System.Xml.Serialization;
 using Commands.Public;
 using Commands.Service;
@@ -12,7 +14,6 @@ using Mobile.Handler;
 using Mobile.Handlers.GetDevices;
 using Mobile.Public;
 using Tests.CommandsServicePart;
-using Tests.MobileBusinessDatabasePart;
 using Tests.ToolboxPart;
 using Xunit;
 using Command = Commands.Public.Command;
@@ -29,6 +30,16 @@ namespace Tests.MobilePart
         const string IPhone = "Apple-iPhone3C1/902.176";
 
         public MobileHandlersTests() { CommandsChain.EnsureReady(); }
+
+        static bool RunsAs(string account)
+        {
+            using (Process pgrep = Process.Start(new ProcessStartInfo("pgrep", "-u " + account) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                pgrep.StandardOutput.ReadToEnd();
+                pgrep.WaitForExit();
+                return pgrep.ExitCode == 0;
+            }
+        }
 
         static string DeviceId() { return "T27" + Guid.NewGuid().ToString("N").Substring(0, 12).ToUpperInvariant(); }
 
@@ -80,7 +91,8 @@ namespace Tests.MobilePart
         /// <summary>
         /// GetDevicesHelper with the Exchange 2010 handler and 075's service object in place of the
         /// HTTPS client (Mono's REST client cannot send UploadDeviceDiscovery's several body
-        /// parameters): the mailbox's synced device is found, identified and stored.
+        /// parameters): the mailbox's synced device is found, identified, and written to the core's
+        /// inventory (a scan posted to the collector stand-in of devices/start-devices.sh).
         /// </summary>
         [Fact]
         public void Discovery_finds_the_Exchange_2010_devices_and_uploads_them()
@@ -90,21 +102,17 @@ namespace Tests.MobilePart
                 string id = DeviceId();
                 Assert.Equal(200, mailbox.Sync(id, "iPhone", IPhone));
                 var services = new RouterServices(MobileCommand.CreateCommand(new GetDevicesCommandData { Creds = new[] { CommandsChain.ExchangeCredentials() } }, "Mobile.GetDevices.Exchange2010"));
-                try
-                {
-                    GetDevicesHelper.Run(new Exchange2010Handler(), services, new Mobile.WcfService.MobileWebService());
 
-                    var results = (GetDevicesCommandResults)new XmlSerializer(typeof(GetDevicesCommandResults)).Deserialize(new StringReader(services.ReturnedData));
-                    Assert.Equal(ServerTypes.Exchange2010, results.CommonResults.HandlerName);
-                    Assert.True(results.NumberDevicesDiscovered >= 1);
-                    Assert.Equal("Result_Succeeded", services.UIString.ResxIdFormat);
-                    Assert.Equal(mailbox.Smtp, MobileDb.Scalar("SELECT SMTPAddress FROM MobileDeviceAttributes WHERE DeviceID = ?", id));
-                }
-                finally
-                {
-                    object idn = MobileDb.Scalar("SELECT Computer_Idn FROM MobileDeviceAttributes WHERE DeviceID = ?", id);
-                    if (idn != null) MobileDb.DeleteDevice(Convert.ToInt32(idn));
-                }
+                GetDevicesHelper.Run(new Exchange2010Handler(), services, new Mobile.WcfService.MobileWebService());
+
+                var results = (GetDevicesCommandResults)new XmlSerializer(typeof(GetDevicesCommandResults)).Deserialize(new StringReader(services.ReturnedData));
+                Assert.Equal(ServerTypes.Exchange2010, results.CommonResults.HandlerName);
+                Assert.True(results.NumberDevicesDiscovered >= 1);
+                Assert.Equal("Result_Succeeded", services.UIString.ResxIdFormat);
+                string scan = Directory.GetFiles(Path.Combine(Path.GetTempPath(), "InventoryCollector"), "*.scn").Select(File.ReadAllText)
+                    .Single(text => text.Contains("Device ID = " + id + "\r\n"));
+                Assert.Contains("Primary Owner = " + mailbox.Smtp, scan);
+                Assert.Contains("Model = iPhone", scan);
             }
         }
 
@@ -190,6 +198,8 @@ namespace Tests.MobilePart
                 Assert.IsType<IdentityNotMappedException>(stop);
                 Assert.Contains("CreatePermissionedEvent", stop.StackTrace);
                 Assert.True((bool)mailbox.CasMailbox().Properties["ActiveSyncEnabled"].Value);
+                // The started service ends on its own (it cannot open its endpoint here); the account goes after it.
+                Assert.True(SpinWait.SpinUntil(() => !RunsAs(LocalAccount.Name), 30000));
             }
         }
     }
