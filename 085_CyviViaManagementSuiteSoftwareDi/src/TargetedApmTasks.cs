@@ -19,10 +19,8 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Collections.Specialized;
 
-using IDAL;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Database.Tasks;
-using CyviVia.ManagementSuite.Database.Errors;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 {
@@ -189,7 +187,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 			// returned, which makes CommitSDStatus return false as well.
 			int computerId = 0;
             TaskApi api = new TaskApi();
-			if( ! api.GetComputerObjid( database, deviceId, ref computerId))
+			if( ! api.GetComputerObjid( database, deviceId, out computerId))
 			{
 				RollingLog.Log("Failed to find computer " + deviceId + ", custom message not set");
 				return false;
@@ -415,7 +413,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 		{
 			int computerId = 0;
 			TaskApi api = new TaskApi();
-			if( ! api.GetComputerObjid( database, deviceId, ref computerId))
+			if( ! api.GetComputerObjid( database, deviceId, out computerId))
 			{
 				RollingLog.Log("Failed to find computer " + deviceId + ", task status not updated");
 				return false;
@@ -538,7 +536,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 			{
 				int computerId = 0;
 				TaskApi api = new TaskApi();
-				if( ! api.GetComputerObjid( database, deviceId, ref computerId))
+				if( ! api.GetComputerObjid( database, deviceId, out computerId))
 				{
 					RollingLog.Log("Failed to find computer " + deviceId + ", apm status not updated");
 					return false;

@@ -16,7 +16,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 	using System.Runtime.InteropServices;							// Interacting with COM
 
 	using CyviVia.ManagementSuite.Database;
-	using CyviVia.ManagementSuite.Database.Bnf;
+	using static CyviVia.ManagementSuite.Database.Bnf;
 						
 	/// <summary>
 	/// Class to resolve computer BNF macros in a commandline from the database.

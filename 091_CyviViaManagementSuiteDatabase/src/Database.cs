@@ -362,6 +362,11 @@ namespace CyviVia.ManagementSuite.Database
             return FirstRow(Fill(sql, parameters));
         }
 
+        public DataRow ExecuteRow(string sql)
+        {
+            return FirstRow(Fill(sql, null));
+        }
+
         /// <summary>
         /// The row of tableName whose tableName_Idn is identity, or null.
         /// </summary>

@@ -346,8 +346,31 @@ public enum STATUS
 	/// <summary>
 	/// A task the scheduler has started: the same value as WORKING.
 	/// </summary>
-	STARTED = WORKING
+	STARTED = WORKING,
 
+	// The names the software-distribution parts give these states (aliases come after the names
+	// they stand for). A policy task stays active (PULL_AVAILABLE) while clients pull it; a task
+	// whose machines finished is re-evaluated from the DONE* states as later results arrive.
+	STATUS_PENDING = WAITING,
+	STATUS_RUNNING = WORKING,
+	STATUS_COMPLETE = DONE,
+	STATUS_FAILED = FAILED,
+	STATUS_SUCCESSEFUL = DONEALL,
+	STATUS_DELAYED = DONEPARTIAL,
+	STATUS_PARTIAL_FAILURE = DONEPARTIAL,
+	STATUS_EXPIRED = DONENONE,
+	STATUS_NOT_FOUND = DONENONE,
+	STATUS_AWAITING = DONEUNKNOWN,
+	STATUS_TIMED_OUT_OFFLINE = DONEUNKNOWN,
+	STATUS_UNSCHEDULED = HOLD,
+	STATUS_UNSENT = HOLD,
+	STATUS_DO_NOW = DO_NOW,
+	STATUS_CANCELED_BY_USER = FAILED_DONTRETRY,
+	STATUS_ACTIVE = PULL_AVAILABLE,
+	STATUS_NO_NOTIFY_DEVICE = INVALID,
+	CANCELED = CANCEL_REQUESTED,
+	STATUS_CORRUPTED = FAILED_EXCEPTION,
+	STATUS_ARCHIVED = DISABLED
 }
 [ComVisible(true)]
 public enum WOKEUP

@@ -16,6 +16,13 @@ namespace CyviVia.ManagementSuite.Database
 		USER = 0,
 		MACHINE = 1,
 		GROUP = 2,
+		// The names the software-distribution parts use (aliases after the names they stand for).
+		LDAP_OBJECT_USER = USER,
+		LDAP_OBJECT_MACHINE = MACHINE,
+		LDAP_OBJECT_GROUP = GROUP,
+		LDAPOBJTYPE_USER = USER,
+		LDAPOBJTYPE_MACHINE = MACHINE,
+		LDAPOBJTYPE_GROUP = GROUP,
 	};
 
 	[ComVisible(true)]

@@ -363,6 +363,25 @@ namespace CyviVia.ManagementSuite.Database.Tasks
 			return STATUS.DONEUNKNOWN;
 		}
 
+		/// <summary>
+		/// The same rules over all of the task's machines, whatever the scope of its owner.
+		/// </summary>
+		public static STATUS GetTaskStatusBasedOnMachinesNoScope(CyviViaDatabase database, int taskId)
+		{
+			const string sql = "SELECT COUNT(*) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND MAC_STATUS IN (?, ?)";
+			int failed = database.ExecuteScalarP(sql, taskId, (int)MACSTATUS.FAILED, (int)MACSTATUS.FAILED_DONTRETRY);
+			int successful = database.ExecuteScalarP(sql, taskId, (int)MACSTATUS.DONE, (int)MACSTATUS.DONE);
+			int other = database.ExecuteScalarP("SELECT COUNT(*) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND MAC_STATUS NOT IN (?, ?, ?)",
+				taskId, (int)MACSTATUS.FAILED, (int)MACSTATUS.FAILED_DONTRETRY, (int)MACSTATUS.DONE);
+			if (successful + other + failed == 0 || (successful == 0 && other == 0))
+				return STATUS.DONENONE;
+			if (other == 0 && failed == 0)
+				return STATUS.DONEALL;
+			if (successful != 0 || Tasks.TaskMachine.GetIncompleteMachineCount(database, taskId) != 0)
+				return STATUS.DONEPARTIAL;
+			return STATUS.DONEUNKNOWN;
+		}
+
 		/// <summary />
 		public static bool IsTaskCanceled(CyviViaDatabase database, int taskId)
 		{
