@@ -12,6 +12,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
     using System.Collections;
     using CyviVia.ManagementSuite.Diagnostics;
     using System.Data;
+    using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
 
     public class NameHelper
     {

@@ -7,7 +7,6 @@
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Database.Tasks;
-using TaskStatusObj = CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks.DelegatedTaskStatus;
 using TaskObj = CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks.DelegatedTask;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.Data

@@ -446,7 +446,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 				{
 					apiLib = new APMAPI(database);
 
-					if (apiLib.GetLdapServer(directoryId, ref l))
+					if (apiLib.GetLdapServer(directoryId, out l))
 					{
 						server = l.urlData;
 						user = l.ldap_user_name;
@@ -480,14 +480,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 					// The flag is the negation of the find result, so the loop runs while the last
 					// FindFirstQuery or FindNextQuery call returned true and stops at the first
 					// false.
-					bool operationSuccess = !apiLib.FindFirstQuery(ref q);
+					bool operationSuccess = !apiLib.FindFirstQuery(out q);
 					while (!operationSuccess)
 					{
 						if (q.ldap_server_id == directoryId)
 						{
 							apiLib.DeleteQuery(q.queryid);
 						}
-						operationSuccess = !apiLib.FindNextQuery(ref q);
+						operationSuccess = !apiLib.FindNextQuery(out q);
 					}
 
 					apiLib.DeleteLdapServer(directoryId);
@@ -555,7 +555,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 				APMAPI apiLib = new APMAPI(database);
 			
 				QUERY_APM_DATA q = new QUERY_APM_DATA();
-				if (!apiLib.GetQueryByName(name, ref q))
+				if (!apiLib.GetQueryByName(name, out q))
 				{
 					q = new QUERY_APM_DATA();
 					q.queryid = -1;
@@ -593,14 +593,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 				APMAPI apiLib = new APMAPI(database);
 
 				QUERY_APM_DATA q = new QUERY_APM_DATA();
-				bool operationSuccess = !apiLib.FindFirstQuery(ref q);
+				bool operationSuccess = !apiLib.FindFirstQuery(out q);
 				while (!operationSuccess)
 				{
 					if (q.query_type == 2 && directoryId == q.ldap_server_id)
 					{
 						queries.Add(q.queryid, q.query_name);
 					}
-					operationSuccess = !apiLib.FindNextQuery(ref q);
+					operationSuccess = !apiLib.FindNextQuery(out q);
 				}
 			}
 
@@ -619,14 +619,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 				APMAPI apiLib = new APMAPI(database);
 
 				QUERY_APM_DATA q = new QUERY_APM_DATA();
-				bool operationSuccess = !apiLib.FindFirstQuery(ref q);
+				bool operationSuccess = !apiLib.FindFirstQuery(out q);
 				while (!operationSuccess)
 				{
 					if (q.query_type == 2)
 					{
 						queries.Add(q.queryid, q.query_name);
 					}
-					operationSuccess = !apiLib.FindNextQuery(ref q);
+					operationSuccess = !apiLib.FindNextQuery(out q);
 				}
 			}
 
@@ -658,7 +658,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 				APMAPI apiLib = new APMAPI(database);
 
 				QUERY_APM_DATA q = new QUERY_APM_DATA();
-				apiLib.GetQuery(queryId, ref q);
+				apiLib.GetQuery(queryId, out q);
 				queryRootData = q.queryRootData;
 				queryData = q.queryData;
 				queryName = q.query_name;
@@ -677,7 +677,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 				APMAPI apiLib = new APMAPI(database);
 
 				QUERY_APM_DATA q = new QUERY_APM_DATA();
-				apiLib.GetQuery(queryId, ref q);
+				apiLib.GetQuery(queryId, out q);
 				q.query_name = queryName;
 				q.queryData = queryData;
 				apiLib.ModifyQuery(q);

@@ -92,7 +92,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 
 		public void DeleteAll(int taskId)
 		{
-			ExecuteQuery(taskId, Sql.TaskFilesDeleteAll, new string[]{TaskIdToString(taskId)});
+			ExecuteQuery(taskId, Sql.TaskFilesDeleteTask, new string[]{TaskIdToString(taskId)});
 		}
 	}
 }

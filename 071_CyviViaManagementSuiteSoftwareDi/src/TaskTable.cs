@@ -313,7 +313,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
                 foreach (DataRow row in temp.Rows)
                 {
                     cfgData = new Database.TASK_CFG_DATA();
-                    if ( Database.Tasks.TaskConfiguration.FillTaskConfigDataFromRow(row, out cfgData))
+                    if ( Database.Tasks.TaskConfiguration.FillTaskConfigDataFromRow(row, ref cfgData))
                     {
                         table.Add(cfgData.cfgid, cfgData);
                     }

@@ -444,6 +444,9 @@ namespace CyviVia.ManagementSuite.Database
     {
         SqlServer,
         Oracle,
-        MySql
+        MySql,
+        // The names 071 uses (aliases after the names they stand for).
+        SQLServer = SqlServer,
+        MySQL = MySql
     };
 }

@@ -84,6 +84,14 @@ namespace CyviVia.ManagementSuite.Database
             get { return _provider != null && _provider.ToLower().Contains("ora"); }
         }
 
+        /// <summary>
+        /// Oracle or SQL Server, by the connection's provider.
+        /// </summary>
+        public DatabaseType DatabaseType
+        {
+            get { return IsOracle ? DatabaseType.Oracle : DatabaseType.SqlServer; }
+        }
+
         public bool IsUnicode { get; set; }
 
         public bool IsRollup { get; set; }
@@ -463,6 +471,17 @@ namespace CyviVia.ManagementSuite.Database
         public void InsertDataTable(DataTable table, OleDbCommand insertCommand)
         {
             InsertDataTable(table, insertCommand, null);
+        }
+
+        /// <summary>
+        /// A command made as the framework's own OLE DB class goes through an equal stand-in command.
+        /// </summary>
+        public void InsertDataTable(DataTable table, System.Data.OleDb.OleDbCommand insertCommand)
+        {
+            OleDbCommand command = new OleDbCommand(insertCommand.CommandText);
+            foreach (System.Data.OleDb.OleDbParameter parameter in insertCommand.Parameters)
+                command.Parameters.Add(parameter.ParameterName, parameter.OleDbType, parameter.Size, parameter.SourceColumn);
+            InsertDataTable(table, command, null);
         }
 
         public void InsertDataTable(DataTable table, OleDbCommand insertCommand, OleDbCommand updateCommand)

@@ -6,7 +6,7 @@ using CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.ManagementSuite.Data
 {
-	public class DatabaseProvider
+	public partial class DatabaseProvider
 	{
 		private string _connectionString;
 

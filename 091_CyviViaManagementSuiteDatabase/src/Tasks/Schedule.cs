@@ -30,6 +30,15 @@ namespace CyviVia.ManagementSuite.Database.Tasks
             return row == null ? new SNAPIN_DATA() : GetSnapinDataFromRow(row);
         }
 
+        /// <summary>
+        /// Adds the executable of that name, or points the one there at exeUNC and clsID.
+        /// </summary>
+        public static void RegisterTaskSnapin(CyviViaDatabase database, string snapinName, string exeUNC, string clsID)
+        {
+            if (database.ExecuteNonQueryP("UPDATE LD_SCHEDULE_EXE SET EXE_UNC = ?, EXE_CLSID = ? WHERE EXE_NAME = ?", exeUNC, clsID, snapinName) == 0)
+                database.ExecuteInsertP("LD_SCHEDULE_EXE", new string[] { "EXE_NAME", "EXE_UNC", "EXE_CLSID" }, new object[] { snapinName, exeUNC, clsID });
+        }
+
         private static SNAPIN_DATA GetSnapinDataFromRow(DataRow row)
         {
             SNAPIN_DATA snapinData = new SNAPIN_DATA();

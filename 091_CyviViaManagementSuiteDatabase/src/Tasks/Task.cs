@@ -32,7 +32,10 @@ namespace CyviVia.ManagementSuite.Database.Tasks
             SCRIPTTYPE_OTHER = 0,
 
             /// <summary/>
-            SCRIPTTYPE_OSD = 1
+            SCRIPTTYPE_OSD = 1,
+
+            /// <summary>No script type asked for (071's name).</summary>
+            UNSET = SCRIPTTYPE_ANY
         }
 
 		/// <summary/>

@@ -54,6 +54,14 @@ namespace CyviVia.ManagementSuite.Database.Tasks
             return true;
         }
 
+        /// <summary>
+        /// The configuration of the task, or 0.
+        /// </summary>
+        public static int GetFromTask(CyviViaDatabase database, int taskId)
+        {
+            return database.ExecuteScalarP("SELECT LD_TASK_CONFIG_IDN FROM LD_TASK WHERE LD_TASK_IDN = ?", taskId);
+        }
+
         public static void Delete(CyviViaDatabase database, int cfgId)
         {
             database.ExecuteDelete("LD_TASK_CONFIG", cfgId);

@@ -25,6 +25,20 @@ namespace CyviVia.ManagementSuite.Database.Tasks
 			return DelegatedTaskBit == (taskId & DelegatedTaskBit);
 		}
 
+		public static bool IsDelegatedTask( uint taskId )
+		{
+			return IsDelegatedTask( unchecked((int)taskId) );
+		}
+
+		/// <summary>
+		/// Who delegated a task to this core.
+		/// </summary>
+		public enum DelegationType
+		{
+			none = 0,
+			scheduler = 1
+		}
+
 		public static int DelegatedTaskId( int taskId )
 		{
 			return DelegatedTaskMask & taskId;

@@ -1,0 +1,15 @@
+// SQL Server through OLE DB goes to the SqlServerOleDb stand-in. OleDbType still comes from
+// System.Data; a "using System.Data.OleDb;" inside a namespace block would win over these
+// aliases, so the files of this project import it only here.
+global using System.Data.OleDb;
+global using OleDbConnection = SqlServerOleDb.OleDbConnection;
+global using OleDbCommand = SqlServerOleDb.OleDbCommand;
+global using OleDbParameter = SqlServerOleDb.OleDbParameter;
+global using OleDbParameterCollection = SqlServerOleDb.OleDbParameterCollection;
+global using OleDbDataAdapter = SqlServerOleDb.OleDbDataAdapter;
+global using OleDbDataReader = SqlServerOleDb.OleDbDataReader;
+global using OleDbTransaction = SqlServerOleDb.OleDbTransaction;
+global using OleDbException = SqlServerOleDb.OleDbException;
+global using OleDbSchemaGuid = SqlServerOleDb.OleDbSchemaGuid;
+// Both CyviVia.ManagementSuite.Database and .Diagnostics hold a RollingLog that writes the same log.
+global using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
