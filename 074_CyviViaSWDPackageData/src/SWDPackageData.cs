@@ -100,6 +100,11 @@ namespace CyviVia.SWD.Package.Data {
 		/// </summary>
 		DeletePackageRelationships,
 		GetChildRelationships,
+
+		// The names Package's finds use (aliases after the names they stand for).
+		SelectPackageByLegacyAPMGuid = FindPackageByLegacyApmGuid,
+		SelectPackagesByTypeAndName = FindPackageByName,
+		SelectPrivatePackagesByTypeAndNameAndUser = FindPackageByNameAndUser,
 	}
 
 	/// <summary>

@@ -445,8 +445,11 @@ namespace CyviVia.ManagementSuite.Database
         SqlServer,
         Oracle,
         MySql,
-        // The names 071 uses (aliases after the names they stand for).
+        // The names 071 and 074 use (aliases after the names they stand for): 074 names the
+        // engines by their client, OLE DB for Oracle and SqlClient for SQL Server.
         SQLServer = SqlServer,
-        MySQL = MySql
+        MySQL = MySql,
+        SqlClient = SqlServer,
+        OleDb = Oracle
     };
 }
