@@ -1237,3 +1237,83 @@ CREATE TABLE IF NOT EXISTS patchtrend (patchtrend_idn serial PRIMARY KEY, vulner
 CREATE TABLE IF NOT EXISTS patchtrendcompcounts (patchtrendcompcounts_idn serial PRIMARY KEY, logdate timestamp, severity int,
     type int, detectedcount int, scannedcount int, notscannedcount int);
 -- ===== end of 076
+-- ===== issue 21 (085 Apm, 071 SoftwareDistribution.Data, 074/080 SWD.Package, 038 ApmUpgrade)
+-- 074 EPackage and its related rows: the package's columns, the file-hash rows its files point at,
+-- its additional files, detection items, dependency and conflict links, and the RPM libraries.
+ALTER TABLE package ADD COLUMN IF NOT EXISTS type int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS package_files_hash_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS install int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS command_line varchar(1024);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS heal_options int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS background int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS pre_req_query_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS package_guid varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS legacyapmguid varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS legacyapmname varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS runas int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS uacelevation int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS disableclientqueue int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS desktopshortcut int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS shortcutname varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS shortcutpath varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS enablevirtualappshortcuts int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS iscyviviavirtualapp2 int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS disablewow64redirect int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS runmsiexecdirectly int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS uninstall_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS revision int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS package_files_hash (
+    package_files_hash_idn serial PRIMARY KEY,
+    full_path        varchar(1024),
+    hash             varchar(255),
+    file_size        bigint
+);
+CREATE TABLE IF NOT EXISTS package_files (
+    package_files_idn serial PRIMARY KEY,
+    package_idn      int,
+    package_files_hash_idn int,
+    flags            int,
+    command_line     varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS package_detection (
+    package_idn      int,
+    name             varchar(255),
+    value            varchar(1024),
+    item_order       int
+);
+CREATE TABLE IF NOT EXISTS package_relationships (
+    package_relationships_idn serial PRIMARY KEY,
+    package_idn      int,
+    relationship_idn int,
+    type             int
+);
+CREATE TABLE IF NOT EXISTS package_rpm_info (
+    package_rpm_info_idn serial PRIMARY KEY,
+    rpmname          varchar(1024),
+    hashcode         varchar(255)
+);
+CREATE TABLE IF NOT EXISTS package_rpm_dependencies (
+    package_rpm_dependencies_idn serial PRIMARY KEY,
+    package_rpm_info_idn int,
+    libraryname      varchar(1024),
+    librarytype      int,
+    librarytoken     int,
+    libraryversion   varchar(255)
+);
+CREATE TABLE IF NOT EXISTS package_rpm_lib_ex (
+    package_rpm_lib_ex_idn serial PRIMARY KEY,
+    libraryname      varchar(1024)
+);
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS publish int;
+CREATE TABLE IF NOT EXISTS customgroupzone (customgroup_idn int);
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contenttype varchar(255);
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contentidn int;
+-- ===== end of issue 21

@@ -388,8 +388,18 @@ namespace CyviVia.ManagementSuite.Database
             return ToInt(ExecuteScalarObject(sql, null), 0);
         }
 
+        /// <summary>
+        /// Callers may put the value for no row before the values: a leading int with one value
+        /// more than the statement has ? markers is that default.
+        /// </summary>
         public int ExecuteScalarP(string sql, params object[] parameters)
         {
+            if (parameters != null && parameters.Length > 0 && parameters[0] is int && parameters.Length == CountMarkers(sql) + 1)
+            {
+                object[] values = new object[parameters.Length - 1];
+                Array.Copy(parameters, 1, values, 0, values.Length);
+                return ExecuteScalarP(sql, (int)parameters[0], values);
+            }
             return ToInt(ExecuteScalarObject(sql, parameters), 0);
         }
 
