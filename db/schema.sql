@@ -269,19 +269,20 @@ CREATE TABLE IF NOT EXISTS ld_task (
     last_reschedule_timet int,
     skeleton_complete int
 );
--- The first five columns in this order: TaskMachine.AddComputersToTask fills rows by position.
+-- The columns in this order: TaskMachine.AddComputersToTask fills rows by position (the first five,
+-- or all eleven with the source type and id last).
 CREATE TABLE IF NOT EXISTS ld_task_machine (
     ld_task_idn      int,
     computer_idn     int,
     mac_status       int,
     mac_retcode      int,
     mac_woke_up      int,
-    source_type      int,
-    source_idn       int,
     status_time      timestamp,
-    apm_policy_users_idn int,
+    retcode_message  varchar(4000),
     custom_message   varchar(4000),
-    retcode_message  varchar(4000)
+    apm_policy_users_idn int,
+    source_type      int,
+    source_idn       int
 );
 CREATE TABLE IF NOT EXISTS ld_ldap_targets (
     ld_ldap_targets_idn serial PRIMARY KEY,
@@ -1316,4 +1317,50 @@ ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS publish int;
 CREATE TABLE IF NOT EXISTS customgroupzone (customgroup_idn int);
 ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contenttype varchar(255);
 ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contentidn int;
+-- 085 TargetedApmTasks, TaskPolicy, SWDVersion: delegated tasks' package, machines, directory targets and
+-- per-machine status; a task's APM policy; the agent version of a device.
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packagename varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packageapmguid varchar(255);
+CREATE TABLE IF NOT EXISTS delegatedtaskmachines (
+    delegatedtaskmachines_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    computer_idn     int
+);
+CREATE TABLE IF NOT EXISTS delegatedldaptargets (
+    delegatedldaptargets_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    apm_policy_users_idn int
+);
+CREATE TABLE IF NOT EXISTS delegatedstatus (
+    delegatedstatus_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    computer_idn     int,
+    machinestatus    int,
+    machineretcode   int,
+    custommessage    varchar(4000)
+);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS taskpolicy_idn serial;
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS legacyapmcmdline varchar(4000);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS full_path varchar(1024);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS hash varchar(255);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS apmtype int;
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS apmfrequency int;
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS apmperiodicperiod int;
+CREATE TABLE IF NOT EXISTS scanner (computer_idn int, version varchar(64), type varchar(255));
+-- An ld_task_machine made before its source type and id moved last is made again in the order above.
+DO $$ BEGIN
+    IF (SELECT attnum FROM pg_attribute WHERE attrelid = 'ld_task_machine'::regclass AND attname = 'source_type')
+        < (SELECT attnum FROM pg_attribute WHERE attrelid = 'ld_task_machine'::regclass AND attname = 'status_time') THEN
+        ALTER TABLE ld_task_machine RENAME TO ld_task_machine_reordered;
+        CREATE TABLE ld_task_machine (ld_task_idn int, computer_idn int, mac_status int, mac_retcode int, mac_woke_up int,
+            status_time timestamp, retcode_message varchar(4000), custom_message varchar(4000), apm_policy_users_idn int,
+            source_type int, source_idn int);
+        INSERT INTO ld_task_machine SELECT ld_task_idn, computer_idn, mac_status, mac_retcode, mac_woke_up, status_time,
+            retcode_message, custom_message, apm_policy_users_idn, source_type, source_idn FROM ld_task_machine_reordered;
+        DROP TABLE ld_task_machine_reordered;
+    END IF;
+END $$;
 -- ===== end of issue 21

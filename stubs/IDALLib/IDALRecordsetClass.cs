@@ -75,9 +75,10 @@ namespace IDALLib
         }
 
         /// <summary>
-        /// The SELECT for a query: the root component's key and each field's column, the tables
-        /// of other components joined on the root's key, the filter's paths as columns and its
-        /// double-quoted values as literals, and the sort fields as the order.
+        /// The SELECT for a query: each field's column in order (the root component's key when no
+        /// field is asked for), the tables of other components joined on the root's key, the
+        /// filter's paths as columns and its double-quoted values as literals, and the sort fields
+        /// as the order. A component's "ID" attribute is its key.
         /// </summary>
         public string GetSQL(string conStr, string filter, ref object sortList, ref object columnTypes, ref object fields, int limit)
         {
@@ -95,19 +96,21 @@ namespace IDALLib
                     string table = Stored(connection, "METAOBJECTS", "OBJECTNAME", names.Length > 1 ? names[names.Length - 2] : names[0]);
                     if (root == null) root = Stored(connection, "METAOBJECTS", "OBJECTNAME", names[0]);
                     if (!tables.Contains(table)) tables.Add(table);
-                    return table + "." + Stored(connection, "METAATTRIBUTES", "ATTRNAME", names[names.Length - 1]);
+                    string attribute = names[names.Length - 1];
+                    return table + "." + (string.Equals(attribute, "ID", StringComparison.OrdinalIgnoreCase)
+                        ? table + "_Idn" : Stored(connection, "METAATTRIBUTES", "ATTRNAME", attribute));
                 };
-                foreach (object field in fieldList) columns.Add(column(Convert.ToString(field)));
+                // Empty entries (callers pass { "" } for none) name nothing.
+                foreach (object field in fieldList) if (Convert.ToString(field).Length > 0) columns.Add(column(Convert.ToString(field)));
                 var order = new List<string>();
-                foreach (object sort in sorts) order.Add(column(Convert.ToString(sort)));
+                foreach (object sort in sorts) if (Convert.ToString(sort).Length > 0) order.Add(column(Convert.ToString(sort)));
                 string where = string.IsNullOrEmpty(filter) ? string.Empty : PathPattern.Replace(filter, m => column(m.Value));
                 where = Regex.Replace(where, "\"([^\"]*)\"", m => "'" + m.Groups[1].Value.Replace("'", "''") + "'");
                 if (root == null) throw new ArgumentException("The query names no attribute.");
 
                 var sql = new StringBuilder("SELECT ");
                 if (limit > 0) sql.Append("TOP ").Append(limit).Append(' ');
-                sql.Append(root).Append('.').Append(root).Append("_Idn");
-                foreach (string c in columns) sql.Append(", ").Append(c);
+                sql.Append(columns.Count == 0 ? root + "." + root + "_Idn" : string.Join(", ", columns.ToArray()));
                 sql.Append(" FROM ").Append(root);
                 foreach (string table in tables)
                     if (!string.Equals(table, root, StringComparison.OrdinalIgnoreCase))

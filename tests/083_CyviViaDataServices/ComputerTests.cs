@@ -14,10 +14,12 @@ namespace Tests.DataServicesDatabase
             int gone, kept;
             using (IDatabase db = DBProvider.GetDatabaseInstance())
             {
-                db.ExecuteNonQuery("INSERT INTO Computer (DeviceName) VALUES (?)", "gone");
-                gone = Convert.ToInt32(db.ExecuteScalar("SELECT MAX(Computer_Idn) FROM Computer"));
-                db.ExecuteNonQuery("INSERT INTO Computer (DeviceName) VALUES (?)", "kept");
-                kept = Convert.ToInt32(db.ExecuteScalar("SELECT MAX(Computer_Idn) FROM Computer"));
+                // Names of their own: other tests add devices at the same time.
+                string goneName = "gone-" + Guid.NewGuid().ToString("N"), keptName = "kept-" + Guid.NewGuid().ToString("N");
+                db.ExecuteNonQuery("INSERT INTO Computer (DeviceName) VALUES (?)", goneName);
+                gone = Convert.ToInt32(db.ExecuteScalar("SELECT MAX(Computer_Idn) FROM Computer WHERE DeviceName = ?", goneName));
+                db.ExecuteNonQuery("INSERT INTO Computer (DeviceName) VALUES (?)", keptName);
+                kept = Convert.ToInt32(db.ExecuteScalar("SELECT MAX(Computer_Idn) FROM Computer WHERE DeviceName = ?", keptName));
                 db.ExecuteNonQuery("INSERT INTO Memory (Computer_Idn, BytesTotal) VALUES (?, ?)", gone, 512);
                 db.ExecuteNonQuery("INSERT INTO Memory (Computer_Idn, BytesTotal) VALUES (?, ?)", kept, 512);
             }
