@@ -1363,4 +1363,57 @@ DO $$ BEGIN
         DROP TABLE ld_task_machine_reordered;
     END IF;
 END $$;
+-- 071 TaskTable, ApmCommandLines, DelegatedTask/DelegatedMachine, TaskLog, TaskFilesTable, PreferredServerTable,
+-- ClearHashData: install command lines per agent version, delegated tasks with their package, machines' status
+-- and logs, task files, preferred servers with their address ranges (padded text), the core's hash-clear time.
+ALTER TABLE apmcommandlines ADD COLUMN IF NOT EXISTS apmcommandlines_idn serial;
+ALTER TABLE apmcommandlines ADD COLUMN IF NOT EXISTS version int;
+ALTER TABLE apmcommandlines ADD COLUMN IF NOT EXISTS cmdline varchar(4000);
+CREATE TABLE IF NOT EXISTS delegatedapmcmds (
+    delegatedapmcmds_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    version          int,
+    cmdline          varchar(4000)
+);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS skeletoncomplete int DEFAULT 0;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS delegatingusername varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS delegatingtaskname varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS limitbyallowedmachines int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS apmfrequency int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS apmperiodicperiod int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS apmtype int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packagedescription varchar(1024);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packageprimaryfile varchar(1024);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packageprimaryfilehash varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packagetype int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS remote_object_name varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS remote_object_hash varchar(255);
+ALTER TABLE delegatedstatus ADD COLUMN IF NOT EXISTS statustime timestamp;
+ALTER TABLE delegatedstatus ADD COLUMN IF NOT EXISTS apm_policy_users_idn int;
+ALTER TABLE distributiontasklog ADD COLUMN IF NOT EXISTS distributiontasklog_idn serial;
+ALTER TABLE distributiontasklog ADD COLUMN IF NOT EXISTS logdata text;
+CREATE TABLE IF NOT EXISTS delegatedtaskmachinelog (
+    delegatedtaskmachinelog_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    computer_idn     int,
+    logdata          text
+);
+ALTER TABLE taskfiles ADD COLUMN IF NOT EXISTS sourceuri varchar(1024);
+ALTER TABLE taskfiles ADD COLUMN IF NOT EXISTS destinationpath varchar(1024);
+ALTER TABLE taskfiles ADD COLUMN IF NOT EXISTS hash varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS preferredserver_idn serial;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS servername varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS testingoptions int;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS httptesturi varchar(1024);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS credentials varchar(4000);
+CREATE TABLE IF NOT EXISTS preferredserveriplimit (
+    preferredserveriplimit_idn serial PRIMARY KEY,
+    preferredserver_idn int,
+    startingipaddress varchar(64),
+    endingipaddress  varchar(64)
+);
+CREATE TABLE IF NOT EXISTS ldtaskcorestate (lasthashcleartime int);
+INSERT INTO ldtaskcorestate (lasthashcleartime) SELECT 0 WHERE NOT EXISTS (SELECT 1 FROM ldtaskcorestate);
 -- ===== end of issue 21

@@ -237,12 +237,16 @@ namespace CyviVia.ManagementSuite.Database
         {
             OleDbCommand command = new OleDbCommand(sql, _connection, _transaction);
             command.CommandTimeout = Timeout;
+            // Callers also hand the values as one array (an ArrayList's ToArray(Type)).
+            object[] values = parameters as object[];
+            if (values != null && values.Length == 1 && values[0] is Array && !(values[0] is byte[]))
+                parameters = (Array)values[0];
             if (parameters != null)
             {
                 foreach (object item in parameters)
                 {
-                    // Callers also pass ready OleDbParameter objects: their values are bound.
-                    object value = item is OleDbParameter ? ((OleDbParameter)item).Value : item;
+                    // Callers also pass ready OLE DB parameter objects: their values are bound.
+                    object value = item is System.Data.Common.DbParameter ? ((System.Data.Common.DbParameter)item).Value : item;
                     OleDbParameter parameter = command.CreateParameter();
                     // An enum goes in as its number, as OLE DB takes it.
                     parameter.Value = value == null ? DBNull.Value : value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value;
