@@ -34,8 +34,9 @@ namespace CyviVia.ManagementSuite.Database.Tasks
             /// <summary/>
             SCRIPTTYPE_OSD = 1,
 
-            /// <summary>No script type asked for (071's name).</summary>
-            UNSET = SCRIPTTYPE_ANY
+            /// <summary>No script type asked for (071's and 007's names).</summary>
+            UNSET = SCRIPTTYPE_ANY,
+            Unknown = SCRIPTTYPE_ANY
         }
 
 		/// <summary/>
