@@ -19,7 +19,7 @@ using CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.ManagementSuite.Data
 {
-	public class Exportable : DBSaveable
+	public partial class Exportable : DBSaveable
 	{
 		private int _id;
 		private string _name;
