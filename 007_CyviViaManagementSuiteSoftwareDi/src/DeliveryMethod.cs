@@ -1483,7 +1483,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			DeliveryMethod ret = new DeliveryMethod(this);
 			ret.Id = -1;
             ret._eDeliveryMethod.Guid = null;
-			ret.Name = NameHelper.GetUniqueName(_connectionString, this.Name, NameHelper.NameTypes.Method, MethodTable.MaxNameLength);
+			ret.Name = NameHelper.GetUniqueName(_connectionString, this.Name, Data.NameHelper.NameTypes.DeliveryMethod, MethodTable.MaxNameLength);
 
 			return ret;
 		}

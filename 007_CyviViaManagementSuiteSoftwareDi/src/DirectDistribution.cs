@@ -24,7 +24,6 @@ using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Database.Tasks;
 using CyviVia.ManagementSuite.APM.Interfaces;
 using CyviVia.ManagementSuite.Diagnostics;
-using CyviVia.ManagementSuite.Information.Data;
 using CyviVia.ManagementSuite.Queries;
 using CyviVia.ManagementSuite.SoftwareDistribution.Data;
 

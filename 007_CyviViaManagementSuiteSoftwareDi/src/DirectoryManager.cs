@@ -657,7 +657,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				// The data layer reports a rejected save by returning false and putting a message
 				// key in valid; that key is translated and thrown. A false result with an empty
 				// key raises nothing.
-				if (!dm.SaveQuery(connectionString, serverId, name, LDAPRoot, query, ref valid))
+				if (!dm.SaveQuery(connectionString, serverId, name, LDAPRoot, query, out valid))
 				{
 					if (!valid.Equals(""))
 					{
@@ -839,7 +839,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			try
 			{
 				CyviVia.ManagementSuite.SoftwareDistribution.Data.DirectoryManager dm = new CyviVia.ManagementSuite.SoftwareDistribution.Data.DirectoryManager(connectionString);
-				dm.GetQuery(connectionString, queryId, ref qLDAPServerId, ref qName, ref qRootData, ref qData);
+				dm.GetQuery(connectionString, queryId, out qLDAPServerId, out qName, out qRootData, out qData);
 			}
 			catch (Exception e)
 			{
@@ -1115,7 +1115,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 					{
 						CyviVia.ManagementSuite.Database.LDAP_OBJECT_TYPE apmObjType = GetLdapObjectType(objectType);
 
-						if (CyviVia.ManagementSuite.SoftwareDistribution.Apm.ApmLdapObject.GetUser(cyviviaDatabase, samName, ref pk))
+						if (CyviVia.ManagementSuite.SoftwareDistribution.Apm.ApmLdapObject.GetUser(cyviviaDatabase, samName, out pk))
 						{
 							// Update the attributes of this object if we need to
 							if (pk.objectType != apmObjType)

@@ -15,47 +15,6 @@ using CyviVia.ManagementSuite.Data;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 {
-	public enum FileReplJobTypeEnum
-	{
-		All,
-		Current,
-		Future,
-		Past,
-		NotScheduled
-	}
-
-	/// <summary>
-	/// CurrentCode and LastResultCode hold these values as integers, and the queries compare them
-	/// numerically: None (0) means idle, and the Past list keeps only rows whose LastResultCode is
-	/// greater than 0.
-	/// </summary>
-	public enum ReplicatorResultEnum
-	{
-		None = 0,
-		Ok = 1,
-		Warning = 2,
-		Failed = 3,
-		Paused = 4,
-		Skipped = 5,
-		TimedOut = 6,
-		Completed = 7,
-		Queued = 8,
-		RunningRemoteDecryptCommand = 9,
-		RunningRemoteEncryptCommand = 10,
-		Undefined = Int32.MaxValue,
-	}
-
-	/// <summary>
-	/// Stored as an integer in the Paused column; the update statements cast it, so reordering
-	/// members would change what saved rows mean.
-	/// </summary>
-	public enum ReplicatorActionEnum
-	{
-		Continue,
-		Pause,
-		Cancel
-	}
-
     public class FileReplJob : DBSaveable
     {
 		/// <summary>
@@ -456,7 +415,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 		public void SaveLog()
 		{
-			DB.db.ExecuteUpdate("FileReplJob", "JobLog", this.JobLog, this.ID);
+			DB.db.ExecuteUpdateP("FileReplJob", "JobLog", this.JobLog, this.ID);
 		}
 
 		/// <summary>

@@ -7,7 +7,6 @@
 using System.Data.SqlClient;
 using System.Runtime.InteropServices;
 
-using CyviVia.ManagementSuite.APM;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Queries;
 using CyviVia.ManagementSuite.SmtpEmail;
@@ -48,6 +47,8 @@ public interface IAuthProvider
         NEVER = 0,
         IF_NEEDED = 1,
         ALWAYS = 2,
+        // The default delivery method's choice: reboot if needed, the user choosing when.
+        DEFER_TO_USER = IF_NEEDED,
     }
     
     public enum VIEW_FILTERS
@@ -80,7 +81,11 @@ public interface IAuthProvider
         /// to it.
         /// </summary>
         ALL = 3502,
-        ALL_LDSM = 3503
+        ALL_LDSM = 3503,
+        /// <summary>
+        /// The return code template a policy carries with it: never stored on its own.
+        /// </summary>
+        POLICY = 3504
     }
 
     #region TaskMachineStatus DB values
@@ -135,6 +140,7 @@ public interface IAuthProvider
         ANY = 0,
         WAN = 1,
         LAN = 2,
+        NO_LIMIT = ANY,
     }
 
     public enum TIMEOUT_PERIOD
@@ -169,7 +175,8 @@ public interface IAuthProvider
         LDAPQuery = 2,
         SingleTarget = 4,
         StatusOnly = 5,
-        LDAPObject = 100
+        LDAPObject = 100,
+        LdapObject = LDAPObject
     }
 
     public enum FileReplJobTypeEnum

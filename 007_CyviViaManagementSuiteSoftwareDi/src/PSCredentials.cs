@@ -61,7 +61,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			}
 			else
 			{
-				return UserInfo.GetUsers(encryptedString, out domains, out users, out passwords);
+				return CyviVia.Shared.RAXfer.UserInfo.GetUsers(encryptedString, out domains, out users, out passwords);
 			}
 		}
 		

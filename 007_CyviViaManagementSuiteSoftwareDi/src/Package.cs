@@ -117,7 +117,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 // Create a manager
                 _packageTable = new CyviVia.SWD.Package.Data.Package(connectionString);
                 // Options are: New package, or load an existing package
-                if (0 < packageIdn && _packageTable.Load(packageIdn, ref _PackageData))
+                if (0 < packageIdn && _packageTable.Load(packageIdn, out _PackageData))
                 {
                     LoadAdditionalData();
                 }
@@ -314,7 +314,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         {
             get
             {   
-                NameHelper nameHelper = new NameHelper(_packageTable.ConnectionString, NameHelper.NameTypes.Item);
+                Data.NameHelper nameHelper = new Data.NameHelper(_packageTable.ConnectionString, Data.NameHelper.NameTypes.Package);
                 string basename = L10n.GetString("Package.Default.Name");
                 if (nameHelper.IsNameUnique(basename)) {
                     return basename;
@@ -882,7 +882,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             {
                 return L10n.GetString("Error.PackageNameTooLong");
             }
-            if (false == NameHelper.IsNameUnique(DB.db.ConnectionString, Name.Trim(), NameHelper.NameTypes.Item, _PackageData.PackageIdn))
+            if (false == NameHelper.IsNameUnique(DB.db.ConnectionString, Name.Trim(), Data.NameHelper.NameTypes.Package, _PackageData.PackageIdn))
             {
                 return L10n.GetString("Error.PackageNameNotUnique");
             }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Data;
 
 using CyviVia.SWD.Package.Data;
-using L10n = CyviVia.ManagementSuite.Localization.LocalizationManager;
+using L10n = CyviVia.ManagementSuite.SoftwareDistribution.Business.L10n;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 {

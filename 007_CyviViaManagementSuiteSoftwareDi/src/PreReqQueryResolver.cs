@@ -25,7 +25,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			// exception is written to the rolling log and is never passed back to the COM caller.
 			try
 			{
-				TaskTable taskTable = new TaskTable(connectionString);
+				Data.TaskTable taskTable = new Data.TaskTable(connectionString);
 				int[] preReqQueryIds = taskTable.GetAllTargetedPreReqQueryIds();
 				foreach(int preReqQueryId in preReqQueryIds)
 				{

@@ -18,7 +18,6 @@ using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Queries;
-using CyviVia.ManagementSuite.Information.Data;
 using CyviVia.ManagementSuite.SoftwareDistribution.Data;
 using CyviVia.ManagementSuite.Information;
 
@@ -661,7 +660,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             {
                 string start = "";
                 string end = "";
-                PreferredServerIPLimitTable.ExtractDataFromRow(row, ref start, ref end);
+                PreferredServerIPLimitTable.ExtractDataFromRow(row, out start, out end);
 
                 IPAddressRange ipAddressRange = new IPAddressRange();
                 ipAddressRange.DBStart = start;

@@ -13,7 +13,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	/// <summary>
 	/// A header section of an RPM package.
 	/// </summary>
-	class RPMHeaderSection
+	partial class RPMHeaderSection
 	{
 		byte [] magic = new byte[3];
 		byte [] storeData;

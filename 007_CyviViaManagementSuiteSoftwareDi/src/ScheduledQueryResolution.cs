@@ -15,6 +15,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	using CyviVia.ManagementSuite.Database;
 	using CyviVia.ManagementSuite.SoftwareDistribution.Data;
 	using CyviVia.ManagementSuite.Diagnostics;
+	using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
 	using CyviVia.ManagementSuite.Data;
 
 	/// <summary>
@@ -119,7 +120,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			if (GlobalQueryTypes.QUERY_LDAP == query.Type)
 			{
 			  RollingLog.Log(ProcessIdPrefix + "Resolving LDAP query " + query.Id);
-				resolvedTargets = CyviVia.DirectoryService.Browse.DirectoryManager.ResolveLDAPQueryEx(database.ConnectionString, query.Id);
+				resolvedTargets = DirectoryManager.ResolveLDAPQueryEx(database.ConnectionString, query.Id);
 			}
 			else if (GlobalQueryTypes.QUERY_DATABASE == query.Type)
 			{

@@ -13,10 +13,9 @@ using System.Data;
 using System.IO;
 using System.Diagnostics;
 using System.Reflection;
-using Win32 = CyviVia.ManagementSuite.Win32;
+using Win32 = CyviVia.ManagementSuite.SoftwareDistribution.Business.Win32;
 using SoftwareDistributionData = CyviVia.ManagementSuite.SoftwareDistribution.Data;
 using CyviVia.ManagementSuite.Data;
-using GlobalConstants = CyviVia.ManagementSuite.Database.GlobalConstants;
 
 using System.Runtime.InteropServices;
 using CyviVia.ManagementSuite.Database;
@@ -98,13 +97,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 queueEntry.processingDelayStartTime = EmptyDateTime;// init the type
 
                 SoftwareDistributionData.SchedulerDirectoryQueueTable.QueueEntryFromRow(row,
-                    out queueEntry.name,
-                    out queueEntry.executable,
-                    out queueEntry.parameters,
-                    out queueEntry.relativePath,
-                    out queueEntry.searchFilter,
-                    out queueEntry.processingDelay,
-                    out queueEntry.silent);
+                    ref queueEntry.name,
+                    ref queueEntry.executable,
+                    ref queueEntry.parameters,
+                    ref queueEntry.relativePath,
+                    ref queueEntry.searchFilter,
+                    ref queueEntry.processingDelay,
+                    ref queueEntry.silent);
                 _queueEntries.Add(queueEntry);
 
                 DiagnosticLog("Queue entry : " + queueEntry.name + ", executable : " + queueEntry.executable + ", path and filter : " + queueEntry.relativePath + "\\" + queueEntry.searchFilter);

@@ -1,4 +1,3 @@
-using CyviVia.Scheduler.Interfaces.TaskHandler;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.Scheduler.Interfaces;

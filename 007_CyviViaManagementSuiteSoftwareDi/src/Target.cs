@@ -26,7 +26,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	/// </summary>
 	public abstract class Target
 	{
-		private TaskTable _taskTable = null;
+		private Data.TaskTable _taskTable = null;
 		private int      _taskId   = 0;
 
 		/// <summary>
@@ -45,13 +45,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 		public Target( string connectionString, int taskId )
 		{
-			_taskTable = new TaskTable(connectionString);
+			_taskTable = new Data.TaskTable(connectionString);
 			_taskId   = taskId;
 		}
 
 		public Target( int taskId, string connectionString, int consoleUserIdn )
 		{
-			_taskTable = new TaskTable(connectionString);
+			_taskTable = new Data.TaskTable(connectionString);
 			_taskTable.ConsoleUserIdn = consoleUserIdn;
 			_taskId   = taskId;
 		}
@@ -329,7 +329,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				return new TargetLdapObject(connectionString, data, bHasLog, queryIdn, queryName);
 			else if ( data.sourceType == (int)TargetType.DbQuery && queryIdn > 0 )
 			{
-                TaskTable t = new TaskTable(connectionString);
+                Data.TaskTable t = new Data.TaskTable(connectionString);
                 t.ConsoleUserIdn = consoleUserIdn;
 				return new TargetQuery(connectionString, consoleUserIdn, data, bHasLog, queryIdn, queryName);
 			}
@@ -376,7 +376,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		/// Separate from the base class's private table; DeleteFromTask and AddToTask both use this
 		/// one.
 		/// </summary>
-		protected TaskTable    _taskTable;
+		protected Data.TaskTable    _taskTable;
 		protected string       _queryName = "";
 		/// <summary>
 		/// Stays 0 unless a positive query id was passed to the constructor.
@@ -389,7 +389,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		/// </summary>
 		public TargetMachine( string connectionString, MACHINE_DATA machineData, bool bHasLog, int queryId, string queryName ) : base(connectionString, machineData.taskid)
 		{
-			_taskTable = new TaskTable(connectionString);
+			_taskTable = new Data.TaskTable(connectionString);
 			_machineData = machineData;
 			if ( bHasLog )
 				_logfile = L10n.GetString("ColumnHeader.LogFile");

@@ -5,7 +5,6 @@
  * TargetType.DeviceGroup.
  */
 using System;
-using CyviVia.ManagementSuite.Configuration;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Queries;

@@ -35,7 +35,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	/// Tasks sort by Name through IComparable; most snapin-type checks and target counts query the
 	/// database on each read rather than caching.
 	/// </summary>
-	public class Task : IComparable
+	public class Task : CyviVia.ManagementSuite.Database.Tasks.Task, IComparable
 	{
 		public const int MaxNameLength = 255;
 
@@ -1438,7 +1438,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                         {
                             return owner.Name;
                         }
-                        return owner.Name + " (" + new CyviVia.ManagementSuite.KeyValue.User().GetUserById(owner.Owner).UserName + ")";
+                        return owner.Name + " (" + new User().GetUserById(owner.Owner).UserName + ")";
                     }
                     return string.Empty;
 
@@ -1446,7 +1446,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 					return ApmObject.GetQueryName(_taskTable.ConnectionString, queryId);
 
 				case (ETask.QueryType.devicegroup):	// Device groups
-                    CustomGroup group = new CustomGroup(_taskTable.ConnectionString, _taskTable.ConsoleUserIdn, queryId);
+                    Data.CustomGroup group = new Data.CustomGroup(_taskTable.ConnectionString, _taskTable.ConsoleUserIdn, queryId);
                     if (group.UserId == 1)
                     {
                         return group.Name;
@@ -1455,7 +1455,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                     {
                         return "";
                     }
-					return group.Name + " (" + new CyviVia.ManagementSuite.KeyValue.User().GetUserById(group.UserId).UserName + ")";
+					return group.Name + " (" + new User().GetUserById(group.UserId).UserName + ")";
 			}
 
 			return "";
@@ -1860,7 +1860,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 		public bool TargetsRequired()
 		{
-			return CyviVia.ManagementSuite.SoftwareDistribution.Data.SchedulerSnapin.TargetsRequired(SnapinName);
+			return SchedulerSnapin.TargetsRequired(SnapinName);
 		}
 
 		public bool IsSchedulable()

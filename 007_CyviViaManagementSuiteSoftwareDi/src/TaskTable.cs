@@ -15,20 +15,14 @@ using System.Collections.Specialized;
 using System.Web.Services.Protocols;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Queries;
-using CyviVia.ManagementSuite.APM;
-using CyviVia.ManagementSuite.Configuration;
 using CyviVia.ManagementSuite.Database;
-using CyviVia.ManagementSuite.DistPkg;
 using CyviVia.ManagementSuite.SmtpEmail;
 using CyviVia.ManagementSuite.ResultCodes;
 using CyviVia.ManagementSuite.Diagnostics;
-using CyviVia.ManagementSuite.Services;
-using CyviVia.ManagementSuite.Tasks;
 using CyviVia.ManagementSuite.TaskHandler;
 using CyviVia.ManagementSuite.APM.Interfaces;
 using CyviVia.ManagementSuite.SoftwareDistribution.Apm;
 using CyviVia.ManagementSuite.SoftwareDistribution.Data;
-using CyviVia.ManagementSuite.Tasks.Profile;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 {
@@ -1187,7 +1181,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	        if( 0 == taskData.cfgid )
             {
                 // First make sure the exe has not been deleted.
-                int exeId = CustomScripts.SnapinExeId(_taskTable.ConnectionString);
+                int exeId = Data.CustomScripts.SnapinExeId(_taskTable.ConnectionString);
                 // The configuration is created only when the custom scripts snapin still has an
                 // exe id above 0; otherwise SnapinNotFoundException is thrown.
                 if( 0 < exeId )

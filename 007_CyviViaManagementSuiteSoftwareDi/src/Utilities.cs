@@ -8,7 +8,6 @@ using System;
 using System.Data.SqlClient;
 using System.Web;
 using Microsoft.Win32;
-using ErrorAPI = CyviVia.ManagementSuite.ErrorAPI.TaskErrors;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 {

@@ -8,7 +8,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	using System;
 	using System.Runtime.InteropServices;
 
-	public class Win32
+	public partial class Win32
 	{
 		/// <summary>
 		/// CharSet.Ansi marshals the string arguments as ANSI, so characters outside the system

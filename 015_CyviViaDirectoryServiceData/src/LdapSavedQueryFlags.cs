@@ -8,6 +8,8 @@ namespace CyviVia.DirectoryService.Data
         IncludeBase = 1,
         IncludeOneLevel = 2,
         IncludeSubtree = 4,
-        AttributeScopedQuery = 8
+        AttributeScopedQuery = 8,
+        // A query saved in the old fixed form carries none of the flags.
+        OLDSTYLE = 0
     }
 }

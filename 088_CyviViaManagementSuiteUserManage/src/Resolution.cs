@@ -304,7 +304,15 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         [XmlEnum("SecurityPolicies/AdministratorManages"), Description("CyviVia Management Suite/Security policies/Administrator manages")]
             SecPolicyAdminMgsPol = 102,
         [XmlEnum("SecurityPolicies/OwnerManages"), Description("CyviVia Management Suite/Security policies/Owner manages")]
-            SecPolicyOwnerMgsPol = 103
+            SecPolicyOwnerMgsPol = 103,
+        // The names 007's behaviors check rights by (aliases after the rights they stand for): the
+        // agent behaviors go with agent configuration, the security behaviors with security
+        // configuration; a public behavior (ExecuteGlobalScript) needs the public-edit right.
+            RBA_Admin = Administrator,
+            RBA_LDAgentBehavior_Manager = AgentConfigEdit,
+            RBA_LDAgentBehavior_ExecuteGlobalScript = AgentConfigEditPublic,
+            RBA_TMserverBehavior_Manager = SecurityConfigsEdit,
+            RBA_TMserverBehavior_ExecuteGlobalScript = SecurityConfigsEditPublic
     }
 
     /// <summary>

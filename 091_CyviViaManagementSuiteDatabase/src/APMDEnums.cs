@@ -53,7 +53,13 @@ namespace CyviVia.ManagementSuite.Database
         RUN_ONCE = 1,
         PERIODIC = 2,
         AS_DESIRED = 3,
-        USE_DELIVERY_METHOD = 4
+        USE_DELIVERY_METHOD = 4,
+        // 007's names (aliases after the names they stand for): a policy run once, one run
+        // again after its period (the LaunchPad link's), one that follows its delivery method (the
+        // default method's).
+        ONCE = RUN_ONCE,
+        TWICE_A_DAY = PERIODIC,
+        OBJECT_TYPE_NOTIFY_SERVICE_ONLY = USE_DELIVERY_METHOD
     }
 
 
@@ -66,7 +72,13 @@ namespace CyviVia.ManagementSuite.Database
         REQUIRED = 1,
         PREFERRED = 2,
         OPTIONAL = 3,
-        USE_DELIVERY_METHOD = 4
+        USE_DELIVERY_METHOD = 4,
+        // 007's names (aliases after the names they stand for).
+        Required = REQUIRED,
+        Recommended = PREFERRED,
+        Optional = OPTIONAL,
+        POLICY_PERIODIC = REQUIRED,
+        POLICY_CACHE = USE_DELIVERY_METHOD
     }
 
     // the reason we need a separate DBAPI_ATTRIBUTE_TYPE type is there are attributes

@@ -370,7 +370,26 @@ public enum STATUS
 	STATUS_NO_NOTIFY_DEVICE = INVALID,
 	CANCELED = CANCEL_REQUESTED,
 	STATUS_CORRUPTED = FAILED_EXCEPTION,
-	STATUS_ARCHIVED = DISABLED
+	STATUS_ARCHIVED = DISABLED,
+	STATUS_CANCELED = CANCEL_REQUESTED,
+	// The names 007's task status checks use: active (being handed out), failed, pending,
+	// succeeded (all, or some with a warning), pull, do now and on hold.
+	Bulk = WORKING,
+	WOLBulk = WORKING,
+	Failed = FAILED,
+	MACCancel = FAILED_DONTRETRY,
+	AgentCancel = FAILED_DONTRETRY,
+	Canceled = CANCEL_REQUESTED,
+	InProgCanceled = CANCEL_REQUESTED,
+	Interrupted = SERVICESTOP,
+	Issues = DONENONE,
+	BandwidthWindowExpired = DONEUNKNOWN,
+	Pending = WAITING,
+	DoNow = DO_NOW,
+	AllOK = DONEALL,
+	Warning = DONEPARTIAL,
+	Pull = PULL_AVAILABLE,
+	OnHold = HOLD
 }
 [ComVisible(true)]
 public enum WOKEUP

@@ -45,6 +45,20 @@ namespace CyviVia.ManagementSuite.Database
 		MACSTATUS_CANCELED = CANCELED,
 		Canceled = CANCELED,
 		MACSTATUS_MYEVENTOUTSTANDING = BUSY,
-		MACSTATUS_RETRYING = FAILED_RETRYING
+		MACSTATUS_RETRYING = FAILED_RETRYING,
+		// 007's names: a return code's default action (Success, Failure, Cancelled), a status not
+		// known (Unknown), and the states of devices that can still pull a policy.
+		Success = DONE,
+		Completed = DONE,
+		Failure = FAILED,
+		Cancelled = CANCELED,
+		CANCELLED = CANCELED,
+		Unknown = NOCHANGE,
+		UNKNOWN = NOCHANGE,
+		PENDING = WAITING,
+		DOWNLOADING = WORKING,
+		HANDLED = ACTIVE,
+		OFF = UNREACHABLE,
+		DELAYED_BY_USER = DELAYED
 	};
 }

@@ -13,23 +13,11 @@ using System.IO;
 using Microsoft.Win32;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Diagnostics;
-using SweDataTask = CyviVia.ManagementSuite.SoftwareDistribution.Data.Task;
 using DBTask = CyviVia.ManagementSuite.Database.Tasks.Task;
-using DBTaskEngine = CyviVia.ManagementSuite.Database.Tasks.Engine;
-using DBTaskObject = CyviVia.ManagementSuite.Database.Tasks.TaskObject;
 using SweDataDelegatedTask = CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks.DelegatedTask;
 using SweDataDelegatedMachine = CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks.DelegatedMachine;
-using SweDataDelegatedQueue = CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks.DelegatedQueue;
-using SweDataHashRecord = CyviVia.ManagementSuite.SoftwareDistribution.Data.HashRecord;
-using SweDataQueue = CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks.DelegatedTask.Queue;
-using SweDataPXE = CyviVia.ManagementSuite.SoftwareDistribution.Data.PXE;
-using SweDataProgram = CyviVia.ManagementSuite.SoftwareDistribution.Data.Program;
-using SweDataFile = CyviVia.ManagementSuite.SoftwareDistribution.Data.File;
+using SweDataQueue = CyviVia.ManagementSuite.Database;
 using SweDataTaskTable = CyviVia.ManagementSuite.SoftwareDistribution.Data.TaskTable;
-using SweDataPatchContent = CyviVia.ManagementSuite.SoftwareDistribution.Data.PatchContent;
-using SweDataPatch = CyviVia.ManagementSuite.SoftwareDistribution.Data.Patch.Patch;
-using SweDataPackage = CyviVia.ManagementSuite.SoftwareDistribution.Data.Package;
-using SweDataPackageGroups = CyviVia.ManagementSuite.SoftwareDistribution.Data.PackageGroups.PackageGroup;
 
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.GlobalScheduler
@@ -69,7 +57,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.GlobalScheduler
 				// The whole task is marked successful only when this machine update succeeded, the
 				// new status is the success status, and IsTaskMachinesAllSucessfull confirms every
 				// machine of the task succeeded.
-				if(bReturn && (int)CyviVia.ManagementSuite.SoftwareDistribution.Data.STATUS.STATUS_SUCCESSEFUL == status)
+				if(bReturn && (int)CyviVia.ManagementSuite.Database.STATUS.STATUS_SUCCESSEFUL == status)
 				{
 					
 
@@ -211,7 +199,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.GlobalScheduler
 					SweDataDelegatedTask delegTask = SweDataDelegatedTask.Find(connectionString, localTaskIdn);
 					// For a delegated task, the stored status is compared with the queue's
 					// canceled value; any exception from the lookup makes the method return false.
-					return ((int)SweDataDelegatedTask.Queue.STATUS.STATUS_CANCELED == delegTask.Status);
+					return ((int)SweDataQueue.STATUS.STATUS_CANCELED == delegTask.Status);
 				}
 
                 new DatabaseProvider(connectionString);
