@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.SoftwareDistribution.Apm;
+using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using Xunit;
+using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
+
+namespace Tests.SoftwareDistributionBusiness
+{
+    /// <summary>Needs the database of db/start-database.sh.</summary>
+    [Collection("SuiteDatabase")]
+    public class TaskTests
+    {
+        /// <summary>A device of the test's own: its id, and its device id in deviceId.</summary>
+        internal static int NewComputer(string name, out string deviceId)
+        {
+            deviceId = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
+            return DB.db.ExecuteInsertP("Computer", new[] { "DeviceName", "DisplayName", "DeviceID" }, new object[] { name, name, deviceId });
+        }
+
+        /// <summary>A code an agent reports through the template mapping (facility 3509).</summary>
+        private static int Mapped(int code) { return (3509 << 16) | (code & 0xffff); }
+
+        private static int Status(int task, int computer)
+        {
+            return DB.db.ExecuteScalarP("SELECT MAC_STATUS FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND COMPUTER_IDN = ?", task, computer);
+        }
+
+        [Fact]
+        public void ATaskForTwoDevicesAndAQueryIsResolvedAndItsResultsMappedByThePackagesTemplate()
+        {
+            int owner = Tools.NewOwner();
+            string d1, d2, d3;
+            string queried = Tools.Unique("PCQ");
+            int first = NewComputer(Tools.Unique("PC1"), out d1), second = NewComputer(Tools.Unique("PC2"), out d2), third = NewComputer(queried, out d3);
+            int query = DB.db.ExecuteInsertP("Query", new[] { "Name", "ConsoleUser_Idn", "Filter" }, new object[] { Tools.Unique("query"), owner, "\"Computer\".\"Device Name\" = \"" + queried + "\"" });
+
+            ReturnCodeTemplateItem template = ReturnCodeTemplateItem.GetInstance();
+            template.Name = Tools.Unique("template");
+            template.Type = TYPES.GENERIC_EXE;
+            template.ReturnCodeMappings = new List<ReturnCodeMappingItem>
+            {
+                ReturnCodeMappingItem.GetInstance(new DBReturnCodeMapping { ReturnCode = "0,3010", MapToCode = (int)MACSTATUS.DONE, EnuDescription = "Installed" }),
+                ReturnCodeMappingItem.GetInstance(new DBReturnCodeMapping { ReturnCode = "1600:1699", MapToCode = (int)MACSTATUS.FAILED, EnuDescription = "Installer error" }),
+            };
+            template.DefaultAction = MACSTATUS.FAILED;
+            template.Save();
+
+            Package package = new Package(DB.ConnectionString);
+            package.Name = Tools.Unique("exe");
+            package.Description = "Probe setup";
+            package.Type = TYPES.GENERIC_EXE;
+            package.PrimaryFile = typeof(TaskTests).Assembly.Location.Replace(".dll", ".exe");
+            package.ConsoleUserIdn = owner;
+            package.CommitNoValidate();
+            package.UpdateReturnCodeTemplateID(template.ID, package.Id);
+
+            DeliveryMethod method = new DeliveryMethod(DB.ConnectionString);
+            method.Name = Tools.Unique("push");
+            method.Type = DELIVERY_METHODS.PUSH;
+            method.ConsoleUserIdn = owner;
+            method.Commit();
+
+            SoftwareDistributionTask task = new SoftwareDistributionTask(DB.ConnectionString, owner);
+            task.Name = Tools.Unique("task");
+            task.Package = package;
+            task.DeliveryMethod = method;
+            task.Commit();
+            task.AddMachines(new[] { first, second });
+            task.TargetDbQuery(query);
+
+            Assert.True(new ScheduledQueryResolution().ResolveTask(DB.ConnectionString, task.Id));
+            Assert.Equal(new[] { first, second, third }.OrderBy(c => c),
+                DB.db.ExecuteDataTableP("SELECT COMPUTER_IDN FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ?", task.Id).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r[0])).OrderBy(c => c));
+
+            TargetedApmTasks results = new TargetedApmTasks();
+            Assert.True(results.CommitSDStatus(task.Id, 0, true, Mapped(3010), d1, "", "", DateTime.Now.ToString(), "", null));
+            Assert.True(results.CommitSDStatus(task.Id, 0, true, Mapped(1603), d2, "", "", DateTime.Now.ToString(), "", null));
+            Assert.True(results.CommitSDStatus(task.Id, 0, true, Mapped(7), d3, "", "", DateTime.Now.ToString(), "", null));
+            Assert.Equal((int)MACSTATUS.DONE, Status(task.Id, first));
+            Assert.Equal((int)MACSTATUS.FAILED, Status(task.Id, second));
+            Assert.Equal((int)MACSTATUS.FAILED, Status(task.Id, third));
+        }
+    }
+}
