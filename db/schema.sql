@@ -1417,3 +1417,17 @@ CREATE TABLE IF NOT EXISTS preferredserveriplimit (
 CREATE TABLE IF NOT EXISTS ldtaskcorestate (lasthashcleartime int);
 INSERT INTO ldtaskcorestate (lasthashcleartime) SELECT 0 WHERE NOT EXISTS (SELECT 1 FROM ldtaskcorestate);
 -- ===== end of issue 21
+-- ===== issue 21, 007 SoftwareDistribution.Business (and its folder-watch queue, softwaredistribution.asmx)
+-- 007 SchedulerDirectoryQueue (through 071's SchedulerDirectoryQueueTable): the handler programs the
+-- scheduler starts when files arrive in a folder under its own.
+CREATE TABLE IF NOT EXISTS schedulerdirqueue (
+    schedulerdirqueue_idn serial PRIMARY KEY,
+    name             varchar(255),
+    executable       varchar(1024),
+    parameters       varchar(1024),
+    relativedir      varchar(1024),
+    searchfilter     varchar(255),
+    processingdelay  int DEFAULT 0,
+    silent           int DEFAULT 0
+);
+-- ===== end of 007

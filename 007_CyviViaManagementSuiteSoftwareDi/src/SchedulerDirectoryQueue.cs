@@ -68,10 +68,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 			// Get the path of this assembly
 			string assemblyLocation = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
-			assemblyLocation = assemblyLocation.Substring( 8, assemblyLocation.Length - 8 );
-			assemblyLocation = assemblyLocation.Replace( "/", "\\" ); 
+			assemblyLocation = new Uri( assemblyLocation ).LocalPath;
+			assemblyLocation = assemblyLocation.Replace( '/', Path.DirectorySeparatorChar ); 
 
-			int nLastSlash = assemblyLocation.LastIndexOf( @"\" );
+			int nLastSlash = assemblyLocation.LastIndexOf( Path.DirectorySeparatorChar );
 			// Keeps the folder part, which is the base for both handler programs and watched
 			// paths.
 			assemblyLocation = assemblyLocation.Substring( 0, nLastSlash );
@@ -178,7 +178,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				return;
 			}
 
-			string fullpath=_assemblyPath + "\\" + entry.executable;
+			string fullpath=Path.Combine( _assemblyPath, entry.executable );
 			if ( IsApplicationRunning( fullpath ) )
 			{
 				DiagnosticLog("The processing application is already running, and will not be started again");
@@ -213,7 +213,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			for (int entryIndex = 0 ; entryIndex < _queueEntries.Count ; entryIndex++ )
 			{
 				QueueEntry entry = (QueueEntry) _queueEntries[ entryIndex ];
-				string findPath = _assemblyPath + "\\" + entry.relativePath;
+				string findPath = Path.Combine( _assemblyPath, entry.relativePath );
 				
 				try
 				{
