@@ -61,6 +61,14 @@ public interface IAuthProvider
         Group = 5,
         Published = 6,
         NonPublished = 7,
+        // 080's names (aliases after the names they stand for), and its two combined views.
+        VIEW_MY_PACKAGES = My,
+        VIEW_PUBLIC_PACKAGES = Public,
+        VIEW_ALL_PACKAGES = All,
+        VIEW_WATCHED_FOLDER_PACKAGES = Published,
+        VIEW_NONPUBLISHED_PACKAGES = NonPublished,
+        VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES = 8,
+        VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES_AND_TEAMS = 9,
     }
     
     public enum TYPES
@@ -85,7 +93,10 @@ public interface IAuthProvider
         /// <summary>
         /// The return code template a policy carries with it: never stored on its own.
         /// </summary>
-        POLICY = 3504
+        POLICY = 3504,
+        // 080's names for the group types it expands.
+        NEIGHBORHOOD_TYPES = ALL,
+        NEIGHBORHOOD_SERVER_MANAGER_TYPES = ALL_LDSM
     }
 
     #region TaskMachineStatus DB values
@@ -176,7 +187,8 @@ public interface IAuthProvider
         SingleTarget = 4,
         StatusOnly = 5,
         LDAPObject = 100,
-        LdapObject = LDAPObject
+        LdapObject = LDAPObject,
+        LDAPQUERY = LDAPQuery
     }
 
     public enum FileReplJobTypeEnum
