@@ -1416,6 +1416,38 @@ CREATE TABLE IF NOT EXISTS preferredserveriplimit (
 );
 CREATE TABLE IF NOT EXISTS ldtaskcorestate (lasthashcleartime int);
 INSERT INTO ldtaskcorestate (lasthashcleartime) SELECT 0 WHERE NOT EXISTS (SELECT 1 FROM ldtaskcorestate);
+-- 038 UpgradeApm: legacy APM policy targets, their machines, users and statuses, the record of upgraded targets,
+-- and the legacy policy a package came from.
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS apm_policy_cfg_idn int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_name varchar(255);
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_date_created timestamp;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_type int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_frequency int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_interval int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS target_type int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS ldap_query_dbid int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS mach_query_dbid int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS device_group_dbid int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+CREATE TABLE IF NOT EXISTS apm_pol_tg_machs (apm_tg_policies_idn int, object_root_idn int);
+CREATE TABLE IF NOT EXISTS apm_pol_tg_users (apm_tg_policies_idn int, apm_policy_users_idn int);
+CREATE TABLE IF NOT EXISTS apm_policy_status (
+    apm_policy_status_idn serial PRIMARY KEY,
+    apm_policy_cfg_idn int,
+    object_root_idn  int,
+    apm_policy_users_idn int,
+    status_date      timestamp,
+    policy_status    int
+);
+ALTER TABLE upgradedpolicies ADD COLUMN IF NOT EXISTS upgradedpolicies_idn serial;
+ALTER TABLE upgradedpolicies ADD COLUMN IF NOT EXISTS apm_tg_policies_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS legacyapmcmdline varchar(4000);
+-- The legacy delivery method table, whose names 038 keeps new methods from reusing.
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS deliverymethod_idn serial;
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS multicastoptions_idn int;
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS taskcontent_idn serial;
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contentorder int;
 -- ===== end of issue 21
 -- ===== issue 21, 007 SoftwareDistribution.Business (and its folder-watch queue, softwaredistribution.asmx)
 -- 007 SchedulerDirectoryQueue (through 071's SchedulerDirectoryQueueTable): the handler programs the

@@ -39,7 +39,9 @@ public interface IAuthProvider
         MULTICAST = 1,
         PUSH_AND_PULL = 2,
         PUSH = 3,
-        PULL = 4
+        PULL = 4,
+        // 038's name for the policy (pull) delivery of a legacy optional policy.
+        OPTIONAL = PULL
     }
     
     public enum REBOOT_OPTIONS
@@ -96,7 +98,11 @@ public interface IAuthProvider
         POLICY = 3504,
         // 080's names for the group types it expands.
         NEIGHBORHOOD_TYPES = ALL,
-        NEIGHBORHOOD_SERVER_MANAGER_TYPES = ALL_LDSM
+        NEIGHBORHOOD_SERVER_MANAGER_TYPES = ALL_LDSM,
+        // 038's names for the legacy package kinds.
+        SDCLIENT = ESWD,
+        EXE = GENERIC_EXE,
+        MAC_PKG = MACINTOSH
     }
 
     #region TaskMachineStatus DB values
@@ -158,7 +164,9 @@ public interface IAuthProvider
     {
         SECONDS = 0,
         MINUTES = 1,
-        HOURS = 2
+        HOURS = 2,
+        // 038's name for a message with no timeout unit of its own.
+        NONE = SECONDS
     }
 
     public enum DOMAIN_DISCOVERY

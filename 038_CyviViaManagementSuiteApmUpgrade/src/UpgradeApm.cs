@@ -685,12 +685,12 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 // Every machine is tagged with the target's source type and id.
                 MACH_APM_DATA tgMachData = new MACH_APM_DATA();
                 ArrayList machines = new ArrayList();
-                if(APMApi.FindFirstTgMachine(poltgid, ref tgMachData))
+                if(APMApi.FindFirstTgMachine(poltgid, out tgMachData))
                 {
                     do
                     {
                         machines.Add(tgMachData.obj_root_idn);
-                    } while(APMApi.FindNextTgMachine(ref tgMachData));
+                    } while(APMApi.FindNextTgMachine(out tgMachData));
                 }
                 task.AddMachines((int[])machines.ToArray(typeof(int)), (SourceType)sourceType, sourceId);
             }
@@ -702,12 +702,12 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 // tagged with the target's source type and id, to the task's LDAP objects.
                 USER_APM_DATA tgLdapData = new USER_APM_DATA();
                 CyviViaDatabase ldDb = CyviViaDatabase.Get();
-                if(APMApi.FindFirstTgUser(poltgid, ref tgLdapData))
+                if(APMApi.FindFirstTgUser(poltgid, out tgLdapData))
                     do
                     {
                         Database.Tasks.TaskMachine.AddLdapObject(4, ldDb, taskId,
                                                         tgLdapData.user_dbid, sourceType, sourceId);
-                    } while(APMApi.FindNextTgUser(ref tgLdapData));
+                    } while(APMApi.FindNextTgUser(out tgLdapData));
             }
 
             private bool IsLdTaskMachineTarget(int taskIdn, int computerIdn)
@@ -766,7 +766,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 // task's machines or LDAP targets are written. This must run after AddTaskMachines
                 // and AddLdapTargets, because it checks the rows those methods create.
                 POLICY_STATUS polStatus = new POLICY_STATUS();
-                if(APMApi.FindFirstStatusFromCfg(polcfgid, ref polStatus))
+                if(APMApi.FindFirstStatusFromCfg(polcfgid, out polStatus))
                 {
                     do
                     {
@@ -785,7 +785,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                             taskLogList.Add(taskLog);
                         }
 
-                    } while(APMApi.FindNextStatusFromCfg(ref polStatus));
+                    } while(APMApi.FindNextStatusFromCfg(out polStatus));
                 }
             }
 
@@ -907,7 +907,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
 
                     // Create a stub target for policies w/o targets so they still get converted
                     bool bPackageCreated = false;
-                    if (!APMApi.FindFirstPolTarget(cfg.polcfgid, ref polTGData))
+                    if (!APMApi.FindFirstPolTarget(cfg.polcfgid, out polTGData))
                     {
                         polTGData = new POLICY_TARGET_DATA();
                         polTGData.polcfgid = cfg.polcfgid;
@@ -926,7 +926,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
 
                         // The stub is read back through the API so that polTGData holds the stored
                         // target, including its id.
-                        if (!APMApi.FindFirstPolTarget(cfg.polcfgid, ref polTGData))
+                        if (!APMApi.FindFirstPolTarget(cfg.polcfgid, out polTGData))
                         {
                             throw new ApplicationException("The policy did not have aa target, and an error occured creating a target stub during the upgrade");
                         }
@@ -1019,7 +1019,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                         // again on the next run.
                         upgradedPolicies.SetTaskForPolicy(CyviViaDatabase.Get(), polTGData.poltgid, task.Id);
 
-                    } while(APMApi.FindNextPolTarget(ref polTGData));
+                    } while(APMApi.FindNextPolTarget(out polTGData));
 
                     if(UpgradeApm._bDoLog)
                     {
@@ -1078,11 +1078,11 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 UpgradeApm.LogMsg("Start decrypt user name for LDAP server:");
 
                 LDAP_SERVER_DATA serverData = new LDAP_SERVER_DATA();
-                if(APMApi.FindFirstLdapServer(ref serverData))
+                if(APMApi.FindFirstLdapServer(out serverData))
                     do
                     {
                         SaveUserNameAsPlainText(serverData.ldap_server_id, serverData.ldap_user_name);
-                    } while(APMApi.FindNextLdapServer(ref serverData));
+                    } while(APMApi.FindNextLdapServer(out serverData));
             }
 
             // Get the resource ID, otherwise register new
@@ -1148,7 +1148,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 }
 
                 // A configuration that cannot be read returns -1 without a log entry.
-                if ( !apmApi.GetPolicyConfiguration(polCfgId, ref polCfgData))
+                if ( !apmApi.GetPolicyConfiguration(polCfgId, out polCfgData))
                 {
                     return -1;
                 }
@@ -1197,7 +1197,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 // The total number of configurations, used as the count in the progress report.
                 int polCfgCnt         = CyviViaDatabase.Get().ExecuteScalar("SELECT count(*) from APM_POLICY_CFG");
 
-                if(apmApi.FindFirstPolicyConfiguration(ref polCfgData))
+                if(apmApi.FindFirstPolicyConfiguration(out polCfgData))
                 {
                     // Progress is reported here with index 0 before the first configuration is
                     // converted.
@@ -1219,7 +1219,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                             Log.LogMessage("Exception upgrading policy: " + e.Message);
                             Log.LogMessage("   Stack trace: " + e.StackTrace);
                         }
-                    } while(apmApi.FindNextPolicyConfiguration(ref polCfgData));
+                    } while(apmApi.FindNextPolicyConfiguration(out polCfgData));
 
                 }
 

@@ -286,6 +286,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 		DALSALOR8_8 = 8,
 		DALSALOR8_8_1 = 9,
 		DALSALOR9 = 10,
+		// 038's name for 8.5 (an alias after the name it stands for).
+		SWD_85 = DALSALOR8_5,
 	}
 
 	/// <summary>

@@ -175,9 +175,18 @@ namespace CyviVia.ManagementSuite.Database
             }
         }
 
+        /// <summary>
+        /// Whether Create applies the schema's translations (the schema builder's setting of that name).
+        /// </summary>
+        public bool ApplyTranslations { get; set; } = true;
+
         public void Create(string xmlFile)
         {
-            DBProvider.GetSchemaInstance().CreateDatabase(xmlFile, ConnectionString);
+            ISchema schema = DBProvider.GetSchemaInstance();
+            System.Reflection.PropertyInfo translations = schema.GetType().GetProperty("ApplyTranslations");
+            if (translations != null)
+                translations.SetValue(schema, ApplyTranslations, null);
+            schema.CreateDatabase(xmlFile, ConnectionString);
         }
 
         public void DropTablesInXML(string xmlFile)

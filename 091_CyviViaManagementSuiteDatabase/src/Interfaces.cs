@@ -389,7 +389,9 @@ public enum STATUS
 	AllOK = DONEALL,
 	Warning = DONEPARTIAL,
 	Pull = PULL_AVAILABLE,
-	OnHold = HOLD
+	OnHold = HOLD,
+	// 038's name for a task given no status yet.
+	NO_STATUS = WAITING
 }
 [ComVisible(true)]
 public enum WOKEUP
