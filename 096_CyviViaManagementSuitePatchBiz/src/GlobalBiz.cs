@@ -24,9 +24,7 @@ using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.PatchBiz.Filters;
 using CyviVia.ManagementSuite.PatchBiz.XML;
-#if SWD_BUSINESS
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-#endif
 
 namespace CyviVia.ManagementSuite.PatchBiz
 {
@@ -973,10 +971,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
             // See if it's outdated
             if (DateTime.Now - q.LastResolvedDate > new TimeSpan(1, 0, 0))
             {
-#if SWD_BUSINESS
                 ScheduledQueryResolution resolver = new ScheduledQueryResolution();
                 resolver.ResolveDalQuery(q.ID);
-#endif
             }
 
             // Counts the rows in ScheduledQueriesTemp for this query and computer with Query_Type

@@ -130,7 +130,6 @@ namespace CyviVia.ManagementSuite.PatchBiz.Tasks
         /// </summary>
         public static void FixPackage(string connectionString, int consoleUserId, int taskId)
         {
-#if SWD_BUSINESS
             CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskTable tt = new CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskTable(connectionString, consoleUserId);
             CyviVia.ManagementSuite.SoftwareDistribution.Business.SoftwareDistributionTask task = tt.GetSoftwareDistributionTask(taskId) as CyviVia.ManagementSuite.SoftwareDistribution.Business.SoftwareDistributionTask;
             if (task == null)
@@ -140,7 +139,6 @@ namespace CyviVia.ManagementSuite.PatchBiz.Tasks
 
             task.Package.ConsoleUserIdn = consoleUserId;
             task.Package.Commit();
-#endif
         }
 
         /// <summary>
