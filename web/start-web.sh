@@ -32,6 +32,7 @@ WEB_APPS=(
     "/LDC2DMRegister  035_LDC2DMRegister/src  LDC2DMRegister  RegisterDevice.aspx"
     "/AndroidConfig  089_AndroidConfig/src  AndroidConfig  androidconfig.aspx?deviceid=probe&update=1"
     "/AthenaMobileConfig  022_AthenaMobileConfig/src  AthenaMobileConfig  ready.html"
+    "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
