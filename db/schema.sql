@@ -1462,4 +1462,7 @@ CREATE TABLE IF NOT EXISTS schedulerdirqueue (
     processingdelay  int DEFAULT 0,
     silent           int DEFAULT 0
 );
+-- 007 ScheduledQueryResolution (through 071's ScheduledQueriesTempTable): each resolved query's targets.
+ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS query_type int;
+ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS target_idn int;
 -- ===== end of 007
