@@ -287,19 +287,20 @@ CREATE TABLE IF NOT EXISTS ld_task (
     last_reschedule_timet int,
     skeleton_complete int
 );
--- The first five columns in this order: TaskMachine.AddComputersToTask fills rows by position.
+-- The columns in this order: TaskMachine.AddComputersToTask fills rows by position (the first five,
+-- or all eleven with the source type and id last).
 CREATE TABLE IF NOT EXISTS ld_task_machine (
     ld_task_idn      int,
     computer_idn     int,
     mac_status       int,
     mac_retcode      int,
     mac_woke_up      int,
-    source_type      int,
-    source_idn       int,
     status_time      timestamp,
-    apm_policy_users_idn int,
+    retcode_message  varchar(4000),
     custom_message   varchar(4000),
-    retcode_message  varchar(4000)
+    apm_policy_users_idn int,
+    source_type      int,
+    source_idn       int
 );
 CREATE TABLE IF NOT EXISTS ld_ldap_targets (
     ld_ldap_targets_idn serial PRIMARY KEY,
@@ -1362,6 +1363,99 @@ ALTER TABLE apm_policy_query ADD COLUMN IF NOT EXISTS queryattr varchar(255);
 ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS skeletoncomplete int DEFAULT 0;
 ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS processingcheckpoint timestamp;
 ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS processing_checkpoint timestamp;
+-- ===== issue 21 (085 Apm, 071 SoftwareDistribution.Data, 074/080 SWD.Package, 038 ApmUpgrade)
+-- 074 EPackage and its related rows: the package's columns, the file-hash rows its files point at,
+-- its additional files, detection items, dependency and conflict links, and the RPM libraries.
+ALTER TABLE package ADD COLUMN IF NOT EXISTS type int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS package_files_hash_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS install int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS command_line varchar(1024);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS heal_options int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS background int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS pre_req_query_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS package_guid varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS legacyapmguid varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS legacyapmname varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS runas int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS uacelevation int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS disableclientqueue int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS desktopshortcut int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS shortcutname varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS shortcutpath varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS enablevirtualappshortcuts int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS iscyviviavirtualapp2 int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS disablewow64redirect int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS runmsiexecdirectly int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS uninstall_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS revision int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE package ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS package_files_hash (
+    package_files_hash_idn serial PRIMARY KEY,
+    full_path        varchar(1024),
+    hash             varchar(255),
+    file_size        bigint
+);
+CREATE TABLE IF NOT EXISTS package_files (
+    package_files_idn serial PRIMARY KEY,
+    package_idn      int,
+    package_files_hash_idn int,
+    flags            int,
+    command_line     varchar(1024)
+);
+CREATE TABLE IF NOT EXISTS package_detection (
+    package_idn      int,
+    name             varchar(255),
+    value            varchar(1024),
+    item_order       int
+);
+CREATE TABLE IF NOT EXISTS package_relationships (
+    package_relationships_idn serial PRIMARY KEY,
+    package_idn      int,
+    relationship_idn int,
+    type             int
+);
+CREATE TABLE IF NOT EXISTS package_rpm_info (
+    package_rpm_info_idn serial PRIMARY KEY,
+    rpmname          varchar(1024),
+    hashcode         varchar(255)
+);
+CREATE TABLE IF NOT EXISTS package_rpm_dependencies (
+    package_rpm_dependencies_idn serial PRIMARY KEY,
+    package_rpm_info_idn int,
+    libraryname      varchar(1024),
+    librarytype      int,
+    librarytoken     int,
+    libraryversion   varchar(255)
+);
+CREATE TABLE IF NOT EXISTS package_rpm_lib_ex (
+    package_rpm_lib_ex_idn serial PRIMARY KEY,
+    libraryname      varchar(1024)
+);
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS publish int;
+CREATE TABLE IF NOT EXISTS customgroupzone (customgroup_idn int);
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contenttype varchar(255);
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contentidn int;
+-- 085 TargetedApmTasks, TaskPolicy, SWDVersion: delegated tasks' package, machines, directory targets and
+-- per-machine status; a task's APM policy; the agent version of a device.
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packagename varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packageapmguid varchar(255);
+CREATE TABLE IF NOT EXISTS delegatedtaskmachines (
+    delegatedtaskmachines_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    computer_idn     int
+);
+CREATE TABLE IF NOT EXISTS delegatedldaptargets (
+    delegatedldaptargets_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    apm_policy_users_idn int
+);
 CREATE TABLE IF NOT EXISTS delegatedstatus (
     delegatedstatus_idn serial PRIMARY KEY,
     delegatedtask_idn int,
@@ -1600,3 +1694,132 @@ BEGIN
     PERFORM ci_text(ARRAY(SELECT objid FROM pg_event_trigger_ddl_commands() WHERE object_type = 'table'));
 END $$ LANGUAGE plpgsql;
 -- ===== end of 18
+    custommessage    varchar(4000)
+);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS taskpolicy_idn serial;
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS legacyapmcmdline varchar(4000);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS full_path varchar(1024);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS hash varchar(255);
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS apmtype int;
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS apmfrequency int;
+ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS apmperiodicperiod int;
+CREATE TABLE IF NOT EXISTS scanner (computer_idn int, version varchar(64), type varchar(255));
+-- An ld_task_machine made before its source type and id moved last is made again in the order above.
+DO $$ BEGIN
+    IF (SELECT attnum FROM pg_attribute WHERE attrelid = 'ld_task_machine'::regclass AND attname = 'source_type')
+        < (SELECT attnum FROM pg_attribute WHERE attrelid = 'ld_task_machine'::regclass AND attname = 'status_time') THEN
+        ALTER TABLE ld_task_machine RENAME TO ld_task_machine_reordered;
+        CREATE TABLE ld_task_machine (ld_task_idn int, computer_idn int, mac_status int, mac_retcode int, mac_woke_up int,
+            status_time timestamp, retcode_message varchar(4000), custom_message varchar(4000), apm_policy_users_idn int,
+            source_type int, source_idn int);
+        INSERT INTO ld_task_machine SELECT ld_task_idn, computer_idn, mac_status, mac_retcode, mac_woke_up, status_time,
+            retcode_message, custom_message, apm_policy_users_idn, source_type, source_idn FROM ld_task_machine_reordered;
+        DROP TABLE ld_task_machine_reordered;
+    END IF;
+END $$;
+-- 071 TaskTable, ApmCommandLines, DelegatedTask/DelegatedMachine, TaskLog, TaskFilesTable, PreferredServerTable,
+-- ClearHashData: install command lines per agent version, delegated tasks with their package, machines' status
+-- and logs, task files, preferred servers with their address ranges (padded text), the core's hash-clear time.
+ALTER TABLE apmcommandlines ADD COLUMN IF NOT EXISTS apmcommandlines_idn serial;
+ALTER TABLE apmcommandlines ADD COLUMN IF NOT EXISTS version int;
+ALTER TABLE apmcommandlines ADD COLUMN IF NOT EXISTS cmdline varchar(4000);
+CREATE TABLE IF NOT EXISTS delegatedapmcmds (
+    delegatedapmcmds_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    version          int,
+    cmdline          varchar(4000)
+);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS skeletoncomplete int DEFAULT 0;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS delegatingusername varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS delegatingtaskname varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS limitbyallowedmachines int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS apmfrequency int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS apmperiodicperiod int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS apmtype int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packagedescription varchar(1024);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packageprimaryfile varchar(1024);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packageprimaryfilehash varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS packagetype int;
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS remote_object_name varchar(255);
+ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS remote_object_hash varchar(255);
+ALTER TABLE delegatedstatus ADD COLUMN IF NOT EXISTS statustime timestamp;
+ALTER TABLE delegatedstatus ADD COLUMN IF NOT EXISTS apm_policy_users_idn int;
+ALTER TABLE distributiontasklog ADD COLUMN IF NOT EXISTS distributiontasklog_idn serial;
+ALTER TABLE distributiontasklog ADD COLUMN IF NOT EXISTS logdata text;
+CREATE TABLE IF NOT EXISTS delegatedtaskmachinelog (
+    delegatedtaskmachinelog_idn serial PRIMARY KEY,
+    delegatedtask_idn int,
+    computer_idn     int,
+    logdata          text
+);
+ALTER TABLE taskfiles ADD COLUMN IF NOT EXISTS sourceuri varchar(1024);
+ALTER TABLE taskfiles ADD COLUMN IF NOT EXISTS destinationpath varchar(1024);
+ALTER TABLE taskfiles ADD COLUMN IF NOT EXISTS hash varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS preferredserver_idn serial;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS servername varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS description varchar(1024);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS testingoptions int;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS httptesturi varchar(1024);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS credentials varchar(4000);
+CREATE TABLE IF NOT EXISTS preferredserveriplimit (
+    preferredserveriplimit_idn serial PRIMARY KEY,
+    preferredserver_idn int,
+    startingipaddress varchar(64),
+    endingipaddress  varchar(64)
+);
+CREATE TABLE IF NOT EXISTS ldtaskcorestate (lasthashcleartime int);
+INSERT INTO ldtaskcorestate (lasthashcleartime) SELECT 0 WHERE NOT EXISTS (SELECT 1 FROM ldtaskcorestate);
+-- 038 UpgradeApm: legacy APM policy targets, their machines, users and statuses, the record of upgraded targets,
+-- and the legacy policy a package came from.
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS apm_policy_cfg_idn int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_name varchar(255);
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_date_created timestamp;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_type int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_frequency int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS policy_tg_interval int;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS target_type int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS ldap_query_dbid int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS mach_query_dbid int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS device_group_dbid int DEFAULT 0;
+ALTER TABLE apm_tg_policies ADD COLUMN IF NOT EXISTS consoleuser_idn int;
+CREATE TABLE IF NOT EXISTS apm_pol_tg_machs (apm_tg_policies_idn int, object_root_idn int);
+CREATE TABLE IF NOT EXISTS apm_pol_tg_users (apm_tg_policies_idn int, apm_policy_users_idn int);
+CREATE TABLE IF NOT EXISTS apm_policy_status (
+    apm_policy_status_idn serial PRIMARY KEY,
+    apm_policy_cfg_idn int,
+    object_root_idn  int,
+    apm_policy_users_idn int,
+    status_date      timestamp,
+    policy_status    int
+);
+ALTER TABLE upgradedpolicies ADD COLUMN IF NOT EXISTS upgradedpolicies_idn serial;
+ALTER TABLE upgradedpolicies ADD COLUMN IF NOT EXISTS apm_tg_policies_idn int;
+ALTER TABLE package ADD COLUMN IF NOT EXISTS legacyapmcmdline varchar(4000);
+-- The legacy delivery method table, whose names 038 keeps new methods from reusing.
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS deliverymethod_idn serial;
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS name varchar(255);
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS multicastoptions_idn int;
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS taskcontent_idn serial;
+ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contentorder int;
+-- ===== end of issue 21
+-- ===== issue 21, 007 SoftwareDistribution.Business (and its folder-watch queue, softwaredistribution.asmx)
+-- 007 SchedulerDirectoryQueue (through 071's SchedulerDirectoryQueueTable): the handler programs the
+-- scheduler starts when files arrive in a folder under its own.
+CREATE TABLE IF NOT EXISTS schedulerdirqueue (
+    schedulerdirqueue_idn serial PRIMARY KEY,
+    name             varchar(255),
+    executable       varchar(1024),
+    parameters       varchar(1024),
+    relativedir      varchar(1024),
+    searchfilter     varchar(255),
+    processingdelay  int DEFAULT 0,
+    silent           int DEFAULT 0
+);
+-- 007 ScheduledQueryResolution (through 071's ScheduledQueriesTempTable): each resolved query's targets.
+ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS query_type int;
+ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS target_idn int;
+-- ===== end of 007

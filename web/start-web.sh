@@ -33,6 +33,7 @@ WEB_APPS=(
     "/AndroidConfig  089_AndroidConfig/src  AndroidConfig  androidconfig.aspx?deviceid=probe&update=1"
     "/AthenaMobileConfig  022_AthenaMobileConfig/src  AthenaMobileConfig  ready.html"
     "/CyviVia/Commands  048_CommandsWcfService/src  Commands  ready.html"
+    "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
