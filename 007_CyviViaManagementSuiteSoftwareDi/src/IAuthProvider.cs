@@ -7,7 +7,6 @@
 using System.Data.SqlClient;
 using System.Runtime.InteropServices;
 
-using CyviVia.ManagementSuite.APM;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Queries;
 using CyviVia.ManagementSuite.SmtpEmail;
@@ -40,7 +39,9 @@ public interface IAuthProvider
         MULTICAST = 1,
         PUSH_AND_PULL = 2,
         PUSH = 3,
-        PULL = 4
+        PULL = 4,
+        // 038's name for the policy (pull) delivery of a legacy optional policy.
+        OPTIONAL = PULL
     }
     
     public enum REBOOT_OPTIONS
@@ -48,6 +49,8 @@ public interface IAuthProvider
         NEVER = 0,
         IF_NEEDED = 1,
         ALWAYS = 2,
+        // The default delivery method's choice: reboot if needed, the user choosing when.
+        DEFER_TO_USER = IF_NEEDED,
     }
     
     public enum VIEW_FILTERS
@@ -60,6 +63,14 @@ public interface IAuthProvider
         Group = 5,
         Published = 6,
         NonPublished = 7,
+        // 080's names (aliases after the names they stand for), and its two combined views.
+        VIEW_MY_PACKAGES = My,
+        VIEW_PUBLIC_PACKAGES = Public,
+        VIEW_ALL_PACKAGES = All,
+        VIEW_WATCHED_FOLDER_PACKAGES = Published,
+        VIEW_NONPUBLISHED_PACKAGES = NonPublished,
+        VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES = 8,
+        VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES_AND_TEAMS = 9,
     }
     
     public enum TYPES
@@ -80,7 +91,18 @@ public interface IAuthProvider
         /// to it.
         /// </summary>
         ALL = 3502,
-        ALL_LDSM = 3503
+        ALL_LDSM = 3503,
+        /// <summary>
+        /// The return code template a policy carries with it: never stored on its own.
+        /// </summary>
+        POLICY = 3504,
+        // 080's names for the group types it expands.
+        NEIGHBORHOOD_TYPES = ALL,
+        NEIGHBORHOOD_SERVER_MANAGER_TYPES = ALL_LDSM,
+        // 038's names for the legacy package kinds.
+        SDCLIENT = ESWD,
+        EXE = GENERIC_EXE,
+        MAC_PKG = MACINTOSH
     }
 
     #region TaskMachineStatus DB values
@@ -135,13 +157,16 @@ public interface IAuthProvider
         ANY = 0,
         WAN = 1,
         LAN = 2,
+        NO_LIMIT = ANY,
     }
 
     public enum TIMEOUT_PERIOD
     {
         SECONDS = 0,
         MINUTES = 1,
-        HOURS = 2
+        HOURS = 2,
+        // 038's name for a message with no timeout unit of its own.
+        NONE = SECONDS
     }
 
     public enum DOMAIN_DISCOVERY
@@ -169,7 +194,9 @@ public interface IAuthProvider
         LDAPQuery = 2,
         SingleTarget = 4,
         StatusOnly = 5,
-        LDAPObject = 100
+        LDAPObject = 100,
+        LdapObject = LDAPObject,
+        LDAPQUERY = LDAPQuery
     }
 
     public enum FileReplJobTypeEnum

@@ -27,6 +27,38 @@ namespace CyviVia.ManagementSuite.Database
 	
 		//Server side statuses only
 		DELAYED = 10,
-		FAILED_RETRYING = 11
+		FAILED_RETRYING = 11,
+
+		// The names the software-distribution parts give these states (aliases come after the
+		// names they stand for).
+		MACSTATUS_PENDING = WAITING,
+		MACSTATUS_FILECOPY = WORKING,
+		MACSTATUS_COMPLETED = DONE,
+		MACSTATUS_COMPLETED_REBOOTED = DONE,
+		MACSTATUS_FAILED = FAILED,
+		MACSTATUS_SHUTDOWN_WITH_ERROR = FAILED,
+		MACSTATUS_INPROGRESS = ACTIVE,
+		MACSTATUS_RUNNING = ACTIVE,
+		MACSTATUS_FILENOTFOUND = FAILED_DONTRETRY,
+		MACSTATUS_MACHINENOTFOUND_OR_CANCELED = INVALID,
+		MACSTATUS_NOTFOUND_ONLINE = UNREACHABLE,
+		MACSTATUS_CANCELED = CANCELED,
+		Canceled = CANCELED,
+		MACSTATUS_MYEVENTOUTSTANDING = BUSY,
+		MACSTATUS_RETRYING = FAILED_RETRYING,
+		// 007's names: a return code's default action (Success, Failure, Cancelled), a status not
+		// known (Unknown), and the states of devices that can still pull a policy.
+		Success = DONE,
+		Completed = DONE,
+		Failure = FAILED,
+		Cancelled = CANCELED,
+		CANCELLED = CANCELED,
+		Unknown = NOCHANGE,
+		UNKNOWN = NOCHANGE,
+		PENDING = WAITING,
+		DOWNLOADING = WORKING,
+		HANDLED = ACTIVE,
+		OFF = UNREACHABLE,
+		DELAYED_BY_USER = DELAYED
 	};
 }
