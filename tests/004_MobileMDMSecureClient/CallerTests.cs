@@ -1,14 +1,15 @@
 using System;
-using System.Linq;
+using System.Messaging;
 using System.Net;
-using System.Threading;
 using Microsoft.Win32;
 using Mobile.Business.Database;
 using Mobile.MDMSecureClient;
 using Mobile.Public;
 using Mobile.Public.Profiles;
+using Selmelin.CommandClassLibrary;
 using Tests.MobileBusinessDatabasePart;
 using Tests.MobileWcfServicePart;
+using Tests.SelmelinCommandWS;
 using Xunit;
 
 namespace Tests.MDMSecureClientPart
@@ -106,30 +107,22 @@ namespace Tests.MDMSecureClientPart
         [Fact]
         public void Unmanaging_clears_the_flag_and_tells_the_command_server()
         {
-            // The post goes to https://<core>/MobileCommandService/ (025's web app) through the TLS
-            // front, which logs each request with its status and body; 033 sends the token without
-            // a Content-Type, which reaches the service as raw bytes, as on .NET: its JSON operation
-            // answers 400, and the web host goes on serving.
+            // The notice goes to https://<core>/MobileCommandService/ (025's web app) through the TLS
+            // front, without a Content-Type; 025 unmanages the token's device (an iOS device here)
+            // through the command web service, which queues the command for the MDM service.
             string token = "token-" + deviceId;
-            string posted = "\"POST /MobileCommandService/MobileCommandService.svc/UnmanageDevice HTTP/1.1\" " + token;
-            string log = System.IO.Path.Combine(MobilityHost.WebRun, "mobility-access.log");
-            Func<string[]> posts = () => System.IO.File.Exists(log) ? ReadShared(log).Split('\n').Where(line => line.Contains(posted)).ToArray() : new string[0];
-            MobilityHost.EnsureRunning();
+            MobileDb.Execute("UPDATE O_MobileIdentity SET PlatformType = ?, UDID = ?, MdmMagic = ? WHERE Computer_Idn = ?", 4, "udid-" + deviceId, "magic", device);
+            MdmWeb.Drain(@".\Private$\DemandCommand");
 
             Caller.GetCaller().UnManage(token);
 
             Assert.Equal(0, Convert.ToInt32(MobileDb.Scalar("SELECT Managed FROM O_MobileIdentity WHERE MdmDeviceToken = ?", token)));
-            for (int i = 0; i < 50 && posts().Length == 0; i++)
-                Thread.Sleep(100);
-            Assert.Contains(" 400 ", Assert.Single(posts()));
-            Assert.NotNull(MobilityHost.Get("http://127.0.0.1:18080/MobileCommandService/MobileCommandService.svc/GetRightClickMenu?deviceId=none"));
-        }
-
-        static string ReadShared(string path)
-        {
-            using (var stream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
-            using (var reader = new System.IO.StreamReader(stream))
-                return reader.ReadToEnd();
+            DemandCommand command = null;
+            for (int i = 0; i < 5 && (command == null || command.UDID != "udid-" + deviceId); i++)
+                using (Message m = MdmWeb.Receive(@".\Private$\DemandCommand", typeof(DemandCommand), typeof(DemandCommand_2)))
+                    command = m == null ? null : m.Body as DemandCommand;
+            Assert.NotNull(command);
+            Assert.Equal(new[] { "udid-" + deviceId, token, "UnManage" }, new[] { command.UDID, command.Token, command.CommandType });
         }
 
         [Fact]
