@@ -138,7 +138,6 @@ namespace Tests.BrateLin
             return null;
         }
 
-        /// <summary>Whether the core's WindowsAuthSvc (the core named in the registry) answers over https.</summary>
         /// <summary>The core's side of the pages' sign-in too: the mobility server's HTTPS front (075's WindowsAuthSvc).</summary>
         public static void EnsureCore()
         {
@@ -146,11 +145,6 @@ namespace Tests.BrateLin
             Tests.MobileWcfServicePart.MobilityHost.EnsureRunning();
         }
 
-        /// <summary>
-        /// Runs the call in an application domain whose settings are those of a web app's web.config
-        /// (a path under the repository), as the page reads them on the web host; returns the result
-        /// it leaves in the domain's data "result".
-        /// </summary>
         /// <summary>
         /// A page object for a call that reads the page's settings: made without its constructor,
         /// which would start System.Web here, whose own configuration (no web app's) then answers
@@ -161,6 +155,11 @@ namespace Tests.BrateLin
             return (T)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(T));
         }
 
+        /// <summary>
+        /// Runs the call in an application domain whose settings are those of a web app's web.config
+        /// (a path under the repository), as the page reads them on the web host; returns the result
+        /// it leaves in the domain's data "result".
+        /// </summary>
         public static object WithSettingsOf(string webConfig, CrossAppDomainDelegate call)
         {
             var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(Tests.MobileWcfServicePart.MobilityHost.Root, webConfig) };

@@ -151,7 +151,11 @@ namespace Tests.MobileWcfServicePart
             try
             {
                 EvritraDeviceConfigInfo info = MobilityHost.Post<EvritraDeviceConfigInfo>("GetEvritraDeviceConfigInfo?identity=" + id, null, null);
-                DeviceConfig loaded = MobilityHost.Post<DeviceConfig>("GetDeviceConfig?identity=" + id, "configInfo", info);
+                // The configuration comes with its out parameter, the stored entry's information.
+                byte[] reply = MobilityHost.PostRaw("GetDeviceConfig?identity=" + id, "{}");
+                DeviceConfig loaded = MobilityHost.Member<DeviceConfig>(reply, "GetDeviceConfigResult");
+                EvritraDeviceConfigInfo configInfo = MobilityHost.Member<EvritraDeviceConfigInfo>(reply, "configInfo");
+                Assert.Equal(new[] { name, config.ConfigTypeName() }, new[] { configInfo.Name, configInfo.ConfigType });
                 Assert.Equal(name, info.Name);
                 Assert.Equal(config.ConfigTypeName(), info.ConfigType);
                 Assert.IsType(config.GetType(), loaded);
