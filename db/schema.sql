@@ -1250,3 +1250,41 @@ CREATE TABLE IF NOT EXISTS alertlog (
     pairs        text
 );
 -- ===== end of 059
+-- ===== 049 unmanaged-device discovery (_DiscDll): the device groups (GROUPID: three digits a level under the
+-- root '000'; the type groups 000000 computers ... 000009 wireless access points are added when first used), the
+-- unmanaged nodes a scan stores (issue 18 adds UnManagedNodes too: the columns 049 reads and writes are added here
+-- where missing), and the two tables its node removal clears.
+CREATE TABLE IF NOT EXISTS devicegroupinfo (
+    devicegroupinfo_idn  serial PRIMARY KEY,
+    groupname            varchar(255),
+    groupid              varchar(255),
+    devicegroupcomment   varchar(255),
+    devicegroupinfo_mask int DEFAULT 0
+);
+-- the mask is read as a number: a group added without one has 0
+ALTER TABLE devicegroupinfo ALTER COLUMN devicegroupinfo_mask SET DEFAULT 0;
+UPDATE devicegroupinfo SET devicegroupinfo_mask = 0 WHERE devicegroupinfo_mask IS NULL;
+INSERT INTO devicegroupinfo (groupname, groupid, devicegroupcomment, devicegroupinfo_mask)
+    SELECT 'Unmanaged devices', '000', '', 0 WHERE NOT EXISTS (SELECT 1 FROM devicegroupinfo WHERE groupid = '000');
+CREATE TABLE IF NOT EXISTS unmanagednodes (unmanagednodes_idn serial PRIMARY KEY);
+ALTER TABLE unmanagednodes
+    ADD COLUMN IF NOT EXISTS nodename varchar(255), ADD COLUMN IF NOT EXISTS ipaddress varchar(64),
+    ADD COLUMN IF NOT EXISTS subnetmask varchar(64), ADD COLUMN IF NOT EXISTS physaddress varchar(90),
+    ADD COLUMN IF NOT EXISTS osname varchar(255), ADD COLUMN IF NOT EXISTS cbapresent varchar(10),
+    ADD COLUMN IF NOT EXISTS currentuser varchar(255), ADD COLUMN IF NOT EXISTS workgroup varchar(255),
+    ADD COLUMN IF NOT EXISTS devicegroupinfo_idn int, ADD COLUMN IF NOT EXISTS firstscantime timestamp,
+    ADD COLUMN IF NOT EXISTS lastscantime timestamp, ADD COLUMN IF NOT EXISTS numberofscan int,
+    ADD COLUMN IF NOT EXISTS ipmiguid varchar(64), ADD COLUMN IF NOT EXISTS cmmguid varchar(64),
+    ADD COLUMN IF NOT EXISTS cmmsnmpport int, ADD COLUMN IF NOT EXISTS cmmslimport int,
+    ADD COLUMN IF NOT EXISTS amt varchar(8), ADD COLUMN IF NOT EXISTS arpdiscovered int DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS xddexception int DEFAULT 0, ADD COLUMN IF NOT EXISTS wapdiscovered int DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS wapexception int DEFAULT 0, ADD COLUMN IF NOT EXISTS signalstrength int,
+    ADD COLUMN IF NOT EXISTS encryptionlevel varchar(255), ADD COLUMN IF NOT EXISTS manufacturer varchar(255);
+CREATE TABLE IF NOT EXISTS devicemonitorunmanaged (unmanagednodes_idn int);
+CREATE TABLE IF NOT EXISTS wapdiscoverynodes (unmanagednodes_idn int);
+-- The scheduled-task snap-in its configurations and tasks belong to (an install registers it; 091's
+-- RegisterTaskSnapin adds nothing): the scheduler runs its tasks with CReconciliation.exe /TASKID=n.
+INSERT INTO ld_schedule_exe (exe_name, exe_unc, exe_clsid)
+    SELECT 'Unmanaged Device Discovery', 'CReconciliation.exe', 'NO TARGETS'
+    WHERE NOT EXISTS (SELECT 1 FROM ld_schedule_exe WHERE exe_name = 'Unmanaged Device Discovery');
+-- ===== end of 049

@@ -375,6 +375,14 @@ namespace CyviVia.ManagementSuite.Database
             return ToInt(ExecuteScalarObject(sql, null), 0);
         }
 
+        /// <summary>
+        /// The first column of the first row as an int, or defaultValue when there is none.
+        /// </summary>
+        public int ExecuteScalar(string sql, int defaultValue)
+        {
+            return ToInt(ExecuteScalarObject(sql, null), defaultValue);
+        }
+
         public int ExecuteScalarP(string sql, params object[] parameters)
         {
             return ToInt(ExecuteScalarObject(sql, parameters), 0);

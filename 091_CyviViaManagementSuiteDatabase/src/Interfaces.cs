@@ -346,7 +346,11 @@ public enum STATUS
 	/// <summary>
 	/// A task the scheduler has started: the same value as WORKING.
 	/// </summary>
-	STARTED = WORKING
+	STARTED = WORKING,
+	/// <summary>
+	/// A task made to run and not yet started (049's scheduled discovery): the same value as WAITING.
+	/// </summary>
+	Pending = WAITING
 
 }
 [ComVisible(true)]

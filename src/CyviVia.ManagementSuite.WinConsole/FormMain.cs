@@ -45,6 +45,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             new[] { "CyviVia.ManagementSuite.FileReplUI.FileReplForm", "CyviVia.ManagementSuite.FileReplUI.dll", "Content replication" },
             new[] { "Mobile.WinUI.MobilityPluginForm", "Mobile.WinUI.dll", "Mobile devices" },
             new[] { "Mobile.WinUI.MobilePolicyPluginForm", "Mobile.WinUI.dll", "Mobile policies" },
+            new[] { "_DiscDll._DiscMainWnd", "_DiscDll.dll", "Unmanaged device discovery" },
         };
 
         private static readonly List<ToolForm> _openTools = new List<ToolForm>();
@@ -203,6 +204,9 @@ namespace CyviVia.ManagementSuite.WinConsole
                 return null;
             if (typeof(ToolForm).IsAssignableFrom(type))
                 return GetTool(type.FullName);
+            MethodInfo launch = type.GetMethod("LaunchDiscMainForm", BindingFlags.Public | BindingFlags.Static);
+            if (launch != null)
+                return LaunchDiscovery(type, launch);
             object tool = Activator.CreateInstance(type);
             if (tool is IAlertFilterSettings)
             {
@@ -227,6 +231,23 @@ namespace CyviVia.ManagementSuite.WinConsole
             if (tool is IDisposable)
                 ((IDisposable)tool).Dispose();
             return tool;
+        }
+
+        /// <summary>
+        /// The unmanaged-device discovery (049): the user's discovery rights go into its static
+        /// switches (View to open it, Edit to change configurations, Deploy to scan and schedule)
+        /// and its own entry shows the dialog beside the console, which it returns.
+        /// </summary>
+        private object LaunchDiscovery(Type type, MethodInfo launch)
+        {
+            if (_ntUser == null || !_ntUser.CheckRights(DALSALORRights.UnmanagedDeviceDiscoveryView))
+                return null;
+            type.GetField("_canEdit").SetValue(null, _ntUser.CheckRights(DALSALORRights.UnmanagedDeviceDiscoveryEdit));
+            type.GetField("_canDeploy").SetValue(null, _ntUser.CheckRights(DALSALORRights.UnmanagedDeviceDiscoveryDeploy));
+            type.GetField("ConsoleUserIdn").SetValue(null, _user != null ? _user.ID : 0);
+            object settings = Activator.CreateInstance(launch.GetParameters()[1].ParameterType);
+            launch.Invoke(null, new object[] { 0, settings, System.Drawing.Point.Empty });
+            return type.GetField("discMainWnd").GetValue(null);
         }
 
         public static ToolForm GetTool(string typeName)

@@ -45,7 +45,7 @@ namespace System.DirectoryServices
         /// <summary>LDAP://host[:port][/dn]; a path without a host names the local server.</summary>
         public string Path { get; set; }
         public string Username { get; set; }
-        public string Password { set; private get; }
+        public string Password { set; internal get; }
 
         public string Name
         {
@@ -141,12 +141,21 @@ namespace System.DirectoryServices
         public void Close() { }
         public void Dispose() { }
 
+        /// <summary>The entries one level under this one.</summary>
+        public DirectoryEntries Children
+        {
+            get { return new DirectoryEntries(this); }
+        }
+
+        /// <summary>Properties are read from the server when first asked for, whatever this says.</summary>
+        public bool UsePropertyCache { get; set; }
+
         /// <summary>DirectorySearcher's query: the entries under this one that match the filter.</summary>
-        internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit)
+        internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit, params string[] attributes)
         {
             using (LdapConnection conn = Connect())
             {
-                SearchRequest req = new SearchRequest(_dn, filter, scope, "1.1");
+                SearchRequest req = new SearchRequest(_dn, filter, scope, attributes.Length == 0 ? new[] { "1.1" } : attributes);
                 req.SizeLimit = sizeLimit;
                 try
                 {
@@ -295,7 +304,23 @@ namespace System.DirectoryServices
         }
     }
 
-    public enum AuthenticationTypes { None = 0, Secure = 1 }
+    public enum AuthenticationTypes { None = 0, Secure = 1, ReadonlyServer = 4 }
+
+    /// <summary>An entry's children: enumerating them asks the server for the entries one level under it.</summary>
+    public class DirectoryEntries : IEnumerable
+    {
+        private readonly DirectoryEntry _parent;
+
+        internal DirectoryEntries(DirectoryEntry parent) { _parent = parent; }
+
+        public IEnumerator GetEnumerator()
+        {
+            List<DirectoryEntry> children = new List<DirectoryEntry>();
+            foreach (SearchResultEntry e in _parent.Search("(objectClass=*)", SearchScope.OneLevel, 0))
+                children.Add(new DirectoryEntry(_parent.PathOfEntry(e.DistinguishedName), _parent.Username, _parent.Password));
+            return children.GetEnumerator();
+        }
+    }
 
     public class DirectoryServicesCOMException : COMException
     {

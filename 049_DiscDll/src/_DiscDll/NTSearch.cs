@@ -103,7 +103,7 @@ namespace _DiscDll
                 // The device is looked up by DNS name and its OS overwritten. A missing entry
                 // throws and the exception is swallowed, but the thread is still removed and
                 // completion still signalled.
-                SearchInfo netInfo = ((this._searcher.GetDeviceList())[osdetect.Info.DnsName]) as SearchInfo;
+                SearchInfo netInfo = (SearchInfo)((this._searcher.GetDeviceList())[osdetect.Info.DnsName]);
                 SearchInfo osInfo = osdetect.Info;
                 //re-write os information
                 netInfo.Os = osInfo.Os;

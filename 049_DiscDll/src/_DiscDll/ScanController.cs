@@ -15,7 +15,6 @@ using System.Net;
 using System.Net.Sockets;
 using CyviVia.ManagementSuite.Database;
 using INIReaderAPI;
-using NetUtilities;
 using System.Windows.Forms;
 
 #region ScanController class

@@ -721,7 +721,7 @@ namespace _DiscDll
         public bool GetMachineData(int objid, out CyviVia.ManagementSuite.Database.MACHINE_DATA macData)
         {
             CyviVia.ManagementSuite.Database.TaskApi tpi = new CyviVia.ManagementSuite.Database.TaskApi();
-            return tpi.GetMachineData(objid, ref macData);
+            return tpi.GetMachineData(objid, out macData);
         }
 
         #region UPDATE/ADD UNMANAGED DEVICE
