@@ -402,6 +402,14 @@ namespace CyviVia.ManagementSuite.Database
         }
 
         /// <summary>
+        /// The first column of the first row as an int, or defaultValue when there is none.
+        /// </summary>
+        public int ExecuteScalar(string sql, int defaultValue)
+        {
+            return ToInt(ExecuteScalarObject(sql, null), defaultValue);
+        }
+
+        /// <summary>
         /// Callers may put the value for no row before the values: a leading int with one value
         /// more than the statement has ? markers is that default.
         /// </summary>
