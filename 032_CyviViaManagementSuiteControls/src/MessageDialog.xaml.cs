@@ -387,6 +387,7 @@ namespace CyviVia.ManagementSuite.Controls
         {
             None,
             Warning,
+            Caution = Warning,
             Error,
             Information,
             Question,
@@ -400,6 +401,8 @@ namespace CyviVia.ManagementSuite.Controls
         {
             Button1,
             Button2,
+            FirstButton = Button1,
+            OK = Button1,
         }
         #endregion
     }

@@ -31,6 +31,8 @@ namespace System.Windows.Controls
     {
         public bool IsEnabled { get; set; } = true;
         public Brush BorderBrush { get; set; } = new SolidColorBrush(Colors.Gray);
+        public Brush Background { get; set; }
+        public int TabIndex { get; set; }
 
         /// <summary>Takes the focus, so the element that had it loses it first.</summary>
         public bool Focus()
@@ -106,7 +108,12 @@ namespace System.Windows.Controls
 
     public class TextBox : Control
     {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox), null);
+
         string text = "";
+
+        public bool IsReadOnly { get; set; }
+        public bool AcceptsReturn { get; set; }
 
         /// <summary>Setting a different text raises TextChanged.</summary>
         public string Text
@@ -171,8 +178,15 @@ namespace System.Windows.Controls
     {
         IEnumerable itemsSource;
 
-        public ItemsControl() { Items = new ItemCollection(this); }
+        public ItemsControl()
+        {
+            Items = new ItemCollection(this);
+            ItemContainerGenerator = new ItemContainerGenerator(this);
+        }
+
         public ItemCollection Items { get; private set; }
+        public ItemContainerGenerator ItemContainerGenerator { get; private set; }
+        public string DisplayMemberPath { get; set; }
 
         /// <summary>Replaces the items with those of the source (null leaves none).</summary>
         public IEnumerable ItemsSource
@@ -191,7 +205,10 @@ namespace System.Windows.Controls
         protected internal override IEnumerable LogicalChildren { get { return Items; } }
     }
 
-    public class ComboBox : Selector { }
+    public class ComboBox : Selector
+    {
+        public event EventHandler DropDownClosed;
+    }
     public class ListBoxItem : ContentControl { }
     public class ComboBoxItem : ListBoxItem { }
 
@@ -200,7 +217,10 @@ namespace System.Windows.Controls
         public IList SelectedItems { get { return SelectedItem == null ? new object[0] : new[] { SelectedItem }; } }
     }
 
-    public class TabItem : ContentControl { }
+    public class TabItem : ContentControl
+    {
+        public object Header { get; set; }
+    }
 
     public class TabControl : Selector { }
 
@@ -262,6 +282,104 @@ namespace System.Windows.Controls
         }
     }
 
+    /// <summary>
+    /// The containers of an items control's items. Nothing is rendered here, so only items that
+    /// are elements themselves (their own containers) have one; for other items it gives null, as
+    /// for items whose containers have not been generated.
+    /// </summary>
+    public class ItemContainerGenerator
+    {
+        readonly ItemsControl owner;
+        internal ItemContainerGenerator(ItemsControl owner) { this.owner = owner; }
+
+        public DependencyObject ContainerFromIndex(int index)
+        {
+            return index >= 0 && index < owner.Items.Count ? owner.Items[index] as DependencyObject : null;
+        }
+    }
+
+    public class HyperlinkButton : ButtonBase
+    {
+        public Uri NavigateUri { get; set; }
+        public string TargetName { get; set; }
+    }
+
+    public class DatePicker : Control
+    {
+        public DateTime? SelectedDate { get; set; }
+        public DateTime DisplayDate { get; set; } = DateTime.Today;
+    }
+
+    public class WrapPanel : Panel
+    {
+        public Orientation Orientation { get; set; }
+    }
+
+    public class DockPanel : Panel
+    {
+        public bool LastChildFill { get; set; } = true;
+    }
+
+    public class Canvas : Panel { }
+
+    public class Viewbox : FrameworkElement
+    {
+        UIElement child;
+        public UIElement Child { get { return child; } set { child = value; Adopt(value); } }
+        protected internal override IEnumerable LogicalChildren { get { return new[] { child }; } }
+    }
+
+    public class ContentPresenter : FrameworkElement
+    {
+        object content;
+        public object Content { get { return content; } set { content = value; Adopt(value); } }
+        protected internal override IEnumerable LogicalChildren { get { return new[] { content }; } }
+    }
+
+    public static class ToolTipService
+    {
+        public static readonly DependencyProperty ToolTipProperty = DependencyProperty.Register("ToolTip", typeof(object), typeof(ToolTipService), null);
+    }
+
+    /// <summary>
+    /// A window over the page. Show opens it; setting DialogResult or Close closes it and raises
+    /// Closed once.
+    /// </summary>
+    public class ChildWindow : ContentControl
+    {
+        bool? dialogResult;
+
+        public object Title { get; set; }
+        public bool IsOpen { get; private set; }
+        public event EventHandler Closed;
+
+        public bool? DialogResult
+        {
+            get { return dialogResult; }
+            set { dialogResult = value; Close(); }
+        }
+
+        public void Show() { IsOpen = true; }
+
+        public void Close()
+        {
+            if (!IsOpen) return;
+            IsOpen = false;
+            Closed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class DataGridRow : Control
+    {
+        public int GetIndex()
+        {
+            DataGrid grid = Parent as DataGrid;
+            return grid == null ? -1 : grid.Items.IndexOf(DataContext);
+        }
+    }
+
+    public class DataGridCell : ContentControl { }
+
     /// <summary>A file chooser with no user to choose: the dialog ends without a file.</summary>
     public class OpenFileDialog
     {
@@ -286,6 +404,8 @@ namespace System.Windows.Controls.Primitives
 
         protected virtual void OnClick() { Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
     }
+
+    public class ScrollBar : Control { }
 
     public class ToggleButton : ButtonBase
     {

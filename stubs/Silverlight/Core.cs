@@ -85,6 +85,27 @@ namespace System.Windows
     public class DependencyObject
     {
         readonly List<KeyValuePair<DependencyProperty, Binding>> bindings = new List<KeyValuePair<DependencyProperty, Binding>>();
+        readonly Dictionary<DependencyProperty, object> values = new Dictionary<DependencyProperty, object>();
+
+        /// <summary>The value set for a property that has no CLR property of its own (attached
+        /// and registered properties); null until one is set.</summary>
+        public object GetValue(DependencyProperty dp)
+        {
+            object value;
+            return values.TryGetValue(dp, out value) ? value : null;
+        }
+
+        public void SetValue(DependencyProperty dp, object value) { values[dp] = value; }
+
+        public System.Windows.Threading.Dispatcher Dispatcher { get { return System.Windows.Threading.Dispatcher.Current; } }
+
+        /// <summary>The binding set on a property, or null.</summary>
+        public BindingExpression GetBindingExpression(DependencyProperty dp)
+        {
+            foreach (var b in bindings)
+                if (b.Key.Name == dp.Name) return new BindingExpression(this, b.Key, b.Value);
+            return null;
+        }
 
         /// <summary>Binds a property of this object to a path on the binding's source or data context.</summary>
         public void SetBinding(DependencyProperty dp, Binding binding)
@@ -131,7 +152,86 @@ namespace System.Windows
 
     public class UIElement : DependencyObject
     {
+        readonly List<KeyValuePair<RoutedEvent, Delegate>> handlers = new List<KeyValuePair<RoutedEvent, Delegate>>();
+
         public Visibility Visibility { get; set; }
+        public event Input.KeyEventHandler KeyUp;
+        public event Input.MouseButtonEventHandler MouseRightButtonDown;
+
+        /// <summary>Adds a handler of a routed event (also one raised by a child, or already
+        /// handled when handledEventsToo is set).</summary>
+        public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo)
+        {
+            handlers.Add(new KeyValuePair<RoutedEvent, Delegate>(routedEvent, handler));
+        }
+
+        /// <summary>Calls the handlers added for the event, in the order they were added.</summary>
+        public void RaiseEvent(RoutedEvent routedEvent, RoutedEventArgs e)
+        {
+            foreach (var h in handlers.ToArray())
+                if (h.Key == routedEvent) h.Value.DynamicInvoke(this, e);
+        }
+    }
+
+    /// <summary>A routed event, by name and owner.</summary>
+    public sealed class RoutedEvent
+    {
+        public RoutedEvent(string name, Type ownerType) { Name = name; OwnerType = ownerType; }
+        public string Name { get; private set; }
+        public Type OwnerType { get; private set; }
+    }
+
+    public class RoutedPropertyChangedEventArgs<T> : RoutedEventArgs
+    {
+        public RoutedPropertyChangedEventArgs(T oldValue, T newValue) { OldValue = oldValue; NewValue = newValue; }
+        public T OldValue { get; private set; }
+        public T NewValue { get; private set; }
+    }
+
+    public delegate void RoutedPropertyChangedEventHandler<T>(object sender, RoutedPropertyChangedEventArgs<T> e);
+
+    public struct Point
+    {
+        public double X, Y;
+        public Point(double x, double y) { X = x; Y = y; }
+    }
+
+    /// <summary>A named style from the resources; nothing is drawn, so its setters are not kept.</summary>
+    public class Style : DependencyObject
+    {
+        public Type TargetType { get; set; }
+    }
+
+    public class DataTemplate : DependencyObject { }
+
+    public class VisualState : DependencyObject { }
+
+    public class VisualStateGroup : DependencyObject { }
+
+    public static class VisualStateManager
+    {
+        public static readonly DependencyProperty VisualStateGroupsProperty = DependencyProperty.Register("VisualStateGroups", typeof(object), typeof(VisualStateManager), null);
+    }
+
+    /// <summary>The clipboard of this process: the text last set on it.</summary>
+    public static class Clipboard
+    {
+        static string text = "";
+        public static void SetText(string value) { text = value ?? ""; }
+        public static string GetText() { return text; }
+    }
+
+    /// <summary>The running application package; its dispatcher is that of the UI thread.</summary>
+    public class Deployment : DependencyObject
+    {
+        public static Deployment Current { get; } = new Deployment();
+    }
+
+    public class ApplicationUnhandledExceptionEventArgs : EventArgs
+    {
+        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled) { ExceptionObject = ex; Handled = handled; }
+        public Exception ExceptionObject { get; private set; }
+        public bool Handled { get; set; }
     }
 
     /// <summary>
@@ -144,8 +244,16 @@ namespace System.Windows
         object dataContext;
         bool dataContextSet;
 
+        public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), null);
+
         public string Name { get; set; }
         public object Tag { get; set; }
+        public Style Style { get; set; }
+        public event RoutedEventHandler Loaded;
+        public event RoutedEventHandler Unloaded;
+
+        /// <summary>Nothing is laid out here, so there is nothing to update.</summary>
+        public void UpdateLayout() { }
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
         public double ActualWidth { get { return double.IsNaN(Width) ? 0 : Width; } }
@@ -245,6 +353,20 @@ namespace System.Windows
         public UIElement RootVisual { get; set; }
         public ResourceDictionary Resources { get; } = new ResourceDictionary();
         public event EventHandler<StartupEventArgs> Startup;
+        public event EventHandler Exit;
+        public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+
+        /// <summary>A file of an assembly of the application, "/Assembly;component/path" (a resource
+        /// embedded under its path), or null when there is none.</summary>
+        public static Resources.StreamResourceInfo GetResourceStream(Uri uriResource)
+        {
+            string path = uriResource.OriginalString.TrimStart('/');
+            int split = path.IndexOf(";component/", StringComparison.Ordinal);
+            if (split < 0) return null;
+            Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == path.Substring(0, split));
+            IO.Stream stream = assembly == null ? null : assembly.GetManifestResourceStream(path.Substring(split + ";component/".Length));
+            return stream == null ? null : new Resources.StreamResourceInfo(stream, null);
+        }
 
         /// <summary>Starts the application as the plug-in does once the package is loaded.</summary>
         public void Start(Uri source)
@@ -285,5 +407,42 @@ namespace System.Windows.Interop
     {
         /// <summary>The address of the application package (.xap).</summary>
         public Uri Source { get; internal set; }
+    }
+}
+
+namespace System.Windows.Resources
+{
+    public class StreamResourceInfo
+    {
+        public StreamResourceInfo(IO.Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        public IO.Stream Stream { get; private set; }
+        public string ContentType { get; private set; }
+    }
+}
+
+namespace System.Windows.Threading
+{
+    /// <summary>
+    /// The UI thread's dispatcher. No message loop runs here: the caller's thread is the UI
+    /// thread, and work handed to BeginInvoke runs at once.
+    /// </summary>
+    public class Dispatcher
+    {
+        internal static readonly Dispatcher Current = new Dispatcher();
+
+        public bool CheckAccess() { return true; }
+
+        public void BeginInvoke(Action a) { a(); }
+
+        public void BeginInvoke(Delegate d, params object[] args) { d.DynamicInvoke(args); }
+    }
+}
+
+namespace System.ComponentModel
+{
+    /// <summary>No design tool hosts the application here.</summary>
+    public static class DesignerProperties
+    {
+        public static bool IsInDesignTool { get { return false; } }
     }
 }

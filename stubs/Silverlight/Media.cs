@@ -17,6 +17,7 @@ namespace System.Windows.Media
         public static Color Red { get { return Color.FromArgb(255, 255, 0, 0); } }
         public static Color Blue { get { return Color.FromArgb(255, 0, 0, 255); } }
         public static Color Yellow { get { return Color.FromArgb(255, 255, 255, 0); } }
+        public static Color Transparent { get { return Color.FromArgb(0, 255, 255, 255); } }
     }
 
     public abstract class Brush : DependencyObject { }
@@ -42,6 +43,15 @@ namespace System.Windows.Media
     }
 
     public abstract class ImageSource : DependencyObject { }
+
+    public static class VisualTreeHelper
+    {
+        /// <summary>The elements drawn at a point of the host; nothing is drawn here, so none.</summary>
+        public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point intersectingPoint, UIElement subtree)
+        {
+            return new UIElement[0];
+        }
+    }
 }
 
 namespace System.Windows.Media.Imaging
@@ -99,7 +109,7 @@ namespace System.Windows.Navigation
 
 namespace System.Windows.Input
 {
-    public enum Key { None = 0, Back = 1, Tab = 2, Shift = 4, D0 = 20, D1, D2, D3, D4, D5, D6, D7, D8, D9, NumPad0 = 68, NumPad1, NumPad2, NumPad3, NumPad4, NumPad5, NumPad6, NumPad7, NumPad8, NumPad9 }
+    public enum Key { None = 0, Back = 1, Tab = 2, Enter = 3, Shift = 4, Delete = 19, D0 = 20, D1, D2, D3, D4, D5, D6, D7, D8, D9, NumPad0 = 68, NumPad1, NumPad2, NumPad3, NumPad4, NumPad5, NumPad6, NumPad7, NumPad8, NumPad9 }
 
     [Flags]
     public enum ModifierKeys { None = 0, Alt = 1, Control = 2, Shift = 4 }
@@ -111,6 +121,12 @@ namespace System.Windows.Input
     }
 
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
+    public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
+
+    public class MouseButtonEventArgs : RoutedEventArgs
+    {
+        public bool Handled { get; set; }
+    }
 
     public class KeyEventArgs : RoutedEventArgs
     {

@@ -12,7 +12,8 @@ namespace System.Windows
     /// <summary>
     /// Builds objects from XAML held as a resource of an assembly (named by its path inside the
     /// application, e.g. "UI/iOs/VPN.xaml"): elements become objects of the types their namespaces
-    /// name, attributes set properties or attach handlers of the root object, child elements fill
+    /// name (Telerik's XAML namespace names Telerik.Windows.Controls), attributes set properties or
+    /// attach handlers of the root object, child elements fill
     /// the parent's children, items or content. Attributes without a matching writable property
     /// (layout and typography) are left out, since nothing is drawn.
     /// </summary>
@@ -20,6 +21,7 @@ namespace System.Windows
     {
         static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
         static readonly string[] PresentationNamespaces = { "System.Windows.Controls", "System.Windows.Controls.Primitives", "System.Windows", "System.Windows.Media" };
+        const string TelerikNamespace = "http://schemas.telerik.com/2008/xaml/presentation";
 
         static XElement Read(Assembly assembly, string path)
         {
@@ -118,7 +120,7 @@ namespace System.Windows
             string ns = name.NamespaceName;
             IEnumerable<string> candidates = ns.StartsWith("clr-namespace:", StringComparison.Ordinal)
                 ? new[] { ns.Substring("clr-namespace:".Length).Split(';')[0] }
-                : PresentationNamespaces;
+                : ns == TelerikNamespace ? new[] { "Telerik.Windows.Controls" } : PresentationNamespaces;
             foreach (string clrNamespace in candidates)
                 foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                 {

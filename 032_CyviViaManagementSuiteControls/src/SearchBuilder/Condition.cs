@@ -2,6 +2,8 @@
  * Wraps one search condition type and gives its localized label. Criteria builds lists of these to
  * state which comparisons a field allows, while SavedExpression stores only the bare
  * ConditionType.
+ * Value is its operator token such as "=" or "LIKE", worked out again from Type on every read, so
+ * changing Type changes it; a value outside the enum gives an empty string rather than an exception.
  */
 using System;
 using CyviVia.ManagementSuite.Controls.Resources;
@@ -81,6 +83,49 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
                         return ObdeNorStrings.CONDITION_IS_BETWEEN;
                 }
                 return "";
+            }
+        }
+
+        /// <summary>
+        /// Several kinds share a token: Contains, StartsWith and EndsWith all give LIKE, and
+        /// IsInTheLast and IsBetween both give &gt;=. A caller that must tell these cases apart has
+        /// to read Type as well as Value.
+        /// </summary>
+        public string Value
+        {
+            get
+            {
+                switch (Type)
+                {
+                    case ConditionType.Is:
+                        return "=";
+                    case ConditionType.IsNot:
+                        return "<>";
+                    case ConditionType.IsBefore:
+                        return "<";
+                    case ConditionType.IsAfter:
+                        return ">";
+                    // IsInTheLast and IsNotInTheLast give the complementary operators >= and <, so
+                    // the same cutoff operand splits values between the two cases.
+                    case ConditionType.IsInTheLast:
+                        return ">=";
+                    case ConditionType.IsNotInTheLast:
+                        return "<";
+                    // IsBetween yields only the lower-bound operator; the token itself carries no
+                    // upper bound.
+                    case ConditionType.IsBetween:
+                        return ">=";
+                    case ConditionType.Contains:
+                        return "LIKE";
+                    case ConditionType.DoesNotContain:
+                        return "NOT LIKE";
+                    case ConditionType.StartsWith:
+                        return "LIKE";
+                    case ConditionType.EndsWith:
+                        return "LIKE";
+                    default:
+                        return string.Empty;
+                }
             }
         }
     }

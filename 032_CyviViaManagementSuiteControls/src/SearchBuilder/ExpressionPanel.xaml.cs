@@ -607,7 +607,7 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
         /// SelectedItem can be null when the list is cleared; in that case the condition list keeps
         /// its old items.
         /// </summary>
-        private void cbxCriteria_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cbxCriteria_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             selectedCriteria = (Criteria)cbxCriteria.SelectedItem;
 
@@ -626,7 +626,7 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
         /// Decides which single value editor is visible; everything that reads the row relies on
         /// exactly one being shown.
         /// </summary>
-        private void cbxCondition_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cbxCondition_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
 
             selectedCondition = (Condition)cbxCondition.SelectedItem;
