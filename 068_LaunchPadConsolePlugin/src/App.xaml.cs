@@ -53,7 +53,7 @@ namespace LaunchPad.Console.Plugin
 
         private void ShowLicense()
         {
-            MessageBox.Show(Properties.Resources.LicenseInfo);
+            MessageBox.Show(LaunchPad.Console.Plugin.Properties.Resources.LicenseInfo);
             Shutdown(0);
         }
 
