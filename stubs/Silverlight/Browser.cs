@@ -3,13 +3,12 @@ using System.Collections.Generic;
 namespace System.Windows.Browser
 {
     /// <summary>
-    /// The browser page hosting the plug-in. No browser is here: the document is a tree of element
+    /// The browser page hosting the plug-in. No browser is here: a document is a tree of element
     /// objects, and the window has nowhere to go.
     /// </summary>
     public static class HtmlPage
     {
         public static HtmlWindow Window { get; } = new HtmlWindow();
-        public static HtmlDocument Document { get; } = new HtmlDocument();
     }
 
     public class HtmlWindow
@@ -27,9 +26,10 @@ namespace System.Windows.Browser
         readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         readonly List<HtmlElement> children = new List<HtmlElement>();
 
-        internal HtmlElement(string tagName) { TagName = tagName; }
+        readonly string tagName;
 
-        public string TagName { get; private set; }
+        internal HtmlElement(string tagName) { this.tagName = tagName; }
+
         public void AppendChild(HtmlElement element) { children.Add(element); }
         public void SetAttribute(string name, string value) { attributes[name] = value; }
     }

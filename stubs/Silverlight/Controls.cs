@@ -112,9 +112,6 @@ namespace System.Windows.Controls
 
         string text = "";
 
-        public bool IsReadOnly { get; set; }
-        public bool AcceptsReturn { get; set; }
-
         /// <summary>Setting a different text raises TextChanged.</summary>
         public string Text
         {
@@ -186,7 +183,6 @@ namespace System.Windows.Controls
 
         public ItemCollection Items { get; private set; }
         public ItemContainerGenerator ItemContainerGenerator { get; private set; }
-        public string DisplayMemberPath { get; set; }
 
         /// <summary>Replaces the items with those of the source (null leaves none).</summary>
         public IEnumerable ItemsSource
@@ -205,10 +201,7 @@ namespace System.Windows.Controls
         protected internal override IEnumerable LogicalChildren { get { return Items; } }
     }
 
-    public class ComboBox : Selector
-    {
-        public event EventHandler DropDownClosed;
-    }
+    public class ComboBox : Selector { }
     public class ListBoxItem : ContentControl { }
     public class ComboBoxItem : ListBoxItem { }
 
@@ -217,10 +210,7 @@ namespace System.Windows.Controls
         public IList SelectedItems { get { return SelectedItem == null ? new object[0] : new[] { SelectedItem }; } }
     }
 
-    public class TabItem : ContentControl
-    {
-        public object Header { get; set; }
-    }
+    public class TabItem : ContentControl { }
 
     public class TabControl : Selector { }
 
@@ -298,11 +288,7 @@ namespace System.Windows.Controls
         }
     }
 
-    public class HyperlinkButton : ButtonBase
-    {
-        public Uri NavigateUri { get; set; }
-        public string TargetName { get; set; }
-    }
+    public class HyperlinkButton : ButtonBase { }
 
     public class DatePicker : Control
     {
@@ -310,63 +296,25 @@ namespace System.Windows.Controls
         public DateTime DisplayDate { get; set; } = DateTime.Today;
     }
 
-    public class WrapPanel : Panel
-    {
-        public Orientation Orientation { get; set; }
-    }
+    public class WrapPanel : Panel { }
 
-    public class DockPanel : Panel
-    {
-        public bool LastChildFill { get; set; } = true;
-    }
+    public class DockPanel : Panel { }
 
     public class Canvas : Panel { }
 
-    public class Viewbox : FrameworkElement
-    {
-        UIElement child;
-        public UIElement Child { get { return child; } set { child = value; Adopt(value); } }
-        protected internal override IEnumerable LogicalChildren { get { return new[] { child }; } }
-    }
+    public class Viewbox : FrameworkElement { }
 
-    public class ContentPresenter : FrameworkElement
-    {
-        object content;
-        public object Content { get { return content; } set { content = value; Adopt(value); } }
-        protected internal override IEnumerable LogicalChildren { get { return new[] { content }; } }
-    }
+    public class ContentPresenter : FrameworkElement { }
 
     public static class ToolTipService
     {
         public static readonly DependencyProperty ToolTipProperty = DependencyProperty.Register("ToolTip", typeof(object), typeof(ToolTipService), null);
     }
 
-    /// <summary>
-    /// A window over the page. Show opens it; setting DialogResult or Close closes it and raises
-    /// Closed once.
-    /// </summary>
+    /// <summary>A window over the page, answered by setting its result.</summary>
     public class ChildWindow : ContentControl
     {
-        bool? dialogResult;
-
-        public object Title { get; set; }
-        public bool IsOpen { get; private set; }
-        public event EventHandler Closed;
-
-        public bool? DialogResult
-        {
-            get { return dialogResult; }
-            set { dialogResult = value; Close(); }
-        }
-
-        public void Show() { IsOpen = true; }
-
-        public void Close()
-        {
-            if (!IsOpen) return;
-            IsOpen = false;
-            Closed?.Invoke(this, EventArgs.Empty);
-        }
+        public bool? DialogResult { get; set; }
     }
 
     public class DataGridRow : Control

@@ -159,17 +159,10 @@ namespace System.Windows
         public event Input.MouseButtonEventHandler MouseRightButtonDown;
 
         /// <summary>Adds a handler of a routed event (also one raised by a child, or already
-        /// handled when handledEventsToo is set).</summary>
+        /// handled when handledEventsToo is set); only pointer input raises the ones added here.</summary>
         public void AddHandler(RoutedEvent routedEvent, Delegate handler, bool handledEventsToo)
         {
             handlers.Add(new KeyValuePair<RoutedEvent, Delegate>(routedEvent, handler));
-        }
-
-        /// <summary>Calls the handlers added for the event, in the order they were added.</summary>
-        public void RaiseEvent(RoutedEvent routedEvent, RoutedEventArgs e)
-        {
-            foreach (var h in handlers.ToArray())
-                if (h.Key == routedEvent) h.Value.DynamicInvoke(this, e);
         }
     }
 
@@ -197,28 +190,17 @@ namespace System.Windows
     }
 
     /// <summary>A named style from the resources; nothing is drawn, so its setters are not kept.</summary>
-    public class Style : DependencyObject
-    {
-        public Type TargetType { get; set; }
-    }
-
-    public class DataTemplate : DependencyObject { }
+    public class Style : DependencyObject { }
 
     public class VisualState : DependencyObject { }
 
     public class VisualStateGroup : DependencyObject { }
 
-    public static class VisualStateManager
-    {
-        public static readonly DependencyProperty VisualStateGroupsProperty = DependencyProperty.Register("VisualStateGroups", typeof(object), typeof(VisualStateManager), null);
-    }
-
-    /// <summary>The clipboard of this process: the text last set on it.</summary>
+    /// <summary>The clipboard of this process: it holds the text last set on it.</summary>
     public static class Clipboard
     {
         static string text = "";
         public static void SetText(string value) { text = value ?? ""; }
-        public static string GetText() { return text; }
     }
 
     /// <summary>The running application package; its dispatcher is that of the UI thread.</summary>
@@ -250,7 +232,6 @@ namespace System.Windows
         public object Tag { get; set; }
         public Style Style { get; set; }
         public event RoutedEventHandler Loaded;
-        public event RoutedEventHandler Unloaded;
 
         /// <summary>Nothing is laid out here, so there is nothing to update.</summary>
         public void UpdateLayout() { }
@@ -365,7 +346,7 @@ namespace System.Windows
             if (split < 0) return null;
             Assembly assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == path.Substring(0, split));
             IO.Stream stream = assembly == null ? null : assembly.GetManifestResourceStream(path.Substring(split + ";component/".Length));
-            return stream == null ? null : new Resources.StreamResourceInfo(stream, null);
+            return stream == null ? null : new Resources.StreamResourceInfo(stream);
         }
 
         /// <summary>Starts the application as the plug-in does once the package is loaded.</summary>
@@ -414,9 +395,8 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(IO.Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        public StreamResourceInfo(IO.Stream stream) { Stream = stream; }
         public IO.Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
     }
 }
 
@@ -433,8 +413,6 @@ namespace System.Windows.Threading
         public bool CheckAccess() { return true; }
 
         public void BeginInvoke(Action a) { a(); }
-
-        public void BeginInvoke(Delegate d, params object[] args) { d.DynamicInvoke(args); }
     }
 }
 

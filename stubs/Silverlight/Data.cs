@@ -28,6 +28,7 @@ namespace System.Windows.Data
     {
         readonly DependencyObject target;
         readonly DependencyProperty property;
+        readonly Binding ParentBinding;
 
         internal BindingExpression(DependencyObject target, DependencyProperty property, Binding binding)
         {
@@ -35,8 +36,6 @@ namespace System.Windows.Data
             this.property = property;
             ParentBinding = binding;
         }
-
-        public Binding ParentBinding { get; private set; }
 
         /// <summary>The object the binding reads from.</summary>
         public object DataItem { get { return target.BindingSource(ParentBinding); } }

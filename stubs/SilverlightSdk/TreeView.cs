@@ -1,14 +1,10 @@
 namespace System.Windows.Controls
 {
-    /// <summary>A tree of TreeViewItem nodes; nothing is drawn or clicked here, so no node is picked.</summary>
-    public class TreeView : ItemsControl
-    {
-        public event RoutedPropertyChangedEventHandler<object> SelectedItemChanged;
-    }
+    /// <summary>A tree of TreeViewItem nodes.</summary>
+    public class TreeView : ItemsControl { }
 
     public class TreeViewItem : ItemsControl
     {
-        public object Header { get; set; }
         public bool IsExpanded { get; set; }
     }
 }

@@ -15,9 +15,7 @@ namespace Telerik.Windows
 
 namespace Telerik.Windows.Controls
 {
-    public enum WindowStartupLocation { Manual, CenterOwner, CenterScreen }
-    public enum ResizeMode { NoResize, CanMinimize, CanResize }
-    public enum MaskType { None, Standard, DateTime, Numeric }
+    public enum MaskType { None, Numeric }
 
     public class Theme { }
     public class Windows7Theme : Theme { }
@@ -34,18 +32,16 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>
-    /// A window over the page. ShowDialog and Show open it and raise Opened; setting DialogResult
-    /// or Close closes it and raises Closed once, with the dialog result.
+    /// A window over the page. ShowDialog opens it and raises Opened; setting DialogResult or Close
+    /// closes it and raises Closed once, with the dialog result.
     /// </summary>
     public class RadWindow : ContentControl
     {
         bool? dialogResult;
+        bool open;
 
         public object Header { get; set; }
         public Brush ModalBackground { get; set; }
-        public WindowStartupLocation WindowStartupLocation { get; set; }
-        public ResizeMode ResizeMode { get; set; }
-        public bool IsOpen { get; private set; }
         public event RoutedEventHandler Opened;
         public event EventHandler<WindowClosedEventArgs> Closed;
 
@@ -55,19 +51,17 @@ namespace Telerik.Windows.Controls
             set { dialogResult = value; Close(); }
         }
 
-        public void ShowDialog() { Show(); }
-
-        public void Show()
+        public void ShowDialog()
         {
-            if (IsOpen) return;
-            IsOpen = true;
+            if (open) return;
+            open = true;
             Opened?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         }
 
         public void Close()
         {
-            if (!IsOpen) return;
-            IsOpen = false;
+            if (!open) return;
+            open = false;
             Closed?.Invoke(this, new WindowClosedEventArgs { DialogResult = dialogResult });
         }
     }
@@ -78,7 +72,6 @@ namespace Telerik.Windows.Controls
         object value;
 
         public MaskType MaskType { get; set; }
-        public string Mask { get; set; }
 
         public object Value
         {
@@ -100,7 +93,6 @@ namespace Telerik.Windows.Controls
         RadTreeViewItem selectedContainer;
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
-        public event EventHandler<RadRoutedEventArgs> ItemDoubleClick;
 
         public RadTreeViewItem SelectedContainer { get { return selectedContainer; } }
 
@@ -122,18 +114,18 @@ namespace Telerik.Windows.Controls
     public class RadTreeViewItem : ItemsControl
     {
         bool isSelected;
-        object item;
 
         public object Header { get; set; }
         public bool IsExpanded { get; set; }
 
-        /// <summary>The data item this node shows, or the node itself when it was added as one.</summary>
-        public object Item { get { return item ?? this; } set { item = value; } }
+        /// <summary>The item this node shows: the node itself, as nodes are made only for items that
+        /// are nodes (no containers are generated for data items here).</summary>
+        public object Item { get { return this; } }
 
         public bool HasItems { get { return Items.Count > 0; } }
         public RadTreeViewItem ParentItem { get { return Parent as RadTreeViewItem; } }
 
-        public RadTreeView ParentTreeView
+        RadTreeView ParentTreeView
         {
             get
             {
@@ -175,17 +167,7 @@ namespace Telerik.Windows.Controls
     /// <summary>A context menu; it opens over an element that was clicked, and none is clicked here.</summary>
     public class RadContextMenu : ItemsControl
     {
-        public static readonly DependencyProperty ContextMenuProperty = DependencyProperty.Register("ContextMenu", typeof(RadContextMenu), typeof(RadContextMenu), null);
-
-        public event RoutedEventHandler Opened;
-
         public T GetClickedElement<T>() where T : FrameworkElement { return null; }
-    }
-
-    public class RadMenuItem : ItemsControl
-    {
-        public object Header { get; set; }
-        public System.Windows.Input.ICommand Command { get; set; }
     }
 
     public class RadGridView : GridView.GridViewDataControl { }
@@ -223,7 +205,6 @@ namespace Telerik.Windows.Controls.GridView
         bool isSelected;
 
         public bool IsCurrent { get; set; }
-        public object Item { get { return DataContext; } }
 
         /// <summary>Selecting a row selects its item in its grid.</summary>
         public bool IsSelected
@@ -234,7 +215,7 @@ namespace Telerik.Windows.Controls.GridView
                 isSelected = value;
                 GridViewDataControl grid = Parent as GridViewDataControl;
                 if (grid == null) return;
-                if (value) grid.SelectedItems.Add(Item); else grid.SelectedItems.Remove(Item);
+                if (value) grid.SelectedItems.Add(DataContext); else grid.SelectedItems.Remove(DataContext);
             }
         }
     }

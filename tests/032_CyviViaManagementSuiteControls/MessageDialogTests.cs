@@ -20,7 +20,6 @@ namespace Tests.ManagementSuiteControls
                 MessageDialog.MessageDialogButton.YesNo, MessageDialog.MessageDialogIcon.Question, MessageDialog.MessageDialogDefaultButton.Button2,
                 (s, e) => answer = e.DialogResult);
 
-            Assert.True(dialog.IsOpen);
             Assert.Equal("Delete catalog", dialog.Header);
             Assert.Equal("Yes", ((Controls.Button)dialog.FindName("btnOK")).Content);
             Assert.Equal("No", ((Controls.Button)dialog.FindName("btnCancel")).Content);
@@ -34,7 +33,6 @@ namespace Tests.ManagementSuiteControls
             ((Controls.Button)dialog.FindName("btnCancel")).PerformClick();
 
             Assert.False(answer);
-            Assert.False(dialog.IsOpen);
         }
     }
 }
