@@ -1513,7 +1513,7 @@ namespace LaunchPad.WebConsole
         /// Reloads the targets for the newly chosen OS, selects the any entry and updates the
         /// launch path hint. It runs for user picks and for selections made in code alike.
         /// </summary>
-        private void cbOSType_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cbOSType_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             ComboBox comboBoxControl = sender as ComboBox;
             if (comboBoxControl == null)
@@ -1533,7 +1533,7 @@ namespace LaunchPad.WebConsole
         /// Clears the selection right away so the combo acts as a list of check boxes rather than a
         /// picker; the nested change this causes only sets null again.
         /// </summary>
-        private void comboCategory_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void comboCategory_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             this.comboCategory.SelectedItem = null;
         }

@@ -455,7 +455,7 @@ namespace LaunchPad.WebConsole
 		/// <summary>
 		/// Shows the "On" image for the selected tab and the "Normal" image for all others.
 		/// </summary>
-		void ContentsTabSelectionChanged(object sender, SelectionChangedEventArgs e)
+		void ContentsTabSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 		{
 			if (contentsTab == null || contentsTab.SelectedItem == null)
 			{

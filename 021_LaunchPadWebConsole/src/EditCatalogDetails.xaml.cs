@@ -10,7 +10,6 @@ namespace LaunchPad.WebConsole
     using System.Windows.Ink;
     using Telerik.Windows.Controls.Navigation;
     using Telerik.Windows.Data;
-    using LaunchPad.Web.Utilities;
     using LaunchPad.WebConsole.Resources;
     using LaunchPad.Common.DataContracts;
     using LaunchPad.WebConsole.Commands;

@@ -80,7 +80,7 @@ namespace LaunchPad.WebConsole
                 // 70,000-byte file, for example, is refused before any read.
                 if (fileInfo.Length > maxIconSize)
                 {
-                    Utils.ShowError(MobilityWebConsoleStringResources.ErrorTitle, MobilityWebConsoleStringResources.SizeOfIconFileTooBigError);
+                    Utils.ShowError(MobilityWebConsoleStringResources.ErrorTitle, MobilityWebConsoleStringResources.SizeOfIconFileTooBigError, null);
                     return "";
                 }
 

@@ -8,18 +8,14 @@ using System.Windows.Browser;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using LaunchPad.WebConsole.Navigation_Management;
 using LaunchPad.Common.DataContracts;
-using LaunchPad.WebConsole.ApplicationManagement;
 using LaunchPad.WebConsole.Resources;
 using System.Collections.Generic;
-using LaunchPad.WebConsole.DragDropManagement;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop.Behaviors;
 using Telerik.Windows.Controls.DragDrop;
 using Telerik.Windows.Controls.TreeView;
 using System.Windows.Controls.Primitives;
-using LaunchPad.WebConsole.Controls;
 using Telerik.Windows.Controls.Navigation;
 
 namespace LaunchPad.WebConsole

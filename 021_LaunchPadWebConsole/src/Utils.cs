@@ -49,7 +49,7 @@ namespace LaunchPad.WebConsole
                 message,
                 err,
                 MessageDialog.MessageDialogButton.OK,
-                MessageDialog.MessageDialogIcon.Error);
+                MessageDialog.MessageDialogIcon.Error, MessageDialog.MessageDialogDefaultButton.Button1, null);
 
             _errorDialog.ModalBackground = Constants.DialogBackgroundBrush;
             _errorDialog.Closed += ErrorDialogClosed;
