@@ -1250,3 +1250,25 @@ CREATE TABLE IF NOT EXISTS alertlog (
     pairs        text
 );
 -- ===== end of 059
+-- ===== 072 LaunchPad.Business (001, 057, 068): catalogs, the directory users and groups they are published to
+-- (DistinguishedName compares without case, as on SQL Server), library contents with their icons, categories and
+-- device platforms. Platform (OS, Version, Target) 1, 1, 1 is every device; OS 2 iOS, 3 Android; Target 2 phone and
+-- 3 tablet of iOS, 4 phone and 5 tablet of Android; Version 1 all. The library's categories, whose icons 068's RUNSCRIPT
+-- stores by their English name.
+CREATE TABLE IF NOT EXISTS launchpad_catalog (lp_catalog_idn serial PRIMARY KEY, name varchar(255), description varchar(1024));
+CREATE TABLE IF NOT EXISTS launchpad_catalogcontents (lp_catalogcontents_idn serial PRIMARY KEY, catalog_idn int, content_idn int);
+CREATE TABLE IF NOT EXISTS launchpad_usercatalogs (lp_usercatalogs_idn serial PRIMARY KEY, catalog_idn int,
+    distinguishedname citext, usertype int);
+CREATE TABLE IF NOT EXISTS launchpad_image (lp_image_idn serial PRIMARY KEY, image bytea);
+CREATE TABLE IF NOT EXISTS launchpad_content (lp_content_idn serial PRIMARY KEY, name varchar(255), description varchar(1024),
+    grouptype int, resourcetype int, url varchar(2048), identifier varchar(1024), icon int, version timestamp, publisher varchar(255));
+CREATE TABLE IF NOT EXISTS launchpad_category (lp_category_idn serial PRIMARY KEY, name varchar(255), enname varchar(255),
+    icon int, selectedicon int);
+CREATE TABLE IF NOT EXISTS launchpad_categorycontents (lp_categorycontents_idn serial PRIMARY KEY, category_idn int, content_idn int);
+CREATE TABLE IF NOT EXISTS launchpad_platform (lp_platform_idn int PRIMARY KEY, os int, version int, target int);
+CREATE TABLE IF NOT EXISTS launchpad_platformcontents (lp_platformcontents_idn serial PRIMARY KEY, platform_idn int, content_idn int);
+INSERT INTO launchpad_platform VALUES (1, 1, 1, 1), (2, 2, 1, 1), (3, 2, 1, 2), (4, 2, 1, 3), (5, 3, 1, 1), (6, 3, 1, 4),
+    (7, 3, 1, 5) ON CONFLICT DO NOTHING;
+INSERT INTO launchpad_category (name, enname) SELECT n, n FROM (VALUES ('Business'), ('Productivity'), ('Communication'),
+    ('Reference')) AS c(n) WHERE NOT EXISTS (SELECT 1 FROM launchpad_category WHERE enname = c.n);
+-- ===== end of 072

@@ -93,7 +93,7 @@ namespace LaunchPad.Business.Database
                     else
                     {
                         // update the image
-                        db.ExecuteUpdate("LaunchPad_Image", new[] { "Image" }, new object[] { imageData }, origImageIdn);
+                        db.ExecuteUpdate("LaunchPad_Image", new[] { "Image" }, new object[] { imageData }, origImageIdn, "LP_Image_Idn");
                         imageIdn = origImageIdn;
                     }
                 }
