@@ -142,11 +142,11 @@ namespace System.DirectoryServices
         public void Dispose() { }
 
         /// <summary>DirectorySearcher's query: the entries under this one that match the filter.</summary>
-        internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit)
+        internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit, string attributes = "1.1")
         {
             using (LdapConnection conn = Connect())
             {
-                SearchRequest req = new SearchRequest(_dn, filter, scope, "1.1");
+                SearchRequest req = new SearchRequest(_dn, filter, scope, attributes);
                 req.SizeLimit = sizeLimit;
                 try
                 {
@@ -211,10 +211,18 @@ namespace System.DirectoryServices
             {
                 PropertyValueCollection values = _properties[a.Name];
                 values.Clear();
-                bool binary = Array.Exists(BinaryAttributes, b => string.Equals(b, a.Name, StringComparison.OrdinalIgnoreCase));
-                object[] raw = binary ? a.GetValues(typeof(byte[])) : null;
-                for (int i = 0; i < a.Count; i++) values.Add(binary ? raw[i] : a[i]);
+                foreach (object v in ValuesOf(a)) values.Add(v);
             }
+        }
+
+        /// <summary>An attribute's values: byte arrays for binary attributes, else as read.</summary>
+        internal static object[] ValuesOf(DirectoryAttribute a)
+        {
+            bool binary = Array.Exists(BinaryAttributes, b => string.Equals(b, a.Name, StringComparison.OrdinalIgnoreCase));
+            if (binary) return a.GetValues(typeof(byte[]));
+            object[] values = new object[a.Count];
+            for (int i = 0; i < a.Count; i++) values[i] = a[i];
+            return values;
         }
 
         private SearchResultEntry Fetch(params string[] attributes)

@@ -377,7 +377,12 @@ namespace System.DirectoryServices.Protocols
             {
                 pos++;
                 List<byte[]> parts = new List<byte[]>();
-                while (f[pos] == '(') parts.Add(Parse(f, ref pos));
+                // Windows' LDAP client passes over spaces between the parts of a list.
+                while (f[pos] == '(' || f[pos] == ' ')
+                {
+                    if (f[pos] == ' ') pos++;
+                    else parts.Add(Parse(f, ref pos));
+                }
                 result = Ber.Seq(c == '&' ? 0xA0 : 0xA1, parts);
             }
             else if (c == '!')
@@ -407,6 +412,9 @@ namespace System.DirectoryServices.Protocols
             int eq = item.IndexOf('=');
             if (eq <= 0) throw new ArgumentException("The search filter is invalid: (" + item + ")");
             string attr = item.Substring(0, eq);
+            // Active Directory gives every object a category that a filter names by the short name
+            // of its class (objectCategory=person); this directory keeps the classes alone.
+            if (string.Equals(attr, "objectCategory", StringComparison.OrdinalIgnoreCase)) attr = "objectClass";
             string value = item.Substring(eq + 1);
             char op = attr[attr.Length - 1];
             if (op == '>' || op == '<' || op == '~')
