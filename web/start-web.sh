@@ -32,6 +32,8 @@ WEB_APPS=(
     "/LDC2DMRegister  035_LDC2DMRegister/src  LDC2DMRegister  RegisterDevice.aspx"
     "/AndroidConfig  089_AndroidConfig/src  AndroidConfig  androidconfig.aspx?deviceid=probe&update=1"
     "/AthenaMobileConfig  022_AthenaMobileConfig/src  AthenaMobileConfig  ready.html"
+    "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  client.svc/platform/ios/1/iphone"
+    "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
 )
 
 # Files of a part that belong on the site (markup, config and static content).

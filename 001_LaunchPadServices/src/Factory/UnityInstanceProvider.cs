@@ -72,7 +72,7 @@ namespace LaunchPad.Services.Factory
                     // ResolvedParameter entries are looked up at resolve time, so IPlatformDb can
                     // be named here before its registration on the next line.
                     InstanceContainer.RegisterType<IContentDb, ContentDb>(new InjectionConstructor(new ResolvedParameter<IGenericFactory>(), new ResolvedParameter<ICategoryDb>(), new ResolvedParameter<IPlatformDb>()));
-                    InstanceContainer.RegisterType<IPlatformDb, PlatformDb>(new InjectionConstructor(new ResolvedParameter<IGenericFactory>(), new ResolvedParameter<ILogging>()));
+                    InstanceContainer.RegisterType<IPlatformDb, PlatformDb>(new InjectionConstructor(new ResolvedParameter<IGenericFactory>()));
                     InstanceContainer.RegisterType<ICatalogDb, CatalogDb>(new InjectionConstructor(new ResolvedParameter<IGenericFactory>(), new ResolvedParameter<IContentDb>()));
                     // One UserManagement object is shared by every resolve of IUserManagement.
                     InstanceContainer.RegisterInstance<IUserManagement>(new UserManagement());

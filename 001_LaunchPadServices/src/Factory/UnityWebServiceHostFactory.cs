@@ -33,6 +33,14 @@ namespace LaunchPad.Services.Factory
                 throw;
             }
         }
+
+        // The .svc names the service type; Mono's base class leaves this overload unimplemented.
+        public override ServiceHostBase CreateServiceHost(string constructorString, Uri[] baseAddresses)
+        {
+            ServiceHost host = CreateServiceHost(typeof(UnityWebServiceHostFactory).Assembly.GetType(constructorString, true), baseAddresses);
+            MonoHosting.Apply(host);
+            return host;
+        }
     }
 
     [IgnoreCoverage("Contains untestable .Net code")]
