@@ -220,10 +220,18 @@ namespace System.DirectoryServices
             {
                 PropertyValueCollection values = _properties[a.Name];
                 values.Clear();
-                bool binary = Array.Exists(BinaryAttributes, b => string.Equals(b, a.Name, StringComparison.OrdinalIgnoreCase));
-                object[] raw = binary ? a.GetValues(typeof(byte[])) : null;
-                for (int i = 0; i < a.Count; i++) values.Add(binary ? raw[i] : a[i]);
+                foreach (object v in ValuesOf(a)) values.Add(v);
             }
+        }
+
+        /// <summary>An attribute's values: byte arrays for binary attributes, else as read.</summary>
+        internal static object[] ValuesOf(DirectoryAttribute a)
+        {
+            bool binary = Array.Exists(BinaryAttributes, b => string.Equals(b, a.Name, StringComparison.OrdinalIgnoreCase));
+            if (binary) return a.GetValues(typeof(byte[]));
+            object[] values = new object[a.Count];
+            for (int i = 0; i < a.Count; i++) values[i] = a[i];
+            return values;
         }
 
         private SearchResultEntry Fetch(params string[] attributes)
