@@ -1694,8 +1694,6 @@ BEGIN
     PERFORM ci_text(ARRAY(SELECT objid FROM pg_event_trigger_ddl_commands() WHERE object_type = 'table'));
 END $$ LANGUAGE plpgsql;
 -- ===== end of 18
-    custommessage    varchar(4000)
-);
 ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS taskpolicy_idn serial;
 ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS name varchar(255);
 ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS description varchar(1024);
