@@ -1824,3 +1824,63 @@ CREATE TABLE IF NOT EXISTS schedulerdirqueue (
 ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS query_type int;
 ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS target_idn int;
 -- ===== end of 007
+-- ===== 049 unmanaged-device discovery (_DiscDll): the device groups (GROUPID: three digits a level under the
+-- root '000'; the type groups 000000 computers ... 000009 wireless access points are added when first used), the
+-- unmanaged nodes a scan stores (issue 18 adds UnManagedNodes too: the columns 049 reads and writes are added here
+-- where missing), and the two tables its node removal clears.
+CREATE TABLE IF NOT EXISTS devicegroupinfo (
+    devicegroupinfo_idn  serial PRIMARY KEY,
+    groupname            varchar(255),
+    groupid              varchar(255),
+    devicegroupcomment   varchar(255),
+    devicegroupinfo_mask int DEFAULT 0
+);
+-- the mask is read as a number: a group added without one has 0
+ALTER TABLE devicegroupinfo ALTER COLUMN devicegroupinfo_mask SET DEFAULT 0;
+UPDATE devicegroupinfo SET devicegroupinfo_mask = 0 WHERE devicegroupinfo_mask IS NULL;
+INSERT INTO devicegroupinfo (groupname, groupid, devicegroupcomment, devicegroupinfo_mask)
+    SELECT 'Unmanaged devices', '000', '', 0 WHERE NOT EXISTS (SELECT 1 FROM devicegroupinfo WHERE groupid = '000');
+CREATE TABLE IF NOT EXISTS unmanagednodes (unmanagednodes_idn serial PRIMARY KEY);
+ALTER TABLE unmanagednodes
+    ADD COLUMN IF NOT EXISTS nodename varchar(255), ADD COLUMN IF NOT EXISTS ipaddress varchar(64),
+    ADD COLUMN IF NOT EXISTS subnetmask varchar(64), ADD COLUMN IF NOT EXISTS physaddress varchar(90),
+    ADD COLUMN IF NOT EXISTS osname varchar(255), ADD COLUMN IF NOT EXISTS cbapresent varchar(10),
+    ADD COLUMN IF NOT EXISTS currentuser varchar(255), ADD COLUMN IF NOT EXISTS workgroup varchar(255),
+    ADD COLUMN IF NOT EXISTS devicegroupinfo_idn int, ADD COLUMN IF NOT EXISTS firstscantime timestamp,
+    ADD COLUMN IF NOT EXISTS lastscantime timestamp, ADD COLUMN IF NOT EXISTS numberofscan int,
+    ADD COLUMN IF NOT EXISTS ipmiguid varchar(64), ADD COLUMN IF NOT EXISTS cmmguid varchar(64),
+    ADD COLUMN IF NOT EXISTS cmmsnmpport int, ADD COLUMN IF NOT EXISTS cmmslimport int,
+    ADD COLUMN IF NOT EXISTS amt varchar(8), ADD COLUMN IF NOT EXISTS arpdiscovered int DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS xddexception int DEFAULT 0, ADD COLUMN IF NOT EXISTS wapdiscovered int DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS wapexception int DEFAULT 0, ADD COLUMN IF NOT EXISTS signalstrength int,
+    ADD COLUMN IF NOT EXISTS encryptionlevel varchar(255), ADD COLUMN IF NOT EXISTS manufacturer varchar(255);
+CREATE TABLE IF NOT EXISTS devicemonitorunmanaged (unmanagednodes_idn int);
+CREATE TABLE IF NOT EXISTS wapdiscoverynodes (unmanagednodes_idn int);
+-- The scheduled-task snap-in its configurations and tasks belong to (an install registers it; 091's
+-- RegisterTaskSnapin adds nothing): the scheduler runs its tasks with CReconciliation.exe /TASKID=n.
+INSERT INTO ld_schedule_exe (exe_name, exe_unc, exe_clsid)
+    SELECT 'Unmanaged Device Discovery', 'CReconciliation.exe', 'NO TARGETS'
+    WHERE NOT EXISTS (SELECT 1 FROM ld_schedule_exe WHERE exe_name = 'Unmanaged Device Discovery');
+-- ===== end of 049
+-- ===== 072 LaunchPad.Business (001, 057, 068): catalogs, the directory users and groups they are published to
+-- (DistinguishedName compares without case, as on SQL Server), library contents with their icons, categories and
+-- device platforms. Platform (OS, Version, Target) 1, 1, 1 is every device; OS 2 iOS, 3 Android; Target 2 phone and
+-- 3 tablet of iOS, 4 phone and 5 tablet of Android; Version 1 all. The library's categories, whose icons 068's RUNSCRIPT
+-- stores by their English name.
+CREATE TABLE IF NOT EXISTS launchpad_catalog (lp_catalog_idn serial PRIMARY KEY, name varchar(255), description varchar(1024));
+CREATE TABLE IF NOT EXISTS launchpad_catalogcontents (lp_catalogcontents_idn serial PRIMARY KEY, catalog_idn int, content_idn int);
+CREATE TABLE IF NOT EXISTS launchpad_usercatalogs (lp_usercatalogs_idn serial PRIMARY KEY, catalog_idn int,
+    distinguishedname citext, usertype int);
+CREATE TABLE IF NOT EXISTS launchpad_image (lp_image_idn serial PRIMARY KEY, image bytea);
+CREATE TABLE IF NOT EXISTS launchpad_content (lp_content_idn serial PRIMARY KEY, name varchar(255), description varchar(1024),
+    grouptype int, resourcetype int, url varchar(2048), identifier varchar(1024), icon int, version timestamp, publisher varchar(255));
+CREATE TABLE IF NOT EXISTS launchpad_category (lp_category_idn serial PRIMARY KEY, name varchar(255), enname varchar(255),
+    icon int, selectedicon int);
+CREATE TABLE IF NOT EXISTS launchpad_categorycontents (lp_categorycontents_idn serial PRIMARY KEY, category_idn int, content_idn int);
+CREATE TABLE IF NOT EXISTS launchpad_platform (lp_platform_idn int PRIMARY KEY, os int, version int, target int);
+CREATE TABLE IF NOT EXISTS launchpad_platformcontents (lp_platformcontents_idn serial PRIMARY KEY, platform_idn int, content_idn int);
+INSERT INTO launchpad_platform VALUES (1, 1, 1, 1), (2, 2, 1, 1), (3, 2, 1, 2), (4, 2, 1, 3), (5, 3, 1, 1), (6, 3, 1, 4),
+    (7, 3, 1, 5) ON CONFLICT DO NOTHING;
+INSERT INTO launchpad_category (name, enname) SELECT n, n FROM (VALUES ('Business'), ('Productivity'), ('Communication'),
+    ('Reference')) AS c(n) WHERE NOT EXISTS (SELECT 1 FROM launchpad_category WHERE enname = c.n);
+-- ===== end of 072

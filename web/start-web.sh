@@ -37,6 +37,8 @@ WEB_APPS=(
     "/AthenaMobileConfig  022_AthenaMobileConfig/src  AthenaMobileConfig  ready.html"
     "/CyviVia/Commands  048_CommandsWcfService/src  Commands  ready.html"
     "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
+    "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  client.svc/platform/ios/1/iphone"
+    "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
 )
 
 # Files of a part that belong on the site (markup, config and static content).

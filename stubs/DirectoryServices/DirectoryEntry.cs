@@ -45,7 +45,7 @@ namespace System.DirectoryServices
         /// <summary>LDAP://host[:port][/dn]; a path without a host names the local server.</summary>
         public string Path { get; set; }
         public string Username { get; set; }
-        public string Password { set; private get; }
+        public string Password { set; internal get; }
 
         public string Name
         {
@@ -151,12 +151,21 @@ namespace System.DirectoryServices
         public void Close() { }
         public void Dispose() { }
 
+        /// <summary>The entries one level under this one.</summary>
+        public DirectoryEntries Children
+        {
+            get { return new DirectoryEntries(this); }
+        }
+
+        /// <summary>Properties are read from the server when first asked for, whatever this says.</summary>
+        public bool UsePropertyCache { get; set; }
+
         /// <summary>DirectorySearcher's query: the entries under this one that match the filter.</summary>
         internal SearchResultEntryCollection Search(string filter, SearchScope scope, int sizeLimit, params string[] attributes)
         {
             using (LdapConnection conn = Connect())
             {
-                SearchRequest req = new SearchRequest(_dn, filter, scope, attributes.Length > 0 ? attributes : new[] { "1.1" });
+                SearchRequest req = new SearchRequest(_dn, filter, scope, attributes.Length == 0 ? new[] { "1.1" } : attributes);
                 req.SizeLimit = sizeLimit;
                 try
                 {
@@ -221,10 +230,18 @@ namespace System.DirectoryServices
             {
                 PropertyValueCollection values = _properties[a.Name];
                 values.Clear();
-                bool binary = Array.Exists(BinaryAttributes, b => string.Equals(b, a.Name, StringComparison.OrdinalIgnoreCase));
-                object[] raw = binary ? a.GetValues(typeof(byte[])) : null;
-                for (int i = 0; i < a.Count; i++) values.Add(binary ? raw[i] : a[i]);
+                foreach (object v in ValuesOf(a)) values.Add(v);
             }
+        }
+
+        /// <summary>An attribute's values: byte arrays for binary attributes, else as read.</summary>
+        internal static object[] ValuesOf(DirectoryAttribute a)
+        {
+            bool binary = Array.Exists(BinaryAttributes, b => string.Equals(b, a.Name, StringComparison.OrdinalIgnoreCase));
+            if (binary) return a.GetValues(typeof(byte[]));
+            object[] values = new object[a.Count];
+            for (int i = 0; i < a.Count; i++) values[i] = a[i];
+            return values;
         }
 
         private SearchResultEntry Fetch(params string[] attributes)
@@ -322,7 +339,23 @@ namespace System.DirectoryServices
         }
     }
 
-    public enum AuthenticationTypes { None = 0, Secure = 1 }
+    public enum AuthenticationTypes { None = 0, Secure = 1, ReadonlyServer = 4 }
+
+    /// <summary>An entry's children: enumerating them asks the server for the entries one level under it.</summary>
+    public class DirectoryEntries : IEnumerable
+    {
+        private readonly DirectoryEntry _parent;
+
+        internal DirectoryEntries(DirectoryEntry parent) { _parent = parent; }
+
+        public IEnumerator GetEnumerator()
+        {
+            List<DirectoryEntry> children = new List<DirectoryEntry>();
+            foreach (SearchResultEntry e in _parent.Search("(objectClass=*)", SearchScope.OneLevel, 0))
+                children.Add(new DirectoryEntry(_parent.PathOfEntry(e.DistinguishedName), _parent.Username, _parent.Password));
+            return children.GetEnumerator();
+        }
+    }
 
     public class DirectoryServicesCOMException : COMException
     {

@@ -31,6 +31,8 @@ namespace System.Windows.Controls
     {
         public bool IsEnabled { get; set; } = true;
         public Brush BorderBrush { get; set; } = new SolidColorBrush(Colors.Gray);
+        public Brush Background { get; set; }
+        public int TabIndex { get; set; }
 
         /// <summary>Takes the focus, so the element that had it loses it first.</summary>
         public bool Focus()
@@ -106,6 +108,8 @@ namespace System.Windows.Controls
 
     public class TextBox : Control
     {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox), null);
+
         string text = "";
 
         /// <summary>Setting a different text raises TextChanged as Silverlight does: later, from
@@ -173,8 +177,14 @@ namespace System.Windows.Controls
     {
         IEnumerable itemsSource;
 
-        public ItemsControl() { Items = new ItemCollection(this); }
+        public ItemsControl()
+        {
+            Items = new ItemCollection(this);
+            ItemContainerGenerator = new ItemContainerGenerator(this);
+        }
+
         public ItemCollection Items { get; private set; }
+        public ItemContainerGenerator ItemContainerGenerator { get; private set; }
 
         /// <summary>Replaces the items with those of the source (null leaves none).</summary>
         public IEnumerable ItemsSource
@@ -270,6 +280,62 @@ namespace System.Windows.Controls
         }
     }
 
+    /// <summary>
+    /// The containers of an items control's items. Nothing is rendered here, so only items that
+    /// are elements themselves (their own containers) have one; for other items it gives null, as
+    /// for items whose containers have not been generated.
+    /// </summary>
+    public class ItemContainerGenerator
+    {
+        readonly ItemsControl owner;
+        internal ItemContainerGenerator(ItemsControl owner) { this.owner = owner; }
+
+        public DependencyObject ContainerFromIndex(int index)
+        {
+            return index >= 0 && index < owner.Items.Count ? owner.Items[index] as DependencyObject : null;
+        }
+    }
+
+    public class HyperlinkButton : ButtonBase { }
+
+    public class DatePicker : Control
+    {
+        public DateTime? SelectedDate { get; set; }
+        public DateTime DisplayDate { get; set; } = DateTime.Today;
+    }
+
+    public class WrapPanel : Panel { }
+
+    public class DockPanel : Panel { }
+
+    public class Canvas : Panel { }
+
+    public class Viewbox : FrameworkElement { }
+
+    public class ContentPresenter : FrameworkElement { }
+
+    public static class ToolTipService
+    {
+        public static readonly DependencyProperty ToolTipProperty = DependencyProperty.Register("ToolTip", typeof(object), typeof(ToolTipService), null);
+    }
+
+    /// <summary>A window over the page, answered by setting its result.</summary>
+    public class ChildWindow : ContentControl
+    {
+        public bool? DialogResult { get; set; }
+    }
+
+    public class DataGridRow : Control
+    {
+        public int GetIndex()
+        {
+            DataGrid grid = Parent as DataGrid;
+            return grid == null ? -1 : grid.Items.IndexOf(DataContext);
+        }
+    }
+
+    public class DataGridCell : ContentControl { }
+
     /// <summary>A file chooser with no user to choose: the dialog answers with the file that whoever
     /// runs the application names in ChosenFile, or ends without a file while none is named.</summary>
     public class OpenFileDialog
@@ -303,6 +369,8 @@ namespace System.Windows.Controls.Primitives
 
         protected virtual void OnClick() { Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
     }
+
+    public class ScrollBar : Control { }
 
     public class ToggleButton : ButtonBase
     {
