@@ -12,10 +12,6 @@ using DataDynamics.Reports.Expressions;
 using DataDynamics.Reports.Extensibility.Definition.Components;
 
 using System.Collections;
-using DataDynamics.Reports.Decorators;
-using DataDynamics.Reports.Extensibility.Collections;
-using DataDynamics.Reports.Graphics;
-using DataDynamics.Reports.Graphics.Shapes;
 using DataDynamics.Reports.Design;
 using DataDynamics.Reports;
 

@@ -1,0 +1,7 @@
+namespace CyviVia.ReportingServices
+{
+    /// <summary>The file access the report service writes exported files through.</summary>
+    public class FileIO
+    {
+    }
+}
