@@ -61,7 +61,7 @@ namespace DataDynamics.Reports.Expressions
 
         public static explicit operator string(ExpressionInfo expression)
         {
-            return expression == null ? null : expression._text;
+            return ReferenceEquals(expression, null) ? null : expression._text;
         }
 
         public static bool operator ==(ExpressionInfo a, ExpressionInfo b)

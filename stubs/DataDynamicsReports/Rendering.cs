@@ -109,7 +109,7 @@ namespace DataDynamics.Reports.Rendering.Xml
 
         internal override void Write(ReportResult result, Stream stream, NameValueCollection settings)
         {
-            using (XmlWriter writer = XmlWriter.Create(stream, new XmlWriterSettings { Indent = true }))
+            using (XmlWriter writer = XmlWriter.Create(stream, new XmlWriterSettings { Indent = true, Encoding = new UTF8Encoding(false) }))
             {
                 writer.WriteStartElement("Report");
                 writer.WriteAttributeString("Name", result.Name ?? string.Empty);

@@ -1,0 +1,105 @@
+/*
+ * Does the reporting host's part for 024 (the host is not in the repo): it loads the report viewer by type
+ * name, hands it the core's report data access and a report service, and makes a report from a SELECT of the
+ * core's database (or loads a saved layout), then shows it in the viewer, or saves or exports it.
+ *
+ *   mono ReportHost.exe sql=<SELECT> [name=<report name>] | layout=<file>   [save=<file>] [scope=<ids>] [export=<file>] [close=<seconds>]
+ *
+ * Run it with MONO_IOMAP=all: the viewer finds its master report and shared data source under "<folder>\reporting".
+ */
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ReportingServices;
+
+namespace ReportHost
+{
+    internal static class Program
+    {
+        private const string ViewerType = "CyviVia.ReportingServices.DataDynamicsReports.ReportViewerDDR, CyviVia.ReportingServices.DataDynamicsReports";
+
+        [STAThread]
+        private static int Main(string[] args)
+        {
+            Dictionary<string, string> options = args.Select(a => a.Split(new[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "");
+            string value;
+            string name = options.TryGetValue("name", out value) ? value : "Report";
+            string scope = options.TryGetValue("scope", out value) ? value : "";
+
+            IReportDataAccess dataAccess = ReportServiceProvider.GetReportDataAccessInstance(CyviViaDatabase.Get().CoreName);
+            IReportViewer viewer = (IReportViewer)Activator.CreateInstance(Type.GetType(ViewerType, true));
+            viewer.Initialize(dataAccess, new ReportService(dataAccess));
+
+            Report report = new Report { Name = name, Description = "Made by the example reporting host" };
+            if (options.TryGetValue("layout", out value))
+                report.Layout = File.ReadAllBytes(value);
+            else
+            {
+                string sql = options["sql"];
+                object[] columns = dataAccess.Database.ExecuteDataTable(sql).Columns.Cast<DataColumn>().Select(c => (object)c.ColumnName).ToArray();
+                report.Layout = viewer.CreateDefaultReport(name, report.Description);
+                viewer.AutogenerateReportFromSQL(report, name, sql, columns, ReportServiceChartType.None, null);
+            }
+            if (options.TryGetValue("save", out value))
+                File.WriteAllBytes(value, report.Layout);
+            if (options.TryGetValue("export", out value))
+            {
+                viewer.Export(value, name, report.Layout, scope);
+                Console.WriteLine("Exported {0} to {1}", name, value);
+                return 0;
+            }
+
+            Form form = viewer.RunAndReturnViewer(name, report.Layout, scope);
+            if (options.TryGetValue("close", out value))
+            {
+                Timer timer = new Timer { Interval = int.Parse(value) * 1000 };
+                timer.Tick += delegate { form.Close(); };
+                timer.Start();
+            }
+            Console.WriteLine("Showing {0}", form.Text);
+            Application.Run(form);
+            return 0;
+        }
+
+        /// <summary>The host's services: its core, and the CSV export it writes itself.</summary>
+        private sealed class ReportService : IReportService
+        {
+            private readonly IReportDataAccess _dataAccess;
+
+            public ReportService(IReportDataAccess dataAccess)
+            {
+                _dataAccess = dataAccess;
+            }
+
+            public string CoreName
+            {
+                get { return _dataAccess.Database.CoreName; }
+            }
+
+            public Report GetReportByGuid(string guid)
+            {
+                throw new ArgumentException("This host stores no reports: " + guid);
+            }
+
+            public void ExportToCSV(string targetPath, string sql, CyviVia.ManagementSuite.Database.Database database, FileIO fileIO, object[] parameters)
+            {
+                DataTable table = database.ExecuteDataTableP(sql, parameters ?? new object[0]);
+                StringBuilder csv = new StringBuilder();
+                csv.AppendLine(string.Join(",", table.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName))));
+                foreach (DataRow row in table.Rows)
+                    csv.AppendLine(string.Join(",", row.ItemArray.Select(v => Quote(Convert.ToString(v)))));
+                File.WriteAllText(targetPath, csv.ToString());
+            }
+
+            private static string Quote(string text)
+            {
+                return "\"" + text.Replace("\"", "\"\"") + "\"";
+            }
+        }
+    }
+}
