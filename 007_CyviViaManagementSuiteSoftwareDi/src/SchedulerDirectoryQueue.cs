@@ -13,10 +13,9 @@ using System.Data;
 using System.IO;
 using System.Diagnostics;
 using System.Reflection;
-using Win32 = CyviVia.ManagementSuite.Win32;
+using Win32 = CyviVia.ManagementSuite.SoftwareDistribution.Business.Win32;
 using SoftwareDistributionData = CyviVia.ManagementSuite.SoftwareDistribution.Data;
 using CyviVia.ManagementSuite.Data;
-using GlobalConstants = CyviVia.ManagementSuite.Database.GlobalConstants;
 
 using System.Runtime.InteropServices;
 using CyviVia.ManagementSuite.Database;
@@ -69,10 +68,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 			// Get the path of this assembly
 			string assemblyLocation = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
-			assemblyLocation = assemblyLocation.Substring( 8, assemblyLocation.Length - 8 );
-			assemblyLocation = assemblyLocation.Replace( "/", "\\" ); 
+			assemblyLocation = new Uri( assemblyLocation ).LocalPath;
+			assemblyLocation = assemblyLocation.Replace( '/', Path.DirectorySeparatorChar ); 
 
-			int nLastSlash = assemblyLocation.LastIndexOf( @"\" );
+			int nLastSlash = assemblyLocation.LastIndexOf( Path.DirectorySeparatorChar );
 			// Keeps the folder part, which is the base for both handler programs and watched
 			// paths.
 			assemblyLocation = assemblyLocation.Substring( 0, nLastSlash );
@@ -98,13 +97,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 queueEntry.processingDelayStartTime = EmptyDateTime;// init the type
 
                 SoftwareDistributionData.SchedulerDirectoryQueueTable.QueueEntryFromRow(row,
-                    out queueEntry.name,
-                    out queueEntry.executable,
-                    out queueEntry.parameters,
-                    out queueEntry.relativePath,
-                    out queueEntry.searchFilter,
-                    out queueEntry.processingDelay,
-                    out queueEntry.silent);
+                    ref queueEntry.name,
+                    ref queueEntry.executable,
+                    ref queueEntry.parameters,
+                    ref queueEntry.relativePath,
+                    ref queueEntry.searchFilter,
+                    ref queueEntry.processingDelay,
+                    ref queueEntry.silent);
                 _queueEntries.Add(queueEntry);
 
                 DiagnosticLog("Queue entry : " + queueEntry.name + ", executable : " + queueEntry.executable + ", path and filter : " + queueEntry.relativePath + "\\" + queueEntry.searchFilter);
@@ -179,7 +178,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				return;
 			}
 
-			string fullpath=_assemblyPath + "\\" + entry.executable;
+			string fullpath=Path.Combine( _assemblyPath, entry.executable );
 			if ( IsApplicationRunning( fullpath ) )
 			{
 				DiagnosticLog("The processing application is already running, and will not be started again");
@@ -214,7 +213,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			for (int entryIndex = 0 ; entryIndex < _queueEntries.Count ; entryIndex++ )
 			{
 				QueueEntry entry = (QueueEntry) _queueEntries[ entryIndex ];
-				string findPath = _assemblyPath + "\\" + entry.relativePath;
+				string findPath = Path.Combine( _assemblyPath, entry.relativePath );
 				
 				try
 				{

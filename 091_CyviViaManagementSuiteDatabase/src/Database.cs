@@ -84,6 +84,14 @@ namespace CyviVia.ManagementSuite.Database
             get { return _provider != null && _provider.ToLower().Contains("ora"); }
         }
 
+        /// <summary>
+        /// Oracle or SQL Server, by the connection's provider.
+        /// </summary>
+        public DatabaseType DatabaseType
+        {
+            get { return IsOracle ? DatabaseType.Oracle : DatabaseType.SqlServer; }
+        }
+
         public bool IsUnicode { get; set; }
 
         public bool IsRollup { get; set; }
@@ -167,9 +175,18 @@ namespace CyviVia.ManagementSuite.Database
             }
         }
 
+        /// <summary>
+        /// Whether Create applies the schema's translations (the schema builder's setting of that name).
+        /// </summary>
+        public bool ApplyTranslations { get; set; } = true;
+
         public void Create(string xmlFile)
         {
-            DBProvider.GetSchemaInstance().CreateDatabase(xmlFile, ConnectionString);
+            ISchema schema = DBProvider.GetSchemaInstance();
+            System.Reflection.PropertyInfo translations = schema.GetType().GetProperty("ApplyTranslations");
+            if (translations != null)
+                translations.SetValue(schema, ApplyTranslations, null);
+            schema.CreateDatabase(xmlFile, ConnectionString);
         }
 
         public void DropTablesInXML(string xmlFile)
@@ -229,12 +246,16 @@ namespace CyviVia.ManagementSuite.Database
         {
             OleDbCommand command = new OleDbCommand(sql, _connection, _transaction);
             command.CommandTimeout = Timeout;
+            // Callers also hand the values as one array (an ArrayList's ToArray(Type)).
+            object[] values = parameters as object[];
+            if (values != null && values.Length == 1 && values[0] is Array && !(values[0] is byte[]))
+                parameters = (Array)values[0];
             if (parameters != null)
             {
                 foreach (object item in parameters)
                 {
-                    // Callers also pass ready OleDbParameter objects: their values are bound.
-                    object value = item is OleDbParameter ? ((OleDbParameter)item).Value : item;
+                    // Callers also pass ready OLE DB parameter objects: their values are bound.
+                    object value = item is System.Data.Common.DbParameter ? ((System.Data.Common.DbParameter)item).Value : item;
                     OleDbParameter parameter = command.CreateParameter();
                     // An enum goes in as its number, as OLE DB takes it.
                     parameter.Value = value == null ? DBNull.Value : value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value;
@@ -362,6 +383,11 @@ namespace CyviVia.ManagementSuite.Database
             return FirstRow(Fill(sql, parameters));
         }
 
+        public DataRow ExecuteRow(string sql)
+        {
+            return FirstRow(Fill(sql, null));
+        }
+
         /// <summary>
         /// The row of tableName whose tableName_Idn is identity, or null.
         /// </summary>
@@ -375,8 +401,26 @@ namespace CyviVia.ManagementSuite.Database
             return ToInt(ExecuteScalarObject(sql, null), 0);
         }
 
+        /// <summary>
+        /// The first column of the first row as an int, or defaultValue when there is none.
+        /// </summary>
+        public int ExecuteScalar(string sql, int defaultValue)
+        {
+            return ToInt(ExecuteScalarObject(sql, null), defaultValue);
+        }
+
+        /// <summary>
+        /// Callers may put the value for no row before the values: a leading int with one value
+        /// more than the statement has ? markers is that default.
+        /// </summary>
         public int ExecuteScalarP(string sql, params object[] parameters)
         {
+            if (parameters != null && parameters.Length > 0 && parameters[0] is int && parameters.Length == CountMarkers(sql) + 1)
+            {
+                object[] values = new object[parameters.Length - 1];
+                Array.Copy(parameters, 1, values, 0, values.Length);
+                return ExecuteScalarP(sql, (int)parameters[0], values);
+            }
             return ToInt(ExecuteScalarObject(sql, parameters), 0);
         }
 
@@ -458,6 +502,17 @@ namespace CyviVia.ManagementSuite.Database
         public void InsertDataTable(DataTable table, OleDbCommand insertCommand)
         {
             InsertDataTable(table, insertCommand, null);
+        }
+
+        /// <summary>
+        /// A command made as the framework's own OLE DB class goes through an equal stand-in command.
+        /// </summary>
+        public void InsertDataTable(DataTable table, System.Data.OleDb.OleDbCommand insertCommand)
+        {
+            OleDbCommand command = new OleDbCommand(insertCommand.CommandText);
+            foreach (System.Data.OleDb.OleDbParameter parameter in insertCommand.Parameters)
+                command.Parameters.Add(parameter.ParameterName, parameter.OleDbType, parameter.Size, parameter.SourceColumn);
+            InsertDataTable(table, command, null);
         }
 
         public void InsertDataTable(DataTable table, OleDbCommand insertCommand, OleDbCommand updateCommand)
