@@ -3,7 +3,10 @@
  * name, hands it the core's report data access and a report service, and makes a report from a SELECT of the
  * core's database (or loads a saved layout), then shows it in the viewer, or saves or exports it.
  *
- *   mono ReportHost.exe sql=<SELECT> [name=<report name>] | layout=<file>   [save=<file>] [scope=<ids>] [export=<file>] [close=<seconds>]
+ *   mono ReportHost.exe sql=<SELECT> [name=<report name>] [chart=Bar3D|Pie3D] [group=<column>] [table] | layout=<file>
+ *                       [save=<file>] [scope=<ids>] [export=<file>] [close=<seconds>]
+ *
+ * table shows the SELECT's rows as a report made from the data table, instead of a report over the query.
  *
  * Run it with MONO_IOMAP=all: the viewer finds its master report and shared data source under "<folder>\reporting".
  */
@@ -41,9 +44,13 @@ namespace ReportHost
             else
             {
                 string sql = options["sql"];
-                object[] columns = dataAccess.Database.ExecuteDataTable(sql).Columns.Cast<DataColumn>().Select(c => (object)c.ColumnName).ToArray();
+                DataTable rows = dataAccess.Database.ExecuteDataTable(sql);
+                if (options.ContainsKey("table"))
+                    return Show(viewer.ViewAsFromDataTable(name, report.Description, rows), options);
+                object[] columns = rows.Columns.Cast<DataColumn>().Select(c => (object)c.ColumnName).ToArray();
+                ReportServiceChartType chart = options.TryGetValue("chart", out value) ? (ReportServiceChartType)Enum.Parse(typeof(ReportServiceChartType), value) : ReportServiceChartType.None;
                 report.Layout = viewer.CreateDefaultReport(name, report.Description);
-                viewer.AutogenerateReportFromSQL(report, name, sql, columns, ReportServiceChartType.None, null);
+                viewer.AutogenerateReportFromSQL(report, name, sql, columns, chart, options.TryGetValue("group", out value) ? value : null);
             }
             if (options.TryGetValue("save", out value))
                 File.WriteAllBytes(value, report.Layout);
@@ -54,7 +61,14 @@ namespace ReportHost
                 return 0;
             }
 
-            Form form = viewer.RunAndReturnViewer(name, report.Layout, scope);
+            return Show(viewer.RunAndReturnViewer(name, report.Layout, scope), options);
+        }
+
+        private static int Show(Form form, Dictionary<string, string> options)
+        {
+            string value;
+            if (form == null)
+                return 1;
             if (options.TryGetValue("close", out value))
             {
                 Timer timer = new Timer { Interval = int.Parse(value) * 1000 };
