@@ -4,9 +4,10 @@
  * core's database (or loads a saved layout), then shows it in the viewer, or saves or exports it.
  *
  *   mono ReportHost.exe sql=<SELECT> [name=<report name>] [chart=Bar3D|Pie3D] [group=<column>] [table] | layout=<file>
- *                       [save=<file>] [scope=<ids>] [export=<file>] [close=<seconds>]
+ *                       [design] [save=<file>] [scope=<ids>] [export=<file>] [close=<seconds>]
  *
- * table shows the SELECT's rows as a report made from the data table, instead of a report over the query.
+ * table shows the SELECT's rows as a report made from the data table, instead of a report over the query; design
+ * opens the report in the viewer's designer first (and ends there unless it is saved).
  *
  * Run it with MONO_IOMAP=all: the viewer finds its master report and shared data source under "<folder>\reporting".
  */
@@ -52,6 +53,8 @@ namespace ReportHost
                 report.Layout = viewer.CreateDefaultReport(name, report.Description);
                 viewer.AutogenerateReportFromSQL(report, name, sql, columns, chart, options.TryGetValue("group", out value) ? value : null);
             }
+            if (options.ContainsKey("design") && viewer.Design(report) != DialogResult.OK)
+                return 1;
             if (options.TryGetValue("save", out value))
                 File.WriteAllBytes(value, report.Layout);
             if (options.TryGetValue("export", out value))
