@@ -41,7 +41,16 @@ public interface IAuthProvider
         PUSH = 3,
         PULL = 4,
         // 038's name for the policy (pull) delivery of a legacy optional policy.
-        OPTIONAL = PULL
+        OPTIONAL = PULL,
+        // 097's names: a policy-supported push is pushed and then left for pull; policy and
+        // provisioning packages are pulled.
+        DELIVERY_METHODS_MULTICAST = MULTICAST,
+        DELIVERY_METHODS_POLICY_BASED = PUSH_AND_PULL,
+        DELIVERY_METHODS_PUSH = PUSH,
+        DELIVERY_METHODS_PULL = PULL,
+        PolicyPackage = PUSH_AND_PULL,
+        PullPackage = PULL,
+        ProvPackage = PULL
     }
     
     public enum REBOOT_OPTIONS
@@ -51,6 +60,9 @@ public interface IAuthProvider
         ALWAYS = 2,
         // The default delivery method's choice: reboot if needed, the user choosing when.
         DEFER_TO_USER = IF_NEEDED,
+        // 097's names: never, or a forced reboot once the install is done.
+        Never = NEVER,
+        OneMinute = ALWAYS,
     }
     
     public enum VIEW_FILTERS
@@ -102,7 +114,23 @@ public interface IAuthProvider
         // 038's names for the legacy package kinds.
         SDCLIENT = ESWD,
         EXE = GENERIC_EXE,
-        MAC_PKG = MACINTOSH
+        MAC_PKG = MACINTOSH,
+        // 097's names. Its MSP (the MSI packages its heal, background and run-from-source options
+        // are for) and LD_TRANSFORM (the suite's own package) are MSI and ESWD; there is no OS
+        // deployment package type here (TYPES_OSD).
+        TYPES_OSD = UNKNOWN,
+        TYPES_MSI = MSI,
+        TYPES_LD_TRANSFORM = ESWD,
+        TYPES_BAT = BATCH_FILE,
+        BAT = BATCH_FILE,
+        BatchFile = BATCH_FILE,
+        Executable = GENERIC_EXE,
+        MSP = MSI,
+        VIRTUAL = THINSTALL,
+        LD_VIRTUAL = THINSTALL,
+        VLIC = THINSTALL,
+        WSH = WINDOWS_SCRIPT,
+        PowerShell = POWERSHELL
     }
 
     #region TaskMachineStatus DB values
@@ -158,6 +186,9 @@ public interface IAuthProvider
         WAN = 1,
         LAN = 2,
         NO_LIMIT = ANY,
+        // 097's names for the bandwidth a package needs: high (LAN) or medium (WAN).
+        HIGH = LAN,
+        MED = WAN,
     }
 
     public enum TIMEOUT_PERIOD
@@ -178,7 +209,10 @@ public interface IAuthProvider
         DISCOVER_AND_SAVE_RESULTS = 1,
 
         //Uses the results of past discoveries
-        USE_SAVED_RESULTS = 2
+        USE_SAVED_RESULTS = 2,
+        // 097's names: discovery off (the saved domains), or on and saved.
+        DOMAIN_DISCOVERY_DISABLE = USE_SAVED_RESULTS,
+        DOMAIN_DISCOVERY_ENABLE_SAVE = DISCOVER_AND_SAVE_RESULTS
     }
 
     public enum Relationships
@@ -230,7 +264,9 @@ public interface IAuthProvider
     public enum RUN_AS
     {
         System = 0,
-        User = 1
+        User = 1,
+        // 097's name for no run-as account given (the system account).
+        Unspecified = System
     }
 
     public enum TaskState
@@ -271,7 +307,9 @@ public interface IAuthProvider
     {
         DeployPackage,
         Snooze,
-        Cancel
+        Cancel,
+        // 097's name.
+        Deploy = DeployPackage
     }
 
     public enum TestingModes
@@ -312,6 +350,10 @@ public interface IAuthProvider
         /// </summary>
         HEAL = 0x1,
         FULL_REINSTALL = 0x2,
-        USER_DECIDE = 0x4
+        USER_DECIDE = 0x4,
+        // 097's names (its HealOptions): verify means the /Ah- switch (038 reads /Ah- as 2), and a
+        // heal the user decides on needs no switch.
+        Verify = FULL_REINSTALL,
+        Enabled = USER_DECIDE
     }
 }

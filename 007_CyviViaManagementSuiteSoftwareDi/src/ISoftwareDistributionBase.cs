@@ -14,7 +14,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	{
 		UDP, 
 		TCP, 
-		Both
+		Both,
+		// 097's names.
+		UDP_ONLY = UDP,
+		TCP_ONLY = TCP
 	}
 
 	[ComVisible (true)]
