@@ -328,6 +328,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			return true;
 		}
 
+		/// <summary>
+		/// Empties the machine log.
+		/// </summary>
+		public void ClearMachineLog()
+		{
+			_machineLog = "";
+		}
+
     /// <summary>
     /// Could be used to add functionality to alert an admin, etc
     /// </summary>

@@ -288,6 +288,31 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 		DALSALOR9 = 10,
 		// 038's name for 8.5 (an alias after the name it stands for).
 		SWD_85 = DALSALOR8_5,
+		// 097's names for the agents its handlers and command lines tell apart (aliases after the
+		// names they stand for; its (int) thresholds are these numbers): Windows agents (none or
+		// unknown: 7 or earlier; 8 and 8.7 before the file manifest; multi-package from 8.5; the
+		// script host from 8.7.8; 9.0 and later the latest), Linux, Macintosh (OS 9 and 8.8), and
+		// the versions with templated dependency files.
+		LDMSSWD_VERSION_NONE = DALSALOR7_or_earlier,
+		LDMSSWD_VERSION_8 = DALSALOR8,
+		Version_Unknown = DALSALOR7_or_earlier,
+		Version_8_7 = DALSALOR8,
+		Version_8_7_SA = DALSALOR8_5,
+		Version_Win7SP1 = DALSALOR8_7_8,
+		Version_Magic_Version = DALSALOR9,
+		Version_9_0 = DALSALOR9,
+		Version_10_0 = DALSALOR9,
+		Version8_5 = DALSALOR8_5,
+		Version8_6 = DALSALOR8_6_1,
+		Version8_7 = DALSALOR8_7,
+		Version9_0 = DALSALOR9,
+		NONE = DALSALOR7_or_earlier,
+		OS9 = DALSALOR7_or_earlier,
+		VERSIONx9x0x0x0 = DALSALOR7_or_earlier,
+		DALSALOR88 = DALSALOR8_8,
+		VERSIONx5x2x1x102502b = DALSALOR8_8,
+		SWD_VERSION_NULL = DALSALOR7_or_earlier,
+		SWD_VERSION_19_9_TO_20 = DALSALOR9,
 	}
 
 	/// <summary>

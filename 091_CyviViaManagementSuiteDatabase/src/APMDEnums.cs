@@ -59,7 +59,9 @@ namespace CyviVia.ManagementSuite.Database
         // default method's).
         ONCE = RUN_ONCE,
         TWICE_A_DAY = PERIODIC,
-        OBJECT_TYPE_NOTIFY_SERVICE_ONLY = USE_DELIVERY_METHOD
+        OBJECT_TYPE_NOTIFY_SERVICE_ONLY = USE_DELIVERY_METHOD,
+        // 097's name for a policy run when the user chooses.
+        MANUAL = AS_DESIRED
     }
 
 
@@ -78,7 +80,10 @@ namespace CyviVia.ManagementSuite.Database
         Recommended = PREFERRED,
         Optional = OPTIONAL,
         POLICY_PERIODIC = REQUIRED,
-        POLICY_CACHE = USE_DELIVERY_METHOD
+        POLICY_CACHE = USE_DELIVERY_METHOD,
+        // 097's names for the required policy (the one that is not offered in the portal).
+        DALSALOR = REQUIRED,
+        APMAPI_GETDEPLIST = REQUIRED
     }
 
     // the reason we need a separate DBAPI_ATTRIBUTE_TYPE type is there are attributes

@@ -391,7 +391,11 @@ public enum STATUS
 	Pull = PULL_AVAILABLE,
 	OnHold = HOLD,
 	// 038's name for a task given no status yet.
-	NO_STATUS = WAITING
+	NO_STATUS = WAITING,
+	// 097's names: a task made available for pull, pushed to its machines, or aborted.
+	STATUS_PULLED = PULL_AVAILABLE,
+	STATUS_PUSHED = DONE,
+	STATUS_ABORTED = FAILED
 }
 [ComVisible(true)]
 public enum WOKEUP

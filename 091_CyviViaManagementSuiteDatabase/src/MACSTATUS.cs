@@ -59,6 +59,11 @@ namespace CyviVia.ManagementSuite.Database
 		DOWNLOADING = WORKING,
 		HANDLED = ACTIVE,
 		OFF = UNREACHABLE,
-		DELAYED_BY_USER = DELAYED
+		DELAYED_BY_USER = DELAYED,
+		// 097's names: a machine done with a task's earlier packages (still working on the task),
+		// one with no targeted task status yet, and one whose task was aborted (not retried).
+		MACSTATUS_PARTIALLY_COMPLETED = WORKING,
+		MACSTATUS_NO_TARGETED_TASK = NOCHANGE,
+		MACSTATUS_ABORTED = FAILED_DONTRETRY
 	};
 }

@@ -17,7 +17,6 @@ using CyviVia.ManagementSuite.ResultCodes;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Queries;
 using CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler;
-using CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler.Helpers;
 using CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler.RemoteOperations;
 
 using CyviVia.Scheduler.GlobalScheduler.Synchronization;
@@ -239,7 +238,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			{
 				if( _connectionString.Equals("") )
 				{
-					api.GetConnectionString( ref _connectionString );
+					api.GetConnectionString( out _connectionString );
 				}
 				return _connectionString;
 			}

@@ -38,9 +38,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 
     #region TaskInfo
     /// <summary>
-    /// Being a struct, an unset TaskInfo holds null strings, zero numbers and false.
+    /// A class, so a handler holds none (null) until its task information is read; a new one holds
+    /// null strings, zero numbers and false.
     /// </summary>
-    public struct TaskInfo
+    public class TaskInfo
     {
       public string packageName; 
       public string packageDescription; 
