@@ -50,7 +50,7 @@ namespace CyviVia.ManagementSuite.PatchManagement
 			TASK_CFG_DATA ConfigData = default(TASK_CFG_DATA);
 			// Without a configuration record the handler cannot build a command line, so
 			// initialization fails.
-			if( objTask.FindTaskConfiguration( taskData.cfgid, ref ConfigData ) == false )
+			if( objTask.FindTaskConfiguration( taskData.cfgid, out ConfigData ) == false )
 			{
 				return false;
 			}
@@ -168,7 +168,7 @@ namespace CyviVia.ManagementSuite.PatchManagement
 			if( exePath.Length > 0 )
 			{
 				// use the thread work to do it
-				exitCode = _processor.RemoteExecute(machine,exePath,options,ref feedback, ref consoleResult);
+				exitCode = _processor.RemoteExecute(machine,exePath,options,out feedback, out consoleResult);
 			}
 			else
 			{
@@ -198,7 +198,7 @@ namespace CyviVia.ManagementSuite.PatchManagement
 				// The string is fetched once and then cached, but a fetch that leaves it empty is
 				// retried on the next read.
 				if(_connectionString.Equals(""))
-					taskAPI.GetConnectionString(ref _connectionString);
+					taskAPI.GetConnectionString(out _connectionString);
 				return _connectionString;
 			}
 		}
