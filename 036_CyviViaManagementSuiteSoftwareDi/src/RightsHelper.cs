@@ -10,7 +10,6 @@
  */
 using System;
 using CyviVia.ManagementSuite.UserManagement.Business;
-using CyviVia.ManagementSuite.WinConsole.Global;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.WinConsole.Users;
 using System.Security.Principal;

@@ -17,6 +17,7 @@ using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.WinConsole.Groups;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Users;
+using User = CyviVia.ManagementSuite.WinConsole.Users.User;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.SWD.Package.Business;

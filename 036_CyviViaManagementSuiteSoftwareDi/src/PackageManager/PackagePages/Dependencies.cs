@@ -20,6 +20,7 @@ using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.WinConsole.Users;
+using User = CyviVia.ManagementSuite.WinConsole.Users.User;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.PanelObjectInterface;

@@ -20,6 +20,7 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Queries;
 using CyviVia.ManagementSuite.WinConsole.Users;
+using User = CyviVia.ManagementSuite.SoftwareDistribution.Business.User;
 
 using System.Drawing;
 

@@ -24,6 +24,7 @@ using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Groups;
 using CyviVia.ManagementSuite.WinConsole.Queries;
 using CyviVia.ManagementSuite.WinConsole.Users;
+using User = CyviVia.ManagementSuite.WinConsole.Users.User;
 using CyviVia.ManagementSuite.WinConsole.Help;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackagePages

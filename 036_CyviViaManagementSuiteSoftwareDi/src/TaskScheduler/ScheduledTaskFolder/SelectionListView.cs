@@ -11,6 +11,7 @@ using System;
 using System.Data;
 using System.Collections;
 using System.Windows.Forms;
+using CyviVia.ManagementSuite.WinConsole;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.ScheduledTaskFolder
 {

@@ -17,6 +17,7 @@ using CyviVia.ManagementSuite.PanelObjectInterface;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.WinConsole.Users;
+using User = CyviVia.ManagementSuite.SoftwareDistribution.Business.User;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 
