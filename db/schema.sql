@@ -1823,3 +1823,8 @@ CREATE TABLE IF NOT EXISTS schedulerdirqueue (
 ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS query_type int;
 ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS target_idn int;
 -- ===== end of 007
+-- ===== issue 22, 054 (APM policy web services)
+-- Tasks limited to their allowed machines, and a delegated task's allowed machines.
+ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS limitbyallowedmachines int DEFAULT 0;
+CREATE TABLE IF NOT EXISTS delegatedallowedmachines (delegatedtask_idn int, computer_idn int);
+-- ===== end of 054

@@ -10,6 +10,7 @@ set_reg() {
     NAME="$2" TYPE="$3" DATA="$4" perl -0pi -e '
         my ($n, $t, $d) = ($ENV{NAME}, $ENV{TYPE}, $ENV{DATA});
         for ($d) { s/&/&amp;/g; s/</&lt;/g; s/>/&gt;/g; }
+        s{<values\s*/>}{<values>\n</values>};
         s{<value name="\Q$n\E"\s[^>]*>.*?</value>\s*}{}s;
         s{</values>}{<value name="$n"\ntype="$t">$d</value>\n</values>};' "$file"
 }

@@ -34,6 +34,7 @@ WEB_APPS=(
     "/AthenaMobileConfig  022_AthenaMobileConfig/src  AthenaMobileConfig  ready.html"
     "/CyviVia/Commands  048_CommandsWcfService/src  Commands  ready.html"
     "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
+    "/cyvivia/managementsuite/apmservice  054_CyviViaManagementSuiteSoftwareDi/src  ApmService  PolicyRequest.asmx?wsdl"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
@@ -77,6 +78,18 @@ for entry in "${WEB_APPS[@]}"; do
     done
     applications[$port]="${applications[$port]:+${applications[$port]},}$vpath:$dest/"
 done
+
+# The core's signing certificate (054's PolicyRequest signs its replies with it): made once, in
+# the legacy PKCS#12 form that Mono reads, and named in the registry (SigningCertificates).
+mkdir -p "$RUN/keys"
+if [ ! -f "$RUN/keys/core.pfx" ]; then
+    openssl req -x509 -newkey rsa:2048 -nodes -subj "/CN=core signing" -days 3650 \
+        -keyout "$RUN/keys/core.key" -out "$RUN/keys/core.crt" >/dev/null 2>&1
+    openssl pkcs12 -export -legacy -passout pass: -inkey "$RUN/keys/core.key" -in "$RUN/keys/core.crt" \
+        -out "$RUN/keys/core.pfx"
+fi
+. "$ROOT/db/set-reg.sh"
+set_reg 'SOFTWARE\CyviVia\ManagementSuite\Setup' SigningCertificates string "$RUN/keys"
 
 # 4. fastcgi-mono-server4 (Mono's ASP.NET) and nginx, each recording its process id.
 # Mono's WinForms, which 091's DbConnection touches (its wait cursor), needs an X display: a

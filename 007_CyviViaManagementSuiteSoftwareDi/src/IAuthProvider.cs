@@ -50,7 +50,9 @@ public interface IAuthProvider
         DELIVERY_METHODS_PULL = PULL,
         PolicyPackage = PUSH_AND_PULL,
         PullPackage = PULL,
-        ProvPackage = PULL
+        ProvPackage = PULL,
+        // 054's name for the policy-supported push of software distribution.
+        SOFTWARE_DISTRIBUTION = PUSH_AND_PULL
     }
     
     public enum REBOOT_OPTIONS
@@ -83,6 +85,8 @@ public interface IAuthProvider
         VIEW_NONPUBLISHED_PACKAGES = NonPublished,
         VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES = 8,
         VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES_AND_TEAMS = 9,
+        // 054's name for every visible method, whoever owns it.
+        VISIBLE = All,
     }
     
     public enum TYPES

@@ -123,7 +123,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 			// as an unknown computer.
 			int computerId = -1;
 
-			if (_taskapi.GetComputerObjid(database, inventoryId, ref computerId))
+			if (_taskapi.GetComputerObjid(database, inventoryId, out computerId))
 			{
 				return computerId;
 			}
@@ -222,7 +222,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 								bool macOverrideCmdLineSupported = IsLegacyMacintosh(policyInfo.packageType, versionWithAdjustments);
 								if (1 == policyInfo.packageType) // If packageType is Polix
                                 {
-                                    response.Description = GetMacintoshDescription(row, version);
+                                    response.Description = GetMacintoshDescription(policyInfo, version);
 								}
 								// A response is kept if it has a command line, or if it is a
 								// legacy Macintosh package with a description. In either case the

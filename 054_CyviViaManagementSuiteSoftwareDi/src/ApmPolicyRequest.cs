@@ -11,7 +11,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 	/// <summary>
 	///	Request remote operation information for computers.
 	/// </summary>
-	public class ApmPolicyRequest : APMClientRequest.ApmClientRequest
+	public class ApmPolicyRequest : ApmClientRequest
 	{
 		public ApmPolicyRequest(System.Web.TraceContext trace)
 		{

@@ -36,7 +36,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 		/// <summary>
 		/// GetCommandLineByVersion will get the command line assocuated with version
 		/// </summary>
-		public string GetCommandLineByVersion(CyviVia.ManagementSuite.Database.Database database, int taskId, SWDVersions version)
+		public virtual string GetCommandLineByVersion(CyviVia.ManagementSuite.Database.Database database, int taskId, SWDVersions version)
 		{
 			if ( TaskDelegation.IsDelegatedTask(taskId) )
 			{

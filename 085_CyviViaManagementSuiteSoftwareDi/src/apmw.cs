@@ -313,6 +313,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 		VERSIONx5x2x1x102502b = DALSALOR8_8,
 		SWD_VERSION_NULL = DALSALOR7_or_earlier,
 		SWD_VERSION_19_9_TO_20 = DALSALOR9,
+		// 054's names: no version (the command line for every version), 8.8 and 9.0.
+		NO_VERSION = DALSALOR7_or_earlier,
+		VERSION_8_8_0 = DALSALOR8_8,
+		VERSION_9_0_0 = DALSALOR9,
 	}
 
 	/// <summary>

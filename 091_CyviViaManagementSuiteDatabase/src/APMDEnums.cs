@@ -83,7 +83,9 @@ namespace CyviVia.ManagementSuite.Database
         POLICY_CACHE = USE_DELIVERY_METHOD,
         // 097's names for the required policy (the one that is not offered in the portal).
         DALSALOR = REQUIRED,
-        APMAPI_GETDEPLIST = REQUIRED
+        APMAPI_GETDEPLIST = REQUIRED,
+        // 054's name for the required (enterprise-wide) policy.
+        Enterprise = REQUIRED
     }
 
     // the reason we need a separate DBAPI_ATTRIBUTE_TYPE type is there are attributes

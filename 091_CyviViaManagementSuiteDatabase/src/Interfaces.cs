@@ -239,6 +239,10 @@ public enum TASKAPI_ERROR
 		UNABLE_TO_OPRN_RECORD_SET		=	33554442,   // error returning from script ado.recordset.open
 		NON_DATABASE_EXCEPTION			=	33554443,   // non-database exception
 		CAN_NOT_ACCESS_DATABASE			=	33554444,    // can not access database
+		// 054's names: no error, a failure while the database answers, and a database it cannot reach.
+		ERR_NOERROR = NO_ERROR,
+		ERR_TASKWEBAPI_SPOKEN_ON = TASKAPI_EXCEPTION,
+		ERR_TASKWEBAPI_CANT_INIT = CAN_NOT_ACCESS_DATABASE,
 }
 
 [ComVisible(true)]

@@ -1,0 +1,1 @@
+<%@ Application Inherits="CyviVia.ManagementSuite.SoftwareDistribution.ApmService.Global" Language="C#" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="CyviVia.ManagementSuite.SoftwareDistribution.ApmService.PolicyRequest, CyviVia.ManagementSuite.SoftwareDistribution.ApmService" %>
