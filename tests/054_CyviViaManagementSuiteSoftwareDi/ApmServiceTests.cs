@@ -124,5 +124,33 @@ namespace Tests.ApmService
             Assert.Equal("ERROR", (string)Call("ApmService.asmx", "GetPolicies", "<id>{NO-SUCH-DEVICE}</id>")
                 .Descendants(Tempuri + "category").Single());
         }
+
+        [Fact]
+        public void ATaskForADirectoryUserReachesTheDeviceThatUserSignsInOnAsAUserPolicy()
+        {
+            string deviceId, packageName, other;
+            int owner = Tools.NewOwner();
+            int computer = TaskTests.NewComputer(Tools.Unique("APM"), out deviceId);
+            int task = NewPolicyTask(owner, TaskTests.NewComputer(Tools.Unique("APM"), out other), out packageName);
+            DB.db.ExecuteNonQueryP("INSERT INTO ApmCommandLines (LD_TASK_IDN, VERSION, CMDLINE) VALUES (?, ?, ?)", task, 0, "sdclient.exe /policy " + task);
+            DB.db.ExecuteNonQueryP("UPDATE LD_TASK SET REMOTE_OBJECT_NAME = ?, REMOTE_OBJECT_HASH = ?, SCOPEUSER_IDN = ? WHERE LD_TASK_IDN = ?", "task" + task + ".xml", "DEF456", owner, task);
+            // The task's owner sees the device through a scope of its own; the task targets a directory user.
+            int scope = DB.db.ExecuteInsertP("Scope", new[] { "Name", "ScopeType" }, new object[] { Tools.Unique("scope"), 0 });
+            DB.db.ExecuteNonQueryP("INSERT INTO ScopeComputer (Scope_Idn, Computer_Idn) VALUES (?, ?)", scope, computer);
+            DB.db.ExecuteNonQueryP("INSERT INTO ConsoleUserScope (ConsoleUser_Idn, Scope_Idn) VALUES (?, ?)", owner, scope);
+            string user = "CN=" + Tools.Unique("alice") + ",OU=Probe";
+            int ldapUser = DB.db.ExecuteInsertP("APM_POLICY_USERS", new[] { "USER_NAME", "OBJECT_TYPE" }, new object[] { user, (int)CyviVia.ManagementSuite.Database.LDAP_OBJECT_TYPE.USER });
+            DB.db.ExecuteNonQueryP("INSERT INTO LD_LDAP_TARGETS (LD_TASK_IDN, APM_POLICY_USERS_IDN) VALUES (?, ?)", task, ldapUser);
+
+            XElement policy = Call("ApmService.asmx", "GetPolicies", "<id>" + deviceId + "</id><ldapInfo><string>" + user + "</string></ldapInfo>")
+                .Descendants(Tempuri + "ClientResponse").Single();
+            Assert.Equal("USER", (string)policy.Element(Tempuri + "category"));
+            Assert.Equal(packageName, (string)policy.Element(Tempuri + "name"));
+
+            XElement operation = Call("PolicyRequest.asmx", "RequestRemoteOperations", "<nonce>n</nonce><inventoryId>" + deviceId + "</inventoryId><ldapUser>" + user + "</ldapUser>")
+                .Descendants(Tempuri + "RemoteOperationInformation").Single();
+            Assert.Equal("task" + task + ".xml", (string)operation.Element(Tempuri + "filename"));
+            Assert.Equal(user, (string)operation.Element(Tempuri + "target"));
+        }
     }
 }
