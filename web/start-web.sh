@@ -35,6 +35,7 @@ WEB_APPS=(
     "/CyviVia/Commands  048_CommandsWcfService/src  Commands  ready.html"
     "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
     "/cyvivia/managementsuite/apmservice  054_CyviViaManagementSuiteSoftwareDi/src  ApmService  PolicyRequest.asmx?wsdl"
+    "/cyvivia/ManagementSuite/Core/core.secure  stubs/CustJobRemoteService  CoreSecure  CustJobRemote.asmx?wsdl"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
