@@ -1694,8 +1694,6 @@ BEGIN
     PERFORM ci_text(ARRAY(SELECT objid FROM pg_event_trigger_ddl_commands() WHERE object_type = 'table'));
 END $$ LANGUAGE plpgsql;
 -- ===== end of 18
-    custommessage    varchar(4000)
-);
 ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS taskpolicy_idn serial;
 ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS name varchar(255);
 ALTER TABLE taskpolicy ADD COLUMN IF NOT EXISTS description varchar(1024);
@@ -1828,3 +1826,29 @@ ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS target_idn int;
 ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS limitbyallowedmachines int DEFAULT 0;
 CREATE TABLE IF NOT EXISTS delegatedallowedmachines (delegatedtask_idn int, computer_idn int);
 -- ===== end of 054
+-- ===== issue 22, 097 (software distribution task handler)
+-- A policy task's package and delivery method (071's SWDTaskPolicyInfo) are read from DeliveryMethod by the
+-- task's method id: each delivery method saved (an agent behavior of a delivery method type, 100-103) is kept
+-- there with its id, name and policy settings.
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS apmtype int;
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS apmfrequency int;
+ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS apmperiodicperiod int;
+CREATE OR REPLACE FUNCTION deliverymethod_from_behavior() RETURNS trigger AS $$
+BEGIN
+    DELETE FROM deliverymethod WHERE deliverymethod_idn = NEW.agentbehavior_idn;
+    IF NEW.behaviortype BETWEEN 100 AND 103 THEN
+        INSERT INTO deliverymethod (deliverymethod_idn, name, consoleuser_idn, apmtype, apmfrequency, apmperiodicperiod)
+        VALUES (NEW.agentbehavior_idn, NEW.name, NEW.consoleuser_idn,
+            CAST(substring(NEW.behaviorxml FROM 'Name="APMType" Val="(-?[0-9]+)"') AS int),
+            CAST(substring(NEW.behaviorxml FROM 'Name="APMFrequency" Val="(-?[0-9]+)"') AS int),
+            CAST(substring(NEW.behaviorxml FROM 'Name="APMPeriodicPeriod" Val="(-?[0-9]+)"') AS int));
+    END IF;
+    RETURN NEW;
+END $$ LANGUAGE plpgsql;
+DROP TRIGGER IF EXISTS deliverymethod_from_behavior ON agentbehavior;
+CREATE TRIGGER deliverymethod_from_behavior AFTER INSERT OR UPDATE ON agentbehavior
+    FOR EACH ROW EXECUTE FUNCTION deliverymethod_from_behavior();
+-- The patch scan handler (062) as a core's setup registers it with the task host (096 only looks it up).
+INSERT INTO ld_schedule_exe (exe_name, exe_unc, exe_clsid) SELECT 'Patch Management', 'ScheduledTaskHandler.exe',
+    '{1DB1F5C8-D49A-46A0-8F08-A7E4D54E1CEF}' WHERE NOT EXISTS (SELECT 1 FROM ld_schedule_exe WHERE exe_name = 'Patch Management');
+-- ===== end of 097

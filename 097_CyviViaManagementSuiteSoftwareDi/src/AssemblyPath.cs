@@ -1,6 +1,6 @@
 /*
- * Returns the folder of the executing assembly by turning its file URI CodeBase into a backslash
- * path and cutting off the last segment.
+ * Returns the folder of the executing assembly: the local path of its file URI CodeBase, without
+ * the file name.
  */
 using System;
 using System.Reflection;
@@ -13,12 +13,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 		public static string Get()
 		{
 			Assembly asm = Assembly.GetExecutingAssembly();
-			string path = asm.CodeBase;
-			path = path.Substring(8, path.Length-8);
-			path = path.Replace("/","\\");
-				
-			int i = path.LastIndexOf("\\");
-			path = path.Substring(0,i);
+			string path = System.IO.Path.GetDirectoryName(new Uri(asm.CodeBase).LocalPath);
 
 			return path;
 		}

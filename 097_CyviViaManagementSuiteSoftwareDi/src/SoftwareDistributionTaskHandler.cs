@@ -169,7 +169,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			}
 		}
 
-		protected TaskInfo _taskinfo = null;
+		protected TaskInfo _taskinfo = new TaskInfo();
 		public TaskInfo TaskInformation
 		{
 			get
@@ -894,7 +894,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			string snippet = GlobalSchedulerData.BuildXmlSnippet( GetPullCommandLines( isProv ) );
 			string pullCmdsFileName = string.Format("{0}.{1}.{2}.pullcmds.xml", GetCoreFileName(), Task.Id, Package.Id); 
 
-            string relativePath = "\\ldlogon\\FileLists\\";
+            string relativePath = "/ldlogon/FileLists/";
 
             string root = AssemblyPath.Get();
 			string pullCmdsScriptPath = root + relativePath;

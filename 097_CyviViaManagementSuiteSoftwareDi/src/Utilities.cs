@@ -38,8 +38,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 
     #region TaskInfo
     /// <summary>
-    /// A class, so a handler holds none (null) until its task information is read; a new one holds
-    /// null strings, zero numbers and false.
+    /// A class (a snippet may hold none); a new one, which a handler holds until its task information
+    /// is read, holds null strings, zero numbers and false.
     /// </summary>
     public class TaskInfo
     {

@@ -222,7 +222,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler {
                 // used both in FileListDir and telling the consumer just below 
                 // the ldlogon head where we put the manifest
                 // need to use the same path separator as Files, we can't do a join here
-                return "\\ldlogon\\FileLists\\";
+                return "/ldlogon/FileLists/";
             }
         }
 

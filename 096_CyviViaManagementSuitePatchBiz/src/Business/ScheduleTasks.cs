@@ -15,9 +15,7 @@ using CyviVia.ManagementSuite.PatchBiz.Tasks;
 using CyviVia.ManagementSuite.PatchBiz.AgentBehaviors;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
-#if SWD_BUSINESS
 using CyviVia.ManagementSuite.ApmUpgrade;
-#endif
 
 namespace CyviVia.ManagementSuite.PatchBiz.Business
 {
@@ -135,11 +133,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.Business
 
 			// The fix is triggered only when the upgrade returns a positive package ID, and that
 			// ID is returned either way.
-#if SWD_BUSINESS
 			int packageId = UpgradeApm.UpgradeOne(true, pol_cfg.polcfgid, consoleUserId);
-#else
-			int packageId = 0;
-#endif
 			
 			// Trigger the fix
 			if (packageId > 0)
