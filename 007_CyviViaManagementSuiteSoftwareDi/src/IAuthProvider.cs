@@ -52,7 +52,14 @@ public interface IAuthProvider
         PullPackage = PULL,
         ProvPackage = PULL,
         // 054's name for the policy-supported push of software distribution.
-        SOFTWARE_DISTRIBUTION = PUSH_AND_PULL
+        SOFTWARE_DISTRIBUTION = PUSH_AND_PULL,
+        // 036's names: the console's four kinds, the policy-supported push and the policy (pull).
+        ldMulticast = MULTICAST,
+        ldPushAndPull = PUSH_AND_PULL,
+        ldPush = PUSH,
+        ldPull = PULL,
+        SUPPORTEDPUSH = PUSH_AND_PULL,
+        POLICY = PULL
     }
     
     public enum REBOOT_OPTIONS
@@ -65,6 +72,8 @@ public interface IAuthProvider
         // 097's names: never, or a forced reboot once the install is done.
         Never = NEVER,
         OneMinute = ALWAYS,
+        // 036's name.
+        ONLY_IF_REQUIRED = IF_NEEDED
     }
     
     public enum VIEW_FILTERS
@@ -157,6 +166,11 @@ public interface IAuthProvider
         /// 12. Inserting a member above it or moving it changes that number.
         /// </summary>
         All,
+        // 036's names for its target groups: active, pending, completed, and failed.
+        Checked = Active,
+        Unchecked = Waiting,
+        Completed = Done,
+        TaskMachineStatus_FailedDownload = Failed
     }
     #endregion
 
@@ -193,6 +207,10 @@ public interface IAuthProvider
         // 097's names for the bandwidth a package needs: high (LAN) or medium (WAN).
         HIGH = LAN,
         MED = WAN,
+        // 036's names: no network requirement, any non-dial-up connection, a high-speed one.
+        BANDWIDTH_NONE = ANY,
+        BANDWIDTH_ANY = WAN,
+        BANDWIDTH_HIGH = LAN
     }
 
     public enum TIMEOUT_PERIOD
@@ -216,7 +234,11 @@ public interface IAuthProvider
         USE_SAVED_RESULTS = 2,
         // 097's names: discovery off (the saved domains), or on and saved.
         DOMAIN_DISCOVERY_DISABLE = USE_SAVED_RESULTS,
-        DOMAIN_DISCOVERY_ENABLE_SAVE = DISCOVER_AND_SAVE_RESULTS
+        DOMAIN_DISCOVERY_ENABLE_SAVE = DISCOVER_AND_SAVE_RESULTS,
+        // 036's names: discover, discover and save, use the saved results.
+        DO = DISCOVER,
+        SAVE = DISCOVER_AND_SAVE_RESULTS,
+        SAVED = USE_SAVED_RESULTS
     }
 
     public enum Relationships
@@ -270,7 +292,10 @@ public interface IAuthProvider
         System = 0,
         User = 1,
         // 097's name for no run-as account given (the system account).
-        Unspecified = System
+        Unspecified = System,
+        // 036's names.
+        LocalSystem = System,
+        LoggedInUser = User
     }
 
     public enum TaskState
@@ -313,7 +338,11 @@ public interface IAuthProvider
         Snooze,
         Cancel,
         // 097's name.
-        Deploy = DeployPackage
+        Deploy = DeployPackage,
+        // 036's names: cancel, force the install, defer it.
+        CANCEL = Cancel,
+        FORCE = DeployPackage,
+        DEFER = Snooze
     }
 
     public enum TestingModes

@@ -85,7 +85,9 @@ namespace CyviVia.ManagementSuite.Database
         DALSALOR = REQUIRED,
         APMAPI_GETDEPLIST = REQUIRED,
         // 054's name for the required (enterprise-wide) policy.
-        Enterprise = REQUIRED
+        Enterprise = REQUIRED,
+        // 036's name.
+        APMAPI_POLICY_TYPE_REQUIRED = REQUIRED
     }
 
     // the reason we need a separate DBAPI_ATTRIBUTE_TYPE type is there are attributes
