@@ -28,7 +28,7 @@ namespace Tests.SoftwareDistributionTaskHandler
             return id;
         }
 
-        internal static SoftwareDistributionTask NewTask(DELIVERY_METHODS type, string primaryFile, out int owner)
+        internal static SoftwareDistributionTask NewTask(DELIVERY_METHODS type, string primaryFile, out int owner, Action<DeliveryMethod> set = null)
         {
             owner = DB.db.ExecuteInsertP("ConsoleUser", new[] { "UserName" }, new object[] { Unique(@"SUITE\swd") });
             Package package = new Package(DB.ConnectionString);
@@ -43,6 +43,8 @@ namespace Tests.SoftwareDistributionTaskHandler
             method.Name = Unique("method");
             method.Type = type;
             method.UseMulticast = false;
+            if (set != null)
+                set(method);
             method.ConsoleUserIdn = owner;
             method.Commit();
 
@@ -135,6 +137,25 @@ namespace Tests.SoftwareDistributionTaskHandler
             Assert.Matches("/Hash=[A-Za-z0-9+/=]{24} ", line);
             Assert.Contains("/FileListName=\"taskmanifest.", line);
             Assert.Contains("/cmds=\"/quiet\"", line);
+        }
+
+        private static string PullCommandLine(int taskId)
+        {
+            return DB.db.ExecuteDataTableP("SELECT CMDLINE FROM APMCOMMANDLINES WHERE LD_TASK_IDN = ? AND VERSION = ?", taskId,
+                (int)CyviVia.ManagementSuite.SoftwareDistribution.Apm.SWDVersions.DALSALOR9).Rows[0][0].ToString();
+        }
+
+        [Fact]
+        public void TheMulticastLicenceRefusesThePeerDownloadShareOfTheCommandLine()
+        {
+            int owner;
+            SoftwareDistributionTask task = NewTask(DELIVERY_METHODS.PUSH_AND_PULL, Setup(), out owner, m => m.SADPercentage = 50);
+
+            Assert.True(CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler.SoftwareDistributionTaskHandler.RepublishPolicyTask(task.Id, false));
+
+            string line = PullCommandLine(task.Id);
+            Assert.Contains("/taskid=" + task.Id + " ", line);
+            Assert.DoesNotContain("/sad=", line);
         }
     }
 }
