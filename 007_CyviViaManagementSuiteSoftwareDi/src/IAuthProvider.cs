@@ -96,6 +96,23 @@ public interface IAuthProvider
         VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES_AND_TEAMS = 9,
         // 054's name for every visible method, whoever owns it.
         VISIBLE = All,
+        // 036's names for the package and delivery method views: the user's own (or a team's),
+        // the public ones and everyone's.
+        Mine = My,
+        MyPackages = My,
+        MY_METHODS = My,
+        PUBLIC = Public,
+        PublicPackages = Public,
+        PUBLIC_PACKAGES = Public,
+        PUBLIC_METHODS = Public,
+        ALL = All,
+        AllUsers = All,
+        AllPackages = All,
+        ALL_METHODS = All,
+        UserPackages = User,
+        USER_PACKAGES = User,
+        USER_OR_USER_GROUP = User,
+        FilterPublished = Published
     }
     
     public enum TYPES
@@ -143,7 +160,29 @@ public interface IAuthProvider
         LD_VIRTUAL = THINSTALL,
         VLIC = THINSTALL,
         WSH = WINDOWS_SCRIPT,
-        PowerShell = POWERSHELL
+        PowerShell = POWERSHELL,
+        // 036's names (aliases after the names they stand for); its "any type" and "all
+        // distributable packages" are the ALL wildcard.
+        Linux = LINUX,
+        TYPE_LINUX = LINUX,
+        PACKAGE_TYPE_LINUX = LINUX,
+        Macintosh = MACINTOSH,
+        TYPE_MAC = MACINTOSH,
+        WINDOWSINSTALLER = MSI,
+        MSI_PACKAGE = MSI,
+        Batch = BATCH_FILE,
+        GenericPC = GENERIC_EXE,
+        GenericExe = GENERIC_EXE,
+        EXE_PACKAGE = GENERIC_EXE,
+        LDVirtualApp = THINSTALL,
+        VirtualApp = THINSTALL,
+        WindowsScript = WINDOWS_SCRIPT,
+        PowerShellScript = POWERSHELL,
+        POWERSHELL_PACKAGE = POWERSHELL,
+        All = ALL,
+        AnyType = ALL,
+        TYPE_PACKAGES = ALL,
+        ALL_DISTRIBUTABLE_PACKAGES = ALL
     }
 
     #region TaskMachineStatus DB values
