@@ -17,7 +17,6 @@ using CyviVia.ManagementSuite.ResultCodes;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Queries;
 using CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler;
-using CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler.Helpers;
 using CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler.RemoteOperations;
 
 using CyviVia.Scheduler.GlobalScheduler.Synchronization;
@@ -170,7 +169,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			}
 		}
 
-		protected TaskInfo _taskinfo = null;
+		protected TaskInfo _taskinfo = new TaskInfo();
 		public TaskInfo TaskInformation
 		{
 			get
@@ -239,7 +238,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			{
 				if( _connectionString.Equals("") )
 				{
-					api.GetConnectionString( ref _connectionString );
+					api.GetConnectionString( out _connectionString );
 				}
 				return _connectionString;
 			}
@@ -895,7 +894,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			string snippet = GlobalSchedulerData.BuildXmlSnippet( GetPullCommandLines( isProv ) );
 			string pullCmdsFileName = string.Format("{0}.{1}.{2}.pullcmds.xml", GetCoreFileName(), Task.Id, Package.Id); 
 
-            string relativePath = "\\ldlogon\\FileLists\\";
+            string relativePath = "/ldlogon/FileLists/";
 
             string root = AssemblyPath.Get();
 			string pullCmdsScriptPath = root + relativePath;

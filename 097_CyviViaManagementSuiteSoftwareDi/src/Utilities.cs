@@ -38,9 +38,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 
     #region TaskInfo
     /// <summary>
-    /// Being a struct, an unset TaskInfo holds null strings, zero numbers and false.
+    /// A class (a snippet may hold none); a new one, which a handler holds until its task information
+    /// is read, holds null strings, zero numbers and false.
     /// </summary>
-    public struct TaskInfo
+    public class TaskInfo
     {
       public string packageName; 
       public string packageDescription; 
