@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Reflection;
 
-using agentconfigwebclient;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Help;

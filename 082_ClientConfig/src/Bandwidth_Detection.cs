@@ -14,7 +14,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Data;
 using System.Resources;
-using NetworkUi;
 using CyviVia.ManagementSuite.WinConsole.Help;
 
 namespace ClientConfig

@@ -15,7 +15,6 @@ using System.Windows.Forms;
 using System.Text;
 
 using CyviVia.ManagementSuite.WinConsole.Help;
-using CyviVia.ClientConfig;
 
 namespace ClientConfig
 {

@@ -19,11 +19,10 @@ using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.ClientConfigUI;
 
 namespace ClientConfig
 {
-	public class ConnectionControlConfig : CyviVia.ManagementSuite.ClientConfig.LocalSchedulerEnabledObject
+	public class ConnectionControlConfig : LocalSchedulerEnabledObject
 	{
 		private System.Windows.Forms.GroupBox machineGroupBox;
 		private System.Windows.Forms.ComboBox comboBoxSettings;

@@ -17,14 +17,12 @@ using System.Resources;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using LaunchPad.Link.Data;
-using CyviVia.ManagementSuite.ClientConfigUI;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using CyviVia.ManagementSuite.XDD.WinConsole;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.Data;
 using PanelManager;
-using PanelObjectInterface;
 
 namespace ClientConfig
 {
@@ -65,7 +63,7 @@ namespace ClientConfig
 				ClientConfigPanelObject.IsLicenseRCOnly());
 
 			tagName = "CustomFormSent";
-			component = CyviVia.ManagementSuite.ClientConfigUI.ComponentType.CustomFormSent;
+			component = ComponentType.CustomFormSent;
 
 		}
 

@@ -360,7 +360,7 @@ namespace ClientConfig
             m_AppletList = new System.Collections.Generic.Dictionary<string, AppletInfo>();
 
             DesktopManagerDataObject dmDataObj = ((ClientCfgPanelManager)PanelManager).desktopManagerDataObject;
-            string[] appletArray = dmDataObj.GetAllApplets();
+            string[] appletArray = (string[])dmDataObj.GetAllApplets().ToArray(typeof(string));
             AppletInfo appletInfo;
 
             foreach (string applet in appletArray)

@@ -21,10 +21,8 @@ using CyviVia.ManagementSuite.WinConsole.Help;
 
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.AlertBiz;
-using agentconfigwebclient;
 using CyviVia.ManagementSuite.Diagnostics;
 
-using CyviVia.ManagementSuite.ClientConfigUI;
 
 namespace ClientConfig
 {

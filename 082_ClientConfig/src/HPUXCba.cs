@@ -8,7 +8,7 @@ using CyviVia.ManagementSuite.WinConsole.Help;
 
 namespace ClientConfig
 {
-	public class HPUXCba : CyviVia.ManagementSuite.ClientConfig.NixCBA
+	public class HPUXCba : NixCBA
 	{
 		System.ComponentModel.IContainer components;
 		public HPUXCba()

@@ -17,7 +17,7 @@ namespace ClientConfig
 	/// <summary>
 	/// Summary description for HPUXConfigurationSettings.
 	/// </summary>
-	public class HPUXConfigurationSettings : CyviVia.ManagementSuite.ClientConfigUI.NixConfigurationSettings
+	public class HPUXConfigurationSettings : NixConfigurationSettings
 	{
         private System.ComponentModel.IContainer components;
 

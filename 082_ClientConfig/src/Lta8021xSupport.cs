@@ -212,7 +212,7 @@ namespace ClientConfig
         {
 			if( _serverInfoList != null && _serverInfoList.Count > 0)
 			{
-				Lta8021xDataObject.ServerInfo serverInfo = null;
+				Lta8021xDataObject.ServerInfo serverInfo = default(Lta8021xDataObject.ServerInfo);
 
 				int index = 0;
 				

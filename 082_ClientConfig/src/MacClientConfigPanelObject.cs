@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
-using CyviVia.ManagementSuite.WinConsole.UserControls;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using System.Resources;
 

@@ -19,10 +19,8 @@ using System.Net;
 
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
-using management;
 
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
-using CyviVia.ManagementSuite.WinUI.Controls;
 using CyviVia.ManagementSuite;
 using System.Drawing;
 using System.ComponentModel;

@@ -8,7 +8,7 @@ using CyviVia.ManagementSuite.WinConsole.Help;
 
 namespace ClientConfig
 {
-	public class SolarisCba : CyviVia.ManagementSuite.ClientConfig.NixCBA
+	public class SolarisCba : NixCBA
 	{
 		System.ComponentModel.IContainer components;
 		public SolarisCba()

@@ -9,7 +9,7 @@ using CyviVia.ManagementSuite.WinConsole.Help;
 
 namespace ClientConfig
 {
-	public class SolarisConfigurationSettings : CyviVia.ManagementSuite.ClientConfig.NixConfigurationSettings
+	public class SolarisConfigurationSettings : NixConfigurationSettings
 	{
 		System.ComponentModel.IContainer components;
 
@@ -39,7 +39,7 @@ namespace ClientConfig
 			checkBoxMonitoring.Checked = false;
 
 			// If the 64 enable registry is set, we show enable/disable
-			if (Helpers.MapAgentRegistryCheck.EnableMapAgent.Value
+			if (MapAgentRegistryCheck.EnableMapAgent.Value
 				== true)
 			{
 				cb64bit.Visible = true;

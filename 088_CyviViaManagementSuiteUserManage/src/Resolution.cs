@@ -312,7 +312,14 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             RBA_LDAgentBehavior_Manager = AgentConfigEdit,
             RBA_LDAgentBehavior_ExecuteGlobalScript = AgentConfigEditPublic,
             RBA_TMserverBehavior_Manager = SecurityConfigsEdit,
-            RBA_TMserverBehavior_ExecuteGlobalScript = SecurityConfigsEditPublic
+            RBA_TMserverBehavior_ExecuteGlobalScript = SecurityConfigsEditPublic,
+        // The names 082's agent configuration pages check rights by.
+            MODIFY_AGENT_CONFIG = AgentConfigEdit,
+            MANAGE_PATCH_BEHAVIORS = PatchAndComplianceEdit,
+            ViewEndpointFirewallRules = SecurityConfigsView,
+            ControlEndpointsFirewall = SecurityConfigsEdit,
+            PowerManagementAssign = PowerManagementDeploy,
+            ClientCustomDataManage = CustomDataFormsEdit
     }
 
     /// <summary>

@@ -5,11 +5,7 @@
 using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
-using CyviVia.AgentConfig.ConfigWriter;
-using CyviVia.ManagementSuite.PWM.Data;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinDashboard.Objects.Wizard;
-using CyviVia.ManagementSuite.WinConsole.Windows;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.SimpleMsi;
 

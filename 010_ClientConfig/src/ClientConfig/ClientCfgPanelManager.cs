@@ -35,6 +35,8 @@ using CyviVia.ManagementSuite.Diagnostics;
 
 namespace ClientConfig
 {
+	using PanelManager = CyviVia.ManagementSuite.PanelObjectInterface.PanelManager;
+	using RemoteAdmin = global::PanelManager.RemoteAdmin;
 	/// <summary>
 	/// Used by the UI to save and load data from a client configuration xml document.
 	/// </summary>

@@ -8,6 +8,7 @@ using CyviVia.ManagementSuite.WinConsole;
 
 namespace ClientConfig
 {
+	using PanelManager = CyviVia.ManagementSuite.PanelObjectInterface.PanelManager;
 	public class ClientConfigPanelObject : PanelObject
 	{
 		private XmlDocument settings;

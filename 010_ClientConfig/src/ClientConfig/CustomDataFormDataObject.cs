@@ -9,18 +9,10 @@
 using System;
 using System.Xml;
 using CyviVia.ManagementSuite.Data;
-using CyviVia.ManagementSuite.DataAccess.Api;
-using CyviVia.ManagementSuite.DataAccess.CoreDataDataSetTableAdapters;
-using CyviVia.ManagementSuite.DataAccess.CoreData;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinConsole.Tools.Base;
-using CyviVia.ManagementSuite.WinConsole.Tools.LDPolicies;
-using CyviVia.ManagementSuite.WinConsole.Tools.MachineLists;
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using CyviVia.ManagementSuite.SimpleMsi;
-using CyviVia.ManagementSuite.DatabaseAccess;
 using Version=System.Version;
-using CyviVia.ManagementSuite.Generic;
 
 namespace ClientConfig
 {

@@ -8,11 +8,7 @@ using System;
 using System.Collections;
 using System.Xml;
 using CyviVia.ManagementSuite.Data;
-using CyviVia.ManagementSuite.DataAccess.CoreData;
-using CyviVia.ManagementSuite.DataAccess.Api;
-using CyviVia.ManagementSuite.DataAccess.CoreDataDataSetTableAdapters;
 using CyviVia.ManagementSuite.SimpleMsi;
-using CyviVia.ManagementSuite.Generic;
 
 
 namespace ClientConfig

@@ -23,7 +23,6 @@ using CyviVia.ManagementSuite.Database;
 using System.Text;
 using System.Text.RegularExpressions;
 using CyviVia.ManagementSuite.Diagnostics;
-using SimpleMsi.ConfigImage;
 using CyviVia.ManagementSuite.AlertBiz;
 using CyviVia.PWM.Data;
 

@@ -33,7 +33,20 @@ namespace ClientConfig
 		PowerManagement,
 		HardwarePasswordManager,
 		DesktopManager,
-		None
+		None,
+		// The pages' names of the same components; a page with no switch of its own counts as None (always active).
+		Antivirus = AntiVirus,
+		CUSTOMDATA = CustomDataForms,
+		CustomFormSent = CustomDataForms,
+		DESKTOPMANAGER = DesktopManager,
+		DESKTOPMANAGEMENT = DesktopManager,
+		remoteControl = RemoteControl,
+		RC_AgentSecure = RemoteControl,
+		PatchManagement = None,
+		Launchpad = None,
+		ApmPortalConfig = None,
+		ServerComponent = None,
+		MacAppleBaseAgent = None
 	}
 
 	/// <summary>
@@ -57,6 +70,15 @@ namespace ClientConfig
 		NONE,
 		FUNCTION_ALLOWED,
 		CORE_802_1X_ENABLED,
+		// The page's names: no licence (no agent part to install), licensed while the core has it off.
+		NO_LTA_INSTALLED = NONE,
+		SUPPORTED = FUNCTION_ALLOWED,
+	}
+
+	/// <summary>EAP methods of the 802.1x agent (IANA numbers).</summary>
+	public enum EapTypes
+	{
+		eapPeap = 25
 	}
 
 	/// <summary>
@@ -77,6 +99,13 @@ namespace ClientConfig
 		AIX = 4,
 		HPUX = 5,
 		WinServer = 6,
-		Solaris = 7
+		Solaris = 7,
+		// The installer's OS conditions and the server configuration's other names, as the pages pass them.
+		genericServerClientOS = WinServer,
+		DALSALOR_SERVER_CONSOLE = WinServer,
+		AllPlatforms = 8,
+		Independent = AllPlatforms,
+		winAll = 9,
+		WinNT = 10
 	}
 }

@@ -9,13 +9,9 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using CyviVia.ManagementSuite.Data;
-using CyviVia.ManagementSuite.DataAccess.Api;
-using CyviVia.ManagementSuite.DataAccess.CoreDataDataSetTableAdapters;
-using CyviVia.ManagementSuite.DataAccess.CoreData;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using CyviVia.ManagementSuite.SimpleMsi;
-using CyviVia.ManagementSuite.Generic;
 
 namespace ClientConfig
 {

@@ -11,11 +11,9 @@ using System.Xml;
 
 using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.XDD.WinConsole;
-using CyviVia.ManagementSuite.MobilePhone;
-using CyviVia.ManagementSuite.Tree;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.AgentConfig;
-using CyviVia.AgentConfig.ConfigSettings;
+using static CyviVia.AgentConfig.ConfigSettings;
 
 
 namespace ClientConfig

@@ -27,7 +27,13 @@ namespace ClientConfig
             ResidentBroker = 7,
             Certificate = 8,
             Integrated = 9,
-            MaxValue = Integrated
+            MaxValue = Integrated,
+            // The pages' names of the same types.
+            localSecurity = LocalTemplate,
+            DefaultLocalTemplate = LocalTemplate,
+            NTSecurity = NT,
+            integratedSecurity = Integrated,
+            DefaultIntegratedSecurity = Integrated
         }
         // constructor
         public RC_AgentSecureDataObject()

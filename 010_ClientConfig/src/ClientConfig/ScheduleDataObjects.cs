@@ -11,7 +11,6 @@
 using System;
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using System.Xml;
-using CyviVia.AgentConfig.ConfigWriter;
 using CyviVia.ManagementSuite.SimpleMsi;
 
 //Scheduler Stuff

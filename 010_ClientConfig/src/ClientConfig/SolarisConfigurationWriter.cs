@@ -8,7 +8,7 @@ using System;
 using System.Xml;
 
 using CyviVia.AgentConfig;
-using CyviVia.AgentConfig.ConfigSettings;
+using static CyviVia.AgentConfig.ConfigSettings;
 
 namespace ClientConfig
 {

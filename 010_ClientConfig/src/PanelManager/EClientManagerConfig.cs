@@ -18,8 +18,6 @@ using System.Windows.Forms;
 using CyviVia.ManagementSuite;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.XDD.WinConsole;
-using CyviVia.ManagementSuite.MobilePhone;
-using CyviVia.ManagementSuite.Tree;
 using ClientConfig;
 
 namespace PanelManager

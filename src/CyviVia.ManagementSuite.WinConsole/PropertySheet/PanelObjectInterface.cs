@@ -71,6 +71,18 @@ namespace CyviVia.ManagementSuite.PanelObjectInterface
             Show();
         }
 
+        /// <summary>Called when another page is brought up in its place.</summary>
+        public virtual void HidePanel()
+        {
+            Hide();
+        }
+
+        /// <summary>Shows the page's help topic.</summary>
+        public void Help()
+        {
+            HelpApi.Help.ShowHelp(HelpID);
+        }
+
         public virtual bool ShouldEnableControl()
         {
             return true;

@@ -174,8 +174,12 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
                 return;
             foreach (Control page in _pageArea.Controls)
             {
-                if (page != panel)
+                if (page != panel && page.Visible)
+                {
+                    if (page is PanelObject)
+                        ((PanelObject)page).HidePanel();
                     page.Visible = false;
+                }
             }
             panel.ShowPanel();
             panel.Visible = true;

@@ -13,6 +13,55 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
     {
         void RefreshPackages();
     }
+
+    /// <summary>
+    /// The patch tool's agent behaviors, as the agent configuration pages reach them: each Get
+    /// lists one kind (name by Guid), each Manage opens the tool on that kind and answers the
+    /// behavior chosen (empty when none).
+    /// </summary>
+    public interface IAgentBehavior
+    {
+        System.Collections.Specialized.ListDictionary GetAVBehaviors();
+        string ManageAVBehaviors();
+        System.Collections.Specialized.ListDictionary GetCCMBehaviors();
+        string ManageCCMBehaviors();
+        System.Collections.Specialized.ListDictionary GetCVBehaviors();
+        string ManageCVBehaviors();
+        System.Collections.Specialized.ListDictionary GetFirewallBehaviors();
+        string ManageFirewallBehaviors();
+        string ManageFirewallBehaviors(string name, string value);
+        System.Collections.Specialized.ListDictionary GetAgentBehaviorsWithGroup();
+        string ManageAgentBehaviors(bool withGroup);
+        string FormatAgentBehaviorForCommandline(string behavior, bool quote);
+    }
+
+    /// <summary>The alerting tool's rulesets (AlertBiz.EventConfigItem), as the agent configuration reaches them.</summary>
+    public interface IEventConfig
+    {
+        System.Collections.ArrayList GetEventConfigs();
+    }
+
+    /// <summary>One agent behavior in a page's list: its name shown, its Guid the value.</summary>
+    public class AgentBehaviorItem
+    {
+        private readonly string _name;
+        private readonly string _value;
+
+        public AgentBehaviorItem(string name, string value)
+        {
+            _name = name;
+            _value = value;
+        }
+
+        public string BehaviorName { get { return _name; } }
+
+        public string BehaviorValue { get { return _value; } }
+
+        public override string ToString()
+        {
+            return _name;
+        }
+    }
 }
 
 namespace CyviVia.ManagementSuite.WinConsole.Plugins

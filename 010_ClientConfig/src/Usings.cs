@@ -1,0 +1,1 @@
+global using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
