@@ -46,6 +46,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             new[] { "Mobile.WinUI.MobilityPluginForm", "Mobile.WinUI.dll", "Mobile devices" },
             new[] { "Mobile.WinUI.MobilePolicyPluginForm", "Mobile.WinUI.dll", "Mobile policies" },
             new[] { "_DiscDll._DiscMainWnd", "_DiscDll.dll", "Unmanaged device discovery" },
+            new[] { "ClientConfig.ClientCfgPanelManager", "PanelManager.dll", "Agent configuration" },
         };
 
         private static readonly List<ToolForm> _openTools = new List<ToolForm>();
@@ -228,9 +229,32 @@ namespace CyviVia.ManagementSuite.WinConsole
             {
                 ((Form)tool).ShowDialog(this);
             }
+            else if (tool is PanelObjectInterface.PanelManager)
+            {
+                ShowPropertySheet((PanelObjectInterface.PanelManager)tool);
+            }
             if (tool is IDisposable)
                 ((IDisposable)tool).Dispose();
             return tool;
+        }
+
+        /// <summary>
+        /// A property-sheet tool: its manager's pages, listed in &lt;manager type&gt;.xml beside its
+        /// assembly, in a sheet the manager is handed (its Dialog, when it has one).
+        /// </summary>
+        private void ShowPropertySheet(PanelObjectInterface.PanelManager manager)
+        {
+            Type type = manager.GetType();
+            using (ldPropertySheet.ldPropertySheetDialog dialog = new ldPropertySheet.ldPropertySheetDialog())
+            {
+                dialog.panelManager = manager;
+                PropertyInfo dialogProperty = type.GetProperty("Dialog", typeof(ldPropertySheet.ldPropertySheetDialog));
+                if (dialogProperty != null)
+                    dialogProperty.SetValue(manager, dialog, null);
+                dialog.DialogTitle = Global.ApplicationTitle;
+                dialog.LoadXMLFile(Path.Combine(Path.GetDirectoryName(type.Assembly.Location), type.FullName + ".xml"));
+                dialog.ShowDialog(this);
+            }
         }
 
         /// <summary>
