@@ -1881,3 +1881,52 @@ INSERT INTO launchpad_platform VALUES (1, 1, 1, 1), (2, 2, 1, 1), (3, 2, 1, 2), 
 INSERT INTO launchpad_category (name, enname) SELECT n, n FROM (VALUES ('Business'), ('Productivity'), ('Communication'),
     ('Reference')) AS c(n) WHERE NOT EXISTS (SELECT 1 FROM launchpad_category WHERE enname = c.n);
 -- ===== end of 072
+-- ===== 010/082 agent configuration (PanelManager): configurations (ClientConfig, an Exportable with its settings
+-- XML and OS type), 802.1x remediation servers, alert rulesets and power management policies with their schemes.
+DO $$ BEGIN
+    ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS clientconfig_idn serial PRIMARY KEY;
+EXCEPTION WHEN invalid_table_definition THEN NULL; END $$;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS name citext;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS settings text;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS ostype int;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS producttype int;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS defaultconfig int DEFAULT 0;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS linuxprerequisiteslocation varchar(255);
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS revision int DEFAULT 0;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE clientconfig ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS remediationserver (
+    remediationserver_idn serial PRIMARY KEY,
+    servername citext,
+    backupserver varchar(255)
+);
+DO $$ BEGIN
+    ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS alertrulesets_idn serial PRIMARY KEY;
+EXCEPTION WHEN invalid_table_definition THEN NULL; END $$;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS name citext;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS rulesetname citext;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS rulesetinternalname citext;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS rulesetdate varchar(64);
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS rulesetxml text;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS revision int DEFAULT 0;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS syncenabled int;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS pwmpolicy (
+    pwmpolicy_idn serial PRIMARY KEY,
+    name citext, processtrigger int DEFAULT 0, usagetrigger int DEFAULT 0, processlist varchar(4000),
+    guid varchar(255), revision int DEFAULT 0, syncenabled int, consoleuser_idn int, lastsavedby varchar(255),
+    lastsaveddate timestamp, sourcecore varchar(255), notes varchar(4000)
+);
+CREATE TABLE IF NOT EXISTS pwmscheme (
+    pwmscheme_idn serial PRIMARY KEY,
+    pwmpolicy_idn int, name varchar(255), action int DEFAULT 0, time varchar(16), days varchar(32), idleminutes int
+);
+-- ===== end of 010/082

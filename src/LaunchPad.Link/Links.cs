@@ -1,6 +1,6 @@
 /*
  * LaunchPad's link categories, as the console reads them: a link source over the core database
- * (LaunchPadCategory rows) and the list of category names a user may pick as the default.
+ * (LaunchPad_Category rows) and the list of category names a user may pick as the default.
  */
 using System.Collections.Generic;
 using System.Data;
@@ -64,7 +64,7 @@ namespace LaunchPad.Link.Business
 		public List<string> GetCategoryNames()
 		{
 			List<string> names = new List<string>();
-			foreach (DataRow row in _data.Database.ExecuteDataTable("SELECT Name FROM LaunchPadCategory ORDER BY Name").Rows)
+			foreach (DataRow row in _data.Database.ExecuteDataTable("SELECT Name FROM LaunchPad_Category ORDER BY Name").Rows)
 				names.Add(row["Name"].ToString());
 			return names;
 		}

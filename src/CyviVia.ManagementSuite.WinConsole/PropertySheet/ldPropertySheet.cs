@@ -120,7 +120,17 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
                 RollingLog.Log("Property page {0} not found", className);
                 return null;
             }
-            return (PanelObject)Activator.CreateInstance(type);
+            try
+            {
+                return (PanelObject)Activator.CreateInstance(type);
+            }
+            catch (TargetInvocationException ex)
+            {
+                // A page that cannot be made here (such as one whose designer code needs what Mono's
+                // WinForms lacks) is left out of the sheet.
+                RollingLog.Log("Property page {0} could not be created: {1}", className, ex.InnerException);
+                return null;
+            }
         }
 
         protected override void OnLoad(EventArgs e)
