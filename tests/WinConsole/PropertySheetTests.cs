@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Tests.WinConsoleHost
 {
+    using PanelManager = CyviVia.ManagementSuite.PanelObjectInterface.PanelManager;
+
     public class GeneralPage : PanelObject
     {
         public int Loaded;
