@@ -244,6 +244,8 @@ namespace CyviVia.ManagementSuite.Database
 
         private OleDbCommand NewCommand(string sql, IEnumerable parameters)
         {
+            // The suite's date token, as its SQL formatter turns it for SQL Server.
+            sql = sql.Replace("#CURRENT_DATE#", "GETDATE()");
             OleDbCommand command = new OleDbCommand(sql, _connection, _transaction);
             command.CommandTimeout = Timeout;
             // Callers also hand the values as one array (an ArrayList's ToArray(Type)).

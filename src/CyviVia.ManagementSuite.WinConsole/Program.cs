@@ -12,6 +12,10 @@ namespace CyviVia.ManagementSuite.WinConsole
         [STAThread]
         public static int Main(string[] args)
         {
+            // Windows names every process's processor architecture; the tools read it (the agent
+            // configuration's 64-bit registry view).
+            if (Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE") == null)
+                Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", Environment.Is64BitOperatingSystem ? "AMD64" : "x86");
             Application.EnableVisualStyles();
             FormMain main = FormMain.CreateFormMain();
             if (!main.Login(args.Length > 0 ? args[0] : null))

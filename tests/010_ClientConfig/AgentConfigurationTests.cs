@@ -13,6 +13,13 @@ namespace Tests.ClientConfig
     [Collection("SuiteDatabase")]
     public class AgentConfigurationTests
     {
+        public AgentConfigurationTests()
+        {
+            // As the console's start does (Windows names every process's architecture).
+            if (Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE") == null)
+                Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "AMD64");
+        }
+
         private static string Unique(string name)
         {
             return name + "_" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -53,6 +60,77 @@ namespace Tests.ClientConfig
             finally
             {
                 Delete(name);
+            }
+        }
+
+        private static int Save(ClientCfgPanelManager pm, string name)
+        {
+            pm.Name = name;
+            pm.OnLoad(new Hashtable());
+            Assert.True(pm.OnOk(new Hashtable()));
+            return CyviViaDatabase.Get().ExecuteScalarP("SELECT ClientConfig_Idn FROM ClientConfig WHERE Name = ?", 0, name);
+        }
+
+        [Fact]
+        public void ASavedConfigurationIsRenamedMadeDefaultAndDeleted()
+        {
+            string name = Unique("i24ren");
+            string renamed = name + "_b";
+            try
+            {
+                int idn = Save(new ClientCfgPanelManager(), name);
+                Assert.True(idn > 0);
+                Assert.False(ClientCfgPanelManager.Rename("bad/name?", (EClientConfig)Exportable.LoadFromDB(typeof(EClientConfig), idn), false));
+
+                EClientConfig config = (EClientConfig)Exportable.LoadFromDB(typeof(EClientConfig), idn);
+                Assert.True(ClientCfgPanelManager.Rename(renamed, config, false));
+                Assert.Equal(renamed, ClientCfgPanelManager.GetConfigurationName(idn));
+
+                Assert.True(ClientCfgPanelManager.SetDefaultConfiguration(renamed, true, OSType.Windows));
+                Assert.True(ClientCfgPanelManager.IsConfigurationNameDefault(renamed));
+
+                Assert.True(ClientCfgPanelManager.DeleteConfiguration(renamed));
+                Assert.Equal(0, CyviViaDatabase.Get().ExecuteScalarP("SELECT COUNT(*) FROM ClientConfig WHERE ClientConfig_Idn = ?", 0, idn));
+            }
+            finally
+            {
+                Delete(name);
+                Delete(renamed);
+            }
+        }
+
+        [Fact]
+        public void ALinuxConfigurationWritesItsAgentsSettingsAndInstallScript()
+        {
+            string name = Unique("i24lnx");
+            string dir = Path.Combine(Path.GetTempPath(), name);
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "linuxcfg.ini"), "[Common]\nVersion=1\n[AgentConfig]\nStale=1\n");
+            try
+            {
+                LinuxClientCfgPanelManager pm = new LinuxClientCfgPanelManager();
+                pm.Name = name;
+                pm.OnLoad(new Hashtable());
+                pm.NixConfigSettingsObject.InstallVulscan = true;
+                pm.NixConfigSettingsObject.InstallMonitoring = false;
+                ClientCfgPanelManager.LDLogonDir = dir;
+                Assert.True(pm.OnOk(new Hashtable()));
+                string settings = CyviViaDatabase.Get().ExecuteRowP("SELECT Settings FROM ClientConfig WHERE Name = ?", name)["Settings"].ToString();
+
+                Assert.True(LinuxClientCfgPanelManager.BuildConfigurationFiles(name, settings));
+                string ini = File.ReadAllText(Path.Combine(dir, name + ".ini"));
+                Assert.Contains("Version=1", ini);
+                Assert.DoesNotContain("Stale=1", ini);
+                Assert.Contains("InstallVulnerabilityReporterAgentry=true", ini);
+                Assert.Contains("InstallMonitoringAgentry=false", ini);
+                Assert.Contains("OutputBaseFilename=" + name, ini);
+                Assert.Contains("INSTALLVULNERABILITYREPORTERAGENTRY='true'", File.ReadAllText(Path.Combine(dir, name + ".sh")));
+            }
+            finally
+            {
+                ClientCfgPanelManager.LDLogonDir = "";
+                Delete(name);
+                Directory.Delete(dir, true);
             }
         }
     }
