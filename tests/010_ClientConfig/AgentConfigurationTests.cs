@@ -133,5 +133,40 @@ namespace Tests.ClientConfig
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void TheAgentsInstallIniComesFromTheCoresTemplateWithTheChosenComponents()
+        {
+            string name = Unique("i24ini");
+            string dir = DB.LDLogonPath;
+            Directory.CreateDirectory(dir);
+            string template = Path.Combine(dir, "ntstacfg.ini");
+            bool ownTemplate = !File.Exists(template);
+            if (ownTemplate)
+                File.WriteAllText(template, "[Products]\r\nRC=NO, Remote Control\r\nESD=NO, Enhanced Software Distribution\r\nAH=YES, Application Healing\r\n[Common Files]\r\nFILE1=ntstacfg.ini\r\n");
+            string ini = Path.Combine(dir, name + ".ini");
+            try
+            {
+                ClientCfgPanelManager pm = new ClientCfgPanelManager();
+                pm.Name = name;
+                pm.RemoteControlActive = true;
+                pm.SoftwareDistributionActive = false;
+                Assert.True(pm.CreateIni());
+
+                INIParser products = new INIParser(ini, "Products");
+                Assert.Equal("YES, Remote Control", products.csGetPrivateProfileString("RC"));
+                Assert.Equal("NO, Enhanced Software Distribution", products.csGetPrivateProfileString("ESD"));
+                Assert.Equal("", products.csGetPrivateProfileString("AH"));
+                INIParser files = new INIParser(ini, "Common Files");
+                Assert.Equal(name + ".msi", files.csGetPrivateProfileString("FILE100"));
+                Assert.Contains("FILE1=ntstacfg.ini", File.ReadAllText(ini));
+            }
+            finally
+            {
+                File.Delete(ini);
+                if (ownTemplate)
+                    File.Delete(template);
+            }
+        }
     }
 }
