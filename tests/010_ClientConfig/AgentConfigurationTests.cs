@@ -168,5 +168,54 @@ namespace Tests.ClientConfig
                     File.Delete(template);
             }
         }
+
+        private static string Run(string file, string args)
+        {
+            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo(file, args);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        [Fact]
+        public void TheAgentsPackageIsTheCoresTemplateWithTheConfigurationsSettings()
+        {
+            string name = Unique("i24msi");
+            string dir = DB.LDLogonPath;
+            Directory.CreateDirectory(dir);
+            string template = Path.Combine(dir, "cba8inst.in_");
+            bool ownTemplate = !File.Exists(template);
+            string wxs = Path.Combine(Path.GetTempPath(), name + ".wxs");
+            if (ownTemplate)
+            {
+                File.WriteAllText(wxs, "<?xml version=\"1.0\"?><Wix xmlns=\"http://schemas.microsoft.com/wix/2006/wi\"><Product Id=\"*\" Name=\"Agent\" Language=\"1033\" Version=\"1.0.0\" Manufacturer=\"Suite\" UpgradeCode=\"11111111-2222-3333-4444-555555555555\"><Package InstallerVersion=\"200\" Compressed=\"yes\" /><Directory Id=\"TARGETDIR\" Name=\"SourceDir\"><Directory Id=\"ProgramFilesFolder\"><Directory Id=\"LDCLIENT\" Name=\"Agent\"><Component Id=\"AgentSettings\" Guid=\"66666666-7777-8888-9999-000000000000\"><RegistryValue Root=\"HKLM\" Key=\"SOFTWARE\\CyviVia\" Name=\"Agent\" Value=\"1\" Type=\"string\" KeyPath=\"yes\" /></Component></Directory></Directory></Directory><Feature Id=\"Agent\" Level=\"1\"><ComponentRef Id=\"AgentSettings\" /></Feature></Product></Wix>");
+                Run("wixl", "-o \"" + template + "\" \"" + wxs + "\"");
+            }
+            string msi = Path.Combine(dir, name + ".msi");
+            try
+            {
+                ClientCfgPanelManager pm = new ClientCfgPanelManager();
+                pm.Name = name;
+                pm.OnLoad(new Hashtable());
+                pm.SoftwareDistributionActive = true;
+                Assert.True(pm.BuildMsiFromDataObject());
+
+                string registry = Run("msiinfo", "export \"" + msi + "\" Registry");
+                Assert.Contains("SOFTWARE\\CyviVia\tAgent\t1", registry);
+                Assert.Contains("SOFTWARE\\CyviVia\\ManagementSuite\\WinClient\tConfiguration Name\t" + name, registry);
+            }
+            finally
+            {
+                File.Delete(msi);
+                File.Delete(wxs);
+                if (ownTemplate)
+                    File.Delete(template);
+            }
+        }
     }
 }
