@@ -116,7 +116,7 @@ namespace SLM.DAO
             string sql = string.Format(
                 @"select {1}, {2} from {0} where {1} in ({3})",
                 ComputerTable.TableName, ComputerTable.Computer_Idn, ComputerTable.DeviceName,
-                GetContactSqlString<int>(computerIDs));
+                GetContactSqlString(computerIDs));
             return _database.ExecuteDataTable(sql);
         }
 
