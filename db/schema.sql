@@ -1600,3 +1600,207 @@ BEGIN
     PERFORM ci_text(ARRAY(SELECT objid FROM pg_event_trigger_ddl_commands() WHERE object_type = 'table'));
 END $$ LANGUAGE plpgsql;
 -- ===== end of 18
+-- ===== 027 SLM.DAO, 031 SLM console, 069 compliance (stubs/SLMComplianceLib): software licence monitoring.
+-- Products (Action, FileMatching, DataSourceType, DALSALORProduct as numbers) with their files, hashes and
+-- manufacturers; the computers they are found on and their usage; licences, their groups and the computer
+-- groups they count in; the compliance engine's results (a unit per licence and computer group, the
+-- installations it covers, those left unlicensed, the seats left unused); stamps of the last runs.
+ALTER TABLE product ADD COLUMN IF NOT EXISTS title varchar(255);
+ALTER TABLE product ADD COLUMN IF NOT EXISTS version varchar(255);
+ALTER TABLE product ADD COLUMN IF NOT EXISTS publisher varchar(255);
+ALTER TABLE product ADD COLUMN IF NOT EXISTS filematching int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS discovered timestamp;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS productguid varchar(255);
+ALTER TABLE product ADD COLUMN IF NOT EXISTS dalsalorproduct int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS manufacturer_idn int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS esidsuitename varchar(255);
+ALTER TABLE product ADD COLUMN IF NOT EXISTS licensesuite_idn int;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS versionmajor int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS versionminor int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS versionmaint int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS versionbuild int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS mainexe varchar(255);
+ALTER TABLE product ADD COLUMN IF NOT EXISTS os varchar(255);
+ALTER TABLE product ADD COLUMN IF NOT EXISTS datasourcetype int DEFAULT 0;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS originalid int;
+ALTER TABLE product ADD COLUMN IF NOT EXISTS orig_manufacturer_idn int;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS vendor varchar(255);
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS version varchar(255);
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS discovered timestamp;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS action int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS scanmethod int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS useredit int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS virtual int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS quickcrc int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS timestamp timestamp;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS versionmajor int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS versionminor int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS versionmaint int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS versionbuild int DEFAULT 0;
+ALTER TABLE fileinfo ADD COLUMN IF NOT EXISTS originalid int;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS computer_idn int;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS exename varchar(255);
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS path varchar(1024);
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS filedate timestamp;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS scm_totalsessiontime int DEFAULT 0;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS scm_sessioncount int DEFAULT 0;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS scm_sessionsdenied int DEFAULT 0;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS scm_lastuser varchar(255);
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS scm_lastsessionstart timestamp;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS scm_lastsessiontime int DEFAULT 0;
+ALTER TABLE fileinfoinstance ADD COLUMN IF NOT EXISTS scm_datediscovered timestamp;
+ALTER TABLE productfile ADD COLUMN IF NOT EXISTS product_idn int;
+ALTER TABLE productfile ADD COLUMN IF NOT EXISTS include int DEFAULT 0;
+ALTER TABLE productfile ADD COLUMN IF NOT EXISTS ismainexe int DEFAULT 0;
+CREATE TABLE IF NOT EXISTS producthash (
+    producthash_idn  serial PRIMARY KEY,
+    product_idn      int,
+    producthash      varchar(255),
+    orig_product_idn int
+);
+CREATE TABLE IF NOT EXISTS productcomputer (
+    productcomputer_idn serial PRIMARY KEY,
+    computer_idn     int,
+    product_idn      int,
+    producthash_idn  int
+);
+CREATE TABLE IF NOT EXISTS slm_productneedsync (
+    slm_productneedsync_idn serial PRIMARY KEY,
+    product_idn      int,
+    createorupdatetime timestamp
+);
+CREATE TABLE IF NOT EXISTS slm_productsuiteref (
+    slm_productsuiteref_idn serial PRIMARY KEY,
+    productsuite_idn int,
+    product_idn      int
+);
+CREATE TABLE IF NOT EXISTS slm_productusagefile (
+    slm_productusagefile_idn serial PRIMARY KEY,
+    product_idn      int,
+    fileinfo_idn     int
+);
+CREATE TABLE IF NOT EXISTS slm_productusageresult (
+    slm_productusageresult_idn serial PRIMARY KEY,
+    product_idn      int,
+    computer_idn     int,
+    launchcount      int DEFAULT 0,
+    minutesused      int DEFAULT 0,
+    lastused         timestamp,
+    timestamp        timestamp,
+    usageresulttype  int DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS slm_productusagetree (
+    slm_productusagetree_idn serial PRIMARY KEY,
+    result_idn       int,
+    parentresult_idn int
+);
+CREATE TABLE IF NOT EXISTS slm_manufacturer (
+    slm_manufacturer_idn serial PRIMARY KEY,
+    name             varchar(255),
+    address1         varchar(255),
+    address2         varchar(255),
+    city             varchar(255),
+    state            varchar(255),
+    zip              varchar(255),
+    country          varchar(255),
+    businessphone    varchar(255),
+    techsupport      varchar(255),
+    customerservice  varchar(255),
+    url              varchar(1024),
+    comments         varchar(1024),
+    originalid       int
+);
+CREATE TABLE IF NOT EXISTS slm_manufacturermap (
+    slm_manufacturermap_idn serial PRIMARY KEY,
+    originalmanufactureridn int,
+    standardmanufactureridn int,
+    originalname     varchar(255),
+    standardname     varchar(255)
+);
+CREATE TABLE IF NOT EXISTS slm_productgroupingref (
+    slm_productgroupingref_idn serial PRIMARY KEY,
+    customgroup_idn  int,
+    product_idn      int,
+    complianceorder  int DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS slm_licensegroupingref (
+    slm_licensegroupingref_idn serial PRIMARY KEY,
+    customgroup_idn  int,
+    softwarelicense_idn int
+);
+CREATE TABLE IF NOT EXISTS slm_softwarelicense (
+    slm_softwarelicense_idn serial PRIMARY KEY,
+    name             varchar(255),
+    licensenumber    varchar(255),
+    softwarelicensetype int DEFAULT 0,
+    quantity         int DEFAULT 0,
+    serialnumber     varchar(255),
+    purchasedate     timestamp,
+    expirationdate   timestamp,
+    unitprice        float,
+    unit             varchar(255),
+    ordernumber      varchar(255),
+    reseller         varchar(255),
+    owner            varchar(255),
+    location         varchar(255),
+    note             varchar(1024),
+    liceconsumpmode  int DEFAULT 0,
+    suppdoculocation varchar(1024),
+    manuinvoicenumber varchar(255),
+    priprodassociation int,
+    priprodassoname  varchar(255),
+    secprodassociation int,
+    secprodassoname  varchar(255),
+    quandistributed  int DEFAULT 0,
+    ownerid          int,
+    suiteattributemode int DEFAULT 0,
+    computergroup_idn int,
+    productgroup_idn int
+);
+ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS slm_computergroup_idn serial;
+ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS grouptype int DEFAULT 0;
+ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS devicegroupid int;
+ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS dalsalordevicefiltername varchar(255);
+CREATE TABLE IF NOT EXISTS slm_licenseunit (
+    slm_licenseunit_idn serial PRIMARY KEY,
+    computergroup_idn int,
+    license_idn      int
+);
+CREATE TABLE IF NOT EXISTS slm_complianceassignment (
+    slm_licenseunit_idn int,
+    computergroup_idn int,
+    license_idn      int,
+    product_idn      int,
+    assignments      int
+);
+CREATE TABLE IF NOT EXISTS slm_unlicensedproduct (
+    slm_licenseunit_idn int,
+    computergroup_idn int,
+    product_idn      int,
+    unlicensedinstallations int
+);
+CREATE TABLE IF NOT EXISTS slm_unusedlicense (
+    slm_licenseunit_idn int,
+    computergroup_idn int,
+    license_idn      int,
+    unusedlicenses   int
+);
+CREATE TABLE IF NOT EXISTS slm_timestamps (
+    slm_timestamps_idn serial PRIMARY KEY,
+    timestamps       timestamp,
+    stamptype        int
+);
+CREATE TABLE IF NOT EXISTS slm_esidversioninfo (
+    component        varchar(255),
+    versionmajor     int,
+    versionminor     int,
+    versionmaint     int,
+    versionbuild     int,
+    description      varchar(255),
+    recver           int
+);
+CREATE TABLE IF NOT EXISTS customgrouptypeenum (type int, name varchar(255));
+ALTER TABLE customgroupcomputer ADD COLUMN IF NOT EXISTS customgroupcomputer_idn serial;
+ALTER TABLE customgroup ADD COLUMN IF NOT EXISTS aliasgroupname varchar(255);
+ALTER TABLE operating_system ADD COLUMN IF NOT EXISTS laststartuptime timestamp;
+-- ===== end of 027/031/069
