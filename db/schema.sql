@@ -1760,7 +1760,6 @@ CREATE TABLE IF NOT EXISTS slm_softwarelicense (
 ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS slm_computergroup_idn serial;
 ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS grouptype int DEFAULT 0;
 ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS devicegroupid int;
-ALTER TABLE slm_computergroup ADD COLUMN IF NOT EXISTS dalsalordevicefiltername varchar(255);
 CREATE TABLE IF NOT EXISTS slm_licenseunit (
     slm_licenseunit_idn serial PRIMARY KEY,
     computergroup_idn int,

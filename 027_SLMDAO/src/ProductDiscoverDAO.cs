@@ -309,7 +309,7 @@ namespace SLM.DAO
                         where a.fileinfo_idn = b.fileinfo_idn 
                         and a.product_idn = c.product_idn 
                         and c.filematching = ? 
-                        and c.ldmsproduct = ? 
+                        and c.DALSALORProduct = ? 
                         and c.datasourcetype = ? 
                         and (c.Action = ? or c.Action = ?) 
                         group by a.product_idn, b.computer_idn 
@@ -395,7 +395,7 @@ namespace SLM.DAO
                         and a.product_idn = c.product_idn 
                         and c.Product_Idn = pns.Product_Idn 
                         and c.filematching = ? 
-                        and c.ldmsproduct = ? 
+                        and c.DALSALORProduct = ? 
                         and c.datasourcetype = ? 
                         and (c.Action = ? or c.Action = ?) 
                         group by a.product_idn, b.computer_idn 
@@ -452,10 +452,10 @@ namespace SLM.DAO
 						having count(distinct(upper(f.filename))) = 1 --and count(distinct(r.product_idn)) = 1--?????
 					)";
 
-			// Sets ldmsproduct to 1 on each qualifying suite. The subquery tests datasourcetype,
-			// not ldmsproduct, so later statements still find the same suites.
+			// Sets DALSALORProduct to 1 on each qualifying suite. The subquery tests datasourcetype,
+			// not DALSALORProduct, so later statements still find the same suites.
 			string liftSuite = @"
-					update product set ldmsproduct = 1 where product_idn in
+					update product set DALSALORProduct = 1 where product_idn in
 					(
 						select distinct r.productsuite_idn
 						from slm_productsuiteref r, fileinfo f, productfile p, product prod
