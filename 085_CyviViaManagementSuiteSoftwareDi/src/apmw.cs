@@ -16,7 +16,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 	using System.Runtime.InteropServices;							// Interacting with COM
 
 	using CyviVia.ManagementSuite.Database;
-	using CyviVia.ManagementSuite.Database.Bnf;
+	using static CyviVia.ManagementSuite.Database.Bnf;
 						
 	/// <summary>
 	/// Class to resolve computer BNF macros in a commandline from the database.
@@ -286,6 +286,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 		DALSALOR8_8 = 8,
 		DALSALOR8_8_1 = 9,
 		DALSALOR9 = 10,
+		// 038's name for 8.5 (an alias after the name it stands for).
+		SWD_85 = DALSALOR8_5,
 	}
 
 	/// <summary>

@@ -1,80 +1,162 @@
 /*
- * An inventory query run on the core database: a stored query (by its id) or one made of a filter and
- * the attributes to show. The inventory data layer (IDAL) turns the filter and attributes into SQL;
- * DoQuery runs it and leaves the rows in Items.
+ * One saved inventory query (a Query row): DoQuery runs its filter as the given console user and
+ * keeps the rows of the asked-for columns in Items; ResolvePrerequisites stores the devices a
+ * package's prerequisite query matches (PACKAGE_PRE_REQS) in place of the earlier ones.
+ * GetQueryOwnerInfo reads a query's name and owner. A query may also be made of a filter and the
+ * attributes to show (QueryType.Computer: devices), as 027 asks for the computers of a console user.
  */
 using System;
 using System.Collections;
 using System.Data;
+using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.ManagementSuite.Queries
 {
-    public enum QueryType
-    {
-        Computer = 0
-    }
+	public enum QueryType
+	{
+		Computer = 0
+	}
 
-    public class Query
-    {
-        private readonly string _connectionString;
-        private readonly ArrayList _fields;
-        private IDALLib.IDALRecordsetClass _idal;
+	public class Query
+	{
+		private readonly string _connectionString;
+		private readonly int _queryId;
+		private readonly string _filter;
+		private readonly ArrayList _displayFields;
+		private readonly IDALLib.IDALRecordsetClass _idal;
+		private DataSet _items;
 
-        /// <summary>The stored query queryID of the core database db.</summary>
-        public Query(CyviViaDatabase db, int queryID)
-        {
-            _connectionString = db.ConnectionString;
-            _idal = db.IDal;
-            Array stored = Idal.OpenQuery(_connectionString, queryID);
-            if (stored == null)
-                throw new ArgumentException("No query " + queryID + " is stored.");
-            for (int i = 0; i < stored.GetLength(1); i++)
-                if ("Filter".Equals(stored.GetValue(0, i)))
-                    Bnf = Convert.ToString(stored.GetValue(1, i));
-            _fields = new ArrayList();
-        }
+		public Query(string connectionString, int queryId)
+		{
+			_connectionString = connectionString;
+			_queryId = queryId;
+		}
 
-        /// <summary>A query of the given type: the devices that the filter bnf finds, with the display fields.</summary>
-        public Query(string connectionString, string bnf, int userID, ArrayList sortFields, ArrayList displayFields,
-            ArrayList displayNames, string name, string description, bool distinct, QueryType queryType)
-        {
-            _connectionString = connectionString;
-            Bnf = bnf ?? string.Empty;
-            UserID = userID;
-            _fields = displayFields ?? new ArrayList();
-        }
+		/// <summary>
+		/// A saved query of the open database, its filter read at once.
+		/// </summary>
+		public Query(CyviViaDatabase database, int queryId) : this(database.ConnectionString, queryId)
+		{
+			_idal = database.IDal;
+			DataRow row = database.ExecuteRowP("SELECT Filter FROM Query WHERE Query_Idn = ?", queryId);
+			_filter = row == null ? "" : Convert.ToString(row["Filter"]).Trim();
+		}
 
-        /// <summary>The query's filter.</summary>
-        public string Bnf { get; private set; }
+		/// <summary>
+		/// An unsaved query: the devices the filter (empty: all) finds, with the display fields as columns.
+		/// </summary>
+		public Query(string connectionString, string filter, int consoleUserIdn, ArrayList sortFields, ArrayList displayFields,
+			ArrayList displayNames, string name, string description, bool distinct, QueryType queryType)
+		{
+			_connectionString = connectionString;
+			_filter = filter ?? "";
+			_displayFields = displayFields ?? new ArrayList();
+		}
 
-        public int UserID { get; private set; }
+		/// <summary>
+		/// The query's filter (null for a saved query not yet read).
+		/// </summary>
+		public string Bnf
+		{
+			get { return _filter; }
+		}
 
-        public IDALLib.IDALRecordsetClass Idal
-        {
-            get { return _idal ?? (_idal = new IDALLib.IDALRecordsetClass()); }
-        }
+		/// <summary>
+		/// The inventory data layer that turns the filter into SQL.
+		/// </summary>
+		public IDALLib.IDALRecordsetClass Idal
+		{
+			get { return _idal ?? new IDALLib.IDALRecordsetClass(); }
+		}
 
-        /// <summary>The rows the last DoQuery found, one table.</summary>
-        public DataSet Items { get; private set; }
+		/// <summary>
+		/// The rows of the last DoQuery (one table); null before it.
+		/// </summary>
+		public DataSet Items
+		{
+			get { return _items; }
+		}
 
-        public void DoQuery(int userID)
-        {
-            DoQuery(userID, (string[])_fields.ToArray(typeof(string)));
-        }
+		public void DoQuery(int consoleUserIdn)
+		{
+			DoQuery(consoleUserIdn, (string[])_displayFields.ToArray(typeof(string)));
+		}
 
-        /// <summary>Runs the query for the console user userID with the attributes fields as its columns.</summary>
-        public void DoQuery(int userID, string[] fields)
-        {
-            UserID = userID;
-            object sort = null;
-            object types = null;
-            object columns = fields;
-            string sql = Idal.GetSQL(_connectionString, Bnf, ref sort, ref types, ref columns, 0);
-            using (CyviViaDatabase db = CyviViaDatabase.NewOpen(_connectionString))
-            {
-                Items = db.ExecuteDataSet(sql);
-            }
-        }
-    }
+		/// <summary>
+		/// Runs the query's filter for the console user (0 or less: no user's scope) and keeps the
+		/// given columns (inventory names such as "Computer.ID") of the matching devices.
+		/// </summary>
+		public void DoQuery(int consoleUserIdn, string[] columns)
+		{
+			using (CyviViaDatabase database = new DatabaseProvider(_connectionString).Database)
+			{
+				string filter = _filter;
+				if (filter == null)
+				{
+					DataRow row = database.ExecuteRowP("SELECT Filter FROM Query WHERE Query_Idn = ?", _queryId);
+					filter = row == null ? "" : Convert.ToString(row["Filter"]).Trim();
+				}
+				object sorts = new string[0];
+				object types = new string[0];
+				object fields = columns;
+				if (consoleUserIdn > 0)
+					database.IDal.UserID = consoleUserIdn;
+				string sql = database.IDal.GetSQL(database.ConnectionString, filter, ref sorts, ref types, ref fields, 0);
+				DataSet items = new DataSet();
+				items.Tables.Add(database.ExecuteDataTable(sql));
+				_items = items;
+			}
+		}
+
+		/// <summary>
+		/// Stores the devices the query matches as the resolved devices of this prerequisite query.
+		/// </summary>
+		public void ResolvePrerequisites()
+		{
+			DoQuery(0, new string[] { "Computer.ID" });
+			using (CyviViaDatabase database = new DatabaseProvider(_connectionString).Database)
+			{
+				database.ExecuteNonQueryP("DELETE FROM PACKAGE_PRE_REQS WHERE PRE_REQ_QUERY_IDN = ?", _queryId);
+				foreach (DataRow device in _items.Tables[0].Rows)
+					database.ExecuteNonQueryP("INSERT INTO PACKAGE_PRE_REQS (PRE_REQ_QUERY_IDN, Computer_Idn) VALUES (?, ?)", _queryId, Convert.ToInt32(device["Computer_Idn"]));
+			}
+		}
+
+		/// <summary>
+		/// The query's name and owner; null for an unknown query.
+		/// </summary>
+		public static QueryOwner GetQueryOwnerInfo(int queryId)
+		{
+			DataRow row = DB.db.ExecuteRowP("SELECT Name, ConsoleUser_Idn FROM Query WHERE Query_Idn = ?", queryId);
+			if (row == null)
+				return null;
+			return new QueryOwner(Convert.ToString(row["Name"]), row["ConsoleUser_Idn"] == DBNull.Value ? 0 : Convert.ToInt32(row["ConsoleUser_Idn"]));
+		}
+	}
+
+	/// <summary>
+	/// A saved query's name and the console user who owns it (1: public).
+	/// </summary>
+	public class QueryOwner
+	{
+		private readonly string _name;
+		private readonly int _owner;
+
+		public QueryOwner(string name, int owner)
+		{
+			_name = name;
+			_owner = owner;
+		}
+
+		public string Name
+		{
+			get { return _name; }
+		}
+
+		public int Owner
+		{
+			get { return _owner; }
+		}
+	}
 }

@@ -32,7 +32,11 @@ namespace CyviVia.ManagementSuite.Database.Tasks
             SCRIPTTYPE_OTHER = 0,
 
             /// <summary/>
-            SCRIPTTYPE_OSD = 1
+            SCRIPTTYPE_OSD = 1,
+
+            /// <summary>No script type asked for (071's and 007's names).</summary>
+            UNSET = SCRIPTTYPE_ANY,
+            Unknown = SCRIPTTYPE_ANY
         }
 
 		/// <summary/>
@@ -360,6 +364,25 @@ namespace CyviVia.ManagementSuite.Database.Tasks
 				return STATUS.DONEPARTIAL;
 				
 			//we don't the state, something must have gone wrong
+			return STATUS.DONEUNKNOWN;
+		}
+
+		/// <summary>
+		/// The same rules over all of the task's machines, whatever the scope of its owner.
+		/// </summary>
+		public static STATUS GetTaskStatusBasedOnMachinesNoScope(CyviViaDatabase database, int taskId)
+		{
+			const string sql = "SELECT COUNT(*) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND MAC_STATUS IN (?, ?)";
+			int failed = database.ExecuteScalarP(sql, taskId, (int)MACSTATUS.FAILED, (int)MACSTATUS.FAILED_DONTRETRY);
+			int successful = database.ExecuteScalarP(sql, taskId, (int)MACSTATUS.DONE, (int)MACSTATUS.DONE);
+			int other = database.ExecuteScalarP("SELECT COUNT(*) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND MAC_STATUS NOT IN (?, ?, ?)",
+				taskId, (int)MACSTATUS.FAILED, (int)MACSTATUS.FAILED_DONTRETRY, (int)MACSTATUS.DONE);
+			if (successful + other + failed == 0 || (successful == 0 && other == 0))
+				return STATUS.DONENONE;
+			if (other == 0 && failed == 0)
+				return STATUS.DONEALL;
+			if (successful != 0 || Tasks.TaskMachine.GetIncompleteMachineCount(database, taskId) != 0)
+				return STATUS.DONEPARTIAL;
 			return STATUS.DONEUNKNOWN;
 		}
 
