@@ -2,25 +2,72 @@
  * One saved inventory query (a Query row): DoQuery runs its filter as the given console user and
  * keeps the rows of the asked-for columns in Items; ResolvePrerequisites stores the devices a
  * package's prerequisite query matches (PACKAGE_PRE_REQS) in place of the earlier ones.
- * GetQueryOwnerInfo reads a query's name and owner.
+ * GetQueryOwnerInfo reads a query's name and owner. A query may also be made of a filter and the
+ * attributes to show (QueryType.Computer: devices), as 027 asks for the computers of a console user.
  */
 using System;
+using System.Collections;
 using System.Data;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.ManagementSuite.Queries
 {
+	public enum QueryType
+	{
+		Computer = 0
+	}
+
 	public class Query
 	{
 		private readonly string _connectionString;
 		private readonly int _queryId;
+		private readonly string _filter;
+		private readonly ArrayList _displayFields;
+		private readonly IDALLib.IDALRecordsetClass _idal;
 		private DataSet _items;
 
 		public Query(string connectionString, int queryId)
 		{
 			_connectionString = connectionString;
 			_queryId = queryId;
+		}
+
+		/// <summary>
+		/// A saved query of the open database, its filter read at once.
+		/// </summary>
+		public Query(CyviViaDatabase database, int queryId) : this(database.ConnectionString, queryId)
+		{
+			_idal = database.IDal;
+			DataRow row = database.ExecuteRowP("SELECT Filter FROM Query WHERE Query_Idn = ?", queryId);
+			_filter = row == null ? "" : Convert.ToString(row["Filter"]).Trim();
+		}
+
+		/// <summary>
+		/// An unsaved query: the devices the filter (empty: all) finds, with the display fields as columns.
+		/// </summary>
+		public Query(string connectionString, string filter, int consoleUserIdn, ArrayList sortFields, ArrayList displayFields,
+			ArrayList displayNames, string name, string description, bool distinct, QueryType queryType)
+		{
+			_connectionString = connectionString;
+			_filter = filter ?? "";
+			_displayFields = displayFields ?? new ArrayList();
+		}
+
+		/// <summary>
+		/// The query's filter (null for a saved query not yet read).
+		/// </summary>
+		public string Bnf
+		{
+			get { return _filter; }
+		}
+
+		/// <summary>
+		/// The inventory data layer that turns the filter into SQL.
+		/// </summary>
+		public IDALLib.IDALRecordsetClass Idal
+		{
+			get { return _idal ?? new IDALLib.IDALRecordsetClass(); }
 		}
 
 		/// <summary>
@@ -31,6 +78,11 @@ namespace CyviVia.ManagementSuite.Queries
 			get { return _items; }
 		}
 
+		public void DoQuery(int consoleUserIdn)
+		{
+			DoQuery(consoleUserIdn, (string[])_displayFields.ToArray(typeof(string)));
+		}
+
 		/// <summary>
 		/// Runs the query's filter for the console user (0 or less: no user's scope) and keeps the
 		/// given columns (inventory names such as "Computer.ID") of the matching devices.
@@ -39,8 +91,12 @@ namespace CyviVia.ManagementSuite.Queries
 		{
 			using (CyviViaDatabase database = new DatabaseProvider(_connectionString).Database)
 			{
-				DataRow row = database.ExecuteRowP("SELECT Filter FROM Query WHERE Query_Idn = ?", _queryId);
-				string filter = row == null ? "" : Convert.ToString(row["Filter"]).Trim();
+				string filter = _filter;
+				if (filter == null)
+				{
+					DataRow row = database.ExecuteRowP("SELECT Filter FROM Query WHERE Query_Idn = ?", _queryId);
+					filter = row == null ? "" : Convert.ToString(row["Filter"]).Trim();
+				}
 				object sorts = new string[0];
 				object types = new string[0];
 				object fields = columns;
