@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Data;
+using CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.ManagementSuite.WinConsole
 {
@@ -25,6 +28,56 @@ namespace CyviVia.ManagementSuite.WinConsole
             ID = id;
             Type = type;
             DeviceID = deviceID;
+        }
+
+        /// <summary>
+        /// A computer from an inventory query: the row's values, column by column, under the
+        /// attribute (BNF) each column was queried for. The list shows them by those names.
+        /// </summary>
+        public Computer(DataRow row, ArrayList columns)
+        {
+            for (int i = 0; i < columns.Count && i < row.Table.Columns.Count; i++)
+                AddToInventory((string)columns[i], row[i] == DBNull.Value ? null : row[i]);
+            ID = Convert.ToInt32(_inventoryRaw[Bnf.Computer.ID]);
+            Type = Convert.ToString(_inventoryRaw[Bnf.Computer.Type]);
+            Text = DisplayName;
+        }
+
+        /// <summary>The values shown, as text, and as read, by attribute name.</summary>
+        protected Hashtable _inventory = new Hashtable();
+        protected Hashtable _inventoryRaw = new Hashtable();
+
+        protected void AddToInventory(string name, object value)
+        {
+            _inventoryRaw[name] = value;
+            _inventory[name] = Convert.ToString(value);
+        }
+
+        /// <summary>A value read for the computer, by attribute name (null when not read).</summary>
+        public object this[string name]
+        {
+            get { return _inventoryRaw[name]; }
+        }
+
+        public override object ListViewData
+        {
+            get { return _inventory; }
+        }
+
+        public string DisplayName
+        {
+            get { return Convert.ToString(_inventoryRaw[Bnf.Computer.DisplayName]); }
+        }
+
+        public string IpAddress
+        {
+            get { return Convert.ToString(_inventoryRaw[Bnf.Computer.Network.TcpIp.Address]); }
+        }
+
+        /// <summary>Whether its operating system is a Windows one.</summary>
+        public bool IsWindows
+        {
+            get { return Convert.ToString(_inventoryRaw[Bnf.Computer.OperatingSystem.Name]).IndexOf("Windows", StringComparison.OrdinalIgnoreCase) >= 0; }
         }
 
         public string Type { get; set; }

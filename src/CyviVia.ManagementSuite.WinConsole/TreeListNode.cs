@@ -210,6 +210,12 @@ namespace CyviVia.ManagementSuite.WinConsole
 
         protected virtual void OnProperties() { }
 
+        /// <summary>Opens the node's properties, as its Properties menu item does.</summary>
+        public void Properties()
+        {
+            OnProperties();
+        }
+
         protected virtual void OnUpdateImage() { }
 
         protected virtual bool OnRename(string text)

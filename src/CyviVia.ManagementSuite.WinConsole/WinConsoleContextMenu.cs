@@ -45,8 +45,8 @@ namespace CyviVia.ManagementSuite.WinConsole
             return true;
         }
 
-        /// <summary>The command Enter or a double click runs.</summary>
-        public MenuItem DefaultItem
+        /// <summary>The command Enter or a double click runs: set as the item or as its command name.</summary>
+        public object DefaultItem
         {
             get
             {
@@ -59,8 +59,9 @@ namespace CyviVia.ManagementSuite.WinConsole
             }
             set
             {
+                MenuItem chosen = value is string ? Find((string)value) : value as MenuItem;
                 foreach (MenuItem item in MenuItems)
-                    item.DefaultItem = item == value;
+                    item.DefaultItem = item == chosen;
             }
         }
 

@@ -119,6 +119,14 @@ namespace CyviVia.ManagementSuite.WinConsole
                 item.Fill(_columns);
         }
 
+        /// <summary>Re-reads the item's columns, and sorts the list again when asked.</summary>
+        public void UpdateItem(object data, bool sort)
+        {
+            UpdateItem(data);
+            if (sort)
+                Sort();
+        }
+
         public WinConsoleListViewItem FindItem(object data)
         {
             foreach (WinConsoleListViewItem item in Items)
@@ -350,6 +358,12 @@ namespace CyviVia.ManagementSuite.WinConsole
         public WinConsoleColumnHeader Add(string property, string text, int width)
         {
             return Add(new string[] { property }, text, width);
+        }
+
+        /// <summary>A column shown from one property, with the property it sorts by (the list sorts by the text shown).</summary>
+        public WinConsoleColumnHeader Add(string property, string sortProperty, string text, int width)
+        {
+            return Add(property, text, width);
         }
 
         public WinConsoleColumnHeader Add(string[] properties, string text, int width)

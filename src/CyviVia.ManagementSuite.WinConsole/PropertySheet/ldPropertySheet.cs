@@ -197,6 +197,8 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
         protected Panel titlePanel;
         protected Button okButton;
         protected Button cancelButton;
+        protected Button helpButton;
+        protected Label label1;
         private readonly Panel _buttonPanel = new Panel();
         private Control _sheetTitleControl;
 
@@ -221,8 +223,22 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
             _buttonPanel.Height = 36;
             okButton.Location = new Point(8, 6);
             cancelButton.Location = new Point(90, 6);
+            helpButton = new Button();
+            helpButton.Name = "helpButton";
+            helpButton.Text = "Help";
+            helpButton.Location = new Point(172, 6);
+            helpButton.Click += delegate
+            {
+                if (ldPropertySheetCtrl.SelectedPanel != null)
+                    WinConsole.Help.HelpApi.Help.ShowHelp(ldPropertySheetCtrl.SelectedPanel.HelpID);
+            };
+            label1 = new Label();
+            label1.Name = "label1";
+            label1.Dock = DockStyle.Fill;
+            titlePanel.Controls.Add(label1);
             _buttonPanel.Controls.Add(okButton);
             _buttonPanel.Controls.Add(cancelButton);
+            _buttonPanel.Controls.Add(helpButton);
             Controls.Add(ldPropertySheetCtrl);
             Controls.Add(titlePanel);
             Controls.Add(_buttonPanel);
