@@ -205,7 +205,14 @@ public interface IAuthProvider
         Past = 1,
         Current = 2,
         Future = 3,
-        NotScheduled = 4
+        NotScheduled = 4,
+        // The names 003 reads the job kinds by: its job tree's two nodes are all jobs (current,
+        // future, not scheduled) and the past ones; a job row shown by its assigned replicator is Active.
+        History = Past,
+        Active = 5,
+        Replicate = All,
+        Preferred_Servers = All,
+        Standard = Past
     }
     public enum ReplicatorResultEnum
     {

@@ -271,6 +271,18 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             ContentReplicationView = 91,
         [XmlEnum("ContentReplication/Edit"), Description("CyviVia Management Suite/ContentReplication/Edit")]
             ContentReplicationEdit = 92,
+        // The names 003 (content replication) checks rights by: the console administrator, and
+        // the content replication rights (viewing; editing servers, sources, replicators and jobs).
+            DALSALOR_ADMINISTER_CONSOLE = Administrator,
+            SD_FILE_REPL_CONFIG_RO = ContentReplicationView,
+            SD_FILE_REPL_GLOBAL_EDIT = ContentReplicationEdit,
+            ViewUpdate = ContentReplicationEdit,
+            RIGHT_SETTYP = ContentReplicationEdit,
+            DLLAdministration = ContentReplicationEdit,
+            DefinitionsConsoleMachineSettings = ContentReplicationEdit,
+            FileReplicationCanWrite = ContentReplicationEdit,
+            FileReplSchedule = ContentReplicationEdit,
+            FileReplEdit = ContentReplicationEdit,
         /// <summary>
         /// Both the serialized and the display strings must be matched character for character as
         /// written.
