@@ -1,5 +1,5 @@
 /*
- * Small helpers the patch library calls: UNC connections, XML text escaping, a CRC-32 hash, the
+ * Small helpers the patch library calls: XML text escaping, a CRC-32 hash, the
  * dashboard result cache, security event dispatch, and the antivirus bases folders and backups.
  */
 using System;
@@ -16,36 +16,6 @@ using CyviVia.ManagementSuite.PatchBiz.AgentBehaviors;
 
 namespace CyviVia.ManagementSuite.PatchBiz
 {
-    public static class UNCUtils
-    {
-        public enum ConnectResult { Connected, ConnectionNotRequired, Failed }
-
-        public static bool IsUNCPath(string path)
-        {
-            return path != null && (path.StartsWith(@"\\") || path.StartsWith("//"));
-        }
-
-        public static string GetServerFromUNC(string path)
-        {
-            if (!IsUNCPath(path))
-                return null;
-            string rest = path.Substring(2);
-            int slash = rest.IndexOfAny(new char[] { '\\', '/' });
-            return slash < 0 ? rest : rest.Substring(0, slash);
-        }
-
-        /// <summary>
-        /// A local path needs no connection. This machine cannot sign in to a Windows share, so a
-        /// UNC path is reported as failed and used only if it is already reachable.
-        /// </summary>
-        public static ConnectResult Connect(string path, string user, string password)
-        {
-            return IsUNCPath(path) ? ConnectResult.Failed : ConnectResult.ConnectionNotRequired;
-        }
-
-        public static void Disconnect(string path) { }
-    }
-
     public static class XmlHelper
     {
         public static string EscapeText(string s)
