@@ -1881,3 +1881,35 @@ INSERT INTO launchpad_platform VALUES (1, 1, 1, 1), (2, 2, 1, 1), (3, 2, 1, 2), 
 INSERT INTO launchpad_category (name, enname) SELECT n, n FROM (VALUES ('Business'), ('Productivity'), ('Communication'),
     ('Reference')) AS c(n) WHERE NOT EXISTS (SELECT 1 FROM launchpad_category WHERE enname = c.n);
 -- ===== end of 072
+-- ===== 003/051 content replication: the preferred servers' replicator and account, the source paths and the
+-- replication jobs (a source path on a preferred server), with the inventory parts the replicator list reads
+-- (operating system name, TCP/IP address).
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS username varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS replicator_idn int;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS revision int DEFAULT 0;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS syncenabled int DEFAULT 0;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS filereplsourcepath (
+    filereplsourcepath_idn serial PRIMARY KEY,
+    name varchar(255), sourcepath varchar(1024), username varchar(255), credentials varchar(4000),
+    description varchar(1024), mirroring int, sourcepathagentid int, guid varchar(255), revision int DEFAULT 0,
+    syncenabled int DEFAULT 0, consoleuser_idn int, lastsavedby varchar(255), lastsaveddate timestamp,
+    sourcecore varchar(255), notes varchar(4000)
+);
+CREATE TABLE IF NOT EXISTS filerepljob (
+    filerepljob_idn serial PRIMARY KEY,
+    filereplsourcepath_idn int, preferredserver_idn int, lastresultdate timestamp, currentstarttime timestamp,
+    laststarttime timestamp, lastresultcode int DEFAULT 0, lastresultreplicatoridn int, lastresultmessage varchar(4000),
+    lastprogresspercent int DEFAULT 0, paused int DEFAULT 0, lastcontactdate timestamp, currentcode int DEFAULT 0,
+    currentreplicatoridn int, currentmessage varchar(4000), currentprogresspercent int DEFAULT 0, joblog text
+);
+CREATE TABLE IF NOT EXISTS operatingsystem (operatingsystem_idn serial PRIMARY KEY, computer_idn int);
+ALTER TABLE operatingsystem ADD COLUMN IF NOT EXISTS name varchar(255);
+CREATE TABLE IF NOT EXISTS tcpip (tcpip_idn serial PRIMARY KEY, computer_idn int);
+ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS address varchar(64);
+ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS hostname varchar(255);
+-- ===== end of 003/051
