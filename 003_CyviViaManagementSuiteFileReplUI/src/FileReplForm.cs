@@ -28,10 +28,8 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.FileReplBiz;
-using CyviVia.ManagementSuite.SoftwareDistribution.UI;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
-using CyviVia.ManagementSuite.FileReplUI.Scheduling;
 using CyviVia.ManagementSuite.FileReplUI.PreferredServers;
 
 #endregion namespaces
@@ -804,7 +802,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 			
             foreach (TreeListNode node in this.treeListControl.SelectedNodes)
             {
-                if (!(node is CustomGroup) || !((TreeListNode)(CustomGroup)node).CanDelete)
+                if (!(node is CustomGroup) || !node.CanDelete)
                     return false;
             }
 
@@ -959,7 +957,8 @@ namespace CyviVia.ManagementSuite.FileReplUI
                     if (childNode is SourcesNode)
                     {
                         ((TreeListNode)childNode).Expand();
-                        ((TreeListNode)childNode).Nodes[0].Expand();
+                        if (((TreeListNode)childNode).Nodes.Count > 0)
+                            ((TreeListNode)childNode).Nodes[0].Expand();
                     }                    
                 }
             }

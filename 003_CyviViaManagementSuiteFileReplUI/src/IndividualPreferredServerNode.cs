@@ -17,7 +17,6 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Help;
-using CyviVia.WinForms.ControlUtils;
 
 namespace CyviVia.ManagementSuite.FileReplUI
 {
@@ -375,17 +374,17 @@ namespace CyviVia.ManagementSuite.FileReplUI
 			{
 				if( CurrentPreferredServer.Replicator_Idn.HasValue &&
 					CurrentPreferredServer.Replicator_Idn.GetValueOrDefault() > 0 )
-					iImageIndex = (int)PreferredServersForm.TreeIcon.Push_preferred_source_with_data; // (items -> replicator)
+					iImageIndex = (int)FRImagesEnum.preferred_server_with_sources_with_replicator; // (items -> replicator)
 				else
-					iImageIndex = (int)PreferredServersForm.TreeIcon.preferred_source_with_data; // Items, no Replicator
+					iImageIndex = (int)FRImagesEnum.preferred_server_with_sources_no_replicator; // Items, no Replicator
 			}
 			else
 			{
 				if( CurrentPreferredServer.Replicator_Idn.HasValue &&
 					CurrentPreferredServer.Replicator_Idn.GetValueOrDefault() > 0 )
-					iImageIndex = (int)PreferredServersForm.TreeIcon.preferred_source_replicator; // (no files, but has a replicator)
+					iImageIndex = (int)FRImagesEnum.preferred_server_no_sources_with_replicator; // (no files, but has a replicator)
 				else
-					iImageIndex = (int)PreferredServersForm.TreeIcon.preferred_source; // No files, no Replicator
+					iImageIndex = (int)FRImagesEnum.preferred_server_no_sources_no_replicator; // No files, no Replicator
 			}
 
 			ImageIndex = SelectedImageIndex = iImageIndex;

@@ -42,16 +42,16 @@ namespace CyviVia.ManagementSuite.FileReplUI
 				{
 					switch(_job.LastResultCode)
 					{
-						case ReplicatorResultEnum.Cancel:
+						case ReplicatorResultEnum.Cancelled:
 							i = FRImagesEnum.job_cancelled;
 							break;
-						case ReplicatorResultEnum.Pause:
+						case ReplicatorResultEnum.Paused:
 							i = FRImagesEnum.job_paused;
 							break;
 						case ReplicatorResultEnum.Failed:
 							i = FRImagesEnum.job_failed;
 							break;
-						case ReplicatorResultEnum.Success:
+						case ReplicatorResultEnum.Succeeded:
 						default:
 							i = FRImagesEnum.job_succeeded;
 							break;
@@ -64,7 +64,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 						case ReplicatorActionEnum.Continue:
 							// Any current code above Unknown means a run is under way; Running and
 							// the progress properties use the same test.
-							if(_job.CurrentCode > ReplicatorResultEnum.Unknown)
+							if(_job.CurrentCode > ReplicatorResultEnum.None)
 							{
 								i = FRImagesEnum.job_in_progress;
 							}
@@ -111,7 +111,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 
 		public JobNode()
 		{
-			SelectedImageIndex = ImageIndex = (int) ImagesEnum.agent;
+			SelectedImageIndex = ImageIndex = (int) FRImagesEnum.job;
 		}
 
 		public string CurrentCodeAsString
@@ -131,7 +131,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 		{
 			get
 			{
-				if(_job.CurrentCode > ReplicatorResultEnum.Unknown)
+				if(_job.CurrentCode > ReplicatorResultEnum.None)
 				{
 					return L.ColumnHeader_Running;
 				}
@@ -154,7 +154,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 			{
 				// Returns -1 when nothing is running so the column can tell "no progress" apart
 				// from 0%, and Math.Max turns a negative stored value into 0.
-				if(_job.CurrentCode <= ReplicatorResultEnum.Unknown)
+				if(_job.CurrentCode <= ReplicatorResultEnum.None)
 				{
 					return -1;
 				}
@@ -167,7 +167,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 		{
 			get
 			{
-				if(_job.CurrentCode <= ReplicatorResultEnum.Unknown)
+				if(_job.CurrentCode <= ReplicatorResultEnum.None)
 				{
 					return "";
 				}
@@ -204,7 +204,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 		{
 			get
 			{
-				if(_job.LastResultCode <= ReplicatorResultEnum.Unknown)
+				if(_job.LastResultCode <= ReplicatorResultEnum.None)
 				{
 					return -1;
 				}
@@ -217,7 +217,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 		{
 			get
 			{
-				if(_job.LastResultCode <= ReplicatorResultEnum.Unknown)
+				if(_job.LastResultCode <= ReplicatorResultEnum.None)
 				{
 					return "";
 				}
@@ -228,8 +228,8 @@ namespace CyviVia.ManagementSuite.FileReplUI
 				// formatted as -40.
 				switch(this.LastResultCode)
 				{
-					case ReplicatorResultEnum.Cancel:
-					case ReplicatorResultEnum.Pause:
+					case ReplicatorResultEnum.Cancelled:
+					case ReplicatorResultEnum.Paused:
 					case ReplicatorResultEnum.Failed:
 						percent *= -1;
 						break;
@@ -734,7 +734,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 
 				// Warns once when a selected job is already running; Cancel ends the operation
 				// before any command is sent.
-				if(node._job.CurrentCode != ReplicatorResultEnum.Unknown)
+				if(node._job.CurrentCode != ReplicatorResultEnum.None)
 				{
 					if(multipleStartDr == DialogResult.None)
 					{

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
-using CyviVia.ManagementSuite.Win32Api.Storage;
 using CyviVia.ManagementSuite.FileReplBiz;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.UserManagement.Business;

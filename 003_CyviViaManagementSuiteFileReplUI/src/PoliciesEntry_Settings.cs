@@ -10,7 +10,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using CyviVia.WinForms.ControlUtils;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.PanelObjectInterface;

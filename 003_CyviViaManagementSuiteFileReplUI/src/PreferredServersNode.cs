@@ -26,7 +26,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 		{
 			this.Text = Strings.TreeNode_FileReplTargets;
 			// The same icon is used whether the node is selected or not.
-			this.ImageIndex = this.SelectedImageIndex = (int)ImageNumbers.SmallImage.FileReplTargets;
+			this.ImageIndex = this.SelectedImageIndex = (int)FRImagesEnum.preferred_server_folder;
 		}
 
 		public override bool SortChildren

@@ -9,15 +9,9 @@ using CyviVia.ManagementSuite.Data;
 
 using System.Windows.Forms;
 
-using CyviVia.ManagementSuite.WinConsole.Tools.Computers;
-using CyviVia.ManagementSuite.WinConsole.Properties;
-using CyviVia.ManagementSuite.WinConsole.Forms;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.WinConsole.Tools;
-using CyviVia.ManagementSuite.WinConsole.Filter;
-using CyviVia.ManagementSuite.WinConsole.Android;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-using CyviVia.ManagementSuite.SoftwareDistribution.FileReplUI;
 using CyviVia.ManagementSuite.FileReplBiz;
 
 namespace CyviVia.ManagementSuite.FileReplUI

@@ -11,18 +11,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinConsole.Tools.ProgramsFilesAndRegistry;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.Data;
 
-using CyviVia.ManagementSuite.WinConsole.Tools.Computers;
-using CyviVia.ManagementSuite.WinConsole.Properties;
-using CyviVia.ManagementSuite.WinConsole.Forms;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.WinConsole.Tools;
-using CyviVia.ManagementSuite.WinConsole.Filter;
-using CyviVia.ManagementSuite.WinConsole.Android;
-using CyviVia.ManagementSuite.SoftwareDistribution.FileReplUI;
 
 
 namespace CyviVia.ManagementSuite.FileReplUI

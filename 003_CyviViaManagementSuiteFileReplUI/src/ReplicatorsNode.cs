@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Database;
-using CyviVia.ManagementSuite.SoftwareDistribution.Data.ExtensionMethods;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.Data;
-using CyviVia.ManagementSuite.FileReplUI.Properties;
 using FileReplBiz = CyviVia.ManagementSuite.FileReplBiz;
 namespace CyviVia.ManagementSuite.FileReplUI
 {

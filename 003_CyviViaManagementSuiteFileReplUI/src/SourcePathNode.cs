@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinConsole.Tools.CoreSync;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;

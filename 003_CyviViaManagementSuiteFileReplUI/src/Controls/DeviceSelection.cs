@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.Database.Queries;
 using System.Collections;
 using CyviVia.ManagementSuite.WinConsole.Inventory;
 using CyviVia.ManagementSuite.WinConsole.Users;

@@ -10,7 +10,6 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
     using System;
     using System.ComponentModel;
     using System.Windows.Forms;
-    using CyviVia.ManagementSuite.WinConsole.Forms;
     using CyviVia.WinForms.Control.IPAddressControlLib;
 
     /// <summary>

@@ -57,7 +57,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
             {
                 if (checkBoxTestHttp.Checked && checkBoxTestUnc.Checked)
                 {
-                    return Business.TestingModes.Both;
+                    return Business.TestingModes.BOTH;
                 }
                 if (checkBoxTestUnc.Checked)
                 {
@@ -75,7 +75,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
             {
                 switch (value)
                 {
-                    case (Business.TestingModes.Both): 
+                    case (Business.TestingModes.BOTH): 
                         checkBoxTestHttp.Checked = true;
                         checkBoxTestUnc.Checked = true;
                         break;
@@ -187,7 +187,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
             try
             {
                 System.Net.ICredentials creds = null;
-                System.Net.HttpWebResponse response = Business.HttpAuthWebRequest.Request("HEAD", url, out creds, this);
+                System.Net.HttpWebResponse response = Business.HttpAuthWebRequest.Request("HEAD", url, ref creds, this);
 
                 if (response == null || Convert.ToInt32(response.StatusCode) >= 400 || creds == null)
                 {
