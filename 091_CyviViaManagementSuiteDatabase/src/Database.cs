@@ -244,7 +244,8 @@ namespace CyviVia.ManagementSuite.Database
 
         private OleDbCommand NewCommand(string sql, IEnumerable parameters)
         {
-            OleDbCommand command = new OleDbCommand(sql, _connection, _transaction);
+            // The suite's token for the server's current date (063's OleDbHelper writes it the same way).
+            OleDbCommand command = new OleDbCommand(sql.Replace("#CURRENT_DATE#", "GETDATE()"), _connection, _transaction);
             command.CommandTimeout = Timeout;
             // Callers also hand the values as one array (an ArrayList's ToArray(Type)).
             object[] values = parameters as object[];
