@@ -1883,7 +1883,7 @@ INSERT INTO launchpad_category (name, enname) SELECT n, n FROM (VALUES ('Busines
 -- ===== end of 072
 -- ===== 003/051 content replication: the preferred servers' replicator and account, the source paths and the
 -- replication jobs (a source path on a preferred server), with the inventory parts the replicator list reads
--- (operating system name, TCP/IP address).
+-- (OS name, TCP/IP address).
 ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS username varchar(255);
 ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS replicator_idn int;
 ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS guid varchar(255);
@@ -1907,9 +1907,11 @@ CREATE TABLE IF NOT EXISTS filerepljob (
     lastprogresspercent int DEFAULT 0, paused int DEFAULT 0, lastcontactdate timestamp, currentcode int DEFAULT 0,
     currentreplicatoridn int, currentmessage varchar(4000), currentprogresspercent int DEFAULT 0, joblog text
 );
-CREATE TABLE IF NOT EXISTS operatingsystem (operatingsystem_idn serial PRIMARY KEY, computer_idn int);
-ALTER TABLE operatingsystem ADD COLUMN IF NOT EXISTS name varchar(255);
+CREATE TABLE IF NOT EXISTS os (os_idn serial PRIMARY KEY, computer_idn int);
+ALTER TABLE os ADD COLUMN IF NOT EXISTS name varchar(255);
 CREATE TABLE IF NOT EXISTS tcpip (tcpip_idn serial PRIMARY KEY, computer_idn int);
 ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS address varchar(64);
 ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS hostname varchar(255);
+ALTER TABLE behaviorinfo ADD COLUMN IF NOT EXISTS replicationbehaviorid varchar(255);
+ALTER TABLE behaviorinfo ADD COLUMN IF NOT EXISTS replicationbehaviorrevision int;
 -- ===== end of 003/051

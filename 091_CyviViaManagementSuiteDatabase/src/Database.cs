@@ -357,6 +357,20 @@ namespace CyviVia.ManagementSuite.Database
             return Fill(sql, parameters);
         }
 
+        /// <summary>As ExecuteDataTableP; unless throwOnError, a failing statement is logged and gives an empty table.</summary>
+        public DataTable ExecuteDataTableP(string sql, bool throwOnError, params object[] parameters)
+        {
+            try
+            {
+                return Fill(sql, parameters);
+            }
+            catch (Exception e) when (!throwOnError)
+            {
+                Log.Error(e.Message);
+                return new DataTable();
+            }
+        }
+
         public DataTable ExecuteDataTableParameters(string sql, ArrayList parameters)
         {
             return Fill(sql, parameters);

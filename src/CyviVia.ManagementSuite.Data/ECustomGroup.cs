@@ -67,7 +67,7 @@ namespace CyviVia.ManagementSuite.Data
 
 		protected override string OrderBy
 		{
-			get { return "e.Name"; }
+			get { return "ORDER BY e.Name"; }
 		}
 
 		#region Members

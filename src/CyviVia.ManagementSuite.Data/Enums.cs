@@ -47,7 +47,7 @@ namespace CyviVia.ManagementSuite.Data
 		Windows_Firewall_Behavior = WindowsFirewall,
 		LdFirewall = 13,
 		LdfBehavior = LdFirewall,
-		CyviViaFirewall = 14,
+		CyviViaFirewall = 23,
 		HIPS = 15,
 		Hips = HIPS,
 		BehaviorTypeHIPS = HIPS,
@@ -65,7 +65,8 @@ namespace CyviVia.ManagementSuite.Data
 		IsSpyware = Compliance,
 		IsSecurity = EndpointSecurity,
 		DesktopManager = 22,
-		ReplicationBehavior = 23,
+		// 14: the number 003's replicator list selects replication behaviors by.
+		ReplicationBehavior = 14,
 		Agent8021x = 24,
 		DM_Push = 100,
 		Unicast = DM_Push,

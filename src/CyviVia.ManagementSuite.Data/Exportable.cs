@@ -480,7 +480,7 @@ namespace CyviVia.ManagementSuite.Data
 
 		private string OrderByClause
 		{
-			get { return String.IsNullOrEmpty(OrderBy) ? "" : " ORDER BY " + OrderBy; }
+			get { return String.IsNullOrEmpty(OrderBy) ? "" : " " + OrderBy; }
 		}
 
 		#endregion

@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.WinConsole;
+using CyviVia.ManagementSuite.WinConsole.ShutdownReboot;
+using Tests.UserManagementBusiness;
+using Tests.WinConsoleHost;
+using Xunit;
+
+namespace Tests.FileReplUI
+{
+    /// <summary>
+    /// The console's content replication tool on rows of its own. Needs the database and an X display. Not compiled yet:
+    /// 003 is out of the build until issue 24's local scheduler members are there (see the README).
+    /// </summary>
+    [Collection("SuiteDatabase")]
+    public class FileReplToolTests
+    {
+        private readonly string _tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+        private int _replicator, _server, _source, _job;
+
+        private void Rows()
+        {
+            _replicator = DB.db.ExecuteInsertP("Computer", new[] { "DeviceName", "DisplayName", "Type" }, new object[] { "rep-" + _tag, "rep-" + _tag, "Server" });
+            DB.db.ExecuteInsertP("OS", new[] { "Computer_Idn", "Name" }, new object[] { _replicator, "Microsoft Windows Server 2008" });
+            DB.db.ExecuteInsertP("TCPIP", new[] { "Computer_Idn", "Address" }, new object[] { _replicator, "127.0.0.1" });
+            // A computer is a replicator once it holds a replication behavior.
+            ReplicationBehavior.LoadOrCreate(_replicator).Save(_replicator);
+            _server = DB.db.ExecuteInsertP("PreferredServer", new[] { "ServerName", "Description", "Replicator_Idn", "Guid" }, new object[] { "ps-" + _tag, "probe", _replicator, "ps-" + _tag });
+            _source = DB.db.ExecuteInsertP("FileReplSourcePath", new[] { "Name", "SourcePath", "Guid" }, new object[] { "src-" + _tag, @"\\vm\ldlogon\src-" + _tag, "src-" + _tag });
+            _job = DB.db.ExecuteInsertP("FileReplJob", new[] { "FileReplSourcePath_Idn", "PreferredServer_Idn", "CurrentCode", "Paused", "JobLog" }, new object[] { _source, _server, 3, 0, "copying " + _tag });
+        }
+
+        private static TreeListNode Child(TreeListControl control, string text)
+        {
+            TreeNodeCollection nodes = control.TreeView.Nodes[0].Nodes;
+            TreeListNode found = nodes.Cast<TreeNode>().OfType<TreeListNode>().FirstOrDefault(n => n.Text == text);
+            Assert.True(found != null, text + " not in " + string.Join(", ", nodes.Cast<TreeNode>().Select(n => n.Text)));
+            return found;
+        }
+
+        /// <summary>Answers the next message box with the given button.</summary>
+        private static Timer Answer(DialogResult answer)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                {
+                    form.DialogResult = answer;
+                    form.Close();
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void TheToolBrowsesServersReplicatorsAndJobsAndPausesResumesCancelsAndReplicatesNow()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            Timer yes = Answer(DialogResult.Yes);
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                Assert.NotNull(tool);
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                TreeListNode root = (TreeListNode)control.TreeView.Nodes[0];
+                Assert.Equal(new[] { "Target paths", "Source paths", "Replicators", "All jobs", "Past jobs" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+
+                // Preferred servers, sources and replicators list their rows.
+                TreeListNode servers = Child(control, "Target paths");
+                control.TreeView.SelectedNode = servers;
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.Text == "ps-" + _tag);
+                control.TreeView.SelectedNode = Child(control, "Source paths");
+                Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.Text == "src-" + _tag);
+                control.TreeView.SelectedNode = Child(control, "Replicators");
+                ListViewItem replicator = list.Items.Cast<ListViewItem>().SingleOrDefault(i => i.Text == "rep-" + _tag);
+                Assert.True(replicator != null, string.Join("|", list.Items.Cast<ListViewItem>().Select(i => i.Text)));
+                Assert.Contains("127.0.0.1", replicator.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
+
+                // The job is listed under all jobs; pause, resume and cancel act on them.
+                TreeListNode jobs = Child(control, "All jobs");
+                control.TreeView.SelectedNode = jobs;
+                Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.Text == @"\\vm\ldlogon\src-" + _tag);
+                foreach (var step in new[] { Tuple.Create("Pause Job", 1), Tuple.Create("Resume Job", 0), Tuple.Create("Cancel Job", 2) })
+                {
+                    WinConsoleContextMenu menu = WinConsoleContextMenu.Create(new TreeListNodeCollection(jobs), null);
+                    Assert.True(menu.Execute("@" + step.Item1));
+                    Assert.Equal(step.Item2, DB.db.ExecuteScalarP("SELECT Paused FROM FileReplJob WHERE FileReplJob_Idn = ?", _job));
+                }
+
+                // Replicate now sends the replicator its command.
+                control.TreeView.SelectedNode = Child(control, "Replicators");
+                TreeListNode replicatorNode = (TreeListNode)((WinConsoleListViewItem)replicator).TreeNode;
+                WinConsoleContextMenu replicatorMenu = WinConsoleContextMenu.Create(new TreeListNodeCollection(replicatorNode), null);
+                Assert.True(replicatorMenu.Execute("@Replicate Now"));
+                Assert.Equal("rep-" + _tag + " Replicate /replicate /replicationbehavior=default", ShutdownRebootForm.LastCommand);
+                tool.Close();
+            }
+            finally
+            {
+                yes.Dispose();
+                main.Close();
+            }
+        }
+    }
+}
