@@ -83,7 +83,7 @@ namespace IDALLib
         public string GetSQL(string conStr, string filter, ref object sortList, ref object columnTypes, ref object fields, int limit)
         {
             ConnectionString = conStr;
-            object[] fieldList = fields as object[] ?? new object[0];
+            object[] fieldList = fields as object[] ?? FirstRow(fields as Array);
             object[] sorts = sortList as object[] ?? new object[0];
             using (OleDbConnection connection = Open(conStr))
             {
@@ -119,6 +119,17 @@ namespace IDALLib
                 if (order.Count > 0) sql.Append(" ORDER BY ").Append(string.Join(", ", order.ToArray()));
                 return sql.ToString();
             }
+        }
+
+        /// <summary>Fields given as a two-row array (each field over its join, as 003 passes them): the first row.</summary>
+        private static object[] FirstRow(Array fields)
+        {
+            if (fields == null || fields.Rank != 2)
+                return new object[0];
+            object[] row = new object[fields.GetLength(1)];
+            for (int i = 0; i < row.Length; i++)
+                row[i] = fields.GetValue(0, i);
+            return row;
         }
 
         /// <summary>
