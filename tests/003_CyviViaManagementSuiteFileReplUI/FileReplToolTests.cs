@@ -110,5 +110,40 @@ namespace Tests.FileReplUI
                 main.Close();
             }
         }
+            [Fact]
+        public void AReplicateTaskForAPreferredServerRunsTheScannerWithItsTargetsOnItsReplicator()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                control.TreeView.SelectedNode = Child(control, "Target paths");
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                TreeListNode server = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "ps-" + _tag)).TreeNode;
+
+                using (Form form = new CyviVia.ManagementSuite.FileReplUI.ReplicateForm(new TreeListNodeCollection(server)))
+                {
+                    form.Show();
+                    form.Controls.Find("TaskName", true)[0].Text = "replicate " + _tag;
+                    ((CheckBox)form.Controls.Find("checkBoxPreferredServers", true)[0]).Checked = true;
+                    ((CheckBox)form.Controls.Find("checkBoxAddReplicators", true)[0]).Checked = true;
+                    ((CheckBox)form.Controls.Find("checkBoxScheduledJob", true)[0]).Checked = true;
+                    ((Button)form.Controls.Find("buttonOk", true)[0]).PerformClick();
+                }
+
+                System.Data.DataRow task = DB.db.ExecuteDataTableP("SELECT T.LD_TASK_IDN, C.CFG_NAME FROM LD_TASK T, LD_TASK_CONFIG C WHERE T.LD_TASK_CONFIG_IDN = C.LD_TASK_CONFIG_IDN AND T.TASK_NAME = ?", "replicate " + _tag).Rows[0];
+                Assert.Equal(_replicator, DB.db.ExecuteScalarP("SELECT COMPUTER_IDN FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ?", task[0]));
+                string script = System.IO.File.ReadAllText(System.IO.Path.Combine(EScript.GetScriptDirectory(DB.db.CoreName), task[1] + ".ini"));
+                Assert.Contains("vulscan.exe<qt/> /replicate /replicationbehavior=default /targets=\"" + _server + "\"", script);
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
     }
 }
