@@ -87,6 +87,35 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			}
 		}
 
+		/// <summary>The program and its schedule in words.</summary>
+		public string Description
+		{
+			get
+			{
+				string schedule = DescriptionNoName;
+				string program = String.IsNullOrEmpty(Parameter) ? Command : Command + " " + Parameter;
+				return String.IsNullOrEmpty(program) ? schedule : (schedule.Length == 0 ? program : program + ": " + schedule);
+			}
+		}
+
+		/// <summary>How often the task repeats ("Every 2 hour"), empty when it does not.</summary>
+		public string FrequencyAsString
+		{
+			get { return FrequencyEnabled ? String.Format("Every {0} {1}", FrequencyValue, ((LocalSchedulerCommandForm.FrequencyTypeEnum)(int)FrequencyType).ToString().ToLower()) : ""; }
+		}
+
+		/// <summary>The weekdays the task may run on ("Monday - Friday"), empty when any.</summary>
+		public string DayOfWeekAsString
+		{
+			get { return DayOfWeekEnabled ? String.Format("{0} - {1}", (DayOfWeek)DayOfWeekStart, (DayOfWeek)DayOfWeekEnd) : ""; }
+		}
+
+		/// <summary>The days of the month the task may run on ("1 - 15"), empty when any.</summary>
+		public string DayOfMonthAsString
+		{
+			get { return DayOfMonthEnabled ? String.Format("{0} - {1}", DayOfMonthStart, DayOfMonthEnd) : ""; }
+		}
+
 		private static void Append(StringBuilder text, string part)
 		{
 			if (text.Length > 0)
@@ -194,6 +223,14 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			_userLogin.Checked = _item.UserLoginEvent;
 			_randomDelay.Value = Math.Max(0, Math.Min(24, _item.RandomDelayHours));
 			CommandlineEnabled = commandlineEnabled;
+		}
+
+		/// <summary>For a content-replication schedule: its caption, no program and no login or IP triggers.</summary>
+		public void FileReplicationView(string caption)
+		{
+			Text = caption;
+			CommandlineEnabled = false;
+			EnableForMACClientConfig();
 		}
 
 		/// <summary>For a schedule of its own (such as pattern-file updates): its caption and help topic.</summary>
