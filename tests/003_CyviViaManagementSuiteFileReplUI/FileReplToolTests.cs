@@ -12,10 +12,7 @@ using Xunit;
 
 namespace Tests.FileReplUI
 {
-    /// <summary>
-    /// The console's content replication tool on rows of its own. Needs the database and an X display. Not compiled yet:
-    /// 003 is out of the build until issue 24's local scheduler members are there (see the README).
-    /// </summary>
+    /// <summary>The console's content replication tool on rows of its own. Needs the database and an X display.</summary>
     [Collection("SuiteDatabase")]
     public class FileReplToolTests
     {
