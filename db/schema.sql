@@ -2167,3 +2167,37 @@ CREATE TABLE IF NOT EXISTS pwmscheme (
     pwmpolicy_idn int, name varchar(255), action int DEFAULT 0, time varchar(16), days varchar(32), idleminutes int
 );
 -- ===== end of 010/082
+-- ===== 003/051 content replication: the preferred servers' replicator and account, the source paths and the
+-- replication jobs (a source path on a preferred server), with the inventory parts the replicator list reads
+-- (OS name, TCP/IP address).
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS username varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS replicator_idn int;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS guid varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS revision int DEFAULT 0;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS syncenabled int DEFAULT 0;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
+ALTER TABLE preferredserver ADD COLUMN IF NOT EXISTS notes varchar(4000);
+CREATE TABLE IF NOT EXISTS filereplsourcepath (
+    filereplsourcepath_idn serial PRIMARY KEY,
+    name varchar(255), sourcepath varchar(1024), username varchar(255), credentials varchar(4000),
+    description varchar(1024), mirroring int, sourcepathagentid int, guid varchar(255), revision int DEFAULT 0,
+    syncenabled int DEFAULT 0, consoleuser_idn int, lastsavedby varchar(255), lastsaveddate timestamp,
+    sourcecore varchar(255), notes varchar(4000)
+);
+CREATE TABLE IF NOT EXISTS filerepljob (
+    filerepljob_idn serial PRIMARY KEY,
+    filereplsourcepath_idn int, preferredserver_idn int, lastresultdate timestamp, currentstarttime timestamp,
+    laststarttime timestamp, lastresultcode int DEFAULT 0, lastresultreplicatoridn int, lastresultmessage varchar(4000),
+    lastprogresspercent int DEFAULT 0, paused int DEFAULT 0, lastcontactdate timestamp, currentcode int DEFAULT 0,
+    currentreplicatoridn int, currentmessage varchar(4000), currentprogresspercent int DEFAULT 0, joblog text
+);
+CREATE TABLE IF NOT EXISTS os (os_idn serial PRIMARY KEY, computer_idn int);
+ALTER TABLE os ADD COLUMN IF NOT EXISTS name varchar(255);
+CREATE TABLE IF NOT EXISTS tcpip (tcpip_idn serial PRIMARY KEY, computer_idn int);
+ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS address varchar(64);
+ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS hostname varchar(255);
+ALTER TABLE behaviorinfo ADD COLUMN IF NOT EXISTS replicationbehaviorid varchar(255);
+ALTER TABLE behaviorinfo ADD COLUMN IF NOT EXISTS replicationbehaviorrevision int;
+-- ===== end of 003/051
