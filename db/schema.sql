@@ -1881,3 +1881,12 @@ INSERT INTO launchpad_platform VALUES (1, 1, 1, 1), (2, 2, 1, 1), (3, 2, 1, 2), 
 INSERT INTO launchpad_category (name, enname) SELECT n, n FROM (VALUES ('Business'), ('Productivity'), ('Communication'),
     ('Reference')) AS c(n) WHERE NOT EXISTS (SELECT 1 FROM launchpad_category WHERE enname = c.n);
 -- ===== end of 072
+
+-- 037 MBSDK GetProvisioningTemplates / CreateProvisioningTask: the provisioning templates (owner 1:
+-- public) and the task made from each.
+CREATE TABLE IF NOT EXISTS provisioningtemplate (
+    provisioningtemplate_idn serial PRIMARY KEY,
+    name             varchar(255),
+    consoleuser_idn  int,
+    ld_task_idn      int
+);

@@ -36,6 +36,7 @@ WEB_APPS=(
     "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
     "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  client.svc/platform/ios/1/iphone"
     "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
+    "/mbsdkservice  037_CyviViaManagementSuiteMBSDK/src  MBSDK  msgsdk.asmx?wsdl"
 )
 
 # Files of a part that belong on the site (markup, config and static content).

@@ -41,7 +41,13 @@ public interface IAuthProvider
         PUSH = 3,
         PULL = 4,
         // 038's name for the policy (pull) delivery of a legacy optional policy.
-        OPTIONAL = PULL
+        OPTIONAL = PULL,
+        // 037's names.
+        NONE = UNKNOWN,
+        Multicast = MULTICAST,
+        PushAndPull = PUSH_AND_PULL,
+        Push = PUSH,
+        Pull = PULL,
     }
     
     public enum REBOOT_OPTIONS
@@ -98,6 +104,13 @@ public interface IAuthProvider
         POLICY = 3504,
         // 080's names for the group types it expands.
         NEIGHBORHOOD_TYPES = ALL,
+        // 037's names (its package-type strings SWD, EXEC, BATCH, MAC, LINUX).
+        NONE = UNKNOWN,
+        UPDATE = ESWD,
+        EXEC = GENERIC_EXE,
+        BATCH = BATCH_FILE,
+        MACPKG = MACINTOSH,
+        LINUXPKG = LINUX,
         NEIGHBORHOOD_SERVER_MANAGER_TYPES = ALL_LDSM,
         // 038's names for the legacy package kinds.
         SDCLIENT = ESWD,

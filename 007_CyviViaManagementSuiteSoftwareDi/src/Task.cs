@@ -89,6 +89,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			Failed = 0,
 			All = 2,
 			FailedRetrying = 3
+			,
+			// 037's names.
+			RESCHEDULE_ALL = All,
+			RESCHEDULE_FAILED = Failed,
+			RESCHEDULE_BUSY = OffBusyCanceled
 		}
 
 		/// <summary>

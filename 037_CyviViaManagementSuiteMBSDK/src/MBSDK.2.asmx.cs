@@ -39,7 +39,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 							throw new ArgumentException ("Line breaks are not allowed in inventory data");
 						}
 
-						string ldPath = this.GetLdPath ();
+						string ldPath = GetLdPath ();
 						ldPath += "ldscan\\";
 
 						string tempFile = System.IO.Path.GetTempFileName ();
@@ -339,7 +339,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 							unmanagedids[0]	=  unmanagedDeviceId;
 
 							// Translate ids
-							UnManagedApi.TranslateUnManagedIds(_database, unmanagedids, ref computerids);
+							UnManagedApi.TranslateUnManagedIds(_database, unmanagedids, out computerids);
 
 							// Add to task
 							CyviVia.ManagementSuite.Database.Tasks.TaskMachine.AddComputersToTask (_database, taskId, computerids,(int)CyviVia.ManagementSuite.Database.Tasks.TaskMachine.DetailTypes.Unmanaged, 0);
@@ -415,8 +415,8 @@ namespace CyviVia.ManagementSuite.MBSDK
 			TASK_CFG_DATA	taskCfg = new TASK_CFG_DATA ();
 
 			/* Check if the snapin exists */
-			if (!taskApi.FindSnapin(taskType, ref snapinData))
-				taskApi.FindSnapin(taskType, ref snapinData);
+			if (!taskApi.FindSnapin(taskType, out snapinData))
+				taskApi.FindSnapin(taskType, out snapinData);
 
 			/* If we found a snapin, add the task configuration to the database */
 			if (snapinData.exeid != -1)
@@ -498,12 +498,12 @@ namespace CyviVia.ManagementSuite.MBSDK
 		protected int RegisterCustjobScheduleExe()
 		{
 			SNAPIN_DATA snapinData = new SNAPIN_DATA (); 
-			if(!TaskApi.FindSnapin (SNAPIN_NAME, ref snapinData))
+			if(!TaskApi.FindSnapin (SNAPIN_NAME, out snapinData))
 			{
 				if (!TaskApi.RegisterTaskSnapin(SNAPIN_NAME, SNAPIN_EXE_NAME, ""))
 					throw new Exception();
 
-				if (!TaskApi.FindSnapin (SNAPIN_NAME, ref snapinData))
+				if (!TaskApi.FindSnapin (SNAPIN_NAME, out snapinData))
 					throw new Exception();
 			}
 
@@ -714,13 +714,13 @@ namespace CyviVia.ManagementSuite.MBSDK
 		protected TASK_CFG_DATA[] GetDbTaskConfigs(string snapinName)
 		{
 			TASK_CFG_DATA currentTaskConfig = new TASK_CFG_DATA();
-			bool found = TaskApi.FindFirstTaskConfiguration (snapinName, ref currentTaskConfig);
+			bool found = TaskApi.FindFirstTaskConfiguration (snapinName, out currentTaskConfig);
 			ArrayList configs = new ArrayList();
 
 			while (found)
 			{
 				configs.Add(currentTaskConfig);
-				found = TaskApi.FindNextTaskConfiguration (ref currentTaskConfig);
+				found = TaskApi.FindNextTaskConfiguration (out currentTaskConfig);
 			}
 			return (TASK_CFG_DATA[]) configs.ToArray (typeof (TASK_CFG_DATA));
 		}	
@@ -732,7 +732,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 		protected HybridDictionary GetFileScripts()
 		{
 			HybridDictionary scriptList = new HybridDictionary();
-			string ldPath = this.GetLdPath();
+			string ldPath = GetLdPath();
 			ldPath += "scripts\\";
 			string[] files = Directory.GetFiles (ldPath, "*.ini");
 			foreach (string file in files)
@@ -824,7 +824,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 		/// <returns>bool representing if the use should see the script</returns>
 		protected bool UserShouldSeeScript(string baseScriptName, int consoleUserIdn)
 		{
-			string ldPath = this.GetLdPath();
+			string ldPath = GetLdPath();
 			ldPath += "scripts\\";
 
 			string filen = ldPath + baseScriptName + ".ini";

@@ -8,15 +8,12 @@ using System.Xml.Serialization;
 using System.Diagnostics;
 using System.Data;
 using System.Data.OleDb;
-using CyviVia.Database;
 using Microsoft.Win32;
 using System.Collections.Generic;
 
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.Data;
-using Dalsalor_Refs = CyviVia.ManagementSuite.Refs;
 using CyviVia.ManagementSuite.Security;
-using CyviVia.ManagementSuite.WipManagement;
 using CyviVia.ManagementSuite.PatchBiz;
 using CyviVia.Provisioning.Business;
 

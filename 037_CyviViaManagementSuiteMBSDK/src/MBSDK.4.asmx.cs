@@ -3,7 +3,6 @@ namespace CyviVia.ManagementSuite.MBSDK
 	using System;
 	using System.IO;
 	using System.Data;
-	using System.Data.OleDb;
 	using System.Net;
 	using System.Web;
 	using System.Collections;
@@ -15,27 +14,18 @@ namespace CyviVia.ManagementSuite.MBSDK
 	using CyviVia.ManagementSuite.Database;
 	using CyviVia.ManagementSuite.Diagnostics;
 	using CyviVia.ManagementSuite.Data;
-	using CyviVia.ManagementSuite.Database.Cfg;
-	using CyviVia.ManagementSuite.Database.Conversion;
-	using CyviVia.ManagementSuite.Database.Conversion.EliteConversion.Common;
-	using CyviVia.ManagementSuite.Database.Conversion.EliteConversion.Sql;
-	using CyviVia.ManagementSuite.Database.Conversion.Map;
-	using CyviVia.ManagementSuite.Database.Cryptography;
-	using CyviVia.ManagementSuite.Database.Devices;
-	using CyviVia.ManagementSuite.Database.Security;
 	using CyviVia.ManagementSuite.Database.Tasks;
-	using CyviVia.ManagementSuite.Database.Tasks.Remotes;
-	using CyviVia.ManagementSuite.Database.Tasks.Target;
 	using CyviVia.ManagementSuite.SoftwareDistribution;
 	using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-	using CyviVia.ManagementSuite.SvcDiag;
 	using CyviVia.Shared.RAXfer;
 	using CyviVia.ManagementSuite.Sdk;
 	using CyviVia.ManagementSuite.Queries;
 	using CyviVia.ManagementSuite.UserManagement.Business;
 	using CyviVia.ManagementSuite.UserManagement.Common.Containers;
-	using CyviVia.ManagementSuite.Patch;
 	using CyviVia.Provisioning.Business;
+	using Task = CyviVia.ManagementSuite.Database.Tasks.Task;
+	using PermissionDefinition = CyviVia.ManagementSuite.UserManagement.Common.Containers.PermissionDefinition;
+	using LDRight = CyviVia.ManagementSuite.UserManagement.Common.Containers.LDRight;
 
 	public partial class MBSDK : System.Web.Services.WebService
 	{
@@ -124,7 +114,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 							Log("RAXfer.PutFile(" + strTargetIP.ToString() + " , \"\", " + LdLogInfo + ", " + ldclientDirectory + ")" );
 							if( (rc = RAXfer.PutFile(strTargetIP, "", LdLogInfo, ldclientDirectory)) == 0 )
 							{
-								RAXfer.RemoteExeucte(strTargetIP, "", ldclientDirectory, logParams, false, ref rc, ref results);
+								RAXfer.RemoteExeucte(strTargetIP, "", ldclientDirectory, logParams, false, out rc, out results);
 								log.ExitCode = rc;
 								if (log.ExitCode != 0)
 								{

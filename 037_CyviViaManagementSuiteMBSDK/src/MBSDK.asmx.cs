@@ -191,7 +191,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 			// Web methods declared without EnableSession have a null Session; nothing can be
 			// cached then, so every such call repeats the full rights check below.
 			if (HttpContext.Current.Session == null)
-				MBSDK.LogDebug("Session is not enabled");
+				LogDebug("Session is not enabled");
 
 			// A cached database object means this session already passed the rights check, which
 			// is not repeated for the rest of the session, so a change in rights takes effect only
@@ -630,7 +630,7 @@ namespace CyviVia.ManagementSuite.MBSDK
                     strFilter,
                     ref dummy, ref sortFields, ref reqFields, 0);
 
-					MBSDK.LogDebug(DateTime.Now.ToString() + " - SQL = " + sql);
+					LogDebug(DateTime.Now.ToString() + " - SQL = " + sql);
 					DataTable dt = db.ExecuteDataTable(sql);
 
 					// One Device per result row; DBNull values become empty strings through

@@ -10,7 +10,7 @@ using System.ComponentModel;
 using System.Net.Security;
 
 using CyviVia.ManagementSuite.Database;
-using CyviVia.ManagementSuite.Database.Bnf;
+using static CyviVia.ManagementSuite.Database.Bnf;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 
 

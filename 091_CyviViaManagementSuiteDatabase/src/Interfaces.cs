@@ -352,6 +352,9 @@ public enum STATUS
 	// they stand for). A policy task stays active (PULL_AVAILABLE) while clients pull it; a task
 	// whose machines finished is re-evaluated from the DONE* states as later results arrive.
 	STATUS_PENDING = WAITING,
+	// 037's names: a task waiting for its start, and one created but held unscheduled.
+	Waiting = WAITING,
+	Unscheduled = HOLD,
 	STATUS_RUNNING = WORKING,
 	STATUS_COMPLETE = DONE,
 	STATUS_FAILED = FAILED,

@@ -5,6 +5,7 @@
  * GetQueryOwnerInfo reads a query's name and owner.
  */
 using System;
+using System.Collections;
 using System.Data;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
@@ -21,6 +22,49 @@ namespace CyviVia.ManagementSuite.Queries
 		{
 			_connectionString = connectionString;
 			_queryId = queryId;
+		}
+
+		public Query(CyviVia.ManagementSuite.Database.CyviViaDatabase database, int queryId)
+			: this(database.ConnectionString, queryId)
+		{
+		}
+
+		private ArrayList _aliasColumns;
+
+		/// <summary>
+		/// The display names of the columns of the last DoQuery(int), in order (empty: none).
+		/// </summary>
+		public ArrayList AliasColumns
+		{
+			get { return _aliasColumns; }
+		}
+
+		/// <summary>
+		/// Runs the query with its own saved columns (QueryFields) for the console user.
+		/// </summary>
+		public void DoQuery(int consoleUserIdn)
+		{
+			ArrayList columns = new ArrayList();
+			_aliasColumns = new ArrayList();
+			using (CyviViaDatabase database = new DatabaseProvider(_connectionString).Database)
+				foreach (DataRow field in database.ExecuteDataTableP("SELECT BNFFields, DispName FROM QueryFields WHERE Query_Idn = ? ORDER BY QueryFields_Idn", _queryId).Rows)
+				{
+					columns.Add(Convert.ToString(field[0]).Trim());
+					_aliasColumns.Add(field.IsNull(1) ? "" : Convert.ToString(field[1]).Trim());
+				}
+			DoQuery(consoleUserIdn, (string[])columns.ToArray(typeof(string)));
+		}
+
+		/// <summary>
+		/// The names and ids of the inventory queries (QueryType 0) a console user owns.
+		/// </summary>
+		public static QueryInfo[] GetNamesAndIdsOfUserQueries(string connectionString, int consoleUserIdn)
+		{
+			ArrayList list = new ArrayList();
+			using (CyviViaDatabase database = new DatabaseProvider(connectionString).Database)
+				foreach (DataRow row in database.ExecuteDataTableP("SELECT Query_Idn, Name FROM Query WHERE ConsoleUser_Idn = ? AND QueryType = ? ORDER BY Name", consoleUserIdn, 0).Rows)
+					list.Add(new QueryInfo(Convert.ToString(row["Name"]), Convert.ToInt32(row["Query_Idn"])));
+			return (QueryInfo[])list.ToArray(typeof(QueryInfo));
 		}
 
 		/// <summary>
@@ -101,6 +145,21 @@ namespace CyviVia.ManagementSuite.Queries
 		public int Owner
 		{
 			get { return _owner; }
+		}
+	}
+
+	/// <summary>
+	/// A saved query's name and id.
+	/// </summary>
+	public class QueryInfo
+	{
+		public readonly string Name;
+		public readonly int Id;
+
+		public QueryInfo(string name, int id)
+		{
+			Name = name;
+			Id = id;
 		}
 	}
 }

@@ -204,6 +204,61 @@ namespace IDALLib
         }
 
         /// <summary>
+        /// Lists again the devices of every scope the console user holds, itself or through its groups.
+        /// </summary>
+        public void ResolveUserScopes(string conStr, int userId)
+        {
+            ConnectionString = conStr;
+            var scopes = new List<int>();
+            using (OleDbConnection connection = Open(conStr))
+                foreach (DataRow row in QueryTable(connection,
+                    "SELECT DISTINCT SCOPE_IDN FROM CONSOLEUSERSCOPE WHERE CONSOLEUSER_IDN = ? OR CONSOLEUSER_IDN IN (SELECT GROUP_IDN FROM CONSOLEUSERGROUP WHERE USER_IDN = ?)",
+                    userId, userId).Rows)
+                    scopes.Add(Convert.ToInt32(row[0]));
+            foreach (int scope in scopes)
+                ResolveScope(conStr, scope);
+        }
+
+        /// <summary>
+        /// True when no query bears the name; else the id of one that does (the console user's own
+        /// first), 0 when none.
+        /// </summary>
+        public bool IsQueryNameUniqueEx(string conStr, string name, out int queryId)
+        {
+            ConnectionString = conStr;
+            using (OleDbConnection connection = Open(conStr))
+            {
+                DataTable found = QueryTable(connection,
+                    "SELECT QUERY_IDN, CONSOLEUSER_IDN FROM QUERY WHERE NAME = ? ORDER BY QUERY_IDN", name);
+                queryId = 0;
+                foreach (DataRow row in found.Rows)
+                    if (queryId == 0 || (!row.IsNull(1) && Convert.ToInt32(row[1]) == UserID))
+                        queryId = Convert.ToInt32(row[0]);
+                return found.Rows.Count == 0;
+            }
+        }
+
+        /// <summary>
+        /// The key column of an attribute's component when it holds many rows a device (RELTBL 1),
+        /// empty for a component of one row a device.
+        /// </summary>
+        public string GetOneToManyKey(string conStr, string bnf)
+        {
+            ConnectionString = conStr;
+            string[] names = PathNames(bnf);
+            if (names.Length < 3) return string.Empty;
+            using (OleDbConnection connection = Open(conStr))
+            {
+                DataTable component = QueryTable(connection,
+                    "SELECT OBJECTNAME, RELTBL FROM METAOBJECTS WHERE UPPER(DEF) = ? OR UPPER(ENU) = ? OR UPPER(OBJECTNAME) = ?",
+                    names[names.Length - 2].ToUpperInvariant(), names[names.Length - 2].ToUpperInvariant(), names[names.Length - 2].ToUpperInvariant());
+                if (component.Rows.Count == 0 || component.Rows[0].IsNull(1) || Convert.ToInt32(component.Rows[0][1]) != 1)
+                    return string.Empty;
+                return Convert.ToString(component.Rows[0][0]) + "_Idn";
+            }
+        }
+
+        /// <summary>
         /// A stored query: names in row 0 and values in row 1 of Name, Filter, QueryType, the
         /// fields (BNF in row 0, display name in row 1) and the sort fields (row 0).
         /// </summary>

@@ -26,6 +26,8 @@ namespace CyviVia.ManagementSuite.Database.Tasks
         /// Types of targets.
         /// </summary>
         public enum TargetSourceType { DeviceGroup = 3, SingleTarget = 4, StatusOnly = 5 };
+        // The source of a target row that 037 adds for an unmanaged device (after the ones above).
+        public enum DetailTypes { Unmanaged = 6 };
 
         /// <summary>
         /// Builds the Ldap scope and zone where clause.

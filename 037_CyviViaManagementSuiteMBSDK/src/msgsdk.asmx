@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="CyviVia.ManagementSuite.MBSDK.MBSDK, CyviVia.ManagementSuite.MBSDK" %>
