@@ -36,7 +36,7 @@ WEB_APPS=(
     "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
     "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  client.svc/platform/ios/1/iphone"
     "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
-    "/mbsdkservice  037_CyviViaManagementSuiteMBSDK/src  MBSDK  msgsdk.asmx?wsdl"
+    "/mbsdkservice  037_CyviViaManagementSuiteMBSDK/src  MBSDK  ready.html"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
@@ -99,6 +99,8 @@ for port in "${!applications[@]}"; do
         > "$RUN/$name.log" 2>&1 < /dev/null &
     echo $! > "$RUN/$name.pid"
 done
+# 037 signs its callers in against this file (web/nginx.conf); kept across restarts.
+mkdir -p "$HERE/run" && touch "$HERE/run/mbsdk.htpasswd"
 nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"
 
 # 5. Wait until each web app answers (the first request compiles the site).

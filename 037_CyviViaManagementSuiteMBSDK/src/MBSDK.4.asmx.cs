@@ -504,8 +504,8 @@ namespace CyviVia.ManagementSuite.MBSDK
 		[WebMethod(EnableSession = true, Description = "Get Current User")]
 		public string WhoAmI()
 		{
-			string sid = HttpContext.Current.Request.LogonUserIdentity.User.Value;
-			string name = HttpContext.Current.Request.LogonUserIdentity.Name;
+			string sid = LogonUserIdentity.User.Value;
+			string name = LogonUserIdentity.Name;
 			return name;
 		}
 
@@ -553,7 +553,7 @@ namespace CyviVia.ManagementSuite.MBSDK
             try
             {
                 string name = WhoAmI();
-                string sid = HttpContext.Current.Request.LogonUserIdentity.User.Value;
+                string sid = LogonUserIdentity.User.Value;
                 if (clearCache)
                 {
                     RightsCache.RemoveRights(sid);
@@ -579,14 +579,14 @@ namespace CyviVia.ManagementSuite.MBSDK
 		[WebMethod(EnableSession = false, Description = "Get User groups")]
 		public string[] GetGroups()
 		{
-			string sid = HttpContext.Current.Request.LogonUserIdentity.User.Value;
+			string sid = LogonUserIdentity.User.Value;
 			return RightsCache.GetGroups(sid).ToStringList().ToArray();
 		}
 
 		[WebMethod(EnableSession = false, Description = "Get cached user")]
 		public string GetUser()
 		{
-			string sid = HttpContext.Current.Request.LogonUserIdentity.User.Value;
+			string sid = LogonUserIdentity.User.Value;
 			ConsoleUser user = RightsCache.GetUser(sid);
 			if (user.Idn > 0)
 			{
@@ -637,7 +637,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 		[WebMethod(EnableSession = false, Description = "Check the current user for a right")]
 		public bool CheckPermission(int permissionId, int rightId)
 		{
-			string sid = HttpContext.Current.Request.LogonUserIdentity.User.Value;
+			string sid = LogonUserIdentity.User.Value;
 			return CheckUserPermission(sid,permissionId,rightId);
 		}
 

@@ -713,7 +713,7 @@ namespace CyviVia.ManagementSuite.MBSDK
                     }
 
                     //Add the team queries
-                    List<ConsoleUser> userTeamsQueries = LDConsoleUser.GetUserTeams(LDConsoleUser.GetBySid(HttpContext.Current.Request.LogonUserIdentity.User.Value));
+                    List<ConsoleUser> userTeamsQueries = LDConsoleUser.GetUserTeams(LDConsoleUser.GetBySid(LogonUserIdentity.User.Value));
                     foreach (ConsoleUser user in userTeamsQueries)
                     {
                         QueryInfo[] tqueids = CyviVia.ManagementSuite.Queries.Query.GetNamesAndIdsOfUserQueries(_database.ConnectionString, user.Idn);

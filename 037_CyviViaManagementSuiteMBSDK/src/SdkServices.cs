@@ -10,19 +10,22 @@ using CyviVia.ManagementSuite.Database;
 
 namespace CyviVia.ManagementSuite.Security
 {
-	/// <summary>Rights-check values of CheckPermission(int, int): a permission definition id and a right id.</summary>
+	/// <summary>
+	/// Rights-check values of CheckPermission(int, int): a permission definition id and a right id,
+	/// the numbers of UserManagement.Common's CannedPermissions and CannedRights.
+	/// </summary>
 	public static class PERMISSIONS
 	{
-		public const int SECURITY = 26;
-		public const int READ = 1;
-		public const int WRITE = 2;
+		public const int SECURITY = 14;		// PatchAndCompliance
+		public const int READ = 0;			// View
+		public const int WRITE = 1;			// Edit
 	}
 
 	namespace Objects
 	{
 		public enum SecurityObject
 		{
-			UNMANAGED_PERMISSIONS_AGENT = 25,
+			UNMANAGED_PERMISSIONS_AGENT = 14,	// PatchAndCompliance
 		}
 	}
 
@@ -30,9 +33,9 @@ namespace CyviVia.ManagementSuite.Security
 	{
 		public enum CheckSecurity
 		{
-			VIEW = 1,
-			TASK = 3,
-			TASK_ADMIN = 4,
+			VIEW = 0,			// View
+			TASK = 2,			// Deploy
+			TASK_ADMIN = 2,
 		}
 	}
 }
@@ -42,16 +45,16 @@ namespace CyviVia.ManagementSuite.Database
 	/// <summary>Permission definition ids of the tasks the web service lists.</summary>
 	public enum RIGHTS
 	{
-		TaskRight = 18,
-		SwdTaskRight = 19,
-		CustJobRight = 20,
+		TaskRight = 18,		// DistributionPackages
+		SwdTaskRight = 18,
+		CustJobRight = 19,	// ManageScripts
 	}
 
 	/// <summary>Right ids within a permission definition.</summary>
 	public enum RIGHTS_VALUES
 	{
-		GENERAL_VIEW_RIGHT = 1,
-		GENERAL_EDIT_RIGHT = 2,
+		GENERAL_VIEW_RIGHT = 0,
+		GENERAL_EDIT_RIGHT = 1,
 	}
 }
 
@@ -61,13 +64,13 @@ namespace CyviVia.ManagementSuite.UserManagement.Common
 	{
 		public static class Type
 		{
-			public const int SCHEDULEDTASKS = 18;
+			public const int SCHEDULEDTASKS = 18;	// DistributionPackages
 		}
 
 		public static class PermissionChoice
 		{
-			public const int READ = 1;
-			public const int WRITE = 2;
+			public const int READ = 0;
+			public const int WRITE = 1;
 		}
 	}
 }
