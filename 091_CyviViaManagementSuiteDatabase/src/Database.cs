@@ -361,6 +361,12 @@ namespace CyviVia.ManagementSuite.Database
             return Fill(sql, parameters);
         }
 
+        /// <summary>093's name: the values of ready OLE DB parameter objects are bound in order.</summary>
+        public DataTable ExecuteDataTableWithOleDBParameters(string sql, ArrayList parameters)
+        {
+            return Fill(sql, parameters);
+        }
+
         public DataSet ExecuteDataSet(string sql)
         {
             DataSet set = new DataSet();

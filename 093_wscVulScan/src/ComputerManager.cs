@@ -15,7 +15,6 @@ namespace CyviVia.ManagementSuite.WSVulnerabilityCore
 	using System;
 	using System.Text;
 	using System.Data;
-	using System.Data.OleDb;
 	using System.Collections;
 	using System.Collections.Generic;
 	using CyviVia.ManagementSuite.Database;

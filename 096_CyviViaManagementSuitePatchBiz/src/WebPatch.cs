@@ -218,7 +218,10 @@ public class WebPatch
         /// </summary>
         DontGetCommands, 
         InstallCommands, 
-        UninstallCommands 
+        UninstallCommands,
+        // 093's names.
+        InstallOnly = InstallCommands,
+        UninstallOnly = UninstallCommands
     }
 
     /// <summary>
