@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.UserManagement.Common.Containers;
 using Tests.SelmelinCommandWS;
@@ -87,6 +88,23 @@ namespace Tests.MBSDK
             Get(nobody, "IsCyviViaUser", "", out body);
             Assert.DoesNotContain(">true<", body);
             Assert.Equal(HttpStatusCode.Unauthorized, Get(null, "WhoAmI", "", out body));
+        }
+
+        [Fact]
+        public void AUserWithPatchRightsListsTheVulnerabilitiesOfATypeAndStatusUnderAFilter()
+        {
+            string id = "MBSDK-" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            DB.db.ExecuteInsertP("Vulnerability", new[] { "Vul_ID", "Lang", "Type", "Status", "Severity", "Title", "PublishDate" }, id, "INTL", 3, 1, 2, "Listed " + id, DateTime.Now);
+            DB.db.ExecuteInsertP("Vulnerability", new[] { "Vul_ID", "Lang", "Type", "Status", "Severity", "Title", "PublishDate" }, id + "d", "INTL", 3, 0, 2, "Disabled " + id, DateTime.Now);
+            ConsoleUser patcher = SignedInUser("mbsdkvul", UmData.Definition(CannedPermissions.PatchAndCompliance, CannedRights.View));
+            string filter = Uri.EscapeDataString("AND v.Vul_ID LIKE '" + id + "%'");
+            string body;
+
+            Get(patcher, "ListVulnerabilitiesByCustomFilter", "Type=Update&Status=Enabled&currentFilterSQL=" + filter, out body);
+
+            Assert.Contains("<Count>1</Count>", body);
+            Assert.Contains("<VulId>" + id + "</VulId>", body);
+            Assert.DoesNotContain(id + "d<", body);
         }
     }
 }
