@@ -42,6 +42,24 @@ public interface IAuthProvider
         PULL = 4,
         // 038's name for the policy (pull) delivery of a legacy optional policy.
         OPTIONAL = PULL,
+        // 097's names: a policy-supported push is pushed and then left for pull; policy and
+        // provisioning packages are pulled.
+        DELIVERY_METHODS_MULTICAST = MULTICAST,
+        DELIVERY_METHODS_POLICY_BASED = PUSH_AND_PULL,
+        DELIVERY_METHODS_PUSH = PUSH,
+        DELIVERY_METHODS_PULL = PULL,
+        PolicyPackage = PUSH_AND_PULL,
+        PullPackage = PULL,
+        ProvPackage = PULL,
+        // 054's name for the policy-supported push of software distribution.
+        SOFTWARE_DISTRIBUTION = PUSH_AND_PULL,
+        // 036's names: the console's four kinds, the policy-supported push and the policy (pull).
+        ldMulticast = MULTICAST,
+        ldPushAndPull = PUSH_AND_PULL,
+        ldPush = PUSH,
+        ldPull = PULL,
+        SUPPORTEDPUSH = PUSH_AND_PULL,
+        POLICY = PULL,
         // 037's names.
         NONE = UNKNOWN,
         Multicast = MULTICAST,
@@ -57,6 +75,11 @@ public interface IAuthProvider
         ALWAYS = 2,
         // The default delivery method's choice: reboot if needed, the user choosing when.
         DEFER_TO_USER = IF_NEEDED,
+        // 097's names: never, or a forced reboot once the install is done.
+        Never = NEVER,
+        OneMinute = ALWAYS,
+        // 036's name.
+        ONLY_IF_REQUIRED = IF_NEEDED
     }
     
     public enum VIEW_FILTERS
@@ -77,6 +100,25 @@ public interface IAuthProvider
         VIEW_NONPUBLISHED_PACKAGES = NonPublished,
         VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES = 8,
         VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES_AND_TEAMS = 9,
+        // 054's name for every visible method, whoever owns it.
+        VISIBLE = All,
+        // 036's names for the package and delivery method views: the user's own (or a team's),
+        // the public ones and everyone's.
+        Mine = My,
+        MyPackages = My,
+        MY_METHODS = My,
+        PUBLIC = Public,
+        PublicPackages = Public,
+        PUBLIC_PACKAGES = Public,
+        PUBLIC_METHODS = Public,
+        ALL = All,
+        AllUsers = All,
+        AllPackages = All,
+        ALL_METHODS = All,
+        UserPackages = User,
+        USER_PACKAGES = User,
+        USER_OR_USER_GROUP = User,
+        FilterPublished = Published
     }
     
     public enum TYPES
@@ -115,7 +157,45 @@ public interface IAuthProvider
         // 038's names for the legacy package kinds.
         SDCLIENT = ESWD,
         EXE = GENERIC_EXE,
-        MAC_PKG = MACINTOSH
+        MAC_PKG = MACINTOSH,
+        // 097's names. Its MSP (the MSI packages its heal, background and run-from-source options
+        // are for) and LD_TRANSFORM (the suite's own package) are MSI and ESWD; there is no OS
+        // deployment package type here (TYPES_OSD).
+        TYPES_OSD = UNKNOWN,
+        TYPES_MSI = MSI,
+        TYPES_LD_TRANSFORM = ESWD,
+        TYPES_BAT = BATCH_FILE,
+        BAT = BATCH_FILE,
+        BatchFile = BATCH_FILE,
+        Executable = GENERIC_EXE,
+        MSP = MSI,
+        VIRTUAL = THINSTALL,
+        LD_VIRTUAL = THINSTALL,
+        VLIC = THINSTALL,
+        WSH = WINDOWS_SCRIPT,
+        PowerShell = POWERSHELL,
+        // 036's names (aliases after the names they stand for); its "any type" and "all
+        // distributable packages" are the ALL wildcard.
+        Linux = LINUX,
+        TYPE_LINUX = LINUX,
+        PACKAGE_TYPE_LINUX = LINUX,
+        Macintosh = MACINTOSH,
+        TYPE_MAC = MACINTOSH,
+        WINDOWSINSTALLER = MSI,
+        MSI_PACKAGE = MSI,
+        Batch = BATCH_FILE,
+        GenericPC = GENERIC_EXE,
+        GenericExe = GENERIC_EXE,
+        EXE_PACKAGE = GENERIC_EXE,
+        LDVirtualApp = THINSTALL,
+        VirtualApp = THINSTALL,
+        WindowsScript = WINDOWS_SCRIPT,
+        PowerShellScript = POWERSHELL,
+        POWERSHELL_PACKAGE = POWERSHELL,
+        All = ALL,
+        AnyType = ALL,
+        TYPE_PACKAGES = ALL,
+        ALL_DISTRIBUTABLE_PACKAGES = ALL
     }
 
     #region TaskMachineStatus DB values
@@ -138,6 +218,11 @@ public interface IAuthProvider
         /// 12. Inserting a member above it or moving it changes that number.
         /// </summary>
         All,
+        // 036's names for its target groups: active, pending, completed, and failed.
+        Checked = Active,
+        Unchecked = Waiting,
+        Completed = Done,
+        TaskMachineStatus_FailedDownload = Failed
     }
     #endregion
 
@@ -171,6 +256,13 @@ public interface IAuthProvider
         WAN = 1,
         LAN = 2,
         NO_LIMIT = ANY,
+        // 097's names for the bandwidth a package needs: high (LAN) or medium (WAN).
+        HIGH = LAN,
+        MED = WAN,
+        // 036's names: no network requirement, any non-dial-up connection, a high-speed one.
+        BANDWIDTH_NONE = ANY,
+        BANDWIDTH_ANY = WAN,
+        BANDWIDTH_HIGH = LAN
     }
 
     public enum TIMEOUT_PERIOD
@@ -191,7 +283,14 @@ public interface IAuthProvider
         DISCOVER_AND_SAVE_RESULTS = 1,
 
         //Uses the results of past discoveries
-        USE_SAVED_RESULTS = 2
+        USE_SAVED_RESULTS = 2,
+        // 097's names: discovery off (the saved domains), or on and saved.
+        DOMAIN_DISCOVERY_DISABLE = USE_SAVED_RESULTS,
+        DOMAIN_DISCOVERY_ENABLE_SAVE = DISCOVER_AND_SAVE_RESULTS,
+        // 036's names: discover, discover and save, use the saved results.
+        DO = DISCOVER,
+        SAVE = DISCOVER_AND_SAVE_RESULTS,
+        SAVED = USE_SAVED_RESULTS
     }
 
     public enum Relationships
@@ -243,7 +342,12 @@ public interface IAuthProvider
     public enum RUN_AS
     {
         System = 0,
-        User = 1
+        User = 1,
+        // 097's name for no run-as account given (the system account).
+        Unspecified = System,
+        // 036's names.
+        LocalSystem = System,
+        LoggedInUser = User
     }
 
     public enum TaskState
@@ -284,7 +388,13 @@ public interface IAuthProvider
     {
         DeployPackage,
         Snooze,
-        Cancel
+        Cancel,
+        // 097's name.
+        Deploy = DeployPackage,
+        // 036's names: cancel, force the install, defer it.
+        CANCEL = Cancel,
+        FORCE = DeployPackage,
+        DEFER = Snooze
     }
 
     public enum TestingModes
@@ -325,6 +435,10 @@ public interface IAuthProvider
         /// </summary>
         HEAL = 0x1,
         FULL_REINSTALL = 0x2,
-        USER_DECIDE = 0x4
+        USER_DECIDE = 0x4,
+        // 097's names (its HealOptions): verify means the /Ah- switch (038 reads /Ah- as 2), and a
+        // heal the user decides on needs no switch.
+        Verify = FULL_REINSTALL,
+        Enabled = USER_DECIDE
     }
 }

@@ -1,14 +1,15 @@
 using System;
-using System.Linq;
+using System.Messaging;
 using System.Net;
-using System.Threading;
 using Microsoft.Win32;
 using Mobile.Business.Database;
 using Mobile.MDMSecureClient;
 using Mobile.Public;
 using Mobile.Public.Profiles;
+using Selmelin.CommandClassLibrary;
 using Tests.MobileBusinessDatabasePart;
 using Tests.MobileWcfServicePart;
+using Tests.SelmelinCommandWS;
 using Xunit;
 
 namespace Tests.MDMSecureClientPart
@@ -106,29 +107,22 @@ namespace Tests.MDMSecureClientPart
         [Fact]
         public void Unmanaging_clears_the_flag_and_tells_the_command_server()
         {
-            // The post goes to https://<core>/MobileCommandService/ (025's web app) through the TLS
-            // front, which logs each request; 033 sends it without a Content-Type, so the front
-            // answers 415 (as .NET's WCF would) and the log line has no body.
-            string posted = "\"POST /MobileCommandService/MobileCommandService.svc/UnmanageDevice HTTP/1.1\"";
-            string log = System.IO.Path.Combine(MobilityHost.Root, "web", "run", "mobility-access.log");
-            Func<int> posts = () => System.IO.File.Exists(log) ? ReadShared(log).Split('\n').Count(line => line.Contains(posted)) : 0;
-            MobilityHost.EnsureRunning();
-            int before = posts();
-
+            // The notice goes to https://<core>/MobileCommandService/ (025's web app) through the TLS
+            // front, without a Content-Type; 025 unmanages the token's device (an iOS device here)
+            // through the command web service, which queues the command for the MDM service.
             string token = "token-" + deviceId;
+            MobileDb.Execute("UPDATE O_MobileIdentity SET PlatformType = ?, UDID = ?, MdmMagic = ? WHERE Computer_Idn = ?", 4, "udid-" + deviceId, "magic", device);
+            MdmWeb.Drain(@".\Private$\DemandCommand");
+
             Caller.GetCaller().UnManage(token);
 
             Assert.Equal(0, Convert.ToInt32(MobileDb.Scalar("SELECT Managed FROM O_MobileIdentity WHERE MdmDeviceToken = ?", token)));
-            for (int i = 0; i < 50 && posts() == before; i++)
-                Thread.Sleep(100);
-            Assert.Equal(before + 1, posts());
-        }
-
-        static string ReadShared(string path)
-        {
-            using (var stream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
-            using (var reader = new System.IO.StreamReader(stream))
-                return reader.ReadToEnd();
+            DemandCommand command = null;
+            for (int i = 0; i < 5 && (command == null || command.UDID != "udid-" + deviceId); i++)
+                using (Message m = MdmWeb.Receive(@".\Private$\DemandCommand", typeof(DemandCommand), typeof(DemandCommand_2)))
+                    command = m == null ? null : m.Body as DemandCommand;
+            Assert.NotNull(command);
+            Assert.Equal(new[] { "udid-" + deviceId, token, "UnManage" }, new[] { command.UDID, command.Token, command.CommandType });
         }
 
         [Fact]
