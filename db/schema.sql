@@ -2201,3 +2201,12 @@ ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS hostname varchar(255);
 ALTER TABLE behaviorinfo ADD COLUMN IF NOT EXISTS replicationbehaviorid varchar(255);
 ALTER TABLE behaviorinfo ADD COLUMN IF NOT EXISTS replicationbehaviorrevision int;
 -- ===== end of 003/051
+
+-- 037 MBSDK GetProvisioningTemplates / CreateProvisioningTask: the provisioning templates (owner 1:
+-- public) and the task made from each.
+CREATE TABLE IF NOT EXISTS provisioningtemplate (
+    provisioningtemplate_idn serial PRIMARY KEY,
+    name             varchar(255),
+    consoleuser_idn  int,
+    ld_task_idn      int
+);

@@ -33,6 +33,50 @@ namespace CyviVia.ManagementSuite.Queries
 			_queryId = queryId;
 		}
 
+		private ArrayList _aliasColumns;
+
+		/// <summary>
+		/// The display names of the columns of the last DoQuery(int), in order (empty: none).
+		/// </summary>
+		public ArrayList AliasColumns
+		{
+			get { return _aliasColumns; }
+		}
+
+		/// <summary>
+		/// Runs the query with its display fields (an unsaved query) or its own saved columns
+		/// (QueryFields, whose display names become AliasColumns) for the console user.
+		/// </summary>
+		public void DoQuery(int consoleUserIdn)
+		{
+			if (_displayFields != null)
+			{
+				DoQuery(consoleUserIdn, (string[])_displayFields.ToArray(typeof(string)));
+				return;
+			}
+			ArrayList columns = new ArrayList();
+			_aliasColumns = new ArrayList();
+			using (CyviViaDatabase database = new DatabaseProvider(_connectionString).Database)
+				foreach (DataRow field in database.ExecuteDataTableP("SELECT BNFFields, DispName FROM QueryFields WHERE Query_Idn = ? ORDER BY QueryFields_Idn", _queryId).Rows)
+				{
+					columns.Add(Convert.ToString(field[0]).Trim());
+					_aliasColumns.Add(field.IsNull(1) ? "" : Convert.ToString(field[1]).Trim());
+				}
+			DoQuery(consoleUserIdn, (string[])columns.ToArray(typeof(string)));
+		}
+
+		/// <summary>
+		/// The names and ids of the inventory queries (QueryType 0) a console user owns.
+		/// </summary>
+		public static QueryInfo[] GetNamesAndIdsOfUserQueries(string connectionString, int consoleUserIdn)
+		{
+			ArrayList list = new ArrayList();
+			using (CyviViaDatabase database = new DatabaseProvider(connectionString).Database)
+				foreach (DataRow row in database.ExecuteDataTableP("SELECT Query_Idn, Name FROM Query WHERE ConsoleUser_Idn = ? AND QueryType = ? ORDER BY Name", consoleUserIdn, 0).Rows)
+					list.Add(new QueryInfo(Convert.ToString(row["Name"]), Convert.ToInt32(row["Query_Idn"])));
+			return (QueryInfo[])list.ToArray(typeof(QueryInfo));
+		}
+
 		/// <summary>
 		/// A saved query of the open database, its filter read at once.
 		/// </summary>
@@ -76,11 +120,6 @@ namespace CyviVia.ManagementSuite.Queries
 		public DataSet Items
 		{
 			get { return _items; }
-		}
-
-		public void DoQuery(int consoleUserIdn)
-		{
-			DoQuery(consoleUserIdn, (string[])_displayFields.ToArray(typeof(string)));
 		}
 
 		/// <summary>
@@ -157,6 +196,21 @@ namespace CyviVia.ManagementSuite.Queries
 		public int Owner
 		{
 			get { return _owner; }
+		}
+	}
+
+	/// <summary>
+	/// A saved query's name and id.
+	/// </summary>
+	public class QueryInfo
+	{
+		public readonly string Name;
+		public readonly int Id;
+
+		public QueryInfo(string name, int id)
+		{
+			Name = name;
+			Id = id;
 		}
 	}
 }
