@@ -51,12 +51,11 @@ namespace Tests.DataServicesDatabase
         public void AQuerySavedInTheConsolesLanguageRunsAsSaved()
         {
             string device = "enu-" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            int computer;
             using (IDatabase db = DBProvider.GetDatabaseInstance())
             {
                 db.ExecuteNonQuery("DELETE FROM METAATTRIBUTES WHERE DEF = ?", "Device Name");
                 db.ExecuteNonQuery("INSERT INTO METAATTRIBUTES (ATTRNAME, DEF, ENU) VALUES (?, ?, ?)", "DeviceName", "Device Name", "Name of Device");
-                computer = db.ExecuteInsert("Computer", new[] { "DeviceName" }, new object[] { device });
+                db.ExecuteInsert("Computer", new[] { "DeviceName" }, new object[] { device });
             }
             using (IQuery query = DBProvider.GetQueryInstance())
             {
@@ -64,7 +63,8 @@ namespace Tests.DataServicesDatabase
                     new ArrayList { "\"Computer\".\"Name of Device\"" }, new ArrayList());
 
                 DataTable found = Rows(Rows("SELECT QUERYSQL FROM QUERY WHERE QUERY_IDN = ?", id).Rows[0][0].ToString());
-                Assert.Equal(new object[] { computer, device }, found.Rows.Cast<DataRow>().Single().ItemArray);
+                // The saved SQL selects the fields asked for, in their order.
+                Assert.Equal(new object[] { device }, found.Rows.Cast<DataRow>().Single().ItemArray);
             }
         }
 
