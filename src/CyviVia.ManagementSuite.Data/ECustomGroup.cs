@@ -143,6 +143,22 @@ namespace CyviVia.ManagementSuite.Data
 			_members = null;
 		}
 
+		public List<Exportable> GetMembers()
+		{
+			return Members;
+		}
+
+		/// <summary>
+		/// Unlinks a record from the group (a member moved to another group).
+		/// </summary>
+		public void RemoveMember(Exportable member)
+		{
+			if (MembershipTableName == null || ID <= 0 || member == null || member.ID <= 0)
+				return;
+			DB.db.ExecuteNonQueryP("DELETE FROM " + MembershipTableName + " WHERE CustomGroup_Idn = ? AND Member_Idn = ?", ID, member.ID);
+			_members = null;
+		}
+
 		#endregion
 
 		#region Tree

@@ -71,6 +71,7 @@ namespace CyviVia.ManagementSuite.WinConsole
         public virtual bool CanRename { get { return false; } }
         public virtual bool CanExport { get { return false; } }
         public virtual bool CanImport { get { return false; } }
+        public virtual bool CanCoreSync { get { return false; } }
         public virtual bool CanInfo { get { return false; } }
         public virtual bool CanEditInfo { get { return false; } }
         public virtual bool CanItemCopy { get { return false; } }
@@ -273,6 +274,9 @@ namespace CyviVia.ManagementSuite.WinConsole
         }
 
         protected virtual void ItemPaste(bool cutting, TreeListNodeCollection nodes) { }
+
+        /// <summary>Imports exported items under this node (nodes that CanImport).</summary>
+        public virtual void HandleImportClick(object sender, EventArgs e) { }
 
         /// <summary>Called before a list item's menu command runs; false cancels it.</summary>
         protected virtual bool OnBeforeListViewContextMenuClick(WinConsoleMenuItem menuItem, TreeListNodeCollection nodes)
