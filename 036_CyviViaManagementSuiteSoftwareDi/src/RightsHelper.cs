@@ -10,6 +10,7 @@
  */
 using System;
 using CyviVia.ManagementSuite.UserManagement.Business;
+using static CyviVia.ManagementSuite.WinConsole.Global;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.WinConsole.Users;
 using System.Security.Principal;

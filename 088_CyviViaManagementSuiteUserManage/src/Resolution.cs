@@ -319,7 +319,28 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             ViewEndpointFirewallRules = SecurityConfigsView,
             ControlEndpointsFirewall = SecurityConfigsEdit,
             PowerManagementAssign = PowerManagementDeploy,
-            ClientCustomDataManage = CustomDataFormsEdit
+            ClientCustomDataManage = CustomDataFormsEdit,
+        // The names 036's software distribution tools check rights by.
+            ADMINISTRATOR = Administrator,
+            EDIT_PRIVATE_PACKAGE = DistributionPackagesEdit,
+            EDIT_PUBLIC_PACKAGE = DistributionPackagesEditPublic,
+            DEPLOY_PUBLISHED_PACKAGE = DistributionPackagesDeploy,
+            EDIT_PRIVATE_DELIVERY_METHODS = DeliveryMethodsEdit,
+            EDIT_PUBLIC_DELIVERY_METHODS = DeliveryMethodsEditPublic,
+            EDIT_PUBLIC_PATCH_AND_COMPLIANCE = PatchAndComplianceEditPublic,
+            DEPLOY_PATCH_AND_COMPLIANCE = PatchAndComplianceDeploy,
+            EDIT_PUBLIC_SECURITY_CONFIGURATIONS = SecurityConfigsEditPublic,
+            DEPLOY_SECURITY_CONFIGURATIONS = SecurityConfigsDeploy,
+            EDIT_PUBLIC_MANAGE_SCRIPTS = ManageScriptsEditPublic,
+            DEPLOY_MANAGE_SCRIPTS = ManageScriptsDeploy,
+            DEPLOY_CUSTOM_DATA = CustomDataFormsDeploy,
+            DEPLOY_FORM = CustomDataFormsDeploy,
+            DEPLOY_AGENT_SETTINGS = AgentConfigDeploy,
+            EDIT_PUBLIC_AGENT_CONFIG_SETTINGS = AgentConfigEditPublic,
+            DEPLOY_POWER_MANAGEMENT = PowerManagementDeploy,
+            DEPLOY_LINKS = LinkmanagementDeploy,
+            DEPLOY_UDD_STATE = UnmanagedDeviceDiscoveryDeploy,
+            LOCAL_ADMIN_MANAGE_LOCAL_USER = ManageLocalUsersAndGroupsEdit
     }
 
     /// <summary>
