@@ -60,5 +60,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         
         // LDAP Image list
         public const int UnmanagedSystem = 33;
+
+		/// <summary>
+		/// Positions in the package manager's image list (PackageImages): the package manager
+		/// itself shows the all-packages image.
+		/// </summary>
+		public enum ImageIndex
+		{
+			PkgManager = 0
+		}
 	}
 }

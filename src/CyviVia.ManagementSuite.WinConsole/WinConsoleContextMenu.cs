@@ -88,6 +88,16 @@ namespace CyviVia.ManagementSuite.WinConsole
             return Add(name, (EventHandler)null, false, true);
         }
 
+        public WinConsoleMenuItem Add(string name, EventHandler handler)
+        {
+            return Add(name, handler, false, true);
+        }
+
+        public WinConsoleMenuItem Add(string name, EventHandler handler, bool defaultItem)
+        {
+            return Add(name, handler, defaultItem, true);
+        }
+
         public WinConsoleMenuItem Add(string name, EventHandler handler, bool defaultItem, bool enabled)
         {
             WinConsoleMenuItem item = new WinConsoleMenuItem(name, handler, defaultItem, enabled);

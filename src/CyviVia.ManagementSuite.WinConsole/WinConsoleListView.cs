@@ -270,6 +270,9 @@ namespace CyviVia.ManagementSuite.WinConsole
             get { return _properties; }
         }
 
+        /// <summary>The property whose value orders the column (a date rather than its text).</summary>
+        public string SortProperty { get; set; }
+
         public object GetValue(object source)
         {
             foreach (string property in _properties)
@@ -357,6 +360,13 @@ namespace CyviVia.ManagementSuite.WinConsole
             return Add(new WinConsoleColumnHeader(properties, text, width));
         }
 
+        public WinConsoleColumnHeader Add(string property, string sortProperty, string text, int width)
+        {
+            WinConsoleColumnHeader header = Add(property, text, width);
+            header.SortProperty = sortProperty;
+            return header;
+        }
+
         public void Clear()
         {
             _headers.Clear();
@@ -410,8 +420,19 @@ namespace CyviVia.ManagementSuite.WinConsole
 
             public int Compare(object x, object y)
             {
-                int result = string.Compare(Text(x), Text(y), StringComparison.CurrentCultureIgnoreCase);
+                IComparable a = SortValue(x), b = SortValue(y);
+                int result = a != null && b != null && a.GetType() == b.GetType() ? a.CompareTo(b)
+                    : string.Compare(Text(x), Text(y), StringComparison.CurrentCultureIgnoreCase);
                 return _owner.SortAscending ? result : -result;
+            }
+
+            private IComparable SortValue(object item)
+            {
+                WinConsoleColumnHeader header = _owner.SortColumn < _owner.Columns.Count ? _owner.Columns[_owner.SortColumn] as WinConsoleColumnHeader : null;
+                WinConsoleListViewItem listItem = item as WinConsoleListViewItem;
+                if (header == null || header.SortProperty == null || listItem == null)
+                    return null;
+                return new WinConsoleColumnHeader(new string[] { header.SortProperty }, null, 0).GetValue(listItem.Data) as IComparable;
             }
 
             private string Text(object item)

@@ -43,6 +43,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 		public const int PowerShell = 13;
 
 		/// <summary>
+		/// A package group shown in a package tree takes the user packages group image.
+		/// </summary>
+		public enum ImageIndex
+		{
+			FolderIcon = UserPackagesGroup
+		}
+
+		/// <summary>
 		/// Types with no case of their own get the All Packages icon at 0.
 		/// </summary>
 		internal static int ImageIndexFromType(TYPES type)

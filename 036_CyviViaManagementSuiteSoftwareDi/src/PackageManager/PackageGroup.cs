@@ -441,9 +441,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			Package.UpdateGroupMembers(Global.ConnectionString, group.ID);
 
 			int newparentid = 0;
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, out newparentid);
 
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, out newparentid);
 		}
 
 		/// <summary>
@@ -595,10 +595,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			group.Refresh();
 			
 			int newparentid = 0;
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, out newparentid);
 
 			// THIS IS THE GRANDPARENT OF THIS GROUP, WHICH WILL BE CHANGED, NOT THIS GROUP
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, out newparentid);
 
 			return group;
 		}

@@ -125,7 +125,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 					if (GroupIsVisible(child, group))
 					{
 						string sGroupText = String.Empty;
-						CustomGroup.GetPackageGroupData(Global.ConnectionString, child, ref sGroupText);
+						CustomGroup.GetPackageGroupData(Global.ConnectionString, child, out sGroupText);
 						TreeNode childNode = null;
 						// Each folder node gets the folder ID as its Tag and is filled depth
 						// first: all of its subfolders are added before its own packages.

@@ -330,7 +330,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 				foreach (int childGroupIdn in groups)
 				{
 					string childGroupName = string.Empty;
-					CustomGroup.GetPackageGroupData(Global.ConnectionString, childGroupIdn, ref childGroupName);
+					CustomGroup.GetPackageGroupData(Global.ConnectionString, childGroupIdn, out childGroupName);
 
 					TreeNode childNode = null;
 					childNode = parentNode.Nodes.Add(childGroupName);

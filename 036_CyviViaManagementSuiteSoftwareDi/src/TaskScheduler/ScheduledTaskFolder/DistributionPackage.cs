@@ -588,7 +588,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
                         string groupName = string.Empty;
                         // Each group's display name comes back through the ref parameter, one
                         // lookup per group id.
-                        CustomGroup.GetPackageGroupData(Global.ConnectionString, iGroup, ref groupName);
+                        CustomGroup.GetPackageGroupData(Global.ConnectionString, iGroup, out groupName);
                         groupData.Add(new GroupData(iGroup, groupName));
                     }
                 }
