@@ -428,4 +428,14 @@ public interface IAuthProvider
         Verify = FULL_REINSTALL,
         Enabled = USER_DECIDE
     }
+
+    /// <summary>
+    /// 036's names of the heal options an ESWD package offers (HEAL_OPTIONS bits).
+    /// </summary>
+    public enum ESWDOptions
+    {
+        Repair = HEAL_OPTIONS.HEAL,
+        Reinstall = HEAL_OPTIONS.FULL_REINSTALL,
+        UserChoice = HEAL_OPTIONS.USER_DECIDE
+    }
 }

@@ -27,6 +27,24 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			return path != null && path.IndexOfAny(InvalidPathChars) < 0 && !HasControlChars(path);
 		}
 
+		/// <summary>
+		/// The folder above a path (a UNC share, an HTTP address or a local folder); the root itself
+		/// (the share, the host, the drive) has no parent and stays as it is.
+		/// </summary>
+		public static string GetParentPath(string path)
+		{
+			if (string.IsNullOrEmpty(path))
+				return path;
+			string trimmed = path.TrimEnd('\\', '/');
+			int root = IsHTTPPath(trimmed) ? trimmed.IndexOf('/', trimmed.IndexOf("//") + 2)
+				: trimmed.StartsWith("\\\\") ? trimmed.IndexOf('\\', trimmed.IndexOf('\\', 2) + 1)
+				: trimmed.IndexOf(':') + 1;
+			int last = trimmed.LastIndexOfAny(new char[] { '\\', '/' });
+			if (root < 0 || last < root)
+				return path;
+			return trimmed.Substring(0, last + 1);
+		}
+
 		private static bool HasControlChars(string text)
 		{
 			foreach (char c in text)
