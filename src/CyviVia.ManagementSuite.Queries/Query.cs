@@ -68,6 +68,33 @@ namespace CyviVia.ManagementSuite.Queries
 		}
 
 		/// <summary>
+		/// The public queries (owned by console user 1), by name.
+		/// </summary>
+		public static QueryInfo[] GetSortedNamesAndIdsOfPublicUserQueries(string connectionString)
+		{
+			using (CyviViaDatabase database = new DatabaseProvider(connectionString).Database)
+			{
+				DataTable table = database.ExecuteDataTableP("SELECT Query_Idn, Name FROM Query WHERE ConsoleUser_Idn = ? ORDER BY Name", 1);
+				QueryInfo[] queries = new QueryInfo[table.Rows.Count];
+				for (int i = 0; i < queries.Length; i++)
+					queries[i] = new QueryInfo(Convert.ToInt32(table.Rows[i]["Query_Idn"]), Convert.ToString(table.Rows[i]["Name"]));
+				return queries;
+			}
+		}
+
+		/// <summary>
+		/// One query's id and name, whoever owns it; null for an unknown query.
+		/// </summary>
+		public static QueryInfo GetQueryInfo(string connectionString, int queryId)
+		{
+			using (CyviViaDatabase database = new DatabaseProvider(connectionString).Database)
+			{
+				DataRow row = database.ExecuteRowP("SELECT Query_Idn, Name FROM Query WHERE Query_Idn = ?", queryId);
+				return row == null ? null : new QueryInfo(queryId, Convert.ToString(row["Name"]));
+			}
+		}
+
+		/// <summary>
 		/// The query's name and owner; null for an unknown query.
 		/// </summary>
 		public static QueryOwner GetQueryOwnerInfo(int queryId)
@@ -101,6 +128,36 @@ namespace CyviVia.ManagementSuite.Queries
 		public int Owner
 		{
 			get { return _owner; }
+		}
+	}
+
+	/// <summary>
+	/// A saved query as a choice in a list: its id, shown by its name.
+	/// </summary>
+	public class QueryInfo
+	{
+		private readonly int _id;
+		private readonly string _name;
+
+		public QueryInfo(int id, string name)
+		{
+			_id = id;
+			_name = name;
+		}
+
+		public int Id
+		{
+			get { return _id; }
+		}
+
+		public string Name
+		{
+			get { return _name; }
+		}
+
+		public override string ToString()
+		{
+			return _name;
 		}
 	}
 }
