@@ -283,7 +283,9 @@ public interface IAuthProvider
     public enum Relationships
     {
         Dependent = 0,
-        Conflict = 1
+        Conflict = 1,
+        // 036's name of a package's dependencies.
+        DEPENDENCIES = Dependent
     }
 
     public enum SourceType : int

@@ -24,7 +24,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			INIT = 0, 
 			WORKING, 
 			COMPLETE, 
-			FAILED 
+			FAILED,
+			// 036's names of the two end states: the files were found (results are ready), or not.
+			ParseMsiSuccess = COMPLETE,
+			ParseMsiFindDone = COMPLETE,
+			ParseMsiFailed = FAILED,
+			ParseMsiAddDone = FAILED
 		};
 
 		private string srcPath;

@@ -22,7 +22,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		/// <summary>
 		/// Implicit numbering makes MSI 1, PowerShell 2 and Other 3.
 		/// </summary>
-		public enum ComboboxFilterType { All = 0, MSI, PowerShell, Other };
+		public enum ComboboxFilterType { All = 0, MSI, PowerShell, Other,
+			// 036's names: the template types its dialogs filter by (all three types for MSIandOTHER).
+			eAll = All, eMSI = MSI, ePowerShell = PowerShell, eOther = Other, MSIandOTHER = All, POWERSHELL = PowerShell, OTHER = Other };
 
 		public static string FilterTypeAll { get { return L10n.GetString("ComboBox.ReturnCodeMappingTemplateTypeAll"); } }
 		public static string FilterTypeMSI { get { return L10n.GetString("ComboBox.ReturnCodeMappingTemplateTypeMSI"); } }
