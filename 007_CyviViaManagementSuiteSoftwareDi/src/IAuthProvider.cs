@@ -112,7 +112,8 @@ public interface IAuthProvider
         UserPackages = User,
         USER_PACKAGES = User,
         USER_OR_USER_GROUP = User,
-        FilterPublished = Published
+        FilterPublished = Published,
+        SELF = My
     }
     
     public enum TYPES
@@ -182,7 +183,10 @@ public interface IAuthProvider
         All = ALL,
         AnyType = ALL,
         TYPE_PACKAGES = ALL,
-        ALL_DISTRIBUTABLE_PACKAGES = ALL
+        ALL_DISTRIBUTABLE_PACKAGES = ALL,
+        MAC = MACINTOSH,
+        BATCH = BATCH_FILE,
+        WINDOWSSCRIPTHOST = WINDOWS_SCRIPT
     }
 
     #region TaskMachineStatus DB values

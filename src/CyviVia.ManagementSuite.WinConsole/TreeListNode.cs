@@ -284,10 +284,17 @@ namespace CyviVia.ManagementSuite.WinConsole
             return true;
         }
 
+        /// <summary>The tool's tree fills a node's children when it is expanded (every node's).</summary>
+        public bool ShowOnExpand { get; set; }
+
+        /// <summary>When set, Refresh keeps the child nodes and only shows the list again.</summary>
+        public bool RefreshNoClear { get; set; }
+
         /// <summary>Re-reads the children and, when this node is selected, its list.</summary>
         public virtual void Refresh()
         {
-            _treeNodesShown = false;
+            if (!RefreshNoClear)
+                _treeNodesShown = false;
             ShowTreeNodes();
             if (TreeView != null && TreeView.SelectedNode == this)
                 ShowListItems();
@@ -343,6 +350,24 @@ namespace CyviVia.ManagementSuite.WinConsole
             HandleDelete(args != null ? args.Nodes : new TreeListNodeCollection(this));
         }
 
+        /// <summary>The Copy command on this node's selection.</summary>
+        public void Copy()
+        {
+            Copy(false);
+        }
+
+        /// <summary>The Properties command.</summary>
+        public void Properties()
+        {
+            OnProperties();
+        }
+
+        /// <summary>True when the nodes waiting for a paste were cut.</summary>
+        protected static bool IsCutting
+        {
+            get { return _cutting; }
+        }
+
         private void Copy(bool cutting)
         {
             TreeListNodeCollection nodes = SelectedNodes;
@@ -353,7 +378,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             }
         }
 
-        private void Paste()
+        public void Paste()
         {
             ItemPaste(_cutting, _cutCopyNodes);
             if (_cutting)
@@ -512,6 +537,23 @@ namespace CyviVia.ManagementSuite.WinConsole
                 _treeView.SelectedNode = node;
             foreach (TreeNode child in node.Nodes)
                 Restore(child);
+        }
+    }
+
+    /// <summary>A TreeRefresh of a node's tree for the length of a using block.</summary>
+    public sealed class DisposableTreeRefresh : IDisposable
+    {
+        private readonly TreeRefresh _refresh;
+
+        public DisposableTreeRefresh(TreeNode root)
+        {
+            _refresh = new TreeRefresh(root == null ? null : root.TreeView, root);
+            _refresh.BeginRefresh();
+        }
+
+        public void Dispose()
+        {
+            _refresh.EndRefresh();
         }
     }
 }

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using TreeNode = System.Windows.Forms.TreeNode;
 using L10n = CyviVia.ManagementSuite.SoftwareDistribution.Business.L10n;
 using LVUI = CyviVia.ManagementSuite.WinConsole;
+using CyviVia.ManagementSuite.WinConsole;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 {

@@ -61,6 +61,11 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
         public string Name
         {
             get { return _eCustomGroup.Name; }
+            set
+            {
+                _eCustomGroup.Name = value;
+                Text = value;
+            }
         }
 
         public ECustomGroup ECustomGroup
@@ -89,6 +94,8 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
         protected virtual string AddMemberMenuItem { get { return null; } }
         protected virtual TreeListNode AddMemberRootNode { get { return null; } }
         protected virtual string MemberFormText { get { return Text; } }
+        protected virtual bool AllowChildGroups { get { return true; } }
+        protected virtual bool AllowMembers { get { return true; } }
         public abstract string MemberTable { get; }
 
         protected abstract ArrayList FillMembers();
@@ -117,6 +124,28 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
             Items.Add(member);
             if (ShowMembersInTree)
                 Nodes.Add(member);
+        }
+
+        /// <summary>Reads the group's subgroups and members again, and its parent group's too.</summary>
+        public void TriggerGroupRefresh(bool refreshParent)
+        {
+            TriggerGroupRefresh(refreshParent, false);
+        }
+
+        /// <summary>As above; refreshSubGroups also reads each subgroup again.</summary>
+        public void TriggerGroupRefresh(bool refreshParent, bool refreshSubGroups)
+        {
+            Refresh();
+            if (refreshSubGroups)
+            {
+                foreach (TreeNode node in Nodes)
+                {
+                    if (node is CustomGroup)
+                        ((CustomGroup)node).TriggerGroupRefresh(false, true);
+                }
+            }
+            if (refreshParent && Parent is CustomGroup)
+                ((CustomGroup)Parent).TriggerGroupRefresh(false, false);
         }
 
         public override void Refresh()
