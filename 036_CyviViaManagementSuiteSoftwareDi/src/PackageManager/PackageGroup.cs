@@ -23,6 +23,7 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.SWD.Package.Business;
 using CyviVia.SWD.Package.Data;
 using CustomGroup = CyviVia.ManagementSuite.WinConsole.Groups.CustomGroup;
+using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 {

@@ -25,6 +25,7 @@ using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.ManagementSuite.PanelObjectInterface;
 using CyviVia.ManagementSuite.WinConsole.Tools;
+using WarningException = CyviVia.ManagementSuite.SoftwareDistribution.Business.WarningException;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 {        

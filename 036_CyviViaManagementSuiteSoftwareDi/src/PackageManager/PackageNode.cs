@@ -17,6 +17,9 @@ using CyviVia.SWD.Package.Business;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.Errors;
+using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
+using PackageNotFoundException = CyviVia.ManagementSuite.SoftwareDistribution.Business.PackageNotFoundException;
+using CustomGroup = CyviVia.ManagementSuite.WinConsole.Groups.CustomGroup;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 {

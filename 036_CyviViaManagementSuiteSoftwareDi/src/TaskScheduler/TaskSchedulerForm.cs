@@ -19,6 +19,7 @@ using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.Errors;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole.Users;
+using WarningException = CyviVia.ManagementSuite.SoftwareDistribution.Business.WarningException;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 {
