@@ -13,8 +13,6 @@ using System;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.DeliveryMethodPages;
-using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.PackageExport;
-using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.SoftDistImport;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 {

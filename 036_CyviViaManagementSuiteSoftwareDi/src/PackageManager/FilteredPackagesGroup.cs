@@ -11,7 +11,6 @@ using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Help;
 using CyviVia.SWD.Package.Business;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.FilteredPackages;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.FilteredPackages;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager

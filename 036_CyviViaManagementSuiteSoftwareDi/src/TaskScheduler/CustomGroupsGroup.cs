@@ -12,7 +12,6 @@ using System.Data;
 using System.Windows.Forms;
 
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.RelayServers;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Console.CopyToCores;
 using CyviVia.ManagementSuite.Data;

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.RelayServers;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.WinConsole;
 

@@ -16,7 +16,6 @@ using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Groups;
 using CyviVia.ManagementSuite.WinConsole.Queries;
 
-using MagicLibrary;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 {	

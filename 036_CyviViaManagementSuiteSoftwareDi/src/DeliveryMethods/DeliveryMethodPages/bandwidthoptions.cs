@@ -16,7 +16,6 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 
     using CyviVia.ManagementSuite.PanelObjectInterface;
     using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-    using CyviVia.ManagementSuite.Win32Api;
 
     using CyviVia.ManagementSuite.WinConsole.Help;
 

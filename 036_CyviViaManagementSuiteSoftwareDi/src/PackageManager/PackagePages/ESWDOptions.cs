@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using System.Resources;
 using CyviVia.ManagementSuite.PanelObjectInterface;
 using business = CyviVia.ManagementSuite.SoftwareDistribution.Business;
-using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.UIComponents;
 using CyviVia.ManagementSuite.WinConsole.Help;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackagePages

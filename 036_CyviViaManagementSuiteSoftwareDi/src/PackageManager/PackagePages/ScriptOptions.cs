@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.PanelObjectInterface;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
-using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.UIComponents;
 using CyviVia.ManagementSuite.WinConsole.Help;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackagePages
