@@ -47,7 +47,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 		private CyviVia.ManagementSuite.ldPropertySheet.ldPropertySheetDialog	_dialog						= null;
 		private PackagePages.PackageInformation						_pkgInfoPage				= null;
 		private PackagePages.AdditionalFiles						_pkgAdditionalFilesPage		= null;
-		private CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.SheetTitleControl	_titleCtrl					= null;
+		private CyviVia.ManagementSuite.SoftwareDistribution.WinUI.SheetTitleControl	_titleCtrl					= null;
 		private bool												_committed					= false;	// set once the package has been committed
 
 		/// <summary>
