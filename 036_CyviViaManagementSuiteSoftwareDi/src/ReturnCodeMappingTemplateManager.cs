@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinConsole.Console.CopyToCores;
 using CyviVia.SWD.Package.Data;
 
 using CyviViaPackage = CyviVia.SWD.Package.Data.Package;

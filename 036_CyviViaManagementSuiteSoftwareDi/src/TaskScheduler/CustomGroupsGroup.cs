@@ -13,7 +13,6 @@ using System.Windows.Forms;
 
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.WinConsole;
-using CyviVia.ManagementSuite.WinConsole.Console.CopyToCores;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using Global=CyviVia.ManagementSuite.WinConsole.Global;

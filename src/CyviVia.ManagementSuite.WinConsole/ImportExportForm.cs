@@ -1,0 +1,45 @@
+using System.IO;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Data;
+
+namespace CyviVia.ManagementSuite.WinConsole
+{
+    /// <summary>
+    /// Export writes items (an ExportableContainer) to a file the user picks; Import reads such a
+    /// file back and saves its items on this core, into the given custom group when one is given.
+    /// </summary>
+    public static class ImportExportForm
+    {
+        private const string Filter = "Exported items (*.xml)|*.xml|All files (*.*)|*.*";
+
+        public static bool Export(IWin32Window owner, Exportable items)
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog { Filter = Filter, DefaultExt = "xml" })
+            {
+                if (dialog.ShowDialog(owner) != DialogResult.OK)
+                    return false;
+                File.WriteAllBytes(dialog.FileName, items.ExportToByteArray());
+                return true;
+            }
+        }
+
+        public static bool Import(IWin32Window owner, object target)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog { Filter = Filter })
+            {
+                if (dialog.ShowDialog(owner) != DialogResult.OK)
+                    return false;
+                ExportableContainer container = (ExportableContainer)Exportable.ImportFromByteArray(File.ReadAllBytes(dialog.FileName), typeof(ExportableContainer));
+                ECustomGroup group = target as ECustomGroup;
+                foreach (Exportable item in container.Items)
+                {
+                    item.MakeNameUnique();
+                    item.SaveToDB();
+                    if (group != null)
+                        group.AddMember(item);
+                }
+                return true;
+            }
+        }
+    }
+}
