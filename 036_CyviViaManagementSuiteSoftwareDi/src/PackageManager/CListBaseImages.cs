@@ -80,6 +80,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			}
 		}
 
+		internal static int ImageIndexFromType(int type)
+		{
+			return ImageIndexFromType((TYPES)type);
+		}
+
 		/// <summary>
 		/// UserPackages shares the MyPackagesGroup icon at 6, not UserPackagesGroup at 10;
 		/// unmatched filters get 0.

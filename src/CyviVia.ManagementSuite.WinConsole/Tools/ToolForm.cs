@@ -101,5 +101,27 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
             }
             base.OnFormClosing(e);
         }
+
+        /// <summary>The tool's content in the console: the window and its controls.</summary>
+        public ToolContent Content
+        {
+            get { return new ToolContent(this); }
+        }
+    }
+
+    /// <summary>What a tool window shows: Control is the window itself.</summary>
+    public class ToolContent
+    {
+        private readonly Control _control;
+
+        public ToolContent(Control control)
+        {
+            _control = control;
+        }
+
+        public Control Control
+        {
+            get { return _control; }
+        }
     }
 }
