@@ -8,6 +8,17 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
         void SelectAndScheduleTask(int taskID);
     }
 
+    /// <summary>
+    /// A node of another tool that stands for a task configuration (dropped on the scheduled
+    /// tasks tool, it becomes a task of that configuration under that name).
+    /// </summary>
+    public interface ITaskConfigNode
+    {
+        int TaskConfigId { get; }
+
+        string TaskName { get; }
+    }
+
     /// <summary>The distribution packages tool, as other tools reach it.</summary>
     public interface IPackageManager
     {
