@@ -38,4 +38,14 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
             SelectedImageIndex = selectedImageIndex;
         }
     }
+
+    /// <summary>A group of devices of the network view (its ID names the device group to target).</summary>
+    public class DeviceGroup : Group
+    {
+        public DeviceGroup(string text, int id, int imageIndex)
+            : base(text, imageIndex, imageIndex)
+        {
+            ID = id;
+        }
+    }
 }
