@@ -88,7 +88,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			OffBusyCanceled = 1,
 			Failed = 0,
 			All = 2,
-			FailedRetrying = 3
+			FailedRetrying = 3,
+			// 036's name of the type its reschedule list leaves out.
+			NoReschedule = None
 		}
 
 		/// <summary>
