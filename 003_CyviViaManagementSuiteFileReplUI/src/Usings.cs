@@ -4,3 +4,5 @@ global using RollingLog = CyviVia.ManagementSuite.Diagnostics.RollingLog;
 // and, where System.Data is also used, as CommandType.
 global using ShutdownReboot = CyviVia.ManagementSuite.WinConsole.ShutdownReboot;
 global using CommandType = CyviVia.ManagementSuite.WinConsole.ShutdownReboot.CommandType;
+// The tree node kind of custom group (007 has a data class of the same name).
+global using CustomGroup = CyviVia.ManagementSuite.WinConsole.Groups.CustomGroup;

@@ -118,7 +118,8 @@ public interface IAuthProvider
         UserPackages = User,
         USER_PACKAGES = User,
         USER_OR_USER_GROUP = User,
-        FilterPublished = Published
+        FilterPublished = Published,
+        SELF = My
     }
     
     public enum TYPES
@@ -195,7 +196,9 @@ public interface IAuthProvider
         All = ALL,
         AnyType = ALL,
         TYPE_PACKAGES = ALL,
-        ALL_DISTRIBUTABLE_PACKAGES = ALL
+        ALL_DISTRIBUTABLE_PACKAGES = ALL,
+        MAC = MACINTOSH,
+        WINDOWSSCRIPTHOST = WINDOWS_SCRIPT
     }
 
     #region TaskMachineStatus DB values
@@ -296,7 +299,9 @@ public interface IAuthProvider
     public enum Relationships
     {
         Dependent = 0,
-        Conflict = 1
+        Conflict = 1,
+        // 036's name of a package's dependencies.
+        DEPENDENCIES = Dependent
     }
 
     public enum SourceType : int
@@ -447,5 +452,15 @@ public interface IAuthProvider
         // heal the user decides on needs no switch.
         Verify = FULL_REINSTALL,
         Enabled = USER_DECIDE
+    }
+
+    /// <summary>
+    /// 036's names of the heal options an ESWD package offers (HEAL_OPTIONS bits).
+    /// </summary>
+    public enum ESWDOptions
+    {
+        Repair = HEAL_OPTIONS.HEAL,
+        Reinstall = HEAL_OPTIONS.FULL_REINSTALL,
+        UserChoice = HEAL_OPTIONS.USER_DECIDE
     }
 }

@@ -93,7 +93,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			// 037's names.
 			RESCHEDULE_ALL = All,
 			RESCHEDULE_FAILED = Failed,
-			RESCHEDULE_BUSY = OffBusyCanceled
+			RESCHEDULE_BUSY = OffBusyCanceled,
+			// 036's name of the type its reschedule list leaves out.
+			NoReschedule = None
 		}
 
 		/// <summary>

@@ -163,6 +163,33 @@ namespace CyviVia.ManagementSuite.Queries
 		}
 
 		/// <summary>
+		/// The public queries (owned by console user 1), by name.
+		/// </summary>
+		public static QueryInfo[] GetSortedNamesAndIdsOfPublicUserQueries(string connectionString)
+		{
+			using (CyviViaDatabase database = new DatabaseProvider(connectionString).Database)
+			{
+				DataTable table = database.ExecuteDataTableP("SELECT Query_Idn, Name FROM Query WHERE ConsoleUser_Idn = ? ORDER BY Name", 1);
+				QueryInfo[] queries = new QueryInfo[table.Rows.Count];
+				for (int i = 0; i < queries.Length; i++)
+					queries[i] = new QueryInfo(Convert.ToString(table.Rows[i]["Name"]), Convert.ToInt32(table.Rows[i]["Query_Idn"]));
+				return queries;
+			}
+		}
+
+		/// <summary>
+		/// One query's id and name, whoever owns it; null for an unknown query.
+		/// </summary>
+		public static QueryInfo GetQueryInfo(string connectionString, int queryId)
+		{
+			using (CyviViaDatabase database = new DatabaseProvider(connectionString).Database)
+			{
+				DataRow row = database.ExecuteRowP("SELECT Query_Idn, Name FROM Query WHERE Query_Idn = ?", queryId);
+				return row == null ? null : new QueryInfo(Convert.ToString(row["Name"]), queryId);
+			}
+		}
+
+		/// <summary>
 		/// The query's name and owner; null for an unknown query.
 		/// </summary>
 		public static QueryOwner GetQueryOwnerInfo(int queryId)
@@ -211,6 +238,12 @@ namespace CyviVia.ManagementSuite.Queries
 		{
 			Name = name;
 			Id = id;
+		}
+
+		/// <summary>Shown by its name in a list of choices.</summary>
+		public override string ToString()
+		{
+			return Name;
 		}
 	}
 }

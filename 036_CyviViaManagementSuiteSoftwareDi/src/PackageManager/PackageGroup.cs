@@ -23,6 +23,7 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.SWD.Package.Business;
 using CyviVia.SWD.Package.Data;
 using CustomGroup = CyviVia.ManagementSuite.WinConsole.Groups.CustomGroup;
+using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 {
@@ -441,9 +442,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			Package.UpdateGroupMembers(Global.ConnectionString, group.ID);
 
 			int newparentid = 0;
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, out newparentid);
 
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, out newparentid);
 		}
 
 		/// <summary>
@@ -595,10 +596,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			group.Refresh();
 			
 			int newparentid = 0;
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, group.ID, out newparentid);
 
 			// THIS IS THE GRANDPARENT OF THIS GROUP, WHICH WILL BE CHANGED, NOT THIS GROUP
-			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, ref newparentid);
+			Business.CustomGroup.GetCustomGroupParent(Global.ConnectionString, newparentid, out newparentid);
 
 			return group;
 		}
