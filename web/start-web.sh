@@ -40,7 +40,7 @@ WEB_APPS=(
     "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  client.svc/platform/ios/1/iphone"
     "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
     "/cyvivia/managementsuite/apmservice  054_CyviViaManagementSuiteSoftwareDi/src  ApmService  PolicyRequest.asmx?wsdl"
-    "/cyvivia/ManagementSuite/Core/core.secure  stubs/CustJobRemoteService  CoreSecure  CustJobRemote.asmx?wsdl"
+    "/cyvivia/ManagementSuite/Core/core.secure  013_core/src/core/secure,stubs/CustJobRemoteService  CoreSecure  CoreRequest.asmx?wsdl"
 )
 
 # Files of a part that belong on the site (markup, config and static content).
@@ -59,7 +59,7 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 
 # 3. Site folders: markup beside web.config, assemblies in bin/. The data-service components that
 # 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
-# which is a web app's setup folder.
+# which is a web app's setup folder; so does PanelManager.dll (with its dllmap), which 013's AgentConfig loads there.
 declare -A applications
 # IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
 # app's path, in whatever case it comes, on to the app under its own spelling.
@@ -84,7 +84,7 @@ for entry in "${WEB_APPS[@]}"; do
     cp "$main"/bin/Debug/*.dll "$dest/bin/"
     cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.so "$dest/bin/" 2>/dev/null || true
-    for dll in "$dest"/bin/CyviVia.DataServices.*.dll; do
+    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll*; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
     applications[$port]="${applications[$port]:+${applications[$port]},}$vpath:$dest/"

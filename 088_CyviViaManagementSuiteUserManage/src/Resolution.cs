@@ -319,7 +319,9 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             ViewEndpointFirewallRules = SecurityConfigsView,
             ControlEndpointsFirewall = SecurityConfigsEdit,
             PowerManagementAssign = PowerManagementDeploy,
-            ClientCustomDataManage = CustomDataFormsEdit
+            ClientCustomDataManage = CustomDataFormsEdit,
+        // The name 013's core services check remote execution by.
+            Inventory_Agent_ExecuteRemoteCommands = ExecuteProgramsEdit
     }
 
     /// <summary>

@@ -455,6 +455,14 @@ namespace CyviVia.ManagementSuite.Database
             return ToInt(ExecuteScalarObject("select @@IDENTITY", null), 0);
         }
 
+        /// <summary>
+        /// The identity of the row last inserted on this connection (the table is the one it went to).
+        /// </summary>
+        public int GetIdentity(string tableName)
+        {
+            return ToInt(ExecuteScalarObject("select @@IDENTITY", null), 0);
+        }
+
         public int ExecuteInsert(string tableName, string[] columnNames, object[] columnValues)
         {
             return ExecuteInsertP(tableName, columnNames, columnValues);

@@ -514,7 +514,7 @@ namespace core.secure
 				CyviVia.Shared.RAXfer.RAXfer.Initialize();
 
 				int sendret = CyviVia.Shared.RAXfer.RAXfer.HTTPRequest(ipAddress, "", "POST", "/ldclient/ldprovset.cgi/regwatch", null, null, Encoding.Default.GetBytes(xmlConfig),
-					ref nHTTP, ref msg, ref responseBytes);
+					out nHTTP, out msg, out responseBytes);
                 CyviVia.Shared.RAXfer.RAXfer.Terminate();
 				string result = String.Format("HTTP = {0}, RAXfer = {1}.", nHTTP, sendret); // do not localize
 				RollingLog.Log(result);

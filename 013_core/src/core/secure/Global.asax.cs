@@ -5,10 +5,8 @@ using System.Web;
 using System.Web.SessionState;
 using System.Web.Services;
 using System.Web.Security;
-using LDRemoteControl;
 
 using CyviVia.ManagementSuite.Diagnostics;
-using CyviVia.ManagementSuite.IPlanet.Security;
 
 namespace core.secure
 {

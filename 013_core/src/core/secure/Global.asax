@@ -1,0 +1,1 @@
+<%@ Application Inherits="core.secure.Global" Language="C#" %>
