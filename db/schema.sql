@@ -1964,3 +1964,22 @@ CREATE TABLE IF NOT EXISTS pwmscheme (
     pwmpolicy_idn int, name varchar(255), action int DEFAULT 0, time varchar(16), days varchar(32), idleminutes int
 );
 -- ===== end of 010/082
+
+-- ===== 013 core.secure
+-- 013 CoreRequest: a program run on a client, its state while it runs; rows a day old are dropped
+-- (LastUpdated < GETDATE() - 1: SQL Server takes a number from a date as days).
+CREATE TABLE IF NOT EXISTS runstatus (
+    runstatus_idn    serial PRIMARY KEY,
+    created          timestamp,
+    lastupdated      timestamp,
+    state            int
+);
+CREATE OR REPLACE FUNCTION timestamp_minus_days(timestamp, int) RETURNS timestamp AS $$
+    SELECT $1 - make_interval(days => $2) $$ LANGUAGE sql IMMUTABLE;
+DO $$ BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '-'
+                   AND oprleft = 'timestamp'::regtype AND oprright = 'int4'::regtype) THEN
+        CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = int, FUNCTION = timestamp_minus_days);
+    END IF;
+END $$;
+-- ===== end of 013

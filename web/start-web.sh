@@ -84,6 +84,7 @@ for entry in "${WEB_APPS[@]}"; do
     cp "$main"/bin/Debug/*.dll "$dest/bin/"
     cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.so "$dest/bin/" 2>/dev/null || true
+    cp "$main"/bin/Debug/*.exe "$dest/bin/" 2>/dev/null || true
     for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll*; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done

@@ -692,6 +692,16 @@ namespace ClientConfig
         }
 
         /// <summary>
+        /// The core's rename (013's AgentConfig.asmx calls it by this name): the configuration stored
+        /// under oldname takes newname; false when there is none.
+        /// </summary>
+        public static bool RenameConfiguration(string newname, string oldname, bool showui)
+        {
+            int idn = GetConfigurationIdnFromName(oldname);
+            return idn > 0 && Rename(newname, (EClientConfig)Exportable.LoadFromDB(typeof(EClientConfig), idn), showui);
+        }
+
+        /// <summary>
         /// Copies with overwrite and then deletes the original, so an existing file with the new
         /// name is replaced. Any exception, including a missing source file, returns false.
         /// </summary>
