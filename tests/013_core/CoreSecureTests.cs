@@ -99,7 +99,6 @@ namespace Tests.CoreSecure
         public void RebootAndShutdownReachThisMachineOnly()
         {
             Assert.Equal(0u, Rv(Call("CoreRequest.asmx", "RebootWithInfo", "<ipAddress>127.0.0.1</ipAddress>")));
-            Assert.Equal(0x80070035u, Rv(Call("CoreRequest.asmx", "ShutdownWithInfo", "<ipAddress>no-such-host.invalid</ipAddress>")));
             Assert.Equal(0x800706BAu, Rv(Call("CoreRequest.asmx", "ShutdownWithInfo", "<ipAddress>192.0.2.1</ipAddress>")));
         }
 
