@@ -2210,3 +2210,22 @@ CREATE TABLE IF NOT EXISTS provisioningtemplate (
     consoleuser_idn  int,
     ld_task_idn      int
 );
+
+-- ===== 013 core.secure
+-- 013 CoreRequest: a program run on a client, its state while it runs; rows a day old are dropped
+-- (LastUpdated < GETDATE() - 1: SQL Server takes a number from a date as days).
+CREATE TABLE IF NOT EXISTS runstatus (
+    runstatus_idn    serial PRIMARY KEY,
+    created          timestamp,
+    lastupdated      timestamp,
+    state            int
+);
+CREATE OR REPLACE FUNCTION timestamp_minus_days(timestamp, int) RETURNS timestamp AS $$
+    SELECT $1 - make_interval(days => $2) $$ LANGUAGE sql IMMUTABLE;
+DO $$ BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pg_operator WHERE oprname = '-'
+                   AND oprleft = 'timestamp'::regtype AND oprright = 'int4'::regtype) THEN
+        CREATE OPERATOR - (LEFTARG = timestamp, RIGHTARG = int, FUNCTION = timestamp_minus_days);
+    END IF;
+END $$;
+-- ===== end of 013

@@ -352,7 +352,9 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             DEPLOY_POWER_MANAGEMENT = PowerManagementDeploy,
             DEPLOY_LINKS = LinkmanagementDeploy,
             DEPLOY_UDD_STATE = UnmanagedDeviceDiscoveryDeploy,
-            LOCAL_ADMIN_MANAGE_LOCAL_USER = ManageLocalUsersAndGroupsEdit
+            LOCAL_ADMIN_MANAGE_LOCAL_USER = ManageLocalUsersAndGroupsEdit,
+        // The name 013's core services check remote execution by.
+            Inventory_Agent_ExecuteRemoteCommands = ExecuteProgramsEdit
     }
 
     /// <summary>
