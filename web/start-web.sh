@@ -125,13 +125,17 @@ fi
 # Native stand-ins (.so) that web apps map DLLs to are found in their sites' bin folders.
 export LD_LIBRARY_PATH="$(ls -d "$RUN"/sites/*/bin | paste -sd:)${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 # Windows paths (backslashes) of the web apps map to files (MONO_IOMAP); event log entries go to
-# Mono's local event log (/var/lib/mono/eventlog).
+# Mono's local event log (/var/lib/mono/eventlog). The servers run in the root folder, as a Windows
+# process's paths are whole from its drive: a path read from a "file:///" address without that prefix
+# (013's GetAssemblyPath) is then the file's own.
+pushd / > /dev/null
 for port in "${!applications[@]}"; do
     name=fastcgi; [ "$port" = "$FCGI_PORT" ] || name="fastcgi-$port"
     MONO_IOMAP=all MONO_EVENTLOG_TYPE=local nohup fastcgi-mono-server4 "/applications=${applications[$port]}" "/socket=tcp:127.0.0.1:$port" \
         > "$RUN/$name.log" 2>&1 < /dev/null &
     echo $! > "$RUN/$name.pid"
 done
+popd > /dev/null
 # 037 signs its callers in against this file (web/nginx.conf); kept across restarts.
 mkdir -p "$HERE/run" && touch "$HERE/run/mbsdk.htpasswd"
 nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"
