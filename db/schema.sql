@@ -2210,6 +2210,25 @@ CREATE TABLE IF NOT EXISTS provisioningtemplate (
     consoleuser_idn  int,
     ld_task_idn      int
 );
+-- The snap-in of its tasks (PSchedulerTask gives each a configuration named after the template).
+INSERT INTO ld_schedule_exe (exe_name) SELECT 'Server Provisioning'
+    WHERE NOT EXISTS (SELECT 1 FROM ld_schedule_exe WHERE exe_name = 'Server Provisioning');
+-- 037 ListMachines and GetRemoteLog (inventory paths through IDALLib's GetSQL): "Computer"."Network" is the
+-- NetworkSoftware table (AddComputerEx's NIC address), TCPIP's subnet mask, the agent's client path.
+INSERT INTO metaobjects (objectname, def, enu) SELECT 'NetworkSoftware', 'Network', 'Network'
+    WHERE NOT EXISTS (SELECT 1 FROM metaobjects WHERE objectname = 'NetworkSoftware');
+ALTER TABLE tcpip ADD COLUMN IF NOT EXISTS subnetmask varchar(64);
+-- AddComputerEx's asset tag.
+CREATE TABLE IF NOT EXISTS compsystem (
+    compsystem_idn   serial PRIMARY KEY,
+    computer_idn     int,
+    assettag         varchar(255)
+);
+CREATE TABLE IF NOT EXISTS cyviviamanagement (
+    cyviviamanagement_idn serial PRIMARY KEY,
+    computer_idn     int,
+    clientpath       varchar(1024)
+);
 
 -- ===== 013 core.secure
 -- 013 CoreRequest: a program run on a client, its state while it runs; rows a day old are dropped

@@ -98,4 +98,8 @@ SQL
 #    as /ldlogon; the first is a link to the second.
 mkdir -p /ldlogon "/$CORE"
 [ -e "/$CORE/ldlogon" ] || ln -s /ldlogon "/$CORE/ldlogon"
+# So is its ldmain share, \\<core>\ldmain, whose scripts folder 037 writes its INI scripts to (named
+# "scripts" and "Scripts" there, the same folder on Windows).
+mkdir -p "/$CORE/ldmain/scripts"
+[ -e "/$CORE/ldmain/Scripts" ] || ln -s scripts "/$CORE/ldmain/Scripts"
 echo "database $DB_NAME on $SOURCE (port $PORT) ready; core $CORE"

@@ -61,6 +61,7 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 # 3. Site folders: markup beside web.config, assemblies in bin/. The data-service components that
 # 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
 # which is a web app's setup folder; so does PanelManager.dll (with its dllmap), which 013's AgentConfig loads there.
+# So does directorymanager.Business.dll, which 088 (037's sign-in) loads there to resolve a user's groups.
 declare -A applications
 # IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
 # app's path, in whatever case it comes, on to the app under its own spelling.
@@ -89,6 +90,7 @@ for entry in "${WEB_APPS[@]}"; do
     for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll*; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
+    [ ! -f "$dest/bin/directorymanager.Business.dll" ] || cp "$dest/bin/directorymanager.Business.dll" "$dest/"
     applications[$port]="${applications[$port]:+${applications[$port]},}$vpath:$dest/"
     pattern="$(printf '%s' "$vpath" | sed 's/[.]/\\./g')"
     cat >> "$LOCATIONS" <<LOCATION

@@ -22,6 +22,30 @@ namespace CyviVia.ManagementSuite.MBSDK
 			public CallerSid User;
 		}
 
+		/// <summary>
+		/// The web host's sign-in as ASP.NET's user (web.config): Mono's ASP.NET takes AUTH_USER from
+		/// the request's user, which nothing sets from the front server's REMOTE_USER. Read from the
+		/// worker request, as the server variables, once read, keep the AUTH_USER they found.
+		/// </summary>
+		public class CallerModule : IHttpModule
+		{
+			public void Init(HttpApplication application)
+			{
+				application.AuthenticateRequest += delegate
+				{
+					HttpContext context = application.Context;
+					HttpWorkerRequest worker = (HttpWorkerRequest)((IServiceProvider)context).GetService(typeof(HttpWorkerRequest));
+					string name = worker == null ? null : worker.GetServerVariable("REMOTE_USER");
+					if (!String.IsNullOrEmpty(name))
+						context.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(name, "Basic"), new string[0]);
+				};
+			}
+
+			public void Dispose()
+			{
+			}
+		}
+
 		internal static CallerIdentity LogonUserIdentity
 		{
 			get

@@ -231,15 +231,20 @@ namespace CyviVia.Provisioning.Business
 		}
 
 		/// <summary>
-		/// Creates an unscheduled task named after the template, owned by the console user, and
-		/// links the template to it; the task id, or -1 for an unknown template.
+		/// Creates an unscheduled task of the Server Provisioning snap-in, its configuration and the
+		/// task named after the template, owned by the console user, and links the template to it;
+		/// the task id, or -1 for an unknown template.
 		/// </summary>
 		public int CreateProvisioningTask(int templateId, int consoleUserIdn, int deliveryMethodId)
 		{
 			DataRow template = _database.ExecuteRowP("SELECT Name FROM ProvisioningTemplate WHERE ProvisioningTemplate_Idn = ?", templateId);
 			if (template == null)
 				return -1;
+			TASK_CFG_DATA config = new TASK_CFG_DATA();
+			config.exeid = CyviVia.ManagementSuite.Database.Tasks.Schedule.FindSnapin(_database, "Server Provisioning").exeid;
+			config.szCfgName = Convert.ToString(template["Name"]);
 			TASK_DATA task = new TASK_DATA();
+			task.cfgid = CyviVia.ManagementSuite.Database.Tasks.TaskConfiguration.AddTaskConfiguration(_database, config);
 			task.taskName = Convert.ToString(template["Name"]);
 			task.consoleuserid = consoleUserIdn;
 			task.deliverymethodid = deliveryMethodId;

@@ -234,7 +234,8 @@ namespace IDALLib
         private static string[] Split(string path)
         {
             var names = new List<string>();
-            foreach (Match m in Regex.Matches(path, "\"([^\"]*)\"")) names.Add(m.Groups[1].Value);
+            // Names are double-quoted or, without spaces, bare (Computer.Network.TCPIP.Address).
+            foreach (Match m in Regex.Matches(path, "\"([^\"]*)\"|([^.\"\\s]+)")) names.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value);
             return names.ToArray();
         }
 

@@ -15,7 +15,7 @@ using Biz = CyviVia.ManagementSuite.UserManagement.Business;
 namespace Tests.MBSDK
 {
     /// <summary>
-    /// 037 on the web host (mbsdkservice/msgsdk.asmx, HTTP GET), its callers signed in with basic
+    /// 037 on the web host (mbsdkservice/msgsdk.asmx, HTTP GET and SOAP), its callers signed in with basic
     /// authentication against web/run/mbsdk.htpasswd. Needs the database of db/start-database.sh.
     /// </summary>
     [Collection("SuiteDatabase")]
@@ -66,6 +66,34 @@ namespace Tests.MBSDK
             }
         }
 
+        /// <summary>Calls a web method over SOAP as the user; the response body's element of that name, by local name.</summary>
+        static System.Xml.Linq.XElement Soap(ConsoleUser user, string op, params object[] nameValues)
+        {
+            const string ns = "http://cyvivia.com/MBSDKService/MBSDK/";
+            var call = new System.Xml.Linq.XElement(System.Xml.Linq.XName.Get(op, ns));
+            for (int i = 0; i < nameValues.Length; i += 2)
+                call.Add(new System.Xml.Linq.XElement(System.Xml.Linq.XName.Get((string)nameValues[i], ns), nameValues[i + 1] is bool b ? (b ? "true" : "false") : nameValues[i + 1]));
+            string envelope = "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" + call + "</soap:Body></soap:Envelope>";
+            using (var client = new WebClient())
+            {
+                client.Headers["Content-Type"] = "text/xml; charset=utf-8";
+                client.Headers["SOAPAction"] = "\"" + ns + op + "\"";
+                client.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user.Username + ":" + Password));
+                string body = client.UploadString(MdmWeb.BaseUrl + Path, envelope);
+                return System.Xml.Linq.XDocument.Parse(body).Descendants().First(e => e.Name.LocalName == op + "Result");
+            }
+        }
+
+        static string Value(System.Xml.Linq.XElement result, string name)
+        {
+            return result.Descendants().First(e => e.Name.LocalName == name).Value;
+        }
+
+        static int TaskMachine(int task)
+        {
+            return DB.db.ExecuteScalarP("SELECT COMPUTER_IDN FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ?", 0, task);
+        }
+
         [Fact]
         public void ASignedInUserIsWhoAmIWithTheRightsOfItsRolesAndAUserWithoutRightsIsRefused()
         {
@@ -84,9 +112,9 @@ namespace Tests.MBSDK
             Get(patcher, "IsCyviViaUser", "", out body);
             Assert.Contains(">true<", body);
 
-            // Refused: the rights lookup of a user without any fails, and the call with it.
-            Get(nobody, "IsCyviViaUser", "", out body);
-            Assert.DoesNotContain(">true<", body);
+            // Refused: a signed-in user without rights is no user of the service.
+            Assert.Equal(HttpStatusCode.OK, Get(nobody, "IsCyviViaUser", "", out body));
+            Assert.Contains(">false<", body);
             Assert.Equal(HttpStatusCode.Unauthorized, Get(null, "WhoAmI", "", out body));
         }
 
@@ -105,6 +133,114 @@ namespace Tests.MBSDK
             Assert.Contains("<Count>1</Count>", body);
             Assert.Contains("<VulId>" + id + "</VulId>", body);
             Assert.DoesNotContain(id + "d<", body);
+        }
+    
+        [Fact]
+        public void AUserAddsAComputerFindsItByFilterAndBySavedQueryAndDeletesIt()
+        {
+            ConsoleUser user = SignedInUser("mbsdkinv", UmData.Definition(CannedPermissions.AddOrDeleteDevices, CannedRights.Edit));
+            string name = UmData.Unique("MBSDKPC"), host = name.ToLower() + ".example.test";
+            string filter = "\"Computer\".\"Device Name\" = \"" + name + "\"";
+            string query = UmData.Unique("MBSDK query");
+            DB.db.ExecuteInsertP("Query", new[] { "Name", "ConsoleUser_Idn", "Filter", "QueryType" }, new object[] { query, user.Idn, filter, 0 });
+
+            int idn = int.Parse(Soap(user, "AddComputerEx", "deviceName", name, "type", "workstation", "ipAddress", "10.1.2.3", "IPName", host, "macAddress", "00AA11BB22CC", "assetTag", "TAG-" + name).Value);
+            var listed = Soap(user, "ListMachines", "Filter", filter);
+            var byQuery = Soap(user, "ListMachines", "Filter", query);
+            var ran = Soap(user, "RunQuery", "queryName", query);
+
+            Assert.True(idn > 0);
+            Assert.Equal("1", Value(listed, "count"));
+            Assert.Equal("UNASSIGNED", Value(listed, "GUID"));
+            Assert.Equal("00AA11BB22CC", Value(listed, "MACAddress"));
+            Assert.Equal(name, Value(byQuery, "DeviceName"));
+            Assert.Contains(">" + idn + "<", ran.ToString());
+            Assert.Equal("1", Soap(user, "DeleteComputerByIPName", "ipName", host).Value);
+            Assert.Equal("2", Soap(user, "DeleteComputerByIPName", "ipName", host).Value);
+            Assert.Equal("0", Value(Soap(user, "ListMachines", "Filter", filter), "count"));
+        }
+
+        [Fact]
+        public void AUserWithPatchRightsListsAComputersVulnerabilitiesAndSchedulesAPatchForIt()
+        {
+            ConsoleUser user = SignedInUser("mbsdkpatch", UmData.Definition(CannedPermissions.PatchAndCompliance, CannedRights.View, CannedRights.Deploy));
+            string deviceId, name = UmData.Unique("MBSDKVUL");
+            int computer = Tests.SoftwareDistributionBusiness.TaskTests.NewComputer(name, out deviceId);
+            string vulId = "MBSDK-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int vul = DB.db.ExecuteInsertP("Vulnerability", new[] { "Vul_ID", "Lang", "Type", "Status", "Severity", "Title", "Fixable" }, vulId, "INTL", 3, 1, 2, "Detected " + vulId, 1);
+            DB.db.ExecuteInsertP("Patch", new[] { "Vulnerability_Idn", "UniqueFilename", "Name", "Reboot" }, vul, vulId + ".exe", vulId + ".exe", 1);
+            DB.db.ExecuteInsertP("CVDetected", new[] { "Computer_Idn", "Vulnerability_Idn", "Patch" }, computer, vul, vulId + ".exe");
+
+            var found = Soap(user, "GetMachineVulnerabilities", "GUID", deviceId);
+            var patch = Soap(user, "ApplyPatchToMachines", "VulId", vulId, "Option", "REPAIR", "Filter", "\"Computer\".\"Device Name\" = \"" + name + "\"", "reserved", "");
+
+            Assert.Equal("1", Value(found, "Count"));
+            Assert.Equal(vulId, Value(found, "VulId"));
+            Assert.Equal(vul.ToString(), Value(found, "ID"));
+            int task = int.Parse(Value(patch, "TaskID"));
+            Assert.True(task > 0, patch.ToString());
+            Assert.Equal(computer, TaskMachine(task));
+        }
+
+        [Fact]
+        public void AUserSchedulesAPackagesDistributionCreatesATaskAndRunsAScript()
+        {
+            ConsoleUser user = SignedInUser("mbsdkswd", UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Deploy),
+                UmData.Definition(CannedPermissions.ManageScripts, CannedRights.View, CannedRights.Deploy));
+            string deviceId, name = UmData.Unique("MBSDKSWD");
+            int computer = Tests.SoftwareDistributionBusiness.TaskTests.NewComputer(name, out deviceId);
+            string target = "\"Computer\".\"Device Name\" = \"" + name + "\"";
+            var package = new CyviVia.ManagementSuite.SoftwareDistribution.Business.Package(DB.ConnectionString)
+                { Name = UmData.Unique("MBSDK exe"), Description = "Probe setup", Type = CyviVia.ManagementSuite.SoftwareDistribution.Business.TYPES.GENERIC_EXE,
+                  PrimaryFile = typeof(MBSDKTests).Assembly.Location, ConsoleUserIdn = user.Idn };
+            package.CommitNoValidate();
+            var method = new CyviVia.ManagementSuite.SoftwareDistribution.Business.DeliveryMethod(DB.ConnectionString)
+                { Name = UmData.Unique("MBSDK push"), Type = CyviVia.ManagementSuite.SoftwareDistribution.Business.DELIVERY_METHODS.PUSH, ConsoleUserIdn = user.Idn };
+            method.Commit();
+
+            var scheduled = Soap(user, "ScheduleDistribution", "TaskName", name, "PackageName", package.Name, "DeliveryName", method.Name, "StartTime", "start now", "Recurring", "", "Targets", target, "reserved", "");
+            var created = Soap(user, "CreateTask", "taskName", name + " later", "deliveryMethodName", method.Name, "packageName", package.Name, "wakeupMachines", false, "commonTask", false, "async", "");
+            var script = Soap(user, "ScheduleScript", "TaskName", name + " script", "ScriptName", "inventoryscan", "StartTime", "", "Recurring", "", "Targets", target, "reserved", "");
+
+            int task = int.Parse(Value(scheduled, "TaskID"));
+            Assert.True(task > 0, scheduled.ToString());
+            Assert.Equal(computer, TaskMachine(task));
+            Assert.Equal(package.Id, DB.db.ExecuteScalarP("SELECT PACKAGE_IDN FROM LD_TASK WHERE LD_TASK_IDN = ?", 0, task));
+            int later = int.Parse(Value(created, "TaskID"));
+            Assert.Equal(name + " later", DB.db.ExecuteRowP("SELECT TASK_NAME FROM LD_TASK WHERE LD_TASK_IDN = ?", later)[0]);
+            int scripted = int.Parse(Value(script, "TaskID"));
+            Assert.True(scripted > 0, script.ToString());
+            Assert.Equal(computer, TaskMachine(scripted));
+        }
+
+        [Fact]
+        public void AUserSchedulesATemplatesProvisioningReadsARemoteLogAndItsUserAndScopes()
+        {
+            ConsoleUser user = SignedInUser("mbsdkosd", UmData.Definition(CannedPermissions.OSDProvisioning, CannedRights.View, CannedRights.Deploy),
+                UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.Deploy));
+            string deviceId, name = UmData.Unique("MBSDKOSD");
+            int computer = Tests.SoftwareDistributionBusiness.TaskTests.NewComputer(name, out deviceId);
+            int template = DB.db.ExecuteInsertP("ProvisioningTemplate", new[] { "Name", "ConsoleUser_Idn" }, "Template " + name, user.Idn);
+            DB.db.ExecuteInsertP("TCPIP", new[] { "Computer_Idn", "HostName" }, computer, "localhost");
+            DB.db.ExecuteInsertP("CyviViaManagement", new[] { "Computer_Idn", "ClientPath" }, computer, System.IO.Path.GetTempPath());
+
+            Soap(user, "IsCyviViaUser");
+            var templates = Soap(user, "GetProvisioningTemplates");
+            var scheduled = Soap(user, "ScheduleProvisioning", "TaskName", name, "templateID", template, "StartTime", "start now", "Targets", "\"Computer\".\"Device Name\" = \"" + name + "\"", "reserved", "");
+            var log = Soap(user, "GetRemoteLog", "GUID", deviceId, "Type", "LOG", "Name", "Application", "begin", "", "end", "", "reserved", "");
+            string populated = Soap(user, "GetUser").Value;
+
+            Assert.Contains(">Template " + name + "<", templates.ToString());
+            int task = int.Parse(Value(scheduled, "TaskID"));
+            Assert.True(task > 0, scheduled.ToString());
+            Assert.Equal(computer, TaskMachine(task));
+            Assert.Equal(task, DB.db.ExecuteScalarP("SELECT LD_Task_Idn FROM ProvisioningTemplate WHERE ProvisioningTemplate_Idn = ?", 0, template));
+            // The device's host and agent folder are found; the core's readevent.exe, which the log is
+            // read with on the client, is not on this machine, so its copy fails (I/O error).
+            Assert.Equal("1803", Value(log, "ExitCode"));
+            Assert.Equal(CyviVia.Shared.RAXfer.RAXferStatus.GetStatusString(1803), Value(log, "ReturnVal"));
+            Assert.Contains(user.Username, populated);
+            Assert.NotNull(Soap(user, "GetScopes", "ConsoleUserIdn", user.Idn));
         }
     }
 }
