@@ -148,6 +148,7 @@ namespace Tests.MBSDK
             var listed = Soap(user, "ListMachines", "Filter", filter);
             var byQuery = Soap(user, "ListMachines", "Filter", query);
             var ran = Soap(user, "RunQuery", "queryName", query);
+            var queries = Soap(user, "ListQueries");
 
             Assert.True(idn > 0);
             Assert.Equal("1", Value(listed, "count"));
@@ -155,6 +156,7 @@ namespace Tests.MBSDK
             Assert.Equal("00AA11BB22CC", Value(listed, "MACAddress"));
             Assert.Equal(name, Value(byQuery, "DeviceName"));
             Assert.Contains(">" + idn + "<", ran.ToString());
+            Assert.Contains(">" + query + "<", queries.ToString());
             Assert.Equal("1", Soap(user, "DeleteComputerByIPName", "ipName", host).Value);
             Assert.Equal("2", Soap(user, "DeleteComputerByIPName", "ipName", host).Value);
             Assert.Equal("0", Value(Soap(user, "ListMachines", "Filter", filter), "count"));
@@ -221,6 +223,8 @@ namespace Tests.MBSDK
             string deviceId, name = UmData.Unique("MBSDKOSD");
             int computer = Tests.SoftwareDistributionBusiness.TaskTests.NewComputer(name, out deviceId);
             int template = DB.db.ExecuteInsertP("ProvisioningTemplate", new[] { "Name", "ConsoleUser_Idn" }, "Template " + name, user.Idn);
+            Scope scope = Biz.LDScope.Add(new Scope { Name = UmData.Unique("MBSDK scope") });
+            DB.db.ExecuteInsertP("ConsoleUserScope", new[] { "ConsoleUser_Idn", "Scope_Idn" }, user.Idn, scope.Idn);
             DB.db.ExecuteInsertP("TCPIP", new[] { "Computer_Idn", "HostName" }, computer, "localhost");
             DB.db.ExecuteInsertP("CyviViaManagement", new[] { "Computer_Idn", "ClientPath" }, computer, System.IO.Path.GetTempPath());
 
@@ -240,7 +244,7 @@ namespace Tests.MBSDK
             Assert.Equal("1803", Value(log, "ExitCode"));
             Assert.Equal(CyviVia.Shared.RAXfer.RAXferStatus.GetStatusString(1803), Value(log, "ReturnVal"));
             Assert.Contains(user.Username, populated);
-            Assert.NotNull(Soap(user, "GetScopes", "ConsoleUserIdn", user.Idn));
+            Assert.Equal("1," + scope.Idn, Soap(user, "GetScopes", "ConsoleUserIdn", user.Idn).Value);   // scope 1: every new user's
         }
     }
 }
