@@ -182,6 +182,10 @@ namespace Tests.MBSDK
             int task = int.Parse(Value(patch, "TaskID"));
             Assert.True(task > 0, patch.ToString());
             Assert.Equal(computer, TaskMachine(task));
+            // The task's script, in the core's scripts folder (\\<core>\ldmain\scripts, db/start-database.sh).
+            string ini = System.IO.Path.Combine("/" + DB.db.CoreName, "ldmain", "scripts", vulId + ".ini");
+            Assert.Contains("/repair <qt/>vulnerability=" + vulId + "<qt/>", File.ReadAllText(ini));
+            File.Delete(ini);
         }
 
         [Fact]
