@@ -35,7 +35,7 @@ namespace Tests.CoreSecure
         [DllImport("libc")]
         static extern uint getuid();
 
-        static XElement Call(string asmx, string op, string args)
+        internal static XElement Call(string asmx, string op, string args)
         {
             var request = (HttpWebRequest)WebRequest.Create(Site + asmx);
             request.Method = "POST";
@@ -92,6 +92,51 @@ namespace Tests.CoreSecure
             {
                 db.CoreName = core;
                 db.ExecuteNonQueryP("DELETE FROM ClientConfig WHERE Name = ? OR Name = ?", name, renamed);
+            }
+        }
+
+        [Fact]
+        public void AnAgentConfigurationsFilesAreRebuiltThroughTheCore()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "web", "start-web.sh"))) root = Path.GetDirectoryName(root);
+            // The web app's setup folder (web/start-web.sh), whose ldlogon the core's program writes to.
+            string ldlogon = Path.Combine(Environment.GetEnvironmentVariable("SUITE_WEB_RUN") ?? Path.Combine(root, "web", "run"), "sites", "CoreSecure", "ldlogon");
+            string name = Unique("i24d_lnx"), saved = Path.Combine(Path.GetTempPath(), name);
+            Directory.CreateDirectory(ldlogon);
+            Directory.CreateDirectory(saved);
+            string template = Path.Combine(ldlogon, "linuxcfg.ini");
+            bool ownTemplate = !File.Exists(template);
+            if (ownTemplate)
+                File.WriteAllText(template, "[Common]\nVersion=1\n");
+            File.Copy(template, Path.Combine(saved, "linuxcfg.ini"));
+            try
+            {
+                LinuxClientCfgPanelManager pm = new LinuxClientCfgPanelManager();
+                pm.Name = name;
+                pm.OnLoad(new Hashtable());
+                pm.NixConfigSettingsObject.InstallVulscan = true;
+                ClientCfgPanelManager.LDLogonDir = saved;
+                Assert.True(pm.OnOk(new Hashtable()));
+                Assert.False(File.Exists(Path.Combine(ldlogon, name + ".ini")));
+
+                PanelManager.AgentConfig.AgentConfig service = new PanelManager.AgentConfig.AgentConfig();
+                service.Url = Site + "AgentConfig.asmx";
+                Assert.True(service.Update(name));
+                string ini = File.ReadAllText(Path.Combine(ldlogon, name + ".ini"));
+                Assert.Contains("OutputBaseFilename=" + name, ini);
+                Assert.Contains("InstallVulnerabilityReporterAgentry=true", ini);
+                Assert.True(File.Exists(Path.Combine(ldlogon, name + ".sh")));
+            }
+            finally
+            {
+                ClientCfgPanelManager.LDLogonDir = "";
+                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM ClientConfig WHERE Name = ?", name);
+                File.Delete(Path.Combine(ldlogon, name + ".ini"));
+                File.Delete(Path.Combine(ldlogon, name + ".sh"));
+                if (ownTemplate)
+                    File.Delete(template);
+                Directory.Delete(saved, true);
             }
         }
 
