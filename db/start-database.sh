@@ -98,4 +98,8 @@ SQL
 #    as /ldlogon; the first is a link to the second.
 mkdir -p /ldlogon "/$CORE"
 [ -e "/$CORE/ldlogon" ] || ln -s /ldlogon "/$CORE/ldlogon"
+# 8. The core's ldmain share, \\<core>\ldmain, as /<core>/ldmain: the default server agent configuration that
+#    010's server configuration starts from.
+mkdir -p "/$CORE/ldmain"
+cp "$HERE/../010_ClientConfig/src/DefaultServer.xml" "/$CORE/ldmain/"
 echo "database $DB_NAME on $SOURCE (port $PORT) ready; core $CORE"

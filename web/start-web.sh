@@ -62,7 +62,7 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 # 3. Site folders: markup beside web.config, assemblies in bin/. The data-service components that
 # 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
 # which is a web app's setup folder; so does PanelManager.dll (with its dllmap), which 013's AgentConfig loads there,
-# and createclientconfiguration.exe, which it starts there.
+# with the ServerConfigUI.dll it loads, and createclientconfiguration.exe, which AgentConfig starts there.
 declare -A applications
 # IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
 # app's path, in whatever case it comes, on to the app under its own spelling.
@@ -88,7 +88,7 @@ for entry in "${WEB_APPS[@]}"; do
     cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.so "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.exe "$dest/bin/" 2>/dev/null || true
-    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll* "$main"/bin/Debug/createclientconfiguration.exe*; do
+    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll* "$dest"/bin/ServerConfigUI.dll "$main"/bin/Debug/createclientconfiguration.exe*; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
     applications[$port]="${applications[$port]:+${applications[$port]},}$vpath:$dest/"

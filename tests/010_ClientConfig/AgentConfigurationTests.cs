@@ -100,6 +100,53 @@ namespace Tests.ClientConfig
         }
 
         [Fact]
+        public void AServerConfigurationIsSavedRenamedMadeDefaultAndDeleted()
+        {
+            string name = Unique("i24d_srv"), renamed = name + "_b";
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "010_ClientConfig", "src"))) root = Path.GetDirectoryName(root);
+            CyviViaDatabase db = CyviViaDatabase.Get();
+            // A server configuration of the core, as made from its default (DefaultServer.xml of the ldmain share).
+            int idn = db.ExecuteInsertP("ClientConfig", new[] { "Name", "Settings", "DefaultConfig", "OsType" }, name,
+                File.ReadAllText(Path.Combine(root, "010_ClientConfig", "src", "DefaultServer.xml")), 0, (int)OSType.WinServer);
+            try
+            {
+                // Saved through ServerConfigUI.dll's writer.
+                ServerCfgPanelManager pm = new ServerCfgPanelManager();
+                pm.Idn = idn;
+                pm.Name = name;
+                Assert.True(pm.OnLoad(new Hashtable()));
+                Assert.True(pm.serverComponentsDataObject.InstallPatch);
+                pm.serverComponentsDataObject.InstallPatch = false;
+                pm.serverComponentsDataObject.BMCOnly = true;
+                pm.serverInventoryDataObject.ManualUpdate = true;
+                pm.serverRemoteControlDataObject.SystemTray = false;
+                Assert.True(pm.OnOk(new Hashtable()));
+
+                ServerCfgPanelManager saved = new ServerCfgPanelManager();
+                saved.Idn = idn;
+                Assert.True(saved.OnLoad(new Hashtable()));
+                Assert.Equal(name, ClientCfgPanelManager.GetConfigurationName(idn));
+                Assert.False(saved.serverComponentsDataObject.InstallPatch);
+                Assert.True(saved.serverInventoryDataObject.ManualUpdate);
+                Assert.False(saved.serverRemoteControlDataObject.SystemTray);
+                Assert.True(ServerCfgPanelManager.IsBMCEnabled(idn));
+
+                Assert.True(ServerCfgPanelManager.RenameConfiguration(renamed, name, false));
+                Assert.Equal(renamed, ClientCfgPanelManager.GetConfigurationName(idn));
+                Assert.True(ServerCfgPanelManager.SetDefaultConfiguration(renamed, true, OSType.WinServer));
+                Assert.Equal(1, Convert.ToInt32(db.ExecuteScalarP("SELECT DefaultConfig FROM ClientConfig WHERE ClientConfig_Idn = ?", 0, idn)));
+                Assert.True(ServerCfgPanelManager.DeleteConfiguration(renamed));
+                Assert.Equal(-1, ClientCfgPanelManager.GetConfigurationIdnFromName(renamed));
+            }
+            finally
+            {
+                Delete(name);
+                Delete(renamed);
+            }
+        }
+
+        [Fact]
         public void ALinuxConfigurationWritesItsAgentsSettingsAndInstallScript()
         {
             string name = Unique("i24lnx");
