@@ -11,10 +11,6 @@ using System.Runtime.InteropServices;
 using System.Diagnostics;
 using System.IO;
 
-using com.CyviVia.ManagementSuite.SLM.Console.Localization;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Localization;
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View
 {
 	[ClassInterfaceAttribute(ClassInterfaceType.None), 

@@ -9,15 +9,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using CyviVia.ManagementSuite.Diagnostics;
-using SLM.Console.Component.Model;
 using SLM.Console.Component;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates;
-using com.cyvivia.framework;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.AdministrationElements;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DataStyling;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.Settings;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding;
 
 namespace com.CyviVia.ManagementSuite.SLM.Console.View

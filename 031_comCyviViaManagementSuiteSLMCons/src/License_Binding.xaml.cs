@@ -8,14 +8,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 using System.Windows.Input;
-using com.CyviVia.ManagementSuite.SLM.Console.CVF;
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Localization;
-using BizRules = com.CyviVia.ManagementSuite.SLM.Console.Model.CVF.BizRules;
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View
 {
 	public partial class License_Binding : Window

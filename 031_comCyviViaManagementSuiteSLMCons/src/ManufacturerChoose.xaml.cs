@@ -14,17 +14,7 @@ using System.Windows.Input;
 using System.Windows.Forms;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using System.Windows.Threading;
-using com.CyviVia.ManagementSuite.SLM.Console.ActionBarCommands;
-using com.CyviVia.ManagementSuite.SLM.Console.Commands;
-using com.CyviVia.ManagementSuite.SLM.Console.Controllers;
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
-using com.CyviVia.ManagementSuite.SLM.Console.JDSapi;
-using com.CyviVia.ManagementSuite.SLM.Console.Logging;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
-using com.CyviVia.ManagementSuite.SLM.Console.Utilities;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Localization;
-using Tracer = com.cyvivia.managementsuite.diagnostics.Tracer;
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View
 {
 	public partial class ManufacturerChoose : Window

@@ -11,23 +11,7 @@ using System.Windows.Resources;
 using System.Windows.Input;
 using System.Windows.Forms;
 using System.Windows.Threading;
-
-using SLMmodel = com.CyviVia.ManagementSuite.SLM.Model; 
-using PVUCalculationAlgorithm = com.CyviVia.ManagementSuite.SLM.Model.PVUCalculationAlgorithm;
-using Tracer = com.cyvivia.managementsuite.diagnostics.Tracer;
-using com.CyviVia.ManagementSuite.SLM.Console.ActionBarCommands;
-using com.CyviVia.ManagementSuite.SLM.Console.Commands;
-using com.CyviVia.ManagementSuite.SLM.Console.ChevronBoxes;
-using com.CyviVia.ManagementSuite.SLM.Console.Controllers;
-using com.CyviVia.ManagementSuite.SLM.Console.Localization;
-using com.CyviVia.ManagementSuite.SLM.Console.Logging;
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
-using com.CyviVia.ManagementSuite.SLM.Console.JDSapi;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Chevrons;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Localization;
-
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View
 {
 	public partial class See_Report : Window

@@ -15,7 +15,7 @@ using System.Collections.ObjectModel;
 using System.Security.Cryptography;
 using System.Windows.Threading;
 
-using com.CyviVia.ManagementSuite.Diagnostics;
+using CyviVia.ManagementSuite.Diagnostics;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
@@ -29,19 +29,13 @@ using CyviVia.ReportingServices;
 using CyviVia.ManagementSuite.Console.Component;
 using CyviVia.ManagementSuite.Console.Database;
 using CyviVia.ManagementSuite.Console.Database.Authentication;
-using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding.MultipleResultViewers;
 using com.CyviVia.ManagementSuite.SLM.DigestAuthentication;
 
 using SLM.Console.Component;
 using System.Data;
 using System.Configuration;
 using System.Windows.Forms;
-using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding.Licenses;
-
 using Slices;
-using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding.AdvancedHardwares;
-using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding.Computers;
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View {
 	/// <summary>
 	/// The parameterless constructor calls Initialize itself. The constructor that takes a view

@@ -20,7 +20,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
 	{
 		#region "Constructors"
 
-		public ValidateMoveToIgnored(List<Slices.IProductSlice> productList)
+		public ValidateMoveToIgnored(List<global::Slices.IProductSlice> productList)
 		{
 			this.InitializeComponent();
 

@@ -8,12 +8,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-
-using CyviVia.ManagementSuite.Localization;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding;
-using com.CyviVia.ManagementSuite.Diagnostics.TRACE;
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View
 {
     /// <summary>

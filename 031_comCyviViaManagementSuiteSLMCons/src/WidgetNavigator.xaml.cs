@@ -10,23 +10,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Resources;
-using Visifire.Visualizations;
 using System.Windows.Forms;
 using System.Windows.Threading;
 
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
-using com.CyviVia.ManagementSuite.SLM.Console.Controllers;
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
-using SLMmodel = com.CyviVia.ManagementSuite.SLM.Model; 
-using com.CyviVia.ManagementSuite.SLM.Console.Commands;
-using com.CyviVia.ManagementSuite.SLM.Console.ActionBarCommands;
-using com.CyviVia.ManagementSuite.SLM.Console.ChevronBoxes;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Chevrons;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Wrappers;
- 
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View
 {
 	public partial class WidgetNavigator : System.Windows.Controls.UserControl

@@ -16,8 +16,6 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
     using com.CyviVia.ManagementSuite.SLM.Console.Model;
     using Microsoft.Windows.Controls;
     using com.CyviVia.ManagementSuite.SLM.Console.View.Properties;
-    using com.CyviVia.ManagementSuite.SLM.Console.View.UIControls;
-    using com.CyviVia.ManagementSuite.Shared;
     using System.Windows.Media;
     using System;
        

@@ -10,15 +10,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 using System.Windows.Input;
 using System.Windows.Forms;
-
-using com.CyviVia.ManagementSuite.SLM.Console.ChevronBoxes;
-using com.CyviVia.ManagementSuite.SLM.Model;
-using SLMmodel = com.CyviVia.ManagementSuite.SLM.Model;
-using com.CyviVia.ManagementSuite.SLM.Console.ActionBarCommands;
-using com.CyviVia.ManagementSuite.SLM.Console.Commands;
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
-using com.CyviVia.ManagementSuite.SLM.Console.Controllers;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Localization;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 
 namespace com.CyviVia.ManagementSuite.SLM.Console.View

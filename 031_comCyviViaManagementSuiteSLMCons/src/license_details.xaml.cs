@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CyviVia.ManagementSuite.Diagnostics;
-using CyviVia.ReportingServices.Reports;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates;

@@ -6,11 +6,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-
-using com.CyviVia.ManagementSuite.SLM.Console.Localization;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Localization;
-
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View
 {
 	public partial class managed_product : Window

@@ -21,11 +21,7 @@ using Visifire.Charts;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ValidationRules;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Threading;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Controls;
-using com.CyviVia.ManagementSuite.SLM.Console.View.Views;
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding
 {
     public class StatisticsBinder

@@ -14,8 +14,6 @@ using System.Windows.Controls;
 using System.Windows;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using CyviVia.ManagementSuite.Diagnostics;
-using com.cyvivia.framework;
-using SLM.Console.Component.Model;
 using SLM.Console.Component;
 
 namespace com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding

@@ -10,7 +10,6 @@ using System.Windows.Controls.Primitives;
 
 using System.Windows.Markup;
 
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding;
 
 

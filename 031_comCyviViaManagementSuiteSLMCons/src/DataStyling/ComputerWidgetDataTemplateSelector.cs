@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 
-using com.CyviVia.ManagementSuite.SLM.Console.Exceptions;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
 

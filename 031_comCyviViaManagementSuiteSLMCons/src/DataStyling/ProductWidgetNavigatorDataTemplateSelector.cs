@@ -8,8 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.AdministrationElements;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.Visualize;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
 

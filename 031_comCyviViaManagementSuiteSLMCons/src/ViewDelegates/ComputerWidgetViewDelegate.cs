@@ -16,9 +16,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 // Introduce dependency on the WPF Toolkit.  You need to add a reference to the
 // WPF Toolkit WPFToolkit.dll in order to compile this code.
-using System.Windows.Controls.DataVisualization.Charting;
-using WpfScriptCall;
-
 using System.Windows.Shapes;
 using System.Windows;
 using System.Windows.Input;
@@ -26,11 +23,8 @@ using System.Windows.Input;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DelegateInterfaces;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.Visualize;
 using com.CyviVia.ManagementSuite.SLM.Console.View;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
-using com.CyviVia.framework;
-using SLM.Console.Component.Model;
 using SLM.Console.Component;
 
 

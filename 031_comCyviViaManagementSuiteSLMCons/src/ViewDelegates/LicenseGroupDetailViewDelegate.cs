@@ -42,6 +42,10 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates {
         /// </summary>
         public void ClearLicenseGroupData() {}
 
+        public void SetLicenseGroupData(LicenseGroupFull model) { LicenseGroup = model; }
+
+        public LicenseGroupFull GetLicenseGroupData() { return LicenseGroup; }
+
         /// <summary>
         /// Edits the license group.
         /// </summary>

@@ -12,25 +12,15 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 // Introduce dependency on the WPF Toolkit.  You need to add a reference to the
 // WPF Toolkit WPFToolkit.dll in order to compile this code.
-using System.Windows.Controls.DataVisualization.Charting;
-using WpfScriptCall;
-
 using System.Windows.Shapes;
 using System.Windows;
-
-using com.cyvivia.framework;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DelegateInterfaces;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.Visualize;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates;
 using com.CyviVia.ManagementSuite.SLM.Console.View;
-using SLM.Console.Component.Model;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.Settings;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.AdministrationElements;
 using System.ServiceModel;
 using SLM.Console.Component;
-using com.CyviVia.ManagementSuite.SLM.Console.Enums;
 using CyviVia.ReportingServices;
 using CyviVia.ManagementSuite.Diagnostics;
 

@@ -209,6 +209,11 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 		/// dropping ones already in the group. The wait cursor is shown only while the manufacturer
 		/// list loads.
 		/// </summary>
+		public bool DeleteProductGroup(ProductGroup productGroup)
+		{
+			return Message_Confirmation.ShowYesOrNo(UIContainer.getString("SLM.ValidateDeleteProductGroup", productGroup.Name), "") == true;
+		}
+
 		public bool AddProductToGroup(ref FullProductGroup productGroup)
 		{
 

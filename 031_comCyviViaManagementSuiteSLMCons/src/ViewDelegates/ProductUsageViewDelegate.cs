@@ -18,7 +18,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Interop;
 using Microsoft.Windows.Controls;
-using Microsoft.Windows.Controls.Primitives;
 using Microsoft.Win32;
 using CyviVia.ManagementSuite.Diagnostics;
 using CyviVia.ConsoleIntegration;
@@ -31,10 +30,8 @@ using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DelegateInterfaces;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
-using com.CyviVia.ManagementSuite.SLM.Console.Slices.DataContext;
 using Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
-using Microsoft.Windows.Controls.Ribbon;
 using System.Windows.Forms;
 using System.ComponentModel;
 

@@ -26,8 +26,6 @@ using com.CyviVia.ManagementSuite.SLM.Console.View.Properties;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
 using SLM.Console.Component;
 using Slices;
-using CyviVia.CommonUI;
-
 namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 {
 	// This delegate covers the products widget as one unit. It manages the state of 

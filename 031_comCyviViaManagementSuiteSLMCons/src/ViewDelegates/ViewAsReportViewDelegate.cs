@@ -29,8 +29,6 @@ using Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
-using com.CyviVia.ManagementSuite.SLM.Console.View.LinkMenus;
-
 using com.CyviVia.ManagementSuite.SLM.Console.View.DelegateInterfaces;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding;
 
