@@ -6,7 +6,6 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
     public enum ProductTypeEnum { Product, Single, Suite, Wildcard, Dynamic, MonitoredDynamic }
     public enum ProductRelationEnum { Standalone, Parent, Child, Suite, SuiteComponent, Member, MemberOfSuite }
     public enum ProductProvenanceEnum { System, ScanData, UserApplication, Custom }
-    public enum ProvenanceEnum { PRODUCT_PROVENACE_AUTO, PRODUCT_PROVENACE_CUSTOM, ImportFromCsv, UserDefined, CUSTOM = PRODUCT_PROVENACE_CUSTOM, Custom = PRODUCT_PROVENACE_CUSTOM }
     public enum ProductGroupTypeEnum { None, Product, ProductGroup, ProductSuperGroup, ProductCategory, CategoryRoot, none = None, SuperGroup = ProductSuperGroup, SuperProductGroup = ProductSuperGroup }
     public enum SuperProductGroupEnum { Monitored, Unmonitored, Inventoried, Software, Dynamic, NewDiscovery, Ignored, Discovered = NewDiscovery }
     public enum GroupTypeEnum { AUTOMATIC, CUSTOM, LICENSE, Manufacturer, User, Automatic = AUTOMATIC, Custom = CUSTOM, UserDefined = CUSTOM }

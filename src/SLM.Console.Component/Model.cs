@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
+using global::Slices;
 
 namespace com.CyviVia.ManagementSuite.SLM.Console.Model
 {
@@ -14,7 +15,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
         string Name { get; set; }
     }
 
-    public interface INavigator
+    public interface INavigator : IChevronWidgetSelectable
     {
         string Name { get; set; }
         int Count { get; set; }
@@ -24,27 +25,27 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
     {
     }
 
-    public interface IGroup : IChevronWidgetSelectable
+    public interface IGroup : INavigator
     {
+        GroupTypeEnum GroupType { get; set; }
         int ID { get; set; }
-        int Count { get; set; }
     }
 
     public interface ISuperGroup : IGroup
     {
     }
 
-    public class ProductGroup : IGroup
+    public class ProductGroup : AElementSlice, IGroup
     {
         public ProductGroup() { }
-        public ProductGroup(string name, int id, GroupTypeEnum groupType, int count)
+        public ProductGroup(string name, int id, GroupTypeEnum groupType, int count) : base(name, id)
         {
-            Name = name; ID = id; GroupType = groupType; Count = count;
+            GroupType = groupType; Count = count;
         }
-        public string Name { get; set; }
-        public int ID { get; set; }
         public int Count { get; set; }
         public GroupTypeEnum GroupType { get; set; }
+        /// <summary>A manufacturer's group of a manufacturer merged into another.</summary>
+        public bool IsAlias { get; set; }
         public override string ToString() { return Name; }
     }
 
@@ -58,29 +59,31 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
         public ProductSlice[] Products { get; set; }
     }
 
-    public class SuperProductGroup : ISuperGroup
+    public class SuperProductGroup : AElementSlice, ISuperGroup
     {
-        public SuperProductGroup(string name, int id, SuperProductGroupEnum type)
+        public SuperProductGroup(string name, int id, SuperProductGroupEnum type) : base(name, id)
         {
-            Name = name; ID = id; SuperGroupType = type;
+            SuperGroupType = type;
         }
-        public string Name { get; set; }
-        public int ID { get; set; }
         public int Count { get; set; }
         public SuperProductGroupEnum SuperGroupType { get; set; }
+        public GroupTypeEnum GroupType { get; set; } = GroupTypeEnum.AUTOMATIC;
         public override string ToString() { return Name; }
     }
 
-    public class ComputerGroup : IGroup
+    public class ComputerGroup : AElementSlice, IGroup
     {
-        public ComputerGroup(string name, int id, int count, ComputerGroupTypeEnum type, ComputerQuerySlice querySlice)
+        public ComputerGroup(string name, int id, int count, ComputerGroupTypeEnum type, ComputerQuerySlice querySlice) : base(name, id)
         {
-            Name = name; ID = id; Count = count; ComputerGroupType = type; QuerySlice = querySlice;
+            Count = count; ComputerGroupType = type; QuerySlice = querySlice;
         }
-        public string Name { get; set; }
-        public int ID { get; set; }
         public int Count { get; set; }
         public ComputerGroupTypeEnum ComputerGroupType { get; set; }
+        public GroupTypeEnum GroupType
+        {
+            get { return ComputerGroupType == ComputerGroupTypeEnum.Custom ? GroupTypeEnum.Custom : GroupTypeEnum.AUTOMATIC; }
+            set { }
+        }
         public ComputerQuerySlice QuerySlice { get; set; }
         public override string ToString() { return Name; }
     }
@@ -95,28 +98,17 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
         public ComputerSlice[] Computers { get; set; }
     }
 
-    public class LicenseGroup : IGroup
+    public class LicenseGroup : AElementSlice, IGroup
     {
-        public string Name { get; set; }
-        public int ID { get; set; }
         public int Count { get; set; }
+        public GroupTypeEnum GroupType { get; set; } = GroupTypeEnum.LICENSE;
+        public LicenseGroupTypeEnum LicenseGroupType { get; set; }
         public override string ToString() { return Name; }
     }
 
     public class LicenseGroupFull : LicenseGroup
     {
-    }
-
-    public interface ILicense
-    {
-    }
-
-    public class SingleLicense : ILicense
-    {
-    }
-
-    public class SuiteLicense : ILicense
-    {
+        public LicenseSlice[] LicenseSlices { get; set; } = new LicenseSlice[0];
     }
 
     public class LicenseLocalizedType
@@ -133,14 +125,70 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
     public class Product
     {
         public Product() { }
+        public Product(int id, string name, ManufacturerSlice manufacturer, SoftwareTypeEnum category, ProductTypeEnum productType, MatchingTypeEnum matchingType,
+            string version, ProductStatusEnum status, List<FileSlice> installationFiles, List<FileSlice> usageFiles, List<FileSlice> discoveryFiles,
+            string description, ProductProvenanceEnum provenance)
+        {
+            ID = id; Name = name; Manufacturer = manufacturer; Category = category; ProductType = productType; MatchingType = matchingType;
+            Version = version; Status = status; InstallationFiles = installationFiles; UsageFiles = usageFiles; DiscoveryFiles = discoveryFiles;
+            Description = description; Provenance = provenance;
+        }
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Version { get; set; }
+        public string Description { get; set; }
+        public ManufacturerSlice Manufacturer { get; set; }
+        public SoftwareTypeEnum Category { get; set; }
+        public ProductTypeEnum ProductType { get; set; }
+        public MatchingTypeEnum MatchingType { get; set; }
+        public ProductStatusEnum Status { get; set; }
+        public ProductProvenanceEnum Provenance { get; set; }
+        /// <summary>The provenance as the product's list row shows it.</summary>
+        public ProvenanceEnum ProductProvenance
+        {
+            get { return Provenance == ProductProvenanceEnum.Custom || Provenance == ProductProvenanceEnum.UserApplication ? ProvenanceEnum.PRODUCT_PROVENACE_CUSTOM : ProvenanceEnum.PRODUCT_PROVENACE_AUTO; }
+        }
+        public List<FileSlice> InstallationFiles { get; set; } = new List<FileSlice>();
+        public List<FileSlice> UsageFiles { get; set; } = new List<FileSlice>();
+        public List<FileSlice> DiscoveryFiles { get; set; } = new List<FileSlice>();
+        public List<ProductSlice> SuiteProductList { get; set; } = new List<ProductSlice>();
     }
 
+    /// <summary>A licence's share of a product's compliance: the seats it gives.</summary>
+    public class LicenseCompliance
+    {
+        public LicenseSlice LicenseView { get; set; }
+        public int NumSeatsAllocated { get; set; }
+    }
+
+    /// <summary>A product's compliance: installations against the seats its licences give.</summary>
     public class ProductCompliance
     {
+        public ProductSlice ProductView { get; set; }
+        public int NumInstalled { get; set; }
+        public int NumAssigned { get; set; }
+        /// <summary>Seats left over; below zero, the installations without a seat.</summary>
+        public int NumNonCompliant { get; set; }
+        public List<LicenseCompliance> Licenses { get; set; } = new List<LicenseCompliance>();
     }
 
+    /// <summary>A usage row: a product on a computer, or a group of rows under a parent in the usage tree.</summary>
     public class ComputerUsage
     {
+        public ComputerSlice Computer { get; set; }
+        public ProductSlice Product { get; set; }
+        public ProductRelationEnum ProductRelationship { get; set; }
+        public int Executions { get; set; }
+        public int Duration { get; set; }
+        public DateTime? LastUsed { get; set; }
+        public int Level { get; set; }
+        public bool Expanded { get; set; }
+        public ComputerUsage Parent { get; set; }
+        public List<ComputerUsage> ChildComputerUsageList { get; set; }
+        public string SortString { get; set; }
+        public string Group0String { get; set; }
+        public string Group1String { get; set; }
+        public string Group2String { get; set; }
     }
 
     public class ComputerProductUsageSnapshot
@@ -148,18 +196,50 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
         public ComputerProductUsageSnapshot() : this(new ComputerUsage[0], 0) { }
         public ComputerProductUsageSnapshot(ComputerUsage[] usages, int totalRecordsAvailable)
         {
-            Usages = usages; TotalRecordsAvailable = totalRecordsAvailable;
+            ComputerUsageArray = usages; TotalRecordsAvailable = totalRecordsAvailable;
         }
-        public ComputerUsage[] Usages { get; set; }
+        public ComputerUsage[] ComputerUsageArray { get; set; }
         public int TotalRecordsAvailable { get; set; }
     }
 
-    public class UsageFilter
+    /// <summary>027's usage filter with what the console adds: the products' provenance, the super group, and the top rows only.</summary>
+    public class UsageFilter : global::SLM.Interface.UsageFilter
+    {
+        public ProductProvenanceEnum? ProductProvenance { get; set; }
+        public SuperProductGroupEnum? SuperProductGroupFilter { get; set; }
+        public bool ShowAutoData { get; set; }
+    }
+
+    public class PagingCriteria : global::SLM.Interface.PagingCriteria
     {
     }
 
+    /// <summary>The licences by vendor; the key ALL_VENDORS lists them all.</summary>
     public class VendorLicenseData
     {
+        public const string AllVendors = "ALL_VENDORS";
+        private readonly LicenseSlice[] _licenses;
+
+        public VendorLicenseData(LicenseSlice[] licenses) { _licenses = licenses; }
+
+        public List<string> GetVendorList()
+        {
+            List<string> vendors = new List<string>();
+            foreach (LicenseSlice license in _licenses)
+                if (!string.IsNullOrEmpty(license.Vendor) && !vendors.Contains(license.Vendor))
+                    vendors.Add(license.Vendor);
+            vendors.Sort();
+            return vendors;
+        }
+
+        public List<LicenseSlice> GetLicenseSliceListsByVendor(string vendor)
+        {
+            List<LicenseSlice> list = new List<LicenseSlice>();
+            foreach (LicenseSlice license in _licenses)
+                if (vendor == AllVendors || license.Vendor == vendor)
+                    list.Add(license);
+            return list;
+        }
     }
 
     public class LicenseAddRecord

@@ -33,7 +33,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.DataStyling
 				ProductComplianceDisplayRecord rowData = inItem as ProductComplianceDisplayRecord;
 				// Every row type other than LicensedProduct takes the else branch, so any added
 				// row type gets the licence template.
-				if (ProductComplianceType.LicensedProduct == rowData.TypeOfRow)
+				if (RowType.PRODUCT_ROW == rowData.TypeOfRow)
 				{
 					dataTemplate = DataTemplate_ProductSeatsConsumed;
 				}

@@ -29,6 +29,7 @@ using CyviVia.Localization;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates;
 using com.CyviVia.ManagementSuite.SLM.Console.View.DelegateInterfaces;
+using com.CyviVia.ManagementSuite.SLM.Console.View.DataBinding;
 using com.CyviVia.ManagementSuite.SLM.Console.Slices;
 using Slices;
 using com.CyviVia.ManagementSuite.SLM.Console.View.WidgetNavigators;
@@ -488,7 +489,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
         /// </summary>
         private void RefreshProductUsageListSource(PerspectiveEnum inPerspective)
         {
-            LogForNet log = LogForNet.GetLogger("ProductUsageViewDelegate");
+            ILog log = LogForNet.GetLogger("ProductUsageViewDelegate");
             log.DebugFormat("RefreshProductUsageListSource({0}) - Begin", inPerspective);
 
             System.Windows.Controls.ListView usageListView = null;
