@@ -15,6 +15,7 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using com.CyviVia.ManagementSuite.SLM.Console.Model;
+using com.CyviVia.ManagementSuite.SLM.Console.Model.TreeViewList;
 using com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates;
 
 namespace com.CyviVia.ManagementSuite.SLM.Console.View

@@ -73,9 +73,9 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
         public static SplashScreen Render()
         {
             SplashScreen ss = new SplashScreen();
-            ss.Title = Resources.WelcomeToSLM;
-            ss.SplashScreenLabel.Content = Resources.WelcomeToSLM;
-            ss.Message = Resources.SLMIsLoading;
+            ss.Title = Properties.Resources.WelcomeToSLM;
+            ss.SplashScreenLabel.Content = Properties.Resources.WelcomeToSLM;
+            ss.Message = Properties.Resources.SLMIsLoading;
             ss.CloseButton.Visibility = Visibility.Hidden;
           
             ss.Show();

@@ -3,7 +3,6 @@
  */
 namespace com.CyviVia.ManagementSuite.SLM.Console.Model
 {
-    public enum ProductTypeEnum { Product, Single, Suite, Wildcard, Dynamic, MonitoredDynamic }
     public enum ProductRelationEnum { Standalone, Parent, Child, Suite, SuiteComponent, Member, MemberOfSuite }
     public enum ProductProvenanceEnum { System, ScanData, UserApplication, Custom }
     public enum ProductGroupTypeEnum { None, Product, ProductGroup, ProductSuperGroup, ProductCategory, CategoryRoot, none = None, SuperGroup = ProductSuperGroup, SuperProductGroup = ProductSuperGroup }
@@ -20,5 +19,6 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
 
 namespace com.CyviVia.ManagementSuite.SLM.Console.Slices
 {
+    public enum ProductTypeEnum { Product, Single, Suite, Wildcard, Dynamic, MonitoredDynamic }
     public enum ProductStatusEnum { Monitored, Discovered, NewlyDiscovered, Ignored, Suppressed, Unlicensed, State_Monitored = Monitored, State_Ignored = Ignored }
 }

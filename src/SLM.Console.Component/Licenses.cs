@@ -16,13 +16,13 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
     public abstract class ALicense : LicenseSlice, ILicense
     {
         protected ALicense(string name, DateTime? expirationDate, int id, string licenseKey, string note, int ownerID, string ownerName, string location,
-            DateTime? purchaseDate, string purchaseOrderNumber, int price, int? numberUsed, int totalQuantityPurchased, LicenseType licenseType,
+            DateTime? purchaseDate, string purchaseOrderNumber, int price, int? numberUsed, uint totalQuantityPurchased, LicenseType licenseType,
             ProductSlice primaryProductAssociation, ProductSlice secondaryProductAssociation, ProductGroup associatedProductGroup,
             string serialNumber, string supportingDocsLocation, string vendorInvoiceNumber, string vendor)
         {
             Name = name; ExpirationDate = expirationDate; ID = id; LicenseKey = licenseKey; Note = note; OwnerID = ownerID; OwnerName = ownerName;
             Location = location; PurchaseDate = purchaseDate; PurchaseOrderNumber = purchaseOrderNumber; Price = price; NumberUsed = numberUsed ?? 0;
-            TotalQuantityPurchased = totalQuantityPurchased; NumberDefined = totalQuantityPurchased; LicenseType = licenseType;
+            TotalQuantityPurchased = totalQuantityPurchased; NumberDefined = (int)totalQuantityPurchased; LicenseType = licenseType;
             PrimaryProductAssociationSlice = primaryProductAssociation; SecondaryProductAssociationSlice = secondaryProductAssociation;
             AssociatedProductGroup = associatedProductGroup; SerialNumber = serialNumber; SupportingDocsLocation = supportingDocsLocation;
             VendorInvoiceNumber = vendorInvoiceNumber; Vendor = vendor; ComputerGroupId = ownerID; ComputerGroupName = ownerName;
@@ -37,7 +37,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
         public string PurchaseOrderNumber { get; set; }
         /// <summary>In hundredths.</summary>
         public int Price { get; set; }
-        public int TotalQuantityPurchased { get; set; }
+        public uint TotalQuantityPurchased { get; set; }
         public LicenseType LicenseType { get; set; }
         public ProductSlice PrimaryProductAssociationSlice { get; set; }
         public ProductSlice SecondaryProductAssociationSlice { get; set; }
@@ -50,7 +50,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
     public class SingleLicense : ALicense
     {
         public SingleLicense(string name, DateTime? expirationDate, int id, string licenseKey, string note, int ownerID, string ownerName, string location,
-            DateTime? purchaseDate, string purchaseOrderNumber, int price, int? numberUsed, int totalQuantityPurchased, LicenseType licenseType,
+            DateTime? purchaseDate, string purchaseOrderNumber, int price, int? numberUsed, uint totalQuantityPurchased, LicenseType licenseType,
             SingleLicenseConsumptionMode consumptionMode, ProductSlice primaryProductAssociation, ProductSlice secondaryProductAssociation,
             ProductGroup associatedProductGroup, string serialNumber, string supportingDocsLocation, string vendorInvoiceNumber, string vendor)
             : base(name, expirationDate, id, licenseKey, note, ownerID, ownerName, location, purchaseDate, purchaseOrderNumber, price, numberUsed,
@@ -65,7 +65,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
     public class SuiteLicense : ALicense
     {
         public SuiteLicense(string name, DateTime? expirationDate, int id, string licenseKey, string note, int ownerID, string ownerName, string location,
-            DateTime? purchaseDate, string purchaseOrderNumber, int price, int? numberUsed, int totalQuantityPurchased, LicenseType licenseType,
+            DateTime? purchaseDate, string purchaseOrderNumber, int price, int? numberUsed, uint totalQuantityPurchased, LicenseType licenseType,
             SuiteLicenseConsumptionMode consumptionMode, ProductSlice primaryProductAssociation, ProductSlice secondaryProductAssociation,
             ProductGroup associatedProductGroup, string serialNumber, string supportingDocsLocation, string vendorInvoiceNumber, string vendor)
             : base(name, expirationDate, id, licenseKey, note, ownerID, ownerName, location, purchaseDate, purchaseOrderNumber, price, numberUsed,

@@ -12,7 +12,6 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
     /// <summary>An item that a chevron widget (products, licences, computers) can select.</summary>
     public interface IChevronWidgetSelectable
     {
-        string Name { get; set; }
     }
 
     public interface INavigator : IChevronWidgetSelectable
@@ -208,10 +207,17 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
         public ProductProvenanceEnum? ProductProvenance { get; set; }
         public SuperProductGroupEnum? SuperProductGroupFilter { get; set; }
         public bool ShowAutoData { get; set; }
+
+        public new PagingCriteria PagingCriteria
+        {
+            get { return base.PagingCriteria as PagingCriteria ?? (PagingCriteria)(base.PagingCriteria = new PagingCriteria()); }
+            set { base.PagingCriteria = value; }
+        }
     }
 
     public class PagingCriteria : global::SLM.Interface.PagingCriteria
     {
+        public int PageNumber { get; set; } = 1;
     }
 
     /// <summary>The licences by vendor; the key ALL_VENDORS lists them all.</summary>
@@ -263,10 +269,34 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.Model
         public override string ToString() { return Name; }
     }
 
-    /// <summary>The root of a query or device tree; getTree hands its entries to a tree view.</summary>
+}
+
+namespace com.CyviVia.ManagementSuite.SLM.Console.Model.TreeViewList
+{
+    /// <summary>A branch of the device tree: a group (or a device) under its parent.</summary>
+    public class branchNode
+    {
+        public branchNode(int id, string name, branchNode parent)
+        {
+            branchID = id; branchName = name; branchParent = parent;
+        }
+        public int branchID { get; set; }
+        public string branchName { get; set; }
+        public branchNode branchParent { get; set; }
+        public branchNode[] BranchNodes { get; set; } = new branchNode[0];
+    }
+}
+
+namespace com.CyviVia.ManagementSuite.SLM.Console.Slices
+{
+    using com.CyviVia.ManagementSuite.SLM.Console.Model;
+
+    /// <summary>A query or device tree as a tree view binds it: getTree hands over its top entries
+    /// (listItemObjects of queries, or tree items whose Tag is the device branch).</summary>
     public class TreeViewList : listItemObject
     {
         public TreeViewList(string name, int id) : base(name, id.ToString()) { }
-        public List<listItemObject> getTree() { return Children; }
+        public List<object> Items { get; } = new List<object>();
+        public List<object> getTree() { return Items; }
     }
 }

@@ -359,7 +359,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
             {
                 // A separator row is added before every definition record except the first record
                 // processed. For example, records D1, P, P, D2, P produce D1, P, P, blank, D2, P.
-                if((complianceItem.TypeOfRow == ProductComplianceDisplayRecord.RowType.LICENSEDEFINITION) && !definitionRow)
+                if((complianceItem.TypeOfRow == RowType.LICENSE_ROW) && !definitionRow)
                 {
                     DataRow blankRow = dataTable.NewRow();
 
