@@ -17,6 +17,11 @@ namespace CyviVia.ReportingServices
             return new ReportDataAccess(database);
         }
 
+        public static IReportService GetReportServiceInstance(string coreName)
+        {
+            return new ReportService(GetReportDataAccessInstance(coreName));
+        }
+
         private sealed class ReportDataAccess : IReportDataAccess
         {
             private readonly CyviViaDatabase _database;

@@ -25,7 +25,7 @@ namespace ReportHost
 {
     internal static class Program
     {
-        private const string ViewerType = "CyviVia.ReportingServices.DataDynamicsReports.ReportViewerDDR, CyviVia.ReportingServices.DataDynamicsReports";
+        private const string ViewerType = ReportService.ViewerType;
 
         [STAThread]
         private static int Main(string[] args)
@@ -81,42 +81,6 @@ namespace ReportHost
             Console.WriteLine("Showing {0}", form.Text);
             Application.Run(form);
             return 0;
-        }
-
-        /// <summary>The host's services: its core, and the CSV export it writes itself.</summary>
-        private sealed class ReportService : IReportService
-        {
-            private readonly IReportDataAccess _dataAccess;
-
-            public ReportService(IReportDataAccess dataAccess)
-            {
-                _dataAccess = dataAccess;
-            }
-
-            public string CoreName
-            {
-                get { return _dataAccess.Database.CoreName; }
-            }
-
-            public Report GetReportByGuid(string guid)
-            {
-                throw new ArgumentException("This host stores no reports: " + guid);
-            }
-
-            public void ExportToCSV(string targetPath, string sql, CyviVia.ManagementSuite.Database.Database database, FileIO fileIO, object[] parameters)
-            {
-                DataTable table = database.ExecuteDataTableP(sql, parameters ?? new object[0]);
-                StringBuilder csv = new StringBuilder();
-                csv.AppendLine(string.Join(",", table.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName))));
-                foreach (DataRow row in table.Rows)
-                    csv.AppendLine(string.Join(",", row.ItemArray.Select(v => Quote(Convert.ToString(v)))));
-                File.WriteAllText(targetPath, csv.ToString());
-            }
-
-            private static string Quote(string text)
-            {
-                return "\"" + text.Replace("\"", "\"\"") + "\"";
-            }
         }
     }
 }
