@@ -194,12 +194,13 @@ namespace SLM.Console.Component
 
         public ManufacturerSlice[] GetManufactuerViews()
         {
-            HashSet<int> mergees = new HashSet<int>(new ManufacturerDAO().GetAllManufacturerAlias().Rows.Cast<DataRow>()
-                .Select(r => BaseDAO.OptionalInt(r[ManufacturerMapTable.OriginalManufacturerID])));
+            HashSet<int> mergees = new HashSet<int>(BaseDAO.Database.ExecuteDataTable(string.Format("select {0} from {1} where {0} != {2}",
+                ManufacturerMapTable.OriginalManufacturerID, ManufacturerMapTable.TableName, ManufacturerMapTable.StandardManufacturerIdn)).Rows.Cast<DataRow>()
+                .Select(r => BaseDAO.OptionalInt(r[0])));
             return new ManufacturerDAO().GetAllManufacturers().Rows.Cast<DataRow>().Select(r =>
             {
                 ManufacturerSlice m = ToManufacturer(r);
-                m.IsAlias = mergees.Contains(m.ID) && new ManufacturerDAO().GetMergerByMergeeIdn(m.ID) != m.ID;
+                m.IsAlias = mergees.Contains(m.ID);
                 return m;
             }).OrderBy(m => m.Name).ToArray();
         }
