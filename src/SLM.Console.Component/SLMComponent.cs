@@ -489,13 +489,18 @@ namespace SLM.Console.Component
             dao.DeleteSoftwareLicense(licenseId);
         }
 
-        /// <summary>Reads licences from a CSV file (a header row naming the licence table's columns, then one licence a row) and adds them.</summary>
+        /// <summary>Reads licences from a CSV file (a header row naming the licence table's columns, then one licence a row)
+        /// and saves them all or none (027's SaveLicenses).</summary>
         public void ImportLicense(string fileName)
         {
-            string[] lines = System.IO.File.ReadAllLines(fileName);
-            string[] header = lines[0].Split(',').Select(h => h.Trim()).ToArray();
-            foreach (string line in lines.Skip(1).Where(l => l.Trim().Length > 0))
-                new SoftwareLicenseDAO().AddProductLicense(header, line.Split(',').Select(v => (object)v.Trim()).ToArray());
+            string[] lines = System.IO.File.ReadAllLines(fileName).Where(l => l.Trim().Length > 0).ToArray();
+            DataTable licenses = new DataTable();
+            foreach (string column in lines[0].Split(','))
+                licenses.Columns.Add(column.Trim());
+            foreach (string line in lines.Skip(1))
+                licenses.Rows.Add(line.Split(',').Select(v => (object)v.Trim()).ToArray());
+            if (!new SoftwareLicenseDAO().SaveLicenses(licenses))
+                throw new InvalidOperationException("The licences of " + fileName + " were not saved");
         }
 
         /// <summary>069's compliance engine over the SLM tables.</summary>
