@@ -1807,6 +1807,8 @@ CREATE TABLE IF NOT EXISTS slm_manufacturer (
     comments         varchar(1024),
     originalid       int
 );
+-- 027 tells a custom manufacturer by an OriginalID of '' or NULL (SQL Server reads '' as 0 for a number): text here.
+ALTER TABLE slm_manufacturer ALTER COLUMN originalid TYPE varchar(255);
 CREATE TABLE IF NOT EXISTS slm_manufacturermap (
     slm_manufacturermap_idn serial PRIMARY KEY,
     originalmanufactureridn int,

@@ -282,7 +282,7 @@ namespace SLM.Console.Component
                 foreach (DataRow row in dao.GetComputersByMainExeUsageFile4SingleProduct(product.ID).Rows)
                     dao.InsertProductUsage(
                         new[] { ProductUsageResultTable.Product_Idn, ProductUsageResultTable.Computer_Idn, ProductUsageResultTable.LaunchCount, ProductUsageResultTable.MinutesUsed, ProductUsageResultTable.LastUsed },
-                        new object[] { product.ID, row[ComputerTable.Computer_Idn], row["NumExecutions"], Convert.ToInt32(row["Duration"]), row["LastUsed"] });
+                        new object[] { product.ID, row[ComputerTable.Computer_Idn], BaseDAO.OptionalInt(row["NumExecutions"]), BaseDAO.OptionalInt(row["Duration"]), row["LastUsed"] });
             }
             Stamp(UsageStampType);
         }
