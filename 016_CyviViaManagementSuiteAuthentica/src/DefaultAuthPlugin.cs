@@ -171,7 +171,7 @@ namespace CyviVia.ManagementSuite.Authentication
         #region Utility Functions
         protected static Exception ParseException(Exception e)
         {
-            if (e.Message.Contains("401: Unauthorized"))
+            if (e.Message.Contains("401: Unauthorized") || (e is WebException && ((WebException)e).Response is HttpWebResponse && ((HttpWebResponse)((WebException)e).Response).StatusCode == HttpStatusCode.Unauthorized))
             {
                 return new AuthenticationException("Failed to authenticate", e);
             }

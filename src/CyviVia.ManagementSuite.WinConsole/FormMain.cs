@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Security;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Authentication;
 using CyviVia.ManagementSuite.Database;
@@ -24,10 +25,16 @@ namespace CyviVia.ManagementSuite.WinConsole
     public class FormMain : Form
     {
         /// <summary>
-        /// The sign-in used here: it reads the user and rights from the core database. The default
-        /// sign-in asks the core's web service, which is not served here.
+        /// The sign-in of a user named without a password: it reads the user and rights from the core
+        /// database.
         /// </summary>
         public const string AuthenticationName = "CyviVia Default Unattended Authentication";
+
+        /// <summary>
+        /// The sign-in of a user with a password: the core's web service (mbsdkservice on the core
+        /// server) checks the Windows account and answers its rights.
+        /// </summary>
+        public const string DefaultAuthenticationName = "CyviVia Default Authentication";
 
         /// <summary>The tools: type name, assembly file (empty for this one), caption.</summary>
         private static readonly string[][] ToolTable =
@@ -124,6 +131,15 @@ namespace CyviVia.ManagementSuite.WinConsole
         /// </summary>
         public bool Login(string user)
         {
+            return Login(user, null);
+        }
+
+        /// <summary>
+        /// As Login(user); with a password, the Windows account (DOMAIN\name) signs in through the
+        /// default sign-in, at the core's web service.
+        /// </summary>
+        public bool Login(string user, SecureString password)
+        {
             try
             {
                 if (!CyviViaDatabase.IsOpen && !CyviViaDatabase.OpenFromRegistry())
@@ -135,7 +151,12 @@ namespace CyviVia.ManagementSuite.WinConsole
                 DefaultCredential credential = new DefaultCredential();
                 credential.CoreName = _currentCore;
                 string name = string.IsNullOrEmpty(user) ? Environment.UserDomainName + "\\" + Environment.UserName : user;
-                if (name.StartsWith("S-1-", StringComparison.OrdinalIgnoreCase))
+                if (password != null)
+                {
+                    credential.UserName = name;
+                    credential.Password = password;
+                }
+                else if (name.StartsWith("S-1-", StringComparison.OrdinalIgnoreCase))
                 {
                     credential.UserName = name;
                 }
@@ -149,7 +170,7 @@ namespace CyviVia.ManagementSuite.WinConsole
                     }
                     credential.Tag = consoleUser.Idn;
                 }
-                IAuthPlugin plugin = AuthFactory.GetAuthPlugin(AuthenticationName, credential);
+                IAuthPlugin plugin = AuthFactory.GetAuthPlugin(password != null ? DefaultAuthenticationName : AuthenticationName, credential);
                 ResolutionFactory.authPlugin = plugin;
                 _ntUser = new NTUser(plugin);
                 _user = new User(plugin.GetUser());

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Windows.Forms;
 
 namespace CyviVia.ManagementSuite.WinConsole
@@ -6,8 +7,10 @@ namespace CyviVia.ManagementSuite.WinConsole
     public static class Program
     {
         /// <summary>
-        /// CyviVia.ManagementSuite.WinConsole.exe [console user] [tool type name...]: signs the
+        /// CyviVia.ManagementSuite.WinConsole.exe [-p] [console user] [tool type name...]: signs the
         /// user in (none: the account it runs under), then shows the console with those tools open.
+        /// -p: the user (DOMAIN\name) signs in with the password of the standard input's first line,
+        /// through the default sign-in at the core's web service.
         /// </summary>
         [STAThread]
         public static int Main(string[] args)
@@ -18,12 +21,20 @@ namespace CyviVia.ManagementSuite.WinConsole
                 Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", Environment.Is64BitOperatingSystem ? "AMD64" : "x86");
             Application.EnableVisualStyles();
             FormMain main = FormMain.CreateFormMain();
-            if (!main.Login(args.Length > 0 ? args[0] : null))
+            int first = args.Length > 0 && args[0] == "-p" ? 1 : 0;
+            SecureString password = null;
+            if (first == 1)
+            {
+                password = new SecureString();
+                foreach (char c in Console.ReadLine() ?? "")
+                    password.AppendChar(c);
+            }
+            if (!main.Login(args.Length > first ? args[first] : null, password))
             {
                 Console.Error.WriteLine("Sign-in failed; see the log for the reason.");
                 return 1;
             }
-            for (int i = 1; i < args.Length; i++)
+            for (int i = first + 1; i < args.Length; i++)
                 main.StartTools.Add(args[i]);
             Application.Run(main);
             return 0;
