@@ -27,7 +27,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
             ReplicatorPanelManager manager = PanelManager as ReplicatorPanelManager;
             if (manager != null && manager.Replicator != null)
                 foreach (PreferredServer server in PreferredServer.GetAllForReplicator(manager.Replicator.ID, DBLoadSaveLevel.All))
-                    includedServers.AddItem(server);
+                    includedServers.AddItem(new IndividualPreferredServerNode(server));
             return true;
         }
 

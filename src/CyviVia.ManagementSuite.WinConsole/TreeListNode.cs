@@ -33,6 +33,13 @@ namespace CyviVia.ManagementSuite.WinConsole
             set { _id = value; }
         }
 
+        /// <summary>The node's name as the tools read it: its key, else its text.</summary>
+        public new string Name
+        {
+            get { return string.IsNullOrEmpty(base.Name) ? Text : base.Name; }
+            set { base.Name = value; }
+        }
+
         public new TreeListNode Parent
         {
             get { return base.Parent as TreeListNode; }

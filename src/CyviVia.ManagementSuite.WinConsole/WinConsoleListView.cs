@@ -85,6 +85,9 @@ namespace CyviVia.ManagementSuite.WinConsole
         public WinConsoleListViewItem AddItem(object data)
         {
             WinConsoleListViewItem item = new WinConsoleListViewItem(data);
+            // A node listed here and not in a tree updates its row through this list.
+            if (item.TreeNode != null && item.TreeNode.ListView == null)
+                item.TreeNode.ListView = this;
             item.Fill(_columns);
             if (DoSearch && !Matches(item))
                 return item;

@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.FileReplUI;
+using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.WinConsole;
@@ -37,6 +40,12 @@ namespace Tests.FileReplUI
             TreeListNode found = nodes.Cast<TreeNode>().OfType<TreeListNode>().FirstOrDefault(n => n.Text == text);
             Assert.True(found != null, text + " not in " + string.Join(", ", nodes.Cast<TreeNode>().Select(n => n.Text)));
             return found;
+        }
+
+        /// <summary>The named control of a form or page.</summary>
+        private static T Named<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
         }
 
         /// <summary>Answers the next message box with the given button.</summary>
@@ -135,6 +144,97 @@ namespace Tests.FileReplUI
                 Assert.Equal(_replicator, DB.db.ExecuteScalarP("SELECT COMPUTER_IDN FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ?", task[0]));
                 string script = System.IO.File.ReadAllText(System.IO.Path.Combine(EScript.GetScriptDirectory(DB.db.CoreName), task[1] + ".ini"));
                 Assert.Contains("vulscan.exe<qt/> /replicate /replicationbehavior=default /targets=\"" + _server + "\"", script);
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
+
+        [Fact]
+        public void TheReplicatorSheetListsItsServersAndSavesItsSettingsAndAMaintenanceWindowAsItsSchedule()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                control.TreeView.SelectedNode = Child(control, "Replicators");
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                WinConsoleListViewItem replicator = (WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "rep-" + _tag);
+                string[] targets = null, windowServers = null;
+                ConsoleSession.WhenShown("ReplicatorForm", form =>
+                {
+                    ldPropertySheetDialog sheet = (ldPropertySheetDialog)form;
+                    targets = ConsoleSession.Find<WinConsoleListView>((Control)sheet.Panels[typeof(PoliciesEntry_Targets).FullName]).Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Control settings = (Control)sheet.Panels[typeof(PoliciesEntry_Settings).FullName];
+                    Named<CheckBox>(settings, "checkBoxLimitFilesCache").Checked = true;
+                    Named<NumericUpDown>(settings, "numericUpDownDays").Value = 12;
+
+                    // A new schedule opens the maintenance window: two hours, for this preferred server only.
+                    ConsoleSession.WhenShown("MaintenanceWindow", window =>
+                    {
+                        ListView servers = Named<ListView>(window, "listViewCheckedServers");
+                        windowServers = servers.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                        Named<RadioButton>(window, "radioButtonSelectedServers").Checked = true;
+                        servers.Items[0].Checked = true;
+                        Named<RadioButton>(window, "radioButtonEndAfter").Checked = true;
+                        Named<NumericUpDown>(window, "numericUpDownTimeFrame").Value = 2;
+                        Named<ComboBox>(window, "comboBoxInterval").SelectedIndex = 1;
+                        window.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    });
+                    Control schedule = (Control)sheet.Panels[typeof(PoliciesEntry_Schedule).FullName];
+                    Named<ToolStrip>(schedule, "toolStripSchedule").Items["toolStripButtonNew"].PerformClick();
+                    Named<Button>(sheet, "okButton").PerformClick();
+                });
+                WinConsoleContextMenu menu = WinConsoleContextMenu.Create(new TreeListNodeCollection((TreeListNode)replicator.TreeNode), null);
+                Assert.True(menu.Execute("@Replicator Status"));
+
+                Assert.Equal(new[] { "ps-" + _tag }, targets);
+                Assert.Equal(new[] { "ps-" + _tag }, windowServers);
+                ReplicationBehavior saved = ReplicationBehavior.Load(_replicator);
+                Assert.Equal(12, saved.GetIntValue("DaysInCache"));
+                Assert.Equal(1, saved.GetIntValue("ScheduledItemsCount"));
+                Assert.Equal((int)LocalSchedulerCommandForm.FrequencyTypeEnum.Weekly, saved.GetIntValue("FrequencyType_0"));
+                Assert.Equal(120, saved.GetIntValue("Duration_0"));
+                Assert.Equal(_server.ToString(), saved.GetValue("Targets_0"));
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
+
+        [Fact]
+        public void AResetToDefaultsTaskChangesTheSettingsOfTheReplicatorsThatHaveNotReported()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                control.TreeView.SelectedNode = Child(control, "Replicators");
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                TreeListNode replicator = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "rep-" + _tag)).TreeNode;
+                ConsoleSession.WhenShown("ApplySettingsForm", form =>
+                {
+                    Named<TextBox>(form, "TaskName").Text = "defaults " + _tag;
+                    Named<RadioButton>(form, "radioButtonNotReporting").Checked = true;
+                    Named<CheckBox>(form, "checkBoxScheduledJob").Checked = true;
+                    Named<Button>(form, "buttonOk").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(replicator), null).Execute("@Change settings"));
+
+                System.Data.DataRow task = DB.db.ExecuteDataTableP("SELECT T.LD_TASK_IDN, C.CFG_NAME FROM LD_TASK T, LD_TASK_CONFIG C WHERE T.LD_TASK_CONFIG_IDN = C.LD_TASK_CONFIG_IDN AND T.TASK_NAME = ?", "defaults " + _tag).Rows[0];
+                Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND COMPUTER_IDN = ?", task[0], _replicator));
+                string script = System.IO.File.ReadAllText(System.IO.Path.Combine(EScript.GetScriptDirectory(DB.db.CoreName), task[1] + ".ini"));
+                Assert.Contains("vulscan.exe<qt/> /changebehaviors /replicationbehavior=default", script);
                 tool.Close();
             }
             finally
