@@ -242,5 +242,50 @@ namespace Tests.FileReplUI
                 main.Close();
             }
         }
+
+        [Fact]
+        public void ASourcePathIsAddedAndEditedOnItsSheetAndKeepsItsPreferredServer()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                TreeListNode sources = Child(control, "Source paths");
+                control.TreeView.SelectedNode = sources;
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                ConsoleSession.WhenShown("SourcePathForm2", form =>
+                {
+                    Named<TextBox>(form, "textBoxName").Text = "new-" + _tag;
+                    Named<TextBox>(form, "textBoxPath").Text = @"\\vm\ldlogon\new-" + _tag;
+                    Named<TextBox>(form, "textBoxDescription").Text = "added " + _tag;
+                    Named<Button>(form, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(sources), null).Execute("@New Source Paths"));
+                Assert.Equal(@"\\vm\ldlogon\new-" + _tag, DB.db.ExecuteDataTableP("SELECT SourcePath FROM FileReplSourcePath WHERE Name = ? AND Description = ?", "new-" + _tag, "added " + _tag).Rows[0][0]);
+                Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.Text == "new-" + _tag);
+
+                // Editing the path keeps the preferred server it is replicated to.
+                TreeListNode source = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "src-" + _tag)).TreeNode;
+                string shownPath = null;
+                ConsoleSession.WhenShown("SourcePathForm2", form =>
+                {
+                    shownPath = Named<TextBox>(form, "textBoxPath").Text;
+                    Named<TextBox>(form, "textBoxPath").Text = @"\\vm\ldlogon\moved-" + _tag;
+                    Named<Button>(form, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(source), null).Execute("MenuItem.Properties"));
+                Assert.Equal(@"\\vm\ldlogon\src-" + _tag, shownPath);
+                Assert.Equal(@"\\vm\ldlogon\moved-" + _tag, DB.db.ExecuteDataTableP("SELECT SourcePath FROM FileReplSourcePath WHERE FileReplSourcePath_Idn = ?", _source).Rows[0][0]);
+                Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM FileReplJob WHERE FileReplSourcePath_Idn = ? AND PreferredServer_Idn = ?", _source, _server));
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
     }
 }
