@@ -138,6 +138,8 @@ done
 popd > /dev/null
 # 037 signs its callers in against this file (web/nginx.conf); kept across restarts.
 mkdir -p "$HERE/run" && touch "$HERE/run/mbsdk.htpasswd"
+# A preferred server's share (web/nginx.conf), its sign-in file kept across restarts.
+mkdir -p "$RUN/share" && touch "$HERE/run/share.htpasswd"
 nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"
 
 # 5. Wait until each web app answers (the first request compiles the site).

@@ -1,14 +1,17 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.FileReplUI;
+using CyviVia.ManagementSuite.FileReplUI.PreferredServers;
 using CyviVia.ManagementSuite.ldPropertySheet;
 using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.ShutdownReboot;
+using Tests.SelmelinCommandWS;
 using Tests.UserManagementBusiness;
 using Tests.WinConsoleHost;
 using Xunit;
@@ -285,6 +288,118 @@ namespace Tests.FileReplUI
             finally
             {
                 main.Close();
+            }
+        }
+
+        private static void Run(string file, string args, string input)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardInput = true };
+            using (var p = System.Diagnostics.Process.Start(start))
+            {
+                if (input != null) p.StandardInput.WriteLine(input);
+                p.StandardInput.Close();
+                p.WaitForExit();
+            }
+        }
+
+        /// <summary>Runs the credential test of the preferred server sheet's first page and answers the message it shows.</summary>
+        private static string TestCredentials(PreferredServerCredentials page, string server, string password, TestingModes mode)
+        {
+            page.ServerName = server;
+            page.Password = password;
+            string shown = null;
+            ConsoleSession.WhenShown("PreferredServerTestCredentials", form =>
+            {
+                PreferredServerTestCredentials test = (PreferredServerTestCredentials)form;
+                test.TestMode = mode;
+                test.TestUri = "/share/";
+                ConsoleSession.WhenShown("MessageBoxForm", box =>
+                {
+                    shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    box.Close();
+                });
+                Named<Button>(test, "buttonOK").PerformClick();
+                // A failed test leaves the form open.
+                if (test.Visible)
+                    test.Close();
+            });
+            Named<Button>(page, "testCredentialsButton").PerformClick();
+            return shown;
+        }
+
+        /// <summary>
+        /// Needs the web host of web/start-web.sh from this tree (its /share/ location) and root (a local account is made
+        /// for the UNC check and removed).
+        /// </summary>
+        [Fact]
+        public void APreferredServerIsAddedAndEditedAndItsUncAndHttpCredentialsPassOnlyWithTheRightPassword()
+        {
+            Rows();
+            MdmWeb.EnsureHost("/mbsdkservice/ready.html");
+            string account = "t003" + _tag, password = "Pw-" + _tag;
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!System.IO.File.Exists(System.IO.Path.Combine(dir, "web", "start-web.sh"))) dir = System.IO.Path.GetDirectoryName(dir);
+            string htpasswd = System.IO.Path.Combine(dir, "web", "run", "share.htpasswd");
+            string hash = Convert.ToBase64String(System.Security.Cryptography.SHA1.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(password)));
+            Run("useradd", "-M -s /usr/sbin/nologin " + account, null);
+            Run("chpasswd", "", account + ":" + password);
+            System.IO.File.AppendAllText(htpasswd, account + ":{SHA}" + hash + "\n");
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                TreeListNode servers = Child(control, "Target paths");
+                control.TreeView.SelectedNode = servers;
+                ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
+                {
+                    PreferredServerCredentials page = (PreferredServerCredentials)((ldPropertySheetDialog)sheet).Panels[typeof(PreferredServerCredentials).FullName];
+                    page.ServerName = "ps2-" + _tag;
+                    page.UserName = @"CORE\" + account;
+                    page.Password = password;
+                    page.Description = "added";
+                    Named<Button>(sheet, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(servers), null).Execute("@New Preferred Server"));
+                PreferredServer added = PreferredServer.LoadFromDBByColumn(typeof(PreferredServer), "ServerName", "ps2-" + _tag).Cast<PreferredServer>().Single();
+                Assert.Equal(new[] { @"CORE\" + account, password, "added" }, new[] { added.Username, added.Password, added.Description });
+
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                TreeListNode node = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "ps2-" + _tag)).TreeNode;
+                string[] results = null;
+                ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
+                {
+                    PreferredServerCredentials page = (PreferredServerCredentials)((ldPropertySheetDialog)sheet).Panels[typeof(PreferredServerCredentials).FullName];
+                    string stored = page.Password;
+                    // UNC to a share of this machine, HTTP to the web host's protected folder: the stored password, then a wrong one.
+                    results = new[]
+                    {
+                        TestCredentials(page, "localhost", stored, TestingModes.UNC),
+                        TestCredentials(page, "localhost", "wrong", TestingModes.UNC),
+                        TestCredentials(page, "127.0.0.1:18080", stored, TestingModes.HTTP),
+                        TestCredentials(page, "127.0.0.1:18080", "wrong", TestingModes.HTTP),
+                    };
+                    page.ServerName = "ps2-" + _tag;
+                    page.Password = stored;
+                    page.Description = "edited";
+                    Named<Button>(sheet, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(node), null).Execute("MenuItem.Properties"));
+
+                Assert.Equal("UNC authentication successful", results[0]);
+                Assert.StartsWith("UNC authentication failed", results[1]);
+                Assert.Equal("HTTP authentication successful", results[2]);
+                Assert.Equal("HTTP authentication failed, reason: http://127.0.0.1:18080/share/", results[3]);
+                PreferredServer edited = PreferredServer.LoadFromDBByColumn(typeof(PreferredServer), "ServerName", "ps2-" + _tag).Cast<PreferredServer>().Single();
+                Assert.Equal(new object[] { password, "edited", TestingModes.HTTP, "/share/" }, new object[] { edited.Password, edited.Description, edited.TestMode, edited.HttpTestUri });
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+                Run("userdel", account, null);
+                System.IO.File.WriteAllLines(htpasswd, System.IO.File.ReadAllLines(htpasswd).Where(l => !l.StartsWith(account + ":")));
             }
         }
     }
