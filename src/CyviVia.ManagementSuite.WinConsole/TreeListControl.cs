@@ -33,6 +33,9 @@ namespace CyviVia.ManagementSuite.WinConsole
         {
             SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
+            // The tree keeps its width as the control grows (the split starts smaller than it).
+            split.Width = 800;
+            split.FixedPanel = FixedPanel.Panel1;
             split.SplitterDistance = 200;
             _treeView.Dock = DockStyle.Fill;
             _treeView.HideSelection = false;
