@@ -98,8 +98,11 @@ SQL
 #    as /ldlogon; the first is a link to the second.
 mkdir -p /ldlogon "/$CORE"
 [ -e "/$CORE/ldlogon" ] || ln -s /ldlogon "/$CORE/ldlogon"
-# So is its ldmain share, \\<core>\ldmain, whose scripts folder 037 writes its INI scripts to (named
-# "scripts" and "Scripts" there, the same folder on Windows).
+# 8. The core's ldmain share, \\<core>\ldmain, as /<core>/ldmain: the default server agent configuration that
+#    010's server configuration starts from.
+mkdir -p "/$CORE/ldmain"
+cp "$HERE/../010_ClientConfig/src/DefaultServer.xml" "/$CORE/ldmain/"
+#    Its scripts folder, where 037 writes its INI scripts (named "scripts" and "Scripts" there, one folder on Windows).
 mkdir -p "/$CORE/ldmain/scripts"
 [ -e "/$CORE/ldmain/Scripts" ] || ln -s scripts "/$CORE/ldmain/Scripts"
 echo "database $DB_NAME on $SOURCE (port $PORT) ready; core $CORE"

@@ -41,6 +41,7 @@ WEB_APPS=(
     "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
     "/cyvivia/managementsuite/apmservice  054_CyviViaManagementSuiteSoftwareDi/src  ApmService  PolicyRequest.asmx?wsdl"
     "/cyvivia/ManagementSuite/Core/core.secure  013_core/src/core/secure,stubs/CustJobRemoteService  CoreSecure  CoreRequest.asmx?wsdl"
+    "/cyvivia/ManagementSuite/Core/LDRemoteManageAccount  013_core/src/LDRemoteManageAccount  LDRemoteManageAccount  LDRemoteManageAccount.asmx?wsdl"
     "/mbsdkservice  037_CyviViaManagementSuiteMBSDK/src  MBSDK  ready.html"
 )
 
@@ -60,7 +61,8 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 
 # 3. Site folders: markup beside web.config, assemblies in bin/. The data-service components that
 # 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
-# which is a web app's setup folder; so does PanelManager.dll (with its dllmap), which 013's AgentConfig loads there.
+# which is a web app's setup folder; so does PanelManager.dll (with its dllmap), which 013's AgentConfig loads there,
+# with the ServerConfigUI.dll it loads, and createclientconfiguration.exe, which AgentConfig starts there.
 # So does directorymanager.Business.dll, which 088 (037's sign-in) loads there to resolve a user's groups.
 declare -A applications
 # IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
@@ -87,7 +89,7 @@ for entry in "${WEB_APPS[@]}"; do
     cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.so "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.exe "$dest/bin/" 2>/dev/null || true
-    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll*; do
+    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll* "$dest"/bin/ServerConfigUI.dll "$main"/bin/Debug/createclientconfiguration.exe*; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
     [ ! -f "$dest/bin/directorymanager.Business.dll" ] || cp "$dest/bin/directorymanager.Business.dll" "$dest/"
@@ -140,6 +142,8 @@ done
 popd > /dev/null
 # 037 signs its callers in against this file (web/nginx.conf); kept across restarts.
 mkdir -p "$HERE/run" && touch "$HERE/run/mbsdk.htpasswd"
+# A preferred server's share (web/nginx.conf), its sign-in file kept across restarts.
+mkdir -p "$RUN/share" && touch "$HERE/run/share.htpasswd"
 nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"
 
 # 5. Wait until each web app answers (the first request compiles the site).

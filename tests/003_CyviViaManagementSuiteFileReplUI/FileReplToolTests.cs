@@ -1,11 +1,17 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.FileReplUI;
+using CyviVia.ManagementSuite.FileReplUI.PreferredServers;
+using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.WinConsole.Tools.Scripts;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.ShutdownReboot;
+using Tests.SelmelinCommandWS;
 using Tests.UserManagementBusiness;
 using Tests.WinConsoleHost;
 using Xunit;
@@ -37,6 +43,12 @@ namespace Tests.FileReplUI
             TreeListNode found = nodes.Cast<TreeNode>().OfType<TreeListNode>().FirstOrDefault(n => n.Text == text);
             Assert.True(found != null, text + " not in " + string.Join(", ", nodes.Cast<TreeNode>().Select(n => n.Text)));
             return found;
+        }
+
+        /// <summary>The named control of a form or page.</summary>
+        private static T Named<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
         }
 
         /// <summary>Answers the next message box with the given button.</summary>
@@ -140,6 +152,254 @@ namespace Tests.FileReplUI
             finally
             {
                 main.Close();
+            }
+        }
+
+        [Fact]
+        public void TheReplicatorSheetListsItsServersAndSavesItsSettingsAndAMaintenanceWindowAsItsSchedule()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                control.TreeView.SelectedNode = Child(control, "Replicators");
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                WinConsoleListViewItem replicator = (WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "rep-" + _tag);
+                string[] targets = null, windowServers = null;
+                ConsoleSession.WhenShown("ReplicatorForm", form =>
+                {
+                    ldPropertySheetDialog sheet = (ldPropertySheetDialog)form;
+                    targets = ConsoleSession.Find<WinConsoleListView>((Control)sheet.Panels[typeof(PoliciesEntry_Targets).FullName]).Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Control settings = (Control)sheet.Panels[typeof(PoliciesEntry_Settings).FullName];
+                    Named<CheckBox>(settings, "checkBoxLimitFilesCache").Checked = true;
+                    Named<NumericUpDown>(settings, "numericUpDownDays").Value = 12;
+
+                    // A new schedule opens the maintenance window: two hours, for this preferred server only.
+                    ConsoleSession.WhenShown("MaintenanceWindow", window =>
+                    {
+                        ListView servers = Named<ListView>(window, "listViewCheckedServers");
+                        windowServers = servers.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                        Named<RadioButton>(window, "radioButtonSelectedServers").Checked = true;
+                        servers.Items[0].Checked = true;
+                        Named<RadioButton>(window, "radioButtonEndAfter").Checked = true;
+                        Named<NumericUpDown>(window, "numericUpDownTimeFrame").Value = 2;
+                        Named<ComboBox>(window, "comboBoxInterval").SelectedIndex = 1;
+                        window.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    });
+                    Control schedule = (Control)sheet.Panels[typeof(PoliciesEntry_Schedule).FullName];
+                    Named<ToolStrip>(schedule, "toolStripSchedule").Items["toolStripButtonNew"].PerformClick();
+                    Named<Button>(sheet, "okButton").PerformClick();
+                });
+                WinConsoleContextMenu menu = WinConsoleContextMenu.Create(new TreeListNodeCollection((TreeListNode)replicator.TreeNode), null);
+                Assert.True(menu.Execute("@Replicator Status"));
+
+                Assert.Equal(new[] { "ps-" + _tag }, targets);
+                Assert.Equal(new[] { "ps-" + _tag }, windowServers);
+                ReplicationBehavior saved = ReplicationBehavior.Load(_replicator);
+                Assert.Equal(12, saved.GetIntValue("DaysInCache"));
+                Assert.Equal(1, saved.GetIntValue("ScheduledItemsCount"));
+                Assert.Equal((int)LocalSchedulerCommandForm.FrequencyTypeEnum.Weekly, saved.GetIntValue("FrequencyType_0"));
+                Assert.Equal(120, saved.GetIntValue("Duration_0"));
+                Assert.Equal(_server.ToString(), saved.GetValue("Targets_0"));
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
+
+        [Fact]
+        public void AResetToDefaultsTaskChangesTheSettingsOfTheReplicatorsThatHaveNotReported()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                control.TreeView.SelectedNode = Child(control, "Replicators");
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                TreeListNode replicator = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "rep-" + _tag)).TreeNode;
+                ConsoleSession.WhenShown("ApplySettingsForm", form =>
+                {
+                    Named<TextBox>(form, "TaskName").Text = "defaults " + _tag;
+                    Named<RadioButton>(form, "radioButtonNotReporting").Checked = true;
+                    Named<CheckBox>(form, "checkBoxScheduledJob").Checked = true;
+                    Named<Button>(form, "buttonOk").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(replicator), null).Execute("@Change settings"));
+
+                System.Data.DataRow task = DB.db.ExecuteDataTableP("SELECT T.LD_TASK_IDN, C.CFG_NAME FROM LD_TASK T, LD_TASK_CONFIG C WHERE T.LD_TASK_CONFIG_IDN = C.LD_TASK_CONFIG_IDN AND T.TASK_NAME = ?", "defaults " + _tag).Rows[0];
+                Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND COMPUTER_IDN = ?", task[0], _replicator));
+                string script = System.IO.File.ReadAllText(System.IO.Path.Combine(EScript.GetScriptDirectory(DB.db.CoreName), task[1] + ".ini"));
+                Assert.Contains("vulscan.exe<qt/> /changebehaviors /replicationbehavior=default", script);
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
+
+        [Fact]
+        public void ASourcePathIsAddedAndEditedOnItsSheetAndKeepsItsPreferredServer()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                TreeListNode sources = Child(control, "Source paths");
+                control.TreeView.SelectedNode = sources;
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                ConsoleSession.WhenShown("SourcePathForm2", form =>
+                {
+                    Named<TextBox>(form, "textBoxName").Text = "new-" + _tag;
+                    Named<TextBox>(form, "textBoxPath").Text = @"\\vm\ldlogon\new-" + _tag;
+                    Named<TextBox>(form, "textBoxDescription").Text = "added " + _tag;
+                    Named<Button>(form, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(sources), null).Execute("@New Source Paths"));
+                Assert.Equal(@"\\vm\ldlogon\new-" + _tag, DB.db.ExecuteDataTableP("SELECT SourcePath FROM FileReplSourcePath WHERE Name = ? AND Description = ?", "new-" + _tag, "added " + _tag).Rows[0][0]);
+                Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.Text == "new-" + _tag);
+
+                // Editing the path keeps the preferred server it is replicated to.
+                TreeListNode source = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "src-" + _tag)).TreeNode;
+                string shownPath = null;
+                ConsoleSession.WhenShown("SourcePathForm2", form =>
+                {
+                    shownPath = Named<TextBox>(form, "textBoxPath").Text;
+                    Named<TextBox>(form, "textBoxPath").Text = @"\\vm\ldlogon\moved-" + _tag;
+                    Named<Button>(form, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(source), null).Execute("MenuItem.Properties"));
+                Assert.Equal(@"\\vm\ldlogon\src-" + _tag, shownPath);
+                Assert.Equal(@"\\vm\ldlogon\moved-" + _tag, DB.db.ExecuteDataTableP("SELECT SourcePath FROM FileReplSourcePath WHERE FileReplSourcePath_Idn = ?", _source).Rows[0][0]);
+                Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM FileReplJob WHERE FileReplSourcePath_Idn = ? AND PreferredServer_Idn = ?", _source, _server));
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
+
+        private static void Run(string file, string args, string input)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardInput = true };
+            using (var p = System.Diagnostics.Process.Start(start))
+            {
+                if (input != null) p.StandardInput.WriteLine(input);
+                p.StandardInput.Close();
+                p.WaitForExit();
+            }
+        }
+
+        /// <summary>Runs the credential test of the preferred server sheet's first page and answers the message it shows.</summary>
+        private static string TestCredentials(PreferredServerCredentials page, string server, string password, TestingModes mode)
+        {
+            page.ServerName = server;
+            page.Password = password;
+            string shown = null;
+            ConsoleSession.WhenShown("PreferredServerTestCredentials", form =>
+            {
+                PreferredServerTestCredentials test = (PreferredServerTestCredentials)form;
+                test.TestMode = mode;
+                test.TestUri = "/share/";
+                ConsoleSession.WhenShown("MessageBoxForm", box =>
+                {
+                    shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    box.Close();
+                });
+                Named<Button>(test, "buttonOK").PerformClick();
+                // A failed test leaves the form open.
+                if (test.Visible)
+                    test.Close();
+            });
+            Named<Button>(page, "testCredentialsButton").PerformClick();
+            return shown;
+        }
+
+        /// <summary>
+        /// Needs the web host of web/start-web.sh from this tree (its /share/ location) and root (a local account is made
+        /// for the UNC check and removed).
+        /// </summary>
+        [Fact]
+        public void APreferredServerIsAddedAndEditedAndItsUncAndHttpCredentialsPassOnlyWithTheRightPassword()
+        {
+            Rows();
+            MdmWeb.EnsureHost("/mbsdkservice/ready.html");
+            string account = "t003" + _tag, password = "Pw-" + _tag;
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!System.IO.File.Exists(System.IO.Path.Combine(dir, "web", "start-web.sh"))) dir = System.IO.Path.GetDirectoryName(dir);
+            string htpasswd = System.IO.Path.Combine(dir, "web", "run", "share.htpasswd");
+            string hash = Convert.ToBase64String(System.Security.Cryptography.SHA1.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(password)));
+            Run("useradd", "-M -s /usr/sbin/nologin " + account, null);
+            Run("chpasswd", "", account + ":" + password);
+            System.IO.File.AppendAllText(htpasswd, account + ":{SHA}" + hash + "\n");
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                TreeListNode servers = Child(control, "Target paths");
+                control.TreeView.SelectedNode = servers;
+                ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
+                {
+                    PreferredServerCredentials page = (PreferredServerCredentials)((ldPropertySheetDialog)sheet).Panels[typeof(PreferredServerCredentials).FullName];
+                    page.ServerName = "ps2-" + _tag;
+                    page.UserName = @"CORE\" + account;
+                    page.Password = password;
+                    page.Description = "added";
+                    Named<Button>(sheet, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(servers), null).Execute("@New Preferred Server"));
+                PreferredServer added = PreferredServer.LoadFromDBByColumn(typeof(PreferredServer), "ServerName", "ps2-" + _tag).Cast<PreferredServer>().Single();
+                Assert.Equal(new[] { @"CORE\" + account, password, "added" }, new[] { added.Username, added.Password, added.Description });
+
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                TreeListNode node = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "ps2-" + _tag)).TreeNode;
+                string[] results = null;
+                ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
+                {
+                    PreferredServerCredentials page = (PreferredServerCredentials)((ldPropertySheetDialog)sheet).Panels[typeof(PreferredServerCredentials).FullName];
+                    string stored = page.Password;
+                    // UNC to a share of this machine, HTTP to the web host's protected folder: the stored password, then a wrong one.
+                    results = new[]
+                    {
+                        TestCredentials(page, "localhost", stored, TestingModes.UNC),
+                        TestCredentials(page, "localhost", "wrong", TestingModes.UNC),
+                        TestCredentials(page, "127.0.0.1:18080", stored, TestingModes.HTTP),
+                        TestCredentials(page, "127.0.0.1:18080", "wrong", TestingModes.HTTP),
+                    };
+                    page.ServerName = "ps2-" + _tag;
+                    page.Password = stored;
+                    page.Description = "edited";
+                    Named<Button>(sheet, "okButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(node), null).Execute("MenuItem.Properties"));
+
+                Assert.Equal("UNC authentication successful", results[0]);
+                Assert.StartsWith("UNC authentication failed", results[1]);
+                Assert.Equal("HTTP authentication successful", results[2]);
+                Assert.Equal("HTTP authentication failed, reason: http://127.0.0.1:18080/share/", results[3]);
+                PreferredServer edited = PreferredServer.LoadFromDBByColumn(typeof(PreferredServer), "ServerName", "ps2-" + _tag).Cast<PreferredServer>().Single();
+                Assert.Equal(new object[] { password, "edited", TestingModes.HTTP, "/share/" }, new object[] { edited.Password, edited.Description, edited.TestMode, edited.HttpTestUri });
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+                Run("userdel", account, null);
+                System.IO.File.WriteAllLines(htpasswd, System.IO.File.ReadAllLines(htpasswd).Where(l => !l.StartsWith(account + ":")));
             }
         }
     }
