@@ -98,6 +98,11 @@ namespace ScheduledTaskHandler
 				{
 					continue;
 				}
+				catch (TypeLoadException)
+				{
+					// an assembly beside the host whose own references are absent here (WPF under Mono)
+					continue;
+				}
 				foreach (Type type in types)
 				{
 					if (null == type || !typeof(ITaskHandler).IsAssignableFrom(type))
