@@ -60,6 +60,14 @@ public interface IAuthProvider
         ldPull = PULL,
         SUPPORTEDPUSH = PUSH_AND_PULL,
         POLICY = PULL,
+        // 036's names: a task's default method is pushed at once; its two pullable kinds are the
+        // policy-supported push (the push notifies, the device pulls) and the policy (pull);
+        // peer download and custom script methods are kinds of their own that no method here has.
+        ASAP = PUSH,
+        PULL_NOTIFY = PUSH_AND_PULL,
+        PULL_SYNC = PULL,
+        SUPERPEER = 5,
+        CUSTOM_SCRIPT = 6,
         // 037's names.
         NONE = UNKNOWN,
         Multicast = MULTICAST,
@@ -119,7 +127,16 @@ public interface IAuthProvider
         USER_PACKAGES = User,
         USER_OR_USER_GROUP = User,
         FilterPublished = Published,
-        SELF = My
+        SELF = My,
+        // 036's names: a team's (group's) view beside the user's own, the everyone's view of
+        // the package tool's root, the packages of one owner and folder a dependency may name,
+        // a flag its task page adds to the published filter (nothing more here), and the
+        // recycle bin, a folder of its own where nothing may be pasted.
+        Common_grouping = Group,
+        SUBSCRIBED_PACKAGES = All,
+        FILTERS_PCFONLY = My,
+        FilterProvides = Unfiltered,
+        RECYCLEBIN = 10
     }
     
     public enum TYPES
@@ -198,6 +215,15 @@ public interface IAuthProvider
         TYPE_PACKAGES = ALL,
         ALL_DISTRIBUTABLE_PACKAGES = ALL,
         MAC = MACINTOSH,
+        // 036's names: the windows script package of its New menu, the executable (an execute
+        // command package, the one with UAC elevation), the Linux package (whose dependencies
+        // name the libraries it needs), and the return code templates of inventory scans and
+        // patch updates (templates only, never packages).
+        ScriptPackage = WINDOWS_SCRIPT,
+        ExecuteCommand = GENERIC_EXE,
+        Package_Reference = LINUX,
+        SOFTWARE_INVENTORY = 3505,
+        PATCH_UPDATES = 3506,
         WINDOWSSCRIPTHOST = WINDOWS_SCRIPT
     }
 

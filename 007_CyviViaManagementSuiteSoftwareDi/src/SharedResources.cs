@@ -24,7 +24,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		/// </summary>
 		public enum ComboboxFilterType { All = 0, MSI, PowerShell, Other,
 			// 036's names: the template types its dialogs filter by (all three types for MSIandOTHER).
-			eAll = All, eMSI = MSI, ePowerShell = PowerShell, eOther = Other, MSIandOTHER = All, POWERSHELL = PowerShell, OTHER = Other };
+			eAll = All, eMSI = MSI, ePowerShell = PowerShell, eOther = Other, MSIandOTHER = All, POWERSHELL = PowerShell, OTHER = Other,
+			// The filters of the new-template dialog: every type for software delivery, the other
+			// (non-MSI) templates for inventory scans and patch updates.
+			FILTER_FOR_SOFTWARE_DELIVERY = All, FILTER_FOR_INVENTORY = Other, FILTER_FOR_PATCHES_UPDATES = Other };
 
 		public static string FilterTypeAll { get { return L10n.GetString("ComboBox.ReturnCodeMappingTemplateTypeAll"); } }
 		public static string FilterTypeMSI { get { return L10n.GetString("ComboBox.ReturnCodeMappingTemplateTypeMSI"); } }

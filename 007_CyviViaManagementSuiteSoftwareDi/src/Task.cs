@@ -95,7 +95,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			RESCHEDULE_FAILED = Failed,
 			RESCHEDULE_BUSY = OffBusyCanceled,
 			// 036's name of the type its reschedule list leaves out.
-			NoReschedule = None
+			NoReschedule = None,
+			// 036's names: a repeating task runs on all its devices each time; a retry of the
+			// failed devices reschedules those marked failed-retrying.
+			IUMtask = All,
+			IncrementScheduleTime = FailedRetrying
 		}
 
 		/// <summary>

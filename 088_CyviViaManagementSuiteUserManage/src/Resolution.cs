@@ -354,7 +354,23 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             DEPLOY_UDD_STATE = UnmanagedDeviceDiscoveryDeploy,
             LOCAL_ADMIN_MANAGE_LOCAL_USER = ManageLocalUsersAndGroupsEdit,
         // The name 013's core services check remote execution by.
-            Inventory_Agent_ExecuteRemoteCommands = ExecuteProgramsEdit
+            Inventory_Agent_ExecuteRemoteCommands = ExecuteProgramsEdit,
+        // 036's names: the rights of its package, delivery method and task tools and of the
+        // tasks other tools schedule there.
+            RESTORE_PACKAGE_PUBLIC = DistributionPackagesEditPublic,
+            SoftwareTasksCreate = DistributionPackagesDeploy,
+            SoftwareTasksCopy = DistributionPackagesDeploy,
+            Create_Modify_Scheduled_Tasks = DistributionPackagesDeploy,
+            SoftwareTasksPublicCreateManage = DistributionPackagesEditPublic,
+            PrivateQueryNew = PublicQueryManagementEditPublic,
+            AgentConfiguration = AgentConfigView,
+            AGENT_ALERTING_UI = AlertingEdit,
+            EDIT_PUBLIC_CUSTOM_DATA = CustomDataFormsEdit,
+            EDIT_GLOBAL_POWER_MANAGEMENT_SCHEMES = PowerManagementEditPublic,
+            CREATE_REPORT_SCHEDULES = ReportingDeploy,
+            DEPLOY_INVENTORY = HandheldDeploy,
+            VulnerabilityScanner_Remediation = PatchAndComplianceDeploy,
+            VulnerabilityScanner_ChangeScanOptions = PatchAndComplianceEdit
     }
 
     /// <summary>

@@ -51,6 +51,16 @@ public struct TASK_CFG_DATA
 	[MarshalAs(UnmanagedType.BStr)]
 	public string szCfgName;
 	public Byte[] sParams;
+	// 036's fields, which it sets before it adds a configuration (AddTaskConfiguration stores
+	// the four above).
+	[MarshalAs(UnmanagedType.BStr)]
+	public string szExeName;
+	[MarshalAs(UnmanagedType.BStr)]
+	public string szDescription;
+	public int TaskAutoExpireDurationSeconds;
+	public Byte[] scheduleData;
+	[MarshalAs(UnmanagedType.BStr)]
+	public string EngineName;
 }
 
 [ComVisible(true)]

@@ -64,6 +64,8 @@ namespace CyviVia.ManagementSuite.Database
 		// one with no targeted task status yet, and one whose task was aborted (not retried).
 		MACSTATUS_PARTIALLY_COMPLETED = WORKING,
 		MACSTATUS_NO_TARGETED_TASK = NOCHANGE,
-		MACSTATUS_ABORTED = FAILED_DONTRETRY
+		MACSTATUS_ABORTED = FAILED_DONTRETRY,
+		// 036's default action of a package without a return code template: a failure stops it.
+		eSTATUS_STOP = FAILED
 	};
 }

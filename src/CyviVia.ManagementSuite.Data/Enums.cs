@@ -11,7 +11,9 @@ namespace CyviVia.ManagementSuite.Data
 		No = 0,
 		NotEnabled = No,
 		DoNotSync = No,
-		Yes = 1
+		Yes = 1,
+		// 036's state of a copy another core's synchronization wrote (read-only here).
+		GS = 2
 	}
 
 	public enum GroupMemberType

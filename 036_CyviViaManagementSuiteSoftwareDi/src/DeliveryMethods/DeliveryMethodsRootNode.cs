@@ -106,7 +106,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 				return;
 			// Every item whose text equals the method name is selected, so duplicate names all end
 			// up selected; the last match takes focus and is scrolled into view.
-			foreach(ListViewItem item in this.TreeView.SelectedNode.ListView.Items)
+			foreach(ListViewItem item in ((TreeListNode)this.TreeView.SelectedNode).ListView.Items)
 			{
 				if(method.Name != item.Text)
 					continue;
@@ -191,7 +191,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 			this.Nodes.Add(MyPackagesGroup);
 			
 			//Add the user's teams
-			foreach(Data.DBConsoleUser team in Global.MainForm.NTUser.Teams)
+			foreach(ManagementSuite.Data.DBConsoleUser team in Global.MainForm.NTUser.Teams)
 			{
 				// Team groups reuse the MY_METHODS filter and image but carry the team's ID and a
 				// caption formatted with the team name.

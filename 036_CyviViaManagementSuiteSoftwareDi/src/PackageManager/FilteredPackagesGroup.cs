@@ -64,7 +64,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			get 
 			{
 				System.Collections.Generic.List<TYPES> types = new System.Collections.Generic.List<TYPES>();
-				PackageTypes packageTypes = PackageTypes.GetTypes(Global.ConnectionString);
+				PackageTypes[] packageTypes = PackageTypes.GetTypes(Global.ConnectionString);
 				foreach (PackageTypes t in packageTypes)
 				{
 					types.Add(t.Type);

@@ -800,7 +800,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 					// The trailing "\0" ends the parameter string inside the byte array.
 					TaskConfigData.sParams = System.Text.Encoding.ASCII.GetBytes("Publish\0");
 
-					TaskConfigData.cfgid = api.AddTaskConfiguration( ref TaskConfigData );
+					TaskConfigData.cfgid = api.AddTaskConfiguration( TaskConfigData );
 
 					// A cfgid above zero means the configuration was added; otherwise no task is
 					// created.

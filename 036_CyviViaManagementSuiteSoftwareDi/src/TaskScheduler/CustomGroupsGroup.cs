@@ -194,7 +194,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 			else
 			{
 				this.TreeView.SelectedNode = this;
-				this.RootNode.DoDragDrop(e, nodes);
+				RootNode.DoDragDrop(e, nodes);
 			}
 		}
 

@@ -12,7 +12,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.IO;
-using CyviVia.ManagementSuite.UIControls;
 using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.WinConsole.Inventory;
 using CyviVia.ManagementSuite.WinConsole.Tools.OSDEnhance;

@@ -32,7 +32,6 @@ using CyviVia.SWD.Package.Business;
 
 using TreeListNode = CyviVia.ManagementSuite.WinConsole.TreeListNode;
 using Global = CyviVia.ManagementSuite.WinConsole.Global;
-using LaunchPad.Link.Business;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager;
 
 namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.ScheduledTaskFolder
