@@ -18,8 +18,10 @@ namespace CyviVia.ManagementSuite.WinConsole.Users
         {
         }
 
+        /// <summary>A user by id; an id no user has (-1: everyone's items) stands for itself.</summary>
         public User(int consoleUserIdn)
-            : this(LDConsoleUser.GetPopulatedUser(new ConsoleUser { Idn = consoleUserIdn }))
+            : this(UserExists(consoleUserIdn) ? LDConsoleUser.GetPopulatedUser(new ConsoleUser { Idn = consoleUserIdn })
+                : new ConsoleUser { Idn = consoleUserIdn })
         {
         }
 
