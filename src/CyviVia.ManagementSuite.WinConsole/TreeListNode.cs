@@ -306,6 +306,21 @@ namespace CyviVia.ManagementSuite.WinConsole
                 ShowListItems();
         }
 
+        /// <summary>
+        /// Expands the node with its children filled (and theirs, for their expand signs), as the
+        /// tree's expansion does; a node not in a shown tree gets no expansion event to fill it.
+        /// </summary>
+        public new void Expand()
+        {
+            ShowTreeNodes();
+            foreach (TreeNode child in Nodes)
+            {
+                if (child is TreeListNode)
+                    ((TreeListNode)child).ShowTreeNodes();
+            }
+            base.Expand();
+        }
+
         internal void ShowTreeNodes()
         {
             if (_treeNodesShown)
@@ -506,7 +521,8 @@ namespace CyviVia.ManagementSuite.WinConsole
         public void BeginRefresh()
         {
             _expanded.Clear();
-            _selected = _treeView != null && _treeView.SelectedNode != null ? _treeView.SelectedNode.FullPath : null;
+            // Mono's tree keeps a removed node as its selected one (Windows clears it): such a node has no path.
+            _selected = _treeView != null && _treeView.SelectedNode != null && _treeView.SelectedNode.TreeView != null ? _treeView.SelectedNode.FullPath : null;
             if (_root != null)
                 Collect(_root);
             if (_treeView != null)

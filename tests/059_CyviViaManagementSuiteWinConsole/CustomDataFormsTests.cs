@@ -46,14 +46,15 @@ namespace Tests.WinConsoleTools
         [Fact]
         public void AScheduledFormsTaskIsSelectedInTheScheduledTasksTool()
         {
-            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.CustomDataForms, CannedRights.View));
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.CustomDataForms, CannedRights.View));
+            int task = Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests.NewTask(main.User.ID);
             CustomDataForms tool = (CustomDataForms)FormMain.GetTool("CyviVia.ManagementSuite.WinConsole.Tools.CustomDataForms", false, true);
             try
             {
-                ConsoleSession.Find<AxLDccfg>(tool).RaiseOnRefreshTasklog(tool, new _DLDccfgEvents_RefreshTasklogEvent(42));
+                ConsoleSession.Find<AxLDccfg>(tool).RaiseOnRefreshTasklog(tool, new _DLDccfgEvents_RefreshTasklogEvent(task));
 
                 SchedulerTool scheduler = (SchedulerTool)FormMain.GetTool(typeof(SchedulerTool).FullName, false, false);
-                Assert.Equal(new[] { 42 }, scheduler.Selected);
+                Assert.Equal(task, Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests.SelectedTask(scheduler).Task.Id);
                 scheduler.Dispose();
             }
             finally

@@ -1,0 +1,111 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.WinConsole;
+using Tests.SoftwareDistributionBusiness;
+using Tests.UserManagementBusiness;
+using Tests.WinConsoleHost;
+using Xunit;
+using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
+using Task = CyviVia.ManagementSuite.SoftwareDistribution.Business.Task;
+
+namespace Tests.SoftwareDistributionTools
+{
+    /// <summary>The console's software distribution tools (036); needs the database of db/start-database.sh and an X display.</summary>
+    [Collection("SuiteDatabase")]
+    public class SoftwareDistributionToolsTests
+    {
+        /// <summary>A push of a new package owned by the console user, with no targets yet.</summary>
+        internal static int NewTask(int owner)
+        {
+            Package package = new Package(DB.ConnectionString);
+            package.Name = Tools.Unique("swd");
+            package.Type = TYPES.GENERIC_EXE;
+            package.PrimaryFile = typeof(SoftwareDistributionToolsTests).Assembly.Location;
+            package.ConsoleUserIdn = owner;
+            package.CommitNoValidate();
+            DeliveryMethod method = new DeliveryMethod(DB.ConnectionString);
+            method.Name = Tools.Unique("push");
+            method.Type = DELIVERY_METHODS.PUSH;
+            method.ConsoleUserIdn = owner;
+            method.Commit();
+            SoftwareDistributionTask task = new SoftwareDistributionTask(DB.ConnectionString, owner);
+            task.Name = Tools.Unique("task");
+            task.Package = package;
+            task.DeliveryMethod = method;
+            task.Commit();
+            return task.Id;
+        }
+
+        /// <summary>The task node the scheduled tasks tool has selected.</summary>
+        internal static TaskNode SelectedTask(TaskSchedulerForm tool)
+        {
+            return ConsoleSession.Find<TreeView>(tool).SelectedNode as TaskNode;
+        }
+
+        private static int Status(int task)
+        {
+            return DB.db.ExecuteScalarP("SELECT TASK_STATUS FROM LD_TASK WHERE LD_TASK_IDN = ?", task);
+        }
+
+        [Fact]
+        public void TheThreeToolsOpenFromTheConsoleByTypeNameWithTheirTrees()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View));
+            foreach (string name in new[] { "TaskSchedulerForm", "PackageManagerForm", "DeliveryMethodForm" })
+            {
+                Form tool = FormMain.GetTool(name, false, true);
+                try
+                {
+                    Assert.Equal(name, tool.GetType().Name);
+                    Assert.Equal("CyviVia.ManagementSuite.SoftwareDistribution.WinUI", tool.GetType().Assembly.GetName().Name);
+                    TreeView tree = ConsoleSession.Find<TreeView>(tool);
+                    Assert.NotEmpty(tree.Nodes);
+                    Assert.NotEmpty(tree.Nodes[0].Nodes);
+                }
+                finally
+                {
+                    tool.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void ATaskGetsTwoDroppedDevicesAsTargetsIsStartedAndCancelled()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            int taskId = NewTask(main.User.ID);
+            string d1, d2;
+            int first = TaskTests.NewComputer(Tools.Unique("PC1"), out d1), second = TaskTests.NewComputer(Tools.Unique("PC2"), out d2);
+            TaskSchedulerForm tool = (TaskSchedulerForm)FormMain.GetTool("TaskSchedulerForm", false, true);
+            try
+            {
+                tool.SelectTask(taskId);
+                TaskNode node = SelectedTask(tool);
+                Assert.Equal(taskId, node.Task.Id);
+
+                node.AddDraggedNodes(null, new TreeListNodeCollection(new Computer(first, "PC1", "Workstation", d1), new Computer(second, "PC2", "Workstation", d2)));
+                Assert.Equal(new[] { first, second }, new[] {
+                    DB.db.ExecuteScalarP("SELECT MIN(COMPUTER_IDN) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ?", taskId),
+                    DB.db.ExecuteScalarP("SELECT MAX(COMPUTER_IDN) FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ?", taskId) });
+                Assert.Equal(2, new Task(taskId, DB.ConnectionString, main.User.ID).AllTargetsCount);
+
+                typeof(TaskNode).GetMethod("HandleStartNow", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(node, new object[] { null, EventArgs.Empty });
+                Assert.Equal((int)STATUS.STATUS_DO_NOW, Status(taskId));
+
+                ConsoleSession.WhenShown("MessageBoxForm", form => form.DialogResult = DialogResult.Yes);
+                node.Cancel();
+                Assert.Equal((int)STATUS.CANCEL_REQUESTED, Status(taskId));
+            }
+            finally
+            {
+                tool.Dispose();
+            }
+        }
+    }
+}
