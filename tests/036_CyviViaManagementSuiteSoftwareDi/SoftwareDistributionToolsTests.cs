@@ -4,6 +4,9 @@ using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods;
+using CyviVia.ManagementSuite.ldPropertySheet;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.WinConsole;
@@ -106,6 +109,55 @@ namespace Tests.SoftwareDistributionTools
             {
                 tool.Dispose();
             }
+        }
+    
+
+        /// <summary>Answers the first dialog of that name, and closes (and names in seen) any other that stays open.</summary>
+        internal static Timer Answer(string formName, Action<Form> action, System.Collections.Generic.List<string> seen)
+        {
+            ConsoleSession.WhenShown(formName, action);
+            Timer guard = new Timer { Interval = 3000 };
+            guard.Tick += delegate
+            {
+                foreach (Form form in new System.Collections.Generic.List<Form>(System.Linq.Enumerable.Cast<Form>(Application.OpenForms)))
+                {
+                    if (form.Modal && form.Name != formName && form.GetType().Name != formName)
+                    {
+                        seen.Add(form.Name + ": " + string.Join(" ", Array.ConvertAll(form.Controls.Find("errorTextBox", true), c => c.Text)));
+                        form.DialogResult = DialogResult.Cancel;
+                    }
+                }
+            };
+            guard.Start();
+            return guard;
+        }
+
+        [Fact]
+        public void ANewPushDeliveryMethodIsSavedFromItsPropertySheetUnderTheNameGiven()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
+            string name = Tools.Unique("method");
+            // As the tool's New menu opens it (DeliveryMethodForm.EditDeliveryMethod), with the page list from this folder.
+            DeliveryMethod method = new DeliveryMethod(DB.ConnectionString);
+            method.Type = DELIVERY_METHODS.PUSH;
+            method.ConsoleUserIdn = main.User.ID;
+            method.SetDefaultName();
+            DeliveryMethodManager manager = new DeliveryMethodManager(method);
+            var seen = new System.Collections.Generic.List<string>();
+            using (ldPropertySheetDialog sheet = new ldPropertySheetDialog())
+            {
+                manager.Dialog = sheet;
+                sheet.panelManager = manager;
+                sheet.LoadXMLFile(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", DeliveryMethodTypes.DeliveryMethodXMLFile(manager.Type)));
+                using (Answer("ldPropertySheetDialog", dialog =>
+                {
+                    ConsoleSession.Find<SheetTitleControl>(dialog).TextBox = name;
+                    ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                }, seen))
+                    Assert.Equal(DialogResult.OK, sheet.ShowDialog());
+            }
+            Assert.Empty(seen);
+            Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM DeliveryMethod WHERE Name = ? AND ConsoleUser_Idn = ?", name, main.User.ID));
         }
     }
 }

@@ -54,7 +54,8 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
 
         public void LoadXMLFile(string path)
         {
-            LoadXML(File.ReadAllText(path));
+            // The tools name their page lists with Windows separators.
+            LoadXML(File.ReadAllText(Path.DirectorySeparatorChar == '/' ? path.Replace('\\', '/') : path));
         }
 
         public void LoadXML(string xml)
