@@ -6,6 +6,7 @@ using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager;
 using CyviVia.ManagementSuite.ldPropertySheet;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler;
 using CyviVia.ManagementSuite.UserManagement.Common;
@@ -123,7 +124,8 @@ namespace Tests.SoftwareDistributionTools
                 {
                     if (form.Modal && form.Name != formName && form.GetType().Name != formName)
                     {
-                        seen.Add(form.Name + ": " + string.Join(" ", Array.ConvertAll(form.Controls.Find("errorTextBox", true), c => c.Text)));
+                        FieldInfo message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        seen.Add(form.GetType().Name + " " + form.Text + ": " + (message != null ? message.GetValue(form) : string.Join(" ", Array.ConvertAll(form.Controls.Find("errorTextBox", true), c => c.Text))));
                         form.DialogResult = DialogResult.Cancel;
                     }
                 }
@@ -158,6 +160,39 @@ namespace Tests.SoftwareDistributionTools
             }
             Assert.Empty(seen);
             Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM DeliveryMethod WHERE Name = ? AND ConsoleUser_Idn = ?", name, main.User.ID));
+        }
+
+        [Fact]
+        public void AnMsiPackageIsSavedFromItsPropertySheetWithTheProductCodeOfItsFile()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            string productCode = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
+            string msi = Tools.BuildMsi(Tools.NewFolder(), productCode.Trim('{', '}'));
+            string name = Tools.Unique("msi");
+            // As the tool's New menu opens it (PackageManagerForm.NewPackage), with the page list from this folder.
+            PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
+            manager.Type = TYPES.MSI;
+            manager.Name = manager.DefaultName;
+            manager.Description = "Probe app";
+            manager.ConsoleUserIdn = main.User.ID;
+            manager.PrimaryFile = msi;
+            var seen = new System.Collections.Generic.List<string>();
+            using (ldPropertySheetDialog sheet = new ldPropertySheetDialog())
+            {
+                manager.Dialog = sheet;
+                sheet.panelManager = manager;
+                sheet.LoadXMLFile(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", PackageTypes.PackageTypeXMLFile(manager.Type)));
+                using (Answer("ldPropertySheetDialog", dialog =>
+                {
+                    ConsoleSession.Find<SheetTitleControl>(dialog).TextBox = name;
+                    ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                }, seen))
+                    sheet.ShowDialog();
+            }
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.True(manager.Committed);
+            Package stored = new Package(DB.ConnectionString, manager.Id);
+            Assert.Equal(new[] { name, msi, productCode }, new[] { stored.Name, stored.PrimaryFile, stored.Guid });
         }
     }
 }
