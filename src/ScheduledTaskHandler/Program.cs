@@ -98,14 +98,19 @@ namespace ScheduledTaskHandler
 				{
 					continue;
 				}
-				catch (TypeLoadException)
-				{
-					// an assembly beside the host whose own references are absent here (WPF under Mono)
-					continue;
-				}
 				foreach (Type type in types)
 				{
-					if (null == type || !typeof(ITaskHandler).IsAssignableFrom(type))
+					bool handler;
+					try
+					{
+						handler = null != type && typeof(ITaskHandler).IsAssignableFrom(type);
+					}
+					catch (TypeLoadException)
+					{
+						// a type whose own references are absent here (031's WPF view under Mono)
+						continue;
+					}
+					if (!handler)
 						continue;
 					GuidAttribute id = (GuidAttribute)Attribute.GetCustomAttribute(type, typeof(GuidAttribute));
 					if (null != id && new Guid(id.Value) == wanted)
