@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CyviVia.ManagementSuite.Data;
@@ -7,6 +8,8 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackagePages;
+using CyviVia.ManagementSuite.PanelObjectInterface;
 using CyviVia.ManagementSuite.ldPropertySheet;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler;
 using CyviVia.ManagementSuite.UserManagement.Common;
@@ -162,21 +165,18 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM DeliveryMethod WHERE Name = ? AND ConsoleUser_Idn = ?", name, main.User.ID));
         }
 
-        [Fact]
-        public void AnMsiPackageIsSavedFromItsPropertySheetWithTheProductCodeOfItsFile()
+        /// <summary>
+        /// A new MSI package of that file, as the tool's New menu opens it (PackageManagerForm.NewPackage), with the page
+        /// list from this folder; onPages works the shown sheet before OK is pressed. Dialogs left open go to seen.
+        /// </summary>
+        private static PackagePanelManager SaveMsiPackage(int owner, string msi, string name, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
         {
-            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
-            string productCode = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
-            string msi = Tools.BuildMsi(Tools.NewFolder(), productCode.Trim('{', '}'));
-            string name = Tools.Unique("msi");
-            // As the tool's New menu opens it (PackageManagerForm.NewPackage), with the page list from this folder.
             PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
             manager.Type = TYPES.MSI;
             manager.Name = manager.DefaultName;
             manager.Description = "Probe app";
-            manager.ConsoleUserIdn = main.User.ID;
+            manager.ConsoleUserIdn = owner;
             manager.PrimaryFile = msi;
-            var seen = new System.Collections.Generic.List<string>();
             using (ldPropertySheetDialog sheet = new ldPropertySheetDialog())
             {
                 manager.Dialog = sheet;
@@ -185,14 +185,86 @@ namespace Tests.SoftwareDistributionTools
                 using (Answer("ldPropertySheetDialog", dialog =>
                 {
                     ConsoleSession.Find<SheetTitleControl>(dialog).TextBox = name;
+                    onPages(sheet);
                     ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
                 }, seen))
                     sheet.ShowDialog();
             }
+            return manager;
+        }
+
+        private static T Page<T>(ldPropertySheetDialog sheet) where T : PanelObject
+        {
+            T page = (T)sheet.Panels[typeof(T).FullName];
+            sheet.SelectPanel(page);
+            return page;
+        }
+
+        [Fact]
+        public void AnMsiPackageIsSavedFromItsPropertySheetWithTheProductCodeOfItsFile()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            string productCode = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
+            string msi = Tools.BuildMsi(Tools.NewFolder(), productCode.Trim('{', '}'));
+            string name = Tools.Unique("msi");
+            var seen = new System.Collections.Generic.List<string>();
+            System.Collections.ICollection pages = null;
+            PackagePanelManager manager = SaveMsiPackage(main.User.ID, msi, name, seen, sheet => pages = sheet.Panels.Keys);
             Assert.True(seen.Count == 0, string.Join("|", seen));
             Assert.True(manager.Committed);
+            Assert.Contains(typeof(PackageInformation).FullName, pages.Cast<string>());
+            Assert.Contains(typeof(Prerequisites).FullName, pages.Cast<string>());
             Package stored = new Package(DB.ConnectionString, manager.Id);
             Assert.Equal(new[] { name, msi, productCode }, new[] { stored.Name, stored.PrimaryFile, stored.Guid });
+        }
+
+        [Fact]
+        public void AnMsiPackagesExternalCabinetIsAutoDetectedOnItsSheetAndSavedAsAnAdditionalFile()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            string folder = Tools.NewFolder();
+            string msi = Tools.BuildMsi(folder, Guid.NewGuid().ToString().ToUpper());
+            var seen = new System.Collections.Generic.List<string>();
+            PackagePanelManager manager = SaveMsiPackage(main.User.ID, msi, Tools.Unique("msi"), seen, sheet =>
+            {
+                Page<AdditionalFiles>(sheet);
+                ((Button)sheet.Controls.Find("autoDetectButton", true)[0]).PerformClick();
+                ListView files = (ListView)sheet.Controls.Find("additionalFilesListView", true)[0];
+                Control ok = sheet.Controls.Find("okButton", true)[0];
+                for (DateTime end = DateTime.Now.AddSeconds(30); (files.Items.Count == 0 || !ok.Enabled) && DateTime.Now < end; System.Threading.Thread.Sleep(50))
+                    Application.DoEvents();
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(new[] { System.IO.Path.Combine(folder, "data1.cab") }, new Package(DB.ConnectionString, manager.Id).AdditionalFiles);
+        }
+
+        [Fact]
+        public void AReturnCodeTemplateAssignedOnAnMsiPackagesSheetIsSavedWithItAndMapsItsResults()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            ReturnCodeTemplateItem template = ReturnCodeTemplateItem.GetInstance();
+            template.Name = Tools.Unique("template");
+            template.Type = TYPES.MSI;
+            template.ReturnCodeMappings = new System.Collections.Generic.List<ReturnCodeMappingItem>
+            {
+                ReturnCodeMappingItem.GetInstance(new DBReturnCodeMapping { ReturnCode = "0,3010", MapToCode = (int)MACSTATUS.DONE, EnuDescription = "Installed" }),
+                ReturnCodeMappingItem.GetInstance(new DBReturnCodeMapping { ReturnCode = "1618", MapToCode = (int)MACSTATUS.FAILED, EnuDescription = "Another install running" }),
+            };
+            template.DefaultAction = MACSTATUS.FAILED;
+            template.Save();
+            string msi = Tools.BuildMsi(Tools.NewFolder(), Guid.NewGuid().ToString().ToUpper());
+            var seen = new System.Collections.Generic.List<string>();
+            PackagePanelManager manager = SaveMsiPackage(main.User.ID, msi, Tools.Unique("msi"), seen, sheet =>
+            {
+                ListView list = (ListView)Page<AssignReturnCode>(sheet).Controls.Find("listViewTemplates", true)[0];
+                foreach (ListViewItem item in list.Items)
+                    item.Selected = ((ReturnCodeTemplateItem)item.Tag).ID == template.ID;
+                ((Button)sheet.Controls.Find("buttonAssign", true)[0]).PerformClick();
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Package stored = new Package(DB.ConnectionString, manager.Id);
+            Assert.Equal(template.ID, stored.PackageReturnCodeTemplateId);
+            Assert.Equal(new[] { "0,3010", "1618" }, new[] { stored.GetRetrunCodeMappingString(true), stored.GetRetrunCodeMappingString(false) });
         }
     }
 }
