@@ -407,6 +407,25 @@ namespace CyviVia.ManagementSuite.WinConsole
         public Color SortColumnColor { get; set; }
         public ImageList HeaderImageList { get; set; }
 
+        // An owner-drawn list (a tool may set OwnerDraw) draws its headers, items and columns as usual.
+        protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawColumnHeader(e);
+        }
+
+        protected override void OnDrawItem(DrawListViewItemEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawItem(e);
+        }
+
+        protected override void OnDrawSubItem(DrawListViewSubItemEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawSubItem(e);
+        }
+
         protected override void OnColumnClick(ColumnClickEventArgs e)
         {
             if (ColumnSorting)

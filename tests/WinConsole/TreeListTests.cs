@@ -70,6 +70,32 @@ namespace Tests.WinConsoleHost
         }
 
         [Fact]
+        public void AnOwnerDrawnListDrawsItsRowsOnTheScreen()
+        {
+            using (Form form = new Form { Size = new System.Drawing.Size(500, 300) })
+            {
+                TreeListControl control = new TreeListControl { Dock = DockStyle.Fill };
+                form.Controls.Add(control);
+                control.ListView.OwnerDraw = true; // as the content replication tool sets it
+                control.SetRootTreeNodes(new SampleNode("Root", "alpha", "be"));
+                form.Show();
+                Application.DoEvents();
+                control.ListView.Refresh();
+                System.Drawing.Rectangle row = control.ListView.Items[0].Bounds;
+                using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(row.Width, row.Height))
+                {
+                    using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(shot))
+                        g.CopyFromScreen(control.ListView.PointToScreen(row.Location), System.Drawing.Point.Empty, row.Size);
+                    int back = control.ListView.BackColor.ToArgb();
+                    // The row is painted (its background) and holds its text (other colours).
+                    int[] pixels = Enumerable.Range(0, row.Width * row.Height).Select(i => shot.GetPixel(i % row.Width, i / row.Width).ToArgb()).ToArray();
+                    Assert.Contains(back, pixels);
+                    Assert.Contains(pixels, p => p != back);
+                }
+            }
+        }
+
+        [Fact]
         public void ACommandRunsForTheSelectionOnlyWhenEnabledAndAllowedByTheListsNode()
         {
             using (TreeListControl control = new TreeListControl())
