@@ -20,6 +20,7 @@ namespace CyviVia.ManagementSuite.WinConsole
         private int _id;
         private bool _canDelete;
         private WinConsoleListView _listView;
+        private TreeListNode _listParent;
 
         public TreeListNode() { }
 
@@ -33,9 +34,10 @@ namespace CyviVia.ManagementSuite.WinConsole
             set { _id = value; }
         }
 
+        /// <summary>The parent in the tree; a node shown only in a list has the node whose list shows it.</summary>
         public new TreeListNode Parent
         {
-            get { return base.Parent as TreeListNode; }
+            get { return base.Parent as TreeListNode ?? _listParent; }
         }
 
         /// <summary>The object whose properties fill this node's columns when it is a list item.</summary>
@@ -346,7 +348,11 @@ namespace CyviVia.ManagementSuite.WinConsole
             _listItems.Clear();
             OnShowListItems(_listItems);
             foreach (object item in _listItems)
+            {
+                if (item is TreeListNode && ((TreeNode)item).Parent == null)
+                    ((TreeListNode)item)._listParent = this;
                 listView.AddItem(item);
+            }
             listView.EndUpdate();
             listView.SelectedTreeNode = this;
             if (TreeListControl != null)

@@ -52,6 +52,14 @@ namespace Tests.SoftwareDistributionTools
             return ConsoleSession.Find<TreeView>(tool).SelectedNode as TaskNode;
         }
 
+        /// <summary>The device with the network card and address a task's target list joins.</summary>
+        internal static int OnNetwork(int computer)
+        {
+            int nic = DB.db.ExecuteInsertP("NetworkSoftware", new[] { "Computer_Idn", "NicAddress" }, computer, "00AA00BB00CC");
+            DB.db.ExecuteInsertP("TCP", new[] { "Computer_Idn", "NetworkSoftware_Idn", "Address", "HostName" }, computer, nic, "010.000.000.001", "host" + computer);
+            return computer;
+        }
+
         private static int Status(int task)
         {
             return DB.db.ExecuteScalarP("SELECT TASK_STATUS FROM LD_TASK WHERE LD_TASK_IDN = ?", task);
@@ -111,7 +119,44 @@ namespace Tests.SoftwareDistributionTools
                 tool.Dispose();
             }
         }
-    
+
+        [Fact]
+        public void AFailedTargetSelectedInTheFailedDevicesListIsRetried()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            int taskId = NewTask(main.User.ID);
+            string d1, d2;
+            string name = Tools.Unique("PC2");
+            int first = OnNetwork(TaskTests.NewComputer(Tools.Unique("PC1"), out d1)), second = OnNetwork(TaskTests.NewComputer(name, out d2));
+            // On screen: Mono's list has no selected items before its window is made.
+            main.Show();
+            TaskSchedulerForm tool = (TaskSchedulerForm)FormMain.GetTool("TaskSchedulerForm", true, true);
+            try
+            {
+                tool.SelectTask(taskId);
+                SelectedTask(tool).AddDraggedNodes(null, new TreeListNodeCollection(new Computer(first, "PC1", "Workstation", d1), new Computer(second, name, "Workstation", d2)));
+                DB.db.ExecuteNonQueryP("UPDATE LD_TASK_MACHINE SET MAC_STATUS = ? WHERE LD_TASK_IDN = ?", (int)MACSTATUS.FAILED, taskId);
+                tool.SelectTask(taskId);
+                TaskNode node = SelectedTask(tool);
+                node.Expand();
+                ConsoleSession.Find<TreeView>(tool).SelectedNode = node.FailedDevicesGroupNode;
+                ListView list = ConsoleSession.Find<ListView>(tool);
+                Assert.Equal(2, list.Items.Count);
+                foreach (ListViewItem item in list.Items)
+                    item.Selected = item.Text == name;
+                list.Focus();
+                tool.RetrySelectedFailedMachines();
+                Assert.Equal((int)STATUS.STATUS_DO_NOW, Status(taskId));
+                Assert.Equal(new[] { (int)MACSTATUS.FAILED, (int)MACSTATUS.FAILED_RETRYING }, new[] {
+                    DB.db.ExecuteScalarP("SELECT MAC_STATUS FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND COMPUTER_IDN = ?", taskId, first),
+                    DB.db.ExecuteScalarP("SELECT MAC_STATUS FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? AND COMPUTER_IDN = ?", taskId, second) });
+            }
+            finally
+            {
+                tool.Dispose();
+                main.Close();
+            }
+        }
 
         /// <summary>Answers the first dialog of that name, and closes (and names in seen) any other that stays open.</summary>
         internal static Timer Answer(string formName, Action<Form> action, System.Collections.Generic.List<string> seen)
