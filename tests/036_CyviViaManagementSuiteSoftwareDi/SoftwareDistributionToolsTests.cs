@@ -158,6 +158,29 @@ namespace Tests.SoftwareDistributionTools
             }
         }
 
+        /// <summary>Needs the web host (web/start-web.sh: the CustJobRemote.asmx stand-in).</summary>
+        [Fact]
+        public void TheStatusWindowOfARunningScriptTaskShowsItsStatusAndCancelsItThroughTheCore()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            // The console's core is the web host's.
+            typeof(FormMain).GetField("_currentCore", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(main, "127.0.0.1:18080");
+            Task task = CustomScripts.ScheduleInventoryScan(DB.ConnectionString, main.User.ID);
+            DB.db.ExecuteNonQueryP("UPDATE LD_TASK SET TASK_STATUS = ? WHERE LD_TASK_IDN = ?", (int)STATUS.WORKING, task.Id);
+            var seen = new System.Collections.Generic.List<string>();
+            using (TaskStatusForm form = new TaskStatusForm(task.Id))
+            {
+                form.Show();
+                Assert.Equal(new Task(task.Id, DB.ConnectionString, main.User.ID).Status, form.Controls.Find("TaskStatus", true)[0].Text);
+                Button cancel = (Button)form.Controls.Find("CancelTask", true)[0];
+                Assert.True(cancel.Enabled);
+                using (Answer("MessageBoxForm", box => box.DialogResult = DialogResult.Yes, seen))
+                    cancel.PerformClick();
+            }
+            Assert.Empty(seen);
+            Assert.Equal((int)STATUS.CANCEL_REQUESTED, Status(task.Id));
+        }
+
         /// <summary>Answers the first dialog of that name, and closes (and names in seen) any other that stays open.</summary>
         internal static Timer Answer(string formName, Action<Form> action, System.Collections.Generic.List<string> seen)
         {
