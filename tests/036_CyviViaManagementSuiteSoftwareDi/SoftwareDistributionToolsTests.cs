@@ -161,6 +161,42 @@ namespace Tests.SoftwareDistributionTools
             }
         }
 
+        [Fact]
+        public void ATargetsLogIsReadFromTheDatabaseIntoATextFileForTheViewer()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            int taskId = NewTask(main.User.ID);
+            string d1, d2;
+            int first = OnNetwork(TaskTests.NewComputer(Tools.Unique("PC1"), out d1)), second = OnNetwork(TaskTests.NewComputer(Tools.Unique("PC2"), out d2));
+            string text = Tools.Unique("log") + "\r\nexit code 0";
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            TaskSchedulerForm tool = (TaskSchedulerForm)FormMain.GetTool("TaskSchedulerForm", false, true);
+            var seen = new System.Collections.Generic.List<string>();
+            try
+            {
+                tool.SelectTask(taskId);
+                SelectedTask(tool).AddDraggedNodes(null, new TreeListNodeCollection(new Computer(first, "PC1", "Workstation", d1), new Computer(second, "PC2", "Workstation", d2)));
+                new CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskLog().SaveLog(DB.ConnectionString, taskId, second, text);
+                tool.SelectTask(taskId);
+                TaskNode node = SelectedTask(tool);
+                node.Expand();
+                TargetNode target = ((TargetStateGroup)node.AllDevicesGroupNode).TargetNodes.Single(t => t.Target.ObjId == second);
+                Assert.NotEqual("", target.Target.LogFile);
+                // Mono (6.6 on) opens no file that is not executable by shell execute ("Access denied"), and
+                // the handler shows that in its error form after the text file is written.
+                using (Answer("ErrorForm", form => form.DialogResult = DialogResult.OK, seen))
+                    target.HandleViewLogFile(null, EventArgs.Empty);
+            }
+            finally
+            {
+                tool.Dispose();
+            }
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            var written = new System.IO.DirectoryInfo(System.IO.Path.GetTempPath()).GetFiles("*.tmp.txt").Where(f => f.LastWriteTime >= start && System.IO.File.ReadAllText(f.FullName) == text).ToList();
+            Assert.Single(written);
+            written.ForEach(f => { f.Delete(); System.IO.File.Delete(f.FullName.Substring(0, f.FullName.Length - 4)); });
+        }
+
         /// <summary>Needs the web host (web/start-web.sh: the CustJobRemote.asmx stand-in).</summary>
         [Fact]
         public void TheStatusWindowOfARunningScriptTaskShowsItsStatusAndCancelsItThroughTheCore()
