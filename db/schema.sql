@@ -2250,3 +2250,30 @@ DO $$ BEGIN
     END IF;
 END $$;
 -- ===== end of 013
+
+-- ===== A core's default delivery methods (public: console user 1), which tasks made without a chosen method take
+-- (037's ScheduleProvisioning looks for a push or policy method and fails where there is none).
+INSERT INTO agentbehavior (behaviortype, name, consoleuser_idn, guid, revision, syncenabled, behaviorxml)
+SELECT m.t, m.n, 1, m.g, 0, 0, '<?xml version="1.0" encoding="utf-16"?>
+<EDeliveryMethod xmlns:xsd="http://www.w3.org/2001/XMLSchema" xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance">
+  <Guid>' || m.g || '</Guid>
+  <Revision>0</Revision>
+  <SyncEnabled>No</SyncEnabled>
+  <OwnerID>1</OwnerID>
+  <Name>' || m.n || '</Name>
+  <BehaviorType>' || m.b || '</BehaviorType>
+  <values>
+    <NameValuePair Name="Type" Val="' || m.k || '" />
+    <NameValuePair Name="Description" Val="" />
+    <NameValuePair Name="APMType" Val="1" />
+    <NameValuePair Name="APMFrequency" Val="1" />
+    <NameValuePair Name="APMPeriodicPeriod" Val="0" />
+    <NameValuePair Name="ConsoleUserIdn" Val="1" />
+    <NameValuePair Name="MulticastOptions_Idn" Val="-1" />
+    <NameValuePair Name="UseMulticast" Val="False" />
+  </values>
+</EDeliveryMethod>'
+FROM (VALUES (100, 'Default push distribution', '9873c1d8-1865-49e3-bbb7-ad578fa9418c', 'DM_Push', 3),
+             (101, 'Default policy distribution', '5e89f2a3-ef80-486f-892a-f38386d8f5b8', 'DM_Pull', 4)) AS m(t, n, g, b, k)
+WHERE NOT EXISTS (SELECT 1 FROM agentbehavior WHERE guid = m.g);
+-- ===== end of the default delivery methods
