@@ -2231,6 +2231,17 @@ CREATE TABLE IF NOT EXISTS cyviviamanagement (
     computer_idn     int,
     clientpath       varchar(1024)
 );
+-- 091 DbApi.FindFirstAvailablePxeRep ("Computer"."OS"."Drivers and Services"."Service.Name" through
+-- IDALLib's GetSQL): the services found on each device.
+CREATE TABLE IF NOT EXISTS services (
+    services_idn     serial PRIMARY KEY,
+    computer_idn     int,
+    name             varchar(255)
+);
+INSERT INTO metaobjects (objectname, def, enu) SELECT 'Services', 'Drivers and Services', 'Drivers and Services'
+    WHERE NOT EXISTS (SELECT 1 FROM metaobjects WHERE objectname = 'Services');
+INSERT INTO metaattributes (attrname, def, enu) SELECT 'Name', 'Service.Name', 'Service.Name'
+    WHERE NOT EXISTS (SELECT 1 FROM metaattributes WHERE def = 'Service.Name');
 
 -- ===== 013 core.secure
 -- 013 CoreRequest: a program run on a client, its state while it runs; rows a day old are dropped

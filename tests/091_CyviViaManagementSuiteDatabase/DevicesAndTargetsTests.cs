@@ -25,6 +25,26 @@ namespace Tests.ManagementSuiteDatabase
         }
 
         [Fact]
+        public void TheAvailablePxeRepresentativesAreTheDevicesWithThePxeService()
+        {
+            CyviViaDatabase db = CyviViaDatabase.Get();
+            string name = DatabaseTests.Unique("PXESVC");
+            int rep = DatabaseTests.NewDevice(db, name, "Network");
+            int other = DatabaseTests.NewDevice(db, DatabaseTests.Unique("NOPXE"), "Network");
+            db.ExecuteInsertP("Services", new[] { "COMPUTER_IDN", "NAME" }, rep, "CyviVia(R) PXE Service");
+            db.ExecuteInsertP("Services", new[] { "COMPUTER_IDN", "NAME" }, other, "Spooler");
+            DbApi api = new DbApi();
+            var found = new System.Collections.Generic.Dictionary<int, string>();
+            PxeHoldingQueueServer hq;
+
+            for (bool more = api.FindFirstAvailablePxeRep(out hq); more; more = api.FindNextAvailablePxeRep(out hq))
+                found[hq.objId] = hq.serverName;
+
+            Assert.Equal(name, found[rep]);
+            Assert.False(found.ContainsKey(other));
+        }
+
+        [Fact]
         public void AnUnmanagedDeviceIsStoredAndThenMadeAManagedComputer()
         {
             CyviViaDatabase db = CyviViaDatabase.Get();
