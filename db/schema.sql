@@ -1582,9 +1582,11 @@ END $$;
 -- 040 SchemaGeneration.GetCreateTableSQL, 063 OleDbHelper (constraint, index and foreign-key
 -- lookups): SQL Server's catalog views of tables, columns (types under SQL Server's names, lengths
 -- in bytes, nvarchar 2 a character, -1 for max), defaults, indexes and their columns, foreign-key
--- columns and views, and the functions SCHEMA_NAME, COL_NAME, OBJECT_ID; tinyint for its casts.
+-- columns and views, and the functions SCHEMA_NAME, COL_NAME, OBJECT_ID; tinyint for its casts; sqlbit,
+-- the smallint the OLE DB stand-in makes a BIT column, which sys.types names bit.
 DO $$ BEGIN
     IF to_regtype('tinyint') IS NULL THEN CREATE DOMAIN tinyint AS smallint; END IF;
+    IF to_regtype('sqlbit') IS NULL THEN CREATE DOMAIN sqlbit AS smallint; END IF;
 END $$;
 CREATE OR REPLACE FUNCTION schema_name(int) RETURNS citext AS $$ SELECT 'dbo'::citext $$ LANGUAGE sql STABLE;
 CREATE OR REPLACE FUNCTION col_name(int, int) RETURNS citext AS $$
@@ -1609,10 +1611,10 @@ CREATE OR REPLACE VIEW sys.objects AS
     SELECT id AS object_id, name, xtype AS type, 1 AS schema_id, parent_obj AS parent_object_id FROM sysobjects;
 CREATE OR REPLACE VIEW sys.types AS
     SELECT t.oid::int AS user_type_id, t.oid::int AS system_type_id,
-           (CASE b.typname WHEN 'int4' THEN 'int' WHEN 'int8' THEN 'bigint' WHEN 'int2' THEN 'smallint' WHEN 'bool' THEN 'bit'
+           (CASE WHEN t.typname = 'sqlbit' THEN 'bit' ELSE CASE b.typname WHEN 'int4' THEN 'int' WHEN 'int8' THEN 'bigint' WHEN 'int2' THEN 'smallint' WHEN 'bool' THEN 'bit'
                 WHEN 'timestamp' THEN 'datetime' WHEN 'timestamptz' THEN 'datetime' WHEN 'date' THEN 'datetime'
                 WHEN 'bytea' THEN 'image' WHEN 'float8' THEN 'float' WHEN 'float4' THEN 'real' WHEN 'numeric' THEN 'numeric'
-                WHEN 'uuid' THEN 'uniqueidentifier' WHEN 'bpchar' THEN 'nchar' ELSE 'nvarchar' END)::citext AS name
+                WHEN 'uuid' THEN 'uniqueidentifier' WHEN 'bpchar' THEN 'nchar' ELSE 'nvarchar' END END)::citext AS name
     FROM pg_type t JOIN pg_type b ON b.oid = CASE t.typtype WHEN 'd' THEN t.typbasetype ELSE t.oid END;
 CREATE OR REPLACE VIEW sys.all_columns AS
     SELECT a.attrelid::int AS object_id, a.attnum::int AS column_id, upper(a.attname)::citext AS name,

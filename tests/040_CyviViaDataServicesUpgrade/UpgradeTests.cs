@@ -38,8 +38,8 @@ namespace Tests.DataServicesUpgrade
 
         /// <summary>
         /// The statements that recreate a custom table (what the upgrade runs on the new database),
-        /// from the catalog: columns with identity and defaults, primary key, unique and foreign
-        /// keys, then the other indexes; run after the table is dropped, they make it again.
+        /// from the catalog: columns with identity, defaults and SQL Server's types (bit), primary key,
+        /// unique and foreign keys, then the other indexes; run after the table is dropped, they make it again.
         /// </summary>
         [Fact]
         public void GetCreateTableSqlRecreatesATableFromTheCatalog()
@@ -51,7 +51,7 @@ namespace Tests.DataServicesUpgrade
                 helper.ExecuteNonQuery("DROP TABLE IF EXISTS GENPROBE");
                 helper.ExecuteNonQuery("DROP TABLE IF EXISTS GENPROBEPARENT");
                 helper.ExecuteNonQuery("CREATE TABLE GENPROBEPARENT (GENPROBEPARENT_IDN int IDENTITY(1,1) NOT NULL PRIMARY KEY)");
-                helper.ExecuteNonQuery("CREATE TABLE GENPROBE (GENPROBE_IDN int IDENTITY(1,1) NOT NULL, NAME nvarchar(50) NOT NULL, CODE int, PARENT_IDN int, ADDED datetime DEFAULT GETDATE(), "
+                helper.ExecuteNonQuery("CREATE TABLE GENPROBE (GENPROBE_IDN int IDENTITY(1,1) NOT NULL, NAME nvarchar(50) NOT NULL, CODE int, PARENT_IDN int, ADDED datetime DEFAULT GETDATE(), ENABLED bit DEFAULT 1, "
                     + "CONSTRAINT PK_GENPROBE PRIMARY KEY (GENPROBE_IDN), CONSTRAINT UQ_GENPROBE_CODE UNIQUE (CODE), "
                     + "CONSTRAINT FK_GENPROBE_PARENT FOREIGN KEY (PARENT_IDN) REFERENCES GENPROBEPARENT (GENPROBEPARENT_IDN) ON DELETE CASCADE)");
                 helper.ExecuteNonQuery("CREATE INDEX IX_GENPROBE_NAME ON GENPROBE (NAME, CODE)");
@@ -60,7 +60,7 @@ namespace Tests.DataServicesUpgrade
                 ArrayList statements = (ArrayList)generation.GetMethod("GetCreateTableSQL").Invoke(Activator.CreateInstance(generation, true), new object[] { helper, "GenProbe" });
 
                 Assert.Equal(new object[] {
-                    "CREATE TABLE GenProbe (GENPROBE_IDN int IDENTITY NOT NULL, NAME NVARCHAR(max) NOT NULL, CODE int, PARENT_IDN int, ADDED datetime DEFAULT (LOCALTIMESTAMP), "
+                    "CREATE TABLE GenProbe (GENPROBE_IDN int IDENTITY NOT NULL, NAME NVARCHAR(max) NOT NULL, CODE int, PARENT_IDN int, ADDED datetime DEFAULT (LOCALTIMESTAMP), ENABLED bit DEFAULT (1), "
                     + "CONSTRAINT PK_GENPROBE PRIMARY KEY (GENPROBE_IDN), CONSTRAINT UQ_GENPROBE_CODE UNIQUE (CODE), "
                     + "CONSTRAINT FK_GENPROBE_PARENT FOREIGN KEY (PARENT_IDN) REFERENCES GENPROBEPARENT (GENPROBEPARENT_IDN) ON DELETE CASCADE)",
                     "CREATE INDEX IX_GENPROBE_NAME ON GenProbe(NAME, CODE)" }, statements.ToArray());
@@ -68,7 +68,7 @@ namespace Tests.DataServicesUpgrade
                 foreach (string sql in statements)
                     helper.ExecuteNonQuery(sql);
                 helper.ExecuteNonQuery("INSERT INTO GENPROBE (NAME) VALUES (?)", "again");
-                Assert.Equal(1, Convert.ToInt32(helper.ExecuteScalar("SELECT COUNT(*) FROM GENPROBE WHERE ADDED IS NOT NULL AND GENPROBE_IDN = 1")));
+                Assert.Equal(1, Convert.ToInt32(helper.ExecuteScalar("SELECT COUNT(*) FROM GENPROBE WHERE ADDED IS NOT NULL AND ENABLED = 1 AND GENPROBE_IDN = 1")));
                 helper.ExecuteNonQuery("DROP TABLE GENPROBE");
                 helper.ExecuteNonQuery("DROP TABLE GENPROBEPARENT");
             }
