@@ -1,6 +1,6 @@
 /*
  * Sign-in of the SLM console: the credentials it holds, the console user's session and rights, and
- * the fault a refused sign-in carries. The console user and rights are read through 027's data.
+ * the fault a refused sign-in carries. The console user and its rights are read through 088.
  */
 using System;
 
@@ -90,46 +90,50 @@ namespace CyviVia.ManagementSuite.Console.Component
 
 namespace SLM.Console.Component
 {
-    using System.Data;
+    using System.Linq;
     using CyviVia.ManagementSuite.Console.Database.Authentication;
+    using CyviVia.ManagementSuite.UserManagement.Business;
+    using CyviVia.ManagementSuite.UserManagement.Common;
     using global::SLM.DAO;
     using global::SLM.DAO.Tables;
+    using ConsoleUser = CyviVia.ManagementSuite.UserManagement.Common.Containers.ConsoleUser;
 
     /// <summary>
-    /// Signs the console user in against the ConsoleUser table and answers what the user may do:
-    /// the administrator rights (all bits) edit, any known user views; a user without scope rows sees all machines.
+    /// Signs the console user in by name and answers what the user may do from the rights 088 gives it
+    /// (its roles, also through its groups), as the console checks them: SLM's edit and view rights,
+    /// public device groups' edit; a user without scope rows sees all machines.
     /// </summary>
     public class AuthenticationComponent
     {
-        private const int AdminRights = 2147483647;
         private static readonly AuthenticationComponent _instance = new AuthenticationComponent();
-        private DataRow _user;
+        private ConsoleUser _user;
 
         public static AuthenticationComponent GetAuthenticationComponent() { return _instance; }
 
         public UserConnection Authenticate(string userName, string password, string clientNonce, string authenticationType)
         {
-            _user = BaseDAO.Database.ExecuteRow(string.Format("select {0}, {1} from {2} where {3} = ?", ConsoleUserTable.ConsoleUser_Idn, ConsoleUserTable.Rights,
-                ConsoleUserTable.TableName, ConsoleUserTable.UserName), new object[] { userName });
-            if (_user == null)
+            ConsoleUser user = LDConsoleUser.GetByUserName(userName);
+            if (user == null)
                 throw new UnauthorizedAccessException("Unknown console user " + userName);
+            _user = LDConsoleUser.GetPopulatedUser(user);
             return new UserConnection(Guid.NewGuid().ToString("N"));
         }
 
-        private bool IsAdministrator
+        private bool HasRight(params DALSALORRights[] rights)
         {
-            get { return _user != null && BaseDAO.OptionalInt(_user[ConsoleUserTable.Rights]) == AdminRights; }
+            return _user != null && _user.RightsList != null
+                && LDConsoleUser.CheckRights(_user.RightsList, rights.Select(r => (IPermission)new DALSALORPermission(r)).ToArray());
         }
 
-        public bool SlmCanEdit() { return IsAdministrator; }
-        public bool SlmCanView() { return _user != null; }
-        public bool PublicDeviceGroupsCanEdit() { return IsAdministrator; }
+        public bool SlmCanEdit() { return HasRight(DALSALORRights.SLMEdit); }
+        public bool SlmCanView() { return HasRight(DALSALORRights.SLMView, DALSALORRights.SLMEdit); }
+        public bool PublicDeviceGroupsCanEdit() { return HasRight(DALSALORRights.ManagedPublicDeviceGroupsEditPublic); }
 
         public bool UserHasAllMachinesScope()
         {
             if (_user == null) return false;
             return Convert.ToInt32(BaseDAO.Database.ExecuteScalar(string.Format("select count(*) from {0} where {1} = ?", ConsoleUserScopeTable.TableName, ConsoleUserScopeTable.ConsoleUser_Idn),
-                new object[] { _user[ConsoleUserTable.ConsoleUser_Idn] })) == 0;
+                new object[] { _user.Idn })) == 0;
         }
     }
 }

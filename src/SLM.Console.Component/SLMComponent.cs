@@ -244,11 +244,6 @@ namespace SLM.Console.Component
         #endregion
 
         #region Usage
-        private static object Column(DataRow row, string name)
-        {
-            return row.Table.Columns.Contains(name) ? row[name] : null;
-        }
-
         public ComputerProductUsageSnapshot GetUsage(UsageFilter filter)
         {
             ProductUsageDAO dao = new ProductUsageDAO();
@@ -262,7 +257,7 @@ namespace SLM.Console.Component
                 usages.Add(new ComputerUsage
                 {
                     Product = product,
-                    Computer = new ComputerSlice { ID = BaseDAO.OptionalInt(row[ProductUsageResultTable.Computer_Idn]), Name = BaseDAO.OptionalString(Column(row, "ComputerName") ?? Column(row, ComputerTable.DeviceName)) },
+                    Computer = new ComputerSlice { ID = BaseDAO.OptionalInt(row[ProductUsageResultTable.Computer_Idn]), Name = BaseDAO.OptionalString(row[ComputerTable.DisplayName]) },
                     Executions = BaseDAO.OptionalInt(row[ProductUsageResultTable.LaunchCount]),
                     Duration = BaseDAO.OptionalInt(row[ProductUsageResultTable.MinutesUsed]),
                     LastUsed = BaseDAO.OptionalDateTime(row[ProductUsageResultTable.LastUsed]),
