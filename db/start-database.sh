@@ -5,6 +5,9 @@
 # Idempotent: run it before any program or test that opens the database.
 # Settings (environment, optional): SUITE_DB_NAME, SUITE_DB_USER, SUITE_DB_PASSWORD.
 set -euo pipefail
+# The servers started here keep none of the caller's descriptors: a lock that flock(1) holds for
+# the caller would otherwise stay held for as long as they run.
+for fd in /proc/$$/fd/*; do fd="${fd##*/}"; [ "$fd" -gt 2 ] && [ "$fd" -lt 255 ] && eval "exec $fd>&-" || true; done
 
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 DB_NAME="${SUITE_DB_NAME:-cyvivia}"

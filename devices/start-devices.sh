@@ -6,6 +6,9 @@
 # and for the mail server (127.0.0.1:25). Idempotent: what already runs or exists is kept.
 # Settings (environment, optional): ATHENA_DB (database file), SUITE_CORE_NAME (core name, when unset).
 set -euo pipefail
+# The servers started here keep none of the caller's descriptors: a lock that flock(1) holds for
+# the caller would otherwise stay held for as long as they run.
+for fd in /proc/$$/fd/*; do fd="${fd##*/}"; [ "$fd" -gt 2 ] && [ "$fd" -lt 255 ] && eval "exec $fd>&-" || true; done
 
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 ROOT="$(cd "$HERE/.." && pwd)"

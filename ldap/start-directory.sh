@@ -8,6 +8,9 @@
 # second run leaves a running server and its data as they are.
 # Settings (environment, optional): SUITE_LDAP_PASSWORD (administrator password).
 set -euo pipefail
+# The servers started here keep none of the caller's descriptors: a lock that flock(1) holds for
+# the caller would otherwise stay held for as long as they run.
+for fd in /proc/$$/fd/*; do fd="${fd##*/}"; [ "$fd" -gt 2 ] && [ "$fd" -lt 255 ] && eval "exec $fd>&-" || true; done
 
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 DOMAIN="suite.test"

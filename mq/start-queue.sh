@@ -5,6 +5,9 @@
 # and starts it in the background (no systemd). Idempotent: a running server is left as it is.
 # Stop it with: rabbitmqctl stop
 set -euo pipefail
+# The servers started here keep none of the caller's descriptors: a lock that flock(1) holds for
+# the caller would otherwise stay held for as long as they run.
+for fd in /proc/$$/fd/*; do fd="${fd##*/}"; [ "$fd" -gt 2 ] && [ "$fd" -lt 255 ] && eval "exec $fd>&-" || true; done
 
 HERE="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 RUN="${SUITE_MQ_RUN:-$HERE/run}"
