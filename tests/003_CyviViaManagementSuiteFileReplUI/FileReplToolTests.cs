@@ -51,6 +51,24 @@ namespace Tests.FileReplUI
             return (T)parent.Controls.Find(name, true)[0];
         }
 
+        /// <summary>Shows each page of a property sheet in turn: every control it shows lies within the page.</summary>
+        private static void AssertPagesFit(ldPropertySheetDialog sheet)
+        {
+            foreach (CyviVia.ManagementSuite.PanelObjectInterface.PanelObject page in sheet.Panels.Values)
+            {
+                sheet.SelectPanel(page);
+                Application.DoEvents();
+                System.Drawing.Rectangle area = page.RectangleToScreen(page.ClientRectangle);
+                foreach (Control shown in All(page).Where(c => c.Visible))
+                    Assert.True(area.Contains(shown.Parent.RectangleToScreen(shown.Bounds)), page.GetType().Name + "." + shown.Name + " lies outside its page");
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         /// <summary>Answers the next message box with the given button.</summary>
         private static Timer Answer(DialogResult answer)
         {
@@ -259,14 +277,18 @@ namespace Tests.FileReplUI
                 TreeListNode sources = Child(control, "Source paths");
                 control.TreeView.SelectedNode = sources;
                 WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                string[] available = null;
                 ConsoleSession.WhenShown("SourcePathForm2", form =>
                 {
+                    AssertPagesFit((ldPropertySheetDialog)form);
+                    available = Named<ListView>(form, "availableServers").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
                     Named<TextBox>(form, "textBoxName").Text = "new-" + _tag;
                     Named<TextBox>(form, "textBoxPath").Text = @"\\vm\ldlogon\new-" + _tag;
                     Named<TextBox>(form, "textBoxDescription").Text = "added " + _tag;
                     Named<Button>(form, "okButton").PerformClick();
                 });
                 Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(sources), null).Execute("@New Source Paths"));
+                Assert.Contains("ps-" + _tag, available);
                 Assert.Equal(@"\\vm\ldlogon\new-" + _tag, DB.db.ExecuteDataTableP("SELECT SourcePath FROM FileReplSourcePath WHERE Name = ? AND Description = ?", "new-" + _tag, "added " + _tag).Rows[0][0]);
                 Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.Text == "new-" + _tag);
 
@@ -354,7 +376,9 @@ namespace Tests.FileReplUI
                 control.TreeView.SelectedNode = servers;
                 ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
                 {
+                    AssertPagesFit((ldPropertySheetDialog)sheet);
                     PreferredServerCredentials page = (PreferredServerCredentials)((ldPropertySheetDialog)sheet).Panels[typeof(PreferredServerCredentials).FullName];
+                    Assert.Equal('*', Named<TextBox>(page, "passwordTextBox").PasswordChar);
                     page.ServerName = "ps2-" + _tag;
                     page.UserName = @"CORE\" + account;
                     page.Password = password;
