@@ -412,7 +412,7 @@ namespace Tests.FileReplUI
                 Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(node), null).Execute("MenuItem.Properties"));
 
                 Assert.Equal("UNC authentication successful", results[0]);
-                Assert.StartsWith("UNC authentication failed", results[1]);
+                Assert.Equal(@"UNC authentication failed, reason: \\localhost", results[1]);
                 Assert.Equal("HTTP authentication successful", results[2]);
                 Assert.Equal("HTTP authentication failed, reason: http://127.0.0.1:18080/share/", results[3]);
                 PreferredServer edited = PreferredServer.LoadFromDBByColumn(typeof(PreferredServer), "ServerName", "ps2-" + _tag).Cast<PreferredServer>().Single();

@@ -294,7 +294,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
                     else
                     {
                         success = false;
-                        message += FileReplBiz.Strings.MessageAuthenticationUNCFailed;
+                        message += string.Format(FileReplBiz.Strings.MessageAuthenticationUNCFailed, @"\\" + Server);
                     }
                 }
                 if (checkBoxTestHttp.Checked)
