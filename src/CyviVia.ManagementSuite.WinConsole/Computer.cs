@@ -59,9 +59,10 @@ namespace CyviVia.ManagementSuite.WinConsole
             get { return _inventoryRaw[name]; }
         }
 
+        /// <summary>The values read, by attribute name; a computer made from its fields shows its properties.</summary>
         public override object ListViewData
         {
-            get { return _inventory; }
+            get { return _inventory.Count > 0 ? (object)_inventory : this; }
         }
 
         public string DisplayName
@@ -83,6 +84,9 @@ namespace CyviVia.ManagementSuite.WinConsole
         public string Type { get; set; }
         public string DeviceID { get; set; }
         public ComputerStatus Status { get; set; }
+
+        public override bool CanItemCopy { get { return true; } }
+        protected override bool CanItemDrag { get { return true; } }
 
         public override void ShowContextMenu(WinConsoleContextMenu menu)
         {

@@ -18,8 +18,8 @@ using CyviVia.ManagementSuite.WinConsole.Users;
 namespace CyviVia.ManagementSuite.WinConsole
 {
     /// <summary>
-    /// The console's main window: it signs a console user in to the core database, lists the
-    /// tools the user may open and hosts the open tool windows. The tools are those of its tool
+    /// The console's main window: it signs a console user in to the core database, shows its
+    /// network view, lists the tools the user may open and hosts the open tool windows. The tools are those of its tool
     /// table, found by type name in this assembly or in the tool assemblies beside it.
     /// </summary>
     public class FormMain : Form
@@ -59,6 +59,7 @@ namespace CyviVia.ManagementSuite.WinConsole
         private static readonly List<ToolForm> _openTools = new List<ToolForm>();
 
         private readonly ListView _toolList = new ListView();
+        private readonly NetworkView _networkView = new NetworkView();
         private readonly StatusBar _statusBar = new StatusBar();
         private NTUser _ntUser;
         private User _user;
@@ -77,8 +78,8 @@ namespace CyviVia.ManagementSuite.WinConsole
             Width = 1000;
             Height = 700;
             IsMdiContainer = true;
-            _toolList.Dock = DockStyle.Left;
-            _toolList.Width = 230;
+            _toolList.Dock = DockStyle.Bottom;
+            _toolList.Height = 270;
             _toolList.View = View.Details;
             _toolList.FullRowSelect = true;
             _toolList.HeaderStyle = ColumnHeaderStyle.Nonclickable;
@@ -88,7 +89,12 @@ namespace CyviVia.ManagementSuite.WinConsole
                 if (_toolList.SelectedItems.Count > 0)
                     OpenTool((string)_toolList.SelectedItems[0].Tag);
             };
-            Controls.Add(_toolList);
+            // The left pane: the network view above the tool list.
+            Panel left = new Panel { Dock = DockStyle.Left, Width = 460 };
+            _networkView.Dock = DockStyle.Fill;
+            left.Controls.Add(_networkView);
+            left.Controls.Add(_toolList);
+            Controls.Add(left);
             Controls.Add(_statusBar);
         }
 
@@ -98,7 +104,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             return Global.MainForm;
         }
 
-        /// <summary>False when the window is made for its sign-in only: the tool list is not filled.</summary>
+        /// <summary>False when the window is made for its sign-in only: the network view and tool list are not filled.</summary>
         public bool ShouldInitNetwork
         {
             get { return _shouldInitNetwork; }
@@ -123,6 +129,12 @@ namespace CyviVia.ManagementSuite.WinConsole
         public ListView ToolList
         {
             get { return _toolList; }
+        }
+
+        /// <summary>The devices, device groups and queries the tools take (InitNetwork fills it).</summary>
+        public NetworkView NetworkView
+        {
+            get { return _networkView; }
         }
 
         /// <summary>
@@ -199,9 +211,11 @@ namespace CyviVia.ManagementSuite.WinConsole
                 OpenTool(tool);
         }
 
-        /// <summary>Lists the tools whose type is here and that the user may open.</summary>
+        /// <summary>Fills the network view and lists the tools whose type is here and that the user may open.</summary>
         public void InitNetwork()
         {
+            if (_user != null)
+                _networkView.Fill(_user.ID);
             _toolList.Items.Clear();
             foreach (string[] tool in ToolTable)
             {

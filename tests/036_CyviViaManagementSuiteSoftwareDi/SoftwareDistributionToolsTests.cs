@@ -123,6 +123,56 @@ namespace Tests.SoftwareDistributionTools
             }
         }
 
+        /// <summary>Selects the items of that text in the list of a root node of the network view.</summary>
+        private static TreeListNodeCollection SelectInNetworkView(NetworkView view, string root, params string[] texts)
+        {
+            view.TreeView.SelectedNode = view.TreeView.Nodes.Cast<TreeListNode>().Single(n => n.Text == root);
+            foreach (ListViewItem item in view.ListView.Items)
+                item.Selected = texts.Contains(item.Text);
+            return view.SelectedNodes;
+        }
+
+        [Fact]
+        public void TwoDevicesAGroupAndAQueryOfTheNetworkViewDroppedOrPastedOnATaskAreItsTargets()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            int taskId = NewTask(main.User.ID);
+            string d1, d2, n1 = Tools.Unique("PC1"), n2 = Tools.Unique("PC2"), groupName = Tools.Unique("group"), queryName = Tools.Unique("query");
+            int first = TaskTests.NewComputer(n1, out d1), second = TaskTests.NewComputer(n2, out d2);
+            int group = DB.db.ExecuteInsertP("CustomGroup", new[] { "Name", "Type", "ConsoleUser_Idn" }, groupName, 0, main.User.ID);
+            int query = DB.db.ExecuteInsertP("Query", new[] { "Name", "QueryType", "ConsoleUser_Idn", "Filter" }, queryName, 0, main.User.ID, "");
+            main.Show(); // fills the network view; Mono's list has no selected items before its window is made
+            TaskSchedulerForm tool = (TaskSchedulerForm)FormMain.GetTool("TaskSchedulerForm", true, true);
+            try
+            {
+                tool.SelectTask(taskId);
+                TreeView tasks = ConsoleSession.Find<TreeView>(tool);
+                System.Drawing.Rectangle bounds = tasks.SelectedNode.Bounds;
+                System.Drawing.Point at = tasks.PointToScreen(new System.Drawing.Point(bounds.X + 2, bounds.Y + bounds.Height / 2));
+                // The two devices dragged from the network view's list onto the task.
+                DragEventArgs drag = new DragEventArgs(new DataObject(SelectInNetworkView(main.NetworkView, "Devices", n1, n2)), 0, at.X, at.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+                typeof(Control).GetMethod("OnDragOver", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tasks, new object[] { drag });
+                Assert.Equal(DragDropEffects.Copy, drag.Effect);
+                typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tasks, new object[] { drag });
+                // The group and the query copied there and pasted on the task.
+                foreach (var copied in new[] { new[] { "Device groups", groupName }, new[] { "Queries", queryName } })
+                {
+                    SelectInNetworkView(main.NetworkView, copied[0], copied[1]);
+                    Assert.True(main.NetworkView.ExecuteWinContextMenuItem("MenuItem.Copy"));
+                    tool.SelectTask(taskId);
+                    Assert.True(ConsoleSession.Find<TreeListControl>(tool).ExecuteWinContextMenuItem("MenuItem.Paste"));
+                }
+
+                Assert.Equal(new[] { first, second }, DB.db.ExecuteDataTableP("SELECT COMPUTER_IDN FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? ORDER BY COMPUTER_IDN", taskId).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r[0])));
+                Assert.Equal(new[] { "1:" + query, "3:" + group }, DB.db.ExecuteDataTableP("SELECT QUERY_TYPE, QUERY_IDN FROM ScheduledQueries WHERE LD_TASK_IDN = ? ORDER BY QUERY_TYPE", taskId).Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1]));
+            }
+            finally
+            {
+                tool.Dispose();
+                main.Close();
+            }
+        }
+
         [Fact]
         public void AFailedTargetSelectedInTheFailedDevicesListIsRetried()
         {

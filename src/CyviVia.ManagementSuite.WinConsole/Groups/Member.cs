@@ -39,13 +39,36 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
         }
     }
 
-    /// <summary>A group of devices of the network view (its ID names the device group to target).</summary>
+    /// <summary>
+    /// A group of devices of the network view (its ID names the device group to target): its
+    /// subgroups in the tree, its subgroups and devices (CustomGroupComputer) in the list.
+    /// </summary>
     public class DeviceGroup : Group
     {
         public DeviceGroup(string text, int id, int imageIndex)
             : base(text, imageIndex, imageIndex)
         {
             ID = id;
+        }
+
+        public override bool CanItemCopy { get { return true; } }
+        protected override bool CanItemDrag { get { return true; } }
+
+        protected override void OnShowTreeNodes()
+        {
+            foreach (DeviceGroup group in NetworkView.DeviceGroups("SELECT CustomGroup_Idn, Name FROM CustomGroup WHERE Type = 0 AND ParentCustomGroup_Idn = ? ORDER BY Name", ID))
+                Nodes.Add(group);
+        }
+
+        protected override void OnInitializeColumns(WinConsoleListView listView)
+        {
+            NetworkView.DeviceColumns(listView);
+        }
+
+        protected override void OnShowListItems(System.Collections.ArrayList items)
+        {
+            base.OnShowListItems(items);
+            items.AddRange(NetworkView.Computers("SELECT c.Computer_Idn, c.DeviceName, c.DisplayName, c.Type, c.DeviceID FROM Computer c INNER JOIN CustomGroupComputer g ON g.Member_Idn = c.Computer_Idn WHERE g.CustomGroup_Idn = ? ORDER BY c.DisplayName", ID));
         }
     }
 }

@@ -32,6 +32,9 @@ namespace CyviVia.ManagementSuite.WinConsole.Queries
 
         public QueryType Type { get; set; }
 
+        public override bool CanItemCopy { get { return true; } }
+        protected override bool CanItemDrag { get { return true; } }
+
         public string Filter { get; set; }
 
         public int OwnerId
