@@ -15,4 +15,8 @@ for pidfile in "$RUN"/nginx.pid "$RUN"/fastcgi*.pid "$RUN"/xvfb.pid; do
     fi
     rm -f "$pidfile"
 done
+# The host listens on fixed ports, so one laid out from another copy of the repository is stopped too.
+pkill -f 'fastcgi-mono-server4.exe /applications=' 2>/dev/null
+pkill -f 'nginx: master process nginx -p .*/web/run/' 2>/dev/null
+for _ in $(seq 1 50); do pgrep -f 'fastcgi-mono-server4.exe /applications=|nginx: master process nginx -p .*/web/run/' >/dev/null || break; sleep 0.2; done
 exit 0

@@ -43,8 +43,8 @@ namespace CyviVia.ManagementSuite.WinConsole
 
         internal static void DeviceColumns(WinConsoleListView listView)
         {
-            listView.Columns.Add("Text", Resources.GetString("ColumnHeader.DeviceName"), 200);
-            listView.Columns.Add("Type", Resources.GetString("ColumnHeader.Type"), 120);
+            listView.Columns.Add("Text", Resources.GetString("ColumnHeader.DeviceName"), 150);
+            listView.Columns.Add("Type", Resources.GetString("ColumnHeader.Type"), 90);
         }
     }
 
@@ -94,7 +94,7 @@ namespace CyviVia.ManagementSuite.WinConsole
 
         protected override void OnInitializeColumns(WinConsoleListView listView)
         {
-            listView.Columns.Add("Text", "Name", 200);
+            listView.Columns.Add("Text", "Name", 150);
             listView.Columns.Add("Filter", "Filter", 250);
         }
 
