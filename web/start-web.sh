@@ -37,7 +37,7 @@ WEB_APPS=(
     "/AthenaMobileConfig  022_AthenaMobileConfig/src  AthenaMobileConfig  ready.html"
     "/CyviVia/Commands  048_CommandsWcfService/src  Commands  ready.html"
     "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
-    "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  client.svc/platform/ios/1/iphone"
+    "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  console.svc/GetAllPlatforms"
     "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
     "/cyvivia/managementsuite/apmservice  054_CyviViaManagementSuiteSoftwareDi/src  ApmService  PolicyRequest.asmx?wsdl"
     "/cyvivia/ManagementSuite/Core/core.secure  013_core/src/core/secure,stubs/CustJobRemoteService  CoreSecure  CoreRequest.asmx?wsdl"

@@ -1,6 +1,6 @@
 // Stand-in for the web server's Windows authentication (IIS with NTLM, the domain controller behind
 // it): on the paths of the web app that its web.config names (WindowsAuthentication.Paths, relative to
-// the app, any letter case) a caller without credentials is answered 401 with an NTLM challenge; the
+// the app, any letter case; one ending in * names the paths it begins) a caller without credentials is answered 401 with an NTLM challenge; the
 // NTLM answer is checked against the account's password in the directory (WindowsAuthentication.*
 // settings: the directory, the account that may read passwords there, the domain's name), and the
 // account, DOMAIN\name, becomes the request's user (HttpContext.User), as IIS hands it to the web app.
@@ -58,7 +58,8 @@ namespace WindowsAuthentication
         {
             string path = request.Path.Substring(request.ApplicationPath.TrimEnd('/').Length).Trim('/');
             string paths = ConfigurationManager.AppSettings["WindowsAuthentication.Paths"] ?? "";
-            return paths.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).Any(p => string.Equals(p.Trim().Trim('/'), path, StringComparison.OrdinalIgnoreCase));
+            return paths.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim().Trim('/')).Any(p => p.EndsWith("*")
+                ? path.StartsWith(p.TrimEnd('*'), StringComparison.OrdinalIgnoreCase) : string.Equals(p, path, StringComparison.OrdinalIgnoreCase));
         }
 
         private static void Refuse(HttpContext context, byte[] challenge)

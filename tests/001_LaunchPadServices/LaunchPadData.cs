@@ -23,7 +23,7 @@ namespace Tests.LaunchPadServices
 
         internal static string Url(string path)
         {
-            MdmWeb.EnsureHost(Core + "client.svc/platform/ios/1/iphone");
+            MdmWeb.EnsureHost(Core + "console.svc/GetAllPlatforms");
             return MdmWeb.BaseUrl + Core + path;
         }
 

@@ -3,22 +3,27 @@
  * itself: an empty POST body (the web console deletes a catalog with one) is read as an empty
  * message; a void operation's reply, which Mono fails to write from its empty buffer, goes
  * without a body; an unhandled error is answered with HTTP 500 and its message as a JSON string,
- * since Mono cannot write the fault it would make of it.
+ * since Mono cannot write the fault it would make of it. Each call runs with its caller, whom the web
+ * server's Windows authentication signed in (HttpContext.User), as Thread.CurrentPrincipal, as .NET's WCF
+ * sets it: Mono's runs the call on a thread of its own and sets none.
  */
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Security.Principal;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Web;
+using System.Threading;
+using System.Web;
 
 namespace LaunchPad.Services.Factory
 {
-    class MonoHosting : IServiceBehavior, IDispatchMessageInspector, IErrorHandler
+    class MonoHosting : IServiceBehavior, IDispatchMessageInspector, IErrorHandler, ICallContextInitializer
     {
         /// <summary>The webHttp endpoints WebServiceHost would add, one per contract and base address, with the encoder below.</summary>
         public static void Apply(ServiceHost host)
@@ -51,8 +56,34 @@ namespace LaunchPad.Services.Factory
             {
                 channel.ErrorHandlers.Add(this);
                 foreach (EndpointDispatcher endpoint in channel.Endpoints)
+                {
                     endpoint.DispatchRuntime.MessageInspectors.Add(this);
+                    foreach (DispatchOperation operation in endpoint.DispatchRuntime.Operations)
+                        operation.CallContextInitializers.Add(this);
+                }
             }
+        }
+
+        /// <summary>The request's signed-in user (anonymous when none) as the call's principal; the thread's own comes back after it.</summary>
+        public object BeforeInvoke(InstanceContext instanceContext, IClientChannel channel, Message message)
+        {
+            IPrincipal before = Thread.CurrentPrincipal;
+            // Mono's request context holds the ASP.NET request it came with (Context.Source).
+            object context = Property(Property(OperationContext.Current.RequestContext, "Context"), "Source");
+            IPrincipal user = context is HttpContext ? ((HttpContext)context).User : null;
+            Thread.CurrentPrincipal = user != null && user.Identity.IsAuthenticated ? user : new GenericPrincipal(new GenericIdentity(""), new string[0]);
+            return before;
+        }
+
+        public void AfterInvoke(object correlationState)
+        {
+            Thread.CurrentPrincipal = (IPrincipal)correlationState;
+        }
+
+        private static object Property(object target, string name)
+        {
+            System.Reflection.PropertyInfo property = target == null ? null : target.GetType().GetProperty(name);
+            return property == null ? null : property.GetValue(target, null);
         }
 
         public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
