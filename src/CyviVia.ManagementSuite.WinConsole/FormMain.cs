@@ -53,7 +53,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             new[] { "Mobile.WinUI.MobilityPluginForm", "Mobile.WinUI.dll", "Mobile devices" },
             new[] { "Mobile.WinUI.MobilePolicyPluginForm", "Mobile.WinUI.dll", "Mobile policies" },
             new[] { "_DiscDll._DiscMainWnd", "_DiscDll.dll", "Unmanaged device discovery" },
-            new[] { "ClientConfig.ClientCfgPanelManager", "PanelManager.dll", "Agent configuration" },
+            new[] { "CyviVia.ManagementSuite.ClientConfigUI.ClientConfigForm", "CyviVia.ManagementSuite.ClientConfigUI.dll", "Agent configuration" },
         };
 
         private static readonly List<ToolForm> _openTools = new List<ToolForm>();
