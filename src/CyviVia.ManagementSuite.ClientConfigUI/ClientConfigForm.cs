@@ -157,6 +157,7 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
             namePanel.Controls.Add(nameLabel);
             namePanel.Controls.Add(nameBox);
             dialog.SetSheetTitleControl(namePanel);
+            namePanel.BringToFront();
 
             Type type = typeof(ClientCfgPanelManager);
             dialog.LoadXMLFile(Path.Combine(Path.GetDirectoryName(type.Assembly.Location), type.FullName + ".xml"));
