@@ -98,6 +98,10 @@ SQL
 #    as /ldlogon; the first is a link to the second.
 mkdir -p /ldlogon "/$CORE"
 [ -e "/$CORE/ldlogon" ] || ln -s /ldlogon "/$CORE/ldlogon"
+#    010 names it \\<core>\LDLOGON (Mono's MONO_IOMAP maps the separators, not the letter case).
+[ -e "/$CORE/LDLOGON" ] || ln -s /ldlogon "/$CORE/LDLOGON"
+#    The core's trusted certificate (a <name>.0 file naming its key), which agent configurations give their agents.
+[ -e "/ldlogon/$CORE.0" ] || printf '[DALSALOR]\nKEY=%s\n' "$CORE" > "/ldlogon/$CORE.0"
 # 8. The core's ldmain share, \\<core>\ldmain, as /<core>/ldmain: the default server agent configuration that
 #    010's server configuration starts from.
 mkdir -p "/$CORE/ldmain"
