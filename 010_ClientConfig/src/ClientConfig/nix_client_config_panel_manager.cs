@@ -965,8 +965,8 @@ namespace ClientConfig
             return false;
         }
         /// <summary>
-        /// Keeps the text after the last backslash, in the same way as
-        /// NixConfigurationWriter.StripPath.
+        /// Keeps the text after the last backslash (or slash: Mono lists a share's files with one), in the
+        /// same way as NixConfigurationWriter.StripPath.
         /// </summary>
         private string StripPath(string fullpathname)
         {
@@ -974,7 +974,7 @@ namespace ClientConfig
             {
                 return fullpathname;
             }
-            string[] fileinfo = fullpathname.Split(new char[] { '\\' });
+            string[] fileinfo = fullpathname.Split(new char[] { '\\', '/' });
             return fileinfo[fileinfo.Length - 1];
         }
         /// <summary>
