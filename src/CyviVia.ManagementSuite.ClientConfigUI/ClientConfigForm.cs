@@ -31,13 +31,13 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
         public ClientConfigForm()
         {
             Text = "Agent configuration";
-            Size = new Size(560, 380);
+            Size = new Size(620, 380);
+            _toolBar.Font = Font;
             _list.Dock = DockStyle.Fill;
             _list.View = View.Details;
             _list.FullRowSelect = true;
             _list.MultiSelect = false;
             _list.HideSelection = false;
-            _list.LabelEdit = true;
             _list.Columns.Add("Name", 360);
             _list.Columns.Add("Default", 100);
             _list.ItemActivate += delegate { ShowSheet(SelectedName); };
@@ -45,8 +45,8 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
             _list.AfterLabelEdit += OnAfterLabelEdit;
             _list.KeyDown += delegate(object sender, KeyEventArgs e)
             {
-                if (e.KeyCode == Keys.F2 && _list.SelectedItems.Count > 0)
-                    _list.SelectedItems[0].BeginEdit();
+                if (e.KeyCode == Keys.F2)
+                    BeginRename();
                 else if (e.KeyCode == Keys.Delete)
                     AskDelete();
             };
@@ -57,11 +57,7 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
             _toolBar.Items.Add(_defaultButton);
             _toolBar.Items.Add(new ToolStripButton("Refresh", null, delegate { OnRefresh(); }));
             _propertiesButton.Click += delegate { ShowSheet(SelectedName); };
-            _renameButton.Click += delegate
-            {
-                if (_list.SelectedItems.Count > 0)
-                    _list.SelectedItems[0].BeginEdit();
-            };
+            _renameButton.Click += delegate { BeginRename(); };
             _deleteButton.Click += delegate { AskDelete(); };
             _defaultButton.Click += delegate { MakeDefault(SelectedName); };
             Controls.Add(_list);
@@ -122,7 +118,7 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
             }
             _list.EndUpdate();
             EnableButtons();
-            StatusBarText = configurations == null ? "The agent configurations could not be read" : string.Format("{0} agent configurations", windows.Count);
+            StatusBarText = configurations == null ? "The agent configurations could not be read" : string.Format("Agent configurations: {0}", windows.Count);
         }
 
         /// <summary>
@@ -174,8 +170,18 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
             }
         }
 
+        /// <summary>Edits the selected name in place (only then, so that a click on the selection opens it).</summary>
+        private void BeginRename()
+        {
+            if (_list.SelectedItems.Count == 0)
+                return;
+            _list.LabelEdit = true;
+            _list.SelectedItems[0].BeginEdit();
+        }
+
         private void OnAfterLabelEdit(object sender, LabelEditEventArgs e)
         {
+            _list.LabelEdit = false;
             string name = ((EClientConfig)_list.Items[e.Item].Tag).Name;
             if (e.Label == null || e.Label == name)
                 return;
