@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using ClientConfig;
+using CyviVia.ManagementSuite.ClientConfigUI;
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.PanelObjectInterface;
+using Xunit;
+
+namespace Tests.ClientConfig
+{
+    /// <summary>The console's agent configuration tool and its sheet. Needs the database of db/start-database.sh and an X display.</summary>
+    [Collection("SuiteDatabase")]
+    public class AgentConfigurationToolTests
+    {
+        public AgentConfigurationToolTests()
+        {
+            if (Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE") == null)
+                Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "AMD64");
+        }
+
+        private static IEnumerable<Control> All(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control inner in All(child))
+                    yield return inner;
+            }
+        }
+
+        /// <summary>
+        /// OK on the sheet, closing the messages shown meanwhile: this process maps no Windows paths (MONO_IOMAP),
+        /// so the Standard configuration page finds no core certificate in \\<core>\LDLOGON and says so.
+        /// </summary>
+        private static void ClickOk(ldPropertySheetDialog sheet)
+        {
+            using (Timer closer = new Timer())
+            {
+                closer.Interval = 300;
+                closer.Tick += delegate
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != sheet && f.Modal).ToArray())
+                        open.Close();
+                };
+                closer.Start();
+                ((Button)sheet.Controls.Find("okButton", true)[0]).PerformClick();
+            }
+        }
+
+        [Fact]
+        public void AConfigurationIsNamedSavedListedOpenedAgainRenamedMadeDefaultAndDeleted()
+        {
+            string name = "i38 cfg " + Guid.NewGuid().ToString("N").Substring(0, 8), renamed = name + " b";
+            string ldlogon = DB.LDLogonPath;
+            try
+            {
+                using (ClientConfigForm tool = new ClientConfigForm())
+                {
+                    using (ldPropertySheetDialog sheet = tool.CreateSheet(null))
+                    {
+                        sheet.Show();
+                        sheet.Controls.Find("configurationName", true)[0].Text = name;
+                        ClickOk(sheet);
+                    }
+                    Assert.True(File.Exists(Path.Combine(ldlogon, name + ".ini")));
+                    Assert.True(File.Exists(Path.Combine(ldlogon, name + ".msi")));
+
+                    tool.ListConfigurations(null);
+                    Assert.Contains(name, tool.Items.Cast<ListViewItem>().Select(i => i.Text));
+                    int idn = ClientCfgPanelManager.GetConfigurationIdnFromName(name);
+                    using (ldPropertySheetDialog sheet = tool.CreateSheet(name))
+                    {
+                        sheet.Show();
+                        Assert.Equal(name, sheet.Controls.Find("configurationName", true)[0].Text);
+                        Assert.Equal(idn, ((ClientCfgPanelManager)sheet.panelManager).Idn);
+                    }
+
+                    Assert.True(tool.Rename(name, renamed));
+                    Assert.Equal(renamed, ClientCfgPanelManager.GetConfigurationName(idn));
+                    Assert.False(File.Exists(Path.Combine(ldlogon, name + ".ini")));
+                    Assert.True(File.Exists(Path.Combine(ldlogon, renamed + ".ini")));
+
+                    Assert.True(tool.MakeDefault(renamed));
+                    Assert.Equal("Yes", tool.Items.Cast<ListViewItem>().Single(i => i.Text == renamed).SubItems[1].Text);
+                    Assert.Equal(File.ReadAllText(Path.Combine(ldlogon, renamed + ".ini")), File.ReadAllText(Path.Combine(ldlogon, "DefaultClient.ini")));
+
+                    Assert.True(tool.Delete(renamed));
+                    Assert.Equal(-1, ClientCfgPanelManager.GetConfigurationIdnFromName(renamed));
+                    Assert.False(File.Exists(Path.Combine(ldlogon, renamed + ".msi")));
+                    Assert.DoesNotContain(renamed, tool.Items.Cast<ListViewItem>().Select(i => i.Text));
+                }
+            }
+            finally
+            {
+                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM ClientConfig WHERE Name = ? OR Name = ?", name, renamed);
+            }
+        }
+
+        [Fact]
+        public void EachPageFitsTheSheetAndItsControlsReadAsWhatTheyLabel()
+        {
+            Regex controlName = new Regex(@"^(Label|Button|Group box|Check box|Radio button|Panel)\s?\d*$");
+            using (ClientConfigForm tool = new ClientConfigForm())
+            using (ldPropertySheetDialog sheet = tool.CreateSheet(null))
+            {
+                sheet.Show();
+                Assert.True(sheet.Panels.Count > 20);
+                Rectangle screen = Screen.PrimaryScreen.WorkingArea;
+                Assert.True(sheet.Width <= 1024 && sheet.Height <= 768 && sheet.Width <= screen.Width && sheet.Height <= screen.Height);
+                foreach (PanelObject page in sheet.Panels.Values)
+                {
+                    sheet.SelectPanel(page);
+                    Application.DoEvents();
+                    foreach (Control control in All(page).Where(c => c.Visible))
+                    {
+                        Rectangle bounds = page.RectangleToClient(control.RectangleToScreen(control.ClientRectangle));
+                        Assert.True(bounds.Right <= page.ClientSize.Width && bounds.Bottom <= page.ClientSize.Height,
+                            page.TreeNodeName + ": " + control.Name + " lies outside the page at " + bounds);
+                        Assert.False(controlName.IsMatch(control.Text), page.TreeNodeName + ": " + control.Name + " reads " + control.Text);
+                    }
+                    Assert.False(controlName.IsMatch(page.TreeNodeName));
+                }
+            }
+        }
+    }
+}
