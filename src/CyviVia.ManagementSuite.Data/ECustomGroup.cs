@@ -324,7 +324,12 @@ namespace CyviVia.ManagementSuite.Data
 			ECustomGroup group = type == GroupMemberType.TaskUser || type == GroupMemberType.GroupTasks ? new ERootTasksGroup() : New(type);
 			group.OwnerID = ownerID;
 			if (!group.IsStoredInTable)
+			{
+				// The task roots are named by kind: the public folders' (TaskUser), everyone's (owner -1), an owner's.
+				if (group is ERootTasksGroup)
+					group.Name = DataResources.GetString(type == GroupMemberType.TaskUser ? "ERootTasksGroup_RootText_Public" : ownerID == -1 ? "ERootTasksGroup_RootText_All" : "ERootTasksGroup_RootText_My");
 				return group;
+			}
 			List<Exportable> roots = LoadFromDBWithSQL(group.GetType(), DBLoadSaveLevel.All, group.SelectPrefix +
 				"WHERE (e.ParentCustomGroup_Idn IS NULL OR e.ParentCustomGroup_Idn = 0) AND e.ConsoleUser_Idn = ? AND e.Type = ? ORDER BY e.CustomGroup_Idn", ownerID, (int)type);
 			return roots.Count > 0 ? (ECustomGroup)roots[0] : null;
