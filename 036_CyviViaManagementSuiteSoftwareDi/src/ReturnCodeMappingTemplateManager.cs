@@ -868,8 +868,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI
         {
             // Bitmaps are read from the resources folder under the startup path. A missing file
             // makes the Bitmap constructor throw, which stops the form from being built.
-            String imagePath = Application.StartupPath +
-    @"\resources\softwaredistribution\";
+            String imagePath = System.IO.Path.Combine(Application.StartupPath, "resources", "SoftwareDistribution") +
+    System.IO.Path.DirectorySeparatorChar;
 
             System.Windows.Forms.ImageList images = new ImageList();
             // Image 0 is the up arrow for ascending and image 1 the down arrow for descending.

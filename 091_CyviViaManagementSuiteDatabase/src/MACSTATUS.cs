@@ -46,12 +46,13 @@ namespace CyviVia.ManagementSuite.Database
 		Canceled = CANCELED,
 		MACSTATUS_MYEVENTOUTSTANDING = BUSY,
 		MACSTATUS_RETRYING = FAILED_RETRYING,
-		// 007's names: a return code's default action (Success, Failure, Cancelled), a status not
-		// known (Unknown), and the states of devices that can still pull a policy.
+		// 007's names: a return code's default action (Success, Failure, Cancelled: a new
+		// template's, which its sheet shows as failed), a status not known (Unknown), and the
+		// states of devices that can still pull a policy.
 		Success = DONE,
 		Completed = DONE,
 		Failure = FAILED,
-		Cancelled = CANCELED,
+		Cancelled = FAILED,
 		CANCELLED = CANCELED,
 		Unknown = NOCHANGE,
 		UNKNOWN = NOCHANGE,
