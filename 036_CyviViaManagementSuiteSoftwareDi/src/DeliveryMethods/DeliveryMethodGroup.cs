@@ -35,14 +35,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 		{
 			get
 			{
-				// The Mine filter needs the right to edit delivery methods, and All needs the
+				// The Mine filter needs the right to edit delivery methods, and the public one needs the
 				// right to edit public ones. Any other filter, including AllUsers, gives false.
 				// The unchecked cast throws if the parent is not a FilteredDeliveryMethodsGroup.
 				if (((FilteredDeliveryMethodsGroup)this.Parent).Filter == VIEW_FILTERS.Mine)
 				{
 					return RightsHelper.CanEditDeliveryMethod();
 				}
-				else if (((FilteredDeliveryMethodsGroup)this.Parent).Filter == VIEW_FILTERS.All)
+				else if (((FilteredDeliveryMethodsGroup)this.Parent).Filter == VIEW_FILTERS.PUBLIC_METHODS)
 				{
 					return RightsHelper.CanEditPublicDeliveryMethod();
 				}
@@ -192,7 +192,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 				{
 					return RightsHelper.CanEditDeliveryMethod();
 				}
-				else if (((FilteredDeliveryMethodsGroup)this.Parent).Filter == VIEW_FILTERS.All)
+				else if (((FilteredDeliveryMethodsGroup)this.Parent).Filter == VIEW_FILTERS.PUBLIC_METHODS)
 				{
 					return RightsHelper.CanEditPublicDeliveryMethod();
 				}
@@ -383,13 +383,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 					Nodes.Add(loopNode);
 
 					// Ownership and saving happen only under a FilteredDeliveryMethodsGroup. The
-					// All filter assigns console user 1, Mine and Common_grouping assign the
+					// public filter assigns console user 1, Mine and Common_grouping assign the
 					// parent's ConsoleUserId, and any other filter keeps the current owner.
 					if (this.Parent is FilteredDeliveryMethodsGroup)
 					{
 						FilteredDeliveryMethodsGroup parentFilter = (FilteredDeliveryMethodsGroup)this.Parent;
 
-						if (parentFilter.Filter == VIEW_FILTERS.All)
+						if (parentFilter.Filter == VIEW_FILTERS.PUBLIC_METHODS)
 						{
 							loopNode.Method.ConsoleUserIdn = 1;
 						}

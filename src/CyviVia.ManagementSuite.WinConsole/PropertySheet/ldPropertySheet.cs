@@ -321,6 +321,8 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
                 return;
             control.Dock = DockStyle.Fill;
             titlePanel.Controls.Add(control);
+            // Above the panel's own (empty) title label, which fills it too.
+            control.BringToFront();
             titlePanel.Visible = true;
         }
 
@@ -359,10 +361,13 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
         protected virtual void OnOkClick()
         {
             ldPropertySheetCtrl.LoadPanels();
-            DialogResult = DialogResult.OK;
+            // The manager first: under Mono a modal form closes once its DialogResult is set, even
+            // when it is set back to None, so a refused sheet would close.
             if (panelManager != null && !panelManager.OnOk(Panels))
-                DialogResult = DialogResult.None;
-            else if (!Modal && !IsDisposed && Visible)
+                return;
+            if (!IsDisposed)
+                DialogResult = DialogResult.OK;
+            if (!Modal && !IsDisposed && Visible)
                 Close();
         }
 
