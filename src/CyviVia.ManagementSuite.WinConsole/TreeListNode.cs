@@ -47,6 +47,22 @@ namespace CyviVia.ManagementSuite.WinConsole
             get { return base.Parent as TreeListNode ?? _listParent; }
         }
 
+        /// <summary>The tree the node is in; a node shown only in a list has the tree of that list's tool.</summary>
+        public new TreeView TreeView
+        {
+            get
+            {
+                if (base.TreeView != null || _listParent != null)
+                    return base.TreeView ?? _listParent.TreeView;
+                for (Control c = _listView; c != null; c = c.Parent)
+                {
+                    if (c is TreeListControl)
+                        return ((TreeListControl)c).TreeView;
+                }
+                return null;
+            }
+        }
+
         /// <summary>The object whose properties fill this node's columns when it is a list item.</summary>
         public virtual object ListViewData
         {

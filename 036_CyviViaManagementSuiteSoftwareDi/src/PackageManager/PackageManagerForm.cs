@@ -233,6 +233,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			treeListControl.ViewImageList = PackageImages.LoadTreeViewImageList();
 
 			treeListControl.TreeView.Nodes.Clear();
+			// Each console user's and the public package root (My packages, Public packages), as
+			// the core's setup makes them: the task sheet's package page lists the packages under them.
+			Business.CustomGroup.AddDefaultCustomPackageGroups( Global.ConnectionString );
 			// Replaces the shared static root, so the static dialog helpers from then on select
 			// packages in this form's tree.
 			_rootNode = new RootNode( L10n.GetString( "RootNode.Packages" ) );

@@ -27,8 +27,6 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
             {
                 _eCustomGroup = ECustomGroup.New(GroupMemberType);
                 _eCustomGroup.Guid = "fake";
-                if (_eCustomGroup is EPackageGroup)
-                    _eCustomGroup.Name = new EPackageGroup { OwnerID = owner == null ? 0 : owner.ID }.GetRootName();
             }
             Text = _eCustomGroup.Name;
             SetImages();
