@@ -100,13 +100,15 @@ public interface IAuthProvider
         Group = 5,
         Published = 6,
         NonPublished = 7,
-        // 080's names (aliases after the names they stand for), and its two combined views.
+        // 080's names (aliases after the names they stand for), and its two combined views; 036's
+        // package pages ask under Published for one owner's packages of one folder, 080's view of
+        // the owner's packages that takes a folder.
         VIEW_MY_PACKAGES = My,
         VIEW_PUBLIC_PACKAGES = Public,
         VIEW_ALL_PACKAGES = All,
-        VIEW_WATCHED_FOLDER_PACKAGES = Published,
+        VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES = Published,
         VIEW_NONPUBLISHED_PACKAGES = NonPublished,
-        VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES = 8,
+        VIEW_WATCHED_FOLDER_PACKAGES = 8,
         VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES_AND_TEAMS = 9,
         // 054's name for every visible method, whoever owns it.
         VISIBLE = All,
