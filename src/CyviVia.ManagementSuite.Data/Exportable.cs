@@ -353,9 +353,16 @@ namespace CyviVia.ManagementSuite.Data
 
 		#region Static
 
+		private static string _currentUserName;
+
+		/// <summary>
+		/// The account this process runs as, unless a program names the user it acts for (the
+		/// console's signed-in user stands for its Windows account).
+		/// </summary>
 		public static string CurrentUserName
 		{
-			get { return Environment.UserDomainName + "\\" + Environment.UserName; }
+			get { return _currentUserName ?? Environment.UserDomainName + "\\" + Environment.UserName; }
+			set { _currentUserName = value; }
 		}
 
 		/// <summary>

@@ -34,6 +34,8 @@ namespace CyviVia.ManagementSuite.WinConsole
                 Console.Error.WriteLine("Sign-in failed; see the log for the reason.");
                 return 1;
             }
+            // The records the console saves are the signed-in user's (a task's scope user, who saved it).
+            CyviVia.ManagementSuite.Data.Exportable.CurrentUserName = main.NTUser.UserName;
             for (int i = first + 1; i < args.Length; i++)
                 main.StartTools.Add(args[i]);
             Application.Run(main);
