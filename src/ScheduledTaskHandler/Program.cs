@@ -74,8 +74,13 @@ namespace ScheduledTaskHandler
 
 			output.WriteLine("task status: " + (status >= 0 ? ((STATUS)status).ToString() : "not run"));
 			foreach (HostTarget target in targets)
+			{
+				// Each target's machine log is kept where the console's View log file reads it.
+				if (target.MachineLog().Length > 0)
+					new CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskLog().SaveLog(connectionString, taskId, target.Id(), target.MachineLog());
 				output.WriteLine(target.Name() + ": status " + target.Status() + ", return code 0x" + target.RetCode().ToString("X8") +
 					(target.MachineLog().Length > 0 ? ", log: " + target.MachineLog().Trim() : ""));
+			}
 			return status;
 		}
 
