@@ -866,9 +866,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI
 
         private void LoadColumnImages()
         {
-            // Bitmaps are read from the resources folder under the startup path. A missing file
-            // makes the Bitmap constructor throw, which stops the form from being built.
-            String imagePath = System.IO.Path.Combine(Application.StartupPath, "resources", "SoftwareDistribution") +
+            // Bitmaps are read from the resources folder of the console's (the tools') folder. A
+            // missing file makes the Bitmap constructor throw, which stops the form from being built.
+            String imagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution") +
     System.IO.Path.DirectorySeparatorChar;
 
             System.Windows.Forms.ImageList images = new ImageList();

@@ -20,6 +20,9 @@ using Tests.WinConsoleHost;
 using Xunit;
 using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
 using Task = CyviVia.ManagementSuite.SoftwareDistribution.Business.Task;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.DeliveryMethodPages;
+using TaskPackagePage = CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.ScheduledTaskFolder.DistributionPackage;
+using TaskMethodPage = CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.ScheduledTaskFolder.DeliveryMethods;
 
 namespace Tests.SoftwareDistributionTools
 {
@@ -82,6 +85,9 @@ namespace Tests.SoftwareDistributionTools
                     TreeView tree = ConsoleSession.Find<TreeView>(tool);
                     Assert.NotEmpty(tree.Nodes);
                     Assert.NotEmpty(tree.Nodes[0].Nodes);
+                    // The tree-and-list fills the window below the tool bar; each group is named.
+                    Assert.Equal(DockStyle.Fill, ConsoleSession.Find<TreeListControl>(tool).Dock);
+                    Assert.All(tree.Nodes[0].Nodes.Cast<TreeNode>(), node => Assert.NotEqual("", node.Text));
                 }
                 finally
                 {
@@ -213,6 +219,8 @@ namespace Tests.SoftwareDistributionTools
                 Assert.Equal(new Task(task.Id, DB.ConnectionString, main.User.ID).Status, form.Controls.Find("TaskStatus", true)[0].Text);
                 Button cancel = (Button)form.Controls.Find("CancelTask", true)[0];
                 Assert.True(cancel.Enabled);
+                foreach (Control button in new[] { cancel, form.Controls.Find("AbortTask", true)[0] })
+                    Assert.True(button.Parent.ClientRectangle.Contains(button.Bounds), button.Name + " is drawn");
                 using (Answer("MessageBoxForm", box => box.DialogResult = DialogResult.Yes, seen))
                     cancel.PerformClick();
             }
@@ -260,13 +268,24 @@ namespace Tests.SoftwareDistributionTools
                 sheet.LoadXMLFile(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", DeliveryMethodTypes.DeliveryMethodXMLFile(manager.Type)));
                 using (Answer("ldPropertySheetDialog", dialog =>
                 {
+                    Control title = dialog.Controls.Find("titlePanel", true)[0];
+                    Assert.IsType<SheetTitleControl>(title.GetChildAtPoint(new System.Drawing.Point(title.Width / 2, title.Height / 2)));
+                    Button ok = (Button)dialog.Controls.Find("okButton", true)[0];
+                    // An empty name is refused and the sheet stays open.
+                    ConsoleSession.Find<SheetTitleControl>(dialog).TextBox = "";
+                    ConsoleSession.WhenShown("MessageBoxForm", box => box.DialogResult = DialogResult.OK);
+                    ok.PerformClick();
+                    Assert.True(dialog.Visible);
                     ConsoleSession.Find<SheetTitleControl>(dialog).TextBox = name;
-                    ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                    ((RadioButton)Page<Multicast>(sheet).Controls.Find("useNothingRadioButton", true)[0]).Checked = true;
+                    ok.PerformClick();
                 }, seen))
                     Assert.Equal(DialogResult.OK, sheet.ShowDialog());
+                Assert.Contains(typeof(Description).FullName, sheet.Panels.Keys.Cast<string>());
             }
             Assert.Empty(seen);
-            Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM DeliveryMethod WHERE Name = ? AND ConsoleUser_Idn = ?", name, main.User.ID));
+            int id = DB.db.ExecuteScalarP("SELECT DeliveryMethod_Idn FROM DeliveryMethod WHERE Name = ? AND ConsoleUser_Idn = ?", name, main.User.ID);
+            Assert.False(new DeliveryMethod(DB.ConnectionString, id).UseMulticast);
         }
 
         /// <summary>
@@ -302,6 +321,70 @@ namespace Tests.SoftwareDistributionTools
             T page = (T)sheet.Panels[typeof(T).FullName];
             sheet.SelectPanel(page);
             return page;
+        }
+
+        [Fact]
+        public void AReturnCodeTemplateIsAddedInTheTemplateManager()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            string name = Tools.Unique("template");
+            var seen = new System.Collections.Generic.List<string>();
+            ConsoleSession.WhenShown("NewReturnCodeMappingTemplate", form =>
+            {
+                form.Controls.Find("textBoxTemplateName", true)[0].Text = name;
+                ((Button)form.Controls.Find("buttonOk", true)[0]).PerformClick();
+                ConsoleSession.WhenShown("PackageReturnCodeMapping", mapping => ((Button)mapping.Controls.Find("buttonOK", true)[0]).PerformClick());
+            });
+            using (Form manager = ReturnCodeMappingTemplateManager.GetInstance())
+            using (Answer("ReturnCodeMappingTemplateManager", form =>
+            {
+                ((Button)form.Controls.Find("buttonAdd", true)[0]).PerformClick();
+                ((Button)form.Controls.Find("buttonSave", true)[0]).PerformClick();
+            }, seen))
+                manager.ShowDialog();
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM ReturnCodeTemplate WHERE Name = ?", name));
+        }
+
+        [Fact]
+        public void ADistributionTaskIsMadeOnItsSheetWithAPackageOfTheOwnersFolderAndAPushMethod()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            SoftwareDistributionTask made = new SoftwareDistributionTask(NewTask(main.User.ID), DB.ConnectionString, main.User.ID);
+            // The package tool makes the owner's package folder, where the package is put.
+            FormMain.GetTool("PackageManagerForm", false, true).Dispose();
+            made.Package.AddToGroup(CyviVia.ManagementSuite.SoftwareDistribution.Business.CustomGroup.GetMyPackagesGroupId(DB.ConnectionString, main.User.ID));
+            string name = Tools.Unique("task");
+            var seen = new System.Collections.Generic.List<string>();
+            // As the group's New software distribution task opens it (TaskSchedulerForm.CreateNewSWDTask), with the page
+            // list from this folder (the sheet names it under the host's startup folder).
+            SoftwareDistributionTask task = new SoftwareDistributionTask(DB.ConnectionString, main.User.ID);
+            string up = string.Concat(Enumerable.Repeat("../", Application.StartupPath.Split('/').Length + 1));
+            ScheduledTaskPanelManager manager = new ScheduledTaskPanelManager(new TaskNode(new TaskSummary(name, main.User.ID), task),
+                up + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", task.XmlFileName).TrimStart('/'), DB.ConnectionString);
+            using (Answer("ldPropertySheetDialog", form =>
+            {
+                ldPropertySheetDialog dialog = (ldPropertySheetDialog)form;
+                TaskPackagePage packages = Page<TaskPackagePage>(dialog);
+                TreeNode node = Flatten(((TreeView)packages.Controls.Find("availablePackagesView", true)[0]).Nodes).Single(n => n.Text == made.Package.Name);
+                typeof(TaskPackagePage).GetMethod("availablePackagesView_NodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(packages, new object[] { null, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0) });
+                TaskMethodPage methods = Page<TaskMethodPage>(dialog);
+                ((ComboBox)methods.Controls.Find("typeDropDown", true)[0]).SelectedItem = DeliveryMethodTypes.MethodTypeName(DELIVERY_METHODS.PUSH);
+                ComboBox method = (ComboBox)methods.Controls.Find("comboBoxDeliveryMethod", true)[0];
+                method.SelectedItem = method.Items.OfType<DeliveryMethod>().Single(m => m.Name == made.DeliveryMethod.Name);
+                ConsoleSession.Find<SheetTitleControl>(dialog).TextBox = name;
+                ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+            }, seen))
+                manager.ShowDialog();
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            System.Data.DataRow row = DB.db.ExecuteRowP("SELECT PACKAGE_IDN, DELIVERYMETHOD_IDN FROM LD_TASK WHERE TASK_NAME = ?", name);
+            Assert.Equal(new[] { made.Package.Id, made.DeliveryMethod.Id }, new[] { Convert.ToInt32(row[0]), Convert.ToInt32(row[1]) });
+        }
+
+        private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));
         }
 
         [Fact]

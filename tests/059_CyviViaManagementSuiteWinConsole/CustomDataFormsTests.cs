@@ -44,6 +44,29 @@ namespace Tests.WinConsoleTools
         }
 
         [Fact]
+        public void AFormsTaskScheduledWithTheScheduledTasksToolOpenIsSelectedInIt()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.CustomDataForms, CannedRights.View));
+            main.Show();
+            SchedulerTool scheduler = (SchedulerTool)FormMain.GetTool(typeof(SchedulerTool).FullName, true, true);
+            CustomDataForms tool = (CustomDataForms)FormMain.GetTool("CyviVia.ManagementSuite.WinConsole.Tools.CustomDataForms", true, true);
+            try
+            {
+                int task = Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests.NewTask(main.User.ID);
+                ConsoleSession.Find<AxLDccfg>(tool).RaiseOnRefreshTasklog(tool, new _DLDccfgEvents_RefreshTasklogEvent(task));
+
+                Assert.Same(scheduler, FormMain.GetTool(typeof(SchedulerTool).FullName, false, false));
+                Assert.Equal(task, Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests.SelectedTask(scheduler).Task.Id);
+            }
+            finally
+            {
+                tool.Dispose();
+                scheduler.Dispose();
+                main.Close();
+            }
+        }
+
+        [Fact]
         public void AScheduledFormsTaskIsSelectedInTheScheduledTasksTool()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.CustomDataForms, CannedRights.View));

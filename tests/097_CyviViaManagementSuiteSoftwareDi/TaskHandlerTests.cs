@@ -94,6 +94,8 @@ namespace Tests.SoftwareDistributionTaskHandler
             Assert.Equal(3, Convert.ToInt32(Machine(task.Id, away, "MAC_STATUS")));
             Assert.Equal(1803, Convert.ToInt32(Machine(task.Id, away, "MAC_RETCODE")));
             Assert.Contains("The agent did not answer", output);
+            // The host keeps each target's log where the console reads it.
+            Assert.Contains("The agent did not answer", new TaskLog().ReadLog(DB.ConnectionString, task.Id, away));
         }
 
         [Fact]

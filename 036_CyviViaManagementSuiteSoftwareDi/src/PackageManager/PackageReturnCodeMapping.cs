@@ -874,7 +874,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager {
 		/// -1, showing no arrow.
 		/// </summary>
 		private void LoadColumnImages() {
-			string sImagePath = System.IO.Path.Combine(Application.StartupPath, "resources", "SoftwareDistribution") + System.IO.Path.DirectorySeparatorChar;
+			string sImagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution") + System.IO.Path.DirectorySeparatorChar;
 			ImageList imageList = new ImageList();
 			imageList.Images.Add(new System.Drawing.Bitmap(sImagePath + "up_arrow.bmp"));
 			imageList.Images.Add(new System.Drawing.Bitmap(sImagePath + "down_arrow.bmp"));
