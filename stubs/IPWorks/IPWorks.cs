@@ -2,6 +2,8 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 
 namespace nsoftware.IPWorks
 {
@@ -22,6 +24,11 @@ namespace nsoftware.IPWorks
         {
             try
             {
+                if (!string.IsNullOrEmpty(ProxyServer) && !url.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+                {
+                    GetThroughProxy(url);
+                    return;
+                }
                 using (WebClient wc = new WebClient())
                 {
                     if (!string.IsNullOrEmpty(ProxyServer))
@@ -35,6 +42,45 @@ namespace nsoftware.IPWorks
                 }
             }
             catch (WebException e) { throw new IPWorksException(e.Message, e); }
+        }
+
+        /// <summary>
+        /// An ftp:// (or other non-HTTP) URL asked of the HTTP proxy, which fetches it: Mono's FTP
+        /// request ignores a WebProxy and would go to the server itself.
+        /// </summary>
+        void GetThroughProxy(string url)
+        {
+            try
+            {
+                using (TcpClient client = new TcpClient(ProxyServer, ProxyPort))
+                {
+                    NetworkStream stream = client.GetStream();
+                    StringBuilder request = new StringBuilder("GET " + url + " HTTP/1.0\r\nHost: " + new Uri(url).Authority + "\r\n");
+                    if (!string.IsNullOrEmpty(ProxyUser))
+                        request.Append("Proxy-Authorization: Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ProxyUser + ":" + ProxyPassword)) + "\r\n");
+                    if (!string.IsNullOrEmpty(OtherHeaders))
+                        request.Append(OtherHeaders.TrimEnd('\r', '\n') + "\r\n");
+                    byte[] head = Encoding.ASCII.GetBytes(request.Append("\r\n").ToString());
+                    stream.Write(head, 0, head.Length);
+                    string status = ReadLine(stream);
+                    while (ReadLine(stream).Length > 0) { }
+                    string[] parts = status.Split(' ');
+                    if (parts.Length < 2 || !parts[1].StartsWith("2"))
+                        throw new IPWorksException(status, null);
+                    using (FileStream local = File.Create(LocalFile))
+                        stream.CopyTo(local);
+                }
+            }
+            catch (SocketException e) { throw new IPWorksException(e.Message, e); }
+        }
+
+        static string ReadLine(Stream stream)
+        {
+            StringBuilder line = new StringBuilder();
+            for (int b = stream.ReadByte(); b >= 0 && b != '\n'; b = stream.ReadByte())
+                if (b != '\r')
+                    line.Append((char)b);
+            return line.ToString();
         }
 
         public void Dispose() { }

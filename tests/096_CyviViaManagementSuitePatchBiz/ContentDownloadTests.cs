@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.PatchBiz;
 using CyviVia.ManagementSuite.PatchBiz.XML;
@@ -53,6 +56,42 @@ namespace Tests.PatchBiz
             Assert.True(Vulnerability.Find(id, "INTL").RemoveFromDB());
             Assert.Equal(0, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM PatchToPatchProduct WHERE PatchProduct_Idn = ?", product.ID));
             Directory.Delete(source, true);
+        }
+
+        [Fact]
+        public void AnFtpPatchIsFetchedThroughTheSquidProxyOfTheSettings()
+        {
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            string requested = null;
+            var served = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (TcpClient client = proxy.AcceptTcpClient())
+                {
+                    StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII);
+                    requested = reader.ReadLine();
+                    for (string line = reader.ReadLine(); !string.IsNullOrEmpty(line); line = reader.ReadLine()) { }
+                    byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\n\r\npatch through the proxy");
+                    client.GetStream().Write(answer, 0, answer.Length);
+                }
+            });
+            string folder = Path.Combine(Path.GetTempPath(), "F096-" + Guid.NewGuid().ToString("N"));
+            PatchSources.Sources = new PatchSources { UseProxyServer = true, HttpSquidProxy = true, ProxyServerAddress = "127.0.0.1",
+                ProxyServerPort = ((IPEndPoint)proxy.LocalEndpoint).Port.ToString() };
+            try
+            {
+                Assert.True(new Downloader().DownloadFile("ftp://ftp.example.test/patches/fix.exe", folder, "fix.exe", "fix.exe"));
+                Assert.True(served.Wait(10000));
+                Assert.Equal("GET ftp://ftp.example.test/patches/fix.exe HTTP/1.0", requested);
+                Assert.Equal("patch through the proxy", File.ReadAllText(Path.Combine(folder, "fix.exe")));
+            }
+            finally
+            {
+                PatchSources.Sources = null;
+                proxy.Stop();
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
         }
     }
 }
