@@ -146,8 +146,10 @@ namespace Tests.VAMinerPart
             files["vul/index.xml"] = "<VulnerabilityTOC><Entries><E>V_INTL_" + id + ".xml</E></Entries></VulnerabilityTOC>";
             files["vul/V_INTL_" + id + ".xml"] = Definition(id, id + ".exe", Md5("patch " + id));
             files[id + ".exe"] = "patch " + id;
-            File.WriteAllText(Path.Combine(ftpRoot, "vul/index.xml"), "<VulnerabilityTOC><Entries><E>V_INTL_" + ftpId + ".xml</E></Entries></VulnerabilityTOC>");
+            // The FTP source updates the first definition too.
+            File.WriteAllText(Path.Combine(ftpRoot, "vul/index.xml"), "<VulnerabilityTOC><Entries><E>V_INTL_" + ftpId + ".xml</E><E>V_INTL_" + id + ".xml</E></Entries></VulnerabilityTOC>");
             File.WriteAllText(Path.Combine(ftpRoot, "vul/V_INTL_" + ftpId + ".xml"), Definition(ftpId, ftpId + ".exe", Md5("patch " + ftpId)));
+            File.WriteAllText(Path.Combine(ftpRoot, "vul/V_INTL_" + id + ".xml"), (string)files["vul/V_INTL_" + id + ".xml"]);
             File.WriteAllText(Path.Combine(ftpRoot, ftpId + ".exe"), "patch " + ftpId);
             File.WriteAllText(Path.Combine(ftpRoot, id + ".exe"), "patch " + id);
             string url, ftpUrl, saved = PatchSettings.GetStringValue("patchsources.xml");
@@ -164,6 +166,7 @@ namespace Tests.VAMinerPart
 
                 Assert.Equal(5, RunLogged(logs, "/noui", "/noprompt", "/autoclose"));
                 Vulnerability second = Vulnerability.Find(ftpId, "INTL");
+                Assert.Single(Vulnerability.Find(id, "INTL").GetAssociatedPatches());
                 Assert.Equal("patch " + ftpId, File.ReadAllText(Path.Combine(patches, ftpId + ".exe")));
 
                 // The patches of both again: the ones in the patch folder with their hash are not fetched.

@@ -247,14 +247,22 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 
         public bool SaveToDB() { return SaveToDB(-1); }
 
-        /// <summary>Saves the definition, then each patch under its ID. The ID argument is not used.</summary>
+        /// <summary>
+        /// Saves the definition, then each patch under its ID; an update of a stored definition
+        /// replaces its patches with these. The ID argument is not used.
+        /// </summary>
         public bool SaveToDB(int vulnerability_Idn)
         {
             if (_v.ID <= 0)
             {
                 Vulnerability existing = Vulnerability.Find(_v.Vul_ID, _v.Lang);
                 if (existing != null)
+                {
                     _v.ID = existing.ID;
+                    foreach (Patch p in existing.GetAssociatedPatches())
+                        if (!p.RemoveFromDB())
+                            return false;
+                }
             }
             if (!_v.Save())
                 return false;
