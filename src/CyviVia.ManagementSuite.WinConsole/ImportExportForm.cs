@@ -6,7 +6,8 @@ namespace CyviVia.ManagementSuite.WinConsole
 {
     /// <summary>
     /// Export writes items (an ExportableContainer) to a file the user picks; Import reads such a
-    /// file back and saves its items on this core, into the given custom group when one is given.
+    /// file back and saves its items on this core, into the given custom group when one is given:
+    /// an item whose record is stored here already is added as a copy under a name of its own.
     /// </summary>
     public static class ImportExportForm
     {
@@ -33,6 +34,8 @@ namespace CyviVia.ManagementSuite.WinConsole
                 ECustomGroup group = target as ECustomGroup;
                 foreach (Exportable item in container.Items)
                 {
+                    if (Exportable.GetIDFromGuid(item.GetType(), item.Guid) > 0)
+                        item.Guid = null;
                     item.MakeNameUnique();
                     item.SaveToDB();
                     if (group != null)

@@ -370,5 +370,44 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(template.ID, stored.PackageReturnCodeTemplateId);
             Assert.Equal(new[] { "0,3010", "1618" }, new[] { stored.GetRetrunCodeMappingString(true), stored.GetRetrunCodeMappingString(false) });
         }
+
+        /// <summary>Picks the file in the next file dialog that opens (Mono's), as typed into its file name box.</summary>
+        static void ChooseFile(string file)
+        {
+            ConsoleSession.WhenShown("DialogForm", dialog =>
+            {
+                ComboBox name = dialog.Controls.OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown);
+                name.Text = file;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+        }
+
+        [Fact]
+        public void AReturnCodeTemplateExportedAndImportedAsTheTemplateManagerDoesIsAddedAsACopyUnderANameOfItsOwn()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            ReturnCodeTemplateItem template = ReturnCodeTemplateItem.GetInstance();
+            template.Name = Tools.Unique("template");
+            template.Type = TYPES.MSI;
+            template.ReturnCodeMappings = new System.Collections.Generic.List<ReturnCodeMappingItem>
+                { ReturnCodeMappingItem.GetInstance(new DBReturnCodeMapping { ReturnCode = "0", MapToCode = (int)MACSTATUS.DONE, EnuDescription = "Installed" }) };
+            template.DefaultAction = MACSTATUS.FAILED;
+            template.Save();
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), template.Name + ".xml");
+            // The manager's Export and Import buttons: the selected template in a container, then the file read back.
+            ExportableContainer exported = new ExportableContainer();
+            exported.Items.Add(ReturnCodeTemplateItem.GetInstance(template.Name).getEReturnCodeTemplate(template.ID));
+            ChooseFile(file);
+            Assert.True(ImportExportForm.Export(main, exported));
+            ChooseFile(file);
+            Assert.True(ImportExportForm.Import(main, null));
+            System.IO.File.Delete(file);
+
+            Assert.Equal(template.Name, DB.db.ExecuteRowP("SELECT Name FROM ReturnCodeTemplate WHERE ReturnCodeTemplate_Idn = ?", template.ID)[0]);
+            var copy = DB.db.ExecuteRowP("SELECT ReturnCodeTemplate_Idn, Guid FROM ReturnCodeTemplate WHERE Name = ?", template.Name + " (2)");
+            Assert.NotEqual(template.ID, Convert.ToInt32(copy[0]));
+            Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM ReturnCodeTemplate WHERE Guid = ?", copy[1]));
+            Assert.Equal(new[] { "0" }, ReturnCodeTemplateItem.GetInstance(Convert.ToInt32(copy[0])).ReturnCodeMappings.Select(m => m.ReturnCode));
+        }
     }
 }
