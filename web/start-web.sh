@@ -63,7 +63,8 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 # 063's DBProvider loads by file name (CyviVia.DataServices.*.dll) also go to the site's root,
 # which is a web app's setup folder; so does PanelManager.dll (with its dllmap), which 013's AgentConfig loads there,
 # with the ServerConfigUI.dll it loads, and createclientconfiguration.exe, which AgentConfig starts there.
-# So does directorymanager.Business.dll, which 088 (037's sign-in) loads there to resolve a user's groups.
+# So does directorymanager.Business.dll, which 088 (037's sign-in) loads there to resolve a user's groups,
+# and apmupgrade.xml, the table schema 038 (037's group repair) reads there.
 declare -A applications
 # IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
 # app's path, in whatever case it comes, on to the app under its own spelling.
@@ -89,7 +90,7 @@ for entry in "${WEB_APPS[@]}"; do
     cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.so "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.exe "$dest/bin/" 2>/dev/null || true
-    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll* "$dest"/bin/ServerConfigUI.dll "$main"/bin/Debug/createclientconfiguration.exe*; do
+    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll* "$dest"/bin/ServerConfigUI.dll "$main"/bin/Debug/createclientconfiguration.exe* "$main"/bin/Debug/apmupgrade.xml; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
     [ ! -f "$dest/bin/directorymanager.Business.dll" ] || cp "$dest/bin/directorymanager.Business.dll" "$dest/"
@@ -144,6 +145,10 @@ popd > /dev/null
 mkdir -p "$HERE/run" && touch "$HERE/run/mbsdk.htpasswd"
 # A preferred server's share (web/nginx.conf), its sign-in file kept across restarts.
 mkdir -p "$RUN/share" && touch "$HERE/run/share.htpasswd"
+# The core's files folder, http://<core>/cyvivia/files/ (web/nginx.conf): the agent's runner that 038 makes
+# a legacy policy's package of (037's group repair), not in the repo, as a placeholder.
+mkdir -p "$RUN/files"
+[ -f "$RUN/files/ldrunner.exe" ] || echo "Placeholder for the agent's ldrunner.exe (not in the repo)" > "$RUN/files/ldrunner.exe"
 nginx -p "$RUN/" -c "$HERE/nginx.conf" -e "$RUN/nginx-error.log"
 
 # 5. Wait until each web app answers (the first request compiles the site).

@@ -250,5 +250,24 @@ namespace Tests.MBSDK
             Assert.Contains(user.Username, populated);
             Assert.Equal("1," + scope.Idn, Soap(user, "GetScopes", "ConsoleUserIdn", user.Idn).Value);   // scope 1: every new user's
         }
+
+        [Fact]
+        public void AUserWithPatchEditRightsSchedulesAGroupRepairAsAPolicyAndGetsItsPackageAndTask()
+        {
+            // The package is the core's runner, http://<core>/cyvivia/files/ldrunner.exe, served through the front on port 80.
+            Tests.MobileWcfServicePart.MobilityHost.EnsureRunning();
+            ConsoleUser user = SignedInUser("mbsdkrepair", UmData.Definition(CannedPermissions.PatchAndCompliance, CannedRights.View, CannedRights.Edit));
+            string name = UmData.Unique("MBSDK repair");
+            var group = CyviVia.ManagementSuite.PatchBiz.CustomVulnerabilityGroup.GetRoot().NewGroup(name);
+            int behavior = DB.db.ExecuteInsertP("AgentBehavior", new[] { "BehaviorType", "Name", "Guid" }, (int)BehaviorTypeEnum.Agent, name, Guid.NewGuid().ToString());
+
+            var scheduled = Soap(user, "SchedulePatch", "taskName", name, "groupName", name, "deliveryOption", "POLICY", "repairOption", "REPAIR", "agentBehavior", behavior, "reserved", "");
+
+            int task = int.Parse(Value(scheduled, "TaskID"));
+            Assert.True(task > 0, scheduled.ToString());
+            var package = DB.db.ExecuteRowP("SELECT p.COMMAND_LINE, t.DELIVERYMETHOD_IDN FROM PACKAGE p, LD_TASK t WHERE t.LD_TASK_IDN = ? AND t.PACKAGE_IDN = p.PACKAGE_IDN", task);
+            Assert.Contains("/repair \"group=" + group.ID + "\"", package[0].ToString());
+            Assert.True(Convert.ToInt32(package[1]) > 0);
+        }
     }
 }
