@@ -12,10 +12,13 @@ namespace CyviVia.ManagementSuite.WinConsole
     public static class ImportExportForm
     {
         private const string Filter = "Exported items (*.xml)|*.xml|All files (*.*)|*.*";
+        // Mono's file dialogs open on the desktop folder and stop at an error box where it is missing (a
+        // Windows account always has one): they open on the user's own folder instead.
+        private static readonly string Folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 
         public static bool Export(IWin32Window owner, Exportable items)
         {
-            using (SaveFileDialog dialog = new SaveFileDialog { Filter = Filter, DefaultExt = "xml" })
+            using (SaveFileDialog dialog = new SaveFileDialog { Filter = Filter, DefaultExt = "xml", InitialDirectory = Folder })
             {
                 if (dialog.ShowDialog(owner) != DialogResult.OK)
                     return false;
@@ -26,7 +29,7 @@ namespace CyviVia.ManagementSuite.WinConsole
 
         public static bool Import(IWin32Window owner, object target)
         {
-            using (OpenFileDialog dialog = new OpenFileDialog { Filter = Filter })
+            using (OpenFileDialog dialog = new OpenFileDialog { Filter = Filter, InitialDirectory = Folder })
             {
                 if (dialog.ShowDialog(owner) != DialogResult.OK)
                     return false;
