@@ -20,7 +20,9 @@ FCGI_PORT=19080
 # separated when one web app spans several parts; the first holds the csproj), site folder, a
 # path under the virtual path that answers once the app is up, and, for a web app that needs a
 # fastcgi-mono-server4 of its own, its port (web/nginx.conf passes its path there): 042 loads the
-# native SQLite of System.Data.SQLite, which fails in a process that holds Mono's (stubs/VistaDB).
+# native SQLite of System.Data.SQLite, which fails in a process that holds Mono's (stubs/VistaDB);
+# 065's relay waits on its call to 001 on this host, which at times stalled for minutes when both ran
+# in one process.
 WEB_APPS=(
     "/MasterEditor  045_MasterEditorWeb/src  MasterEditor  Services/MEConfigService.svc"
     "/CyviVia/Mobility  075_MobileWcfService/src  Mobility  MobileWebService.svc/GetBlockType"
@@ -38,7 +40,7 @@ WEB_APPS=(
     "/CyviVia/Commands  048_CommandsWcfService/src  Commands  ready.html"
     "/cyvivia/managementsuite/core/core.anonymous  stubs/SoftwareDistributionService  CoreAnonymous  softwaredistribution.asmx?wsdl"
     "/cyvivia/LaunchPad.Core  001_LaunchPadServices/src  LaunchPadCore  console.svc/GetAllPlatforms"
-    "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx"
+    "/LaunchPad  065_LaunchPad/src  LaunchPadCloud  Cloud/Default.aspx  19082"
     "/cyvivia/managementsuite/apmservice  054_CyviViaManagementSuiteSoftwareDi/src  ApmService  PolicyRequest.asmx?wsdl"
     "/cyvivia/ManagementSuite/Core/core.secure  013_core/src/core/secure,stubs/CustJobRemoteService  CoreSecure  CoreRequest.asmx?wsdl"
     "/cyvivia/ManagementSuite/Core/LDRemoteManageAccount  013_core/src/LDRemoteManageAccount  LDRemoteManageAccount  LDRemoteManageAccount.asmx?wsdl"
