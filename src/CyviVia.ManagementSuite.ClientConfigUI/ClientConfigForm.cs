@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using ClientConfig;
+using CyviVia.ManagementSuite.WinConsole;
 using CyviVia.ManagementSuite.ldPropertySheet;
 using CyviVia.ManagementSuite.WinConsole.Tools;
 
@@ -133,9 +133,7 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
                 manager.Name = name;
                 manager.Idn = ClientCfgPanelManager.GetConfigurationIdnFromName(name);
             }
-            ldPropertySheetDialog dialog = new ldPropertySheetDialog();
-            dialog.panelManager = manager;
-            manager.Dialog = dialog;
+            ldPropertySheetDialog dialog = FormMain.CreatePropertySheet(manager);
             dialog.DialogTitle = name == null ? "New agent configuration" : "Agent configuration: " + name;
             dialog.Size = SheetSize;
 
@@ -154,9 +152,6 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
             namePanel.Controls.Add(nameBox);
             dialog.SetSheetTitleControl(namePanel);
             namePanel.BringToFront();
-
-            Type type = typeof(ClientCfgPanelManager);
-            dialog.LoadXMLFile(Path.Combine(Path.GetDirectoryName(type.Assembly.Location), type.FullName + ".xml"));
             return dialog;
         }
 

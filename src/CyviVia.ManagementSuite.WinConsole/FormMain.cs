@@ -264,32 +264,25 @@ namespace CyviVia.ManagementSuite.WinConsole
             {
                 ((Form)tool).ShowDialog(this);
             }
-            else if (tool is PanelObjectInterface.PanelManager)
-            {
-                ShowPropertySheet((PanelObjectInterface.PanelManager)tool);
-            }
             if (tool is IDisposable)
                 ((IDisposable)tool).Dispose();
             return tool;
         }
 
         /// <summary>
-        /// A property-sheet tool: its manager's pages, listed in &lt;manager type&gt;.xml beside its
-        /// assembly, in a sheet the manager is handed (its Dialog, when it has one).
+        /// A sheet of the manager's pages, listed in &lt;manager type&gt;.xml beside its assembly; the
+        /// manager is handed the sheet (its Dialog, when it has one).
         /// </summary>
-        private void ShowPropertySheet(PanelObjectInterface.PanelManager manager)
+        public static ldPropertySheet.ldPropertySheetDialog CreatePropertySheet(PanelObjectInterface.PanelManager manager)
         {
             Type type = manager.GetType();
-            using (ldPropertySheet.ldPropertySheetDialog dialog = new ldPropertySheet.ldPropertySheetDialog())
-            {
-                dialog.panelManager = manager;
-                PropertyInfo dialogProperty = type.GetProperty("Dialog", typeof(ldPropertySheet.ldPropertySheetDialog));
-                if (dialogProperty != null)
-                    dialogProperty.SetValue(manager, dialog, null);
-                dialog.DialogTitle = Global.ApplicationTitle;
-                dialog.LoadXMLFile(Path.Combine(Path.GetDirectoryName(type.Assembly.Location), type.FullName + ".xml"));
-                dialog.ShowDialog(this);
-            }
+            ldPropertySheet.ldPropertySheetDialog dialog = new ldPropertySheet.ldPropertySheetDialog();
+            dialog.panelManager = manager;
+            PropertyInfo dialogProperty = type.GetProperty("Dialog", typeof(ldPropertySheet.ldPropertySheetDialog));
+            if (dialogProperty != null)
+                dialogProperty.SetValue(manager, dialog, null);
+            dialog.LoadXMLFile(Path.Combine(Path.GetDirectoryName(type.Assembly.Location), type.FullName + ".xml"));
+            return dialog;
         }
 
         /// <summary>
