@@ -1263,7 +1263,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI
 
         private void ClearTemplateList()
         {
-            foreach (ListViewItem item in this.listViewTemplates.Items)
+            foreach (ListViewItem item in new System.Collections.ArrayList(this.listViewTemplates.Items))
             {
                 listViewTemplates.Items.Remove(item);
             }

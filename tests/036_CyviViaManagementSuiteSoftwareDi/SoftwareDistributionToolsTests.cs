@@ -397,6 +397,35 @@ namespace Tests.SoftwareDistributionTools
         }
 
         [Fact]
+        public void TheTemplateManagerListsEachStoredTemplateOnceWhenOpenedAndAfterItsFilterReloadsIt()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            string[] names = { Tools.Unique("template"), Tools.Unique("template") };
+            foreach (string name in names)
+            {
+                ReturnCodeTemplateItem template = ReturnCodeTemplateItem.GetInstance();
+                template.Name = name;
+                template.Type = TYPES.MSI;
+                template.Save();
+            }
+            using (Form manager = ReturnCodeMappingTemplateManager.GetInstance())
+            {
+                ListView list = (ListView)manager.Controls.Find("listViewTemplates", true)[0];
+                ComboBox filter = (ComboBox)manager.Controls.Find("comboBoxFilter", true)[0];
+                Action once = () =>
+                {
+                    int[] rows = list.Items.Cast<ListViewItem>().Select(i => ((ReturnCodeTemplateItem)i.Tag).ID).ToArray();
+                    Assert.Equal(rows.Distinct(), rows);
+                    Assert.All(names, name => Assert.Single(list.Items.Cast<ListViewItem>(), i => ((ReturnCodeTemplateItem)i.Tag).Name == name));
+                };
+                once();
+                filter.SelectedIndex = 1;
+                filter.SelectedIndex = 0;
+                once();
+            }
+        }
+
+        [Fact]
         public void ADistributionTaskIsMadeOnItsSheetWithAPackageOfTheOwnersFolderAndAPushMethod()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
