@@ -2290,3 +2290,17 @@ FROM (VALUES (100, 'Default push distribution', '9873c1d8-1865-49e3-bbb7-ad578fa
              (101, 'Default policy distribution', '5e89f2a3-ef80-486f-892a-f38386d8f5b8', 'DM_Pull', 4)) AS m(t, n, g, b, k)
 WHERE NOT EXISTS (SELECT 1 FROM agentbehavior WHERE guid = m.g);
 -- ===== end of the default delivery methods
+-- ===== The public owner: console user 1, 'Public User' (071's GetPublicUserId and 096 find it by that name), a row of
+-- its own, and its package root (Public packages), as a core's setup makes them (007's AddDefaultCustomPackageGroups
+-- gives a console user without a root a My packages one, this one too). The first console user made then gets the next
+-- id. Where id 1 is a console user already (a database seeded before), it stays as it is.
+INSERT INTO consoleuser (consoleuser_idn, username, displayname, rights, adrights, usertype)
+    SELECT 1, 'Public User', 'Public User', 0, 0, 0 WHERE NOT EXISTS (SELECT 1 FROM consoleuser WHERE consoleuser_idn = 1);
+DO $$ BEGIN
+    PERFORM setval('consoleuser_consoleuser_idn_seq', last_value) FROM consoleuser_consoleuser_idn_seq;
+END $$;
+INSERT INTO customgroup (parentcustomgroup_idn, type, name, consoleuser_idn, guid, revision, syncenabled, lastsaveddate)
+    SELECT 0, 10, 'Public packages', 1, gen_random_uuid()::text, 0, 0, now()
+    WHERE EXISTS (SELECT 1 FROM consoleuser WHERE consoleuser_idn = 1 AND username = 'Public User')
+        AND NOT EXISTS (SELECT 1 FROM customgroup WHERE type = 10 AND COALESCE(parentcustomgroup_idn, 0) = 0 AND consoleuser_idn = 1);
+-- ===== end of the public owner

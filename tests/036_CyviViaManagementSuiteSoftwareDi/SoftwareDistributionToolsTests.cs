@@ -97,6 +97,24 @@ namespace Tests.SoftwareDistributionTools
         }
 
         [Fact]
+        public void ThePackageToolShowsTheUsersOwnRootAndThePublicRootOfThePublicUser()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View));
+            Form tool = FormMain.GetTool("PackageManagerForm", false, true);
+            try
+            {
+                TreeView tree = ConsoleSession.Find<TreeView>(tool);
+                Assert.Equal(new[] { "All packages", "My packages", "Public packages" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                // The public root's owner, console user 1, is the public user of the seeds, not a console user signing in.
+                Assert.Equal(1, CyviVia.ManagementSuite.SoftwareDistribution.Data.User.GetUserIdFromName("Public User"));
+            }
+            finally
+            {
+                tool.Dispose();
+            }
+        }
+
+        [Fact]
         public void ATaskGetsTwoDroppedDevicesAsTargetsIsStartedAndCancelled()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
