@@ -97,6 +97,24 @@ namespace Tests.SoftwareDistributionTools
         }
 
         [Fact]
+        public void ThePackageToolShowsTheUsersOwnRootAndThePublicRootOfThePublicUser()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View));
+            Form tool = FormMain.GetTool("PackageManagerForm", false, true);
+            try
+            {
+                TreeView tree = ConsoleSession.Find<TreeView>(tool);
+                Assert.Equal(new[] { "All packages", "My packages", "Public packages" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                // The public root's owner, console user 1, is the public user of the seeds, not a console user signing in.
+                Assert.Equal(1, CyviVia.ManagementSuite.SoftwareDistribution.Data.User.GetUserIdFromName("Public User"));
+            }
+            finally
+            {
+                tool.Dispose();
+            }
+        }
+
+        [Fact]
         public void ATaskGetsTwoDroppedDevicesAsTargetsIsStartedAndCancelled()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
@@ -394,6 +412,35 @@ namespace Tests.SoftwareDistributionTools
                 manager.ShowDialog();
             Assert.True(seen.Count == 0, string.Join("|", seen));
             Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM ReturnCodeTemplate WHERE Name = ?", name));
+        }
+
+        [Fact]
+        public void TheTemplateManagerListsEachStoredTemplateOnceWhenOpenedAndAfterItsFilterReloadsIt()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            string[] names = { Tools.Unique("template"), Tools.Unique("template") };
+            foreach (string name in names)
+            {
+                ReturnCodeTemplateItem template = ReturnCodeTemplateItem.GetInstance();
+                template.Name = name;
+                template.Type = TYPES.MSI;
+                template.Save();
+            }
+            using (Form manager = ReturnCodeMappingTemplateManager.GetInstance())
+            {
+                ListView list = (ListView)manager.Controls.Find("listViewTemplates", true)[0];
+                ComboBox filter = (ComboBox)manager.Controls.Find("comboBoxFilter", true)[0];
+                Action once = () =>
+                {
+                    int[] rows = list.Items.Cast<ListViewItem>().Select(i => ((ReturnCodeTemplateItem)i.Tag).ID).ToArray();
+                    Assert.Equal(rows.Distinct(), rows);
+                    Assert.All(names, name => Assert.Single(list.Items.Cast<ListViewItem>(), i => ((ReturnCodeTemplateItem)i.Tag).Name == name));
+                };
+                once();
+                filter.SelectedIndex = 1;
+                filter.SelectedIndex = 0;
+                once();
+            }
         }
 
         [Fact]
