@@ -147,7 +147,8 @@ namespace CyviVia.ManagementSuite.WinConsole
                 return;
             item.Selected = true;
             item.Focused = true;
-            if (ensureVisible)
+            // Mono's EnsureVisible throws on a list that has no columns yet.
+            if (ensureVisible && _columns.Count > 0)
                 item.EnsureVisible();
         }
 
@@ -357,7 +358,15 @@ namespace CyviVia.ManagementSuite.WinConsole
         {
             _headers.Add(header);
             if (_owner != null)
+            {
                 _owner.Columns.Add(header);
+                // Rows listed before their columns (a page's list its sheet's manager fills first) show them too.
+                foreach (ListViewItem item in _owner.Items)
+                {
+                    if (item is WinConsoleListViewItem)
+                        ((WinConsoleListViewItem)item).Fill(this);
+                }
+            }
             return header;
         }
 

@@ -222,6 +222,16 @@ namespace Tests.FileReplUI
                 Assert.Equal((int)LocalSchedulerCommandForm.FrequencyTypeEnum.Weekly, saved.GetIntValue("FrequencyType_0"));
                 Assert.Equal(120, saved.GetIntValue("Duration_0"));
                 Assert.Equal(_server.ToString(), saved.GetValue("Targets_0"));
+                // Opened again, the sheet lists the saved schedule with its columns.
+                string[] schedules = null;
+                ConsoleSession.WhenShown("ReplicatorForm", form =>
+                {
+                    schedules = ConsoleSession.Find<WinConsoleListView>((Control)((ldPropertySheetDialog)form).Panels[typeof(PoliciesEntry_Schedule).FullName])
+                        .Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+                    Named<Button>(form, "cancelButton").PerformClick();
+                });
+                Assert.True(menu.Execute("@Replicator Status"));
+                Assert.Equal(new[] { "Every 1 week" }, schedules);
                 tool.Close();
             }
             finally

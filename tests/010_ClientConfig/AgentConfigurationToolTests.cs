@@ -67,6 +67,7 @@ namespace Tests.ClientConfig
                     {
                         sheet.Show();
                         sheet.Controls.Find("configurationName", true)[0].Text = name;
+                        ((CheckBox)sheet.Controls.Find("checkBoxRemoteControl", true)[0]).Checked = false;
                         ClickOk(sheet);
                     }
                     Assert.True(File.Exists(Path.Combine(ldlogon, name + ".ini")));
@@ -80,7 +81,11 @@ namespace Tests.ClientConfig
                         sheet.Show();
                         Assert.Equal(name, sheet.Controls.Find("configurationName", true)[0].Text);
                         Assert.Equal(idn, ((ClientCfgPanelManager)sheet.panelManager).Idn);
+                        // The page shows what was saved, and OK keeps it.
+                        Assert.False(((CheckBox)sheet.Controls.Find("checkBoxRemoteControl", true)[0]).Checked);
+                        ClickOk(sheet);
                     }
+                    Assert.Contains("RC=NO, Remote Control", File.ReadAllLines(Path.Combine(ldlogon, name + ".ini")));
 
                     Assert.True(tool.Rename(name, renamed));
                     Assert.Equal(renamed, ClientCfgPanelManager.GetConfigurationName(idn));

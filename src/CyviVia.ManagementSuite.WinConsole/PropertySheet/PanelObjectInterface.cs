@@ -48,7 +48,7 @@ namespace CyviVia.ManagementSuite.PanelObjectInterface
             get { return default(HelpIDs); }
         }
 
-        /// <summary>Called once when the sheet is built, before the manager's OnLoad.</summary>
+        /// <summary>Called once when the sheet is built, after the manager's OnLoad.</summary>
         public virtual bool OnLoad()
         {
             return true;

@@ -13,8 +13,8 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
     /// <summary>
     /// A property sheet: a tree of pages beside the selected page. The pages come from an XML
     /// description, one Collection element per page (class, assemblyName, assemblyPath), nested
-    /// elements being sub-pages. When the sheet is first shown, each page loads and then the
-    /// manager's OnLoad gets all pages keyed by class name.
+    /// elements being sub-pages. When the sheet is first shown, the manager's OnLoad gets all pages
+    /// keyed by class name, and then each page loads.
     /// </summary>
     public class ldPropertySheetCtrl : UserControl
     {
@@ -140,18 +140,17 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
             LoadPanels();
         }
 
-        /// <summary>Loads every page once, then hands them to the manager, and shows the first.</summary>
+        /// <summary>Hands the pages to the manager, which reads what they show, then loads every page once and shows the first.</summary>
         public bool LoadPanels()
         {
             if (_loaded)
                 return true;
             _loaded = true;
             foreach (PanelObject panel in _panels.Values)
-            {
                 panel.PanelManager = panelManager;
-                panel.OnLoad();
-            }
             bool ok = panelManager == null || panelManager.OnLoad(_panels);
+            foreach (PanelObject panel in _panels.Values)
+                panel.OnLoad();
             if (_pageTree.Nodes.Count > 0)
                 _pageTree.SelectedNode = _pageTree.Nodes[0];
             return ok;
