@@ -384,8 +384,10 @@ namespace Tests.FileReplUI
                 TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
                 TreeListNode servers = Child(control, "Target paths");
                 control.TreeView.SelectedNode = servers;
+                string strip = null;
                 ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
                 {
+                    strip = ConsoleSession.Find<PreferredServerTitleSheetControl>(sheet).ErrorMessage;
                     AssertPagesFit((ldPropertySheetDialog)sheet);
                     PreferredServerCredentials page = (PreferredServerCredentials)((ldPropertySheetDialog)sheet).Panels[typeof(PreferredServerCredentials).FullName];
                     Assert.Equal('*', Named<TextBox>(page, "passwordTextBox").PasswordChar);
@@ -396,6 +398,8 @@ namespace Tests.FileReplUI
                     Named<Button>(sheet, "okButton").PerformClick();
                 });
                 Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(servers), null).Execute("@New Preferred Server"));
+                // The strip above the pages names an error only when there is one.
+                Assert.Equal("", strip);
                 PreferredServer added = PreferredServer.LoadFromDBByColumn(typeof(PreferredServer), "ServerName", "ps2-" + _tag).Cast<PreferredServer>().Single();
                 Assert.Equal(new[] { @"CORE\" + account, password, "added" }, new[] { added.Username, added.Password, added.Description });
 
