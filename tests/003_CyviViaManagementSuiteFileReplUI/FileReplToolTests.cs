@@ -222,6 +222,16 @@ namespace Tests.FileReplUI
                 Assert.Equal((int)LocalSchedulerCommandForm.FrequencyTypeEnum.Weekly, saved.GetIntValue("FrequencyType_0"));
                 Assert.Equal(120, saved.GetIntValue("Duration_0"));
                 Assert.Equal(_server.ToString(), saved.GetValue("Targets_0"));
+                // Opened again, the sheet lists the saved schedule with its columns.
+                string[] schedules = null;
+                ConsoleSession.WhenShown("ReplicatorForm", form =>
+                {
+                    schedules = ConsoleSession.Find<WinConsoleListView>((Control)((ldPropertySheetDialog)form).Panels[typeof(PoliciesEntry_Schedule).FullName])
+                        .Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+                    Named<Button>(form, "cancelButton").PerformClick();
+                });
+                Assert.True(menu.Execute("@Replicator Status"));
+                Assert.Equal(new[] { "Every 1 week" }, schedules);
                 tool.Close();
             }
             finally
@@ -374,8 +384,10 @@ namespace Tests.FileReplUI
                 TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
                 TreeListNode servers = Child(control, "Target paths");
                 control.TreeView.SelectedNode = servers;
+                string strip = null;
                 ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
                 {
+                    strip = ConsoleSession.Find<PreferredServerTitleSheetControl>(sheet).ErrorMessage;
                     AssertPagesFit((ldPropertySheetDialog)sheet);
                     PreferredServerCredentials page = (PreferredServerCredentials)((ldPropertySheetDialog)sheet).Panels[typeof(PreferredServerCredentials).FullName];
                     Assert.Equal('*', Named<TextBox>(page, "passwordTextBox").PasswordChar);
@@ -386,6 +398,8 @@ namespace Tests.FileReplUI
                     Named<Button>(sheet, "okButton").PerformClick();
                 });
                 Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(servers), null).Execute("@New Preferred Server"));
+                // The strip above the pages names an error only when there is one.
+                Assert.Equal("", strip);
                 PreferredServer added = PreferredServer.LoadFromDBByColumn(typeof(PreferredServer), "ServerName", "ps2-" + _tag).Cast<PreferredServer>().Single();
                 Assert.Equal(new[] { @"CORE\" + account, password, "added" }, new[] { added.Username, added.Password, added.Description });
 
