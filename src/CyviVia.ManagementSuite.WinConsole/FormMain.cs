@@ -75,7 +75,8 @@ namespace CyviVia.ManagementSuite.WinConsole
         {
             Text = Global.ApplicationTitle;
             Name = "FormMain";
-            Width = 1000;
+            // The left pane and the widest tool window (the software distribution tools, 768 px) side by side.
+            Width = 1250;
             Height = 700;
             IsMdiContainer = true;
             _toolList.Dock = DockStyle.Bottom;

@@ -50,6 +50,24 @@ namespace Tests.WinConsoleHost
         }
 
         [Fact]
+        public void TheWidestToolWindowOpensWholeBesideTheNetworkView()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View));
+            main.Show();
+            ToolForm tool = FormMain.GetTool("TaskSchedulerForm", true, true); // 768 px wide, as the other software distribution tools
+            try
+            {
+                MdiClient client = main.Controls.OfType<MdiClient>().Single();
+                Assert.True(client.ClientRectangle.Contains(tool.Bounds), tool.Bounds + " in " + client.ClientRectangle);
+            }
+            finally
+            {
+                tool.Dispose();
+                main.Close();
+            }
+        }
+
+        [Fact]
         public void ListsTheToolsOfThisAssemblyAndNoneWhoseAssemblyIsAbsent()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.Reports, CannedRights.View));
