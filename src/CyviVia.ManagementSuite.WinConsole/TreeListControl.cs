@@ -28,6 +28,7 @@ namespace CyviVia.ManagementSuite.WinConsole
         private ToolBar _toolBar;
         private string[] _fixedToolBarButtons = new string[0];
         private readonly ArrayList _expandedPaths = new ArrayList();
+        private TreeListNodeCollection _pressedListNodes = new TreeListNodeCollection();
 
         public TreeListControl()
         {
@@ -60,6 +61,8 @@ namespace CyviVia.ManagementSuite.WinConsole
             };
             _treeView.MouseUp += HandleTreeMouseUp;
             _listView.SelectedIndexChanged += delegate { UpdateToolBar(FirstSelected); };
+            // Mono's list keeps only the pressed item selected (Ctrl unselects it) before a drag starts.
+            _listView.MouseDown += delegate { _pressedListNodes = _listView.SelectedNodes; };
 
             _treeView.AllowDrop = true;
             _treeView.ItemDrag += HandleItemDrag;
@@ -81,7 +84,9 @@ namespace CyviVia.ManagementSuite.WinConsole
 
         private void HandleItemDrag(object sender, ItemDragEventArgs e)
         {
-            TreeListNodeCollection nodes = SelectedNodes;
+            // The dragged tree node; from the list, the items selected with the dragged one (as it was pressed).
+            TreeListNodeCollection nodes = sender != _listView ? new TreeListNodeCollection((TreeListNode)e.Item)
+                : _pressedListNodes.Contains(((WinConsoleListViewItem)e.Item).TreeNode) ? _pressedListNodes : _listView.SelectedNodes;
             if (nodes.Count > 0 && nodes[0].Draggable)
                 DoDragDrop(nodes, DragDropEffects.Copy | DragDropEffects.Move);
         }

@@ -138,8 +138,24 @@ namespace Tests.SoftwareDistributionTools
             return view.SelectedNodes;
         }
 
+        /// <summary>
+        /// Drags the item (a node of the network view's tree, or an item of its list) to the point
+        /// and drops it there: the pointer moved there is read once the drag runs, and the drop comes
+        /// as a released button's does, through the view's QueryContinueDrag.
+        /// </summary>
+        private static void DragTo(NetworkView view, Control source, object item, System.Drawing.Point at)
+        {
+            Cursor.Position = System.Drawing.Point.Empty;
+            Application.DoEvents();
+            Cursor.Position = at;
+            QueryContinueDragEventHandler drop = null;
+            drop = delegate(object s, QueryContinueDragEventArgs e) { e.Action = DragAction.Drop; view.QueryContinueDrag -= drop; };
+            view.QueryContinueDrag += drop;
+            source.GetType().GetMethod("OnItemDrag", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(source, new object[] { new ItemDragEventArgs(MouseButtons.Left, item) });
+        }
+
         [Fact]
-        public void TwoDevicesAGroupAndAQueryOfTheNetworkViewDroppedOrPastedOnATaskAreItsTargets()
+        public void TwoDevicesAndAGroupDraggedFromTheNetworkViewAndAQueryPastedOnATaskAreItsTargets()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
             int taskId = NewTask(main.User.ID);
@@ -155,19 +171,22 @@ namespace Tests.SoftwareDistributionTools
                 TreeView tasks = ConsoleSession.Find<TreeView>(tool);
                 System.Drawing.Rectangle bounds = tasks.SelectedNode.Bounds;
                 System.Drawing.Point at = tasks.PointToScreen(new System.Drawing.Point(bounds.X + 2, bounds.Y + bounds.Height / 2));
-                // The two devices dragged from the network view's list onto the task.
-                DragEventArgs drag = new DragEventArgs(new DataObject(SelectInNetworkView(main.NetworkView, "Devices", n1, n2)), 0, at.X, at.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
-                typeof(Control).GetMethod("OnDragOver", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tasks, new object[] { drag });
-                Assert.Equal(DragDropEffects.Copy, drag.Effect);
-                typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tasks, new object[] { drag });
-                // The group and the query copied there and pasted on the task.
-                foreach (var copied in new[] { new[] { "Device groups", groupName }, new[] { "Queries", queryName } })
-                {
-                    SelectInNetworkView(main.NetworkView, copied[0], copied[1]);
-                    Assert.True(main.NetworkView.ExecuteWinContextMenuItem("MenuItem.Copy"));
-                    tool.SelectTask(taskId);
-                    Assert.True(ConsoleSession.Find<TreeListControl>(tool).ExecuteWinContextMenuItem("MenuItem.Paste"));
-                }
+                // The two devices selected in the network view's list, dragged from the second onto the task:
+                // pressed, Mono's list keeps only the pressed item selected.
+                SelectInNetworkView(main.NetworkView, "Devices", n1, n2);
+                ListView devices = main.NetworkView.ListView;
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(devices, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                foreach (ListViewItem item in devices.Items)
+                    item.Selected = item.Text == n2;
+                DragTo(main.NetworkView, devices, devices.SelectedItems[0], at);
+                // The group dragged from the tree while Devices stays selected there.
+                TreeNode groups = main.NetworkView.TreeView.Nodes.Cast<TreeNode>().Single(n => n.Text == "Device groups");
+                DragTo(main.NetworkView, main.NetworkView.TreeView, groups.Nodes.Cast<TreeNode>().Single(n => n.Text == groupName), at);
+                // The query copied there and pasted on the task.
+                SelectInNetworkView(main.NetworkView, "Queries", queryName);
+                Assert.True(main.NetworkView.ExecuteWinContextMenuItem("MenuItem.Copy"));
+                tool.SelectTask(taskId);
+                Assert.True(ConsoleSession.Find<TreeListControl>(tool).ExecuteWinContextMenuItem("MenuItem.Paste"));
 
                 Assert.Equal(new[] { first, second }, DB.db.ExecuteDataTableP("SELECT COMPUTER_IDN FROM LD_TASK_MACHINE WHERE LD_TASK_IDN = ? ORDER BY COMPUTER_IDN", taskId).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r[0])));
                 Assert.Equal(new[] { "1:" + query, "3:" + group }, DB.db.ExecuteDataTableP("SELECT QUERY_TYPE, QUERY_IDN FROM ScheduledQueries WHERE LD_TASK_IDN = ? ORDER BY QUERY_TYPE", taskId).Rows.Cast<System.Data.DataRow>().Select(r => r[0] + ":" + r[1]));
