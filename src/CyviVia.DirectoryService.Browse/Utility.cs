@@ -10,7 +10,7 @@ namespace CyviVia.DirectoryService.Browse
         /// The NetBIOS name of a domain, as the directory keeps it: the nETBIOSName of the crossRef
         /// entry (under CN=Partitions of the configuration naming context the root entry names)
         /// whose nCName is the domain's naming context. The domain is an LDAP path
-        /// (LDAP://server[/dn]; without a dn, the server's default naming context) or a DNS domain
+        /// (LDAP://server[/dn]; without a dn, the server's default naming context, else its first) or a DNS domain
         /// name (suite.test, asked of that name). Null when the directory holds none.
         /// </summary>
         public string GetDomainNetBiosName(string domainName)
@@ -28,9 +28,9 @@ namespace CyviVia.DirectoryService.Browse
             {
                 connection.SessionOptions.ProtocolVersion = 3;
                 SearchResultEntry root = First(connection.SendRequest(new SearchRequest("", "(objectClass=*)", SearchScope.Base,
-                    "configurationNamingContext", "defaultNamingContext")));
+                    "configurationNamingContext", "defaultNamingContext", "namingContexts")));
                 string configuration = Text(root, "configurationNamingContext");
-                if (string.IsNullOrEmpty(domainDn)) domainDn = Text(root, "defaultNamingContext");
+                if (string.IsNullOrEmpty(domainDn)) domainDn = Text(root, "defaultNamingContext") ?? Text(root, "namingContexts");
                 if (string.IsNullOrEmpty(configuration) || string.IsNullOrEmpty(domainDn)) return null;
 
                 SearchResultEntry crossRef = First(connection.SendRequest(new SearchRequest("CN=Partitions," + configuration,

@@ -275,6 +275,13 @@ namespace System.DirectoryServices
                 if (e.ErrorCode == 49) throw new COMException("The user name or password is incorrect.", unchecked((int)0x8007052E));
                 throw new COMException("The server is not operational.", unchecked((int)0x8007203A));
             }
+            // A path without a DN (LDAP://suite.test) binds, as ADSI does, to the server's default naming context.
+            if (_dn.Length == 0)
+            {
+                SearchResponse root = (SearchResponse)conn.SendRequest(new SearchRequest("", "(objectClass=*)", SearchScope.Base, "defaultNamingContext", "namingContexts"));
+                DirectoryAttribute nc = root.Entries.Count == 0 ? null : root.Entries[0].Attributes["defaultNamingContext"] ?? root.Entries[0].Attributes["namingContexts"];
+                if (nc != null) _dn = (string)nc.GetValues(typeof(string))[0];
+            }
             return conn;
         }
 

@@ -476,7 +476,7 @@ namespace System.DirectoryServices.Protocols
                 LdapDirectoryIdentifier id = (LdapDirectoryIdentifier)Directory;
                 try
                 {
-                    _wire = new LdapWire(id.Servers[0], id.PortNumber, Timeout);
+                    _wire = new LdapWire(DomainController(id.Servers[0], id.PortNumber), id.PortNumber, Timeout);
                 }
                 catch (System.Net.Sockets.SocketException e)
                 {
@@ -484,6 +484,34 @@ namespace System.DirectoryServices.Protocols
                 }
             }
             return _wire;
+        }
+
+        /// <summary>
+        /// The host to reach for a server name. A domain's DNS name that no host answers to (suite.test)
+        /// names a domain controller of that domain, which Windows finds through DNS: here this machine's
+        /// directory when it holds the domain's naming context (DC=suite,DC=test).
+        /// </summary>
+        private static string DomainController(string server, int port)
+        {
+            IPAddress address;
+            if (server.IndexOf('.') < 0 || IPAddress.TryParse(server, out address)) return server;
+            try
+            {
+                Dns.GetHostAddresses(server);
+                return server;
+            }
+            catch (System.Net.Sockets.SocketException) { }
+            string domain = "DC=" + server.TrimEnd('.').Replace(".", ",DC=");
+            using (LdapConnection local = new LdapConnection(new LdapDirectoryIdentifier("localhost", port), null, AuthType.Anonymous))
+            {
+                SearchResponse root = (SearchResponse)local.SendRequest(new SearchRequest("", "(objectClass=*)", SearchScope.Base, "namingContexts"));
+                DirectoryAttribute contexts = root.Entries.Count > 0 ? root.Entries[0].Attributes["namingContexts"] : null;
+                foreach (string nc in contexts == null ? new object[0] : contexts.GetValues(typeof(string)))
+                {
+                    if (string.Equals(nc.Replace(" ", ""), domain, StringComparison.OrdinalIgnoreCase)) return "localhost";
+                }
+            }
+            return server;
         }
 
         public void Dispose()
