@@ -6,7 +6,10 @@
 # Installs slapd and ldap-utils (preseeded, no prompts) when missing. No systemd: slapd is
 # started directly. Idempotent: run it before any program or test that uses the directory; a
 # second run leaves a running server and its data as they are.
-# Settings (environment, optional): SUITE_LDAP_PASSWORD (administrator password).
+# It also registers the directory in the suite's database, as the console's directory list stores it:
+# run db/start-database.sh first.
+# Settings (environment, optional): SUITE_LDAP_PASSWORD (administrator password); SUITE_DB_NAME,
+# SUITE_DB_USER, SUITE_DB_PASSWORD as for db/start-database.sh.
 set -euo pipefail
 # The servers started here keep none of the caller's descriptors: a lock that flock(1) holds for
 # the caller would otherwise stay held for as long as they run.
@@ -92,4 +95,20 @@ rc=0
 ldapadd -c -x -H "$URL" -D "$ADMIN" -w "$PASSWORD" -f "$HERE/directory.ldif" >/dev/null 2>&1 || rc=$?
 [ "$rc" = 0 ] || [ "$rc" = 68 ] || { echo "loading directory.ldif failed (ldapadd rc=$rc)" >&2; exit 1; }
 
-echo "directory $BASE on $URL ready; administrator $ADMIN"
+# 6. The directory in the suite's database (APM_LDAP_SERVER), as 061's DirectoryManager.AddLDAPServer stores it:
+#    by its domain name, with the administrator and the password encrypted as the directory-manager API
+#    (stubs/DRMANAPILib) does. The directory jobs (057's catalogues, 095's policies, 088's groups, 061, 016)
+#    read it from there.
+REGISTERED="LDAP://$DOMAIN"
+ENCRYPTED="$(PASSWORD="$PASSWORD" perl -MMIME::Base64 -e 'my @k = unpack("C*", "drman-api/password");
+    my @d = unpack("C*", $ENV{PASSWORD}); print encode_base64(pack("C*", map { $d[$_] ^ (($k[$_ % @k] + $_) & 0xff) } 0..$#d), "")')"
+DB_PORT="$(pg_lsclusters -h 2>/dev/null | awk '$1=="15" && $2=="main" {print $3}')"
+PGPASSWORD="${SUITE_DB_PASSWORD:-cyvivia}" psql -h 127.0.0.1 -p "${DB_PORT:-5432}" -U "${SUITE_DB_USER:-cyvivia}" \
+    -d "${SUITE_DB_NAME:-cyvivia}" -v ON_ERROR_STOP=1 -q -v url="$REGISTERED" -v admin="$ADMIN" -v password="$ENCRYPTED" <<'SQL' \
+    || { echo "registering the directory failed: run db/start-database.sh first" >&2; exit 1; }
+UPDATE apm_ldap_server SET ldap_security = 1, ldap_username = :'admin', ldap_password = :'password' WHERE ldap_server_url = :'url';
+INSERT INTO apm_ldap_server (ldap_server_url, ldap_security, ldap_username, ldap_password)
+    SELECT :'url', 1, :'admin', :'password' WHERE NOT EXISTS (SELECT 1 FROM apm_ldap_server WHERE ldap_server_url = :'url');
+SQL
+
+echo "directory $BASE on $URL ready; administrator $ADMIN; registered as $REGISTERED"

@@ -66,7 +66,8 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 # which is a web app's setup folder; so does PanelManager.dll (with its dllmap), which 013's AgentConfig loads there,
 # with the ServerConfigUI.dll it loads, and createclientconfiguration.exe, which AgentConfig starts there.
 # So does directorymanager.Business.dll, which 088 (037's sign-in) loads there to resolve a user's groups,
-# and apmupgrade.xml, the table schema 038 (037's group repair) reads there.
+# with CyviVia.DirectoryService.Browse.dll, which it (061) loads there for a domain's NetBIOS name (095's
+# policy lookup in 033 and 089), and apmupgrade.xml, the table schema 038 (037's group repair) reads there.
 declare -A applications
 # IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
 # app's path, in whatever case it comes, on to the app under its own spelling.
@@ -92,7 +93,7 @@ for entry in "${WEB_APPS[@]}"; do
     cp "$main"/bin/Debug/*.dll.config "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.so "$dest/bin/" 2>/dev/null || true
     cp "$main"/bin/Debug/*.exe "$dest/bin/" 2>/dev/null || true
-    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll* "$dest"/bin/ServerConfigUI.dll "$main"/bin/Debug/createclientconfiguration.exe* "$main"/bin/Debug/apmupgrade.xml; do
+    for dll in "$dest"/bin/CyviVia.DataServices.*.dll "$dest"/bin/PanelManager.dll* "$dest"/bin/ServerConfigUI.dll "$dest"/bin/CyviVia.DirectoryService.Browse.dll "$main"/bin/Debug/createclientconfiguration.exe* "$main"/bin/Debug/apmupgrade.xml; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
     [ ! -f "$dest/bin/directorymanager.Business.dll" ] || cp "$dest/bin/directorymanager.Business.dll" "$dest/"

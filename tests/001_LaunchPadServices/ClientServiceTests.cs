@@ -8,7 +8,6 @@ using LaunchPad.Business.Database;
 using LaunchPad.Common.DataContracts;
 using LaunchPad.Services;
 using LaunchPad.Services.Factory;
-using Tests.DirectoryServiceBusiness;
 using Tests.SelmelinCommandWS;
 using Microsoft.Practices.Unity;
 using Xunit;
@@ -51,7 +50,6 @@ namespace Tests.LaunchPadServices
             catalogs.SaveCatalogContents(catalog);
             catalogs.SaveCatalogUsers(new CatalogInfo { ID = catalog.ID, Users = new List<User> { new User("CN=Console Admins,OU=Groups,DC=suite,DC=test", UserType.Group) } });
 
-            bool added = AddDomainServer();
             IPrincipal before = Thread.CurrentPrincipal;
             Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(@"SUITE\bob"), new string[0]);
             try
@@ -74,7 +72,6 @@ namespace Tests.LaunchPadServices
             finally
             {
                 Thread.CurrentPrincipal = before;
-                RemoveDomainServer(added);
                 catalogs.Delete(catalog.ID);
                 foreach (int id in new[] { iPhoneApp, iPadApp, androidApp, handbook, unpublished }) contents.Delete(id);
                 Sql("delete from LaunchPad_Category where LP_Category_Idn in (?, ?)", apps, docs);
@@ -113,7 +110,6 @@ namespace Tests.LaunchPadServices
             catalog.Contents = ids.Select(id => new Content { ID = id }).ToList();
             catalogs.SaveCatalogContents(catalog);
             catalogs.SaveCatalogUsers(new CatalogInfo { ID = catalog.ID, Users = new List<User> { new User("cn=alice,ou=People,dc=suite,dc=test", UserType.User) } });
-            bool added = AddDomainServer();
             try
             {
                 var direct = new WebClient { Credentials = new NetworkCredential("alice", "Passw0rd", "SUITE") };
@@ -127,7 +123,6 @@ namespace Tests.LaunchPadServices
             }
             finally
             {
-                RemoveDomainServer(added);
                 catalogs.Delete(catalog.ID);
                 foreach (int id in ids) contents.Delete(id);
                 Sql("delete from LaunchPad_Category where LP_Category_Idn = ?", apps);

@@ -4,9 +4,7 @@ using System.IO;
 using System.Net;
 using System.Runtime.Serialization.Json;
 using System.Text;
-using CyviVia.DirectoryService.Business;
 using LaunchPad.Common.DataContracts;
-using Tests.DirectoryServiceBusiness;
 using Tests.SelmelinCommandWS;
 using Db = LaunchPad.Dependencies.Database;
 
@@ -19,7 +17,6 @@ namespace Tests.LaunchPadServices
     internal static class LaunchPadData
     {
         internal const string Core = "/cyvivia/LaunchPad.Core/";
-        internal const string Domain = "LDAP://suite.test";
 
         internal static string Url(string path)
         {
@@ -67,20 +64,6 @@ namespace Tests.LaunchPadServices
         internal static string Unique(string name)
         {
             return name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
-        /// <summary>The test directory registered by its domain name, as 057's user lookup reads it; removed by the caller.</summary>
-        internal static bool AddDomainServer()
-        {
-            var dm = new DirectoryManager();
-            if (dm.FindLDAPServer(DirectoryBusinessTests.Cs, Domain) != 0) return false;
-            dm.AddLDAPServer(DirectoryBusinessTests.Cs, Domain, DirectoryBusinessTests.Admin, DirectoryBusinessTests.AdminPassword);
-            return true;
-        }
-
-        internal static void RemoveDomainServer(bool added)
-        {
-            if (added) new DirectoryManager().DeleteLDAPServer(DirectoryBusinessTests.Cs, Domain);
         }
     }
 }

@@ -17,7 +17,8 @@ namespace Tests.MDMSecureClientPart
     /// <summary>
     /// 004's Caller asking the MDM secure service (033) on the web host over HTTPS with the run's
     /// client certificate (mobility/start-mobility.sh: LDWM CoreServer, MDMClientCert and the
-    /// certificates in Mono's machine stores), with devices, policies and directory users made here.
+    /// certificates in Mono's machine stores), with devices, policies and directory users made here, and
+    /// the directory as ldap/start-directory.sh registers it.
     /// </summary>
     [Collection("Mobility database")]
     public class CallerTests : IDisposable
@@ -25,7 +26,7 @@ namespace Tests.MDMSecureClientPart
         const string AliceDn = "cn=alice,ou=People,dc=suite,dc=test";
         readonly string deviceId = "mdm-" + Guid.NewGuid().ToString("N").Substring(0, 10);
         readonly string payload = Guid.NewGuid().ToString();
-        readonly int device, policy, entry, ldapServer;
+        readonly int device, policy, entry;
         readonly IDevicePolicySettingsDb policies = DevicePolicySettingsDb.GetInstance("Default", "Default");
 
         public CallerTests()
@@ -36,10 +37,6 @@ namespace Tests.MDMSecureClientPart
             // Mono hands a kept connection to the core (from a test without certificates) on to the next request.
             string core = (string)Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Intel\CyviVia\LDWM").GetValue("CoreServer");
             ServicePointManager.FindServicePoint(new Uri("https://" + core)).CloseConnectionGroup("");
-            // The directory of ldap/start-directory.sh, as the directory manager lists it.
-            MobileDb.Execute("INSERT INTO APM_LDAP_SERVER (LDAP_SERVER_URL, LDAP_USERNAME, LDAP_PASSWORD) VALUES (?, ?, ?)",
-                "LDAP://127.0.0.1", "cn=admin,dc=suite,dc=test", new Interop.DRMANAPILib.drmanapiclassClass().EncryptPassword("DirAdmin1"));
-            ldapServer = Convert.ToInt32(MobileDb.Scalar("SELECT MAX(APM_LDAP_SERVER_IDN) FROM APM_LDAP_SERVER"));
             MobileDb.Execute("INSERT INTO O_MobileProfileConfigItem (PayloadUUID, PayloadIdentifier, PayloadDisplayName, PayloadType, PayloadVersion, PayloadBlob) VALUES (?, ?, ?, ?, ?, ?)",
                 payload, "com.suite.wifi." + payload, "Office Wi-Fi", "com.apple.wifi.managed", 1, "blob");
             var p = new MobileDevicePolicy { Name = "MDM " + payload, Description = "tests", Rank = -1 };
@@ -47,7 +44,8 @@ namespace Tests.MDMSecureClientPart
             policy = policies.AddDevicePolicy(p);
             entry = ADEntryDb.GetInstance().Add(new ADEntry("suite.test", AliceDn, "alice", "user"));
             ADEntryPoliciesDb.GetInstance().SetPolicy(entry, policy);
-            device = MobileDb.AddDevice(deviceId, "IOS", "alice@suite.test", scanType: "Mobile Agent", mdmToken: "token-" + deviceId);
+            // The device's user as an iOS agent's inventory names it: account and domain (NetBIOS name).
+            device = MobileDb.AddDevice(deviceId, "IOS", @"SUITE\alice", scanType: "Mobile Agent", mdmToken: "token-" + deviceId);
         }
 
         public void Dispose()
@@ -56,7 +54,6 @@ namespace Tests.MDMSecureClientPart
             ADEntryDb.GetInstance().Delete(entry);
             MobileDb.DeleteDevice(device);
             MobileDb.Execute("DELETE FROM O_MobileProfileConfigItem WHERE PayloadUUID = ?", payload);
-            MobileDb.Execute("DELETE FROM APM_LDAP_SERVER WHERE APM_LDAP_SERVER_IDN = ?", ldapServer);
         }
 
         [Fact]

@@ -33,21 +33,13 @@ namespace Tests.LaunchPadDependencies
         [Fact]
         public void FindsTheSignedInUserAndEveryGroupAboveHim()
         {
-            bool added = LaunchPadData.AddDomainServer();
-            try
-            {
-                LDAPUser bob = As(@"SUITE\bob", () => new DirMan().GetUserInformation());
-                Assert.Equal("cn=bob,ou=People," + DirectoryBusinessTests.Base, bob.DistinguishedName);
-                Assert.Contains("cn=Helpdesk,ou=Groups," + DirectoryBusinessTests.Base, bob.Groups);
-                Assert.Contains("cn=Console Admins,ou=Groups," + DirectoryBusinessTests.Base, bob.Groups);
-                Assert.Contains("ou=People," + DirectoryBusinessTests.Base, bob.Groups);
-                Assert.DoesNotContain("cn=Report Viewers,ou=Groups," + DirectoryBusinessTests.Base, bob.Groups);
-                Assert.Null(As(@"SUITE\nobody", () => new DirMan().GetUserInformation()));
-            }
-            finally
-            {
-                LaunchPadData.RemoveDomainServer(added);
-            }
+            LDAPUser bob = As(@"SUITE\bob", () => new DirMan().GetUserInformation());
+            Assert.Equal("cn=bob,ou=People," + DirectoryBusinessTests.Base, bob.DistinguishedName);
+            Assert.Contains("cn=Helpdesk,ou=Groups," + DirectoryBusinessTests.Base, bob.Groups);
+            Assert.Contains("cn=Console Admins,ou=Groups," + DirectoryBusinessTests.Base, bob.Groups);
+            Assert.Contains("ou=People," + DirectoryBusinessTests.Base, bob.Groups);
+            Assert.DoesNotContain("cn=Report Viewers,ou=Groups," + DirectoryBusinessTests.Base, bob.Groups);
+            Assert.Null(As(@"SUITE\nobody", () => new DirMan().GetUserInformation()));
         }
 
         [Fact]

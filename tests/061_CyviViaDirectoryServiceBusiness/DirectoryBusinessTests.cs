@@ -17,6 +17,8 @@ namespace Tests.DirectoryServiceBusiness
     {
         internal const string Base = "dc=suite,dc=test";
         internal const string Url = "LDAP://127.0.0.1/" + Base;
+        /// <summary>The test directory as ldap/start-directory.sh registers it: by its domain name.</summary>
+        internal const string Domain = "LDAP://suite.test";
         internal const string Admin = "cn=admin," + Base;
         internal const string AdminPassword = "DirAdmin1";
         internal const string AdminsSid = "S-1-5-21-1000-2000-3000-1201";
@@ -28,17 +30,10 @@ namespace Tests.DirectoryServiceBusiness
             return name + "-" + Guid.NewGuid().ToString("N").Substring(0, 10);
         }
 
-        /// <summary>The id of the directory server row for the test directory, added once.</summary>
+        /// <summary>The id of the directory server row of the test directory, which ldap/start-directory.sh registers.</summary>
         internal static int ServerId()
         {
-            DirectoryManager dm = new DirectoryManager();
-            int id = dm.FindLDAPServer(Cs, Url);
-            if (id == 0)
-            {
-                dm.AddLDAPServer(Cs, Url, Admin, AdminPassword);
-                id = dm.FindLDAPServer(Cs, Url);
-            }
-            return id;
+            return new DirectoryManager().FindLDAPServer(Cs, Domain);
         }
 
         private static DirectoryManager.LDAPServerInfo Info(string url, string password)

@@ -14,7 +14,6 @@ namespace Tests.DirectoryServiceBusiness
         [Fact]
         public void AServerAlreadyListedIsRefusedWithTheBusinessLayersMessageAndTheDialogStays()
         {
-            ServerId();
             using (DirectoryListDialog dialog = new DirectoryListDialog())
             {
                 dialog.Show();
@@ -26,7 +25,7 @@ namespace Tests.DirectoryServiceBusiness
                     shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
                     box.Close();
                 });
-                dialog.AddServer(Url, Admin, AdminPassword);
+                dialog.AddServer(Domain, Admin, AdminPassword);
 
                 Assert.Contains("A directory with this name already exists.", shown);
                 Assert.True(dialog.Visible);

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using CyviVia.DirectoryService.Business;
-using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.UserManagement.Common.Containers;
@@ -16,17 +14,13 @@ namespace Tests.UserManagementBusiness
     [Collection("SuiteDatabase")]
     public class GroupTests
     {
-        private const string Url = "LDAP://127.0.0.1/dc=suite,dc=test";
         private const string ConsoleAdminsSid = "S-1-5-21-1000-2000-3000-1201";
         private const string BobSid = "S-1-5-21-1000-2000-3000-1102";
 
+        /// <summary>The directory ldap/start-directory.sh registers.</summary>
         internal static int DirectoryId()
         {
-            string cs = CyviViaDatabase.Get().ConnectionString;
-            DirectoryManager dm = new DirectoryManager();
-            if (dm.FindLDAPServer(cs, Url) == 0)
-                dm.AddLDAPServer(cs, Url, "cn=admin,dc=suite,dc=test", "DirAdmin1");
-            return dm.FindLDAPServer(cs, Url);
+            return Tests.DirectoryServiceBusiness.DirectoryBusinessTests.ServerId();
         }
 
         [Fact]

@@ -93,9 +93,6 @@ namespace Tests.AndroidConfigPart
             var policy = new MobileDevicePolicy { Name = "Android " + id, Description = "tests", Rank = -1 };
             foreach (string p in payloads) policy.ConfigurationIDs.Add(p);
             int policyId = policies.AddDevicePolicy(policy);
-            MobileDb.Execute("INSERT INTO APM_LDAP_SERVER (LDAP_SERVER_URL, LDAP_USERNAME, LDAP_PASSWORD) VALUES (?, ?, ?)",
-                "LDAP://127.0.0.1", "cn=admin,dc=suite,dc=test", new Interop.DRMANAPILib.drmanapiclassClass().EncryptPassword("DirAdmin1"));
-            int ldapServer = Convert.ToInt32(MobileDb.Scalar("SELECT MAX(APM_LDAP_SERVER_IDN) FROM APM_LDAP_SERVER"));
             int entry = ADEntryDb.GetInstance().Add(new ADEntry("suite.test", "cn=alice,ou=People,dc=suite,dc=test", "alice", "user"));
             ADEntryPoliciesDb.GetInstance().SetPolicy(entry, policyId);
             int device = MobileDb.AddDevice(id, "Android", "alice@suite.test", scanType: "Mobile Agent");
@@ -113,7 +110,6 @@ namespace Tests.AndroidConfigPart
                 MobileDb.DeleteDevice(device);
                 ADEntryDb.GetInstance().Delete(entry);
                 policies.DeleteDevicePolicy(policyId);
-                MobileDb.Execute("DELETE FROM APM_LDAP_SERVER WHERE APM_LDAP_SERVER_IDN = ?", ldapServer);
                 foreach (string p in payloads) MobileDb.Execute("DELETE FROM O_MobileProfileConfigItem WHERE PayloadUUID = ?", p);
             }
         }

@@ -154,6 +154,28 @@ namespace Tests.MobileBusinessPart
         }
 
         [Fact]
+        public void A_group_members_device_gets_the_policy_of_its_group_through_the_registered_directory()
+        {
+            IDevicePolicySettingsDb policies = DevicePolicySettingsDb.GetInstance("Default", "Default");
+            int policy = policies.AddDevicePolicy(new MobileDevicePolicy { Name = Unique("Viewers "), Description = "tests", Rank = -1 });
+            // carol is a member of Report Viewers in the directory ldap/start-directory.sh starts and registers.
+            int group = ADEntryDb.GetInstance().Add(new ADEntry("suite.test", "cn=Report Viewers,ou=Groups,dc=suite,dc=test", "Report Viewers", "group"));
+            ADEntryPoliciesDb.GetInstance().SetPolicy(group, policy);
+            string id = Unique("carol-");
+            int device = Tests.MobileBusinessDatabasePart.MobileDb.AddDevice(id, "IOS", @"SUITE\carol", scanType: "Mobile Agent");
+            try
+            {
+                Assert.Equal(new[] { policy }, UserPolicyLookup.GetInstance().LookupPolicyIDsByDevice(id).ProfileIDs);
+            }
+            finally
+            {
+                Tests.MobileBusinessDatabasePart.MobileDb.DeleteDevice(device);
+                ADEntryDb.GetInstance().Delete(group);
+                policies.DeleteDevicePolicy(policy);
+            }
+        }
+
+        [Fact]
         public void Secrets_are_stored_as_length_and_ciphertext()
         {
             var provider = new SecurityProvider();
