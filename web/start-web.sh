@@ -68,6 +68,8 @@ mkdir -p "$RUN/sites" "$RUN/tmp"
 # So does directorymanager.Business.dll, which 088 (037's sign-in) loads there to resolve a user's groups,
 # with CyviVia.DirectoryService.Browse.dll, which it (061) loads there for a domain's NetBIOS name (095's
 # policy lookup in 033 and 089), and apmupgrade.xml, the table schema 038 (037's group repair) reads there.
+# The build's ldlogon (010's agent templates, ntstacfg.ini and cba8inst.in_) becomes the site's ldlogon, where
+# createclientconfiguration.exe (013's AgentConfig Update) reads them.
 declare -A applications
 # IIS matches paths in any letter case (005 and 019 call /cyvivia/Mobility/...): nginx hands a web
 # app's path, in whatever case it comes, on to the app under its own spelling.
@@ -97,6 +99,7 @@ for entry in "${WEB_APPS[@]}"; do
         [ -f "$dll" ] && cp "$dll" "$dest/"
     done
     [ ! -f "$dest/bin/directorymanager.Business.dll" ] || cp "$dest/bin/directorymanager.Business.dll" "$dest/"
+    [ ! -d "$main/bin/Debug/ldlogon" ] || cp -r "$main/bin/Debug/ldlogon" "$dest/"
     applications[$port]="${applications[$port]:+${applications[$port]},}$vpath:$dest/"
     pattern="$(printf '%s' "$vpath" | sed 's/[.]/\\./g')"
     cat >> "$LOCATIONS" <<LOCATION

@@ -141,6 +141,40 @@ namespace Tests.CoreSecure
         }
 
         [Fact]
+        public void AWindowsAgentConfigurationsIniAndPackageAreRebuiltThroughTheCoreFromItsTemplates()
+        {
+            if (Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE") == null)
+                Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "AMD64");
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "web", "start-web.sh"))) root = Path.GetDirectoryName(root);
+            // The core's templates (ntstacfg.ini, cba8inst.in_) as web/start-web.sh lays them out in the web app's setup folder.
+            string ldlogon = Path.Combine(Environment.GetEnvironmentVariable("SUITE_WEB_RUN") ?? Path.Combine(root, "web", "run"), "sites", "CoreSecure", "ldlogon");
+            string name = Unique("i42_win");
+            try
+            {
+                ClientCfgPanelManager pm = new ClientCfgPanelManager();
+                pm.Name = name;
+                pm.OnLoad(new Hashtable());
+                Assert.True(pm.OnOk(new Hashtable()));
+
+                PanelManager.AgentConfig.AgentConfig service = new PanelManager.AgentConfig.AgentConfig();
+                service.Url = Site + "AgentConfig.asmx";
+                Assert.True(service.Update(name));
+                Assert.Contains("FILE100=" + name + ".msi", File.ReadAllText(Path.Combine(ldlogon, name + ".ini")));
+                Assert.True(new FileInfo(Path.Combine(ldlogon, name + ".msi")).Length > 0);
+            }
+            finally
+            {
+                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM ClientConfig WHERE Name = ?", name);
+                foreach (string file in new[] { name + ".ini", name + ".msi" })
+                {
+                    File.Delete(Path.Combine(ldlogon, file));
+                    File.Delete(Path.Combine(DB.LDLogonPath, file));
+                }
+            }
+        }
+
+        [Fact]
         public void RebootAndShutdownReachThisMachineOnly()
         {
             Assert.Equal(0u, Rv(Call("CoreRequest.asmx", "RebootWithInfo", "<ipAddress>127.0.0.1</ipAddress>")));
