@@ -139,6 +139,10 @@ export LD_LIBRARY_PATH="$(ls -d "$RUN"/sites/*/bin | paste -sd:)${LD_LIBRARY_PAT
 # Mono's local event log (/var/lib/mono/eventlog). The servers run in the root folder, as a Windows
 # process's paths are whole from its drive: a path read from a "file:///" address without that prefix
 # (013's GetAssemblyPath) is then the file's own.
+# Mono's WCF host keeps pool threads blocked in each service's listener (about two a .svc): with the pool's
+# minimum of one thread per CPU, a request can wait for the pool to grow (likely why a client.svc request
+# once failed at the Windows authentication stand-in's 30 s LDAP timeout), where IIS's host blocks none.
+export MONO_THREADS_PER_CPU=50
 pushd / > /dev/null
 for port in "${!applications[@]}"; do
     name=fastcgi; [ "$port" = "$FCGI_PORT" ] || name="fastcgi-$port"
