@@ -486,12 +486,27 @@ namespace System.DirectoryServices.Protocols
             return _wire;
         }
 
-        /// <summary>
-        /// The host to reach for a server name. A domain's DNS name that no host answers to (suite.test)
-        /// names a domain controller of that domain, which Windows finds through DNS: here this machine's
-        /// directory when it holds the domain's naming context (DC=suite,DC=test).
-        /// </summary>
+        private static readonly Dictionary<string, string> DomainControllers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The host to reach for a server name, looked up once a process (each connection of a lookup opens one).</summary>
         private static string DomainController(string server, int port)
+        {
+            string key = server + ":" + port, host;
+            lock (DomainControllers)
+            {
+                if (DomainControllers.TryGetValue(key, out host)) return host;
+            }
+            host = LocateDomainController(server, port);
+            lock (DomainControllers) DomainControllers[key] = host;
+            return host;
+        }
+
+        /// <summary>
+        /// A domain's DNS name that no host answers to (suite.test) names a domain controller of that
+        /// domain, which Windows finds through DNS: here this machine's directory when it holds the
+        /// domain's naming context (DC=suite,DC=test). Any other name is the host itself.
+        /// </summary>
+        private static string LocateDomainController(string server, int port)
         {
             IPAddress address;
             if (server.IndexOf('.') < 0 || IPAddress.TryParse(server, out address)) return server;
