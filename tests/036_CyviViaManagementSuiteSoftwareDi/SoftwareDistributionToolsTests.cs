@@ -159,10 +159,14 @@ namespace Tests.SoftwareDistributionTools
         /// <summary>
         /// Drags the item (a node of the network view's tree, or an item of its list) to the point
         /// and drops it there: the pointer moved there is read once the drag runs, and the drop comes
-        /// as a released button's does, through the view's QueryContinueDrag.
+        /// as a released button's does, through the view's QueryContinueDrag. The drop reaches the
+        /// target as an X message that can come after the drag returns, so it is waited for.
         /// </summary>
-        private static void DragTo(NetworkView view, Control source, object item, System.Drawing.Point at)
+        private static void DragTo(NetworkView view, Control source, object item, System.Drawing.Point at, Control target)
         {
+            bool dropped = false;
+            DragEventHandler done = delegate { dropped = true; };
+            target.DragDrop += done;
             Cursor.Position = System.Drawing.Point.Empty;
             Application.DoEvents();
             Cursor.Position = at;
@@ -170,6 +174,10 @@ namespace Tests.SoftwareDistributionTools
             drop = delegate(object s, QueryContinueDragEventArgs e) { e.Action = DragAction.Drop; view.QueryContinueDrag -= drop; };
             view.QueryContinueDrag += drop;
             source.GetType().GetMethod("OnItemDrag", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(source, new object[] { new ItemDragEventArgs(MouseButtons.Left, item) });
+            for (DateTime end = DateTime.Now.AddSeconds(10); !dropped && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                Application.DoEvents();
+            target.DragDrop -= done;
+            Assert.True(dropped, "dropped");
         }
 
         [Fact]
@@ -196,10 +204,10 @@ namespace Tests.SoftwareDistributionTools
                 typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(devices, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
                 foreach (ListViewItem item in devices.Items)
                     item.Selected = item.Text == n2;
-                DragTo(main.NetworkView, devices, devices.SelectedItems[0], at);
+                DragTo(main.NetworkView, devices, devices.SelectedItems[0], at, tasks);
                 // The group dragged from the tree while Devices stays selected there.
                 TreeNode groups = main.NetworkView.TreeView.Nodes.Cast<TreeNode>().Single(n => n.Text == "Device groups");
-                DragTo(main.NetworkView, main.NetworkView.TreeView, groups.Nodes.Cast<TreeNode>().Single(n => n.Text == groupName), at);
+                DragTo(main.NetworkView, main.NetworkView.TreeView, groups.Nodes.Cast<TreeNode>().Single(n => n.Text == groupName), at, tasks);
                 // The query copied there and pasted on the task.
                 SelectInNetworkView(main.NetworkView, "Queries", queryName);
                 Assert.True(main.NetworkView.ExecuteWinContextMenuItem("MenuItem.Copy"));
