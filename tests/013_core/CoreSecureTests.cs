@@ -32,6 +32,12 @@ namespace Tests.CoreSecure
         static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         static readonly XNamespace Tempuri = "http://tempuri.org/";
 
+        /// <summary>The ldlogon of the web app's setup folder (web/start-web.sh), where the core's program writes.</summary>
+        static string SiteLdlogon
+        {
+            get { return Path.Combine(Tests.MobileWcfServicePart.MobilityHost.WebRun, "sites", "CoreSecure", "ldlogon"); }
+        }
+
         [DllImport("libc")]
         static extern uint getuid();
 
@@ -98,10 +104,7 @@ namespace Tests.CoreSecure
         [Fact]
         public void AnAgentConfigurationsFilesAreRebuiltThroughTheCore()
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "web", "start-web.sh"))) root = Path.GetDirectoryName(root);
-            // The web app's setup folder (web/start-web.sh), whose ldlogon the core's program writes to.
-            string ldlogon = Path.Combine(Environment.GetEnvironmentVariable("SUITE_WEB_RUN") ?? Path.Combine(root, "web", "run"), "sites", "CoreSecure", "ldlogon");
+            string ldlogon = SiteLdlogon;
             string name = Unique("i24d_lnx"), saved = Path.Combine(Path.GetTempPath(), name);
             Directory.CreateDirectory(ldlogon);
             Directory.CreateDirectory(saved);
@@ -145,10 +148,8 @@ namespace Tests.CoreSecure
         {
             if (Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE") == null)
                 Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "AMD64");
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "web", "start-web.sh"))) root = Path.GetDirectoryName(root);
-            // The core's templates (ntstacfg.ini, cba8inst.in_) as web/start-web.sh lays them out in the web app's setup folder.
-            string ldlogon = Path.Combine(Environment.GetEnvironmentVariable("SUITE_WEB_RUN") ?? Path.Combine(root, "web", "run"), "sites", "CoreSecure", "ldlogon");
+            // The core's templates (ntstacfg.ini, cba8inst.in_) as web/start-web.sh lays them out there.
+            string ldlogon = SiteLdlogon;
             string name = Unique("i42_win");
             try
             {

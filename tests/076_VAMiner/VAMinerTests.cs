@@ -11,6 +11,7 @@ using CyviVia.ManagementSuite.PatchBiz;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.UserManagement.Common.Containers;
+using Tests.DirectoryServiceBusiness;
 using Tests.UserManagementBusiness;
 using Xunit;
 
@@ -232,13 +233,13 @@ namespace Tests.VAMinerPart
         {
             string logs = TempPath("logs");
             ConsoleUser group = LDConsoleUser.Add(new ConsoleUser { Username = UmData.Unique(@"SUITE\Console Admins"), Objectsid = "S-1-5-21-1000-2000-3000-1201",
-                Usertype = (int)ConsoleUserType.ActiveDirectoryGroup, ApmLdapServerIdn = GroupTests.DirectoryId() });
+                Usertype = (int)ConsoleUserType.ActiveDirectoryGroup, ApmLdapServerIdn = DirectoryBusinessTests.ServerId() });
             LDRole.AddMember(UmData.NewRole("VAMiner users", UmData.Definition(CannedPermissions.Alerting, CannedRights.View)), group.Idn);
             // The account the tool runs under, as bob of the directory, who is in Console Admins through Helpdesk.
             string account = Environment.UserDomainName + "\\" + Environment.UserName;
             _db.ExecuteNonQueryP("DELETE FROM ConsoleUser WHERE UserName = ?", account);
             ConsoleUser user = LDConsoleUser.Add(new ConsoleUser { Username = account,
-                Objectsid = "S-1-5-21-1000-2000-3000-1102", Usertype = (int)ConsoleUserType.LocalUser, ApmLdapServerIdn = GroupTests.DirectoryId() });
+                Objectsid = "S-1-5-21-1000-2000-3000-1102", Usertype = (int)ConsoleUserType.LocalUser, ApmLdapServerIdn = DirectoryBusinessTests.ServerId() });
             string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../076_VAMiner/src/bin/Debug/VAMiner.exe"));
             using (Process p = Start(exe, logs, "/noui"))
             {

@@ -3,6 +3,7 @@ using System.Linq;
 using CyviVia.ManagementSuite.UserManagement.Business;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.UserManagement.Common.Containers;
+using Tests.DirectoryServiceBusiness;
 using Xunit;
 
 namespace Tests.UserManagementBusiness
@@ -17,16 +18,10 @@ namespace Tests.UserManagementBusiness
         private const string ConsoleAdminsSid = "S-1-5-21-1000-2000-3000-1201";
         private const string BobSid = "S-1-5-21-1000-2000-3000-1102";
 
-        /// <summary>The directory ldap/start-directory.sh registers.</summary>
-        internal static int DirectoryId()
-        {
-            return Tests.DirectoryServiceBusiness.DirectoryBusinessTests.ServerId();
-        }
-
         [Fact]
         public void AUserGetsTheRolesOfADirectoryGroupItBelongsToThroughANestedGroup()
         {
-            int directory = DirectoryId();
+            int directory = DirectoryBusinessTests.ServerId();
             ConsoleUser group = LDConsoleUser.Add(new ConsoleUser { Username = UmData.Unique(@"SUITE\Console Admins"), Objectsid = ConsoleAdminsSid, Usertype = (int)ConsoleUserType.ActiveDirectoryGroup, ApmLdapServerIdn = directory });
             LDRole.AddMember(UmData.NewRole("Directory admins", UmData.Definition(CannedPermissions.Alerting, CannedRights.Deploy)), group.Idn);
             ConsoleUser bob = LDConsoleUser.Add(new ConsoleUser { Username = UmData.Unique(@"SUITE\bob"), Objectsid = BobSid, Usertype = (int)ConsoleUserType.LocalUser, ApmLdapServerIdn = directory });
