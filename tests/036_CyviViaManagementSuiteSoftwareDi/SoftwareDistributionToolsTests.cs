@@ -411,7 +411,7 @@ namespace Tests.SoftwareDistributionTools
             return manager;
         }
 
-        private static T Page<T>(ldPropertySheetDialog sheet) where T : PanelObject
+        internal static T Page<T>(ldPropertySheetDialog sheet) where T : PanelObject
         {
             T page = (T)sheet.Panels[typeof(T).FullName];
             sheet.SelectPanel(page);

@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.PanelObjectInterface;
+using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.DeliveryMethodPages;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.WinConsole;
+using Tests.SoftwareDistributionBusiness;
+using Tests.UserManagementBusiness;
+using Tests.WinConsoleHost;
+using Xunit;
+using static Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests;
+
+namespace Tests.SoftwareDistributionTools
+{
+    /// <summary>The delivery method sheets' pages (036); needs the database of db/start-database.sh and an X display.</summary>
+    [Collection("SuiteDatabase")]
+    public class DeliveryMethodPagesTests
+    {
+        /// <summary>
+        /// The method's sheet as the tool's New menu and Properties open it (DeliveryMethodForm.EditDeliveryMethod), with the
+        /// page list from this folder; onPages works the shown sheet and presses OK or Cancel.
+        /// </summary>
+        private static void Edit(DeliveryMethod method, Action<ldPropertySheetDialog> onPages)
+        {
+            var seen = new System.Collections.Generic.List<string>();
+            Exception failed = null;
+            DeliveryMethodManager manager = new DeliveryMethodManager(method);
+            using (ldPropertySheetDialog sheet = new ldPropertySheetDialog())
+            {
+                manager.Dialog = sheet;
+                sheet.panelManager = manager;
+                sheet.LoadXMLFile(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", DeliveryMethodTypes.DeliveryMethodXMLFile(manager.Type)));
+                // A failed assertion closes the sheet and is thrown from here.
+                using (Answer("ldPropertySheetDialog", dialog =>
+                {
+                    try { onPages(sheet); }
+                    catch (Exception e) { failed = e; sheet.DialogResult = DialogResult.Cancel; }
+                }, seen))
+                    sheet.ShowDialog();
+            }
+            if (failed != null)
+                throw failed;
+            Assert.Empty(seen);
+        }
+
+        private static int SaveNew(DELIVERY_METHODS type, int owner, Action<ldPropertySheetDialog> onPages)
+        {
+            DeliveryMethod method = new DeliveryMethod(DB.ConnectionString);
+            method.Type = type;
+            method.ConsoleUserIdn = owner;
+            method.SetDefaultName();
+            string name = Tools.Unique("method");
+            Edit(method, sheet =>
+            {
+                ConsoleSession.Find<SheetTitleControl>(sheet).TextBox = name;
+                onPages(sheet);
+                Press(sheet, "okButton");
+            });
+            return DB.db.ExecuteScalarP("SELECT DeliveryMethod_Idn FROM DeliveryMethod WHERE Name = ? AND ConsoleUser_Idn = ?", name, owner);
+        }
+
+        private static void Press(ldPropertySheetDialog sheet, string button)
+        {
+            ((Button)sheet.Controls.Find(button, true)[0]).PerformClick();
+        }
+
+        private static T Find<T>(Control page, string name) where T : Control
+        {
+            return (T)page.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>Each page of the sheet shows its controls inside the page and its group boxes, apart, with their texts.</summary>
+        private static void AssertLaidOut(ldPropertySheetDialog sheet)
+        {
+            foreach (PanelObject page in sheet.Panels.Values)
+            {
+                sheet.SelectPanel(page);
+                foreach (Control parent in new Control[] { page }.Concat(page.Controls.OfType<GroupBox>()))
+                {
+                    Control[] shown = parent.Controls.Cast<Control>().Where(c => c.Visible).ToArray();
+                    foreach (Control c in shown)
+                    {
+                        string name = page.GetType().Name + "." + c.Name;
+                        Assert.True(parent.ClientRectangle.Contains(c.Bounds), name + " lies inside " + parent.Name);
+                        Assert.False(shown.Any(o => o != c && o.Bounds.IntersectsWith(c.Bounds)), name + " lies apart");
+                        Assert.DoesNotContain("String not found", c.Text);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void APushMethodsFeedbackCustomMessageAndOfflineChoiceAreSavedAndShownAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
+            string progressShown = L10n.GetString("ListItem.DisplayProgress");
+            int id = SaveNew(DELIVERY_METHODS.PUSH, main.User.ID, sheet =>
+            {
+                AssertLaidOut(sheet);
+                FeedbackAndTiming feedback = Page<FeedbackAndTiming>(sheet);
+                ComboBox progress = Find<ComboBox>(feedback, "packageProgressDropDown");
+                progress.SelectedItem = progress.Items.Cast<object>().Single(item => progress.GetItemText(item) == progressShown);
+                Find<CheckBox>(feedback, "allowCancelCheckBox").Checked = false;
+                Find<CheckBox>(feedback, "showStatusCheckBox").Checked = true;
+                Find<RadioButton>(feedback, "allowDelayRButton").PerformClick();
+                CustomMessage message = Page<CustomMessage>(sheet);
+                Find<RadioButton>(message, "includeCustomMessageRadioButton").Checked = true;
+                Find<TextBox>(message, "customMessageText").Text = "Save your work first.";
+                Find<RadioButton>(Page<OfflineInst>(sheet), "_offlineInstBtn").Checked = true;
+            });
+            Edit(new DeliveryMethod(DB.ConnectionString, id), sheet =>
+            {
+                FeedbackAndTiming feedback = Page<FeedbackAndTiming>(sheet);
+                Assert.Equal(progressShown, Find<ComboBox>(feedback, "packageProgressDropDown").Text);
+                Assert.Equal(new[] { true, false, true, false, true },
+                    new[] { "showFullUICheckBox", "allowCancelCheckBox", "showStatusCheckBox", "delayUntilLoginCheck", "allowPreDeployPopupCheckbox" }
+                        .Select(name => Find<CheckBox>(feedback, name).Checked));
+                Assert.True(Find<RadioButton>(feedback, "allowDelayRButton").Checked);
+                CustomMessage message = Page<CustomMessage>(sheet);
+                Assert.True(Find<RadioButton>(message, "includeCustomMessageRadioButton").Checked);
+                Assert.Equal("Save your work first.", Find<TextBox>(message, "customMessageText").Text);
+                Assert.True(Find<RadioButton>(Page<OfflineInst>(sheet), "_offlineInstBtn").Checked);
+                Press(sheet, "cancelButton");
+            });
+        }
+
+        [Fact]
+        public void AMulticastMethodsLimitsAreSavedAndShownAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
+            string[] limits = { "mcThreadLimitNumericUpDown", "mcFailedThreadLimitNumericUpDown", "daysInCacheNumericUpDown", "repDaysInCacheNumericUpDown" };
+            int id = SaveNew(DELIVERY_METHODS.MULTICAST, main.User.ID, sheet =>
+            {
+                AssertLaidOut(sheet);
+                MulticastLimits page = Page<MulticastLimits>(sheet);
+                Assert.True(Find<NumericUpDown>(page, limits[0]).Enabled);
+                decimal value = 8;
+                foreach (string limit in limits)
+                    Find<NumericUpDown>(page, limit).Value = value++;
+            });
+            DeliveryMethod saved = new DeliveryMethod(DB.ConnectionString, id);
+            Assert.Equal(new[] { 8, 9, 10, 11 }, new[] { saved.Multicast_MaxThreads, saved.Multicast_FailedMachineLimit, saved.Multicast_DaysInCache, saved.Multicast_DaysInCacheOnRep });
+            Edit(saved, sheet =>
+            {
+                MulticastLimits page = Page<MulticastLimits>(sheet);
+                Assert.Equal(new decimal[] { 8, 9, 10, 11 }, limits.Select(limit => Find<NumericUpDown>(page, limit).Value));
+                Press(sheet, "cancelButton");
+            });
+        }
+    }
+}
