@@ -114,14 +114,17 @@ namespace Interop.DRMANAPILib
             Dictionary<string, int> counts = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
             using (LdapConnection conn = Open(queryRoot ?? url, out host, out dn))
             {
-                SearchRequest req = new SearchRequest(dn, "(objectClass=*)", SearchScope.Subtree);
-                req.TypesOnly = true;
-                foreach (SearchResultEntry e in Entries(Send(conn, req)))
+                foreach (string root in Roots(conn, dn))
                 {
-                    foreach (string name in e.Attributes.AttributeNames)
+                    SearchRequest req = new SearchRequest(root, "(objectClass=*)", SearchScope.Subtree);
+                    req.TypesOnly = true;
+                    foreach (SearchResultEntry e in Entries(Send(conn, req)))
                     {
-                        if (!counts.ContainsKey(name)) { counts[name] = 0; names.Add(name); }
-                        counts[name]++;
+                        foreach (string name in e.Attributes.AttributeNames)
+                        {
+                            if (!counts.ContainsKey(name)) { counts[name] = 0; names.Add(name); }
+                            counts[name]++;
+                        }
                     }
                 }
             }
@@ -144,7 +147,8 @@ namespace Interop.DRMANAPILib
             List<SearchResultEntry> found = new List<SearchResultEntry>();
             using (LdapConnection conn = Open(queryRoot, out host, out dn))
             {
-                found.AddRange(Entries(Search(conn, dn, query, SearchScope.Subtree, "sAMAccountName", "objectClass")));
+                foreach (string root in Roots(conn, dn))
+                    found.AddRange(Entries(Search(conn, root, query, SearchScope.Subtree, "sAMAccountName", "objectClass")));
             }
             object[,] table = new object[2, found.Count];
             for (int i = 0; i < found.Count; i++)
@@ -213,6 +217,12 @@ namespace Interop.DRMANAPILib
             SearchResponse r = Search(conn, "", "(objectClass=*)", SearchScope.Base, "namingContexts");
             DirectoryAttribute nc = r.Entries.Count > 0 ? r.Entries[0].Attributes["namingContexts"] : null;
             return nc == null ? new string[0] : (string[])nc.GetValues(typeof(string));
+        }
+
+        /// <summary>Where a search below a path starts: its DN, or for a path without one (LDAP://host) the server's naming contexts.</summary>
+        private static string[] Roots(LdapConnection conn, string dn)
+        {
+            return dn.Length == 0 ? NamingContexts(conn) : new[] { dn };
         }
 
         private static object[] Values(SearchResultEntry e, string name)

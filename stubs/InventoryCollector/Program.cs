@@ -1,4 +1,4 @@
-// Stands in for the core server's inventory collector reached through the local proxy port 127.0.0.1:9592: stores each posted scan, and passes tunnels (CONNECT) to the core's other services on to this machine, which stands as the core.
+// Stands in for the core server's inventory collector reached through the local proxy port 127.0.0.1:9592: enters each posted scan into the core database and stores it, and passes tunnels (CONNECT) to the core's other services on to this machine, which stands as the core.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,12 +6,15 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Microsoft.Win32;
+using SqlServerOleDb;
 
 namespace InventoryCollector
 {
     /// <summary>
     /// Listens on 127.0.0.1. A POST to /incomingdata/postcgi.exe stores its body unchanged as one
-    /// scan file (&lt;time&gt;-&lt;n&gt;.scn) in the folder and answers 200. A CONNECT host:port (an
+    /// scan file (&lt;time&gt;-&lt;n&gt;.scn) in the folder, after entering it into the core database
+    /// (see Enter), and answers 200. A CONNECT host:port (an
     /// https request through the proxy, such as the core's WindowsAuthSvc sign-in) is tunnelled to
     /// port on 127.0.0.1, as this machine stands as the core; 502 when nothing listens there. Each
     /// request line is appended to requests.log in the folder. Other requests answer 404.
@@ -20,6 +23,10 @@ namespace InventoryCollector
     {
         public const int DefaultPort = 9592;
         public static readonly string DefaultFolder = Path.Combine(Path.GetTempPath(), "InventoryCollector");
+        /// <summary>The core database's connection settings the suite reads (db/start-database.sh writes them).</summary>
+        private const string ConnectionKey = @"SOFTWARE\CyviVia\ManagementSuite\Core\Connections\Local";
+        private const string IdentityPrefix = "Mobile Identification - ";
+        private static readonly object DatabaseLock = new object();
 
         private readonly TcpListener listener;
         private int count;
@@ -111,6 +118,14 @@ namespace InventoryCollector
                     for (int read = 0, n; read < body.Length; read += n)
                         if ((n = stream.Read(body, read, body.Length - read)) == 0)
                             return;
+                    try
+                    {
+                        Enter(Encoding.UTF8.GetString(body));
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("scan not entered into the database: " + e.Message);
+                    }
                     string name = DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + "-" + Interlocked.Increment(ref count) + ".scn";
                     File.WriteAllBytes(Path.Combine(Folder, name), body);
                     answer = "200 OK";
@@ -121,6 +136,90 @@ namespace InventoryCollector
                 }
                 Write(stream, "HTTP/1.1 " + answer + "\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
             }
+        }
+
+        /// <summary>
+        /// Enters a scan ("name = value" lines) into the core database, as the core's inventory server
+        /// does, in its plainest form: the COMPUTER row of its Device ID, found or made, takes the values
+        /// of the keys named as its columns without their spaces ("Primary Owner" in PRIMARYOWNER), and
+        /// the device's O_MOBILEIDENTITY row those of the "Mobile Identification - &lt;name&gt;" keys; an
+        /// empty value is NULL. A post without a Device ID, or without the settings, enters nothing.
+        /// </summary>
+        public static void Enter(string scan)
+        {
+            Dictionary<string, string> computer = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, string> identity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string line in scan.TrimStart('\uFEFF').Split('\n'))
+            {
+                int equals = line.IndexOf(" = ");
+                if (equals < 0)
+                    continue;
+                string key = line.Substring(0, equals);
+                bool mobile = key.StartsWith(IdentityPrefix);
+                (mobile ? identity : computer)[(mobile ? key.Substring(IdentityPrefix.Length) : key).Replace(" ", "")] = line.Substring(equals + 3).TrimEnd('\r');
+            }
+            string deviceId, connection;
+            if (!computer.TryGetValue("DeviceID", out deviceId))
+                return;
+            using (RegistryKey settings = Registry.LocalMachine.OpenSubKey(ConnectionKey))
+            {
+                if (settings == null)
+                    return;
+                connection = "Provider=SQLOLEDB;Data Source=" + settings.GetValue("Server") + ";Initial Catalog=" + settings.GetValue("Database")
+                    + ";User ID=" + settings.GetValue("User") + ";Password=" + settings.GetValue("Password");
+            }
+            lock (DatabaseLock)
+                using (OleDbConnection db = new OleDbConnection(connection))
+                {
+                    db.Open();
+                    int computerIdn = Row(db, "COMPUTER", "DEVICEID", deviceId);
+                    Update(db, "COMPUTER", computerIdn, computer);
+                    if (identity.Count > 0)
+                        Update(db, "O_MOBILEIDENTITY", Row(db, "O_MOBILEIDENTITY", "COMPUTER_IDN", computerIdn), identity);
+                }
+        }
+
+        /// <summary>The COMPUTER_IDN of the table's row whose column holds the value; the row is made when there is none.</summary>
+        private static int Row(OleDbConnection db, string table, string column, object value)
+        {
+            string find = "SELECT COMPUTER_IDN FROM " + table + " WHERE " + column + " = ?";
+            object id = Command(db, find, value).ExecuteScalar();
+            if (id == null)
+            {
+                Command(db, "INSERT INTO " + table + " (" + column + ") VALUES (?)", value).ExecuteNonQuery();
+                id = Command(db, find, value).ExecuteScalar();
+            }
+            return Convert.ToInt32(id);
+        }
+
+        /// <summary>Sets the columns of the device's row in the table that the values name.</summary>
+        private static void Update(OleDbConnection db, string table, int computerIdn, Dictionary<string, string> values)
+        {
+            List<string> columns = new List<string>();
+            OleDbCommand update = Command(db, "");
+            using (OleDbDataReader reader = Command(db, "SELECT * FROM " + table + " WHERE 1 = 0").ExecuteReader())
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    string value;
+                    if (values.TryGetValue(reader.GetName(i), out value))
+                    {
+                        columns.Add(reader.GetName(i) + " = ?");
+                        update.Parameters.AddWithValue("@" + reader.GetName(i), value.Length == 0 ? (object)DBNull.Value : value);
+                    }
+                }
+            if (columns.Count == 0)
+                return;
+            update.CommandText = "UPDATE " + table + " SET " + string.Join(", ", columns) + " WHERE COMPUTER_IDN = ?";
+            update.Parameters.AddWithValue("@COMPUTER_IDN", computerIdn);
+            update.ExecuteNonQuery();
+        }
+
+        private static OleDbCommand Command(OleDbConnection db, string sql, params object[] values)
+        {
+            OleDbCommand command = new OleDbCommand(sql, db);
+            foreach (object value in values)
+                command.Parameters.AddWithValue("@" + command.Parameters.Count, value);
+            return command;
         }
 
         /// <summary>Copies from one side of a tunnel to the other until either closes.</summary>

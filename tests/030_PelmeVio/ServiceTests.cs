@@ -2,9 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Messaging;
+using Mobile.Business.Database;
 using PelmeVio;
 using Tests.AthenaAndroidDataTypes;
 using Tests.BrateLin;
+using Tests.SelmelinCommandWS;
 using Xunit;
 
 namespace Tests.PelmeVio
@@ -105,6 +107,24 @@ namespace Tests.PelmeVio
             Assert.Contains("Mobile Identification - Agent Status = Enrolled\r\n", scan);
             Assert.Contains("Memory - Storage Total = 15259\r\n", scan);
             Assert.Contains("Battery - Percent Available = 85.00%\r\n", scan);
+        }
+
+        /// <summary>
+        /// The collector enters the scan of a device 019 enrolled into the core database, where 095's
+        /// policy lookup finds the device's user (043's GetUserForDevice) and 046 the device's identity.
+        /// </summary>
+        [Fact]
+        public void Ios_enrolment_reaches_the_core_inventory_as_its_readers_read_it()
+        {
+            string id = "04" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Tests.SelraRia.RegisterDeviceTests.Enrol(id);
+            Assert.NotNull(Process(id));
+            string owner, domain;
+            Assert.True(new ComputersDb().GetUserForDevice(id, out owner, out domain));
+            Assert.Equal(new[] { "jsmith", "CYVIVIA" }, new[] { owner, domain });
+            MdmWeb.EnsureHost("/SyvoNix/LDData.asmx");
+            string device = MdmWeb.Call("/SyvoNix/LDData.asmx", "http://tempuri.org/", "GetDeviceByDeviceId", "<deviceId>" + id + "</deviceId>").ToString();
+            Assert.Contains("UDID-" + id, device);
         }
 
         [Theory]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using CyviVia.DirectoryService.Business;
 using CyviVia.ManagementSuite.Database;
@@ -103,6 +104,16 @@ namespace Tests.DirectoryServiceBusiness
             Assert.Null(DirectoryManager.ListSubNodes(Info(Url, AdminPassword), false).Cast<DirectoryManager.Node>().First().childNodes);
             Assert.Contains("member", DirectoryManager.ListAttributes(Info(Url, AdminPassword), "LDAP://127.0.0.1/ou=Groups," + Base).Cast<string>());
             Assert.Throws<FriendlyException>(() => DirectoryManager.ListSubNodes(Info(Url, "wrong")));
+        }
+
+        /// <summary>Rooted at the registered directory itself (LDAP://suite.test, the root of its tree in the browse).</summary>
+        [Fact]
+        public void QueriesAndListsAttributesRootedAtTheRegisteredDirectory()
+        {
+            ArrayList users = DirectoryManager.ShowQueryResults(Domain, "(objectClass=user)", Admin, new drmanapiclassClass().EncryptPassword(AdminPassword));
+
+            Assert.Subset(new HashSet<string>(users.Cast<string>()), new HashSet<string> { "alice", "bob", "carol" });
+            Assert.Contains("member", DirectoryManager.ListAttributes(Info(Domain, AdminPassword), Domain).Cast<string>());
         }
 
         [Fact]
