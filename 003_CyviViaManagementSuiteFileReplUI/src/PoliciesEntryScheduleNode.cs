@@ -101,6 +101,14 @@ namespace CyviVia.ManagementSuite.FileReplUI
                 get { return true; }
             }
             /// <summary>
+            /// The schedule lives only in its page's list, which OK saves, so deleting takes its row out.
+            /// </summary>
+            public override bool OnDelete()
+            {
+                ListView.RemoveItem(this);
+                return true;
+            }
+            /// <summary>
             /// After the properties window returns, the row is redrawn and reselected so edits to
             /// the setting show at once.
             /// </summary>

@@ -174,7 +174,7 @@ namespace Tests.FileReplUI
         }
 
         [Fact]
-        public void TheReplicatorSheetListsItsServersAndSavesItsSettingsAndAMaintenanceWindowAsItsSchedule()
+        public void TheReplicatorSheetListsItsServersAndSavesItsSettingsAndAMaintenanceWindowAsItsScheduleAndDeletesIt()
         {
             Rows();
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
@@ -186,7 +186,7 @@ namespace Tests.FileReplUI
                 control.TreeView.SelectedNode = Child(control, "Replicators");
                 WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
                 WinConsoleListViewItem replicator = (WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == "rep-" + _tag);
-                string[] targets = null, windowServers = null;
+                string[] targets = null, windowServers = null, misplaced = null;
                 ConsoleSession.WhenShown("ReplicatorForm", form =>
                 {
                     ldPropertySheetDialog sheet = (ldPropertySheetDialog)form;
@@ -195,9 +195,15 @@ namespace Tests.FileReplUI
                     Named<CheckBox>(settings, "checkBoxLimitFilesCache").Checked = true;
                     Named<NumericUpDown>(settings, "numericUpDownDays").Value = 12;
 
-                    // A new schedule opens the maintenance window: two hours, for this preferred server only.
+                    // A new schedule opens the maintenance window, each of its rows and buttons in sight: every two weeks
+                    // (typed), for two hours, for this preferred server only.
                     ConsoleSession.WhenShown("MaintenanceWindow", window =>
                     {
+                        Control[] shown = window.Controls.Cast<Control>().Where(c => c.Visible).ToArray();
+                        misplaced = shown.Where(c => !window.ClientRectangle.Contains(c.Bounds) || shown.Any(o => o != c && o.Bounds.IntersectsWith(c.Bounds)))
+                            .Select(c => c.Name + c.Text).ToArray();
+                        CheckBox repeat = window.Controls.OfType<CheckBox>().Single(c => c.Text == "Repeat every");
+                        window.Controls.OfType<NumericUpDown>().Single(c => c.Top == repeat.Top).Text = "2";
                         ListView servers = Named<ListView>(window, "listViewCheckedServers");
                         windowServers = servers.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
                         Named<RadioButton>(window, "radioButtonSelectedServers").Checked = true;
@@ -216,22 +222,34 @@ namespace Tests.FileReplUI
 
                 Assert.Equal(new[] { "ps-" + _tag }, targets);
                 Assert.Equal(new[] { "ps-" + _tag }, windowServers);
+                Assert.Empty(misplaced);
                 ReplicationBehavior saved = ReplicationBehavior.Load(_replicator);
                 Assert.Equal(12, saved.GetIntValue("DaysInCache"));
                 Assert.Equal(1, saved.GetIntValue("ScheduledItemsCount"));
                 Assert.Equal((int)LocalSchedulerCommandForm.FrequencyTypeEnum.Weekly, saved.GetIntValue("FrequencyType_0"));
+                Assert.Equal(2, saved.GetIntValue("FrequencyValue_0"));
                 Assert.Equal(120, saved.GetIntValue("Duration_0"));
                 Assert.Equal(_server.ToString(), saved.GetValue("Targets_0"));
-                // Opened again, the sheet lists the saved schedule with its columns.
+                // Opened again, the sheet lists the saved schedule with its columns; deleted there (Yes to the
+                // question and to a replicator without schedules), OK saves the replicator without it.
                 string[] schedules = null;
+                int left = -1;
                 ConsoleSession.WhenShown("ReplicatorForm", form =>
                 {
-                    schedules = ConsoleSession.Find<WinConsoleListView>((Control)((ldPropertySheetDialog)form).Panels[typeof(PoliciesEntry_Schedule).FullName])
-                        .Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
-                    Named<Button>(form, "cancelButton").PerformClick();
+                    Control schedule = (Control)((ldPropertySheetDialog)form).Panels[typeof(PoliciesEntry_Schedule).FullName];
+                    ((ldPropertySheetDialog)form).SelectPanel((CyviVia.ManagementSuite.PanelObjectInterface.PanelObject)schedule);
+                    WinConsoleListView rows = ConsoleSession.Find<WinConsoleListView>(schedule);
+                    schedules = rows.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+                    rows.Items[0].Selected = true;
+                    Named<ToolStrip>(schedule, "toolStripSchedule").Items["toolStripButtonDelete"].PerformClick();
+                    left = rows.Items.Count;
+                    Named<Button>(form, "okButton").PerformClick();
                 });
-                Assert.True(menu.Execute("@Replicator Status"));
-                Assert.Equal(new[] { "Every 1 week" }, schedules);
+                using (Answer(DialogResult.Yes))
+                    Assert.True(menu.Execute("@Replicator Status"));
+                Assert.Equal(new[] { "Every 2 week" }, schedules);
+                Assert.Equal(0, left);
+                Assert.Equal(0, ReplicationBehavior.Load(_replicator).GetIntValue("ScheduledItemsCount"));
                 tool.Close();
             }
             finally

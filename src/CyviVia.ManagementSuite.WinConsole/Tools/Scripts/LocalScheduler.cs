@@ -4,6 +4,7 @@
  * LocalSchedulerConfigWizard turns one into the scheduler's command-line switches.
  */
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Text;
@@ -160,6 +161,8 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 		private readonly CheckBox _userLogin = new CheckBox();
 		private readonly NumericUpDown _randomDelay = new NumericUpDown();
 		private readonly LocalSchedulerListItem _item;
+		/// <summary>The controls of each row, top to bottom.</summary>
+		private readonly List<Control[]> _rows = new List<Control[]>();
 		private HelpIDs _helpID;
 
 		public LocalSchedulerCommandForm(LocalSchedulerListItem item)
@@ -179,7 +182,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			AddRow("Parameters", _parameter, ref y);
 			_startEnabled.Text = "Start at";
 			_start.Format = DateTimePickerFormat.Custom;
-			_start.CustomFormat = "g";
+			_start.CustomFormat = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern;
 			AddRow(_startEnabled, _start, ref y);
 			_frequencyEnabled.Text = "Repeat every";
 			_frequencyValue.Maximum = 100000;
@@ -192,10 +195,12 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			_ipAddress.Text = "When the IP address changes";
 			_ipAddress.SetBounds(10, y, 300, 22);
 			Controls.Add(_ipAddress);
+			_rows.Add(new Control[] { _ipAddress });
 			y += 26;
 			_userLogin.Text = "When a user logs in";
 			_userLogin.SetBounds(10, y, 300, 22);
 			Controls.Add(_userLogin);
+			_rows.Add(new Control[] { _userLogin });
 			y += 26;
 			_randomDelay.Maximum = 24;
 			AddRow("Random delay (hours)", _randomDelay, ref y);
@@ -225,12 +230,26 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			CommandlineEnabled = commandlineEnabled;
 		}
 
-		/// <summary>For a content-replication schedule: its caption, no program and no login or IP triggers.</summary>
+		/// <summary>
+		/// For a content-replication schedule: its caption, no program and no login or IP triggers.
+		/// That window titles its first line, heads the repeat rows with a label on line 7 and has its
+		/// groups from line 17 on (lines of its text's height): the program and start rows go between
+		/// the title and that label, the repeat rows after it, OK and Cancel at the bottom of its size.
+		/// </summary>
 		public void FileReplicationView(string caption)
 		{
 			Text = caption;
 			CommandlineEnabled = false;
 			EnableForMACClientConfig();
+			int line = TextRenderer.MeasureText(caption, Font).Height;
+			for (int i = 0; i < _rows.Count; i++)
+			{
+				foreach (Control control in _rows[i])
+					control.Top = (i < 3 ? 3 + 4 * i : 18 + 4 * (i - 3)) * line / 2;
+			}
+			_frequencyType.Top = _frequencyValue.Top;
+			((Button)AcceptButton).Location = new Point(ClientSize.Width - 170, ClientSize.Height - 34);
+			((Button)CancelButton).Location = new Point(ClientSize.Width - 85, ClientSize.Height - 34);
 		}
 
 		/// <summary>For a schedule of its own (such as pattern-file updates): its caption and help topic.</summary>
@@ -259,6 +278,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			control.SetBounds(145, y, 265, 22);
 			Controls.Add(label);
 			Controls.Add(control);
+			_rows.Add(new Control[] { label, control });
 			y += 28;
 		}
 
