@@ -335,7 +335,12 @@ namespace CyviVia.ManagementSuite.WinConsole
             _openTools.Add(tool);
             tool.Disposed += delegate { _openTools.Remove(tool); };
             if (Global.MainForm != null && Global.MainForm.IsMdiContainer && !Global.MainForm.IsDisposed)
+            {
                 tool.MdiParent = Global.MainForm;
+                // At the client area's top left: Mono cascades each later window 22 px on, past the area's edge.
+                tool.StartPosition = FormStartPosition.Manual;
+                tool.Location = System.Drawing.Point.Empty;
+            }
             tool.Initialize();
             if (show)
                 tool.Show();

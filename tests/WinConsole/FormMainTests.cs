@@ -50,19 +50,22 @@ namespace Tests.WinConsoleHost
         }
 
         [Fact]
-        public void TheWidestToolWindowOpensWholeBesideTheNetworkView()
+        public void TheWidestToolWindowsOpenWholeBesideTheNetworkViewOneAfterAnother()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View));
             main.Show();
-            ToolForm tool = FormMain.GetTool("TaskSchedulerForm", true, true); // 768 px wide, as the other software distribution tools
+            // 768 px wide each, the widest tools.
+            ToolForm[] tools = new[] { "TaskSchedulerForm", "PackageManagerForm", "DeliveryMethodForm" }.Select(t => FormMain.GetTool(t, true, true)).ToArray();
             try
             {
                 MdiClient client = main.Controls.OfType<MdiClient>().Single();
-                Assert.True(client.ClientRectangle.Contains(tool.Bounds), tool.Bounds + " in " + client.ClientRectangle);
+                foreach (ToolForm tool in tools)
+                    Assert.True(client.ClientRectangle.Contains(tool.Bounds), tool.Name + " " + tool.Bounds + " in " + client.ClientRectangle);
             }
             finally
             {
-                tool.Dispose();
+                foreach (ToolForm tool in tools)
+                    tool.Dispose();
                 main.Close();
             }
         }
