@@ -288,7 +288,12 @@ namespace CyviVia.ManagementSuite.WinConsole
             foreach (TreeListNode node in nodes)
             {
                 if (node.CanDelete && node.OnDelete() && node.TreeView != null)
+                {
+                    // A node shown in a list (only there, as a package in its group's list) leaves the list too.
+                    if (node.ListView != null)
+                        node.ListView.RemoveItem(node);
                     node.Remove();
+                }
             }
         }
 
