@@ -46,6 +46,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.AgentDiscovery.AgentDiscoveryForm", "", "Agent discovery" },
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.OSDWizard", "", "OS deployment script wizard" },
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.SDWizard", "", "Custom script wizard" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.Scripts.ScriptForm", "", "Manage scripts" },
             new[] { "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.TaskSchedulerForm", "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.dll", "Scheduled tasks" },
             new[] { "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackageManagerForm", "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.dll", "Distribution packages" },
             new[] { "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.DeliveryMethodForm", "CyviVia.ManagementSuite.SoftwareDistribution.WinUI.dll", "Delivery methods" },

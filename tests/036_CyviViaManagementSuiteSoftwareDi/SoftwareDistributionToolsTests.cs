@@ -157,12 +157,12 @@ namespace Tests.SoftwareDistributionTools
         }
 
         /// <summary>
-        /// Drags the item (a node of the network view's tree, or an item of its list) to the point
+        /// Drags the item (a node of a tool's tree, as the network view's, or an item of its list) to the point
         /// and drops it there: the pointer moved there is read once the drag runs, and the drop comes
         /// as a released button's does, through the view's QueryContinueDrag. The drop reaches the
         /// target as an X message that can come after the drag returns, so it is waited for.
         /// </summary>
-        private static void DragTo(NetworkView view, Control source, object item, System.Drawing.Point at, Control target)
+        internal static void DragTo(TreeListControl view, Control source, object item, System.Drawing.Point at, Control target)
         {
             bool dropped = false;
             DragEventHandler done = delegate { dropped = true; };

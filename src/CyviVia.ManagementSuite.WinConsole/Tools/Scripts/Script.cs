@@ -11,5 +11,8 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
         {
             get { return Text; }
         }
+
+        public override bool CanItemCopy { get { return true; } }
+        protected override bool CanItemDrag { get { return true; } }
     }
 }

@@ -1,0 +1,51 @@
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Data;
+
+namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
+{
+    /// <summary>
+    /// The console's script tool: the core's custom scripts (the .ini files of the Scripts folder of its setup
+    /// path, which the custom script wizard writes), each a Script node. Dragged (or copied and pasted) onto the scheduled
+    /// tasks tool, a script becomes a task of its name.
+    /// </summary>
+    public class ScriptForm : ToolForm
+    {
+        private readonly TreeListControl _treeListControl = new TreeListControl();
+
+        public ScriptForm()
+        {
+            Text = "Manage scripts";
+            Size = new Size(520, 360);
+            _treeListControl.Dock = DockStyle.Fill;
+            Controls.Add(_treeListControl);
+        }
+
+        protected override void OnInitialize()
+        {
+            base.OnInitialize();
+            _treeListControl.SetRootTreeNodes(new ScriptsNode());
+        }
+
+        protected override void OnRefresh()
+        {
+            ((TreeListNode)_treeListControl.TreeView.Nodes[0]).Refresh();
+        }
+    }
+
+    /// <summary>The scripts of the core's Scripts folder, by name (the folder 007 upgrades the custom scripts in).</summary>
+    public class ScriptsNode : TreeListNode
+    {
+        public ScriptsNode() : base("Scripts") { }
+
+        protected override void OnShowTreeNodes()
+        {
+            string folder = Path.Combine(DB.SetupPath, "Scripts");
+            if (!Directory.Exists(folder))
+                return;
+            foreach (string file in Directory.GetFiles(folder, "*.ini"))
+                Nodes.Add(new Script(Path.GetFileNameWithoutExtension(file)));
+        }
+    }
+}
