@@ -411,7 +411,7 @@ namespace Tests.SoftwareDistributionTools
             return manager;
         }
 
-        private static T Page<T>(ldPropertySheetDialog sheet) where T : PanelObject
+        internal static T Page<T>(ldPropertySheetDialog sheet) where T : PanelObject
         {
             T page = (T)sheet.Panels[typeof(T).FullName];
             sheet.SelectPanel(page);
@@ -480,12 +480,9 @@ namespace Tests.SoftwareDistributionTools
             made.Package.AddToGroup(CyviVia.ManagementSuite.SoftwareDistribution.Business.CustomGroup.GetMyPackagesGroupId(DB.ConnectionString, main.User.ID));
             string name = Tools.Unique("task");
             var seen = new System.Collections.Generic.List<string>();
-            // As the group's New software distribution task opens it (TaskSchedulerForm.CreateNewSWDTask), with the page
-            // list from this folder (the sheet names it under the host's startup folder).
+            // As the group's New software distribution task opens it (TaskSchedulerForm.CreateNewSWDTask).
             SoftwareDistributionTask task = new SoftwareDistributionTask(DB.ConnectionString, main.User.ID);
-            string up = string.Concat(Enumerable.Repeat("../", Application.StartupPath.Split('/').Length + 1));
-            ScheduledTaskPanelManager manager = new ScheduledTaskPanelManager(new TaskNode(new TaskSummary(name, main.User.ID), task),
-                up + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", task.XmlFileName).TrimStart('/'), DB.ConnectionString);
+            ScheduledTaskPanelManager manager = Sheet(new TaskNode(new TaskSummary(name, main.User.ID), task));
             using (Answer("ldPropertySheetDialog", form =>
             {
                 ldPropertySheetDialog dialog = (ldPropertySheetDialog)form;
@@ -504,6 +501,17 @@ namespace Tests.SoftwareDistributionTools
             Assert.True(seen.Count == 0, string.Join("|", seen));
             System.Data.DataRow row = DB.db.ExecuteRowP("SELECT PACKAGE_IDN, DELIVERYMETHOD_IDN FROM LD_TASK WHERE TASK_NAME = ?", name);
             Assert.Equal(new[] { made.Package.Id, made.DeliveryMethod.Id }, new[] { Convert.ToInt32(row[0]), Convert.ToInt32(row[1]) });
+        }
+
+        /// <summary>
+        /// The sheet of the node's task, as the node's Properties opens it, with the page list from this folder (the sheet
+        /// names it under the host's startup folder).
+        /// </summary>
+        internal static ScheduledTaskPanelManager Sheet(TaskNode node)
+        {
+            string up = string.Concat(Enumerable.Repeat("../", Application.StartupPath.Split('/').Length + 1));
+            return new ScheduledTaskPanelManager(node,
+                up + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", node.Task.XmlFileName).TrimStart('/'), DB.ConnectionString);
         }
 
         private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)

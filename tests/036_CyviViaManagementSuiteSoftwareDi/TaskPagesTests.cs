@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.PanelObjectInterface;
+using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.ScheduledTaskFolder;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.WinConsole;
+using Tests.SoftwareDistributionBusiness;
+using Tests.UserManagementBusiness;
+using Tests.WinConsoleHost;
+using Xunit;
+using static Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests;
+
+namespace Tests.SoftwareDistributionTools
+{
+    /// <summary>The pages of a scheduled task's sheet (036); needs the database of db/start-database.sh and an X display.</summary>
+    [Collection("SuiteDatabase")]
+    public class TaskPagesTests
+    {
+        private static T Find<T>(Control page, string name) where T : Control
+        {
+            return (T)page.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Names each control shown on the page that lies outside its parent, has no size or overlaps another shown beside
+        /// it (read while the sheet is open; asserted once it is closed).
+        /// </summary>
+        private static System.Collections.Generic.IEnumerable<string> Misplaced(Control parent)
+        {
+            Control[] shown = parent.Controls.Cast<Control>().Where(c => c.Visible).ToArray();
+            foreach (Control c in shown)
+            {
+                if (c.Width == 0 || c.Height == 0 || !parent.ClientRectangle.Contains(c.Bounds))
+                    yield return parent.Name + "." + c.Name + " " + c.Bounds;
+                foreach (Control o in shown.Where(o => o != c && o.Bounds.IntersectsWith(c.Bounds)))
+                    yield return c.Name + " overlaps " + o.Name;
+                foreach (string inner in Misplaced(c))
+                    yield return inner;
+            }
+        }
+
+        [Fact]
+        public void ATaskScheduledForALaterTimeWithARepeatIsReopenedWithThemAndItsSummaryAndTargetsReadIt()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            int taskId = NewTask(main.User.ID);
+            string d1, d2, n1 = Tools.Unique("PC1"), n2 = Tools.Unique("PC2");
+            int first = OnNetwork(TaskTests.NewComputer(n1, out d1)), second = OnNetwork(TaskTests.NewComputer(n2, out d2));
+            DateTime later = DateTime.Today.AddDays(7).AddHours(10.5);
+            string weekly = L10n.GetString("Interval.Weekly");
+            var seen = new System.Collections.Generic.List<string>();
+            var misplaced = new System.Collections.Generic.List<string>();
+            bool startsLater = false, repeats = false;
+            DateTime shownTime = DateTime.MinValue;
+            string interval = null, package = null, method = null, targetsText = null, startTime = null;
+            string[] devices = null;
+            ScheduledTaskPanelManager manager;
+            SoftwareDistributionTask task;
+            TaskSchedulerForm tool = (TaskSchedulerForm)FormMain.GetTool("TaskSchedulerForm", false, true);
+            try
+            {
+                tool.SelectTask(taskId);
+                SelectedTask(tool).AddDraggedNodes(null, new TreeListNodeCollection(new Computer(first, n1, "Workstation", d1), new Computer(second, n2, "Workstation", d2)));
+                manager = Sheet(SelectedTask(tool));
+                using (Answer("ldPropertySheetDialog", dialog =>
+                {
+                    SetScheduledTime page = Page<SetScheduledTime>((ldPropertySheetDialog)dialog);
+                    misplaced.AddRange(Misplaced(page));
+                    Find<RadioButton>(page, "startLaterRadioBtn").Checked = true;
+                    Find<DateTimePicker>(page, "datePicker").Value = later;
+                    Find<DateTimePicker>(page, "timePicker").Value = later;
+                    Find<CheckBox>(page, "repeatEveryCheckBox").Checked = true;
+                    Find<ComboBox>(page, "dayWeekMonthCombo").SelectedItem = weekly;
+                    ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                }, seen))
+                    manager.ShowDialog();
+                manager.CloseDialog();
+                Assert.True(manager.ChangesCommitted);
+
+                // Reopened as the tool reloads the task.
+                tool.SelectTask(taskId);
+                task = (SoftwareDistributionTask)SelectedTask(tool).Task;
+                manager = Sheet(SelectedTask(tool));
+                using (Answer("ldPropertySheetDialog", form =>
+                {
+                    ldPropertySheetDialog dialog = (ldPropertySheetDialog)form;
+                    SetScheduledTime schedule = Page<SetScheduledTime>(dialog);
+                    startsLater = Find<RadioButton>(schedule, "startLaterRadioBtn").Checked;
+                    shownTime = Find<DateTimePicker>(schedule, "datePicker").Value.Date + Find<DateTimePicker>(schedule, "timePicker").Value.TimeOfDay;
+                    repeats = Find<CheckBox>(schedule, "repeatEveryCheckBox").Checked;
+                    interval = Find<ComboBox>(schedule, "dayWeekMonthCombo").Text;
+                    SummaryPanel summary = Page<SummaryPanel>(dialog);
+                    misplaced.AddRange(Misplaced(summary));
+                    package = Find<TextBox>(summary, "currentPackageTextBox").Text;
+                    method = Find<TextBox>(summary, "currentDeliveryMethodTextBox").Text;
+                    targetsText = Find<TextBox>(summary, "currentSelectedTargetsTextBox").Text;
+                    startTime = Find<TextBox>(summary, "startTimeTextBox").Text;
+                    TargetMachines targets = Page<TargetMachines>(dialog);
+                    misplaced.AddRange(Misplaced(targets));
+                    devices = Find<TreeView>(targets, "treeViewTargetedItems").Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(n => n).ToArray();
+                    dialog.DialogResult = DialogResult.Cancel;
+                }, seen))
+                    manager.ShowDialog();
+                manager.CloseDialog();
+            }
+            finally
+            {
+                tool.Dispose();
+            }
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Empty(misplaced);
+            Assert.True(startsLater && repeats);
+            Assert.Equal(later, shownTime);
+            Assert.Equal(weekly, interval);
+            Assert.EndsWith(task.Package.Name, package);
+            Assert.EndsWith(task.DeliveryMethod.Name, method);
+            Assert.Equal(string.Format(L10n.GetString("Format.CurrentlySelectedTargets"), Environment.NewLine, 2, 0, 0, 0, 0), targetsText);
+            Assert.Equal(later.ToString(), startTime);
+            Assert.Equal(new[] { n1, n2 }, devices);
+        }
+    }
+}
