@@ -60,6 +60,7 @@ namespace Tests.SoftwareDistributionTools
             DateTime shownTime = DateTime.MinValue;
             string interval = null, package = null, method = null, targetsText = null, startTime = null;
             string[] devices = null;
+            Type[] pages = null;
             ScheduledTaskPanelManager manager;
             SoftwareDistributionTask task;
             TaskSchedulerForm tool = (TaskSchedulerForm)FormMain.GetTool("TaskSchedulerForm", false, true);
@@ -81,7 +82,7 @@ namespace Tests.SoftwareDistributionTools
                 }, seen))
                     manager.ShowDialog();
                 manager.CloseDialog();
-                Assert.True(manager.ChangesCommitted);
+                Assert.True(manager.ChangesCommitted, string.Join("|", seen));
 
                 // Reopened as the tool reloads the task.
                 tool.SelectTask(taskId);
@@ -90,6 +91,7 @@ namespace Tests.SoftwareDistributionTools
                 using (Answer("ldPropertySheetDialog", form =>
                 {
                     ldPropertySheetDialog dialog = (ldPropertySheetDialog)form;
+                    pages = ConsoleSession.Find<ldPropertySheetCtrl>(dialog).Controls.OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Select(n => n.Tag.GetType()).ToArray();
                     SetScheduledTime schedule = Page<SetScheduledTime>(dialog);
                     startsLater = Find<RadioButton>(schedule, "startLaterRadioBtn").Checked;
                     shownTime = Find<DateTimePicker>(schedule, "datePicker").Value.Date + Find<DateTimePicker>(schedule, "timePicker").Value.TimeOfDay;
@@ -115,6 +117,8 @@ namespace Tests.SoftwareDistributionTools
             }
             Assert.True(seen.Count == 0, string.Join("|", seen));
             Assert.Empty(misplaced);
+            // No Auto start page: the task is not synchronized to other cores.
+            Assert.Equal(new[] { typeof(DistributionPackage), typeof(DeliveryMethods), typeof(TargetMachines), typeof(SetScheduledTime), typeof(SummaryPanel) }, pages);
             Assert.True(startsLater && repeats);
             Assert.Equal(later, shownTime);
             Assert.Equal(weekly, interval);

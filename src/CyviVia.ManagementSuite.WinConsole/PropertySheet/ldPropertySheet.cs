@@ -150,7 +150,14 @@ namespace CyviVia.ManagementSuite.ldPropertySheet
                 panel.PanelManager = panelManager;
             bool ok = panelManager == null || panelManager.OnLoad(_panels);
             foreach (PanelObject panel in _panels.Values)
+            {
                 panel.OnLoad();
+                // A page that finds in OnLoad that it does not apply (as the task's auto start page
+                // when the task is not synchronized) leaves the page list.
+                TreeNode node = panel.UsePanel ? null : FindNode(_pageTree.Nodes, panel);
+                if (node != null)
+                    node.Remove();
+            }
             if (_pageTree.Nodes.Count > 0)
                 _pageTree.SelectedNode = _pageTree.Nodes[0];
             return ok;
