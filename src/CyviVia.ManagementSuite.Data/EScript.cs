@@ -33,14 +33,15 @@ namespace CyviVia.ManagementSuite.Data
 		}
 
 		/// <summary>
-		/// The scripts folder of a core: the local install's when the core is this machine (or
-		/// not named), else the core's ldmain share.
+		/// The scripts folder of a core: the local install's Scripts, where the custom script wizard
+		/// writes and 007 upgrades the scripts, when the core is this machine (or not named), else
+		/// the core's ldmain share.
 		/// </summary>
 		public static string GetScriptDirectory(string coreName)
 		{
 			if (String.IsNullOrEmpty(coreName) || String.Compare(coreName, Environment.MachineName, true) == 0
 				|| String.Compare(coreName, "localhost", true) == 0)
-				return Path.Combine(DB.LDMainPath, "scripts");
+				return Path.Combine(DB.LDMainPath, "Scripts");
 			return String.Format(@"\\{0}\ldmain\scripts", coreName);
 		}
 	}
