@@ -387,7 +387,7 @@ namespace Tests.SoftwareDistributionTools
         /// A new MSI package of that file, as the tool's New menu opens it (PackageManagerForm.NewPackage), with the page
         /// list from this folder; onPages works the shown sheet before OK is pressed. Dialogs left open go to seen.
         /// </summary>
-        private static PackagePanelManager SaveMsiPackage(int owner, string msi, string name, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
+        internal static PackagePanelManager SaveMsiPackage(int owner, string msi, string name, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
         {
             PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
             manager.Type = TYPES.MSI;
@@ -395,6 +395,12 @@ namespace Tests.SoftwareDistributionTools
             manager.Description = "Probe app";
             manager.ConsoleUserIdn = owner;
             manager.PrimaryFile = msi;
+            return SavePackage(manager, name, seen, onPages);
+        }
+
+        /// <summary>The package's sheet (a new or a stored package), worked by onPages and saved under that name with OK.</summary>
+        internal static PackagePanelManager SavePackage(PackagePanelManager manager, string name, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
+        {
             using (ldPropertySheetDialog sheet = new ldPropertySheetDialog())
             {
                 manager.Dialog = sheet;
@@ -411,7 +417,7 @@ namespace Tests.SoftwareDistributionTools
             return manager;
         }
 
-        private static T Page<T>(ldPropertySheetDialog sheet) where T : PanelObject
+        internal static T Page<T>(ldPropertySheetDialog sheet) where T : PanelObject
         {
             T page = (T)sheet.Panels[typeof(T).FullName];
             sheet.SelectPanel(page);
@@ -506,7 +512,7 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(new[] { made.Package.Id, made.DeliveryMethod.Id }, new[] { Convert.ToInt32(row[0]), Convert.ToInt32(row[1]) });
         }
 
-        private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
+        internal static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));
         }

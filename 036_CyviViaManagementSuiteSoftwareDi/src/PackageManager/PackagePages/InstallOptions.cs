@@ -648,15 +648,16 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 				option.Trim();
 								
 				// The branches are exclusive, so each token sets at most one kind of option, tried
-				// in the order log, restart, UI level, display.
-				if (MSIOptionsHelper.LogMatcher.IsMatch(option))
+				// in the order log, restart, UI level, display. The log matcher wants whitespace after
+				// the switch (where the file follows), so the lone token is tried with a space.
+				if (MSIOptionsHelper.LogMatcher.IsMatch(option + " "))
 				{
 					logFileCheckBox.Checked = true;
 					// The next space-separated token is taken as the log file name; a trailing
 					// /log with nothing after it only checks the box.
 					if (i < options.Length -1)
 					{
-						logFilenameTextBox.Text = options[i+1];
+						logFilenameTextBox.Text = options[i+1].Trim('"');
 					}					
 				}	
 				else if (MSIOptionsHelper.RestartMatcher.IsMatch(option))

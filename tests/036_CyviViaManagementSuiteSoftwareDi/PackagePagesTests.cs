@@ -1,0 +1,156 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using CyviVia.ManagementSuite.Data;
+using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager;
+using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackagePages;
+using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using CyviVia.ManagementSuite.WinConsole;
+using Tests.SoftwareDistributionBusiness;
+using Tests.UserManagementBusiness;
+using Tests.WinConsoleHost;
+using Xunit;
+using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
+using Shortcut = CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackagePages.Shortcut;
+using static Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests;
+
+namespace Tests.SoftwareDistributionTools
+{
+    /// <summary>The package sheet's pages (036): values set on a page, saved with OK and shown when the package is opened again.</summary>
+    [Collection("SuiteDatabase")]
+    public class PackagePagesTests
+    {
+        private static T Find<T>(Control page, string name) where T : Control
+        {
+            return (T)page.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>The controls of the shown page (and of its boxes) that do not lie wholly inside their parent, as the sheet sizes it.</summary>
+        private static string[] Outside(Control page)
+        {
+            return page.Controls.Cast<Control>().SelectMany(c => (c.Parent.ClientRectangle.Contains(c.Bounds) ? new string[0] : new[] { c.Name }).Concat(Outside(c))).ToArray();
+        }
+
+        /// <summary>The stored package's sheet opened again (as the tool's Properties does), read by onPages and closed with OK.</summary>
+        private static void Reopen(PackagePanelManager saved, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
+        {
+            SavePackage(new PackagePanelManager(DB.ConnectionString, saved.Id), saved.Name, seen, onPages);
+        }
+
+        [Fact]
+        public void AnMsiPackagesInstallOptionsAndADependencyAreSavedAndShownWhenItIsOpenedAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            var seen = new System.Collections.Generic.List<string>();
+            // The package depended on, in the owner's My packages folder that the package tool makes.
+            FormMain.GetTool("PackageManagerForm", false, true).Dispose();
+            PackagePanelManager other = SaveMsiPackage(main.User.ID, Tools.BuildMsi(Tools.NewFolder(), Guid.NewGuid().ToString().ToUpper()), Tools.Unique("msi"), seen, sheet => { });
+            other.AddToGroup(CyviVia.ManagementSuite.SoftwareDistribution.Business.CustomGroup.GetMyPackagesGroupId(DB.ConnectionString, main.User.ID));
+            string msi = Tools.BuildMsi(Tools.NewFolder(), Guid.NewGuid().ToString().ToUpper());
+            PackagePanelManager manager = SaveMsiPackage(main.User.ID, msi, Tools.Unique("msi"), seen, sheet =>
+            {
+                InstallOptions options = Page<InstallOptions>(sheet);
+                Find<RadioButton>(options, "uninstallRadioButton").PerformClick();
+                Find<RadioButton>(options, "interfaceLevelRBtn").PerformClick();
+                Find<RadioButton>(options, "basicUIRBtn").PerformClick();
+                Find<TextBox>(options, "logFilenameTextBox").Text = @"C:\Logs\app.log";
+                // Clicked as a user does: the box checks itself, then its handler adds the switch.
+                typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Find<CheckBox>(options, "logFileCheckBox"), new object[] { EventArgs.Empty });
+                Dependencies dependencies = Page<Dependencies>(sheet);
+                Find<TreeView>(dependencies, "availablePackagesView").SelectedNode = Flatten(Find<TreeView>(dependencies, "availablePackagesView").Nodes).Single(n => n.Text == other.Name);
+                Find<Button>(dependencies, "addButton").PerformClick();
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Package stored = new Package(DB.ConnectionString, manager.Id);
+            Assert.Equal("/norestart /x /qb /log \"C:\\Logs\\app.log\"", stored.CommandLine);
+            Assert.False(stored.Install);
+
+            string[] shown = null, dependedOn = null, outside = null;
+            string log = null;
+            Reopen(manager, seen, sheet =>
+            {
+                InstallOptions options = Page<InstallOptions>(sheet);
+                shown = new[] { "uninstallRadioButton", "interfaceLevelRBtn", "basicUIRBtn", "noRestartRBtn", "logFileCheckBox", "runMSIDirectlyCheckBox" }
+                    .Where(name => Find<ButtonBase>(options, name) is RadioButton ? Find<RadioButton>(options, name).Checked : Find<CheckBox>(options, name).Checked).ToArray();
+                log = Find<TextBox>(options, "logFilenameTextBox").Text;
+                Dependencies dependencies = Page<Dependencies>(sheet);
+                outside = Outside(options).Concat(Outside(dependencies)).ToArray();
+                TreeView tree = Find<TreeView>(dependencies, "dependencyTreeView");
+                dependedOn = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(new[] { "uninstallRadioButton", "interfaceLevelRBtn", "basicUIRBtn", "noRestartRBtn", "logFileCheckBox", "runMSIDirectlyCheckBox" }, shown);
+            Assert.Equal(@"C:\Logs\app.log", log);
+            Assert.Empty(outside);
+            Assert.Equal(new[] { other.Name }, dependedOn);
+        }
+
+        [Fact]
+        public void AScriptPackagesExecutionEnvironmentIsSavedAndShownWhenItIsOpenedAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            string script = System.IO.Path.Combine(Tools.NewFolder(), "inventory.vbs");
+            System.IO.File.WriteAllText(script, "WScript.Echo \"probe\"");
+            PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
+            manager.Type = TYPES.WINDOWS_SCRIPT;
+            manager.Name = manager.DefaultName;
+            manager.Description = "Inventory script";
+            manager.ConsoleUserIdn = main.User.ID;
+            manager.PrimaryFile = script;
+            var seen = new System.Collections.Generic.List<string>();
+            SavePackage(manager, Tools.Unique("script"), seen, sheet => Find<CheckBox>(Page<ScriptOptions>(sheet), "checkBoxRunAs64BitApp").Checked = true);
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.True(new Package(DB.ConnectionString, manager.Id).DisableWow64Redirect);
+
+            bool shown = false;
+            string[] outside = null;
+            Reopen(manager, seen, sheet =>
+            {
+                ScriptOptions page = Page<ScriptOptions>(sheet);
+                shown = Find<CheckBox>(page, "checkBoxRunAs64BitApp").Checked;
+                outside = Outside(page);
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.True(shown);
+            Assert.Empty(outside);
+        }
+
+        [Fact]
+        public void AVirtualApplicationPackagesShortcutIsSavedFromItsSheetAndShownWhenItIsOpenedAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
+            manager.Type = TYPES.THINSTALL;
+            manager.Name = manager.DefaultName;
+            manager.Description = "Probe app";
+            manager.ConsoleUserIdn = main.User.ID;
+            manager.PrimaryFile = System.IO.Path.Combine(Tools.NewFolder(), "ProbeApp.exe");
+            System.IO.File.WriteAllText(manager.PrimaryFile, "probe");
+            var seen = new System.Collections.Generic.List<string>();
+            SavePackage(manager, Tools.Unique("virtual"), seen, sheet =>
+            {
+                Shortcut page = Page<Shortcut>(sheet);
+                Find<TextBox>(page, "shortcutNameTextBox").Text = "Probe App";
+                Find<CheckBox>(page, "shortcutLocationDesktopCheckBox").Checked = true;
+                Find<CheckBox>(page, "shortcutLocationStartMenuCheckBox").Checked = true;
+                Find<TextBox>(page, "shortcutLocationPathTextBox").Text = @"Tools\Probe";
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Package stored = new Package(DB.ConnectionString, manager.Id);
+            Assert.Equal(new object[] { "Probe App", true, @"Tools\Probe" }, new object[] { stored.ShortcutName, stored.HasDesktopShortcut, stored.ShortcutStartMenuPath });
+
+            string[] shown = null, outside = null;
+            Reopen(manager, seen, sheet =>
+            {
+                Shortcut page = Page<Shortcut>(sheet);
+                outside = Outside(page);
+                shown = new[] { Find<TextBox>(page, "shortcutNameTextBox").Text, Find<CheckBox>(page, "shortcutLocationDesktopCheckBox").Checked.ToString(), Find<TextBox>(page, "shortcutLocationPathTextBox").Text };
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(new[] { "Probe App", "True", @"Tools\Probe" }, shown);
+            Assert.Empty(outside);
+        }
+    }
+}
