@@ -387,7 +387,7 @@ namespace Tests.SoftwareDistributionTools
         /// A new MSI package of that file, as the tool's New menu opens it (PackageManagerForm.NewPackage), with the page
         /// list from this folder; onPages works the shown sheet before OK is pressed. Dialogs left open go to seen.
         /// </summary>
-        private static PackagePanelManager SaveMsiPackage(int owner, string msi, string name, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
+        internal static PackagePanelManager SaveMsiPackage(int owner, string msi, string name, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
         {
             PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
             manager.Type = TYPES.MSI;
@@ -395,6 +395,12 @@ namespace Tests.SoftwareDistributionTools
             manager.Description = "Probe app";
             manager.ConsoleUserIdn = owner;
             manager.PrimaryFile = msi;
+            return SavePackage(manager, name, seen, onPages);
+        }
+
+        /// <summary>The package's sheet (a new or a stored package), worked by onPages and saved under that name with OK.</summary>
+        internal static PackagePanelManager SavePackage(PackagePanelManager manager, string name, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
+        {
             using (ldPropertySheetDialog sheet = new ldPropertySheetDialog())
             {
                 manager.Dialog = sheet;
@@ -514,7 +520,7 @@ namespace Tests.SoftwareDistributionTools
                 up + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", node.Task.XmlFileName).TrimStart('/'), DB.ConnectionString);
         }
 
-        private static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
+        internal static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));
         }
