@@ -70,28 +70,15 @@ namespace Tests.SoftwareDistributionTools
             ((Button)sheet.Controls.Find(button, true)[0]).PerformClick();
         }
 
-        private static T Find<T>(Control page, string name) where T : Control
-        {
-            return (T)page.Controls.Find(name, true)[0];
-        }
-
         /// <summary>Each page of the sheet shows its controls inside the page and its group boxes, apart, with their texts.</summary>
         private static void AssertLaidOut(ldPropertySheetDialog sheet)
         {
             foreach (PanelObject page in sheet.Panels.Values)
             {
                 sheet.SelectPanel(page);
-                foreach (Control parent in new Control[] { page }.Concat(page.Controls.OfType<GroupBox>()))
-                {
-                    Control[] shown = parent.Controls.Cast<Control>().Where(c => c.Visible).ToArray();
-                    foreach (Control c in shown)
-                    {
-                        string name = page.GetType().Name + "." + c.Name;
-                        Assert.True(parent.ClientRectangle.Contains(c.Bounds), name + " lies inside " + parent.Name);
-                        Assert.False(shown.Any(o => o != c && o.Bounds.IntersectsWith(c.Bounds)), name + " lies apart");
-                        Assert.DoesNotContain("String not found", c.Text);
-                    }
-                }
+                Assert.Empty(Misplaced(page));
+                Assert.All(page.Controls.Cast<Control>().Concat(page.Controls.OfType<GroupBox>().SelectMany(box => box.Controls.Cast<Control>())),
+                    c => Assert.DoesNotContain("String not found", c.Text));
             }
         }
 

@@ -22,17 +22,6 @@ namespace Tests.SoftwareDistributionTools
     [Collection("SuiteDatabase")]
     public class PackagePagesTests
     {
-        private static T Find<T>(Control page, string name) where T : Control
-        {
-            return (T)page.Controls.Find(name, true)[0];
-        }
-
-        /// <summary>The controls of the shown page (and of its boxes) that do not lie wholly inside their parent, as the sheet sizes it.</summary>
-        private static string[] Outside(Control page)
-        {
-            return page.Controls.Cast<Control>().SelectMany(c => (c.Parent.ClientRectangle.Contains(c.Bounds) ? new string[0] : new[] { c.Name }).Concat(Outside(c))).ToArray();
-        }
-
         /// <summary>The stored package's sheet opened again (as the tool's Properties does), read by onPages and closed with OK.</summary>
         private static void Reopen(PackagePanelManager saved, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
         {
@@ -75,8 +64,9 @@ namespace Tests.SoftwareDistributionTools
                 shown = new[] { "uninstallRadioButton", "interfaceLevelRBtn", "basicUIRBtn", "noRestartRBtn", "logFileCheckBox", "runMSIDirectlyCheckBox" }
                     .Where(name => Find<ButtonBase>(options, name) is RadioButton ? Find<RadioButton>(options, name).Checked : Find<CheckBox>(options, name).Checked).ToArray();
                 log = Find<TextBox>(options, "logFilenameTextBox").Text;
+                string[] misplaced = Misplaced(options).ToArray();
                 Dependencies dependencies = Page<Dependencies>(sheet);
-                outside = Outside(options).Concat(Outside(dependencies)).ToArray();
+                outside = misplaced.Concat(Misplaced(dependencies)).ToArray();
                 TreeView tree = Find<TreeView>(dependencies, "dependencyTreeView");
                 dependedOn = tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
             });
@@ -110,7 +100,7 @@ namespace Tests.SoftwareDistributionTools
             {
                 ScriptOptions page = Page<ScriptOptions>(sheet);
                 shown = Find<CheckBox>(page, "checkBoxRunAs64BitApp").Checked;
-                outside = Outside(page);
+                outside = Misplaced(page).ToArray();
             });
             Assert.True(seen.Count == 0, string.Join("|", seen));
             Assert.True(shown);
@@ -145,7 +135,7 @@ namespace Tests.SoftwareDistributionTools
             Reopen(manager, seen, sheet =>
             {
                 Shortcut page = Page<Shortcut>(sheet);
-                outside = Outside(page);
+                outside = Misplaced(page).ToArray();
                 shown = new[] { Find<TextBox>(page, "shortcutNameTextBox").Text, Find<CheckBox>(page, "shortcutLocationDesktopCheckBox").Checked.ToString(), Find<TextBox>(page, "shortcutLocationPathTextBox").Text };
             });
             Assert.True(seen.Count == 0, string.Join("|", seen));

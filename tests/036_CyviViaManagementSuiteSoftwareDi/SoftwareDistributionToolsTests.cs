@@ -520,6 +520,29 @@ namespace Tests.SoftwareDistributionTools
                 up + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution", node.Task.XmlFileName).TrimStart('/'), DB.ConnectionString);
         }
 
+        internal static T Find<T>(Control page, string name) where T : Control
+        {
+            return (T)page.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Names each control laid out on the page (the named ones, not the inner parts of a control) that is shown and lies
+        /// outside its parent, has no size or overlaps another shown beside it (read while the page is shown).
+        /// </summary>
+        internal static System.Collections.Generic.IEnumerable<string> Misplaced(Control parent)
+        {
+            Control[] shown = parent.Controls.Cast<Control>().Where(c => c.Visible && c.Name != "").ToArray();
+            foreach (Control c in shown)
+            {
+                if (c.Width == 0 || c.Height == 0 || !parent.ClientRectangle.Contains(c.Bounds))
+                    yield return parent.Name + "." + c.Name + " " + c.Bounds;
+                foreach (Control o in shown.Where(o => o != c && o.Bounds.IntersectsWith(c.Bounds)))
+                    yield return c.Name + " overlaps " + o.Name;
+                foreach (string inner in Misplaced(c))
+                    yield return inner;
+            }
+        }
+
         internal static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));

@@ -22,29 +22,6 @@ namespace Tests.SoftwareDistributionTools
     [Collection("SuiteDatabase")]
     public class TaskPagesTests
     {
-        private static T Find<T>(Control page, string name) where T : Control
-        {
-            return (T)page.Controls.Find(name, true)[0];
-        }
-
-        /// <summary>
-        /// Names each control shown on the page that lies outside its parent, has no size or overlaps another shown beside
-        /// it (read while the sheet is open; asserted once it is closed).
-        /// </summary>
-        private static System.Collections.Generic.IEnumerable<string> Misplaced(Control parent)
-        {
-            Control[] shown = parent.Controls.Cast<Control>().Where(c => c.Visible).ToArray();
-            foreach (Control c in shown)
-            {
-                if (c.Width == 0 || c.Height == 0 || !parent.ClientRectangle.Contains(c.Bounds))
-                    yield return parent.Name + "." + c.Name + " " + c.Bounds;
-                foreach (Control o in shown.Where(o => o != c && o.Bounds.IntersectsWith(c.Bounds)))
-                    yield return c.Name + " overlaps " + o.Name;
-                foreach (string inner in Misplaced(c))
-                    yield return inner;
-            }
-        }
-
         [Fact]
         public void ATaskScheduledForALaterTimeWithARepeatIsReopenedWithThemAndItsSummaryAndTargetsReadIt()
         {
