@@ -340,7 +340,8 @@ public interface IAuthProvider
         SingleTarget = 4,
         StatusOnly = 5,
         LDAPObject = 100,
-        LdapObject = LDAPObject,
+        // The source type of a directory object added singly: 091's AddLdapObject takes it as the single target's (4).
+        LdapObject = SingleTarget,
         LDAPQUERY = LDAPQuery
     }
 

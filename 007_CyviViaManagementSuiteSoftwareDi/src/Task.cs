@@ -2254,11 +2254,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		{
             // This could be replaced by an aggregated query, but this
             // method isn't all that important
-			_taskTable.GetTargetCountsBySourceType(Id, (int)SourceType.SingleTarget, out singleMachines, out singleLdapObjects);
-			// Machine and directory-object counts come from one database call, both of the
-			// targets added singly (SourceType.SingleTarget, as AddMachines and the data layer's
-			// AddLdapObjects store them); query counts are tallied below by type, and any other
-			// query type is not counted.
+			_taskTable.GetTargetCountsBySourceType(Id, (int)SourceType.LdapObject, out singleMachines, out singleLdapObjects);
+			// Machine and directory-object counts come from one database call split on
+			// SourceType.LdapObject; query counts are tallied below by type, and any other query
+			// type is not counted.
 			dbQueries = 0;
 			ldapQueries = 0;
 			deviceGroups = 0;
