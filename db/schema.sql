@@ -393,8 +393,8 @@ CREATE TABLE IF NOT EXISTS consoleusergroup (user_idn int, group_idn int);
 -- The core's two scopes of every device (scope type 1): 1, the one a new console user gets (088's LDConsoleUser.Add),
 -- and 2, the administrators', which 090's CreateValues.AddAdminUser gives the account the core is set up with (the
 -- scope user of the tasks its console schedules). Where ids 1 and 2 are scopes already, they stay as they are.
-INSERT INTO scope (scope_idn, name, scopetype)
-    SELECT v.idn, v.name, 1 FROM (VALUES (1, 'All devices'), (2, 'Administrators')) v(idn, name)
+INSERT INTO scope (scope_idn, parentscope_idn, directory_idn, name, scopetype)
+    SELECT v.idn, 0, 0, v.name, 1 FROM (VALUES (1, 'All devices'), (2, 'Administrators')) v(idn, name)
     WHERE NOT EXISTS (SELECT 1 FROM scope WHERE scope_idn = v.idn);
 DO $$ BEGIN
     PERFORM setval('scope_scope_idn_seq', GREATEST(last_value, 2)) FROM scope_scope_idn_seq;
