@@ -101,11 +101,10 @@ namespace CyviVia.ManagementSuite.FileReplUI
                 get { return true; }
             }
             /// <summary>
-            /// The schedule lives only in its page's list, which OK saves, so deleting takes its row out.
+            /// The schedule lives only in its page's list, which OK saves: it can go at once.
             /// </summary>
             public override bool OnDelete()
             {
-                ListView.RemoveItem(this);
                 return true;
             }
             /// <summary>

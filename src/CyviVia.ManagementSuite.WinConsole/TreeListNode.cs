@@ -287,12 +287,14 @@ namespace CyviVia.ManagementSuite.WinConsole
             }
             foreach (TreeListNode node in nodes)
             {
-                if (node.CanDelete && node.OnDelete() && node.TreeView != null)
+                if (node.CanDelete && node.OnDelete())
                 {
-                    // A node shown in a list (only there, as a package in its group's list) leaves the list too.
+                    // A deleted node leaves the list that shows it (a package in its group's list, a
+                    // schedule in its page's list) and its tree.
                     if (node.ListView != null)
                         node.ListView.RemoveItem(node);
-                    node.Remove();
+                    if (node.TreeView != null)
+                        node.Remove();
                 }
             }
         }

@@ -6,8 +6,8 @@ using CyviVia.ManagementSuite.Data;
 namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 {
     /// <summary>
-    /// The console's script tool: the core's custom scripts (the .ini files of the Scripts folder of its setup
-    /// path, which the custom script wizard writes), each a Script node. Dragged (or copied and pasted) onto the scheduled
+    /// The console's script tool: the core's custom scripts (the .ini files of its scripts folder, where the custom
+    /// script wizard writes), each a Script node. Dragged (or copied and pasted) onto the scheduled
     /// tasks tool, a script becomes a task of its name.
     /// </summary>
     public class ScriptForm : ToolForm
@@ -34,14 +34,14 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
         }
     }
 
-    /// <summary>The scripts of the core's Scripts folder, by name (the folder 007 upgrades the custom scripts in).</summary>
+    /// <summary>The scripts of the core's scripts folder, by name.</summary>
     public class ScriptsNode : TreeListNode
     {
         public ScriptsNode() : base("Scripts") { }
 
         protected override void OnShowTreeNodes()
         {
-            string folder = Path.Combine(DB.SetupPath, "Scripts");
+            string folder = EScript.GetScriptDirectory(DB.db.CoreName);
             if (!Directory.Exists(folder))
                 return;
             foreach (string file in Directory.GetFiles(folder, "*.ini"))
