@@ -25,7 +25,9 @@ namespace InventoryCollector
         public static readonly string DefaultFolder = Path.Combine(Path.GetTempPath(), "InventoryCollector");
         /// <summary>The core database's connection settings the suite reads (db/start-database.sh writes them).</summary>
         private const string ConnectionKey = @"SOFTWARE\CyviVia\ManagementSuite\Core\Connections\Local";
-        private const string IdentityPrefix = "Mobile Identification - ";
+        /// <summary>The device's rows besides COMPUTER, each with the prefix of its keys ("OS - Name" goes in OSTYPE).</summary>
+        private static readonly string[][] Tables = { new[] { "Mobile Identification - ", "O_MOBILEIDENTITY" },
+            new[] { "Mobile Device Attributes - ", "MOBILEDEVICEATTRIBUTES" }, new[] { "OS - ", "OPERATING_SYSTEM" } };
         private static readonly object DatabaseLock = new object();
 
         private readonly TcpListener listener;
@@ -142,21 +144,24 @@ namespace InventoryCollector
         /// Enters a scan ("name = value" lines) into the core database, as the core's inventory server
         /// does, in its plainest form: the COMPUTER row of its Device ID, found or made, takes the values
         /// of the keys named as its columns without their spaces ("Primary Owner" in PRIMARYOWNER), and
-        /// the device's O_MOBILEIDENTITY row those of the "Mobile Identification - &lt;name&gt;" keys; an
-        /// empty value is NULL. A post without a Device ID, or without the settings, enters nothing.
+        /// the device's row in each table of Tables those of the keys of its prefix; an empty value is
+        /// NULL, and a time column takes seconds since 1970 (UTC). A post without a Device ID, or without
+        /// the settings, enters nothing.
         /// </summary>
         public static void Enter(string scan)
         {
             Dictionary<string, string> computer = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            Dictionary<string, string> identity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, Dictionary<string, string>> rows = new Dictionary<string, Dictionary<string, string>>();
+            foreach (string[] table in Tables)
+                rows[table[1]] = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (string line in scan.TrimStart('\uFEFF').Split('\n'))
             {
                 int equals = line.IndexOf(" = ");
                 if (equals < 0)
                     continue;
-                string key = line.Substring(0, equals);
-                bool mobile = key.StartsWith(IdentityPrefix);
-                (mobile ? identity : computer)[(mobile ? key.Substring(IdentityPrefix.Length) : key).Replace(" ", "")] = line.Substring(equals + 3).TrimEnd('\r');
+                string key = line.Substring(0, equals) == "OS - Name" ? "OS - OSType" : line.Substring(0, equals);
+                string[] table = Array.Find(Tables, t => key.StartsWith(t[0]));
+                (table == null ? computer : rows[table[1]])[(table == null ? key : key.Substring(table[0].Length)).Replace(" ", "")] = line.Substring(equals + 3).TrimEnd('\r');
             }
             string deviceId, connection;
             if (!computer.TryGetValue("DeviceID", out deviceId))
@@ -174,8 +179,9 @@ namespace InventoryCollector
                     db.Open();
                     int computerIdn = Row(db, "COMPUTER", "DEVICEID", deviceId);
                     Update(db, "COMPUTER", computerIdn, computer);
-                    if (identity.Count > 0)
-                        Update(db, "O_MOBILEIDENTITY", Row(db, "O_MOBILEIDENTITY", "COMPUTER_IDN", computerIdn), identity);
+                    foreach (string[] table in Tables)
+                        if (rows[table[1]].Count > 0)
+                            Update(db, table[1], Row(db, table[1], "COMPUTER_IDN", computerIdn), rows[table[1]]);
                 }
         }
 
@@ -201,10 +207,12 @@ namespace InventoryCollector
                 for (int i = 0; i < reader.FieldCount; i++)
                 {
                     string value;
+                    long seconds;
                     if (values.TryGetValue(reader.GetName(i), out value))
                     {
                         columns.Add(reader.GetName(i) + " = ?");
-                        update.Parameters.AddWithValue("@" + reader.GetName(i), value.Length == 0 ? (object)DBNull.Value : value);
+                        update.Parameters.AddWithValue("@" + reader.GetName(i), value.Length == 0 ? (object)DBNull.Value
+                            : reader.GetFieldType(i) == typeof(DateTime) && long.TryParse(value, out seconds) ? new DateTime(1970, 1, 1).AddSeconds(seconds) : (object)value);
                     }
                 }
             if (columns.Count == 0)

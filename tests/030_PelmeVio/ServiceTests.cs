@@ -2,10 +2,16 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Messaging;
+using System.Net;
+using System.Text;
 using Mobile.Business.Database;
+using Mobile.MDMSecureClient;
+using Mobile.Public;
 using PelmeVio;
 using Tests.AthenaAndroidDataTypes;
+using Selmelin.CommandClassLibrary;
 using Tests.BrateLin;
+using Tests.MobileWcfServicePart;
 using Tests.SelmelinCommandWS;
 using Xunit;
 
@@ -125,6 +131,60 @@ namespace Tests.PelmeVio
             MdmWeb.EnsureHost("/SyvoNix/LDData.asmx");
             string device = MdmWeb.Call("/SyvoNix/LDData.asmx", "http://tempuri.org/", "GetDeviceByDeviceId", "<deviceId>" + id + "</deviceId>").ToString();
             Assert.Contains("UDID-" + id, device);
+        }
+
+        /// <summary>
+        /// The README's check-in step after 030 took 019's enrolment (the values on the device's row, its
+        /// IOSTOKENUPDATE message): 030 carries them into the core's inventory, where 025 shows the
+        /// device's menu and sends its lock to the device's push token.
+        /// </summary>
+        [Fact]
+        public void Ios_check_in_values_reach_the_core_inventory_for_the_command_menu()
+        {
+            string id = "04" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Tests.SelraRia.RegisterDeviceTests.Enrol(id);
+            Assert.NotNull(Process(id));
+            DeviceServices.Query("UPDATE Device SET Registered = 1, MDMToken = 'ptok-' || @DeviceID, MDMMagic = 'magic-' || @DeviceID WHERE DeviceID = @DeviceID", id, 0);
+            Send("IOSTOKENUPDATE." + id, id);
+            Assert.NotNull(Process(id));
+
+            const string Svc = "/MobileCommandService/MobileCommandService.svc/";
+            MdmWeb.EnsureHost(Svc + "GetRightClickMenu?deviceId=none");
+            Assert.Contains("ContextMenu_Lock", new WebClient().DownloadString(MdmWeb.BaseUrl + Svc + "GetRightClickMenu?deviceId=" + id));
+            MdmWeb.Drain(@".\Private$\DemandCommand");
+            var client = new WebClient();
+            client.Headers["Content-type"] = "application/text";
+            client.UploadString(MdmWeb.BaseUrl + Svc + "ExecuteRightClickMenu", "{\"operationId\":2,\"deviceId\":\"" + id + "\"}");
+            using (Message m = MdmWeb.Receive(@".\Private$\DemandCommand", typeof(DemandCommand), typeof(DemandCommand_2)))
+            {
+                var command = Assert.IsType<DemandCommand>(Assert.IsType<Message>(m).Body);
+                Assert.Equal(new[] { "ptok-" + id, "magic-" + id, "Lock" }, new[] { command.Token, command.Magic, command.CommandSubType });
+            }
+        }
+
+        /// <summary>
+        /// A device enrolled through 005 and 035, once 030 carried it into the core's inventory, is
+        /// found by 033's DeviceHasEnrolled by its ActiveSync id, through 004's Caller as 035 calls it.
+        /// </summary>
+        [Fact]
+        public void Android_enrolment_reaches_the_core_inventory_where_DeviceHasEnrolled_finds_it()
+        {
+            string id = "05" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            RegisterDeviceTests.Enrol(id);
+            HttpStatusCode status;
+            DeviceServices.Post("/LDC2DMRegister/RegisterDevice.aspx?device_id=" + id, "application/x-www-form-urlencoded", Encoding.ASCII.GetBytes("registration_id=reg-" + id), out status);
+            Assert.NotNull(Process(id));
+
+            MobilityHost.EnsureRunning();
+            IConnectionRuleDb rules = ConnectionRuleDb.GetInstance();
+            string blockType = rules.GetBlockType();
+            rules.SetBlockType(EnumBlockType.AllowSelected.ToString());
+            try
+            {
+                Assert.True(Caller.GetCaller().DeviceHasEnrolled("A-" + id));
+                Assert.False(Caller.GetCaller().DeviceHasEnrolled("unknown-device"));
+            }
+            finally { rules.SetBlockType(blockType); }
         }
 
         [Theory]
