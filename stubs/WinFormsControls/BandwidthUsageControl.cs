@@ -11,13 +11,13 @@ namespace CyviVia.WinForms.Control.BandwidthUsageControlLib
 
         public BandwidthUsageControl()
         {
-            Label lan = new Label { Text = "LAN bandwidth (%)", Left = 0, Top = 3, Width = 150 };
-            Label wan = new Label { Text = "WAN bandwidth (%)", Left = 0, Top = 33, Width = 150 };
-            _lan.SetBounds(155, 0, 60, 20);
-            _wan.SetBounds(155, 30, 60, 20);
-            _peerOnly.Location = new System.Drawing.Point(0, 60);
+            Label lan = new Label { Text = "LAN bandwidth (%)", Left = 8, Top = 11, Width = 150 };
+            Label wan = new Label { Text = "WAN bandwidth (%)", Left = 8, Top = 41, Width = 150 };
+            _lan.SetBounds(163, 8, 60, 20);
+            _wan.SetBounds(163, 38, 60, 20);
+            _peerOnly.Location = new System.Drawing.Point(8, 68);
             Controls.AddRange(new System.Windows.Forms.Control[] { lan, _lan, wan, _wan, _peerOnly });
-            Size = new System.Drawing.Size(300, 90);
+            Size = new System.Drawing.Size(310, 100);
         }
 
         public int BandwidthLAN

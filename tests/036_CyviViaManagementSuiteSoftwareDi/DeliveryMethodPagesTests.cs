@@ -29,7 +29,7 @@ namespace Tests.SoftwareDistributionTools
         private static void Edit(DeliveryMethod method, Action<ldPropertySheetDialog> onPages)
         {
             var seen = new System.Collections.Generic.List<string>();
-            Exception failed = null;
+            Exception failed = new InvalidOperationException("The sheet was not shown");
             DeliveryMethodManager manager = new DeliveryMethodManager(method);
             using (ldPropertySheetDialog sheet = new ldPropertySheetDialog())
             {
@@ -39,6 +39,7 @@ namespace Tests.SoftwareDistributionTools
                 // A failed assertion closes the sheet and is thrown from here.
                 using (Answer("ldPropertySheetDialog", dialog =>
                 {
+                    failed = null;
                     try { onPages(sheet); }
                     catch (Exception e) { failed = e; sheet.DialogResult = DialogResult.Cancel; }
                 }, seen))
@@ -113,6 +114,34 @@ namespace Tests.SoftwareDistributionTools
                 Assert.True(Find<RadioButton>(message, "includeCustomMessageRadioButton").Checked);
                 Assert.Equal("Save your work first.", Find<TextBox>(message, "customMessageText").Text);
                 Assert.True(Find<RadioButton>(Page<OfflineInst>(sheet), "_offlineInstBtn").Checked);
+                Press(sheet, "cancelButton");
+            });
+        }
+
+        [Fact]
+        public void APolicySupportedPushMethodsDeferralLimitDowngradeAndBandwidthUsageAreSavedAndShownAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
+            Func<ldPropertySheetDialog, CyviVia.WinForms.Control.BandwidthUsageControlLib.BandwidthUsageControl> usage = sheet =>
+                (CyviVia.WinForms.Control.BandwidthUsageControlLib.BandwidthUsageControl)Find<Panel>(Page<BandwidthUsage>(sheet), "panelBandwidthControl").Controls[0];
+            int id = SaveNew(DELIVERY_METHODS.PUSH_AND_PULL, main.User.ID, sheet =>
+            {
+                AssertLaidOut(sheet);
+                Find<RadioButton>(Page<FeedbackAndTiming>(sheet), "allowDelayRButton").PerformClick();
+                Deferral deferral = Page<Deferral>(sheet);
+                Find<CheckBox>(deferral, "checkBoxLimitDeferrral").Checked = true;
+                Find<NumericUpDown>(deferral, "numberTimesUpDown").Value = 5;
+                Find<RadioButton>(Page<Downgrade>(sheet), "osFailRadioButton").Checked = true;
+                usage(sheet).BandwidthLAN = 40;
+                Find<RadioButton>(Page<Multicast>(sheet), "useRunFromSourceRadioButton").Checked = true;
+            });
+            Edit(new DeliveryMethod(DB.ConnectionString, id), sheet =>
+            {
+                Assert.Equal(5, Find<NumericUpDown>(Page<Deferral>(sheet), "numberTimesUpDown").Value);
+                Assert.True(Find<RadioButton>(Page<Downgrade>(sheet), "osFailRadioButton").Checked);
+                Assert.Equal(40, usage(sheet).BandwidthLAN);
+                // Run from source, loaded on the multicast page, leaves no peer-only download to choose.
+                Assert.False(usage(sheet).EnabledPeerDownloadOnly);
                 Press(sheet, "cancelButton");
             });
         }

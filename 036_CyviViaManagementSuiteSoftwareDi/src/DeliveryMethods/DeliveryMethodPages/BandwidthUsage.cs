@@ -1,9 +1,8 @@
 /*
- * Builds a bandwidth settings page whose bandwidth control is created in OnLoad and filled from
+ * Builds a bandwidth settings page whose bandwidth control is placed in OnLoad and filled from
  * the delivery-method manager. On OK, the control's LAN, WAN and peer-only download values are
- * copied back to that manager. OnLoad must run before OnOk, because the control exists only after
- * loading. A warning exception raised while storing is shown to the user, while any other failure
- * is only traced, and both make OnOk return false.
+ * copied back to that manager. A warning exception raised while storing is shown to the user,
+ * while any other failure is only traced, and both make OnOk return false.
  */
 using System;
 using System.Drawing;
@@ -19,10 +18,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 	public class BandwidthUsage : PanelObject
 	{
 		/// <summary>
-		/// Stays null until OnLoad creates it, since InitializeComponent builds only the host
-		/// panel.
+		/// Made with the page, as the multicast page may set EnabledPeerDownloadOnly before this
+		/// page loads; OnLoad puts it in the host panel.
 		/// </summary>
-		private CyviVia.WinForms.Control.BandwidthUsageControlLib.BandwidthUsageControl bandwithControl;
+		private CyviVia.WinForms.Control.BandwidthUsageControlLib.BandwidthUsageControl bandwithControl = new CyviVia.WinForms.Control.BandwidthUsageControlLib.BandwidthUsageControl();
 		/// <summary> 
 		/// Required designer variable.
 		/// </summary>
@@ -38,7 +37,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 		}
 		public bool EnabledPeerDownloadOnly
 		{
-			// Forwards straight to the control, so it can only be set after OnLoad has created it.
+			// Forwards straight to the control.
 			set { bandwithControl.EnabledPeerDownloadOnly = value; }
 		}
 
@@ -46,8 +45,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 		{
 			try
 			{
-				// If the page was never loaded or the manager is not a DeliveryMethodManager,
-				// nothing is stored, yet OnOk still returns true.
+				// If the manager is not a DeliveryMethodManager, nothing is stored, yet OnOk still
+				// returns true.
 				if ((bandwithControl != null) && (PanelManager as DeliveryMethodManager != null))
 				{
 					(PanelManager as DeliveryMethodManager).AllowedBandwidthLAN = bandwithControl.BandwidthLAN;
@@ -73,8 +72,6 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 		{
 			try
 			{
-				bandwithControl = new CyviVia.WinForms.Control.BandwidthUsageControlLib.BandwidthUsageControl();
-				
 				// Adding the control to the designer panel gives it that panel's position and size
 				// on the page.
 				panelBandwidthControl.Controls.Add(bandwithControl);
@@ -134,6 +131,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 			this.panelBandwidthControl.Name = "panelBandwidthControl";
 			this.panelBandwidthControl.Size = new System.Drawing.Size(486, 368);
 			this.panelBandwidthControl.TabIndex = 0;
+			this.panelBandwidthControl.Dock = System.Windows.Forms.DockStyle.Fill;
 			// 
 			// BandwidthUsage
 			// 
