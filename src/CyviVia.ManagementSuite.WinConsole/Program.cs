@@ -38,6 +38,14 @@ namespace CyviVia.ManagementSuite.WinConsole
             CyviVia.ManagementSuite.Data.Exportable.CurrentUserName = main.NTUser.UserName;
             for (int i = first + 1; i < args.Length; i++)
                 main.StartTools.Add(args[i]);
+            // An error left by a window's event is shown and the console goes on (Abort ends it), as .NET does
+            // by default: Mono's default ends every window.
+            Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e)
+            {
+                using (ThreadExceptionDialog dialog = new ThreadExceptionDialog(e.Exception))
+                    if (dialog.ShowDialog() == DialogResult.Abort)
+                        Application.Exit();
+            };
             Application.Run(main);
             return 0;
         }

@@ -15,7 +15,7 @@ namespace SqlServerOleDb
     /// options such as SET ANSI_PADDING OFF become comments; in CREATE/ALTER TABLE the types after
     /// a column name become PostgreSQL's (identity, nvarchar(n|MAX), nchar, ntext, datetime, image,
     /// binary(n), tinyint, bit: the schema's sqlbit, a smallint that its catalog views name bit).
-    /// LIKE compares without case, as SQL Server's default collation does. String + string is
+    /// LIKE compares without case, as SQL Server's default collation does, and a number as its text. String + string is
     /// an operator of the schema (db/schema.sql). A column alias in single quotes ('ID', after AS
     /// or in ORDER BY) becomes a quoted name.
     /// </summary>
@@ -187,6 +187,8 @@ namespace SqlServerOleDb
                             if (Call.Match(sql, end).Success) word = "OCTET_LENGTH";
                             break;
                         case "LIKE":
+                            // SQL Server compares a number's text: the left operand (before NOT) is cast to text.
+                            sb.Insert(previous == "NOT" ? sb.ToString().LastIndexOf("NOT", StringComparison.OrdinalIgnoreCase) : sb.Length, "::text ");
                             word = "ILIKE";
                             break;
                         case "BY":

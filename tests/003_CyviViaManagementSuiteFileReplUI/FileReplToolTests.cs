@@ -259,6 +259,37 @@ namespace Tests.FileReplUI
         }
 
         [Fact]
+        public void FindWithNoColumnOnAPreferredServersReplicatorPageListsTheDevicesThatMatchInAnyColumn()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListNode servers = Child(ConsoleSession.Find<TreeListControl>(tool), "Target paths");
+                string[] found = null;
+                ConsoleSession.WhenShown("ldPropertySheetDialog", sheet =>
+                {
+                    Control page = (Control)((ldPropertySheetDialog)sheet).Panels[typeof(ReplicatorPanel).FullName];
+                    ((ldPropertySheetDialog)sheet).SelectPanel((CyviVia.ManagementSuite.PanelObjectInterface.PanelObject)page);
+                    SearchBar bar = ConsoleSession.Find<SearchBar>(page);
+                    bar.SearchText = _tag;
+                    ConsoleSession.Find<Button>(bar).PerformClick();
+                    found = Named<ListView>(page, "availableComputers").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Named<Button>(sheet, "cancelButton").PerformClick();
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(servers), null).Execute("@New Preferred Server"));
+                Assert.Equal(new[] { "rep-" + _tag }, found);
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
+
+        [Fact]
         public void AResetToDefaultsTaskChangesTheSettingsOfTheReplicatorsThatHaveNotReported()
         {
             Rows();

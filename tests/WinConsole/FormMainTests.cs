@@ -50,10 +50,14 @@ namespace Tests.WinConsoleHost
         }
 
         [Fact]
-        public void TheWidestToolWindowsOpenWholeBesideTheNetworkViewOneAfterAnother()
+        public void TheWidestToolWindowsOpenWholeBesideTheNetworkViewOneAfterAnotherAndAgainOnceClosedMaximized()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View));
             main.Show();
+            // One closed while maximized opens again at its normal size.
+            ToolForm maximized = FormMain.GetTool("TaskSchedulerForm", true, true);
+            maximized.WindowState = FormWindowState.Maximized;
+            maximized.Close();
             // 768 px wide each, the widest tools.
             ToolForm[] tools = new[] { "TaskSchedulerForm", "PackageManagerForm", "DeliveryMethodForm" }.Select(t => FormMain.GetTool(t, true, true)).ToArray();
             try

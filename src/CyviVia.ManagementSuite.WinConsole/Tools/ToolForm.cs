@@ -69,6 +69,9 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
 
         protected virtual void SaveSize()
         {
+            // A maximized or minimized tool keeps its normal size (Mono's RestoreBounds of an MDI child follows its bounds).
+            if (WindowState != FormWindowState.Normal)
+                WindowState = FormWindowState.Normal;
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey + GetType().Name))
             {
                 key.SetValue("Width", Size.Width);
