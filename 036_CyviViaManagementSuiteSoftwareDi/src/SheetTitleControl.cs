@@ -113,6 +113,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI
 			// 
 			// titleTextBox
 			// 
+			this.titleTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
 			this.titleTextBox.Location = new System.Drawing.Point(4, 16);
 			this.titleTextBox.MaxLength = 255;
 			this.titleTextBox.Name = "titleTextBox";

@@ -60,7 +60,8 @@ namespace CyviVia.ManagementSuite.Data
 		BehaviorTypeTrustedFileList = TrustedFileList,
 		EndpointSecurity = 20,
 		IntelligentUpdate = EndpointSecurity,
-		// Aliases come after the names they stand for, so that a value is written under its own name.
+		// Aliases come after the names they stand for; Mono still writes some values under an alias (20 as
+		// IntelligentUpdate, 100 as Unicast, the key DataResources names the push type by).
 		// The default behavior of each product area (patch scanning, spyware, antivirus, security)
 		// is one of the behavior types that have a default profile.
 		IsPatch = Agent,

@@ -371,6 +371,10 @@ namespace Tests.SoftwareDistributionTools
                     ConsoleSession.WhenShown("MessageBoxForm", box => box.DialogResult = DialogResult.OK);
                     ok.PerformClick();
                     Assert.True(dialog.Visible);
+                    // The reason's icon stands beside the name box, whole, inside the sheet.
+                    SheetTitleControl titleControl = ConsoleSession.Find<SheetTitleControl>(dialog);
+                    Control icon = titleControl.Controls.Cast<Control>().Single(c => c.Visible && c.Left >= ConsoleSession.Find<TextBox>(titleControl).Right);
+                    Assert.True(titleControl.ClientRectangle.Contains(icon.Bounds), icon.Bounds.ToString());
                     ConsoleSession.Find<SheetTitleControl>(dialog).TextBox = name;
                     ((RadioButton)Page<Multicast>(sheet).Controls.Find("useNothingRadioButton", true)[0]).Checked = true;
                     ok.PerformClick();
@@ -381,6 +385,27 @@ namespace Tests.SoftwareDistributionTools
             Assert.Empty(seen);
             int id = DB.db.ExecuteScalarP("SELECT DeliveryMethod_Idn FROM DeliveryMethod WHERE Name = ? AND ConsoleUser_Idn = ?", name, main.User.ID);
             Assert.False(new DeliveryMethod(DB.ConnectionString, id).UseMulticast);
+        }
+
+        [Fact]
+        public void TheTaskListNamesThePushMethodsType()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View));
+            int taskId = NewTask(main.User.ID);
+            TaskSchedulerForm tool = (TaskSchedulerForm)FormMain.GetTool("TaskSchedulerForm", false, true);
+            try
+            {
+                tool.SelectTask(taskId);
+                TaskNode node = SelectedTask(tool);
+                ConsoleSession.Find<TreeView>(tool).SelectedNode = node.Parent;
+                ListView list = ConsoleSession.Find<ListView>(tool);
+                int column = list.Columns.Cast<ColumnHeader>().ToList().FindIndex(c => c.Text == L10n.GetString("ColumnHeader.DeliveryMethodType"));
+                Assert.Equal("Push", list.Items.Cast<ListViewItem>().Single(i => i.Text == node.Text).SubItems[column].Text);
+            }
+            finally
+            {
+                tool.Dispose();
+            }
         }
 
         /// <summary>
