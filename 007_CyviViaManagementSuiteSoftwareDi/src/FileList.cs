@@ -29,7 +29,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		{
 			List<string> directories = new List<string>();
 			List<string> files = new List<string>();
-			Regex match = new Regex("^" + Regex.Escape(String.IsNullOrEmpty(filter) ? "*" : filter).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase);
+			// Each ';'-separated pattern of the filter ("*.vbs;*.js") matches a name.
+			Regex match = new Regex("^(" + String.Join("|", Array.ConvertAll((String.IsNullOrEmpty(filter) ? "*" : filter).Split(';'), p => Regex.Escape(p).Replace(@"\*", ".*").Replace(@"\?", "."))) + ")$", RegexOptions.IgnoreCase);
 			if (IsWebPath(directory))
 			{
 				_baseDirectory = directory.EndsWith("/") ? directory : directory + "/";

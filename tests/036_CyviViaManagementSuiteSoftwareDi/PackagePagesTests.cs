@@ -6,6 +6,7 @@ using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager;
 using CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.PackagePages;
 using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.PanelObjectInterface;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using CyviVia.ManagementSuite.WinConsole;
 using Tests.SoftwareDistributionBusiness;
@@ -77,12 +78,94 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(new[] { other.Name }, dependedOn);
         }
 
+        /// <summary>
+        /// The files the primary-file browser of the sheet's information page lists in that folder (as Go lists the typed
+        /// folder); the primary file's path is then typed back.
+        /// </summary>
+        private static string[] Browse(ldPropertySheetDialog sheet, string folder)
+        {
+            PackageInformation page = Page<PackageInformation>(sheet);
+            ComboBox path = Find<ComboBox>(page, "primaryFileComboBox");
+            string file = path.Text;
+            path.Text = folder;
+            typeof(PackageInformation).GetMethod("DoGoButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
+            path.Text = file;
+            return Find<ListView>(page, "browseForPrimaryFileListView").Items.Cast<ListViewItem>().Where(i => i.ImageIndex == 1).Select(i => i.Text).ToArray();
+        }
+
+        /// <summary>A new batch file package of that file, its sheet worked by onPages and saved with OK.</summary>
+        private static PackagePanelManager SaveBatch(int owner, string file, System.Collections.Generic.List<string> seen, Action<ldPropertySheetDialog> onPages)
+        {
+            PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
+            manager.Type = TYPES.BATCH_FILE;
+            manager.Name = manager.DefaultName;
+            manager.Description = "Probe batch";
+            manager.ConsoleUserIdn = owner;
+            manager.PrimaryFile = file;
+            return SavePackage(manager, Tools.Unique("batch"), seen, onPages);
+        }
+
+        /// <summary>The sheet's client queue page (a class of 036's own), shown.</summary>
+        private static PanelObject ClientQueue(ldPropertySheetDialog sheet)
+        {
+            PanelObject page = (PanelObject)sheet.Panels[typeof(Detection).Namespace + ".ClientQueueOption"];
+            sheet.SelectPanel(page);
+            return page;
+        }
+
+        [Fact]
+        public void ABatchPackagesBrowserListsItsFilesAndItsDetectionUninstallPackageAndClientQueueAreSavedAndShownWhenItIsOpenedAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            FormMain.GetTool("PackageManagerForm", false, true).Dispose();
+            string folder = Tools.NewFolder();
+            foreach (string file in new[] { "setup.bat", "clean.cmd", "notes.txt" })
+                System.IO.File.WriteAllText(System.IO.Path.Combine(folder, file), "echo probe");
+            var seen = new System.Collections.Generic.List<string>();
+            string[] listed = null;
+            // The package that uninstalls the other, in the owner's My packages folder.
+            PackagePanelManager remover = SaveBatch(main.User.ID, System.IO.Path.Combine(folder, "clean.cmd"), seen, sheet => listed = Browse(sheet, folder));
+            remover.AddToGroup(CyviVia.ManagementSuite.SoftwareDistribution.Business.CustomGroup.GetMyPackagesGroupId(DB.ConnectionString, main.User.ID));
+            PackagePanelManager manager = SaveBatch(main.User.ID, System.IO.Path.Combine(folder, "setup.bat"), seen, sheet =>
+            {
+                Detection detection = Page<Detection>(sheet);
+                Find<TextBox>(detection, "_pathTextBox").Text = @"C:\Probe\probe.exe";
+                Find<Button>(detection, "_addButton").PerformClick();
+                UninstallAssociation uninstall = Page<UninstallAssociation>(sheet);
+                TreeView tree = Find<TreeView>(uninstall, "_availablePackages");
+                tree.SelectedNode = Flatten(tree.Nodes).Single(n => n.Text == remover.Name);
+                Find<Button>(uninstall, "_buttonSet").PerformClick();
+                Find<CheckBox>(ClientQueue(sheet), "_clientQueueCheckBox").Checked = true;
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(new[] { "clean.cmd", "setup.bat" }, listed);
+            Package stored = new Package(DB.ConnectionString, manager.Id);
+            Assert.Equal(new object[] { remover.Id, true, @"C:\Probe\probe.exe" }, new object[] { stored.UninstallPackageID, stored.DisableClientQueue, stored.DetectableItems.Single()[PackageDetection.Keys.FilePath] });
+
+            string[] shown = null, outside = null, types = null;
+            Reopen(manager, seen, sheet =>
+            {
+                Detection detection = Page<Detection>(sheet);
+                UninstallAssociation uninstall = Page<UninstallAssociation>(sheet);
+                PanelObject queue = ClientQueue(sheet);
+                shown = new[] { Find<ListBox>(detection, "_detectableItemsListBox").Items.Count.ToString(), Find<TextBox>(uninstall, "_currentUninstPackage").Text, Find<CheckBox>(queue, "_clientQueueCheckBox").Checked.ToString() };
+                outside = new Control[] { detection, uninstall, queue }.SelectMany(page => { sheet.SelectPanel((PanelObject)page); return Misplaced(page); }).ToArray();
+                // Shown a second time, the uninstall page lists each type once.
+                types = Find<ComboBox>(uninstall, "_packageTypes").Items.Cast<object>().Select(t => t.ToString()).ToArray();
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(new[] { "1", remover.Name, "True" }, shown);
+            Assert.Empty(outside);
+            Assert.Equal(types.Distinct(), types);
+        }
+
         [Fact]
         public void AScriptPackagesExecutionEnvironmentIsSavedAndShownWhenItIsOpenedAgain()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
-            string script = System.IO.Path.Combine(Tools.NewFolder(), "inventory.vbs");
-            System.IO.File.WriteAllText(script, "WScript.Echo \"probe\"");
+            string folder = Tools.NewFolder(), script = System.IO.Path.Combine(folder, "inventory.vbs");
+            foreach (string file in new[] { script, System.IO.Path.Combine(folder, "report.js"), System.IO.Path.Combine(folder, "notes.txt") })
+                System.IO.File.WriteAllText(file, "WScript.Echo \"probe\"");
             PackagePanelManager manager = new PackagePanelManager(DB.ConnectionString);
             manager.Type = TYPES.WINDOWS_SCRIPT;
             manager.Name = manager.DefaultName;
@@ -90,8 +173,14 @@ namespace Tests.SoftwareDistributionTools
             manager.ConsoleUserIdn = main.User.ID;
             manager.PrimaryFile = script;
             var seen = new System.Collections.Generic.List<string>();
-            SavePackage(manager, Tools.Unique("script"), seen, sheet => Find<CheckBox>(Page<ScriptOptions>(sheet), "checkBoxRunAs64BitApp").Checked = true);
+            string[] listed = null;
+            SavePackage(manager, Tools.Unique("script"), seen, sheet =>
+            {
+                listed = Browse(sheet, folder);
+                Find<CheckBox>(Page<ScriptOptions>(sheet), "checkBoxRunAs64BitApp").Checked = true;
+            });
             Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(new[] { "inventory.vbs", "report.js" }, listed);
             Assert.True(new Package(DB.ConnectionString, manager.Id).DisableWow64Redirect);
 
             bool shown = false;

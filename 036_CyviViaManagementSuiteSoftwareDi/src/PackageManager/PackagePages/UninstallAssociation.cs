@@ -153,8 +153,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 
 		public override void ShowPanel()
 		{
-			// The view is initialized again each time the panel is shown.
-			ApView.Initialize(_availablePackages, _packageTypes, true);
+			// Only the first show initializes the view: each initializing adds the types to the list again.
+			if (!Loaded)
+				ApView.Initialize(_availablePackages, _packageTypes, true);
+			Loaded = true;
 			base.ShowPanel ();
 		}
 
@@ -200,7 +202,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
             // _buttonSet
             // 
             this._buttonSet.AutoEllipsis = true;
-            this._buttonSet.Location = new System.Drawing.Point(299, 295);
+            this._buttonSet.Location = new System.Drawing.Point(299, 262);
             this._buttonSet.Name = "_buttonSet";
             this._buttonSet.Size = new System.Drawing.Size(71, 26);
             this._buttonSet.TabIndex = 2;
@@ -210,7 +212,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
             // 
             // _buttonClear
             // 
-            this._buttonClear.Location = new System.Drawing.Point(376, 295);
+            this._buttonClear.Location = new System.Drawing.Point(376, 262);
             this._buttonClear.Name = "_buttonClear";
             this._buttonClear.Size = new System.Drawing.Size(71, 26);
             this._buttonClear.TabIndex = 3;
@@ -221,9 +223,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
             // _currentUninstPackage
             // 
             this._currentUninstPackage.Enabled = false;
-            this._currentUninstPackage.Location = new System.Drawing.Point(120, 232);
+            this._currentUninstPackage.Location = new System.Drawing.Point(140, 232);
             this._currentUninstPackage.Name = "_currentUninstPackage";
-            this._currentUninstPackage.Size = new System.Drawing.Size(327, 20);
+            this._currentUninstPackage.Size = new System.Drawing.Size(307, 20);
             this._currentUninstPackage.TabIndex = 4;
             this._currentUninstPackage.TabStop = false;
             // 
@@ -265,7 +267,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
             // 
             // labelUninstallLimitations
             // 
-            this.labelUninstallLimitations.Location = new System.Drawing.Point(42, 332);
+            this.labelUninstallLimitations.Location = new System.Drawing.Point(39, 300);
             this.labelUninstallLimitations.Name = "labelUninstallLimitations";
             this.labelUninstallLimitations.Size = new System.Drawing.Size(405, 42);
             this.labelUninstallLimitations.TabIndex = 9;
