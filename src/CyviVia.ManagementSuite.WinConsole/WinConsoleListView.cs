@@ -209,10 +209,22 @@ namespace CyviVia.ManagementSuite.WinConsole
                 PopupContextMenu().Show(this, new Point(e.X, e.Y));
         }
 
+        private EventHandler _doubleClick;
+
+        /// <summary>A list whose owner handles its double click (a page moving the item to its other list) does only that; any other opens the item's properties.</summary>
+        public new event EventHandler DoubleClick
+        {
+            add { _doubleClick += value; }
+            remove { _doubleClick -= value; }
+        }
+
         protected override void OnDoubleClick(EventArgs e)
         {
             base.OnDoubleClick(e);
-            ExecuteCommand("MenuItem.Properties");
+            if (_doubleClick != null)
+                _doubleClick(this, e);
+            else
+                ExecuteCommand("MenuItem.Properties");
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

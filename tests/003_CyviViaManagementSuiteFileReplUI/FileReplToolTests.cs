@@ -372,6 +372,54 @@ namespace Tests.FileReplUI
             }
         }
 
+        [Fact]
+        public void ADoubleClickOnAServerOfTheTargetPathsPageMovesItAndOpensNoSheet()
+        {
+            Rows();
+            // A second server stays in the list and is selected after the move.
+            DB.db.ExecuteInsertP("PreferredServer", new[] { "ServerName", "Description", "Replicator_Idn", "Guid" }, new object[] { "ps3-" + _tag, "probe", _replicator, "ps3-" + _tag });
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                string[] included = null;
+                string opened = null;
+                ConsoleSession.WhenShown("SourcePathForm2", form =>
+                {
+                    ldPropertySheetDialog sheet = (ldPropertySheetDialog)form;
+                    SourcePathTargetsPanel page = (SourcePathTargetsPanel)sheet.Panels[typeof(SourcePathTargetsPanel).FullName];
+                    sheet.SelectPanel(page);
+                    WinConsoleListView available = Named<WinConsoleListView>(page, "availableServers");
+                    available.Items.Cast<ListViewItem>().Single(i => i.Text == "ps-" + _tag).Selected = true;
+                    // Closes (and names) any other sheet the double click opens.
+                    Timer closer = new Timer { Interval = 100 };
+                    closer.Tick += delegate
+                    {
+                        foreach (Form other in Application.OpenForms.Cast<Form>().Where(f => f != form && f is ldPropertySheetDialog).ToArray())
+                        {
+                            opened = other.Text;
+                            other.Close();
+                        }
+                    };
+                    closer.Start();
+                    typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(available, new object[] { EventArgs.Empty });
+                    closer.Dispose();
+                    included = Named<ListView>(page, "includedServers").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    Named<Button>(form, "cancelButton").PerformClick();
+                });
+                TreeListNode sources = Child(ConsoleSession.Find<TreeListControl>(tool), "Source paths");
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(sources), null).Execute("@New Source Paths"));
+                Assert.Equal(new[] { "ps-" + _tag }, included);
+                Assert.Null(opened);
+                tool.Close();
+            }
+            finally
+            {
+                main.Close();
+            }
+        }
+
         private static void Run(string file, string args, string input)
         {
             var start = new System.Diagnostics.ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardInput = true };
