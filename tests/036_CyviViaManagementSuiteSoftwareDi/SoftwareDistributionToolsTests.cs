@@ -552,11 +552,15 @@ namespace Tests.SoftwareDistributionTools
 
         /// <summary>
         /// Names each control laid out on the page (the named ones, not the inner parts of a control) that is shown and lies
-        /// outside its parent, has no size or overlaps another shown beside it (read while the page is shown).
+        /// outside its parent, has no size or overlaps another shown beside it, and each error icon shown (Mono's
+        /// ErrorProvider adds it beside its control) that is not whole in the parent or overlaps a control (read while the page is shown).
         /// </summary>
         internal static System.Collections.Generic.IEnumerable<string> Misplaced(Control parent)
         {
             Control[] shown = parent.Controls.Cast<Control>().Where(c => c.Visible && c.Name != "").ToArray();
+            foreach (Control icon in parent.Controls.Cast<Control>().Where(c => c.Visible && c.GetType().Name == "ErrorWindow"))
+                if (!parent.ClientRectangle.Contains(icon.Bounds) || shown.Any(o => o.Bounds.IntersectsWith(icon.Bounds)))
+                    yield return parent.Name + " error icon " + icon.Bounds;
             foreach (Control c in shown)
             {
                 if (c.Width == 0 || c.Height == 0 || !parent.ClientRectangle.Contains(c.Bounds))

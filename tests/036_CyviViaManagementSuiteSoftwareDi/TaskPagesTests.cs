@@ -35,7 +35,7 @@ namespace Tests.SoftwareDistributionTools
             var misplaced = new System.Collections.Generic.List<string>();
             bool startsLater = false, repeats = false;
             DateTime shownTime = DateTime.MinValue;
-            string interval = null, package = null, method = null, targetsText = null, startTime = null;
+            string interval = null, package = null, method = null, targetsText = null, startTime = null, refusal = null;
             string[] devices = null;
             Type[] pages = null;
             ScheduledTaskPanelManager manager;
@@ -48,6 +48,18 @@ namespace Tests.SoftwareDistributionTools
                 manager = Sheet(SelectedTask(tool));
                 using (Answer("ldPropertySheetDialog", dialog =>
                 {
+                    // A type the user has no method of: OK is refused, the reason's icon beside the method box.
+                    DeliveryMethods methods = Page<DeliveryMethods>((ldPropertySheetDialog)dialog);
+                    ComboBox type = Find<ComboBox>(methods, "typeDropDown");
+                    type.SelectedItem = DeliveryMethodTypes.MethodTypeName(DELIVERY_METHODS.MULTICAST);
+                    ConsoleSession.WhenShown("MessageBoxForm", box =>
+                    {
+                        refusal = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                        box.DialogResult = DialogResult.OK;
+                    });
+                    ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                    misplaced.AddRange(Misplaced(methods));
+                    type.SelectedItem = DeliveryMethodTypes.MethodTypeName(DELIVERY_METHODS.PUSH);
                     SetScheduledTime page = Page<SetScheduledTime>((ldPropertySheetDialog)dialog);
                     misplaced.AddRange(Misplaced(page));
                     Find<RadioButton>(page, "startLaterRadioBtn").Checked = true;
@@ -94,6 +106,7 @@ namespace Tests.SoftwareDistributionTools
             }
             Assert.True(seen.Count == 0, string.Join("|", seen));
             Assert.Empty(misplaced);
+            Assert.Equal("The task is not valid.", refusal);
             // No Auto start page: the task is not synchronized to other cores.
             Assert.Equal(new[] { typeof(DistributionPackage), typeof(DeliveryMethods), typeof(TargetMachines), typeof(SetScheduledTime), typeof(SummaryPanel) }, pages);
             Assert.True(startsLater && repeats);
