@@ -96,8 +96,8 @@ namespace Tests.MasterEditorApp
                 ((Button)editor.FindName("btnSelectCert")).PerformClick();
                 string[] saved = Save();
 
-                // Listed and described by the credentials client the pages use, both asked at once (the web host
-                // answers both: 045's ServiceRequestGate).
+                // Listed and described by the credentials client the pages use, each asked alone as the pages ask
+                // (Mono's client opens its channel on the first call; a second call made while it opens fails).
                 MECredentialsServiceClient client = ServiceClientNegotiator.GetCredentialServiceClient(System.Windows.Application.Current.Host.Source);
                 client.Endpoint.Address = ServiceClientNegotiator.GetEndpointAddress(client.Endpoint.Address, MasterEditorTreeViewNode.DevicePlatformType.iOs);
                 System.Collections.Generic.Dictionary<string, string> roots = null;
@@ -105,8 +105,9 @@ namespace Tests.MasterEditorApp
                 client.GetRootCertListCompleted += (s, e) => roots = e.Result;
                 client.GetCredDetailsCompleted += (s, e) => details = e.Result;
                 client.GetRootCertListAsync();
+                EditorDomain.Pump(() => roots != null);
                 client.GetCredDetailsAsync(saved[1]);
-                EditorDomain.Pump(() => roots != null && details != null);
+                EditorDomain.Pump(() => details != null);
                 return saved.Concat(new[] { roots.ContainsKey(saved[1]).ToString(), details.SubjectName, details.Thumbprint }).ToArray();
             }, path));
 
