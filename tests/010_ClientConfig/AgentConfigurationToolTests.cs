@@ -129,6 +129,8 @@ namespace Tests.ClientConfig
                         Assert.True(bounds.Right <= page.ClientSize.Width && bounds.Bottom <= page.ClientSize.Height,
                             page.TreeNodeName + ": " + control.Name + " lies outside the page at " + bounds);
                         Assert.False(controlName.IsMatch(control.Text), page.TreeNodeName + ": " + control.Name + " reads " + control.Text);
+                        // Mono's drop-down leaves rows lower than a line of the font blank.
+                        Assert.False(control is ComboBox box && box.ItemHeight < TextRenderer.MeasureText("Ag", box.Font).Height, page.TreeNodeName + ": " + control.Name + " rows");
                     }
                     Assert.False(controlName.IsMatch(page.TreeNodeName));
                 }

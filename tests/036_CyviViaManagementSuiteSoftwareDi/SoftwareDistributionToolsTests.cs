@@ -563,6 +563,10 @@ namespace Tests.SoftwareDistributionTools
                     yield return parent.Name + "." + c.Name + " " + c.Bounds;
                 foreach (Control o in shown.Where(o => o != c && o.Bounds.IntersectsWith(c.Bounds)))
                     yield return c.Name + " overlaps " + o.Name;
+                // Rows lower than a line of the list's font: Mono's drop-down leaves them blank, its list box cuts them.
+                int row = (c as ComboBox)?.ItemHeight ?? (c as ListBox)?.ItemHeight ?? int.MaxValue;
+                if (row < TextRenderer.MeasureText("Ag", c.Font).Height)
+                    yield return c.Name + " rows " + row + " px";
                 foreach (string inner in Misplaced(c))
                     yield return inner;
             }
