@@ -444,7 +444,7 @@ namespace Tests.FileReplUI
                 test.TestUri = "/share/";
                 ConsoleSession.WhenShown("MessageBoxForm", box =>
                 {
-                    shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    shown = ConsoleSession.MessageText(box);
                     box.Close();
                 });
                 Named<Button>(test, "buttonOK").PerformClick();

@@ -100,7 +100,7 @@ namespace Tests.SoftwareDistributionTools
                 string asked = null;
                 ConsoleSession.WhenShown("MessageBoxForm", box =>
                 {
-                    asked = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    asked = ConsoleSession.MessageText(box);
                     box.DialogResult = DialogResult.Yes;
                 });
                 Click(tool, "deleteButton");

@@ -54,7 +54,7 @@ namespace Tests.SoftwareDistributionTools
                     type.SelectedItem = DeliveryMethodTypes.MethodTypeName(DELIVERY_METHODS.MULTICAST);
                     ConsoleSession.WhenShown("MessageBoxForm", box =>
                     {
-                        refusal = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                        refusal = ConsoleSession.MessageText(box);
                         box.DialogResult = DialogResult.OK;
                     });
                     ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();

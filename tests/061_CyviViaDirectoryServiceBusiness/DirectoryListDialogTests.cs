@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows.Forms;
 using Tests.WinConsoleHost;
 using Xunit;
@@ -21,8 +20,7 @@ namespace Tests.DirectoryServiceBusiness
                 string shown = null;
                 ConsoleSession.WhenShown("MessageBoxForm", box =>
                 {
-                    // Mono's message box draws its text itself.
-                    shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    shown = ConsoleSession.MessageText(box);
                     box.Close();
                 });
                 dialog.AddServer(Domain, Admin, AdminPassword);

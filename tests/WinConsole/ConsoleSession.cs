@@ -42,6 +42,12 @@ namespace Tests.WinConsoleHost
             timer.Start();
         }
 
+        /// <summary>The text of a message box (Mono's message box draws its text itself).</summary>
+        internal static string MessageText(Form box)
+        {
+            return (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+        }
+
         internal static T Find<T>(Control parent) where T : Control
         {
             foreach (Control child in parent.Controls)
