@@ -128,7 +128,10 @@ namespace Tests.CommandsServicePart
                     Assert.All(CommandsChain.CommandsOf(owner), c => Assert.Equal(CommandState.Unprocessed, c.State));
 
                     List<Command> announced = new List<Command>();
-                    Task listener = Task.Run(() => { for (int i = 0; i < 2; i++) announced.AddRange(Listen()); });
+                    // Both pipe instances are open before the check: under Mono a second announcement sent while the only
+                    // instance is read connects to it and is lost when it closes (Windows' client waits for a free one).
+                    NamedPipeServerStream[] pipes = { Pipe(), Pipe() };
+                    Task listener = Task.Run(() => { foreach (NamedPipeServerStream pipe in pipes) announced.AddRange(Listen(pipe)); });
                     domain.DoCallBack(ServiceInDomain.CheckNow);
 
                     Assert.True(listener.Wait(60000), "no announcement");
@@ -149,10 +152,16 @@ namespace Tests.CommandsServicePart
             }
         }
 
-        /// <summary>One announcement on the processed-commands pipe: the commands the service has just dispatched.</summary>
-        static Command[] Listen()
+        /// <summary>An instance of the processed-commands pipe (two may be open at once).</summary>
+        static NamedPipeServerStream Pipe()
         {
-            using (var pipe = new NamedPipeServerStream(Commands.Public.Settings.Get().ProcessedCommandsPipeName, PipeDirection.In))
+            return new NamedPipeServerStream(Commands.Public.Settings.Get().ProcessedCommandsPipeName, PipeDirection.In, 2);
+        }
+
+        /// <summary>One announcement on the processed-commands pipe: the commands the service has just dispatched.</summary>
+        static Command[] Listen(NamedPipeServerStream pipe)
+        {
+            using (pipe)
             {
                 Task connected = Task.Run(() => pipe.WaitForConnection());
                 if (!connected.Wait(60000)) return new Command[0];
