@@ -2299,6 +2299,31 @@ FROM (VALUES (100, 'Default push distribution', '9873c1d8-1865-49e3-bbb7-ad578fa
              (101, 'Default policy distribution', '5e89f2a3-ef80-486f-892a-f38386d8f5b8', 'DM_Pull', 4)) AS m(t, n, g, b, k)
 WHERE NOT EXISTS (SELECT 1 FROM agentbehavior WHERE guid = m.g);
 -- ===== end of the default delivery methods
+-- ===== A core's default custom variables and Windows firewall agent behaviors (public: console user 1), which the agent
+-- configuration's Custom variables and Firewall pages pick through the console's PatchForm tool; the patch console that
+-- makes and edits behaviors is not here. Each as 096 makes a new one of its kind (AgentBehavior.GetNewBehavior).
+INSERT INTO agentbehavior (behaviortype, name, consoleuser_idn, guid, revision, syncenabled, behaviorxml)
+SELECT m.t, m.n, 1, m.g, 0, 0, '<?xml version="1.0" encoding="utf-16"?>
+<' || m.c || ' xmlns:xsd="http://www.w3.org/2001/XMLSchema" xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance"' || m.a || '>
+  <Guid>' || m.g || '</Guid>
+  <Revision>0</Revision>
+  <SyncEnabled>No</SyncEnabled>
+  <OwnerID>1</OwnerID>
+  <Name>' || m.n || '</Name>
+  <BehaviorType>' || m.b || '</BehaviorType>
+  ' || m.v || '
+</' || m.c || '>'
+FROM (VALUES (10, 'Default custom variables', '02a6bb4d-56b9-407b-aafa-934039c5238f', 'AgentBehavior', '', 'CustomVariable',
+              '<values />'),
+             (12, 'Default Windows firewall', '1db40ba4-72d1-466a-8924-171616e231f1', 'FirewallBehavior', ' OSType="Vista"', 'WindowsFirewall',
+              '<values>
+    <NameValuePair Name="FirewallConfigurationXML" Val="&lt;?xml version=&quot;1.0&quot; encoding=&quot;utf-8&quot;?&gt;&lt;FirewallVistaConfigurationXML xmlns:xsi=&quot;http://www.w3.org/2001/XMLSchema-instance&quot; xmlns:xsd=&quot;http://www.w3.org/2001/XMLSchema&quot;&gt;&lt;/FirewallVistaConfigurationXML&gt;" />
+    <NameValuePair Name="OSType" Val="Vista" />
+    <NameValuePair Name="Enable" Val="True" />
+    <NameValuePair Name="BlockAll" Val="False" />
+  </values>')) AS m(t, n, g, c, a, b, v)
+WHERE NOT EXISTS (SELECT 1 FROM agentbehavior WHERE guid = m.g);
+-- ===== end of the default agent behaviors
 -- ===== The public owner: console user 1, 'Public User' (071's GetPublicUserId and 096 find it by that name), a row of
 -- its own, and its package root (Public packages), as a core's setup makes them (007's AddDefaultCustomPackageGroups
 -- gives a console user without a root a My packages one, this one too). The first console user made then gets the next

@@ -55,6 +55,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             new[] { "Mobile.WinUI.MobilePolicyPluginForm", "Mobile.WinUI.dll", "Mobile policies" },
             new[] { "_DiscDll._DiscMainWnd", "_DiscDll.dll", "Unmanaged device discovery" },
             new[] { "CyviVia.ManagementSuite.ClientConfigUI.ClientConfigForm", "CyviVia.ManagementSuite.ClientConfigUI.dll", "Agent configuration" },
+            new[] { "CyviVia.ManagementSuite.PatchManagement.PatchForm", "CyviVia.ManagementSuite.PatchManagement.WinUI.dll", "Agent behaviors" },
         };
 
         private static readonly List<ToolForm> _openTools = new List<ToolForm>();

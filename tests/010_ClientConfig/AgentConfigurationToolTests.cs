@@ -39,7 +39,7 @@ namespace Tests.ClientConfig
         /// OK on the sheet, closing the messages shown meanwhile: this process maps no Windows paths (MONO_IOMAP),
         /// so the Standard configuration page finds no core certificate in \\<core>\LDLOGON and says so.
         /// </summary>
-        private static void ClickOk(ldPropertySheetDialog sheet)
+        internal static void ClickOk(ldPropertySheetDialog sheet)
         {
             using (Timer closer = new Timer())
             {

@@ -43,7 +43,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
         string ManageFirewallBehaviors(string name, string value);
         System.Collections.Specialized.ListDictionary GetAgentBehaviorsWithGroup();
         string ManageAgentBehaviors(bool withGroup);
-        string FormatAgentBehaviorForCommandline(string behavior, bool quote);
+        string FormatAgentBehaviorForCommandline(string behavior, bool leaveOffAgentBehavior);
     }
 
     /// <summary>The alerting tool's rulesets (AlertBiz.EventConfigItem), as the agent configuration reaches them.</summary>
@@ -52,8 +52,8 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
         System.Collections.ArrayList GetEventConfigs();
     }
 
-    /// <summary>One agent behavior in a page's list: its name shown, its Guid the value.</summary>
-    public class AgentBehaviorItem
+    /// <summary>One agent behavior in a page's list: its name shown, its Guid the value; the pages sort them by name.</summary>
+    public class AgentBehaviorItem : System.IComparable
     {
         private readonly string _name;
         private readonly string _value;
@@ -71,6 +71,11 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools
         public override string ToString()
         {
             return _name;
+        }
+
+        public int CompareTo(object obj)
+        {
+            return string.Compare(_name, ((AgentBehaviorItem)obj)._name, System.StringComparison.CurrentCulture);
         }
     }
 }
