@@ -2301,27 +2301,20 @@ WHERE NOT EXISTS (SELECT 1 FROM agentbehavior WHERE guid = m.g);
 -- ===== end of the default delivery methods
 -- ===== A core's default custom variables and Windows firewall agent behaviors (public: console user 1), which the agent
 -- configuration's Custom variables and Firewall pages pick through the console's PatchForm tool; the patch console that
--- makes and edits behaviors is not here. Each as 096 makes a new one of its kind (AgentBehavior.GetNewBehavior).
+-- makes and edits behaviors is not here. Their settings are those 096 gives a new one of the kind (GetBehaviorDefaults):
+-- none for custom variables, the Vista template for the firewall (the settings XML holds them; the columns the rest).
 INSERT INTO agentbehavior (behaviortype, name, consoleuser_idn, guid, revision, syncenabled, behaviorxml)
-SELECT m.t, m.n, 1, m.g, 0, 0, '<?xml version="1.0" encoding="utf-16"?>
-<' || m.c || ' xmlns:xsd="http://www.w3.org/2001/XMLSchema" xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance"' || m.a || '>
-  <Guid>' || m.g || '</Guid>
-  <Revision>0</Revision>
-  <SyncEnabled>No</SyncEnabled>
-  <OwnerID>1</OwnerID>
-  <Name>' || m.n || '</Name>
-  <BehaviorType>' || m.b || '</BehaviorType>
-  ' || m.v || '
-</' || m.c || '>'
-FROM (VALUES (10, 'Default custom variables', '02a6bb4d-56b9-407b-aafa-934039c5238f', 'AgentBehavior', '', 'CustomVariable',
-              '<values />'),
-             (12, 'Default Windows firewall', '1db40ba4-72d1-466a-8924-171616e231f1', 'FirewallBehavior', ' OSType="Vista"', 'WindowsFirewall',
-              '<values>
+SELECT m.t, m.n, 1, m.g, 0, 0, m.x
+FROM (VALUES (10, 'Default custom variables', '02a6bb4d-56b9-407b-aafa-934039c5238f', NULL),
+             (12, 'Default Windows firewall', '1db40ba4-72d1-466a-8924-171616e231f1', '<?xml version="1.0" encoding="utf-16"?>
+<FirewallBehavior xmlns:xsd="http://www.w3.org/2001/XMLSchema" xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance">
+  <values>
     <NameValuePair Name="FirewallConfigurationXML" Val="&lt;?xml version=&quot;1.0&quot; encoding=&quot;utf-8&quot;?&gt;&lt;FirewallVistaConfigurationXML xmlns:xsi=&quot;http://www.w3.org/2001/XMLSchema-instance&quot; xmlns:xsd=&quot;http://www.w3.org/2001/XMLSchema&quot;&gt;&lt;/FirewallVistaConfigurationXML&gt;" />
     <NameValuePair Name="OSType" Val="Vista" />
     <NameValuePair Name="Enable" Val="True" />
     <NameValuePair Name="BlockAll" Val="False" />
-  </values>')) AS m(t, n, g, c, a, b, v)
+  </values>
+</FirewallBehavior>')) AS m(t, n, g, x)
 WHERE NOT EXISTS (SELECT 1 FROM agentbehavior WHERE guid = m.g);
 -- ===== end of the default agent behaviors
 -- ===== The public owner: console user 1, 'Public User' (071's GetPublicUserId and 096 find it by that name), a row of
