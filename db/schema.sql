@@ -2169,6 +2169,11 @@ ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);
 ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS lastsaveddate timestamp;
 ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS sourcecore varchar(255);
 ALTER TABLE alertrulesets ADD COLUMN IF NOT EXISTS notes varchar(4000);
+-- The core's default alert ruleset, as its setup makes it (public: console user 1): a new agent configuration names it by
+-- its internal name, dalsalor.default (010's EventingDataObject), and keeps it when reopened only while a row has it.
+INSERT INTO alertrulesets (name, rulesetname, rulesetinternalname, rulesetdate, guid, revision, syncenabled, consoleuser_idn)
+SELECT 'DALSALOR Default Rule Set', 'DALSALOR Default Rule Set', 'dalsalor.default', to_char(now(), 'MM/DD/YYYY HH24:MI:SS'),
+    gen_random_uuid()::text, 0, 0, 1 WHERE NOT EXISTS (SELECT 1 FROM alertrulesets WHERE rulesetinternalname = 'dalsalor.default');
 CREATE TABLE IF NOT EXISTS pwmpolicy (
     pwmpolicy_idn serial PRIMARY KEY,
     name citext, processtrigger int DEFAULT 0, usagetrigger int DEFAULT 0, processlist varchar(4000),

@@ -40,7 +40,7 @@ namespace CyviVia.ManagementSuite.ClientConfigUI
             _list.HideSelection = false;
             _list.Columns.Add("Name", 360);
             _list.Columns.Add("Default", 100);
-            _list.ItemActivate += delegate { ShowSheet(SelectedName); };
+            _list.ItemActivate += delegate { if (SelectedName != null) ShowSheet(SelectedName); };
             _list.SelectedIndexChanged += delegate { EnableButtons(); };
             _list.AfterLabelEdit += OnAfterLabelEdit;
             _list.KeyDown += delegate(object sender, KeyEventArgs e)

@@ -43,6 +43,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.PxeMenuForm", "", "PXE boot menu" },
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.Alerts.AlertHistoryForm", "", "Alert history" },
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.AlertFilterSettings", "", "Alert filter settings" },
+            new[] { "CyviVia.ManagementSuite.WinConsole.Tools.Alerts.AlertForm", "", "Alert rulesets" },
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.AgentDiscovery.AgentDiscoveryForm", "", "Agent discovery" },
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.OSDWizard", "", "OS deployment script wizard" },
             new[] { "CyviVia.ManagementSuite.WinConsole.Tools.SDWizard", "", "Custom script wizard" },

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ClientConfig;
@@ -10,7 +11,13 @@ using CyviVia.ManagementSuite.ClientConfigUI;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
 using CyviVia.ManagementSuite.ldPropertySheet;
+using CyviVia.ManagementSuite.AlertBiz;
 using CyviVia.ManagementSuite.PanelObjectInterface;
+using CyviVia.ManagementSuite.WinConsole;
+using CyviVia.ManagementSuite.WinConsole.Tools.Alerts;
+using CyviVia.ManagementSuite.UserManagement.Common;
+using Tests.UserManagementBusiness;
+using Tests.WinConsoleHost;
 using Xunit;
 
 namespace Tests.ClientConfig
@@ -134,6 +141,79 @@ namespace Tests.ClientConfig
                     }
                     Assert.False(controlName.IsMatch(page.TreeNodeName));
                 }
+            }
+        }
+        [Fact]
+        public void ARulesetAddedThroughAlertingsAddIsSavedAndShownWhenTheConfigurationIsReopened()
+        {
+            string name = "i61 cfg " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            // A ruleset of the core, as the console's Import saves one.
+            AlertRuleset ruleset = new AlertRuleset { Name = name + " rules", RulesetInternalName = name.Replace(' ', '.'), RulesetDate = DateTime.Now.ToString() };
+            ruleset.SaveToDB();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.AgentConfiguration, CannedRights.View, CannedRights.Edit));
+            ClientConfigForm tool = (ClientConfigForm)FormMain.GetTool("ClientConfigForm", false, true);
+            try
+            {
+                using (ldPropertySheetDialog sheet = tool.CreateSheet(null))
+                {
+                    sheet.Show();
+                    sheet.Controls.Find("configurationName", true)[0].Text = name;
+                    PanelObject alerting = (PanelObject)sheet.Panels["ClientConfig.Eventing"];
+                    sheet.SelectPanel(alerting);
+                    List<string> offered = null;
+                    ConsoleSession.WhenShown("AddEventConfig", dialog =>
+                    {
+                        TreeView tree = (TreeView)dialog.Controls.Find("treeViewEventConfigs", true)[0];
+                        offered = tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToList();
+                        tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == ruleset.RulesetName);
+                        ((Button)dialog.Controls.Find("buttonAdd", true)[0]).PerformClick();
+                        ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                    });
+                    ((Button)alerting.Controls.Find("buttonAdd", true)[0]).PerformClick();
+                    Assert.Contains("DALSALOR Default Rule Set", offered);
+                    ClickOk(sheet);
+                }
+                Assert.IsType<AlertForm>(FormMain.GetTool("AlertForm", false, false));
+
+                using (ldPropertySheetDialog sheet = tool.CreateSheet(name))
+                {
+                    sheet.Show();
+                    ListBox chosen = (ListBox)((Control)sheet.Panels["ClientConfig.Eventing"]).Controls.Find("listBoxEventConfigs", true)[0];
+                    Assert.Equal(new[] { "DALSALOR Default Rule Set", ruleset.RulesetName }, chosen.Items.Cast<EventConfigItem>().Select(i => i.ConfigName).OrderBy(n => n));
+                }
+            }
+            finally
+            {
+                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM ClientConfig WHERE Name = ?", name);
+                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM AlertRulesets WHERE Guid = ?", ruleset.Guid);
+                FormMain.GetTool("AlertForm", false, false)?.Dispose();
+                tool.Dispose();
+                main.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ADoubleClickOnAnEmptyPartOfTheListOpensNoSheet()
+        {
+            using (ClientConfigForm tool = new ClientConfigForm())
+            using (Timer closer = new Timer { Interval = 300 })
+            {
+                tool.Show();
+                bool opened = false;
+                closer.Tick += delegate
+                {
+                    foreach (Form sheet in Application.OpenForms.OfType<ldPropertySheetDialog>().ToArray())
+                    {
+                        opened = true;
+                        sheet.Close();
+                    }
+                };
+                closer.Start();
+                // Mono's list raises ItemActivate on a double click of its item area, a row under it or not.
+                ListView list = ConsoleSession.Find<ListView>(tool);
+                object items = typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
+                typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(items, new object[] { EventArgs.Empty });
+                Assert.False(opened);
             }
         }
     }
