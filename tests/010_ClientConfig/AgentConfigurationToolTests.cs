@@ -149,11 +149,11 @@ namespace Tests.ClientConfig
             string name = "i61 cfg " + Guid.NewGuid().ToString("N").Substring(0, 8);
             // A ruleset of the core, as the console's Import saves one.
             AlertRuleset ruleset = new AlertRuleset { Name = name + " rules", RulesetInternalName = name.Replace(' ', '.'), RulesetDate = DateTime.Now.ToString() };
-            ruleset.SaveToDB();
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.AgentConfiguration, CannedRights.View, CannedRights.Edit));
             ClientConfigForm tool = (ClientConfigForm)FormMain.GetTool("ClientConfigForm", false, true);
             try
             {
+                ruleset.SaveToDB();
                 using (ldPropertySheetDialog sheet = tool.CreateSheet(null))
                 {
                     sheet.Show();
@@ -184,7 +184,7 @@ namespace Tests.ClientConfig
             }
             finally
             {
-                CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM ClientConfig WHERE Name = ?", name);
+                ClientCfgPanelManager.DeleteConfiguration(name);
                 CyviViaDatabase.Get().ExecuteNonQueryP("DELETE FROM AlertRulesets WHERE Guid = ?", ruleset.Guid);
                 FormMain.GetTool("AlertForm", false, false)?.Dispose();
                 tool.Dispose();
