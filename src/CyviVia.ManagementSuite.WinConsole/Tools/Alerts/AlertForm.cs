@@ -7,10 +7,30 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Alerts
 {
     /// <summary>
     /// The alerting tool as the agent configuration's Alerting page reaches it by name: the core's alert
-    /// rulesets (AlertRulesets rows). Its ruleset editor is not in the repo.
+    /// rulesets (AlertRulesets rows), which its window lists by name. Its ruleset editor is not in the repo.
     /// </summary>
     public class AlertForm : ToolForm, IEventConfig
     {
+        private readonly System.Windows.Forms.ListBox _list = new System.Windows.Forms.ListBox();
+
+        public AlertForm()
+        {
+            Text = "Alert rulesets";
+            _list.Dock = System.Windows.Forms.DockStyle.Fill;
+            Controls.Add(_list);
+        }
+
+        protected override void OnInitialize()
+        {
+            base.OnInitialize();
+            OnRefresh();
+        }
+
+        protected override void OnRefresh()
+        {
+            _list.DataSource = GetEventConfigs();
+        }
+
         public ArrayList GetEventConfigs()
         {
             ArrayList configs = new ArrayList();
