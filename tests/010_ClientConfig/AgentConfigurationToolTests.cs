@@ -143,6 +143,7 @@ namespace Tests.ClientConfig
                 }
             }
         }
+
         [Fact]
         public void ARulesetAddedThroughAlertingsAddIsSavedAndShownWhenTheConfigurationIsReopened()
         {
