@@ -355,6 +355,7 @@ namespace CyviVia.DataServices
             Log.Debug("ReadDebugCoreConnect();");
 
             RegistryKey key = null;
+            lock (Registry.LocalMachine)
             try
             {
                 key = OpenCoreConnection("\\Local");
@@ -393,6 +394,10 @@ namespace CyviVia.DataServices
             Log.Debug("Read();");
 
 			RegistryKey key = null;
+            // Mono keeps one handler per key path for the whole process and drops it when any key
+            // of that path is closed, so a key that another thread still reads gives no values:
+            // the readers of these keys, here and in 091's DbConnection, take turns on the hive.
+            lock (Registry.LocalMachine)
             try
 			{
 				key = OpenCoreConnection("\\Local");

@@ -454,6 +454,7 @@ namespace CyviVia.ManagementSuite.Database
         {
             Log.Debug("ReadDebugCoreConnect();");
             RegistryKey key = null;
+            lock (Registry.LocalMachine)
             try
             {
                 // OpenCoreConnection opens nothing once server and user are filled, so the flag is
@@ -527,6 +528,9 @@ namespace CyviVia.ManagementSuite.Database
         {
             Log.Debug(String.Format("Read(string) - which connection = {0};",which_connection));
             RegistryKey key = null;
+            // Taken with 063's DbConnection: under Mono a key closed on one thread empties the
+            // same key that another thread still reads.
+            lock (Registry.LocalMachine)
             try
             {
                 Cursor.Current = Cursors.WaitCursor;

@@ -166,6 +166,7 @@ namespace InventoryCollector
             string deviceId, connection;
             if (!computer.TryGetValue("DeviceID", out deviceId))
                 return;
+            lock (Registry.LocalMachine) // in turn, as in 063's DbConnection: under Mono a key closed on one thread empties another's
             using (RegistryKey settings = Registry.LocalMachine.OpenSubKey(ConnectionKey))
             {
                 if (settings == null)

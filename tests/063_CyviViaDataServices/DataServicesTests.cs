@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
+using System.Linq;
+using System.Threading;
 using CyviVia.DataServices;
 using Xunit;
 
@@ -32,6 +35,31 @@ namespace Tests.CyviViaDataServices
                 Assert.False(helper.DoesColumnExist("KEYVALUE", "NO_SUCH_COLUMN"));
             }
             finally { helper.Dispose(); }
+        }
+
+        /// <summary>Half the threads read through 091's DbConnection, which reads the same keys.</summary>
+        [Fact]
+        public void Settings_read_here_and_by_091_on_several_threads_at_once_come_back_whole()
+        {
+            string expected = new DbConnection(Environment.MachineName).ConnectionString;
+            var read = new ConcurrentBag<string>();
+            Thread[] threads = Enumerable.Range(0, 8).Select(n => new Thread(() =>
+            {
+                for (int i = 0; i < 20; i++)
+                {
+                    try
+                    {
+                        read.Add(n % 2 == 0 ? new DbConnection(Environment.MachineName).ConnectionString
+                            : new CyviVia.ManagementSuite.Database.DbConnection(Environment.MachineName).ConnectionString);
+                    }
+                    catch (Exception e) { read.Add(e.GetType().Name); }
+                }
+            })).ToArray();
+            foreach (Thread t in threads) t.Start();
+            foreach (Thread t in threads) t.Join();
+
+            Assert.Equal(160, read.Count);
+            Assert.All(read, s => Assert.Equal(expected, s));
         }
 
         [Fact]
