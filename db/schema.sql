@@ -534,6 +534,10 @@ ALTER TABLE package ADD COLUMN IF NOT EXISTS returncodetemplate_idn int;
 ALTER TABLE query ADD COLUMN IF NOT EXISTS lastresolveddate timestamp;
 ALTER TABLE script ADD COLUMN IF NOT EXISTS name varchar(255);
 ALTER TABLE query ADD COLUMN IF NOT EXISTS guid varchar(255);
+-- a package names its prerequisite query by the query's Guid when it is saved again (074): a query made
+-- without one (083's SaveQuery, the console's Create query) gets one
+ALTER TABLE query ALTER COLUMN guid SET DEFAULT gen_random_uuid()::text;
+UPDATE query SET guid = gen_random_uuid()::text WHERE guid IS NULL;
 ALTER TABLE query ADD COLUMN IF NOT EXISTS revision int;
 ALTER TABLE query ADD COLUMN IF NOT EXISTS syncenabled int;
 ALTER TABLE query ADD COLUMN IF NOT EXISTS lastsavedby varchar(255);

@@ -1,6 +1,8 @@
 /*
  * How much of a record and its references a load or save takes in. Values combine as flags
- * (LateralsHack | Data); each caller's names are kept.
+ * (LateralsHack | Data); each caller's names are kept. The code also compares them as ordered
+ * levels (whatToSave >= References): SaveChildren, a package's save from its sheet, lies below
+ * References, which rewrites the package's query and template ids from the objects it holds.
  */
 using System;
 
@@ -28,9 +30,9 @@ namespace CyviVia.ManagementSuite.Data
 		Direct = 0x4,
 		OneLevel = Direct,
 		GUIDs = 0x8,
-		References = 0x10,
+		SaveChildren = 0x10,
+		References = 0x20,
 		GUIDsAndItems = GUIDs | References,
-		SaveChildren = 0x20,
 		OnlyChildren = SaveChildren,
 		Tree = SaveChildren | References,
 		Client = 0x40,

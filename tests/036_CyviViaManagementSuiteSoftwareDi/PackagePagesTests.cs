@@ -160,6 +160,46 @@ namespace Tests.SoftwareDistributionTools
         }
 
         [Fact]
+        public void APrerequisiteQueryMadeOnItsPageIsSavedShownKeptLimitsATasksDevicesAndIsClearedByNone()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy),
+                UmData.Definition(CannedPermissions.PublicQueries, CannedRights.EditPublic));
+            string device = Tools.Unique("PCQ"), deviceId, query = Tools.Unique("query");
+            int computer = TaskTests.NewComputer(device, out deviceId);
+            string file = System.IO.Path.Combine(Tools.NewFolder(), "setup.bat");
+            System.IO.File.WriteAllText(file, "echo probe");
+            var seen = new System.Collections.Generic.List<string>();
+            PackagePanelManager manager = SaveBatch(main.User.ID, file, seen, sheet =>
+            {
+                Prerequisites page = Page<Prerequisites>(sheet);
+                // Create query's editor: the query's name, then its filter.
+                ConsoleSession.WhenShown("Form", editor =>
+                {
+                    TextBox[] boxes = editor.Controls.OfType<TextBox>().OrderBy(b => b.Top).ToArray();
+                    boxes[0].Text = query;
+                    boxes[1].Text = "\"Computer\".\"Device Name\" = \"" + device + "\"";
+                    ((Button)editor.AcceptButton).PerformClick();
+                });
+                Find<Button>(page, "_createQueryButton").PerformClick();
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            int queryId = DB.db.ExecuteScalarP("SELECT Query_Idn FROM Query WHERE Name = ?", query);
+            Assert.Equal(queryId, new Package(DB.ConnectionString, manager.Id).PrereqQueryId);
+            int task = NewTask(main.User.ID, new Package(DB.ConnectionString, manager.Id));
+            Assert.Equal(new[] { computer }, TaskAllowedMachines.GetAllowedMachinesList(DB.ConnectionString, task));
+
+            // Saved again, first with the page left closed, then with it shown; then None is picked.
+            string shown = null;
+            Reopen(manager, seen, sheet => { });
+            Reopen(manager, seen, sheet => shown = Find<ComboBox>(Page<Prerequisites>(sheet), "chooseQueryComboBox").Text);
+            Assert.Equal(queryId, new Package(DB.ConnectionString, manager.Id).PrereqQueryId);
+            Reopen(manager, seen, sheet => Find<ComboBox>(Page<Prerequisites>(sheet), "chooseQueryComboBox").SelectedIndex = 0);
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.Equal(query, shown);
+            Assert.Equal(0, new Package(DB.ConnectionString, manager.Id).PrereqQueryId);
+        }
+
+        [Fact]
         public void AScriptPackagesExecutionEnvironmentIsSavedAndShownWhenItIsOpenedAgain()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));

@@ -30,15 +30,18 @@ namespace Tests.SoftwareDistributionTools
     [Collection("SuiteDatabase")]
     public class SoftwareDistributionToolsTests
     {
-        /// <summary>A push of a new package owned by the console user, with no targets yet.</summary>
-        internal static int NewTask(int owner)
+        /// <summary>A push of the package (none: a new one) owned by the console user, with no targets yet.</summary>
+        internal static int NewTask(int owner, Package package = null)
         {
-            Package package = new Package(DB.ConnectionString);
-            package.Name = Tools.Unique("swd");
-            package.Type = TYPES.GENERIC_EXE;
-            package.PrimaryFile = typeof(SoftwareDistributionToolsTests).Assembly.Location;
-            package.ConsoleUserIdn = owner;
-            package.CommitNoValidate();
+            if (package == null)
+            {
+                package = new Package(DB.ConnectionString);
+                package.Name = Tools.Unique("swd");
+                package.Type = TYPES.GENERIC_EXE;
+                package.PrimaryFile = typeof(SoftwareDistributionToolsTests).Assembly.Location;
+                package.ConsoleUserIdn = owner;
+                package.CommitNoValidate();
+            }
             DeliveryMethod method = new DeliveryMethod(DB.ConnectionString);
             method.Name = Tools.Unique("push");
             method.Type = DELIVERY_METHODS.PUSH;
