@@ -124,8 +124,8 @@ namespace CyviVia.SWD.Package.Business
 		}
 
 		/// <summary>
-		/// Copies only PACKAGE_IDN, Name and TYPE from each row, with -1 for missing numbers.
-		/// Description and owner fields are not filled from the row. An empty table gives an empty
+		/// Copies only PACKAGE_IDN, Name and TYPE from each row, with -1 for missing numbers, and the
+		/// owner's id. The description is not filled from the row. An empty table gives an empty
 		/// array.
 		/// </summary>
 		private static PackageSummary[] DataTableToSummaries(DataTable table)
@@ -137,6 +137,7 @@ namespace CyviVia.SWD.Package.Business
 				package.ID = RowHelper.GetInt(row, "PACKAGE_IDN",-1);
 				package.Name = RowHelper.GetString(row, "Name");
 				package.Type = RowHelper.GetInt(row, "TYPE",-1);
+				package.OwnerID = RowHelper.GetIntNullable(row, "ConsoleUser_Idn", null);
 				list.Add( new PackageSummary( package ) );
 			}
 			return list.ToArray();
