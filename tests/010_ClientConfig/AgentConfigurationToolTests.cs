@@ -14,6 +14,7 @@ using CyviVia.ManagementSuite.ldPropertySheet;
 using CyviVia.ManagementSuite.AlertBiz;
 using CyviVia.ManagementSuite.PanelObjectInterface;
 using CyviVia.ManagementSuite.WinConsole;
+using CyviVia.ManagementSuite.WinConsole.Tools;
 using CyviVia.ManagementSuite.WinConsole.Tools.Alerts;
 using CyviVia.ManagementSuite.UserManagement.Common;
 using Tests.UserManagementBusiness;
@@ -46,7 +47,7 @@ namespace Tests.ClientConfig
         /// OK on the sheet, closing the messages shown meanwhile: this process maps no Windows paths (MONO_IOMAP),
         /// so the Standard configuration page finds no core certificate in \\<core>\LDLOGON and says so.
         /// </summary>
-        internal static void ClickOk(ldPropertySheetDialog sheet)
+        private static void ClickOk(ldPropertySheetDialog sheet)
         {
             using (Timer closer = new Timer())
             {
@@ -215,6 +216,60 @@ namespace Tests.ClientConfig
                 object items = typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list);
                 typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(items, new object[] { EventArgs.Empty });
                 Assert.False(opened);
+            }
+        }
+
+        private const string CustomVariables = "02a6bb4d-56b9-407b-aafa-934039c5238f";
+        private const string WindowsFirewall = "1db40ba4-72d1-466a-8924-171616e231f1";
+
+        private static ComboBox Settings(ldPropertySheetDialog sheet, string page)
+        {
+            return (ComboBox)((Control)sheet.Panels["ClientConfig." + page]).Controls.Find("comboBoxSettings", true)[0];
+        }
+
+        [Fact]
+        public void BehaviorsPickedOnCustomVariablesAndFirewallAreSavedWithTheConfigurationAndShownAgain()
+        {
+            string name = "i61 behaviors " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            try
+            {
+                using (ClientConfigForm tool = new ClientConfigForm())
+                {
+                    using (ldPropertySheetDialog sheet = tool.CreateSheet(null))
+                    {
+                        sheet.Show();
+                        sheet.Controls.Find("configurationName", true)[0].Text = name;
+                        Control page = (Control)sheet.Panels["ClientConfig.CustomVariables"];
+                        sheet.SelectPanel((PanelObject)page);
+                        Assert.Contains(CustomVariables, Settings(sheet, "CustomVariables").Items.Cast<AgentBehaviorItem>().Select(i => i.BehaviorValue));
+                        Settings(sheet, "CustomVariables").SelectedIndex = -1;
+
+                        // Configure... opens the tool on custom variables; the behavior picked there is selected on the page.
+                        ConsoleSession.WhenShown("PatchForm", picker =>
+                        {
+                            ListView behaviors = ConsoleSession.Find<ListView>(picker);
+                            Assert.DoesNotContain(WindowsFirewall, behaviors.Items.Cast<ListViewItem>().Select(i => (string)i.Tag));
+                            behaviors.Items.Cast<ListViewItem>().Single(i => (string)i.Tag == CustomVariables).Selected = true;
+                            ((Button)picker.AcceptButton).PerformClick();
+                        });
+                        ((Button)page.Controls.Find("buttonConfigure", true)[0]).PerformClick();
+                        Assert.Equal(CustomVariables, Settings(sheet, "CustomVariables").SelectedValue);
+
+                        Settings(sheet, "Firewall").SelectedValue = WindowsFirewall;
+                        ClickOk(sheet);
+                    }
+
+                    using (ldPropertySheetDialog sheet = tool.CreateSheet(name))
+                    {
+                        sheet.Show();
+                        Assert.Equal(CustomVariables, Settings(sheet, "CustomVariables").SelectedValue);
+                        Assert.Equal(WindowsFirewall, Settings(sheet, "Firewall").SelectedValue);
+                    }
+                }
+            }
+            finally
+            {
+                ClientCfgPanelManager.DeleteConfiguration(name);
             }
         }
     }

@@ -20,10 +20,10 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Alerts
             Controls.Add(_list);
         }
 
-        protected override void OnInitialize()
+        protected override void OnLoad(System.EventArgs e)
         {
-            base.OnInitialize();
             OnRefresh();
+            base.OnLoad(e);
         }
 
         protected override void OnRefresh()
