@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.PatchBiz;
+using CyviVia.ManagementSuite.PatchBiz.AgentBehaviors;
 using Xunit;
 
 namespace Tests.PatchBiz
@@ -18,6 +20,14 @@ namespace Tests.PatchBiz
             Assert.False(GlobalBiz.CyviViaAVIsLicensed);
             Assert.Equal(0, PatchSettings.GetIntValue("AVAlertMask", 5));
             Assert.True(DB.db.ExecuteScalarP("SELECT COUNT(*) FROM AgentBehavior WHERE BehaviorType = ?", (int)BehaviorTypeEnum.EndpointSecurity) > 0);
+            List<string> names = new List<string>();
+            foreach (BehaviorTypeEnum type in new[] { BehaviorTypeEnum.Agent, BehaviorTypeEnum.Compliance, BehaviorTypeEnum.AntiVirus })
+            {
+                AgentBehavior made = AgentBehavior.FindWithGuid(type, AgentBehavior.GetDefaultBehaviorID(type));
+                made.Delete();
+                names.Add(made.Name);
+            }
+            Assert.All(names, name => Assert.DoesNotContain("String not found", name));
         }
     }
 }
