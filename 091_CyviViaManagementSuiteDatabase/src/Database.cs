@@ -573,7 +573,7 @@ namespace CyviVia.ManagementSuite.Database
 
         public static int DateTimeToTimeT(DateTime dateTime)
         {
-            return (int)(dateTime.ToUniversalTime() - Epoch).TotalSeconds;
+            return (int)Math.Max(0, (dateTime.ToUniversalTime() - Epoch).TotalSeconds);
         }
 
         /// <summary>

@@ -155,6 +155,20 @@ namespace Tests.ManagementSuiteDatabase
         }
 
         [Fact]
+        public void ATaskWithoutRunTimesKeepsThemEmptyWhenItsStatusIsSet()
+        {
+            int taskId = NewTask(0, 0);
+            TASK_DATA task = Find(taskId);
+            task.timeNextStart = 0;
+            Assert.True(_api.ModifyTask(task));
+
+            // As the example task host stores a run's answered status.
+            Assert.True(_api.SetTaskStatus(taskId, STATUS.DONE));
+
+            Assert.Equal(1, _db.ExecuteScalarP("select count(*) from LD_TASK where LD_TASK_IDN = ? and NEXT_START is null and LAST_START is null", taskId));
+        }
+
+        [Fact]
         public void AScopedOwnerSeesOnlyTheDevicesOfItsScopesAndUnmanagedOnes()
         {
             int taskId = NewTask(0, 0);
