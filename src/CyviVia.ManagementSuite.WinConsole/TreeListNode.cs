@@ -172,11 +172,16 @@ namespace CyviVia.ManagementSuite.WinConsole
             get { return SelectedNodes.Count; }
         }
 
-        /// <summary>The UniqueQualifier of each node from the root down, separated by backslashes.</summary>
+        /// <summary>
+        /// The UniqueQualifier of each node from the root down, separated by backslashes; a node shown only in a
+        /// list has the path of the node whose list shows it, the folder a tool selects again to show it.
+        /// </summary>
         public string FullyQualifiedPath
         {
             get
             {
+                if (base.Parent == null && _listParent != null)
+                    return _listParent.FullyQualifiedPath;
                 TreeListNode parent = Parent as TreeListNode;
                 return parent == null ? UniqueQualifier : parent.FullyQualifiedPath + "\\" + UniqueQualifier;
             }

@@ -147,6 +147,47 @@ namespace Tests.SoftwareDistributionTools
         }
 
         [Fact]
+        public void AMethodReopenedFromItsRowAfterAnOkShowsTheValuesOfThatOkAndASecondOkKeepsThem()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
+            int id = SaveNew(DELIVERY_METHODS.PUSH, main.User.ID, sheet => { });
+            DeliveryMethod method = new DeliveryMethod(DB.ConnectionString, id);
+            Assert.True(method.HideAllFeedback);
+            main.Show();
+            Form tool = FormMain.GetTool("DeliveryMethodForm", true, true);
+            try
+            {
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                TreeListNode mine = control.TreeView.Nodes[0].Nodes.OfType<TreeListNode>().Single(n => n.Text == "My delivery methods");
+                mine.Expand();
+                control.TreeView.SelectedNode = mine.Nodes.OfType<TreeListNode>().Single(n => n.Text == "Push");
+                DeliveryMethodNode row = (DeliveryMethodNode)control.ListView.Items.Cast<WinConsoleListViewItem>().Single(i => i.Text == method.Name).TreeNode;
+                // As the row's Properties opens the sheet (DeliveryMethodForm.EditDeliveryMethod with the row's path) and goes on
+                // after OK: the tree read again and the method selected by that path.
+                string path = row.FullyQualifiedPath;
+                Edit(row.Method, sheet => { Page<FeedbackAndTiming>(sheet).FeedbackEnabled = true; Press(sheet, "okButton"); });
+                DeliveryMethodsRootNode.RootNode.Refresh();
+                DeliveryMethodsRootNode.RootNode.SelectDeliveryMethod(path, row.Method);
+                bool shown = false;
+                Edit(((DeliveryMethodNode)Assert.Single(control.ListView.SelectedNodes.Cast<TreeListNode>())).Method, sheet =>
+                {
+                    shown = Page<FeedbackAndTiming>(sheet).FeedbackEnabled;
+                    Press(sheet, "okButton");
+                });
+                Assert.True(shown);
+                Assert.False(new DeliveryMethod(DB.ConnectionString, id).HideAllFeedback);
+            }
+            finally
+            {
+                tool.Dispose();
+                main.Close();
+                method.Delete();
+                // The schema's trigger copies a method into DeliveryMethod on save only; its copy goes here.
+                DB.db.ExecuteNonQueryP("DELETE FROM DeliveryMethod WHERE DeliveryMethod_Idn = ?", id);
+            }
+        }
+
+        [Fact]
         public void AMulticastMethodsLimitsAreSavedAndShownAgain()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
