@@ -20,7 +20,7 @@ using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
 
 namespace Tests.SoftwareDistributionTools
 {
-    /// <summary>The script tool's scripts scheduled on the scheduled tasks tool, and a package's delete question; needs the database and an X display.</summary>
+    /// <summary>The script tool's scripts scheduled on the scheduled tasks tool, a package's delete question and a package group's Add packages; needs the database and an X display.</summary>
     [Collection("SuiteDatabase")]
     public class ScriptAndDeleteTests
     {
@@ -31,6 +31,18 @@ namespace Tests.SoftwareDistributionTools
             Assert.True(button.Enabled, field);
             typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button.Parent, new object[] { new ToolBarButtonClickEventArgs(button) });
             return button;
+        }
+
+        /// <summary>A stored executable package of the console user's.</summary>
+        private static Package NewPackage(int owner)
+        {
+            Package package = new Package(DB.ConnectionString);
+            package.Name = Tools.Unique("swd");
+            package.Type = TYPES.GENERIC_EXE;
+            package.PrimaryFile = typeof(ScriptAndDeleteTests).Assembly.Location;
+            package.ConsoleUserIdn = owner;
+            package.CommitNoValidate();
+            return package;
         }
 
         [Fact]
@@ -80,12 +92,7 @@ namespace Tests.SoftwareDistributionTools
         public void APackageDeletedFromThePackageToolIsAskedForByNameAndGoneAfterYes()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
-            Package package = new Package(DB.ConnectionString);
-            package.Name = Tools.Unique("swd");
-            package.Type = TYPES.GENERIC_EXE;
-            package.PrimaryFile = typeof(ScriptAndDeleteTests).Assembly.Location;
-            package.ConsoleUserIdn = main.User.ID;
-            package.CommitNoValidate();
+            Package package = NewPackage(main.User.ID);
             main.Show();
             PackageManagerForm tool = (PackageManagerForm)FormMain.GetTool("PackageManagerForm", true, true);
             try
@@ -113,6 +120,49 @@ namespace Tests.SoftwareDistributionTools
             {
                 tool.Dispose();
                 main.Close();
+            }
+        }
+
+        [Fact]
+        public void PackagesAddedToAGroupWithAddPackagesAreListedThereAndNoLongerInTheGroupTheyLeft()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            Package[] packages = { NewPackage(main.User.ID), NewPackage(main.User.ID) };
+            main.Show();
+            PackageManagerForm tool = (PackageManagerForm)FormMain.GetTool("PackageManagerForm", true, true);
+            PackageGroup group = null;
+            try
+            {
+                // Both packages listed in My packages, then a new group of it picks them with its Add packages...
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                PackageGroup myPackages = control.TreeView.Nodes[0].Nodes.OfType<PackageGroup>().Single(n => n.Text == "My packages");
+                foreach (Package package in packages)
+                    myPackages.NewMember(new PackageNode(PackageSummary.GetInstance(package)));
+                myPackages.Refresh();
+                control.TreeView.SelectedNode = myPackages;
+                group = (PackageGroup)myPackages.NewGroup(Tools.Unique("group"));
+                control.TreeView.SelectedNode = group;
+                string[] names = packages.Select(p => p.Name).OrderBy(n => n).ToArray();
+                ConsoleSession.WhenShown("AddMemberForm", picker =>
+                {
+                    foreach (ListViewItem item in ConsoleSession.Find<WinConsoleListView>(picker).Items)
+                        item.Selected = names.Contains(item.Text);
+                    picker.DialogResult = DialogResult.OK;
+                });
+                Assert.True(WinConsoleContextMenu.Create(new TreeListNodeCollection(group), null).Execute("MenuItem.AddPackageToGroup"));
+
+                Assert.Equal(names, control.ListView.Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n));
+                control.TreeView.SelectedNode = myPackages;
+                Assert.Empty(control.ListView.Items.Cast<ListViewItem>().Select(i => i.Text).Intersect(names));
+            }
+            finally
+            {
+                tool.Dispose();
+                main.Close();
+                if (group != null)
+                    group.ECustomGroup.Delete();
+                foreach (Package package in packages)
+                    package.Delete();
             }
         }
     }

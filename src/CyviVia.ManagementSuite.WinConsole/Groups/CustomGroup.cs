@@ -73,7 +73,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
             get { return _eCustomGroup; }
         }
 
-        /// <summary>The member nodes, read on first use.</summary>
+        /// <summary>The member nodes, read on first use and each time the list shows them.</summary>
         public ArrayList Items
         {
             get
@@ -172,6 +172,9 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
                 if (node is CustomGroup)
                     items.Add(node);
             }
+            // Each showing lists the members as stored (a package Add packages moved leaves the list of its old group).
+            _items = null;
+            _eCustomGroup.Members = null;
             items.AddRange(Items);
         }
 
