@@ -1,7 +1,9 @@
 /*
- * One open connection to the core database and the statements the data layer runs on it. SQL
- * takes positional ? markers filled from the given values in order. Every statement joins the
- * transaction opened by BeginTransaction until it is committed or rolled back. Inserts return the
+ * Connections to the core database, one a thread, and the statements the data layer runs on them:
+ * the thread that made the object runs its statements on the connection opened then, any other
+ * thread on one of its own opened on its first statement. SQL takes positional ? markers filled
+ * from the given values in order. Every statement joins the transaction that its thread opened by
+ * BeginTransaction until it is committed or rolled back. Inserts return the
  * identity of the new row; updates, deletes and single-row reads key on the table's <Table>_Idn
  * column unless another column is named. Schema files are created and dropped through the data
  * service's schema component.
@@ -13,6 +15,7 @@ using System.Data.OleDb;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using CyviVia.DataServices;
 using CyviVia.ManagementSuite.Diagnostics;
 
@@ -30,9 +33,9 @@ namespace CyviVia.ManagementSuite.Database
         private readonly string _database;
         private readonly string _user;
         private readonly string _password;
-        private OleDbConnection _connection;
-        private OleDbTransaction _transaction;
-        private int _transactionDepth;
+        private ThreadLocal<OleDbConnection> _connection;
+        private readonly ThreadLocal<OleDbTransaction> _transaction = new ThreadLocal<OleDbTransaction>();
+        private readonly ThreadLocal<int> _transactionDepth = new ThreadLocal<int>();
         private string _coreName;
         private OleDbConnection _dataServiceConnection;
         private IDatabase _dataService;
@@ -48,8 +51,15 @@ namespace CyviVia.ManagementSuite.Database
             if (String.IsNullOrEmpty(_coreName))
                 _coreName = Environment.MachineName;
             Timeout = 30;
-            _connection = new OleDbConnection(ConnectionString);
-            _connection.Open();
+            _connection = new ThreadLocal<OleDbConnection>(OpenConnection);
+            _connection.Value = OpenConnection();
+        }
+
+        private OleDbConnection OpenConnection()
+        {
+            OleDbConnection connection = new OleDbConnection(ConnectionString);
+            connection.Open();
+            return connection;
         }
 
         public static ILog Log
@@ -62,7 +72,13 @@ namespace CyviVia.ManagementSuite.Database
             }
         }
 
-        public OleDbConnection Connection { get { return _connection; } }
+        /// <summary>
+        /// This thread's connection, or null once it has closed (CyviViaDatabase.Get then opens anew).
+        /// </summary>
+        public OleDbConnection Connection
+        {
+            get { return _connection != null && _connection.Value.State == ConnectionState.Open ? _connection.Value : null; }
+        }
 
         public string ConnectionString
         {
@@ -170,7 +186,7 @@ namespace CyviVia.ManagementSuite.Database
             get
             {
                 if (_dataService == null)
-                    _dataService = DBProvider.GetDatabaseInstance(_dataServiceConnection ?? _connection, _coreName);
+                    _dataService = DBProvider.GetDatabaseInstance(_dataServiceConnection ?? _connection.Value, _coreName);
                 return _dataService;
             }
         }
@@ -205,27 +221,27 @@ namespace CyviVia.ManagementSuite.Database
         /// </summary>
         public void BeginTransaction()
         {
-            if (_transactionDepth == 0)
-                _transaction = _connection.BeginTransaction();
-            _transactionDepth++;
+            if (_transactionDepth.Value == 0)
+                _transaction.Value = _connection.Value.BeginTransaction();
+            _transactionDepth.Value++;
         }
 
         public void CommitTransaction()
         {
-            if (_transactionDepth > 0 && --_transactionDepth == 0)
+            if (_transactionDepth.Value > 0 && --_transactionDepth.Value == 0)
             {
-                _transaction.Commit();
-                _transaction = null;
+                _transaction.Value.Commit();
+                _transaction.Value = null;
             }
         }
 
         public void RollbackTransaction()
         {
-            if (_transactionDepth > 0)
+            if (_transactionDepth.Value > 0)
             {
-                _transactionDepth = 0;
-                _transaction.Rollback();
-                _transaction = null;
+                _transactionDepth.Value = 0;
+                _transaction.Value.Rollback();
+                _transaction.Value = null;
             }
         }
 
@@ -234,7 +250,7 @@ namespace CyviVia.ManagementSuite.Database
         /// </summary>
         public void AbortTransaction()
         {
-            if (_transaction != null)
+            if (_transaction.Value != null)
                 RollbackTransaction();
         }
 
@@ -246,7 +262,7 @@ namespace CyviVia.ManagementSuite.Database
         {
             // The suite's date token, as its SQL formatter turns it for SQL Server.
             sql = sql.Replace("#CURRENT_DATE#", "GETDATE()");
-            OleDbCommand command = new OleDbCommand(sql, _connection, _transaction);
+            OleDbCommand command = new OleDbCommand(sql, _connection.Value, _transaction.Value);
             command.CommandTimeout = Timeout;
             // Callers also hand the values as one array (an ArrayList's ToArray(Type)).
             object[] values = parameters as object[];
@@ -549,13 +565,13 @@ namespace CyviVia.ManagementSuite.Database
         {
             using (OleDbDataAdapter adapter = new OleDbDataAdapter())
             {
-                insertCommand.Connection = _connection;
-                insertCommand.Transaction = _transaction;
+                insertCommand.Connection = _connection.Value;
+                insertCommand.Transaction = _transaction.Value;
                 adapter.InsertCommand = insertCommand;
                 if (updateCommand != null)
                 {
-                    updateCommand.Connection = _connection;
-                    updateCommand.Transaction = _transaction;
+                    updateCommand.Connection = _connection.Value;
+                    updateCommand.Transaction = _transaction.Value;
                     adapter.UpdateCommand = updateCommand;
                 }
                 adapter.Update(table);
@@ -596,7 +612,7 @@ namespace CyviVia.ManagementSuite.Database
 
         public void Dispose()
         {
-            if (_transaction != null)
+            if (_transaction.Value != null)
                 AbortTransaction();
             if (_dataService != null)
             {
@@ -605,6 +621,9 @@ namespace CyviVia.ManagementSuite.Database
             }
             if (_connection != null)
             {
+                // Other threads' connections go back to the pool when they are collected.
+                if (_connection.IsValueCreated)
+                    _connection.Value.Dispose();
                 _connection.Dispose();
                 _connection = null;
             }

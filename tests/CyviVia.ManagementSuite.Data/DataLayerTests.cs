@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using CyviVia.ManagementSuite.Data;
 using Microsoft.Win32;
 using Xunit;
@@ -58,6 +61,47 @@ namespace Tests.ManagementSuiteData
 
             DB.Delete(loaded);
             Assert.Null(DB.LoadWithID<ScopeRecord>(DBLoadSaveLevel.Properties, id));
+        }
+
+        /// <summary>Web requests at once read through DB.db on the pool's threads, none handed a connection string.</summary>
+        [Fact]
+        public void StatementsOnSeveralThreadsAtOnceNeitherFailNorJoinAnotherThreadsTransaction()
+        {
+            string name = "data-test-" + Guid.NewGuid().ToString("N");
+            const string count = "SELECT COUNT(*) FROM Scope WHERE Name = ?";
+            var inserted = new ManualResetEventSlim();
+            var errors = new ConcurrentBag<string>();
+            var seen = new ConcurrentBag<int>();
+            Thread[] threads = Enumerable.Range(0, 8).Select(n => new Thread(() =>
+            {
+                try
+                {
+                    if (n == 0)
+                    {
+                        DB.db.BeginTransaction();
+                        DB.Save(new ScopeRecord { Name = name, ScopeType = 7 });
+                        inserted.Set();
+                        for (int i = 0; i < 20; i++)
+                            Assert.Equal(1, DB.db.ExecuteScalarP(count, name));
+                        DB.db.RollbackTransaction();
+                    }
+                    else
+                    {
+                        inserted.Wait(TimeSpan.FromSeconds(30));
+                        for (int i = 0; i < 20; i++)
+                            seen.Add(DB.db.ExecuteScalarP(count, name));
+                    }
+                }
+                catch (Exception e) { errors.Add(e.Message); }
+                finally { inserted.Set(); }
+            })).ToArray();
+            foreach (Thread t in threads) t.Start();
+            foreach (Thread t in threads) t.Join();
+            DB.db.ExecuteNonQueryP("DELETE FROM Scope WHERE Name = ?", name);
+
+            Assert.Empty(errors);
+            Assert.Equal(140, seen.Count);
+            Assert.All(seen, c => Assert.Equal(0, c));
         }
 
         [Fact]
