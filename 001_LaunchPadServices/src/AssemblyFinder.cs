@@ -30,7 +30,11 @@ namespace LaunchPad.Services
                 {
                     return;
                 }
-                object defaultValue = setupKey.GetValue("LdmainPath");
+                object defaultValue;
+                using (setupKey)
+                {
+                    defaultValue = setupKey.GetValue("LdmainPath");
+                }
                 if (null == defaultValue)
                 {
                     return;
