@@ -600,9 +600,9 @@ namespace LaunchPad.Services
                         var drmanapiclass = new drmanapiclassClass();
                         string szPassword = drmanapiclass.DecryptPassword(ldapServer.password);
 
-                        var dirEntry = new DirectoryEntry(ldapServer.LDAPServer, szUserName, szPassword);
-
-                        var searcher = new DirectorySearcher(dirEntry);
+                        using (var dirEntry = new DirectoryEntry(ldapServer.LDAPServer, szUserName, szPassword))
+                        using (var searcher = new DirectorySearcher(dirEntry))
+                        {
 
                         // The default filter matches person-category user objects and all groups.
                         string szSearch = "(|(&(objectClass=user)(objectCategory=person))(objectClass=group))";
@@ -623,7 +623,7 @@ namespace LaunchPad.Services
                         searcher.SizeLimit = MaxNumberOfReturnedADUsers;
                         searcher.PageSize = int.MaxValue;
 
-                        var searchResultCollection = searcher.FindAll();
+                        using (var searchResultCollection = searcher.FindAll())
 
                         if (null != searchResultCollection) 
                         {
@@ -660,6 +660,7 @@ namespace LaunchPad.Services
 
                                 users.Add(user);
                             }
+                        }
                         }
                     }
                     catch (Exception)
