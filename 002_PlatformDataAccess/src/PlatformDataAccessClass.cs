@@ -329,7 +329,7 @@ namespace PlatformDataAccess
             // based on the certificates collected from the profiles and deliver that
             if (bi.Sign || bi.Encrypt)
             {
-                if(Certificates.Count > 0)
+                if(certs.Count > 0)
                 {
                     var pCerts = new ProfileInfo();
                     pCerts.Payloads.AddRange(certs.Values);
