@@ -17,6 +17,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.Controls
     {
         #region Private Members
         private bool IsMinimalView { get; set; }
+        private System.Drawing.Point _groupBoxFullViewLocation;
         ComputerWithNoGroupMenuOptions _internalDevice;
         private ComputerWithNoGroupMenuOptions InternalDevice 
         { 
@@ -53,6 +54,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.Controls
         private DeviceSelection()
         {
             this.InitializeComponent();
+            _groupBoxFullViewLocation = this.groupBoxReplicatorAttributes.Location;
             FullView();
         }
         #endregion
@@ -143,6 +145,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.Controls
             this.panelAvailableComputers.Visible = true;
             this.groupBoxReplicatorAttributes.Enabled = true;
             this.groupBoxReplicatorAttributes.Visible = true;
+            this.groupBoxReplicatorAttributes.Location = _groupBoxFullViewLocation;
             IsMinimalView = false;
             EnableDisableButtons();
         }
