@@ -136,8 +136,15 @@ namespace CyviVia.ManagementSuite.FileReplUI
 			// Stops the refresh timer while the jobs load and starts it again afterwards, even if
 			// it was stopped before the call.
 			FileReplForm.CurrentInstance.timerRefresh.Stop();
-			List<JobNode> jobs = GetJobs(JobType);
-			FileReplForm.CurrentInstance.timerRefresh.Start();
+			List<JobNode> jobs;
+			try
+			{
+				jobs = GetJobs(JobType);
+			}
+			finally
+			{
+				FileReplForm.CurrentInstance.timerRefresh.Start();
+			}
 			return jobs;
 		}
 
@@ -153,14 +160,19 @@ namespace CyviVia.ManagementSuite.FileReplUI
 
 			List<JobNode> items = new List<JobNode>();
 
-			List<FileReplJob> jobs = FileReplJob.Load(jobType);
-			foreach (FileReplJob job in jobs)
+			try
 			{
-				JobNode item = new JobNode(jobType, job);
-				items.Add(item);
+				List<FileReplJob> jobs = FileReplJob.Load(jobType);
+				foreach (FileReplJob job in jobs)
+				{
+					JobNode item = new JobNode(jobType, job);
+					items.Add(item);
+				}
 			}
-
-			Cursor.Current = cSave;
+			finally
+			{
+				Cursor.Current = cSave;
+			}
 			return items;
 		}
 
@@ -214,6 +226,10 @@ namespace CyviVia.ManagementSuite.FileReplUI
 
 		internal void HandleCancel(object sender, EventArgs e)
 		{
+			WinconsoleEventArgs wcevent = e as WinconsoleEventArgs;
+			if (wcevent == null || wcevent.bFirstHandler == false)
+				return;
+
 			DialogResult result = MessageBox.Show( Strings.Prompt_CancelJobs, Strings.Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
 			if(result != DialogResult.Yes)
 				return;
