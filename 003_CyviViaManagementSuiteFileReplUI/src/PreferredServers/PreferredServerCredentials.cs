@@ -400,6 +400,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
 				this.TestMode = testForm.TestMode;
 				this.HttpTestUri = testForm.TestUri;
 			}
+			testForm.Dispose();
 		}
 
 		/// <summary>
