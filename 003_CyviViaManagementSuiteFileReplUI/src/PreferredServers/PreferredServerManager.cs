@@ -366,9 +366,18 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
             }
 
 
-            // Commit catches and logs its own exceptions, so execution always continues to the
-            // replicator save below.
-            this.Commit();
+            // Commit logs and rethrows its exceptions; a failed commit keeps the dialog open with
+            // the message at the top.
+            try
+            {
+                this.Commit();
+            }
+            catch (Exception err)
+            {
+                this.TitleSheetControl.ErrorMessage = err.Message;
+                Cursor.Current = holdCursor;
+                return false;
+            }
 
             //save replicator settings once the preferred server has been committed
             if ( this.CurrentPreferredServer.Replicator_Idn is int && ((int)this.CurrentPreferredServer.Replicator_Idn) > 0)
@@ -480,6 +489,10 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
         {
             // Drops the dialog reference so the next Dialog access builds a new one; GC.Collect
             // forces an immediate full collection.
+            if (this._dialog != null)
+            {
+                this._dialog.Dispose();
+            }
             this.Dialog = null;
             GC.Collect();
         }
@@ -581,7 +594,7 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
             //get the mouse to wait...the user gets tired
             Cursor holdCursor = Cursor.Current;
             // Copies every panel value onto the server and commits it; an exception anywhere
-            // inside is logged, not rethrown, and the cursor is restored either way.
+            // inside is logged and rethrown, and the cursor is restored either way.
             Cursor.Current = Cursors.WaitCursor;
 
             try
@@ -623,8 +636,10 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
             }
             catch (Exception err)
             {
-                // Only the message is logged; OnOk receives no signal that the commit failed.
+                // The message is logged and the exception is passed on to OnOk.
                 RollingLog.Log(err.Message);
+                Cursor.Current = holdCursor;
+                throw;
             }
 
             //ensure we restore the user's cursor
