@@ -300,9 +300,11 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
             // UNCShare is empty too.
             UNCShareInfo info = new UNCShareInfo(string.Empty, Username, Password);
 
-            PreferredServerPathsTest tester = new PreferredServerPathsTest(Manager, info);
-            // Modal, so this returns only after the test dialog closes.
-            tester.ShowDialog();
+            using (PreferredServerPathsTest tester = new PreferredServerPathsTest(Manager, info))
+            {
+                // Modal, so this returns only after the test dialog closes.
+                tester.ShowDialog();
+            }
         }
 
         private void PreferredServerPushCredentials_Load(object sender, EventArgs e)
