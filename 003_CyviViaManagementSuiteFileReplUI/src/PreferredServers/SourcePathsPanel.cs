@@ -423,9 +423,10 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
 
 			foreach (SourcePathNode path in paths)
 			{
-                path.ListView = this.includedSourcePaths;
-                availableSourcePaths.AddItem(path);
                 includedSourcePaths.RemoveItem(path);
+
+                path.ListView = this.availableSourcePaths;
+                availableSourcePaths.AddItem(path);
             }
 
             // adjust included selected item appropriately
