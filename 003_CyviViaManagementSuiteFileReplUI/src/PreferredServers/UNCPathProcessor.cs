@@ -78,22 +78,10 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
         }
 
         /// <summary>
-        /// First segment of the derived path, e.g. folder for folder\bin, or empty when there is no
-        /// path.
+        /// Set by CreateTestDirectory to the first folder of the derived path that did not exist,
+        /// e.g. \\PS\data\folder\bin when only folder existed, or \\PS\data\folder when neither did.
         /// </summary>
-        private string RootUncDerivedPath
-        {
-            get
-            {
-                if (String.IsNullOrEmpty(Container.UNCDerivedPath))
-                    return String.Empty;
-
-                String[] directories = Container.UNCDerivedPath.Split('\\');
-                if (directories.Length < 1)
-                    return String.Empty;
-                return directories[0];
-            }
-        }
+        private string CreatedPath { get; set; }
 
         private string Message { get; set; }
         /// <summary>
@@ -149,7 +137,16 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
                 this.DirectoryAlreadyExists = System.IO.Directory.Exists(fullPath);
 
                 if (!this.DirectoryAlreadyExists)
+                {
+                    this.CreatedPath = this.Container.UNCDerivedShare;
+                    foreach (string directory in Container.UNCDerivedPath.Split('\\'))
+                    {
+                        this.CreatedPath += "\\" + directory;
+                        if (!System.IO.Directory.Exists(this.CreatedPath))
+                            break;
+                    }
                     System.IO.Directory.CreateDirectory(fullPath);
+                }
             }
             catch (Exception e)
             {
@@ -165,10 +162,9 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
                 if (String.IsNullOrEmpty(UncDerivedPath))
                     return;
 
-                // Recursively deletes the folder under the share named by the first path segment,
-                // e.g. \\PS\data\folder for folder\bin.
+                // Recursively deletes the folders this run created, and only those.
                 if (!this.DirectoryAlreadyExists)
-                    System.IO.Directory.Delete(UncDerivedShare + "\\" + this.RootUncDerivedPath, true);
+                    System.IO.Directory.Delete(this.CreatedPath, true);
             }
             catch (Exception e)
             {
@@ -181,13 +177,15 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
         {
             try
             {
-                TextWriter writer = new StreamWriter(this.TestFile);
-                // The line written is the current time, so the file is not empty after a
-                // successful write.
-                TextWriter.Synchronized(writer).WriteLine(DateTime.Now);
+                using (TextWriter writer = new StreamWriter(this.TestFile))
+                {
+                    // The line written is the current time, so the file is not empty after a
+                    // successful write.
+                    TextWriter.Synchronized(writer).WriteLine(DateTime.Now);
 
-                writer.Close();
-                writer.Dispose();
+                    writer.Close();
+                    writer.Dispose();
+                }
             }
             catch (Exception e)
             {
@@ -201,11 +199,14 @@ namespace CyviVia.ManagementSuite.FileReplUI.PreferredServers
         {
             try
             {
-                TextReader reader = new StreamReader(this.TestFile);
-                String testRecord = TextReader.Synchronized(reader).ReadLine();
+                String testRecord;
+                using (TextReader reader = new StreamReader(this.TestFile))
+                {
+                    testRecord = TextReader.Synchronized(reader).ReadLine();
 
-                reader.Close();
-                reader.Dispose();
+                    reader.Close();
+                    reader.Dispose();
+                }
 
                 // An empty first line counts as a read failure.
                 if (String.IsNullOrEmpty(testRecord))
