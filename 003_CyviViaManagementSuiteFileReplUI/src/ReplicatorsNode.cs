@@ -121,15 +121,17 @@ namespace CyviVia.ManagementSuite.FileReplUI
                             continue;
                         }
                     }
-                    ReplicatorForm replForm = new ReplicatorForm(machine);
-                    DialogResult result1 = replForm.ShowDialog();
-                    if (result1 == DialogResult.OK && replForm._panelManager.Replicator != null)
+                    using (ReplicatorForm replForm = new ReplicatorForm(machine))
                     {
-                        newID = replForm._panelManager.Replicator.ID;
-                    }
-                    else
-                    {
-                        break;
+                        DialogResult result1 = replForm.ShowDialog();
+                        if (result1 == DialogResult.OK && replForm._panelManager.Replicator != null)
+                        {
+                            newID = replForm._panelManager.Replicator.ID;
+                        }
+                        else
+                        {
+                            break;
+                        }
                     }
                 }
 
@@ -226,17 +228,19 @@ namespace CyviVia.ManagementSuite.FileReplUI
 
         internal void HandleNewReplicatorClick(object sender, EventArgs e)
         {
-            ReplicatorForm replForm = new ReplicatorForm(null);
-            DialogResult result = replForm.ShowDialog();
-            if (result != DialogResult.OK || replForm._panelManager.Replicator == null)
+            using (ReplicatorForm replForm = new ReplicatorForm(null))
             {
-                return;
-            }
+                DialogResult result = replForm.ShowDialog();
+                if (result != DialogResult.OK || replForm._panelManager.Replicator == null)
+                {
+                    return;
+                }
 
-            if (TreeView.SelectedNode == this)
-            {
-                ListView.AddItem(replForm._panelManager.Replicator);
-                ListView.SelectItem(replForm._panelManager.Replicator, true);
+                if (TreeView.SelectedNode == this)
+                {
+                    ListView.AddItem(replForm._panelManager.Replicator);
+                    ListView.SelectItem(replForm._panelManager.Replicator, true);
+                }
             }
         }
 
