@@ -38,19 +38,21 @@ namespace CyviVia.ManagementSuite.FileReplUI
 
         public static FileReplSourcePath Go( FileReplSourcePath sourcePath )
         {
-            SourcePathForm2 form = new SourcePathForm2( sourcePath );
-            // Read-only mode is applied before ShowDialog, so the form is already locked when it
-            // first appears.
-            if (!FileReplForm.HasRight)
-                WinConsole.Tools.CoreSync.MakeReadOnly.ApplyReadOnlyMode(form, null, true);
+            using (SourcePathForm2 form = new SourcePathForm2( sourcePath ))
+            {
+                // Read-only mode is applied before ShowDialog, so the form is already locked when it
+                // first appears.
+                if (!FileReplForm.HasRight)
+                    WinConsole.Tools.CoreSync.MakeReadOnly.ApplyReadOnlyMode(form, null, true);
 
-            form.ShowDialog( Global.MainForm );
-            // Any result other than OK, such as Cancel or closing the window, returns null, so
-            // callers can treat null as no change.
-            if (form.DialogResult != DialogResult.OK)
-				return null;
+                form.ShowDialog( Global.MainForm );
+                // Any result other than OK, such as Cancel or closing the window, returns null, so
+                // callers can treat null as no change.
+                if (form.DialogResult != DialogResult.OK)
+					return null;
 
-			return form.SourcePath;		
+				return form.SourcePath;		
+            }
         }
 
         internal SourcePathForm2( FileReplSourcePath sourcePath )
