@@ -153,7 +153,8 @@ namespace CyviVia.ManagementSuite.FileReplUI
             if (SourcePathForm2.Go(_data) != null)
             {
                 ClearPreferredServerInfo();
-                ListView.UpdateItem(this);
+                if (ListView != null)
+                    ListView.UpdateItem(this);
             }
         }
 
@@ -261,7 +262,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
                     return false;
 
                 bool hasRight = HasRight;
-                return true;
+                return hasRight;
             }
             set { base.CanDelete = value; }
         }
