@@ -73,10 +73,13 @@ namespace CyviVia.ManagementSuite.FileReplUI
 
             int saveResult = SourcePath.Save();
 
-            // Associations are written even when Save reported failure. TargetsPanel must have
+            // Associations are written only when Save reported success. TargetsPanel must have
             // been assigned by this point or this line throws.
-            List<int> saveServers = TargetsPanel.GetIncludedServerIDs();
-            SourcePath.SavePreferredServerAssociations(saveServers);
+            if (saveResult > 0)
+            {
+                List<int> saveServers = TargetsPanel.GetIncludedServerIDs();
+                SourcePath.SavePreferredServerAssociations(saveServers);
+            }
 
             Cursor.Current = Cursors.Default;
 
