@@ -379,7 +379,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
             foreach (IndividualPreferredServerNode individualPreferredServerNode in nodes)
             {
                 this.includedServers.RemoveItem(individualPreferredServerNode);
-                individualPreferredServerNode.ListView = includedServers;
+                individualPreferredServerNode.ListView = availableServers;
                 availableServers.AddItem(individualPreferredServerNode);
             }
 
