@@ -7,6 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Messaging;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Data.Sql;
@@ -80,7 +81,7 @@ namespace BrateLin
         bool isRegistered = true;
         const string crlf = "\r\n";
 
-        static Dictionary<string, int> devicestage = new Dictionary<string, int>();
+        static ConcurrentDictionary<string, int> devicestage = new ConcurrentDictionary<string, int>();
 
         bool requireDomain = false;
         string domainName = string.Empty;
@@ -225,11 +226,10 @@ namespace BrateLin
 
             if (Request.RequestType.ToString().ToUpper() == "POST" || Request.RequestType.ToString().ToUpper() == "GET")
             {
-                if (validPayload)
+                if (validPayload && device_id != null)
                 {
-                    if (!devicestage.ContainsKey(device_id))
+                    if (devicestage.TryAdd(device_id, 0))
                     {
-                        devicestage.Add(device_id, 0);
                         logger.Trace("New device stage 0");
                     }
                     logger.Debug("Device Stage: " + device_id + " " + devicestage[device_id].ToString());
@@ -825,7 +825,7 @@ namespace BrateLin
             string userGroups = System.Configuration.ConfigurationManager.AppSettings["LD-iOSReportGroups"];
             string domainName = System.Configuration.ConfigurationManager.AppSettings["LD-DomainName"];
 
-            if (userGroups != "")
+            if (!string.IsNullOrEmpty(userGroups))
             {
                 try
                 {
@@ -905,10 +905,11 @@ namespace BrateLin
         /// <returns></returns>
         public ArrayList AttributeValuesMultiString(string attributeName, string objectDn, ArrayList valuesCollection, bool recursive)
         {
+            DirectoryEntry ent = null;
             try
             {
 
-                DirectoryEntry ent = new DirectoryEntry(objectDn);
+                ent = new DirectoryEntry(objectDn);
                 PropertyValueCollection ValueCollection = ent.Properties[attributeName];
                 IEnumerator en = ValueCollection.GetEnumerator();
 
@@ -942,6 +943,11 @@ namespace BrateLin
             {
               
                 LogException(ex, device_id, "Warning", "1900", "(AttributeValuesMultiString)Invalid User: " + objectDn, deviceName, device_id);
+            }
+            finally
+            {
+                if (ent != null)
+                    ent.Dispose();
             }
             return valuesCollection;
 
