@@ -4,7 +4,7 @@
  * all writes go straight to the database. The GetValueFromCache overloads first call
  * CheckTimestamp, which merges rows changed since the last load into one static HybridDictionary
  * shared by the whole process. That dictionary also keeps the last load time under the
- * KEYVALUE_TIMESTAMP entry, so LoadCache must end with SetTimeStamp for later checks to have
+ * KEYVALUE_TIMESTAMP entry, so LoadCache must end by storing the server time for later checks to have
  * something to compare against. String-array values are a header row in KEYVALUE plus child rows
  * in KEYVALUESTRINGARRAY linked by KEYVALUE_IDN, and every insert or update restamps the header so
  * cached readers notice the change.
@@ -92,6 +92,7 @@ namespace CyviVia.ManagementSuite.KeyValue
 
 				// The formatted timestamp is spliced into the query through string.Format; the
 				// Oracle and SQL Server templates differ only in how they write a date literal.
+				DataRow tsRow = db.ExecuteRow(IsOracle(connectionString)?Sql.loadTimeStampOracle:Sql.loadTimeStampSql);
 				DataTable dt = db.ExecuteDataTable(string.Format(IsOracle(connectionString)?Sql.loadCacheOracle:Sql.loadCacheSql,GetTimeStamp()));
 
 				foreach(DataRow row in dt.Rows)
@@ -134,9 +135,9 @@ namespace CyviVia.ManagementSuite.KeyValue
 						Cache.Add(arrayKey, val);
 				}
 
-				// Stamps the cache with the database clock once the rows are read, so the next
-				// check compares server time with server time.
-				SetTimeStamp(connectionString);
+				// Stamps the cache with the database clock read before the rows were queried, so the
+				// next check compares server time with server time.
+				Cache[GetArrayKey("KEYVALUE","TIMESTAMP")] = Convert.ToDateTime(tsRow["TIMESTAMP"]);
 			}
 
 		}
@@ -734,6 +735,7 @@ namespace CyviVia.ManagementSuite.KeyValue
 
 					// Removes the header by its case-insensitive names.
 					db.ExecuteNonQuery(Sql.deleteValue, application, key);
+					Cache.Remove(GetArrayKey(application, key));
 				}
 
 			}
