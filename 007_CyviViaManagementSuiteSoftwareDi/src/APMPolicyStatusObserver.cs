@@ -150,12 +150,36 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 // Clearing _proc makes InitPipe skip the shutdown handshake, which would need the
                 // broken pipe. Resetting the counter means the next renewal comes a full cycle
                 // later.
+                if (_proc != null)
+                {
+                    try
+                    {
+                        if (!_proc.HasExited)
+                        {
+                            _proc.Kill();
+                            _proc.WaitForExit();
+                        }
+                    }
+                    catch (Exception killEx)
+                    {
+                        RollingLog.Log("sdstatus handler stop exception: {0}", killEx.Message);
+                    }
+                    _proc.Dispose();
+                }
                 _proc = null;
                 _counter = 0;
-                InitPipe();
-                SendMessageToHandler(message);
-                _counter++;
-                return true;
+                try
+                {
+                    InitPipe();
+                    SendMessageToHandler(message);
+                    _counter++;
+                    return true;
+                }
+                catch (Exception retryEx)
+                {
+                    RollingLog.Log("sdstatus update exception: {0}", retryEx.Message);
+                    return false;
+                }
             }
             catch (Exception ex)
             {
