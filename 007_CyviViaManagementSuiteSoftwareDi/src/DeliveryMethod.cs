@@ -173,9 +173,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			// Copies the source's connection string and its marshalled pairs. The pairs are loaded
 			// into this object's own entity instance, which comes from the field initializer.
 			source.GetObjectData(ref _connectionString, out d);
-			// The timeout fields are derived from the CustomMessageTimeout pair, so a timeout
-			// change on the source that has not been committed is not carried into the copy.
+			// The timeout fields are then taken from the source itself, so a timeout change on
+			// the source that has not been committed is carried into the copy.
 			UnMarshallData(d);
+			_timeout = source._timeout;
+			_timeoutPeriod = source._timeoutPeriod;
 		}
 		#endregion constructors
 
@@ -1423,7 +1425,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 					&& deliveryMethod.AllowUserDelay == this.AllowUserDelay
 					&& deliveryMethod.AllowOfflineInstall == this.AllowOfflineInstall 
 					&& deliveryMethod.UseCustomMessage == this.UseCustomMessage
-					&& deliveryMethod.CustomMessageTimeout == this.CustomMessageTimeout
+					&& deliveryMethod.GetCustomMessageTimeoutInSeconds() == this.GetCustomMessageTimeoutInSeconds()
 					&& deliveryMethod.DelayUntilLogin == this.DelayUntilLogin)
 				{
 					return deliveryMethod;
