@@ -1014,9 +1014,15 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
                 // ComputeHash reads the whole stream, so for an HTTP source the full file crosses
                 // the network.
-                byte[] hash = provider.ComputeHash(s);
-
-                s.Close();
+                byte[] hash;
+                try
+                {
+                    hash = provider.ComputeHash(s);
+                }
+                finally
+                {
+                    s.Close();
+                }
 
                 // The 16-byte MD5 digest is stored as 24 Base64 characters, and that string is
                 // what gets compared and saved.
