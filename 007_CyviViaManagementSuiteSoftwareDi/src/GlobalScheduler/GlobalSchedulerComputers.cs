@@ -101,6 +101,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.GlobalScheduler
                 {
                     // This shouldn't happen. We should only request registrations for machines with devices.
                     // Just in case, let's recurse to try the next batch before returning false.
+                    _table = null;
                     return GetNextMachine(out macData);
                 }
                 // Set up the next set of data.
