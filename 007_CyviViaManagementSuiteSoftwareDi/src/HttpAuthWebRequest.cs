@@ -152,7 +152,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 				try
 				{
-					return Request(method, url, username, password, ref credentials);
+					HttpWebResponse response = Request(method, url, username, password, ref credentials);
+					we.Response.Close();
+					return response;
 				}
 				catch(WebException innerWe)
 				{
@@ -160,12 +162,18 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 					// innerWe, unless the domain-stripping retry applies.
 					if (!DoesUsernameContainDomain(username) || !IsUnauthorized(innerWe))
 					{
+						if (null != innerWe.Response)
+						{
+							innerWe.Response.Close();
+						}
 						throw we;
 					}
 
 					// Still not authorized, but if the username contained the domain try using the username only
 					// It's odd that this isn't automatic, SQL credentials will actually figure it out for us.
 					username = GetUsernameOnly(username);
+					we.Response.Close();
+					innerWe.Response.Close();
 
 					// Exceptions from this third attempt propagate unchanged, and on success
 					// credentials hold the bare-username credential.
