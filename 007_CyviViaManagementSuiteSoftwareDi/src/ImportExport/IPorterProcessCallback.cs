@@ -249,19 +249,25 @@ public interface IPorterProcessCallback
 			//Read in the file and handoff to helper to create XmlDoc
 			System.IO.StreamReader reader = new System.IO.StreamReader(path);
 			XmlTextReader xmlReader = new XmlTextReader(reader);
-			// With no resolver, the reader does not fetch external resources that the document
-			// refers to.
-			xmlReader.XmlResolver = null;
-			XmlDocument document = new XmlDocument();
-			// A missing file or malformed XML throws to the caller instead of being reported
-			// through callback.
-			document.Load(xmlReader);
+			bool result;
+			try
+			{
+				// With no resolver, the reader does not fetch external resources that the document
+				// refers to.
+				xmlReader.XmlResolver = null;
+				XmlDocument document = new XmlDocument();
+				// A missing file or malformed XML throws to the caller instead of being reported
+				// through callback.
+				document.Load(xmlReader);
 
-			bool result = XmlToMDRMachines(connectionString, document, callback);
-
-			//Cleanup
-			xmlReader.Close();
-			reader.Close();
+				result = XmlToMDRMachines(connectionString, document, callback);
+			}
+			finally
+			{
+				//Cleanup
+				xmlReader.Close();
+				reader.Close();
+			}
 			return result;
 		}
 	}
