@@ -68,6 +68,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.ImportExport
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.DtdProcessing = DtdProcessing.Prohibit;
             settings.XmlResolver = null;
+            settings.CloseInput = true;
             using (XmlReader xmlReader = XmlReader.Create(reader, settings))
             {
                 RCTSerializer = (ReturnCodeTemplateSerializer)serializer.Deserialize(xmlReader);
