@@ -91,9 +91,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.ImportExport
 				// Each key's ToString becomes an element name and each value's ToString becomes
 				// its text, so keys must be valid XML names. Child order follows Hashtable
 				// enumeration, which has no fixed order.
+				if( hashTable!=null )
 				foreach( Object obj in hashTable.Keys )
 				{
-					toReturn.AppendChild(CreateXmlNodeForProperty(document, obj.ToString(), typeof(string), hashTable[obj].ToString()));
+					toReturn.AppendChild(CreateXmlNodeForProperty(document, obj.ToString(), typeof(string), hashTable[obj]));
 				}
 
 				return toReturn;
@@ -231,7 +232,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.ImportExport
 						return eValue;
 					}
 				}
-				throw new InvalidCastException (string.Format("ImportExport.InvalidEnumCast", node.Name ,strValue));
+				throw new InvalidCastException (string.Format(L10n.GetString("ImportExport.InvalidEnumCast"), node.Name ,strValue));
 			}
 			else if( propertyType==typeof(Hashtable) )
 			{
@@ -248,7 +249,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business.ImportExport
 			}
 			else
 			{
-				throw new InvalidCastException (string.Format("ImportExport.InvalidCast", node.Name ,propertyType.ToString()));
+				throw new InvalidCastException (string.Format(L10n.GetString("ImportExport.InvalidCast"), node.Name ,propertyType.ToString()));
 			}
 		}
 
