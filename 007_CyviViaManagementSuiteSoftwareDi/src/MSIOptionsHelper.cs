@@ -20,33 +20,33 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		/// Accepts a slash or dash prefix, so /i and -I both match; j[um] covers ju and jm.
 		/// </summary>
 		private static string installOptinsPattern =
-			@"(^|\s)[/-](package|i|a|j[um]|uninstall|x)(\s|\z)";
+			@"(^|\s)[/-](package|i|a|j[um]|uninstall|x)(?=\s|\z)";
 
 		private static string uninstallOptionsPattern =
-			@"(^|\s)[/-](uninstall|x)(\s|\z)";
+			@"(^|\s)[/-](uninstall|x)(?=\s|\z)";
 
 		/// <summary>
 		/// Quiet levels with modifiers such as /qn+ or /qb! match, but /qx does not, because only
 		/// whitespace or the end may follow.
 		/// </summary>
 		private static string displayOptionsPattern =
-			@"(^|\s)[/-](quiet|passive|(q((n[+]?)|(b[!+-]?)|r|f)?)|help)(\s|\z)";
+			@"(^|\s)[/-](quiet|passive|(q((n[+]?)|(b[!+-]?)|r|f)?)|help)(?=\s|\z)";
 
 		private static string restartOptionsPattern =
-			@"(^|\s)[/-](norestart|promptrestart|forcerestart)(\s|\z)";
+			@"(^|\s)[/-](norestart|promptrestart|forcerestart)(?=\s|\z)";
 
 		/// <summary>
 		/// A log switch must be followed by its file: a bare token without slash, space or quote,
 		/// or a quoted string, as in /l*v "C:\a b.log".
 		/// </summary>
 		private static string logOptionsPattern = 
-			@"(^|\s)[/-]((l[iwearucmopvx+!*]*)|(log))\s+(([^/\s""]*)|("".*""))(\s|\z)";
+			@"(^|\s)[/-]((l[iwearucmopvx+!*]*)|(log))\s+(([^/\s""]*)|(""[^""]*""))(?=\s|\z)";
 
 		private static string otherOptionsPattern =
-			@"(^|\s)[/-](update\s+[^/\S]*|f[pecmsodauv]?\s+[^/\S]*|t|g)(\s|\z)";
+			@"(^|\s)[/-](update\s+[^/\s]*|f[pecmsodauv]?\s+[^/\s]*|t|g)(?=\s|\z)";
 
 		private static string uiLevelPattern =
-			@"(^|\s)[/-](q((n[+]?)|(b[!+-]?)|r|f)?)(\s|\z)";
+			@"(^|\s)[/-](q((n[+]?)|(b[!+-]?)|r|f)?)(?=\s|\z)";
 
 		public class MSIOptionsMatcher
 		{
