@@ -1068,6 +1068,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                         CyviVia.ManagementSuite.Diagnostics.RollingLog.Log("Error: File '{0}' not found when validating primary package file", PrimaryFile);
                         // Just because I can't check it, doesn't mean it isn't right.
                         // In this case, assume it is valid.
+                        isHTML = false;
                     }
                     if (isHTML)
                     {
@@ -2212,16 +2213,24 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             {
             case TYPES.MSI:
                 string filename = PrimaryFile;
-                if (PathHelper.IsHTTPPath(PrimaryFile))
+                try
                 {
-                    filename = Path.GetTempFileName();
-                    System.Net.WebClient webclient = new System.Net.WebClient();
-                    webclient.DownloadFile(PrimaryFile, filename);
+                    if (PathHelper.IsHTTPPath(PrimaryFile))
+                    {
+                        filename = Path.GetTempFileName();
+                        using (System.Net.WebClient webclient = new System.Net.WebClient())
+                        {
+                            webclient.DownloadFile(PrimaryFile, filename);
+                        }
+                    }
+                    bResult = GetGuid(filename, ref guid);
                 }
-                bResult = GetGuid(filename, ref guid);
-                if (PathHelper.IsHTTPPath(PrimaryFile))
+                finally
                 {
-                    File.Delete(filename);
+                    if (PathHelper.IsHTTPPath(PrimaryFile) && filename != PrimaryFile)
+                    {
+                        File.Delete(filename);
+                    }
                 }
                 break;
             case TYPES.ESWD:
@@ -2342,7 +2351,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			bool retVal = false;
 			// The server name is taken from the URL by FileList. With no credentials set, the
 			// remote credential service is asked; otherwise RemoteCredentials.Get is called with
-			// null in place of the credentials.
+			// the supplied credentials.
 			string server = FileList.ServerFromDirectory(url);
 			username = "";
 			password = "";
@@ -2356,7 +2365,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             }
             else
             {
-                return CyviVia.ManagementSuite.Information.RemoteCredentials.Get(Settings.CoreName(this.ConnectionString), null, server, out username, out password);
+                return CyviVia.ManagementSuite.Information.RemoteCredentials.Get(Settings.CoreName(this.ConnectionString), this.Credentials, server, out username, out password);
             }
 
 
