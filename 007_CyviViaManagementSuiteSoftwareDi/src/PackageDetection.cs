@@ -476,6 +476,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			return result;
 		}
 
+		/// <summary>
+		/// Returns the value as text that can be placed inside an XML element.
+		/// </summary>
+		private static string XmlValue(object value)
+		{
+			return System.Security.SecurityElement.Escape(Convert.ToString(value));
+		}
+
  		/// <summary>
  		/// Turns one rule into a File or Key XML fragment by filling a fixed template; GetCheckType
  		/// picks the template and which slots get filled.
@@ -501,7 +509,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                         // from ticks has unspecified kind, so zzz gives the local machine's
                         // offset.
                         string signed = date.ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz");
-					    result = String.Format(filecs,detectableItem[Keys.FilePath].ToString(), signed, "0", "", "", "c", detectableItem[Keys.Flags]);
+					    result = String.Format(filecs,XmlValue(detectableItem[Keys.FilePath].ToString()), signed, "0", "", "", "c", XmlValue(detectableItem[Keys.Flags]));
 				    }
 				    catch {
 				    }
@@ -510,30 +518,30 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				    // starts with neither tag.
 				    break;
                 case CheckType.FileExists:
-				    result = String.Format(filecs, detectableItem[Keys.FilePath].ToString(), "", "0", "", "", "c", detectableItem[Keys.Flags]);
+				    result = String.Format(filecs, XmlValue(detectableItem[Keys.FilePath].ToString()), "", "0", "", "", "c", XmlValue(detectableItem[Keys.Flags]));
 				    break;
                 case CheckType.FileSizeAndCheckSumCheck:
 					// Same split as in GetString: an empty checksum writes only the size, and an
 					// empty size writes "0" with the checksum.
 					if(((string)detectableItem[Keys.CheckSum]).Length == 0)
-						result = String.Format(filecs, detectableItem[Keys.FilePath].ToString(), "", detectableItem[Keys.SizeInBytes], "", "", "c", detectableItem[Keys.Flags]);
+						result = String.Format(filecs, XmlValue(detectableItem[Keys.FilePath].ToString()), "", XmlValue(detectableItem[Keys.SizeInBytes]), "", "", "c", XmlValue(detectableItem[Keys.Flags]));
 					else if(((string)detectableItem[Keys.SizeInBytes]).Length == 0)
-						result = String.Format(filecs, detectableItem[Keys.FilePath].ToString(), "", "0", detectableItem[Keys.CheckSum], "", "c", detectableItem[Keys.Flags]);
+						result = String.Format(filecs, XmlValue(detectableItem[Keys.FilePath].ToString()), "", "0", XmlValue(detectableItem[Keys.CheckSum]), "", "c", XmlValue(detectableItem[Keys.Flags]));
 					else
-						result = String.Format(filecs, detectableItem[Keys.FilePath].ToString(), "", detectableItem[Keys.SizeInBytes], detectableItem[Keys.CheckSum], "", "c", detectableItem[Keys.Flags]);
+						result = String.Format(filecs, XmlValue(detectableItem[Keys.FilePath].ToString()), "", XmlValue(detectableItem[Keys.SizeInBytes]), XmlValue(detectableItem[Keys.CheckSum]), "", "c", XmlValue(detectableItem[Keys.Flags]));
 					break;
                 case CheckType.FileVersionCheck:
-					result = String.Format(filecs, detectableItem[Keys.FilePath].ToString(), "", "0", "", detectableItem[Keys.MinVersion], "c", detectableItem[Keys.Flags]);
+					result = String.Format(filecs, XmlValue(detectableItem[Keys.FilePath].ToString()), "", "0", "", XmlValue(detectableItem[Keys.MinVersion]), "c", XmlValue(detectableItem[Keys.Flags]));
 					break;								
                 case CheckType.RegistryDataEqualsCheck:                   
                         // Stored registry paths have no hive, so every key is written under HKLM.
-                        result = String.Format(regkeycs, "HKLM\\" + detectableItem[Keys.RegistryPath].ToString(), detectableItem[Keys.RegistryValueName].ToString(), detectableItem[Keys.RegistryData].ToString(), "c");
+                        result = String.Format(regkeycs, XmlValue("HKLM\\" + detectableItem[Keys.RegistryPath].ToString()), XmlValue(detectableItem[Keys.RegistryValueName].ToString()), XmlValue(detectableItem[Keys.RegistryData].ToString()), "c");
                         break;
                 case CheckType.RegistryKeyExistsCheck:
-                        result = String.Format(regkeycs, "HKLM\\" + detectableItem[Keys.RegistryPath].ToString(), "", "", "c");
+                        result = String.Format(regkeycs, XmlValue("HKLM\\" + detectableItem[Keys.RegistryPath].ToString()), "", "", "c");
                         break;
                 case CheckType.RegistryValueExistsCheck:                    
-                        result = String.Format(regkeycs, "HKLM\\" + detectableItem[Keys.RegistryPath].ToString(), detectableItem[Keys.RegistryValueName].ToString(), "", "c");                    
+                        result = String.Format(regkeycs, XmlValue("HKLM\\" + detectableItem[Keys.RegistryPath].ToString()), XmlValue(detectableItem[Keys.RegistryValueName].ToString()), "", "c");                    
                         break;
                 default:
 					throw new UnidentifiedPackageDetectionItemException();
@@ -563,7 +571,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 	        // Fills Vul_ID with packagename; the prefix leaves Patch open, so the two groups
 	        // follow inside it.
-	        string vul_defn =  string.Format(vulnerabilityprefix, packagename);
+	        string vul_defn =  string.Format(vulnerabilityprefix, XmlValue(packagename));
 	            vul_defn = vul_defn + "<Files>";
 	                vul_defn = vul_defn + filecs;
 	                // An empty group still produces an empty Files or RegKeys element.
