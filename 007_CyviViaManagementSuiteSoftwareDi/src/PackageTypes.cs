@@ -390,6 +390,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 			_bReload = false;
 
+			try
+			{
 			switch (Filter)
 			{
 				case VIEW_FILTERS.Unfiltered:
@@ -416,6 +418,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				default:
 					_bReload = true;
 					break;
+			}
+			}
+			catch
+			{
+				_bReload = true;
+				throw;
 			}
 		}
 		
