@@ -33,7 +33,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		};
 
 		private string srcPath;
-		private ParseMsiState _parseMsiState;
+		private volatile ParseMsiState _parseMsiState;
 		private ArrayList additionalFiles;
         private string localPath;
         private bool mustDeleteLocalFile;
@@ -150,6 +150,16 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 			catch(Exception e)
 			{
 				Trace.WriteLine("Exception in parsemsi work thread" + e.Message);
+				if (mustDeleteLocalFile)
+				{
+					try
+					{
+						File.Delete(localPath);
+					}
+					catch (Exception)
+					{
+					}
+				}
 				// On failure, additionalFiles keeps whatever entries were gathered before the
 				// exception.
 				_parseMsiState = ParseMsiState.FAILED;
