@@ -71,7 +71,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 {
                     byteCount = streamData.Read(packageBuffer, bytesRead, (arrayLength - bytesRead));
                     bytesRead += byteCount;
-                    retryCnt++;
+                    if (byteCount == 0)
+                        retryCnt++;
 
                     if (retryCnt > 3)
                         throw new Exception("Failed to download");
