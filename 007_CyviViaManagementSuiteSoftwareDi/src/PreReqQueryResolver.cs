@@ -21,7 +21,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		[MTAThread]
 		public void ResolveAllPreReqQueries(string connectionString)
 		{
-			// One try block wraps the whole loop, so the first failing query ends the pass. The
+			// Each query is resolved in its own try block, so a failing query does not end the pass. The
 			// exception is written to the rolling log and is never passed back to the COM caller.
 			try
 			{
@@ -29,9 +29,16 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				int[] preReqQueryIds = taskTable.GetAllTargetedPreReqQueryIds();
 				foreach(int preReqQueryId in preReqQueryIds)
 				{
-					Query preReqQuery = new Query(connectionString, preReqQueryId);
+					try
+					{
+						Query preReqQuery = new Query(connectionString, preReqQueryId);
 
-					preReqQuery.ResolvePrerequisites();
+						preReqQuery.ResolvePrerequisites();
+					}
+					catch (Exception ex)
+					{
+						RollingLog.Log("Exception resolving pre req query " + preReqQueryId + ": " + ex.ToString());
+					}
 				}
 			}
 			catch (Exception ex)
