@@ -297,14 +297,23 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         }
 
         /// <summary>
-        /// All four fields are cleared first, so any early return leaves empty strings and never
+        /// A null _credentials means the plain fields are current, so they are kept. Otherwise all
+        /// four fields are cleared first, so any later early return leaves empty strings and never
         /// stale values. Decrypt fills parallel arrays where index 0 is the read account and index
         /// 1 the write account. The plain passwords come from epasswords. For example, usernames
         /// ["svc","wr"] and epasswords ["p1","p2"] give _username "svc", _password "p1",
-        /// _writeUserName "wr" and _writePassword "p2".
+        /// _writeUserName "wr" and _writePassword "p2". With a null _credentials, an unset
+        /// username or password reads as an empty string, as after an unpack.
         /// </summary>
         protected void FromCredentials()
         {
+            if (_credentials == null)
+            {
+                _username = _username ?? "";
+                _password = _password ?? "";
+                return;
+            }
+
             _username = "";
             _password = "";
             _writeUserName = "";
@@ -768,10 +777,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 _shouldDelayLoadIPAddresses = true;
             }
 
-            if (whatToLoad >= DBLoadSaveLevel.Direct)
-            {
-                _shouldDelayLoadSourcePaths = true;
-            }
+            _shouldDelayLoadSourcePaths = true;
 
 
         }
