@@ -292,8 +292,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    RollingLog.Log(ex.ToString());
                 }
             }
             // A missing file, no matching line or any read error all return an empty string.
