@@ -74,7 +74,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 // The uppercase three-letter name of the current culture selects the column. For
                 // example a German culture gives "DEU", and a culture not in the list takes the
                 // default branch.
-                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName.ToUpper();
+                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterWindowsLanguageName.ToUpper();
                 switch (sLang)
                 {
                     case "ENU":
@@ -91,6 +91,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                         return _dbRetCodeMapping.ChtDescription;
                     case "PTB":
                         return _dbRetCodeMapping.PtbDescription;
+                    case "ESN":
                     case "ESP":
                         return _dbRetCodeMapping.EspDescription;
                     case "RUS":
@@ -105,7 +106,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             // leaves the other languages' descriptions as they were.
             set
             {
-                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName.ToUpper();
+                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterWindowsLanguageName.ToUpper();
                 switch (sLang)
                 {
                     case "ENU":
@@ -129,6 +130,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                     case "PTB":
                         _dbRetCodeMapping.PtbDescription = value;
                         break;
+                    case "ESN":
                     case "ESP":
                         _dbRetCodeMapping.EspDescription = value;
                         break;
@@ -197,7 +199,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             string sDescription;
             // The switch yields a column name string such as "DeuDescription" rather than a value,
             // and unknown languages fall back to "EnuDescription".
-            string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName.ToUpper();
+            string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterWindowsLanguageName.ToUpper();
             switch (sLang)
             {
                 case "ENU":
@@ -221,6 +223,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 case "PTB":
                     sDescription = "PtbDescription";
                     break;
+                case "ESN":
                 case "ESP":
                     sDescription = "EspDescription";
                     break;
@@ -332,7 +335,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         {
             get
             {
-                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName.ToUpper();
+                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterWindowsLanguageName.ToUpper();
                 switch (sLang)
                 {
                     case "ENU":
@@ -349,6 +352,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                         return _eRetCodeTemplate.ChtName;
                     case "PTB":
                         return _eRetCodeTemplate.PtbName;
+                    case "ESN":
                     case "ESP":
                         return _eRetCodeTemplate.EspName;
                     case "RUS":
@@ -364,7 +368,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 // The plain Name is always overwritten before the per-language column, so it
                 // always holds the last name set, whatever the culture.
                 _eRetCodeTemplate.Name = value;
-                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName.ToUpper();
+                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterWindowsLanguageName.ToUpper();
                 switch (sLang)
                 {
                     case "ENU":
@@ -388,6 +392,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                     case "PTB":
                         _eRetCodeTemplate.PtbName = value;
                         break;
+                    case "ESN":
                     case "ESP":
                         _eRetCodeTemplate.EspName = value;
                         break;
@@ -408,7 +413,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         {
             get
             {
-                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName.ToUpper();
+                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterWindowsLanguageName.ToUpper();
                 switch (sLang)
                 {
                     case "ENU":
@@ -425,6 +430,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                         return _eRetCodeTemplate.ChtDescription;
                     case "PTB":
                         return _eRetCodeTemplate.PtbDescription;
+                    case "ESN":
                     case "ESP":
                         return _eRetCodeTemplate.EspDescription;
                     case "RUS":
@@ -437,7 +443,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             }
             set
             {
-                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName.ToUpper();
+                string sLang = System.Globalization.CultureInfo.CurrentCulture.ThreeLetterWindowsLanguageName.ToUpper();
                 switch (sLang)
                 {
                     case "ENU":
@@ -461,6 +467,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                     case "PTB":
                         _eRetCodeTemplate.PtbDescription = value;
                         break;
+                    case "ESN":
                     case "ESP":
                         _eRetCodeTemplate.EspDescription = value;
                         break;
