@@ -172,8 +172,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 						// Each query's mutex is held while it is resolved, so another resolver
 						// working on the same query waits for it.
 						System.Threading.Mutex queryLock = query.Lock();
-						ResolveQuery(database, table, query);
-						queryLock.ReleaseMutex();
+						try
+						{
+							ResolveQuery(database, table, query);
+						}
+						finally
+						{
+							queryLock.ReleaseMutex();
+						}
 					}
 				}
 			}
