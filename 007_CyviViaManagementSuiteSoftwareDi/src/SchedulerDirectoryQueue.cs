@@ -82,9 +82,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             SoftwareDistributionData.SchedulerDirectoryQueueTable schedulerQueue = 
                 new SoftwareDistributionData.SchedulerDirectoryQueueTable(connectionString);
             DataTable dataTable = schedulerQueue.GetQueueHandlers();
-            // With no rows the method returns before the list is created.
+            // With no rows the list is dropped and the method returns.
             if (null==dataTable || null==dataTable.Rows || 0==dataTable.Rows.Count)
             {
+                _queueEntries = null;
                 return;
             }
             _queueEntries = new ArrayList();
