@@ -92,7 +92,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             }
             catch (Exception)
             {
-                if (!proc.HasExited)
+                if (proc != null)
                 {
                     proc.Close();
                 }
