@@ -130,6 +130,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 						L10n.GetString("ColumnHeader.TargetIPAddress"),
 						L10n.GetString("ColumnHeader.TargetStatus"),
 						L10n.GetString("ColumnHeader.TargetResult"),
+						L10n.GetString("ColumnHeader.TargetReturnCode"),
 						L10n.GetString("ColumnHeader.TargetHostname"),
 						L10n.GetString("ColumnHeader.QueryName"),
 						L10n.GetString("ColumnHeader.CustomMessage"),
