@@ -1598,7 +1598,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                 InitializeMachineStatusToStateTable();
             }
 
-            return (TaskMachineStatus)_machineStatusToState[(MACSTATUS)machStatus] == status;
+            return _machineStatusToState.ContainsKey((MACSTATUS)machStatus) && (TaskMachineStatus)_machineStatusToState[(MACSTATUS)machStatus] == status;
         }
 
 		public Target[] GetTargets(TaskMachineStatus status)
@@ -1612,7 +1612,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 				LoadTargets();
 			}
 
-			foreach(Target t in _targets)
+			foreach(Target t in _targets ?? new Target[0])
 			{
 				// All skips the group lookup, so targets in states outside the table appear only
 				// in the All list.
@@ -2107,7 +2107,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         [Obsolete("IsLDAPQueryTargeted is obsolete, use the TargetedLdapQueries method instead.", false)]
         public bool IsLDAPQueryTargeted(int ldapQueryId)
         {
-            return 0 != TargetedLdapQueries().Length;
+            return null != FindQuery(TargetedQueriesMap(), (int)ETask.QueryType.LDAP, ldapQueryId);
         }
 
         [Obsolete("IsDbQueryTargeted is obsolete, use the TargetedDbQueries method instead.", false)]
