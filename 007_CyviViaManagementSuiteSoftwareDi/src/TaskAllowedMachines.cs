@@ -79,6 +79,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 					else
 					{
 						System.Collections.ArrayList currComp = new ArrayList(currentAllowedMachines);
+						newAllowedMachines = new ArrayList();
 						// With a current list of 1, 2, 3 and scope computers 2, 3, 4, the kept IDs
 						// are 2 and 3, in the order the scope query returned them.
 						foreach(int id in scopeComputerIdns)
