@@ -8,6 +8,7 @@
  */
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.Data;
 using System.Collections;
 using CyviVia.ManagementSuite.TaskHandler;
@@ -233,7 +234,18 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business {
           IPHostEntry hostEntry = Dns.GetHostEntry(target.Name());
 
           // check to see if the address is the same as what we have
-          string strNewIp = hostEntry.AddressList[0].ToString();
+          IPAddress newAddress = null;
+          foreach (IPAddress address in hostEntry.AddressList) {
+            if (address.AddressFamily == AddressFamily.InterNetwork) {
+              newAddress = address;
+              break;
+            }
+          }
+          if (null == newAddress) {
+            LogToTarget(string.Format(@"No IPv4 address was returned for target machine {0}.", target.Name()));
+            continue;
+          }
+          string strNewIp = newAddress.ToString();
           if (!IpAddressMatches(strNewIp)) {
             // the machines address has changed, let's update out database
             UpdateCurrentUnManagedMachineIpAddress(strNewIp);
