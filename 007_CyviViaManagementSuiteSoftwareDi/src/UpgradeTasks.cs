@@ -191,9 +191,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             // Rename the script file
             File.Move(scriptPath, GetUpgradedFileName(scriptPath));
             // Write new content
-            StreamWriter writer = File.CreateText(scriptPath);
-            writer.Write(newContent);
-            writer.Close();
+            using (StreamWriter writer = File.CreateText(scriptPath))
+            {
+                writer.Write(newContent);
+            }
 
         }
         static protected bool IsRemExecLine(string line)
