@@ -49,7 +49,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             {
                 // For a "CORE\bob" name this returns "bob"; a name without a backslash, or an
                 // empty name, gives String.Empty.
-                if (!String.IsNullOrEmpty(UserName) && UserName.Contains("\\"))
+                if (!String.IsNullOrEmpty(UserName) && UserName.Contains("\\") && Parts != null)
                     return Parts[1];
                 return String.Empty;
             }
@@ -123,7 +123,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         // prevent them from viewing it in progress dialogs, etc.
         public bool HasDistributionOrDistributionConfigurationRight()
         {
-            return LDConsoleUser.CheckUserPermission(_consoleUserId, 18, 0, false);
+            return LDConsoleUser.CheckUserPermission(_consoleUserId, 18, 0, false) ||
+                   LDConsoleUser.CheckUserPermission(_consoleUserId, 18, 1, false);
         }
 
         public bool HasDistributionConfigurationRight()
