@@ -31,7 +31,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Common.Containers
         #region Overrides
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked((Idn.GetHashCode() * 397 ^ _consoleUserIdn) * 397 ^ _scopeIdn);
         }
 
         public override bool Equals(object obj)
