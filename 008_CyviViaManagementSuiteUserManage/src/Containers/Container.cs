@@ -149,7 +149,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Common.Containers
 			{
 				object s1 = GetPropertyValue<T>(_predicatePropertyName);
 				object s2 = value.GetPropertyValue<T>(_predicatePropertyName);
-				return (s1 == s2);
+				return object.Equals(s1, s2);
 			}
 		}
 
