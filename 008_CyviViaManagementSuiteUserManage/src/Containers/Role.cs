@@ -53,9 +53,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Common.Containers
             }
             set
             {
-                if (base.Name.CompareTo(UMResource.AdminRoleName) == 0)
+                if (string.Compare(value, UMResource.AdminRoleName) == 0)
                     base.Name = AdminRole;
-                base.Name = value;
+                else
+                    base.Name = value;
             }
         }
 
