@@ -1,4 +1,6 @@
 using System;
+using System.IdentityModel.Selectors;
+using System.IdentityModel.Tokens;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Security;
@@ -30,7 +32,8 @@ namespace Commands.WSProxy
             var endPointAdress = new EndpointAddress(uri, epi);
 
             _channelFactory = new ChannelFactory<ICommandsWS>(binding, endPointAdress);
-            _channelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.None;
+            _channelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.Custom;
+            _channelFactory.Credentials.ServiceCertificate.Authentication.CustomCertificateValidator = new ServiceCertificateValidator(endPointName);
             _channelFactory.Credentials.ClientCertificate.SetCertificate(StoreLocation.LocalMachine, StoreName.My, X509FindType.FindBySubjectName, endPointName);
         }
 
@@ -57,6 +60,39 @@ namespace Commands.WSProxy
                 catch (Exception)
                 {
                 }
+            }
+        }
+
+        /// <summary>
+        /// Trusts the command server's certificate as the server trusts this client's: only when it
+        /// is a certificate of that name in the local machine's personal store.
+        /// </summary>
+        class ServiceCertificateValidator : X509CertificateValidator
+        {
+            private readonly string _name;
+
+            public ServiceCertificateValidator(string name)
+            {
+                _name = name;
+            }
+
+            public override void Validate(X509Certificate2 certificate)
+            {
+                var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+                store.Open(OpenFlags.ReadOnly);
+                try
+                {
+                    foreach (X509Certificate2 own in store.Certificates.Find(X509FindType.FindBySubjectName, _name, false))
+                    {
+                        if (own.Thumbprint == certificate.Thumbprint)
+                            return;
+                    }
+                }
+                finally
+                {
+                    store.Close();
+                }
+                throw new SecurityTokenValidationException("Service certificate is not trusted");
             }
         }
     }
