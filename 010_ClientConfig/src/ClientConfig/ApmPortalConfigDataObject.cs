@@ -439,6 +439,8 @@ namespace ClientConfig
             CyviVia.ManagementSuite.Diagnostics.RollingLog.Log("Generating PortalConfigSettingXML File");
 
             XmlTextWriter writer = new XmlTextWriter(XmlPath, Encoding.Default);
+            try
+            {
 			writer.Formatting = Formatting.Indented;
 			writer.WriteComment("Agent setting for Software Distribution Portal Config");
 			writer.WriteStartElement("PortalConfigSettings");
@@ -455,7 +457,11 @@ namespace ClientConfig
 
             writer.WriteEndElement();
             writer.Flush();
-            writer.Close();
+            }
+            finally
+            {
+                writer.Close();
+            }
         }
         #endregion
 
