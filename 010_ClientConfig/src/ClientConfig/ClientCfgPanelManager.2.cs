@@ -167,12 +167,13 @@ namespace ClientConfig
 		/// <summary>
 		/// The order matters: panels copy UI values into data objects, the panels are validated,
 		/// the data objects write into settings, and only then is settings serialized. Any
-		/// exception, including a failed plugin load, is traced and swallowed. A false WriteConfig
-		/// is also only traced, so this always returns true.
+		/// exception, including a failed plugin load, is traced and gives false. A false WriteConfig
+		/// is also traced and gives false.
 		/// </summary>
 		public override bool OnOk(System.Collections.Hashtable hashTable, bool useDatabase)
 		{
 			Cursor.Current = Cursors.WaitCursor;
+			bool bsaved = true;
 			
 			try
 			{
@@ -219,6 +220,7 @@ namespace ClientConfig
 						if (!brslt)
 						{
 							Trace.WriteLine("WriteConfig failed");
+							bsaved = false;
 						}
 					}
 				}
@@ -226,11 +228,12 @@ namespace ClientConfig
 			catch(System.Exception e)
 			{
 				Trace.WriteLine("Exception loading PluginConfigWriter: "+e.Message);
+				bsaved = false;
 			}
 
 			Cursor.Current = Cursors.Default;
 
-			return true;
+			return bsaved;
 		}
 		
 		public override bool OnOk(System.Collections.Hashtable hashTable)
@@ -375,15 +378,14 @@ namespace ClientConfig
 					bool bEnabled = false;
 					tagList = doc.GetElementsByTagName("component");
 					// The search stops at the first component named monitoring. If that component
-					// has no selected attribute, reading its value throws, which also yields
-					// false.
+					// has no selected attribute, it counts as not selected.
 					foreach (XmlNode node in tagList)
 					{
 						XmlNode att = node.Attributes.GetNamedItem("name");
 						if (null != att && att.Value == "monitoring")
 						{
 							att = node.Attributes.GetNamedItem("selected");
-							if (att.Value != "yes")
+							if (null == att || att.Value != "yes")
 								break;
 							bEnabled = true;
 							break;
