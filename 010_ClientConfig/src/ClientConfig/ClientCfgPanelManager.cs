@@ -329,6 +329,10 @@ namespace ClientConfig
         public static string GetCurrentLanguageSetting()
         {
             RegistryKey rKey = Registry.LocalMachine.OpenSubKey(@"Software\Intel");
+            if (rKey == null)
+            {
+                return null;
+            }
             object keyVal = rKey.GetValue("CurrentLanguage");
             rKey.Close();
             if (keyVal == null)
@@ -1415,6 +1419,7 @@ namespace ClientConfig
         public bool CreateIni()
         {
             bool retVal = false;
+            string tmpIni = null;
             try
             {
                 // The template ntstacfg.ini is copied to a temp file, and each helper edits that
@@ -1423,7 +1428,7 @@ namespace ClientConfig
                 string coreIni = Path.Combine(GetLdlogonPath(), "ntstacfg.ini");
                 string configFile = Path.Combine(GetLdlogonPath(), _name + ".ini");
 
-                string tmpIni = Path.GetTempFileName();
+                tmpIni = Path.GetTempFileName();
                 File.Copy(coreIni, tmpIni, true);
                 AddCertificatesToIniFile(tmpIni);
                 AddArlsToIniFile(tmpIni);
@@ -1459,6 +1464,18 @@ namespace ClientConfig
                 CyviVia.ManagementSuite.Diagnostics.RollingLog.Log(e.Message);
                 Trace.WriteLine("Exception creating new configuration ini file: " + e.Message);
                 retVal = false;
+            }
+            finally
+            {
+                try
+                {
+                    if (tmpIni != null)
+                        File.Delete(tmpIni);
+                }
+                catch (Exception e)
+                {
+                    Trace.WriteLine("Exception deleting temporary ini file: " + e.Message);
+                }
             }
             return retVal;
         }
