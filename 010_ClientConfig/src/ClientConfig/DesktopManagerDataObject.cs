@@ -343,7 +343,7 @@ namespace ClientConfig
                 itemList = settings.GetElementsByTagName("APMLocalSchedulerSettings");
                 // The older element is read before the DesktopManager element. Flags that it sets
                 // to true are then kept, because the later block reads each of those attributes
-                // only while its flag is false.
+                // only while its flag is false, except InstallToDesktop, whose stored value wins.
                 if (itemList.Count != 0)
                 {
                     foreach (XmlNode node in itemList)
@@ -398,9 +398,9 @@ namespace ClientConfig
                     XmlNode attribute = null;
 
                     // only apply default action setting from APM old policy if it's first time policy setup
-                    if (!InstallToDesktop)
+                    attribute = propertyList.GetNamedItem("InstallToDesktop");
+                    if (!InstallToDesktop || attribute != null)
                     {
-                        attribute = propertyList.GetNamedItem("InstallToDesktop");
                         InstallToDesktop = attribute != null ? attribute.Value.Equals("true") : false;
                     }
 
@@ -462,7 +462,7 @@ namespace ClientConfig
                             foreach (XmlNode type in types)
                             {
                                 AppletInfo ai = new AppletInfo();
-                                if (GetAppletInfo(type.Value, out ai))
+                                if (GetAppletInfo(type.Value, out ai) && !_xAppletList.ContainsKey(ai.Name))
                                 {
                                     _xAppletList.Add(ai.Name, ai);
                                 }
