@@ -938,11 +938,11 @@ namespace ClientConfig
         {
             try
             {
-                // LIKE with Name + '%' matches every name that starts with this Name, excluding
+                // Matches this Name exactly or followed by a numbered suffix, excluding
                 // this record's own ID and narrowed further by And_EnumerateFilter. Example:
                 // "Cfg", "Cfg (1)" and "Cfg (3)" all match, and the "(3)" record is returned.
-                string sql = SelectPrefix + string.Format("WHERE e.Name LIKE ? AND e.{0} != ? {1}", IDColumn, And_EnumerateFilter);
-                List<Exportable> results = Exportable.LoadFromDBWithSQL(typeof(EClientConfig), sql, Name + '%', ID);
+                string sql = SelectPrefix + string.Format("WHERE (e.Name = ? OR e.Name LIKE ?) AND e.{0} != ? {1}", IDColumn, And_EnumerateFilter);
+                List<Exportable> results = Exportable.LoadFromDBWithSQL(typeof(EClientConfig), sql, Name, Name + " (%)", ID);
 
                 if (results.Count == 0)
                 {
@@ -1138,7 +1138,7 @@ namespace ClientConfig
 
 						if (string.Compare(behav.Guid, oldGuid, true) != 0)
 						{
-                            helper.UpdateAgentBehaviorGuid(behav);
+                            helper.UpdateAgentBehaviorGuid(behav, oldGuid);
 						}
 
 					}
@@ -1207,9 +1207,10 @@ namespace ClientConfig
                 if (AlreadyExistsAndDefault())
                 {
                     CyviVia.ManagementSuite.Diagnostics.RollingLog.Log("EClientConfig OnSaveToDB: {0} is not the default config on the source core, but it is on the target core. Changing it to default...", this.Name);
-                    // This changes only the in-memory value after the record has been stored. It
+                    // The stored record is updated to match the in-memory value. It
                     // drives SaveDefaultCoreName and SetConfigAsDefault later in this call.
                     DefaultConfig = 1;
+                    DB.db.ExecuteNonQueryP("Update ClientConfig SET DefaultConfig = ? WHERE ClientConfig_Idn = ?", 1, base.ID);
                 }
             }
             //modify build config file.
@@ -1224,6 +1225,8 @@ namespace ClientConfig
                     // files are rebuilt and then set back to the value it had.
                     bool oldValue = CyviVia.ManagementSuite.Data.Exportable.SaveViaWebService;
                     CyviVia.ManagementSuite.Data.Exportable.SaveViaWebService = false;
+                    try
+                    {
 
                     // A rename is detected by comparing names with the previous record, ignoring
                     // case. Each listed OS type deletes the old name's files in the same way, and
@@ -1265,7 +1268,11 @@ namespace ClientConfig
                         SaveDefaultCoreName( GetConfigurationCoreName() );
                     }
 
-                    CyviVia.ManagementSuite.Data.Exportable.SaveViaWebService = oldValue;
+                    }
+                    finally
+                    {
+                        CyviVia.ManagementSuite.Data.Exportable.SaveViaWebService = oldValue;
+                    }
                 } 
             }
             else if (0 < DefaultConfig)
@@ -1398,7 +1405,7 @@ namespace ClientConfig
             XmlNode settingsNode = doc.DocumentElement;
 
             // A brand-new element replaces the old one. It keeps only the Path attribute, the
-            // certificate children and, when the name differs, a CoreName set to the FQDN.
+            // certificate children and the CoreName, set to the FQDN when the name differs.
             XmlElement auth = doc.CreateElement(authTag);
             foreach (XmlNode node in elements)
             {
@@ -1430,13 +1437,17 @@ namespace ClientConfig
                 }
 
                 attrNode = attribs.GetNamedItem("CoreName");
-                // Only in this case does the new element get a CoreName attribute, set to the
-                // value from GetCoreFQDN, which may be empty if the lookup failed.
+                // When the name differs, the new CoreName is set to the value from
+                // GetCoreFQDN, which may be empty if the lookup failed; otherwise it is kept.
                 if (attrNode != null && attrNode.Value != corename)
                 {
                     string fqdn = GetCoreFQDN();
                     RollingLog.Log(String.Format("Changing core name from {0} to {1}", attrNode.Value, fqdn));
                     auth.SetAttribute("CoreName", fqdn);
+                }
+                else if (attrNode != null)
+                {
+                    auth.SetAttribute("CoreName", attrNode.Value);
                 }
                 // ReplaceChild needs the node to be a direct child of the document element, or it
                 // throws to the caller. The break limits the work to the first matching element.
@@ -1621,24 +1632,17 @@ namespace ClientConfig
                 this.UpdateIDAttribute(powerManagementDataObject.tagName, powerManagementDataObject.IDAttributeName, guid);
             }
 
-            public void UpdateAgentBehaviorGuid(EAgentBehavior ab)
+            public void UpdateAgentBehaviorGuid(EAgentBehavior ab, string oldGuid)
             {
-                // Only the antivirus, VulScan and firewall kinds are rewritten; every other
-                // behavior type leaves the XML unchanged.
-                switch (ab.BehaviorType)
+                // Rewrites every referenced behavior location that still holds the old guid.
+                foreach (ReferencedBehaviorInfo bt in _referencedBehaviorTypes)
                 {
-                    case BehaviorTypeEnum.Antivirus:
-                        AntiVirusDataObject avdo = new AntiVirusDataObject();
-                        this.UpdateIDAttribute(avdo.tagName, avdo.IDAttributeName, ab.Guid);
-                        break;
-                    case BehaviorTypeEnum.VulScan:
-                        VulScanDataObject vsdo = new VulScanDataObject();
-                        this.UpdateIDAttribute(vsdo.tagName, vsdo.IDAttributeName, ab.Guid);
-                        break;
-                    case BehaviorTypeEnum.WindowsFirewall:
-                        FirewallDataObject fwdo = new FirewallDataObject();
-                        this.UpdateIDAttribute(fwdo.tagName, fwdo.IDAttributeName, ab.Guid);
-                        break;
+                    XmlNodeList nodeList = this.xmlDoc.GetElementsByTagName(bt.TypeInfo.ElementName);
+                    if (nodeList.Count == 0)
+                        continue;
+                    XmlNode attrNode = nodeList[0].Attributes.GetNamedItem(bt.TypeInfo.AttrName);
+                    if (attrNode != null && string.Compare(attrNode.Value, oldGuid, true) == 0)
+                        this.UpdateIDAttribute(bt.TypeInfo.ElementName, bt.TypeInfo.AttrName, ab.Guid);
                 }
             }
 
