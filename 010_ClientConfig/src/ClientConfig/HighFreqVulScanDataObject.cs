@@ -206,9 +206,9 @@ namespace ClientConfig
                 if (Pm.msiApi != null && this.HighFreqVulScanEnable)
                 {
                     // If GetTool returns null or an object without IAgentBehavior, agentBehaviors
-                    // stays empty and the task is still created with an empty /cmd value. The same
-                    // happens when the formatting call throws, because the assignment never
-                    // completes.
+                    // stays empty and the task is still created with an empty /cmd value. When the
+                    // formatting call throws, BuildMsi returns false and task 557 is left as it
+                    // was.
                     CyviVia.ManagementSuite.WinConsole.Tools.IAgentBehavior o = CyviVia.ManagementSuite.WinConsole.FormMain.GetTool("PatchForm", false, true) as CyviVia.ManagementSuite.WinConsole.Tools.IAgentBehavior;
 
                     //must be in the 7.2+ winconsole in order to resolve behaviors
@@ -223,6 +223,7 @@ namespace ClientConfig
                         {
                             //Something's very wrong, don't let the script go out, it might be ok
                             //if we build it from here, probably just a 7.0 winconsole
+                            throw;
                         }
                     }
 
