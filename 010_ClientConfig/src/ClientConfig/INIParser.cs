@@ -148,7 +148,7 @@ namespace ClientConfig
             int iBufferLength = (int)this.csGetBufferLength(sKeyName, 2);
             StringBuilder RetVal = new StringBuilder(iBufferLength);
             byte[] defaultBuffer = new byte[iBufferLength];
-            byte[] buffer = new byte[iBufferLength];
+            byte[] buffer = new byte[iBufferLength * 2];
             // Get ini contents into buffer
             iBufferLength = (int)GetPrivateProfileStringW(this.sectionName, sKeyName, defaultBuffer, buffer, buffer.Length / 2, this.iniFileName) * 2;
 
