@@ -322,6 +322,8 @@ namespace ClientConfig
             // Encoding.Default writes in the system's ANSI code page, and any existing file at
             // XmlPath is overwritten.
             XmlTextWriter Writer = new XmlTextWriter(XmlPath, Encoding.Default);
+            try
+            {
             Writer.Formatting = Formatting.Indented;
 
             // Comment describing the XML
@@ -350,7 +352,11 @@ namespace ClientConfig
 
             //Stream out the XML
             Writer.Flush();
-            Writer.Close();
+            }
+            finally
+            {
+                Writer.Close();
+            }
         }
 
         private void Remove8021xSupportSettingChangeXML()
