@@ -301,7 +301,12 @@ namespace ClientConfig
                             //tvt power manager setting xml file
                             sourceFile = Path.Combine(ClientCfgPanelManager.LDLogonDir, @"tvts\powermanager\Ldsetparams.exe");
                             destinationFile = Path.Combine(ClientCfgPanelManager.LDLogonDir, @"Ldsetparams.exe");
-                            AddFileToCab(sourceFile, destinationFile);
+                            if (File.Exists(sourceFile))
+                            {
+                                File.Copy(sourceFile, destinationFile, true);
+                                Pm.Cab.AddFile(destinationFile);
+                                Pm.NeedToDeleteCabTmpFiles.Add(destinationFile);
+                            }
 
                             //tvt profile fle
                             foreach (string strTVTProfileName in schemeScript.TVTProfileNames)
