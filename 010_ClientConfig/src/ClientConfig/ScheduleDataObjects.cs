@@ -535,18 +535,20 @@ namespace ClientConfig
                     attribute = attributes.GetNamedItem("LaunchPadDefaultCategory");
                     LaunchPadDefaultCategory = attribute != null ? attribute.Value : "";
 
-                    // This can overwrite UserLoggedIn as set above. The old layout always copies
-                    // the main item's login flag onto the login item, and the new layout does so
-                    // when UserLoginEvent2 exists. The legacy attributes read below then override
-                    // the main item.
+                    // The new layout can overwrite UserLoggedIn as set above when UserLoginEvent2
+                    // exists. The old layout copies the main item's login flag onto the login
+                    // item, but a login flag already set stays on. The legacy attributes read
+                    // below then override the main item.
+                    bool userLoggedInBefore = UserLoggedIn;
                     ReadScheduleItems(attributes);
+                    if (attributes.GetNamedItem("StartTime") != null)
+                        UserLoggedIn |= userLoggedInBefore;
 
-                    // This sets the flag on the main item, not on the IP-change item that IPCheck
-                    // reads.
+                    // This sets the flag on the IP-change item that IPCheck reads.
                     attribute = attributes.GetNamedItem("OnIpChange");
                     if (attribute != null)
                     {
-                        SchedulerItem.IPAddressChangedEnabled = attribute.Value.Equals("true");
+                        IPCheck = attribute.Value.Equals("true");
                     }
 
                     attribute = attributes.GetNamedItem("Frequency");
