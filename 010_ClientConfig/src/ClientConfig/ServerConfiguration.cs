@@ -237,6 +237,9 @@ namespace ClientConfig
 				XmlNode nameAttr = attributeList.GetNamedItem(ServerDataObject.csName);
 				XmlNode selectedAttr  = attributeList.GetNamedItem(ServerDataObject.csSelected);
 
+				if(null == nameAttr || null == selectedAttr)
+					continue;
+
 				string val = nameAttr.Value.ToLower();
 
 				if(val == "rc")
@@ -280,15 +283,15 @@ namespace ClientConfig
 
 				// An unrecognised or empty specialoptions value clears both flags; a match sets
 				// only its own flag.
-				if( spOpt.Value == csBmcOnly)
+				if( null != spOpt && spOpt.Value == csBmcOnly)
 				{
 					_bmc_only = true;
 				}
-				else if( spOpt.Value == csGatewayClient)
+				else if( null != spOpt && spOpt.Value == csGatewayClient)
 				{
 					_gateway_client = true;
 				}
-				else
+				else if( null != spOpt)
 				{
 					_bmc_only = false;
 					_gateway_client = false;
@@ -298,11 +301,11 @@ namespace ClientConfig
 
 				// Any installtype other than the exact string "server", such as "desktop", clears
 				// _server.
-				if( iType.Value == csServer)
+				if( null != iType && iType.Value == csServer)
 				{
 					_server = true;
 				}
-				else
+				else if( null != iType)
 				{
 					_server = false;
 				}
