@@ -86,6 +86,8 @@ namespace ClientConfig
 
 			StreamReader reader = new StreamReader(xmlFilename);
 			XmlTextReader doc = new XmlTextReader(reader);
+			try
+			{
 			// A null resolver keeps the reader from fetching external resources such as a DTD
 			// while loading the driver file.
 			doc.XmlResolver = null;
@@ -115,8 +117,12 @@ namespace ClientConfig
 				}
 			}
 
-			doc.Close();
-			reader.Close();
+			}
+			finally
+			{
+				doc.Close();
+				reader.Close();
+			}
 		}
 
 		//
