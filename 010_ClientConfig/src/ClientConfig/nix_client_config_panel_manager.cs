@@ -349,9 +349,11 @@ namespace ClientConfig
             }
             catch (Exception ex)
             {
-                // A failure while building the XML is only traced, and execution still reaches the
-                // save step below.
+                // A failure while building the XML is traced, and the method returns false without
+                // reaching the save step below.
                 Trace.WriteLine("Exception with XML creation from Client Config panels " + ex.Message);
+                Cursor.Current = Cursors.Default;
+                return false;
             }
 
             // With useDatabase false, the method reports success and nothing is stored.
@@ -978,8 +980,8 @@ namespace ClientConfig
             return fileinfo[fileinfo.Length - 1];
         }
         /// <summary>
-        /// Drops the folder and returns the segment before the last dot: fix.ARL gives fix,
-        /// my.fix.ARL also gives fix, and a name with no dot comes back whole.
+        /// Drops the folder and returns the text before the last dot: fix.ARL gives fix,
+        /// my.fix.ARL gives my.fix, and a name with no dot comes back whole.
         /// </summary>
         private string StripPathAndExtention(string fullpathname)
         {
@@ -993,7 +995,7 @@ namespace ClientConfig
             // For now all ignore extentions
             if (fileinfo.Length >= 2)
             {
-                return fileinfo[fileinfo.Length - 2];
+                return basename.Substring(0, basename.LastIndexOf('.'));
             }
             return basename;
         }
