@@ -70,11 +70,11 @@ namespace Commands.Service
             try
             {
                 _log.Info("Service stopping");
-                KillProcesses();
                 // Setting the event releases the endpoint host's wait and makes ShouldntShutDown
                 // false, but the poll loop only notices after its current wait of up to
                 // PollIntervalMS.
                 _serviceShutdownEvent.Set();
+                KillProcesses();
             }
             catch (Exception ex)
             {
@@ -131,7 +131,22 @@ namespace Commands.Service
 
                     lock (_commandServiceProcesses)
                     {
-                        _commandServiceProcesses.Add(newProcess);
+                        if (_serviceShutdownEvent.WaitOne(0))
+                        {
+                            // Stopping has already killed the tracked children, so this one ends here.
+                            try
+                            {
+                                newProcess.Kill();
+                            }
+                            catch
+                            {
+                            }
+                            newProcess.Close();
+                        }
+                        else
+                        {
+                            _commandServiceProcesses.Add(newProcess);
+                        }
                     }
                 }
                 finally
@@ -176,10 +191,13 @@ namespace Commands.Service
                     {
                         _log.InfoFormat("   pid {0}", p.Id);
                         p.Kill();
-                        p.Close();
                     }
                     catch
                     {
+                    }
+                    finally
+                    {
+                        p.Close();
                     }
                 }
 
@@ -324,8 +342,10 @@ namespace Commands.Service
                             // Opens or creates the named auto-reset event. It is set after the
                             // data is flushed, so a listener woken by it finds the data already
                             // written.
-                            EventWaitHandle dataReadyEvent = new EventWaitHandle(false, EventResetMode.AutoReset, Settings.Get().ProcessedCommandsEventName);
-                            dataReadyEvent.Set();
+                            using (EventWaitHandle dataReadyEvent = new EventWaitHandle(false, EventResetMode.AutoReset, Settings.Get().ProcessedCommandsEventName))
+                            {
+                                dataReadyEvent.Set();
+                            }
 
                             _log.InfoFormat("Waiting for pipeline drain");
                             // Blocks until the listener has read everything written, so disposing
