@@ -81,6 +81,12 @@ namespace Commands.Service
                     continue;
                 }
 
+                if (routers == null || routers.Routers == null)
+                {
+                    _log.FatalFormat("Router XML {0} contains no router list", file);
+                    continue;
+                }
+
                 foreach (var router in routers.Routers)
                 {
                     try
