@@ -129,7 +129,10 @@ namespace core.secure
 
 				ProcessStartInfo psi = new ProcessStartInfo(System.IO.Path.Combine(Utility.SetupPath, "createclientconfiguration.exe"), args);
 				// 5 minutes
-				return Process.Start(psi).WaitForExit(300000);
+				using (Process proc = Process.Start(psi))
+				{
+					return proc.WaitForExit(300000);
+				}
 			} 
 			catch(Exception ex) 
 			{
