@@ -207,7 +207,7 @@ namespace core.secure
 			try
 			{
 				Directory.SetCurrentDirectory(DtmDir);
-				ires.rv = ShutdownReboot.LaunchSomething(@"/usr/CyviVia/dalsalor/vulscan", "-V2", ipAddress);
+				ires.rv = ShutdownReboot.LaunchSomething(@"/usr/CyviVia/dalsalor/vulscan", (parameters == null) ? "-V2" : parameters, ipAddress);
 			}
 			catch (Exception err)
 			{
@@ -348,12 +348,27 @@ namespace core.secure
             return LaunchSomething(@"antivirus\ldav.exe", parameters, computerID);
 		}
 
+		private bool HasRemoteExecRights()
+		{
+			DefaultCredential creds = new DefaultCredential();
+			creds.UserName = WindowsIdentity.GetCurrent().User.ToString();
+			ResolutionFactory.authPlugin = CyviVia.ManagementSuite.Authentication.AuthFactory.GetAuthPlugin("CyviVia Default Unattended Authentication", creds);
+			DALSALORRights[] rights = { DALSALORRights.Inventory_Agent_ExecuteRemoteCommands };
+			return ResolutionFactory.CheckRights(rights);
+		}
+
 		[WebMethod]
 		public Result TvtBackupWithInfo(string tvtRnRPath, string ipAddress, string parameters)
 		{
 			Result ires = new Result();
 			try
 			{
+				if (!HasRemoteExecRights())
+				{
+					ires.message = "@@The current user does not have sufficient rights";
+					ires.rv = CoreRequest.E_FAIL;
+					return ires;
+				}
 				Directory.GetCurrentDirectory();
 				Directory.SetCurrentDirectory(DtmDir);
 				ires.rv = ShutdownReboot.LaunchSomething(tvtRnRPath, parameters, ipAddress);
@@ -373,6 +388,12 @@ namespace core.secure
 			Result ires = new Result();
 			try
 			{
+				if (!HasRemoteExecRights())
+				{
+					ires.message = "@@The current user does not have sufficient rights";
+					ires.rv = CoreRequest.E_FAIL;
+					return ires;
+				}
 				Directory.GetCurrentDirectory();
 				Directory.SetCurrentDirectory(DtmDir);
 				ires.rv = ShutdownReboot.LaunchSomething(tvtRnRPath, parameters, ipAddress);
@@ -474,7 +495,7 @@ namespace core.secure
 		public Result InventoryScanLinuxWithInfo(string ipAddress)
 		{
 			string newParameters = String.Format(@"-ntt={0}:5007", Dns.GetHostName());
-            return InventoryScanLinuxWithInfoEx(ipAddress, null);
+            return InventoryScanLinuxWithInfoEx(ipAddress, newParameters);
 		}
 
 		/// <summary>
@@ -507,9 +528,12 @@ namespace core.secure
 				int nHTTP = 0;		// returned HTTP from agent
 				string msg = String.Empty;
 				byte[] responseBytes = null;
-				StreamReader reader = new StreamReader(configFilePath, Encoding.Default);
-				string xmlConfig = reader.ReadToEnd();
-				reader.Close();
+				string xmlConfig;
+				using (StreamReader reader = new StreamReader(configFilePath, Encoding.Default))
+				{
+					xmlConfig = reader.ReadToEnd();
+					reader.Close();
+				}
 
 				CyviVia.Shared.RAXfer.RAXfer.Initialize();
 
