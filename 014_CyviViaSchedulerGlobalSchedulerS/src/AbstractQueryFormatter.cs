@@ -72,9 +72,10 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 				sb.Append(i);
 				sb.Append(",");
 			}
-			// Drops the trailing comma. With an empty array the builder is empty and Remove throws
-			// ArgumentOutOfRangeException.
-			sb.Remove(sb.Length - 1, 1);
+			// Drops the trailing comma. With an empty array the builder is empty and nothing is
+			// removed.
+			if(sb.Length > 0)
+				sb.Remove(sb.Length - 1, 1);
 
 			return sb.ToString();
 		}
@@ -87,7 +88,8 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 				sb.Append(Convert.ToInt32(row[0]));
 				sb.Append(",");
 			}
-			sb.Remove(sb.Length - 1, 1);
+			if(sb.Length > 0)
+				sb.Remove(sb.Length - 1, 1);
 
 			return sb.ToString();
 		}
@@ -107,13 +109,13 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 
 		public string BuildQuestionMarkStringByNumber(int count)
 		{
-			string sb = null;
+			string sb = "";
 			for(;count > 0; count--)
 			{
 				sb += "?,";
 			}
-			// Example: count 3 gives "?,?,?," trimmed to "?,?,?". With count 0 sb stays null, so
-			// TrimEnd throws NullReferenceException.
+			// Example: count 3 gives "?,?,?," trimmed to "?,?,?". With count 0 the result is an
+			// empty string.
 			return sb.TrimEnd(',');
 		}
 
