@@ -36,10 +36,10 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 					{
 						object[] tasksToDelete = null;
 						taskIds.Add(Convert.ToInt32(delegatedTasksTable.Rows[delegatedTaskCount]["DELEGATEDTASK_IDN"]));
-						// Ids collect until the index divided by 100 is 1 or the last row is
+						// Ids collect until 100 are held or the last row is
 						// reached. The marker list is sized from taskIds.Count before Clear, so
 						// markers match the ids sent.
-						if(delegatedTaskCount / 100 == 1 || delegatedTaskCount == delegatedTasksTable.Rows.Count - 1)
+						if(taskIds.Count >= 100 || delegatedTaskCount == delegatedTasksTable.Rows.Count - 1)
 						{
 							commaSepValues = queryFormatter.BuildQuestionMarkStringByNumber(taskIds.Count);
 							tasksToDelete = taskIds.ToArray();
