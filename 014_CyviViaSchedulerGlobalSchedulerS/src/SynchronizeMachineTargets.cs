@@ -39,10 +39,10 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 					{
 						object[] tasksToDelete = null;
 						taskIds.Add(Convert.ToInt32(delegatedTasksTable.Rows[delegatedTaskCount]["DELEGATEDTASK_IDN"]));
-						// Ids pile up in taskIds and are sent when the index divided by 100 is 1
+						// Ids pile up in taskIds and are sent each time 100 have gathered
 						// or at the last row, so the final row always flushes what is left. With 3
 						// rows, the single delete happens at index 2 with three ids.
-						if(delegatedTaskCount / 100 == 1 || delegatedTaskCount == delegatedTasksTable.Rows.Count - 1)
+						if((delegatedTaskCount + 1) % 100 == 0 || delegatedTaskCount == delegatedTasksTable.Rows.Count - 1)
 						{
 							tasksToDelete = taskIds.ToArray();
 							// The marker count is taken from the snapshot before Clear, so markers
