@@ -2,7 +2,8 @@
  * Runs one sync pass over every linked scheduling database. It opens the rollup database from a
  * connection string and reads the link-info table. For each link row it builds a DatabaseInfo and
  * a query formatter, then hands both to the subclass's DoWork. The two Synchronize overloads are
- * the same, except that the second passes a task-id array on to the four-argument DoWork. A null
+ * the same, except that the second passes a task-id array on to the four-argument DoWork; both
+ * return false if DoWork fails for any link. A null
  * link table returns false, and an empty one returns true without calling DoWork. Any exception is
  * logged and rethrown.
  */
@@ -23,8 +24,8 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 		}
 		/// <summary>
 		/// Subclasses override this hook, which runs once per link row with a formatter already
-		/// built for that row's database. Its result becomes Synchronize's result only when that
-		/// row is the last link.
+		/// built for that row's database. A false result for any link makes Synchronize return
+		/// false.
 		/// </summary>
 		protected abstract bool DoWork(DataRow linkInfoRow, CyviViaDatabase rollupDatabase, IQueryFormatter queryFormatter);
 		protected abstract bool DoWork(DataRow linkInfoRow, CyviViaDatabase rollupDatabase, IQueryFormatter queryFormatter,int[] taskIds);
@@ -58,9 +59,8 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 						IQueryFormatter queryFormatter = QueryFormatter.GetFormatter(ldSchedulerDatabaseInfo);
 
 						RollingLog.Log("Synchronizing with {0} {1} {2}",rollupLinkName,ldSchedulerDatabaseInfo.DatabaseName,ldSchedulerDatabaseInfo.DatabaseOwner);
-						// retVal is overwritten, not combined. If link A returns false and link B
-						// then returns true, Synchronize returns true.
-						retVal = this.DoWork(linkInfoRow,rollupDatabase,queryFormatter);
+						// A failure on any link is kept, even when a later link succeeds.
+						retVal = this.DoWork(linkInfoRow,rollupDatabase,queryFormatter) && retVal;
 						RollingLog.Log("Completed.");
 					}
 				}
@@ -101,8 +101,8 @@ namespace CyviVia.Scheduler.GlobalScheduler.Synchronization
 
 						RollingLog.Log("Synchronizing with {0} {1} {2}",rollupLinkName,ldSchedulerDatabaseInfo.DatabaseName,ldSchedulerDatabaseInfo.DatabaseOwner);
 						// Same loop as the other overload, but taskIds is passed unchanged to the
-						// DoWork of every link.
-						retVal = this.DoWork(linkInfoRow,rollupDatabase,queryFormatter,taskIds);
+						// DoWork of every link, and a failure on any link is kept.
+						retVal = this.DoWork(linkInfoRow,rollupDatabase,queryFormatter,taskIds) && retVal;
 						RollingLog.Log("Completed.");
 					}
 				}
