@@ -97,7 +97,7 @@ namespace CyviVia.DirectoryService.Data {
             string password
 		) {
 			try {
-                LdapDirectoryIdentifier ldapDirectoryIdentifier = new LdapDirectoryIdentifier(server);
+                LdapDirectoryIdentifier ldapDirectoryIdentifier = new LdapDirectoryIdentifier(GetServerFromLdapUrl(server));
 
                 NetworkCredential cred = new NetworkCredential(user, password);
                 _ldapConnection = new LdapConnection(ldapDirectoryIdentifier, cred);
@@ -145,7 +145,7 @@ namespace CyviVia.DirectoryService.Data {
             try {
                 DirectoryContext context = new DirectoryContext(
                     DirectoryContextType.Domain,
-                    adsPath.Substring(7), // strip "LDAP://" out before passing it to Domain.GetDomain()
+                    adsPath.StartsWith("LDAP://", StringComparison.InvariantCultureIgnoreCase) ? adsPath.Substring(7) : adsPath, // strip "LDAP://" out before passing it to Domain.GetDomain()
                     user,
                     password
                 );
@@ -213,8 +213,7 @@ namespace CyviVia.DirectoryService.Data {
                 APMAPI apmapi = new APMAPI(connectionString);
                 LDAP_SERVER_DATA ldapServer = new LDAP_SERVER_DATA();
                 // When no server record is found for the id, nothing inside this block runs. The
-                // instance then keeps a null connection and an empty host, still gets the id, and
-                // is cached.
+                // constructor then throws, so no instance is cached.
                 if (apmapi.GetLdapServer(directoryIdn, out ldapServer)) {
                     // The decrypted password goes to GetServer for the domain lookup and into the
                     // credential below; it is not kept in a field.
@@ -249,11 +248,17 @@ namespace CyviVia.DirectoryService.Data {
                             break;
                         } catch (DirectoryException e) {
                             RollingLog.Log("Unable to open ldap connection on {0}", _serverDNSList[index]);
+                            if (_ldapConnection != null) {
+                                _ldapConnection.Dispose();
+                                _ldapConnection = null;
+                            }
                             if (index + 1 == _serverDNSList.Count) {
                                 throw new DSDataException(Resource.DSSearchDirectoryExcpt, e);
                             }
                         }
                     }
+                } else {
+                    throw new DSDataException(Resource.DSSearchNoDirectoryExcpt);
                 }
 			}
 			catch (DirectoryException e) {
