@@ -105,11 +105,11 @@ namespace CyviVia.DirectoryService.Data
                     values = new string[da.Count];
                     for (int i = 0; i < da.Count; ++i)
                     {
-                        // Each value is cast with as, so a value held as a string rather than a
-                        // byte array becomes null and yields a null element. Because GetAsString
+                        // A value held as a string is turned back into its UTF-8 bytes before
+                        // decoding. Because GetAsString
                         // is virtual, calling this on the hex converter turns the bytes {0x0A,
                         // 0xFF} into "0AFF".
-                        values[i] = GetAsString(da[i] as System.Byte[]);
+                        values[i] = GetAsString(da[i] as System.Byte[] ?? Encoding.UTF8.GetBytes(da[i] as string));
                     }
                 }
             }
@@ -128,7 +128,7 @@ namespace CyviVia.DirectoryService.Data
                 // A missing attribute makes the indexer return null, and the [0] access then
                 // throws a NullReferenceException that is caught, so the caller sees null. Only
                 // the first value is decoded.
-                value = GetAsString(searchResultEntry.Attributes[attributeName][0] as System.Byte[]);
+                value = GetAsString(searchResultEntry.Attributes[attributeName].GetValues(typeof(System.Byte[]))[0] as System.Byte[]);
             }
             catch (System.NullReferenceException) { }
             catch (System.DirectoryServices.Protocols.DirectoryException) { }
