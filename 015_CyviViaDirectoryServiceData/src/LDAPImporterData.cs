@@ -157,8 +157,11 @@ namespace CyviVia.DirectoryService.Data
 						// deleted, so no stored query is left without its extension values.
 						retval = DbUpdateExtensions(db);
 						if (!retval)
+							{
 							// backout transaction
 							apmapi.DeleteQuery( qid );
+							m_queryApmData.queryid = -1;
+							}
 						}
 					}
 				}
@@ -718,6 +721,7 @@ namespace CyviVia.DirectoryService.Data
 					{
 					// Assigning null stores nothing: it resets all four fields to the blank state,
 					// so the types and the namespace are lost as well.
+					m_filter = null;
 					if (value != null)
 						_entryId = value;
 					else
@@ -781,8 +785,8 @@ namespace CyviVia.DirectoryService.Data
 		public bool Valid
 			{
 			get
-				{ return( _entryId.Length > 0 && _entryIdType != DSEntryType.ENTRY_UNKNOWN &&
-					    _nsId.Length > 0 || _nsIdType != DSNamespaceType.NAMESPACE_UNKNOWN );
+				{ return( _entryId != null && _entryId.Length > 0 && _entryIdType != DSEntryType.ENTRY_UNKNOWN &&
+					    ((_nsId != null && _nsId.Length > 0) || _nsIdType != DSNamespaceType.NAMESPACE_UNKNOWN) );
 				}
 			}
 		
@@ -836,6 +840,10 @@ namespace CyviVia.DirectoryService.Data
 			if (optServerAddress != null && 
 				optServerAddress.Length > 0)
 				{
+				if (optServerAddress.StartsWith( "LDAP://", System.StringComparison.InvariantCultureIgnoreCase ))
+					{
+					optServerAddress = optServerAddress.Substring( "LDAP://".Length );
+					}
 				server = String.Format("{0}/", optServerAddress);
 				}
 			else if (nsId != null && nsIdType == DSNamespaceType.AD_TREE_BY_DNS_NAME)
@@ -1114,7 +1122,7 @@ namespace CyviVia.DirectoryService.Data
 					// parse left off  query portion for now
 					refName = refName.Split('?')[0];
 					// check for special <str>-encapsulated case...
-					if (refName[0] == '<' && refName[refName.Length - 1] == '>' && refName.Length == (32 + 2) )
+					if (refName.Length == (32 + 2) && refName[0] == '<' && refName[refName.Length - 1] == '>' )
 						{
 						// Only a 34-character value wrapped in '<' and '>' counts as a GUID, and
 						// the 32 characters inside become the id. Any other value, once its '?'
@@ -1166,7 +1174,7 @@ namespace CyviVia.DirectoryService.Data
 				System.Xml.XmlElement dsEntry = parentDoc.CreateElement( "ds-entry-id" );
 
 				System.Xml.XmlElement e = parentDoc.CreateElement( "entry-ref" );
-				e.SetAttribute("type", "ad-guid" ); // hard-coded
+				e.SetAttribute("type", GetEntryTypeAsString( entryId._entryIdType ) );
 				e.AppendChild( parentDoc.CreateTextNode( entryId._entryId ));
 				dsEntry.AppendChild( e );
 
