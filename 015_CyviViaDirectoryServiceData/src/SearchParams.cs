@@ -30,6 +30,9 @@ namespace CyviVia.DirectoryService.Data
 			if (m_asq != null) {
 			    lhs.m_asq = new AttributeScopedQueryInfo(m_asq);
 			}
+			else {
+			    lhs.m_asq = null;
+			}
 		}
 		public SearchParams()
 		{
