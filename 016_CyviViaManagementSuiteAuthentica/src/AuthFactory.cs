@@ -142,7 +142,7 @@ namespace CyviVia.ManagementSuite.Authentication
 
             foreach (Type t in asm.GetTypes())
             {
-                if (typeof(IAuthPlugin).IsAssignableFrom(t))
+                if (typeof(IAuthPlugin).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface)
                 {
                     IAuthPlugin plugin = (IAuthPlugin)Activator.CreateInstance(t);
                     if (plugin != null)
