@@ -68,9 +68,10 @@ namespace CyviVia.ManagementSuite.Authentication
                 LDConsoleUser.ClearDBInstance();
                 service = GetSDK(cred.CoreName, cred.UserName, cred.Password, cred.Domain, 900000);
                 RollingLog.Log("Resolving rights for " + cred.UserName);
-                List<String> requestRaw = new List<string>(service.GetRights(true));
-                if (requestRaw == null)
+                IEnumerable<String> rawRights = service.GetRights(true);
+                if (rawRights == null)
                     throw new AuthenticationException("No rights exception");
+                List<String> requestRaw = new List<string>(rawRights);
                 permissions = CyviVia.ManagementSuite.UserManagement.Common.Containers.Container.FromStringList<PermissionDefinition>(requestRaw);
                 // if we don't get any rights then the console has no rights available for it to use.
                 if (permissions == null || permissions.Count <= 0)
@@ -111,10 +112,11 @@ namespace CyviVia.ManagementSuite.Authentication
             if (TTLMinutes > 0)
             {
                 DateTime expTime = authTime.AddMinutes(TTLMinutes);
-                if (authTime.CompareTo(expTime) > 0)
+                if (DateTime.Now.CompareTo(expTime) > 0)
                 {
                     List<String> requestRaw = new List<String>(service.GetRights(true));
                     permissions = CyviVia.ManagementSuite.UserManagement.Common.Containers.Container.FromStringList<PermissionDefinition>(requestRaw);
+                    authTime = DateTime.Now;
                 }
             }
             return LDConsoleUser.CheckRights(permissions, requiredPermissions);
@@ -150,15 +152,22 @@ namespace CyviVia.ManagementSuite.Authentication
 
             IntPtr uns = System.Runtime.InteropServices.Marshal.SecureStringToBSTR(password);
 
-            myCredentialCache.Add(new Uri(toRet.Url), "NTLM", new NetworkCredential(username, System.Runtime.InteropServices.Marshal.PtrToStringUni(uns), domain));
-            myCredentialCache.Add(new Uri(toRet.Url), "Negotiate", new NetworkCredential(username, System.Runtime.InteropServices.Marshal.PtrToStringUni(uns), domain));
+            try
+            {
+                myCredentialCache.Add(new Uri(toRet.Url), "NTLM", new NetworkCredential(username, System.Runtime.InteropServices.Marshal.PtrToStringUni(uns), domain));
+                myCredentialCache.Add(new Uri(toRet.Url), "Negotiate", new NetworkCredential(username, System.Runtime.InteropServices.Marshal.PtrToStringUni(uns), domain));
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.ZeroFreeBSTR(uns);
+            }
             toRet.Credentials = myCredentialCache;
             toRet.ConnectionGroupName = username;
 
             RollingLog.Log("Initializing authentication source");
             DateTime before = DateTime.Now;
             toRet.WhoAmI().ToUpper(); // initialize the login session or we get a timeout error:  ticket (null)
-            RollingLog.Log("Authentication source intialization complete(" + DateTime.Now.Subtract(before).Seconds + " seconds)");
+            RollingLog.Log("Authentication source intialization complete(" + DateTime.Now.Subtract(before).TotalSeconds + " seconds)");
 
             return toRet;
         }
