@@ -83,7 +83,7 @@ namespace MasterPolicyEditorLib
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_base.GetHashCode();
         }
 
         /// <summary>
