@@ -2,7 +2,7 @@
  * Wraps a bool together with the shared set/unset flag and converts implicitly to and from bool.
  * Equality between two wrappers requires both the value and the flag to match. Comparisons against
  * a bool or a bool? look at the value alone. Ordering returns 0 for equal wrappers; otherwise a
- * false instance ranks below the other and a true instance ranks above it.
+ * false value ranks below a true one, and with matching values a set wrapper ranks below an unset one.
  */
 using System;
 
@@ -87,7 +87,7 @@ namespace MasterPolicyEditorLib
         /// <summary>
         /// A null argument makes this instance rank above it (1), and any argument that is not an
         /// MPEBool throws ArgumentException. Equality uses ==, so the flag counts: a set false
-        /// compared with an unset false is unequal, and because this value is false the result is
+        /// compared with an unset false is unequal, and because this flag is set the result is
         /// -1.
         /// </summary>
         public int CompareTo(object obj)
@@ -97,20 +97,19 @@ namespace MasterPolicyEditorLib
                 if (!(obj is MPEBool))
                     throw new System.ArgumentException("Argument must be of type MPEBool.");
 
-                if (this == (MPEBool)obj) return 0;
-                else if (!m_base) return -1;
+                return CompareTo((MPEBool)obj);
             }
             return 1;
         }
         /// <summary>
-        /// Applies the same rule without the null check. A true instance compared with another true
-        /// that differs only in its flag returns 1, because this value is true.
+        /// Applies the same rule without the null check. Two instances whose values match but whose
+        /// flags differ are ordered by the flag, the set one ranking below the unset one.
         /// </summary>
         public int CompareTo(MPEBool other)
         {
             if (this == other) return 0;
-            else if (!m_base) return -1;
-            else return 1;
+            else if (m_base != other.m_base) return m_base ? 1 : -1;
+            else return m_utilized ? -1 : 1;
         }
 
         public bool Equals(MPEBool other)
@@ -137,7 +136,7 @@ namespace MasterPolicyEditorLib
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_base.GetHashCode();
         }
     }
 }
