@@ -41,10 +41,10 @@ namespace MasterPolicyEditorLib
         public static implicit operator int(MPEInt value) { return value.m_base; }
 
         /// <summary>
-        /// Compares the numbers only, so two wrappers holding 5 are never unequal here, whatever
-        /// their flags.
+        /// Negates ==, so two wrappers are unequal here when either their numbers or their flags
+        /// differ.
         /// </summary>
-        public static bool operator !=(MPEInt left, MPEInt right) { return !(left.m_base == right.m_base); }
+        public static bool operator !=(MPEInt left, MPEInt right) { return !(left == right); }
         public static bool operator <(MPEInt left, MPEInt right) { return left.m_base < right.m_base; }
         public static bool operator >(MPEInt left, MPEInt right) { return left.m_base > right.m_base; }
         public static bool operator ==(MPEInt left, MPEInt right)
@@ -114,7 +114,7 @@ namespace MasterPolicyEditorLib
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_base.GetHashCode();
         }
     }
 }
