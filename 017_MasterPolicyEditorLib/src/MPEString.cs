@@ -60,10 +60,8 @@ namespace MasterPolicyEditorLib
             }
             MPEString o = obj as MPEString;
 
-            // The argument converts to string here, and its empty text is compared against a fresh
-            // unset empty wrapper. An unset argument with empty text therefore returns false
-            // before the reference check runs, even when obj is this instance.
-            if(string.IsNullOrEmpty(o) && o.Equals(string.Empty)) 
+            // An argument that is null or not an MPEString is never equal to this instance.
+            if((object)o == null) 
             {
                 return false;
             }
@@ -83,8 +81,8 @@ namespace MasterPolicyEditorLib
         }
         public int CompareTo(MPEString strB)
         {
-            // An unset argument with empty text always ranks below this instance.
-            if (string.IsNullOrEmpty(strB) && strB.Equals(string.Empty))
+            // A null argument always ranks below this instance.
+            if ((object)strB == null)
                 return 1;
             // Any result from string.CompareTo other than 1 or 0 falls through to -1.
             if (m_base.CompareTo(strB.m_base) == 1)
@@ -108,7 +106,7 @@ namespace MasterPolicyEditorLib
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_base == null ? 0 : m_base.GetHashCode();
         }
     }
 }
