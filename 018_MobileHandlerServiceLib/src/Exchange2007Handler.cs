@@ -147,8 +147,10 @@ namespace Mobile.HandlerServiceLib
         {
             ILog log = LogForNet.GetLogger(ServerTypes.Exchange2007.ToString());
 
-            Runspace rs = GetRunspace(log);
-            return InvokeCommands(rs, commands, failIfEmptyResults);
+            using (Runspace rs = GetRunspace(log))
+            {
+                return InvokeCommands(rs, commands, failIfEmptyResults);
+            }
         }
 
         /// <summary>
@@ -251,7 +253,7 @@ namespace Mobile.HandlerServiceLib
             // PowerShell escapes a single quote inside a single-quoted string by doubling it, so
             // O'Brien becomes O''Brien and cannot end the literal early. Null passes through as
             // null.
-            return value == null ? null : value.Replace("'", "''");
+            return value == null ? null : value.Replace("'", "''").Replace("\u2018", "\u2018\u2018").Replace("\u2019", "\u2019\u2019").Replace("\u201A", "\u201A\u201A").Replace("\u201B", "\u201B\u201B");
         }
 
         /// <summary>
@@ -419,9 +421,12 @@ namespace Mobile.HandlerServiceLib
                 // When there are no phantoms, no runspace is opened at all.
                 if(commandsToRemovePhantoms.Count > 0)
                 {
-                    // All removals run in one pipeline, with failIfEmptyResults false because the
+                    // Each removal runs in its own pipeline, with failIfEmptyResults false because the
                     // removal cmdlet outputs nothing.
-                    InvokeCommands(commandsToRemovePhantoms, false);
+                    foreach (Command removeCommand in commandsToRemovePhantoms)
+                    {
+                        InvokeCommand(removeCommand, false);
+                    }
                 }
             }
             catch(Exception e)
@@ -882,6 +887,10 @@ namespace Mobile.HandlerServiceLib
                                     if (activeSyncWhiteList == null || (!activeSyncWhiteList.Contains(device.DeviceID)))
                                     {
                                         HashSet<string> deviceIDs = new HashSet<string>();
+                                        if (activeSyncWhiteList != null)
+                                        {
+                                            deviceIDs.UnionWith(activeSyncWhiteList);
+                                        }
                                         deviceIDs.Add(device.DeviceID);
                                         deviceIDsByMailbox[device.SMTPAddress] = deviceIDs;
                                     }
@@ -1008,8 +1017,9 @@ namespace Mobile.HandlerServiceLib
         private static void RemoveDeviceFromActiveSynch(string identity)
         {
             string command = String.Format("Remove-ActiveSyncDevice -Identity '{0}' -Confirm:$false", EscapeSingleQuoted(identity));
-            // false because a successful removal outputs nothing.
-            InvokeCommandLine(command, false);
+            // true raises a fault only when the removal writes an error, since a successful
+            // removal outputs nothing.
+            InvokeCommandLine(command, true);
         }
 
         /// <summary>
