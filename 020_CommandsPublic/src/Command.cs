@@ -47,10 +47,10 @@ namespace Commands.Public
             {
                 return 1;
             }
-            // Returns -1 even when the other GUID is also null.
+            // Two null GUIDs compare as equal.
             if (GUID == null)
             {
-                return -1;
+                return right.GUID == null ? 0 : -1;
             }
             return GUID.CompareTo(right.GUID);
         }
