@@ -59,7 +59,7 @@ namespace Commands.Public
             // Stored as an integer: any nonzero value reads as true, and the setter writes 1 or 0.
             get { return _regSettings.GetInt("RaiseCommandProcessedEvents", 0) != 0; }
             // Opens the key writable, so the process needs write rights to it.
-            set { Registry.LocalMachine.OpenSubKey(_keyName, true).SetValue("RaiseCommandProcessedEvents", value ? 1 : 0); }
+            set { Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + _keyName, "RaiseCommandProcessedEvents", value ? 1 : 0); }
         }
 
         public string ProcessedCommandsPipeName
