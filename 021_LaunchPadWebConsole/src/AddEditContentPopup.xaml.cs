@@ -586,7 +586,7 @@ namespace LaunchPad.WebConsole
             bool categoryChecked = false;
 
             // Stops at the first ticked category; an empty list leaves nothing ticked and fails.
-            foreach (CategoryForBinding cat in bindingCategories)
+            foreach (CategoryForBinding cat in bindingCategories ?? new List<CategoryForBinding>())
             {
 
                 if (cat.IsChecked)
@@ -808,12 +808,19 @@ namespace LaunchPad.WebConsole
                 // bytes, closes the stream, and only then asks for the response.
                 webRequest.BeginGetRequestStream(asyncCallback =>
                 {
-                    HttpWebRequest request = asyncCallback.AsyncState as HttpWebRequest;
-                    Stream stream = request.EndGetRequestStream(asyncCallback);
-                    byte[] buffer = System.Convert.FromBase64String(iconBytesBase64String);
-                    stream.Write(buffer, 0, buffer.Length);
-                    stream.Close();
-                    request.BeginGetResponse(new AsyncCallback(IconUploadCompleted), request);
+                    try
+                    {
+                        HttpWebRequest request = asyncCallback.AsyncState as HttpWebRequest;
+                        Stream stream = request.EndGetRequestStream(asyncCallback);
+                        byte[] buffer = System.Convert.FromBase64String(iconBytesBase64String);
+                        stream.Write(buffer, 0, buffer.Length);
+                        stream.Close();
+                        request.BeginGetResponse(new AsyncCallback(IconUploadCompleted), request);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        Utils.ShowError(MobilityWebConsoleStringResources.ErrorTitle, MobilityWebConsoleStringResources.UnableToSaveLibraryItemError, ex);
+                    }
                 }, webRequest);
             }
             else
@@ -831,7 +838,7 @@ namespace LaunchPad.WebConsole
             try
             {
                 HttpWebRequest request = result.AsyncState as HttpWebRequest;
-                request.EndGetResponse(result);
+                request.EndGetResponse(result).Close();
 
                 FinishSave();
             }
@@ -1134,17 +1141,17 @@ namespace LaunchPad.WebConsole
         }
 
         /// <summary>
-        /// The result of Helper.GetIconBytes always replaces the stored icon, but only a non-empty
-        /// result is shown. An empty result therefore clears what will be uploaded while the old
-        /// picture stays on screen.
+        /// A non-empty result of Helper.GetIconBytes replaces the stored icon and is shown. An
+        /// empty result leaves both the stored icon and the picture on screen as they were.
         /// </summary>
         private void buttonThumbnail_Click(object sender, RoutedEventArgs e)
         {
             // Displays open file dialog box and loads into large resolution image
-            iconBytesBase64String = Helper.GetIconBytes();
+            string pickedIconBytes = Helper.GetIconBytes();
 
-            if (iconBytesBase64String.Length > 0)
+            if (pickedIconBytes.Length > 0)
             {
+                iconBytesBase64String = pickedIconBytes;
                 Helper.DisplayImage(iconBytesBase64String, imageThumbnail);
             }
         }
