@@ -129,7 +129,7 @@ namespace LaunchPad.WebConsole
 		}
 
 		public CatalogInfo SelectedCatalogInfo { get; set; }		
-		public int TabID { get; set; }		
+		public int TabID { get { return tabID; } set { tabID = value; } }		
 		public ObservableCollection<ContentInDetailView> SelectedLibraryItems
 		{
 			get
