@@ -121,14 +121,15 @@ namespace LaunchPad.WebConsole.Commands
             try
             {
                 // Invoke the web service to delete the catalog
+                LaunchPad.Common.DataContracts.Catalog catalog = catalogsView.SelectedCatalog;
                 string url = Global.ConsoleServiceUrl + "LaunchPad/catalog/delete/" +
-                    catalogsView.SelectedCatalog.ID;
+                    catalog.ID;
 
                 WebClient client = new WebClient();
                 // Sends the current user's credentials with the request.
                 client.UseDefaultCredentials = true;
                 client.UploadStringCompleted += DeleteCatalogCompleted;
-                client.UploadStringAsync(new Uri(url), "");
+                client.UploadStringAsync(new Uri(url), "POST", "", catalog);
             }
             catch (Exception ex)
             {
@@ -155,18 +156,20 @@ namespace LaunchPad.WebConsole.Commands
             }
 
             // select next item in list or previous item if no next item
+            LaunchPad.Common.DataContracts.Catalog deletedCatalog =
+                e.UserState as LaunchPad.Common.DataContracts.Catalog;
             int index = 0;
             // The position is looked up before the removal, because afterwards the deleted catalog
             // is no longer in the grid; if no ID matches, index ends equal to the item count.
             for (; index < catalogsView.gridCatalogs.Items.Count; index++)
             {
                 if ((catalogsView.gridCatalogs.Items[index] as LaunchPad.Common.DataContracts.Catalog).ID ==
-                    catalogsView.SelectedCatalog.ID)
+                    deletedCatalog.ID)
                 {
                     break;
                 }
             }
-            catalogsView.Catalogs.Remove(catalogsView.SelectedCatalog);
+            catalogsView.Catalogs.Remove(deletedCatalog);
             // Example: with A, B, C and B deleted, index is 1, so Items[0], A, is selected.
             // Deleting A gives index 0, so the new first item, B, is selected. Deleting the only
             // catalog leaves nothing to select.
