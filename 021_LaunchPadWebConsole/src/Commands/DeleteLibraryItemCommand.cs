@@ -180,7 +180,7 @@ namespace LaunchPad.WebConsole.Commands
 
 			if (currentItem != null)
 			{
-				if(currentItem.DataContext is Content && (currentItem.DataContext as Content).ID == contentsTreeView.SelectedContent.ID)
+				if(currentItem.DataContext is Content && (currentItem.DataContext as Content).ID == contentID)
 				{
 					currentSelected = true;
                 }
@@ -203,13 +203,13 @@ namespace LaunchPad.WebConsole.Commands
                     parentItem = currentItem.ParentItem;
                 }
 
-                DeleteAllContents(contentsTreeView.SelectedContent.ID);
+                DeleteAllContents(contentID);
 
                 parentItem.IsSelected = true;
             }
             else
             {
-                DeleteAllContents(contentsTreeView.SelectedContent.ID);
+                DeleteAllContents(contentID);
             }
 		}
 
