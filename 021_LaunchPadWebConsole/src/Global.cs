@@ -13,7 +13,11 @@ namespace LaunchPad.WebConsole
         {
             get
             {
-                var url = string.Format("http://{0}/{1}/{2}/", CoreName, "cyvivia/LaunchPad.Core", "console.svc");
+                var source = Application.Current.Host.Source;
+                var hasHost = source != null && !string.IsNullOrEmpty(source.Host);
+                var scheme = hasHost ? source.Scheme : "http";
+                var authority = hasHost ? CoreName + ":" + source.Port : CoreName;
+                var url = string.Format("{0}://{1}/{2}/{3}/", scheme, authority, "cyvivia/LaunchPad.Core", "console.svc");
                 return url;
             }
         }
