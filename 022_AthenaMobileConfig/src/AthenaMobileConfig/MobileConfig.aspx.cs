@@ -105,9 +105,16 @@ namespace AthenaMobileConfig
 			credProfileItem.PayloadUUID = enrollmentSettings.CryptoCredentialPayload.PayloadUUID;
 
 			SolraNor.BasicPayload assetCertPayload = ConvertContentDetail(credProfileItem);
-			m_logger.Debug("Credential payload: " + assetCertPayload.PayloadDisplayName);
+			if (assetCertPayload != null)
+			{
+				m_logger.Debug("Credential payload: " + assetCertPayload.PayloadDisplayName);
 
-			generalPayload.AddPayload(assetCertPayload);
+				generalPayload.AddPayload(assetCertPayload);
+			}
+			else
+			{
+				m_logger.Error("Credential payload returned from ConvertContentDetail is null! Payload to convert: " + credProfileItem.PayloadIdentifier + " of type: " + credProfileItem.PayloadType);
+			}
 
 			//loop through the provided payloads
 			Selmelin.MDM.Service.IOSProfileItem profileItem = null;
