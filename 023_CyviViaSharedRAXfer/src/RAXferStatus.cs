@@ -50,10 +50,13 @@ namespace CyviVia.Shared.RAXfer
 		/// must use int values.
 		/// </summary>
 		private static HybridDictionary _codes;
+		private static readonly object _codesLock = new object();
 		private static HybridDictionary ErrorStrings
 		{
 			get
 			{
+				lock(_codesLock)
+				{
 				// Built on first access and kept for the life of the process. Add throws on a
 				// duplicate key, so every listed code must be distinct.
 				if(_codes == null)
@@ -83,6 +86,7 @@ namespace CyviVia.Shared.RAXfer
 					_codes.Add(NoCertsOnServer , "The remote operation could not be performed because no credentials are available for use.");
 				}
 				return _codes;
+				}
 			}
 		}
 		#region public API
