@@ -215,7 +215,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
                     TableCell customTableCell1 = new TableCell();
                     // The title spans every column but the last, and the last column holds the
                     // count; with 4 fields the title spans 3 cells and the total fills the fourth.
-                    // With a single field, the span keeps its default.
+                    // With a single field, the span keeps its default and the count cell is left out.
                     if (tableColumns > 1)
                         customTableCell1.ColSpan = tableColumns - 1;
                     customTableCell1.ReportItems.Add(customGroupTextBox1);
@@ -237,7 +237,8 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
                     TableRow customTableRow1 = new TableRow();
                     customTableRow1.Height = "0.25in";
                     customTableRow1.TableCells.Add(customTableCell1);
-                    customTableRow1.TableCells.Add(customTableCell2);
+                    if (tableColumns > 1)
+                        customTableRow1.TableCells.Add(customTableCell2);
 
                     // The title row is added before the column captions, so each group reads as
                     // its title first, then the headings, then its rows.
