@@ -253,8 +253,8 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
         /// Builds every menu, toolbar and the designer control from the form's resources. The
         /// designer's own toolbar, exit command and save-on-exit prompt are switched off because
         /// this form supplies its own toolbars and does its own prompting in
-        /// ReportDesigner_FormClosing. Only save, cancel, exit and help topics get Click handlers
-        /// here; all other items get their behavior later in the constructor through command
+        /// ReportDesigner_FormClosing. Only save, cancel, exit, help topics and the three context
+        /// menu items get Click handlers here; all other items get their behavior later in the constructor through command
         /// objects. ResourceLocator starts as null, and that null is what Design wraps the first
         /// time it runs.
         /// </summary>
@@ -458,6 +458,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
             this.toolStripSeparator4,
             this.reportPropertiesButton});
             this.commandStrip.Name = "commandStrip";
+            this.commandStrip.ContextMenuStrip = this.contextMenuStrip;
             // 
             // newButton
             // 
@@ -575,6 +576,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
             this.alignCenterButton,
             this.alignRightButton});
             this.formatStrip.Name = "formatStrip";
+            this.formatStrip.ContextMenuStrip = this.contextMenuStrip;
             // 
             // borderStyle
             // 
@@ -772,6 +774,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
             this.bringToFrontButton,
             this.sendToBackButton});
             this.controlCommandsStrip.Name = "controlCommandsStrip";
+            this.controlCommandsStrip.ContextMenuStrip = this.contextMenuStrip;
             // 
             // alignmentToolStripDropDownButton
             // 
@@ -954,6 +957,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
             this.helpToolStripMenuItem});
             resources.ApplyResources(this.menuStrip, "menuStrip");
             this.menuStrip.Name = "menuStrip";
+            this.menuStrip.ContextMenuStrip = this.contextMenuStrip;
             // 
             // fileMenu
             // 
@@ -1502,16 +1506,19 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
             // 
             this.standardToolStripContextMenuItem.Name = "standardToolStripContextMenuItem";
             resources.ApplyResources(this.standardToolStripContextMenuItem, "standardToolStripContextMenuItem");
+            this.standardToolStripContextMenuItem.Click += new System.EventHandler(this.standardToolStripContextMenuItem_Click);
             // 
             // formattingToolStripContextMenuItem
             // 
             this.formattingToolStripContextMenuItem.Name = "formattingToolStripContextMenuItem";
             resources.ApplyResources(this.formattingToolStripContextMenuItem, "formattingToolStripContextMenuItem");
+            this.formattingToolStripContextMenuItem.Click += new System.EventHandler(this.formattingToolStripContextMenuItem_Click);
             // 
             // layoutToolStripContextMenuItem
             // 
             this.layoutToolStripContextMenuItem.Name = "layoutToolStripContextMenuItem";
             resources.ApplyResources(this.layoutToolStripContextMenuItem, "layoutToolStripContextMenuItem");
+            this.layoutToolStripContextMenuItem.Click += new System.EventHandler(this.layoutToolStripContextMenuItem_Click);
             // 
             // $this
             // 
@@ -2082,11 +2089,11 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
                     // SaveLayout sets DialogResult to OK; no Close call follows on this branch.
                     SaveLayout();
                 }
-                else
+                else if (result == DialogResult.No)
                 {
-                    // Any answer other than Yes, Cancel included, goes through buttonCancel_Click,
-                    // which sets Cancel and closes without a second prompt. Null arguments work
-                    // because that handler ignores sender and e.
+                    // A No answer goes through buttonCancel_Click, which sets Cancel and closes
+                    // without a second prompt; a Cancel answer leaves the form open. Null
+                    // arguments work because that handler ignores sender and e.
                     buttonCancel_Click(null, null);
                 }
             }
