@@ -123,15 +123,17 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
                 ReportDefinition reportDefinition = PrepareReportDefinition(report.Layout);
                 report.Layout = Encoding.UTF8.GetBytes(reportDefinition.ToRdlString());
 
-                ReportDesigner rdlDesigner = new ReportDesigner(_reportDataAccess, _reportService);
-                if (null != report)
+                using (ReportDesigner rdlDesigner = new ReportDesigner(_reportDataAccess, _reportService))
                 {
-                    rdlDesigner.Report = report;
-                }
-                rdlDesigner.Design();
-                rdlDesigner.ShowDialog();
+                    if (null != report)
+                    {
+                        rdlDesigner.Report = report;
+                    }
+                    rdlDesigner.Design();
+                    rdlDesigner.ShowDialog();
 
-                return rdlDesigner.DialogResult;
+                    return rdlDesigner.DialogResult;
+                }
             }
 			catch (Exception e)
 			{
