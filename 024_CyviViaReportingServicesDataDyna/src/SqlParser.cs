@@ -39,7 +39,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 
 			foreach (string scopeId in scopeIds.Split(','))
 			{
-				if (scopeId.Equals("2"))
+				if (scopeId.Trim().Equals("2"))
 					return;					
 			}
 
@@ -64,7 +64,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 
 			foreach (string scopeId in scopeIds.Split(','))
 			{
-				if (scopeId.Equals("2"))
+				if (scopeId.Trim().Equals("2"))
 					return;					
 			}
 
@@ -156,9 +156,12 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 			// UNION " and "SELECT B", and nested "(SELECT " is split the same way.
 			int firstIndex = sql.IndexOf("SELECT ");
 
-			// no matching SELECT found
+			// no matching SELECT found, so the text is kept as it is
 			if (firstIndex == -1)
+			{
+				selects.Add(sql);
 				return selects;
+			}
 
 			int secondIndex = sql.IndexOf("SELECT ", firstIndex+7);
 
@@ -169,7 +172,7 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 			}
 			else // is multiple SQL SELECT queries
 			{
-				selects.Add(sql.Substring(firstIndex, secondIndex - firstIndex));
+				selects.Add(sql.Substring(0, secondIndex));
 				GetSelectStatements(selects, sql.Substring(secondIndex));
 			}
 			return selects;
@@ -249,12 +252,12 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
         }
 
         /// <summary>
-        /// Throws UnauthorizedSqlException unless a case-insensitive "select" occurs and each text
-        /// after a semicolon contains one too. For example, "SELECT 1; SELECT 2" passes, while
+        /// Throws UnauthorizedSqlException unless the text starts with a case-insensitive "select"
+        /// and each text after a semicolon starts with one too. For example, "SELECT 1; SELECT 2" passes, while
         /// "SELECT 1; DROP X" fails on " DROP X".
         /// </summary>
         public static void TestAllowedSQL(String strSQL) {
-            String strSelectSqlPattern = "([sS][eE][lL][eE][cC][tT]).*?(;(.*)|$)";
+            String strSelectSqlPattern = "^\\s*([sS][eE][lL][eE][cC][tT]).*?(;(.*)|$)";
             // Line breaks are removed because "." in the pattern does not cross them; lines are
             // joined without a space.
             strSQL = strSQL.Replace("\n", "");
@@ -293,9 +296,9 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 		{
 			if (reportDataAccess.Database.IsOracle)
 			{
-				// Every "N'" becomes "'", which drops the N prefix from Unicode string literals
-				// for Oracle.
-				query.CommandText = query.CommandText.ToString().Replace("N'", "'");
+				// An "N'" not preceded by a word character or quote becomes "'", which drops the
+				// N prefix from Unicode string literals for Oracle.
+				query.CommandText = Regex.Replace(query.CommandText.ToString(), @"(?<![\w'])N'", "'");
 			}
 		}
 
@@ -328,9 +331,9 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
             Hashtable hParmExpressions = new Hashtable();
             foreach (ReportParameter reportParm in reportDefinition.Report.ReportParameters)
             {
-                if (!reportParm.Hidden) {
-                    // Only visible parameters are recorded, each by its first default value as
-                    // text, so hidden ones are skipped later.
+                if (!reportParm.Hidden && reportParm.DefaultValue.Values.Count > 0) {
+                    // Only visible parameters with a default are recorded, each by its first
+                    // default value as text, so others are passed as null later.
                     hParmExpressions[reportParm.Name] =  reportParm.DefaultValue.Values[0].ToString();
                 }
             }
@@ -391,8 +394,8 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
                 }
 
                 // For "Parameters!StartDate.Value", ".Value" is at index 20, so the name is
-                // Substring(11, 9), which is "StartDate". Names missing from the table add no
-                // value, so Parms can be shorter than the usage list.
+                // Substring(11, 9), which is "StartDate". Names missing from the table add a
+                // null value, so Parms keeps one entry per usage.
                 String strParmName = pu.Substring(11, baseNdx - 11);
                 if (hParmExpressions.ContainsKey(strParmName)) {
                     String strParmValue = hParmExpressions[strParmName].ToString();
@@ -422,6 +425,8 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
                         valToPass = strParmValue;
                     }
                     srcParms.Add(valToPass);
+                } else {
+                    srcParms.Add(null);
                 }
             }
 
