@@ -198,6 +198,7 @@ namespace MobileCommandService
             catch (Exception ex)
             {
                 LogToErrorFile("Exception occurred: " + ex.Message);
+                throw;
             }
         }
         [WebInvoke(Method = "POST", BodyStyle = WebMessageBodyStyle.Wrapped, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
@@ -255,6 +256,7 @@ namespace MobileCommandService
                         catch (Exception ex)
                         {
                             LogToErrorFile("Error:" + ex.Message);
+                            throw;
                         }
                         if (oList != null && oList.Rows.Count == 1)
                         {
@@ -276,6 +278,7 @@ namespace MobileCommandService
                         LogToErrorFile("Exception getting list: " + ex.Message);
                         LogToErrorFile("StackTrace: " + ex.StackTrace.ToString());
                         oResult = null;
+                        throw;
                     }
                 }
                 else
@@ -288,6 +291,7 @@ namespace MobileCommandService
             {
                 LogToErrorFile("Exception getting list: " + ex.Message);
                 oResult = null;
+                throw;
             }
             return oResult;
         }
