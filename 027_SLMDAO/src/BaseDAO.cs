@@ -72,7 +72,7 @@ namespace SLM.DAO
         catch (Exception e)
         {
             SLMLog.ErrLog("BaseDAO.OptionalDateTime: error {0}",e.Message);
-            return DateTime.Now;
+            return null;
         }
     }
     /// <summary>
