@@ -57,7 +57,7 @@ namespace SLM.DAO {
 
         public DataTable GetFile(string fileName) {
             string strSelect = String.Format("select * from {0} where upper({1}) = ?", FileInfoTable.TableName, FileInfoTable.FileName);
-            return _database.ExecuteDataTable(strSelect, new Object[] { fileName });
+            return _database.ExecuteDataTable(strSelect, new Object[] { fileName.ToUpper() });
         }
 
         public DataTable GetFiles(String partialName, int maxRows) {
@@ -124,7 +124,7 @@ namespace SLM.DAO {
 
             // Matches on name and size only, ignoring version, and hands the scalar result to
             // OptionalInt.
-            return OptionalInt(_database.ExecuteScalar(strSql, new Object[] { fileName, fileSize }));
+            return OptionalInt(_database.ExecuteScalar(strSql, new Object[] { fileName.ToUpper(), fileSize }));
         }
 
         public DataTable GetAllFileNameSize() {
