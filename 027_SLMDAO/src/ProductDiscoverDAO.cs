@@ -468,7 +468,7 @@ namespace SLM.DAO
 			// ismainexe 1.
 			string liftProd = @"
 					insert into productfile (product_idn, fileinfo_idn, include, ismainexe)
-					select a.productsuite_idn, b.fileinfo_idn, 0, 1
+					select distinct a.productsuite_idn, b.fileinfo_idn, 0, 1
 					from slm_productsuiteref a, fileinfo b, productfile c
 					where b.fileinfo_idn = c.fileinfo_idn and c.ismainexe = 1 and c.product_idn = a.product_idn
 					and a.productsuite_idn in
