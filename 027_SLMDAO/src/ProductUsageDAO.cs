@@ -1569,18 +1569,6 @@ namespace SLM.DAO
 		/// </summary>
 		private static void AddPagingToSql(UsageFilter usageFilter, ref string sql)
 		{
-			// Oracle has no "top", so the whole query is wrapped and cut with ROWNUM.
-			if (BaseDAO.Database.IsOracle)
-			{
-				sql = String.Format("SELECT * FROM ({0}) WHERE ROWNUM <= {1}", sql, usageFilter.PagingCriteria.RecordsPerPage);
-			}
-			else
-			{
-				// On SQL Server, "top N" is inserted by replacing the lowercase word "select" in
-				// the text.
-				sql = sql.Replace("select", String.Format("select top {0} ", usageFilter.PagingCriteria.RecordsPerPage));
-			}
-
 			// Sort column and direction cannot be ? values, so both go through IsSafeSqlToken
 			// before being written into the text.
 			if (!String.IsNullOrEmpty(usageFilter.PagingCriteria.SortColumn) && IsSafeSqlToken(usageFilter.PagingCriteria.SortColumn))
@@ -1593,6 +1581,19 @@ namespace SLM.DAO
 					sortDirection = "";
 				}
 				sql += String.Format(" order by {0} {1}", usageFilter.PagingCriteria.SortColumn, sortDirection);
+			}
+
+			// Oracle has no "top", so the whole query is wrapped and cut with ROWNUM.
+			if (BaseDAO.Database.IsOracle)
+			{
+				sql = String.Format("SELECT * FROM ({0}) WHERE ROWNUM <= {1}", sql, usageFilter.PagingCriteria.RecordsPerPage);
+			}
+			else
+			{
+				// On SQL Server, "top N" is inserted after the first lowercase word "select" in
+				// the text.
+				int selectPos = sql.IndexOf("select", StringComparison.Ordinal);
+				sql = sql.Insert(selectPos + "select".Length, String.Format(" top {0} ", usageFilter.PagingCriteria.RecordsPerPage));
 			}
 		}
 
