@@ -5,6 +5,7 @@
  * entry, and any exception is logged with code 101 and rethrown.
  */
 using System;
+using System.Globalization;
 using System.Security;
 using System.Text;
 using System.Xml.Serialization;
@@ -125,10 +126,10 @@ namespace PelmeVio.AccessPointInfoDataTypes
                 message.Append("Rssi=\"" + Convert.ToString(sampleMember.RSSI) + "\" ");
                 message.Append("Signal=\"" + Convert.ToString(sampleMember.SignalStrength) + "\" ");
                 message.Append("NetType=\"" + SecurityElement.Escape(sampleMember.NetworkType) + "\" ");
-                // Frequency is a double and is formatted with the current culture, so 2.5 can
-                // become "2,5" under a comma-decimal culture. Rssi, Signal and Channel are ints
+                // Frequency is a double and is formatted with the invariant culture, so 2.5
+                // stays "2.5" under any culture. Rssi, Signal and Channel are ints
                 // and come out as plain digits.
-                message.Append("Freq=\"" + Convert.ToString(sampleMember.Frequency) + "\" ");
+                message.Append("Freq=\"" + Convert.ToString(sampleMember.Frequency, CultureInfo.InvariantCulture) + "\" ");
                 message.Append("Channel=\"" + Convert.ToString(sampleMember.Channel) + "\" ");
                 message.Append("OpMode=\"" + SecurityElement.Escape(sampleMember.OperatingMode) + "\" ");
                 message.Append("/>");
