@@ -6,6 +6,7 @@
  * the sample play no part in this path.
  */
 using System;
+using System.Globalization;
 using System.Security;
 using System.Text;
 using System.Xml.Serialization;
@@ -20,8 +21,8 @@ namespace PelmeVio.AdapterInfoDataTypes
         public static void LogAdapterInfo(Sample[] logData)
         {
             // A null array, which ReadAdapterInfo returns after logging a parse failure, is
-            // skipped. An empty array throws IndexOutOfRangeException before any try block.
-            if (logData != null)
+            // skipped. An empty array is skipped as well.
+            if (logData != null && logData.Length > 0)
             {
                 string uuid = logData[0].DeviceID;
                 // Check the common settings file to see what the policy is for computing the deviceID
@@ -138,10 +139,10 @@ namespace PelmeVio.AdapterInfoDataTypes
                 message.Append("EncryptionMode=\"" + SecurityElement.Escape(sampleMember.WLAN_EncryptionMode) + "\" ");
                 message.Append("NetMode=\"" + SecurityElement.Escape(sampleMember.WLAN_NetworkType) + "\" ");
                 message.Append("OpMode=\"" + SecurityElement.Escape(sampleMember.WLAN_OperatingMode) + "\" ");
-                // These numbers are joined with + rather than escaped, which formats them with the
-                // current culture. WLAN_Frequency is a double and can carry a decimal comma; the
-                // others are ints and give plain digits.
-                message.Append("Freq=\"" + sampleMember.WLAN_Frequency + "\" ");
+                // These numbers are joined with + rather than escaped. WLAN_Frequency is a double
+                // and is formatted with the invariant culture; the others are ints and give plain
+                // digits.
+                message.Append("Freq=\"" + sampleMember.WLAN_Frequency.ToString(CultureInfo.InvariantCulture) + "\" ");
                 message.Append("Channel=\"" + sampleMember.WLAN_Channel + "\" ");
                 message.Append("Rssi=\"" + sampleMember.WLAN_RSSI + "\" ");
                 message.Append("Signal=\"" + sampleMember.WLAN_SignalStrength + "\" ");
