@@ -139,7 +139,7 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
                         //OS Name
                         Exporting.AppendBnf(bnf, "OS - Name", platformLower.ToUpper());
                         //OS Version
-                        Exporting.AppendBnf(bnf, "OS - Version", sample.InventoryData.device_version);
+                        Exporting.AppendBnf(bnf, "OS - Version", deviceOSVersNumber);
                         //IP address
                         Exporting.AppendBnf(bnf, "Network - TCPIP - Address", sample.InventoryData.inet_addresses);
 
