@@ -37,7 +37,7 @@ namespace PelmeVio.BBProgramInfoDataTypes
                             "Information",
                             "100",
                             "Success BB-ProgramInfo",
-                            logData[0].DevicePin, deviceName, "PROGRAMINFO");
+                            entry.DevicePin, deviceName, "PROGRAMINFO");
 
                     }
                 }
