@@ -121,7 +121,8 @@ namespace PelmeVio.BBSystemInfoDataTypes
                 // KeepAlive is off, so each registration uses its own connection rather than a
                 // pooled one.
                 req.KeepAlive = false;
-                HttpWebResponse resweb = (HttpWebResponse)req.GetResponse();
+                using (HttpWebResponse resweb = (HttpWebResponse)req.GetResponse())
+                {
                 // HttpWebRequest.GetResponse throws a WebException for error statuses, and those
                 // land in the catch. This branch sees only replies that arrive without an
                 // exception.
@@ -152,6 +153,7 @@ namespace PelmeVio.BBSystemInfoDataTypes
                     response = false;
                 }
                 resweb.Close();
+                }
             }
             catch(Exception cdevError)
             {
@@ -217,9 +219,9 @@ namespace PelmeVio.BBSystemInfoDataTypes
                     Exporting.HttpPostEvent(sbdata.ToString(), uuid, sample.DevicePin, deviceName, "BB-TRACKERINFO");
                     Exporting.LogStatus(uuid, "Information", "100", "Success BB-Tracker", Convert.ToString(sample.DevicePin), Convert.ToString(deviceName), "TRACKERINFO");
                 }
-                catch (Exception)
+                catch (Exception trackerError)
                 {
-                    
+                    Exporting.LogException(trackerError, uuid, "Warning", "101", "Log Data Missing BB-Tracker", Convert.ToString(sample.DevicePin), Convert.ToString(deviceName), "TRACKERINFO");
                 }
 
                 // Setting Length to 0 empties the builder and keeps its buffer, so each message
