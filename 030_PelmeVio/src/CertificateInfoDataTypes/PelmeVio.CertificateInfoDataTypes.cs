@@ -124,7 +124,7 @@ namespace PelmeVio.CertificateInfoDataTypes
         /// </summary>
         public static void LogCertificateInfo(global::PelmeVio.CertificateInfoDataTypes.Sample[] logData)
         {
-            if (logData != null)
+            if (logData != null && logData.Length > 0)
             {
                 string devicemap = logData[0].DeviceID;
                 try
