@@ -118,7 +118,7 @@ namespace PelmeVio
                 XmlElement settingsNode = doc["settings"];
                 if (settingsNode != null)
                 {
-                    foreach (XmlElement node in settingsNode.ChildNodes)
+                    foreach (XmlNode node in settingsNode.ChildNodes)
                     {
                         if (node.Name == "setting")
                         {
