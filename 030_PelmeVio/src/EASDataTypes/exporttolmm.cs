@@ -119,7 +119,7 @@ namespace PelmeVio.EASDataTypes
 			// agent starts with MSFT, or the OS string starts with Windows. DeviceType WP is
 			// excluded even when one of those tests matches, so such a record goes to the Apple
 			// path or the generic path instead.
-			if (sample.DeviceType == "PocketPC" || sample.DeviceType == "SmartPhone" || sample.DeviceUserAgent.StartsWith("MSFT") || sample.DeviceOS.StartsWith("Windows"))
+			if (sample.DeviceType == "PocketPC" || sample.DeviceType == "SmartPhone" || (sample.DeviceUserAgent != null && sample.DeviceUserAgent.StartsWith("MSFT")) || (sample.DeviceOS != null && sample.DeviceOS.StartsWith("Windows")))
 			{
 				if (sample.DeviceType != "WP")
 				{
@@ -200,13 +200,13 @@ namespace PelmeVio.EASDataTypes
 				// For Nokia the OEM text is cut from the model when one is present; otherwise it
 				// is cut from the user agent. If both are empty, the earlier model-or-DeviceType
 				// value is kept.
-				if (sample.DeviceModel != "")
+				if (!string.IsNullOrEmpty(sample.DeviceModel))
 				{
 					// Drops the first five characters of the model; for example, "NokiaE71"
 					// becomes "E71".
-					Os_OEMInfo = sample.DeviceModel.Remove(0, 5);
+					Os_OEMInfo = sample.DeviceModel.Length >= 5 ? sample.DeviceModel.Remove(0, 5) : sample.DeviceModel;
 				}
-				else if (sample.DeviceUserAgent != "")
+				else if (!string.IsNullOrEmpty(sample.DeviceUserAgent) && sample.DeviceUserAgent.IndexOf("/") >= 5)
 				{
 					// Takes the text from character 5 up to the first slash of the user agent; for
 					// example, "NokiaE71/1.0" gives a length of 8 - 5 = 3 and so "E71".
@@ -468,7 +468,7 @@ namespace PelmeVio.EASDataTypes
 						// Otherwise every ASCII letter is removed; for example, "iOS 7.1.2"
 						// becomes " 7.1.2" and splits to [" 7", "1", "2"], keeping the leading
 						// space in the major part.
-						string osVersion = sample.DeviceOS;
+						string osVersion = sample.DeviceOS ?? string.Empty;
 						if (!IsNumber(osVersion))
 						{
 							osVersion = System.Text.RegularExpressions.Regex.Replace(osVersion, "[a-zA-Z]", "");
@@ -969,7 +969,7 @@ namespace PelmeVio.EASDataTypes
 						// For Apple labels, any letters in the OS string are stripped before
 						// splitting; a value such as "7.0" is not an integer, so it also goes
 						// through the regular expression, which leaves it unchanged.
-						string osVersion = sample.DeviceOS;
+						string osVersion = sample.DeviceOS ?? string.Empty;
 						if (!IsNumber(osVersion))
 						{
 							osVersion = System.Text.RegularExpressions.Regex.Replace(osVersion, "[a-zA-Z]", "");
@@ -1334,7 +1334,7 @@ namespace PelmeVio.EASDataTypes
 				// device.
 				if (resourceExists)
 				{
-					string osVersion = sample.DeviceOS;
+					string osVersion = sample.DeviceOS ?? string.Empty;
 					if (!IsNumber(osVersion))
 					{
 						osVersion = System.Text.RegularExpressions.Regex.Replace(osVersion, "[a-zA-Z]", "");
@@ -1673,7 +1673,14 @@ namespace PelmeVio.EASDataTypes
                 // A null XmlResolver stops the loader from fetching any external DTD or entity
                 // that the response refers to.
                 resXml.XmlResolver = null;
-                resXml.Load(r_data);
+                try
+                {
+                    resXml.Load(r_data);
+                }
+                finally
+                {
+                    httpResponse.Close();
+                }
 
                 //See if the resource data is present in the response
                 if (resXml != null)
