@@ -401,14 +401,16 @@ namespace PelmeVio
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sb.ToString());
                 request.Method = "GET";
-                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                Stream resStream = response.GetResponseStream();
-                XmlDocument doc = new XmlDocument();
-                // With XmlResolver set to null, Load does not fetch external DTDs or entities
-                // named in the reply.
-                doc.XmlResolver = null;
-                doc.Load(resStream);
-                return doc;
+                using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
+                using (Stream resStream = response.GetResponseStream())
+                {
+                    XmlDocument doc = new XmlDocument();
+                    // With XmlResolver set to null, Load does not fetch external DTDs or entities
+                    // named in the reply.
+                    doc.XmlResolver = null;
+                    doc.Load(resStream);
+                    return doc;
+                }
             }
             catch (Exception)
             {
@@ -614,13 +616,17 @@ namespace PelmeVio
                 {
                     MailAddress from = new MailAddress(CommonSettings.GetSetting("EmailNotify"));
                     MailAddress to = new MailAddress("services@vendor.example");
-                    MailMessage mail = new MailMessage(from, to);
-                    mail.Subject = "Athena Error";
-                    string body = "<strong>Athena Error</strong><br>" + msg + " -> " + element + "<p><strong>Device</strong><br>" + device;
-                    AlternateView view = AlternateView.CreateAlternateViewFromString(body, null, "text/html");
-                    mail.AlternateViews.Add(view);
-                    SmtpClient smtp = new SmtpClient(CommonSettings.GetSetting("SmtpServer"));
-                    smtp.Send(mail);
+                    using (MailMessage mail = new MailMessage(from, to))
+                    {
+                        mail.Subject = "Athena Error";
+                        string body = "<strong>Athena Error</strong><br>" + msg + " -> " + element + "<p><strong>Device</strong><br>" + device;
+                        AlternateView view = AlternateView.CreateAlternateViewFromString(body, null, "text/html");
+                        mail.AlternateViews.Add(view);
+                        using (SmtpClient smtp = new SmtpClient(CommonSettings.GetSetting("SmtpServer")))
+                        {
+                            smtp.Send(mail);
+                        }
+                    }
                 }
             }
             catch
