@@ -24,7 +24,7 @@ namespace PelmeVio.FileInfoDataTypes
             // A null array, which ReadSerialized.ReadFileInfo returns when parsing fails, is
             // skipped here without a second entry, because that failure was already logged as code
             // 105.
-            if (logData != null)
+            if (logData != null && logData.Length > 0)
             {
                 string uuid = logData[0].DeviceID;
                 // Check the common settings file to see what the policy is for computing the deviceID
