@@ -151,7 +151,7 @@ namespace PelmeVio.PowerInfoDataTypes
             message.Append("ACLineStatus=\"" + EscapeValue(sample.GetBattery.Results.ACLineStatus) + "\" ");
             message.Append("ACLineStatusString=\"" + EscapeValue(sample.GetBattery.Results.ACLineStatusString) + "\" ");
             message.Append("BatteryFlag=\"" + EscapeValue(sample.GetBattery.Results.BatteryFlag) + "\" ");
-            message.Append("BatteryFlagString=\"" + EscapeValue(sample.GetBattery.Results.BackupBatteryFlagString) + "\" ");
+            message.Append("BatteryFlagString=\"" + EscapeValue(sample.GetBattery.Results.BatteryFlagString) + "\" ");
             message.Append("BatteryLifePercent=\"" + EscapeValue(sample.GetBattery.Results.BatteryLifePercent) + "\" ");
             message.Append("BatteryLifePercentString=\"" + EscapeValue(sample.GetBattery.Results.BatteryLifePercentString) + "\" ");
             message.Append("BatteryLifeTime=\"" + EscapeValue(sample.GetBattery.Results.BatteryLifeTime) + "\" ");
