@@ -5,6 +5,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Xml;
 using System.Xml.Serialization;
 using VistaDB;
 using VistaDB.Provider;
@@ -21,7 +22,8 @@ namespace PelmeVio.PowerInfoDataTypes
             // Sample resolves to PelmeVio.PowerInfoDataTypes.Sample, because the enclosing
             // namespace is searched before the using directive for SystemInfoDataTypes.
             XmlSerializer serializer = new XmlSerializer(typeof(Sample[]));
-            Sample[] samples = (Sample[])serializer.Deserialize(filedata);
+            XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+            Sample[] samples = (Sample[])serializer.Deserialize(XmlReader.Create(filedata, settings));
             return samples;
          }
          catch (Exception ex)
