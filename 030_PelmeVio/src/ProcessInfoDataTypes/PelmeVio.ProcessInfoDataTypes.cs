@@ -105,7 +105,7 @@ namespace PelmeVio.ProcessInfoDataTypes
         /// </summary>
         public static void LogProcessInfo(global::PelmeVio.ProcessInfoDataTypes.Sample[] logData)
         {
-            if (logData != null)
+            if (logData != null && logData.Length > 0)
             {
                 string devicemap = logData[0].DeviceID;
                 try
