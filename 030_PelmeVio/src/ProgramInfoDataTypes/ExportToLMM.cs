@@ -15,7 +15,7 @@ namespace PelmeVio.ProgramInfoDataTypes
     {
         public static void LogProgramInfo(Sample[] logData)
         {
-            if (logData != null)
+            if (logData != null && logData.Length > 0)
             {
                 // DeviceID is the default and remains in use when the preferred field is null or
                 // empty.
