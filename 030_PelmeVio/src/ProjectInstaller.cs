@@ -67,15 +67,17 @@ namespace PelmeVio
             {
                 base.Install(stateServer);
                 //after the service is installed, store the description in the registry
-                RegistryKey system = Registry.LocalMachine.OpenSubKey("System");
-                RegistryKey currentControlSet = system.OpenSubKey("CurrentControlSet");
-                RegistryKey services = currentControlSet.OpenSubKey("Services");
+                using (RegistryKey system = Registry.LocalMachine.OpenSubKey("System"))
+                using (RegistryKey currentControlSet = system.OpenSubKey("CurrentControlSet"))
+                using (RegistryKey services = currentControlSet.OpenSubKey("Services"))
                 // Opened writable because SetValue and CreateSubKey write to it; the path is
                 // HKLM\System\CurrentControlSet\Services\ followed by the service name.
-                RegistryKey key = services.OpenSubKey(this.serviceInstaller1.ServiceName, true);
-                key.SetValue("Description", "CyviVia Mobile Management Service");
-                // create a subkey for the service to store custom information
-                key.CreateSubKey("Parameters");
+                using (RegistryKey key = services.OpenSubKey(this.serviceInstaller1.ServiceName, true))
+                {
+                    key.SetValue("Description", "CyviVia Mobile Management Service");
+                    // create a subkey for the service to store custom information
+                    key.CreateSubKey("Parameters").Close();
+                }
 
             }
             catch (Exception e)
@@ -95,11 +97,13 @@ namespace PelmeVio
             try
             {
                 //get rid of our custom key saved
-                RegistryKey system = Registry.LocalMachine.OpenSubKey("System");
-                RegistryKey currentControlSet = system.OpenSubKey("CurrentControlSet");
-                RegistryKey services = currentControlSet.OpenSubKey("Services");
-                RegistryKey key = services.OpenSubKey(this.serviceInstaller1.ServiceName, true);
-                key.DeleteSubKeyTree("Parameters");
+                using (RegistryKey system = Registry.LocalMachine.OpenSubKey("System"))
+                using (RegistryKey currentControlSet = system.OpenSubKey("CurrentControlSet"))
+                using (RegistryKey services = currentControlSet.OpenSubKey("Services"))
+                using (RegistryKey key = services.OpenSubKey(this.serviceInstaller1.ServiceName, true))
+                {
+                    key.DeleteSubKeyTree("Parameters");
+                }
             }
             catch (Exception ex1)
             {
