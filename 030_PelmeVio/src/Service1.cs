@@ -215,7 +215,7 @@ namespace PelmeVio
                 m_retrycount = Convert.ToInt32(CommonSettings.GetSetting("MessageRetryCount"));
                 if (m_retrycount <= 0)
                 {
-                    m_retrywaittime = 0;
+                    m_retrycount = 3;
                 }
             }
             catch { }
@@ -725,6 +725,8 @@ namespace PelmeVio
             {
                 // Both queues are opened for sending and receiving: ProcessMessage writes failed
                 // messages to the in-process queue, and the retry timer reads from it.
+                if (m_inMSMQ != null) { m_inMSMQ.Dispose(); }
+                if (m_procMSMQ != null) { m_procMSMQ.Dispose(); }
                 m_inMSMQ = new MessageQueue(m_inboundMessageQueuePath, QueueAccessMode.SendAndReceive);
                 m_inMSMQ.MessageReadPropertyFilter.AppSpecific = true;
                 m_inMSMQ.MessageReadPropertyFilter.Priority = true;
