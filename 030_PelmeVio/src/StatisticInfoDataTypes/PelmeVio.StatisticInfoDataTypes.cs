@@ -31,7 +31,7 @@ namespace PelmeVio.StatisticInfoDataTypes
         public static void LogStatisticInfo(global::PelmeVio.StatisticInfoDataTypes.Sample[] logData)
         {
             // With null input the method returns without logging or posting anything.
-            if (logData != null)
+            if (logData != null && logData.Length > 0)
             {
                 // Default identifier, kept if neither setting applies, if the chosen alternative
                 // is null or empty, or if reading the settings throws.
