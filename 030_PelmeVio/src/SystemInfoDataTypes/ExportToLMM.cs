@@ -387,7 +387,7 @@ namespace PelmeVio.SystemInfoDataTypes
             string oeminfo = sample.GetSystemInfo.Results.OEMInfo;
             // ToUpper uses the current culture, so a value differing from the literal only in
             // letter case still matches.
-            if (oeminfo.ToUpper() == "INTERMEC 740")
+            if ((oeminfo ?? "").ToUpper() == "INTERMEC 740")
             {
                 // All three checks must hold, and && stops before ErrorCode is read on a null
                 // GetValue. Appending "" turns a null Data into an empty string, so null counts as
