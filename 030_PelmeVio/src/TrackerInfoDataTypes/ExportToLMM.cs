@@ -60,6 +60,8 @@ namespace PelmeVio.TrackerInfoDataTypes
 				// GetResponse throws WebException for most error statuses, so those reach the
 				// catch block and are logged with code 102 rather than 105.
 				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+				try
+				{
 				if (response.StatusCode == HttpStatusCode.OK)
 				{
 					Stream resStream = response.GetResponseStream();
@@ -88,7 +90,12 @@ namespace PelmeVio.TrackerInfoDataTypes
 					rc = false;
 				}
 
-				response.Close();
+				}
+				finally
+				{
+					// Closing the response also closes its stream.
+					response.Close();
+				}
 
 			}
 
