@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Xml;
 
 namespace PelmeVio.TrackerInfoDataTypes
@@ -25,14 +26,14 @@ namespace PelmeVio.TrackerInfoDataTypes
                     // Only direct children are examined; nested elements inside a child contribute
                     // only through that child's InnerText.
                     XmlNodeList xnlDevice = xeSrc.ChildNodes;
-                    // The loop casts every child to XmlElement, so a comment or text node directly
-                    // under Device raises InvalidCastException, and the catch returns null.
-                    foreach (XmlElement xeDevice in xnlDevice)
+                    // Only element children are visited; a comment or text node directly
+                    // under Device is skipped.
+                    foreach (XmlElement xeDevice in xnlDevice.OfType<XmlElement>())
                     {
                         // Upper-casing makes the match case-insensitive, so <DeviceId> and
                         // <DEVICEID> both fill deviceId; if a name repeats, the later value
                         // overwrites the earlier one.
-                        switch (xeDevice.Name.ToUpper())
+                        switch (xeDevice.Name.ToUpperInvariant())
                         {
                             // Case labels must be upper-case to match after ToUpper; a label
                             // written in mixed case would never match.
