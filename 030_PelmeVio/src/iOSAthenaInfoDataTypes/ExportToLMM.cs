@@ -590,7 +590,7 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Friendly Name", System.Convert.ToString(iosCert.Certificate.FriendlyName));
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Private Key", System.Convert.ToString(iosCert.Certificate.HasPrivateKey));
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Issuer", System.Convert.ToString(iosCert.Certificate.Issuer));
-                    Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Issuer Name", System.Convert.ToString(iosCert.Certificate.IssuerName));
+                    Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Issuer Name", System.Convert.ToString(iosCert.Certificate.IssuerName.Name));
                     // Validity bounds go through the same epoch-seconds conversion as the scan
                     // dates, so all time values in the record share one unit.
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Not After", Exporting.GetSecondsSinceUNIXEpochTime(iosCert.Certificate.NotAfter).ToString());
@@ -598,7 +598,7 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Serial Number", System.Convert.ToString(iosCert.Certificate.SerialNumber));
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Signature Algorithm", System.Convert.ToString(iosCert.Certificate.SignatureAlgorithm));
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Subject", System.Convert.ToString(iosCert.Certificate.Subject));
-                    Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Subject Name", System.Convert.ToString(iosCert.Certificate.SubjectName));
+                    Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Subject Name", System.Convert.ToString(iosCert.Certificate.SubjectName.Name));
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Thumbprint", System.Convert.ToString(iosCert.Certificate.Thumbprint));
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Version", System.Convert.ToString(iosCert.Certificate.Version));
                     Exporting.AppendBnf(sb, "Mobile iOS Certificate - (Common Name:" + modelid + ") - Archived", System.Convert.ToString(iosCert.Certificate.Archived));
@@ -631,8 +631,8 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                     // and the product hash "iOS-Notes-com.example.notes-2.1". Two versions of the
                     // same app therefore share program and package keys but get separate product
                     // hashes.
-                    modelid = Convert.ToString(iosApp.Name) + "-" + Convert.ToString(iosApp.Identifier);
-                    huid = "iOS-" + modelid + "-" + System.Convert.ToString(iosApp.Version);
+                    modelid = EncodeText(Convert.ToString(iosApp.Name)) + "-" + EncodeText(Convert.ToString(iosApp.Identifier));
+                    huid = "iOS-" + modelid + "-" + EncodeText(System.Convert.ToString(iosApp.Version));
                     Exporting.AppendBnf(sb, "Mobile iOS Program - (Program Name:" + modelid + ") - Version", System.Convert.ToString(iosApp.Version));
                     Exporting.AppendBnf(sb, "Mobile iOS Program - (Program Name:" + modelid + ") - Identifier", System.Convert.ToString(iosApp.Identifier));
                     Exporting.AppendBnf(sb, "Mobile iOS Program - (Program Name:" + modelid + ") - Bundle Size", iosApp.BundleSize.ToString());
@@ -645,8 +645,8 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                     sb.Append("_BeginProdDef\r\n");
                     // The company attribute carries the bundle identifier, and the product code
                     // carries the same hash as the header line.
-                    sb.Append("<Product Name=\"" + Convert.ToString(iosApp.Name) + "\" Version=\"" + Convert.ToString(iosApp.Version) + "\" Company=\"" + Convert.ToString(iosApp.Identifier) + "\" productcode=\"" + huid + "\" > \r\n");
-                    sb.Append("<File Name=\"" + Convert.ToString(iosApp.Name) + "\" Version=\"" + Convert.ToString(iosApp.Version) + "\" Size=\"" + iosApp.DynamicSize.ToString() + "\" Desc=\"" + modelid + "\" />\r\n");
+                    sb.Append("<Product Name=\"" + EncodeText(Convert.ToString(iosApp.Name)) + "\" Version=\"" + EncodeText(Convert.ToString(iosApp.Version)) + "\" Company=\"" + EncodeText(Convert.ToString(iosApp.Identifier)) + "\" productcode=\"" + huid + "\" > \r\n");
+                    sb.Append("<File Name=\"" + EncodeText(Convert.ToString(iosApp.Name)) + "\" Version=\"" + EncodeText(Convert.ToString(iosApp.Version)) + "\" Size=\"" + iosApp.DynamicSize.ToString() + "\" Desc=\"" + modelid + "\" />\r\n");
                     sb.Append("</Product>\r\n");
                     sb.Append("_EndContents\r\n");
                     // Package fields reuse the program key as their Path, and the bundle
@@ -956,6 +956,14 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
             int x = 0;
 
             return int.TryParse(value, out x);
+        }
+
+        /// <summary>
+        /// HTML-encodes device text and encodes line breaks so it stays on one record line.
+        /// </summary>
+        private static string EncodeText(string value)
+        {
+            return (HttpUtility.HtmlEncode(value) ?? string.Empty).Replace("\r", "&#13;").Replace("\n", "&#10;");
         }
     }
 }
