@@ -197,9 +197,9 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                                 {
                                     deviceRecord = new iOSAthenaDeviceRecord();
 
-                                    // Columns 0 to 5, 7, 8, 14 and 15 are read without an IsDBNull
-                                    // check. Only Enrolled and the token columns have NULL
-                                    // fallbacks.
+                                    // Columns 0 to 5, 7 and 8 are read without an IsDBNull
+                                    // check. Only Enrolled, the token columns, InventoryData and
+                                    // Email have NULL fallbacks.
                                     deviceRecord.DeviceID = vReader.GetString(0);
                                     deviceRecord.UDID = vReader.GetString(1);
                                     deviceRecord.UserID = vReader.GetString(2);
@@ -243,18 +243,17 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                                     // LoadInventory logs its own errors and returns null, so a bad
                                     // inventory report does not stop the record from being
                                     // returned.
-                                    deviceRecord.InventoryData = LoadInventory(vReader.GetString(14));
-                                    deviceRecord.Email = vReader.GetString(15);
+                                    deviceRecord.InventoryData = vReader.IsDBNull(14) ? null : LoadInventory(vReader.GetString(14));
+                                    deviceRecord.Email = vReader.IsDBNull(15) ? null : vReader.GetString(15);
 
                                 }
                             }
                         }
                         catch (VistaDBDataTableException ex)
                         {
-                            // The database-specific catch adds the connection string to the logged
-                            // message and then returns null. The finally block still runs before
-                            // the method exits.
-                            Exporting.LogiOSException(ex, deviceid, "Error", "102", "iOSAthenaInfo-ReadFileInfo() DBException- " + vdbConStr, deviceid, deviceid, "iOSINFO",  deviceid);
+                            // The database-specific catch logs the error and then returns null.
+                            // The finally block still runs before the method exits.
+                            Exporting.LogiOSException(ex, deviceid, "Error", "102", "iOSAthenaInfo-ReadFileInfo() DBException", deviceid, deviceid, "iOSINFO",  deviceid);
                             return null;
                         }
                         catch (Exception ex)
