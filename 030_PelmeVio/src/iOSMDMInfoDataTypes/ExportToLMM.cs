@@ -79,7 +79,7 @@ namespace PelmeVio.iOSMDMInfoDataTypes
 
                 try
                 {
-                    // SaveFeedbackInformation catches and drops every exception it meets. The
+                    // SaveFeedbackInformation logs and drops every exception it meets. The
                     // catch below is therefore reached only when the status logging call itself
                     // throws.
                     SaveFeedbackInformation(logData, guid);
@@ -110,8 +110,8 @@ namespace PelmeVio.iOSMDMInfoDataTypes
             // call.
             StringBuilder inventorydata = new StringBuilder();
 
-            // Any exception while building or writing the record is caught and discarded here. It
-            // produces no log entry from this method and is not passed back to LogFeedbackInfo.
+            // Any exception while building or writing the record is caught, logged and discarded
+            // here. It is not passed back to LogFeedbackInfo.
             try
             {
                 // clear any commands from previous transactions
@@ -136,8 +136,10 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 // report use iOSMDMINFOFEEDBACK.
                 Exporting.WriteDeviceInfoToInventory(inventorydata.ToString(), uuid, uuid, "", "iOSMDMINFO");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // send to multicast exception message
+                Exporting.LogiOSMdmException(ex, uuid, "Warning", "1900", "Mobile Feedback Info iOS", "", uuid, "iOSMDMINFOFEEDBACK");
             }
         }
 
@@ -160,7 +162,7 @@ namespace PelmeVio.iOSMDMInfoDataTypes
 
                 try
                 {
-                    // SaveTokenInformation discards its own exceptions, so this catch sees only
+                    // SaveTokenInformation logs and discards its own exceptions, so this catch sees only
                     // failures from the status call. Those failures are logged with the
                     // iOSMDMINFOTOKEN tag and rethrown.
                     SaveTokenInformation(logData, guid);
@@ -189,7 +191,7 @@ namespace PelmeVio.iOSMDMInfoDataTypes
             StringBuilder inventorydata = new StringBuilder();
 
             // Everything from reading the token fields to the inventory write runs inside this
-            // try. Any exception is dropped without a log entry.
+            // try. Any exception is logged and dropped.
             try
             {
                 // clear any commands from previous transactions
@@ -212,8 +214,10 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 // tag used in LogTokenInfo's log messages.
                 Exporting.WriteDeviceInfoToInventory(inventorydata.ToString(), uuid, uuid, "", "iOSINFO");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // send to multicast exception message
+                Exporting.LogiOSMdmException(ex, uuid, "Warning", "1900", "Mobile Token Info iOS", "", uuid, "iOSMDMINFOTOKEN");
             }
         }
 
@@ -560,8 +564,10 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 // iOSMDMPROGRAMINFO.
                 Exporting.WriteDeviceInfoToInventory(inventorydata.ToString(), uuid, uuid, "", "iOSPROGRAMINFO");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // send to multicast exception message
+                Exporting.LogiOSMdmException(ex, uuid, "Warning", "1900", "Mobile Program Info iOS", "", uuid, "iOSMDMPROGRAMINFO");
             }
         }
 
@@ -701,8 +707,10 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 // records go through WriteDeviceInfoToInventory.
                 Exporting.HttpPostEvent(inventorydata.ToString(), uuid, uuid, "", "iOSCERTIFICATEINFO");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // send to multicast exception message
+                Exporting.LogiOSMdmException(ex, uuid, "Warning", "1900", "Mobile Certificate Info iOS", "", uuid, "iOSMDMCERTIFICATEINFO");
             }
         }
 
@@ -970,7 +978,7 @@ namespace PelmeVio.iOSMDMInfoDataTypes
 
                 try
                 {
-                    // The save method discards its own exceptions, so only a failure of the status
+                    // The save method logs and discards its own exceptions, so only a failure of the status
                     // call below leads to the exception message and rethrow.
                     SaveProvisioningProfileInformation(command, guid);
 
@@ -1047,12 +1055,13 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 inventorydata.Append("</body>");
                 inventorydata.Append("</message>");
 
-                // A failure in building or posting is swallowed by the empty catch, so no
-                // exception message is sent for it from this method.
+                // A failure in building or posting is logged and swallowed by the catch below.
                 Exporting.HttpPostEvent(inventorydata.ToString(), uuid, uuid, "", "iOSMDMPROVPROFILEINFO");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // send to multicast exception message
+                Exporting.LogiOSMdmException(ex, uuid, "Warning", "1900", "Mobile Provisioning Profile Info iOS", "", uuid, "iOSMDMPROVPROFILEINFO");
             }
         }
         #endregion
@@ -1418,8 +1427,9 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 myHttpWebRequest.Method = "GET";
 
                 // Sends the HttpWebRequest and waits for the response.			
-                HttpWebResponse myHttpWebResponse = myHttpWebRequest.GetResponse() as HttpWebResponse;
-                Stream myStream = myHttpWebResponse.GetResponseStream();
+                using (HttpWebResponse myHttpWebResponse = myHttpWebRequest.GetResponse() as HttpWebResponse)
+                using (Stream myStream = myHttpWebResponse.GetResponseStream())
+                {
                 XmlDocument xmlDoc = new XmlDocument();
                 // With XmlResolver set to null, external DTDs and entities named in the reply are
                 // not fetched while the document loads.
@@ -1428,6 +1438,7 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 xmlDoc.Load(myStream);
 
                 return xmlDoc;
+                }
             }
             catch (Exception ex)
             {
