@@ -76,9 +76,9 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
         /// </summary>
         private void SaveAndClose()
         {
-            // Only name uniqueness is checked here; the non-empty rule is enforced solely through
-            // the OK button's enabled state. On failure the window stays open.
-            if (!IsValid())
+            // Both the non-empty rule and name uniqueness are checked here, since the save
+            // shortcut bypasses the OK button's enabled state. On failure the window stays open.
+            if (txtName.Text.Trim().Length == 0 || txtQuery.Text.Trim().Length == 0 || !IsValid())
             {
                 return;
             }
