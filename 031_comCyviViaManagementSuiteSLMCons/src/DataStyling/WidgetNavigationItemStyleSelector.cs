@@ -1,5 +1,5 @@
 /*
- * Chooses a navigation style per item: super groups and root navigators get the super-group style,
+ * Chooses a navigation style per item: root navigators get the root navigator style, super groups get the super-group style,
  * groups get the automatic or custom style by group type, and anything else gets no style.
  */
 using System;
@@ -24,14 +24,13 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.DataStyling
             // A null item throws here.
             var type = inItem.GetType();
 
-            // A root navigator goes through SelectStyleForSuperGroup, which ignores its argument
-            // and yields SuperGroupNavigatorStyle; if the item also implements ISuperGroup or
-            // IGroup, the checks below overwrite that choice.
+            // A root navigator goes through SelectStyleForRootNavigator and yields RootNavigatorStyle;
+            // the checks below apply only to items that are not root navigators.
             if (typeof(IRootNavigator).IsAssignableFrom(type))
             {
-                returnStyle = SelectStyleForSuperGroup(inItem as ISuperGroup);
+                returnStyle = SelectStyleForRootNavigator(inItem as IRootNavigator);
             }
-            if (typeof(ISuperGroup).IsAssignableFrom(type))
+            else if (typeof(ISuperGroup).IsAssignableFrom(type))
             {
                 returnStyle = SelectStyleForSuperGroup(inItem as ISuperGroup);
             }
