@@ -174,6 +174,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
 		private void DisplayErrorBox()
 		{
 			HtmlHelpError htmlHelpError = new HtmlHelpError();
+			htmlHelpError.cbStruct = Marshal.SizeOf(typeof(HtmlHelpError));
 
 			// If the error query itself fails, the struct keeps its zeroed hresult, so only this
 			// generic alert appears.
