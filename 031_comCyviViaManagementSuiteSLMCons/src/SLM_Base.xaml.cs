@@ -733,7 +733,8 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
             {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                 GridViewColumnHeader column = sender as GridViewColumnHeader;
-                if (this.ProductUsageProductListView.Items.Count < int.Parse(this.Product_RecordsAvailable.Text))
+                int recordsAvailable;
+                if (int.TryParse(this.Product_RecordsAvailable.Text, out recordsAvailable) && this.ProductUsageProductListView.Items.Count < recordsAvailable)
                 {
                     // If the column differs, short-circuiting skips the adorner. If the column is
                     // the same, the adorner is not null, because both fields are always set
@@ -746,6 +747,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
             }
             catch (Exception exc)
             {
+                MessageBox.Show(exc.Message);
             }
             finally
             {
@@ -883,7 +885,8 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
             {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                 GridViewColumnHeader column = sender as GridViewColumnHeader;
-                if (this.ProductUsageComputerListView.Items.Count < int.Parse(this.Computer_RecordsAvailable.Text))
+                int recordsAvailable;
+                if (int.TryParse(this.Computer_RecordsAvailable.Text, out recordsAvailable) && this.ProductUsageComputerListView.Items.Count < recordsAvailable)
                 {
                     string newSortDirection = _productUsageComputerSortCol != column || _productUsageComputerAdorner.Direction == ListSortDirection.Descending ? "asc" : "desc";
                     string newSortColumn = this.GetSortColumn(column.Content.ToString());
@@ -894,6 +897,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
             }
             catch (Exception exc)
             {
+                MessageBox.Show(exc.Message);
             }
             finally
             {
