@@ -44,7 +44,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
             }));
 
             // handle save button command
-            this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, (sender, args) => this.SaveAndClose()));
+            this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Save, (sender, args) => this.SaveAndClose(), (sender, args) => args.CanExecute = txtName.Text.Trim().Length > 0));
 
             // Name
             txtName.ToolTip = Properties.Resources.ValueIsRequired;
