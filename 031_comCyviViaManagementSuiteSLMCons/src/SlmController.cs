@@ -266,9 +266,10 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View {
 
                     SlmViewDelegate.SetCanEditDeviceGroups(AuthenticationComponent.GetAuthenticationComponent().PublicDeviceGroupsCanEdit());
                 } catch (Exception ex) {
-                    // A failed logon is only logged. Execution continues to the scope check and
-                    // widget filling, which then run without a client connection.
+                    // A failed logon is logged and passed on to the outer handler, so the scope
+                    // check and widget filling do not run without a client connection.
                     LogForNet.GetLogger(SLMControllerLogType).Debug("Could not log on durring initialization: " + ex.Message);
+                    throw;
                 }
 
                 // Users without all-machines scope still get the full console; they only see a
