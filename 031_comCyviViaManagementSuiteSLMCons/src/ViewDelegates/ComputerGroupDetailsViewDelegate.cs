@@ -151,6 +151,8 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
         {
             _groupView = new Add_Computer_Group();
             _groupView.parentForm = UIContainer;
+            _currentGroup = null;
+            SelectedQuery = null;
 
             PrePopulateGroupFormControls(_groupView);
 
