@@ -326,6 +326,8 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 			win.lblTotalPrice.Visibility = Visibility.Hidden;
 
 			win.SetProductGroupEnabling();
+			if ( win.cboManufacturer.Items.Count > 0)
+				PopulateProductAssociationComboBoxes( win );
 			// Subscribed after the manufacturer default is set, so that selection does not fire
 			// it; PreLoadLicense's later manufacturer selection does fire it and refills the
 			// association lists before their IDs are selected.
@@ -547,13 +549,13 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 
 			LicenseType scrapedLicenseType = GetLicenseType( win );
 
-			// A blank field, or text that Int32.Parse rejects such as "12a", leaves the quantity
-			// at 0.
+			// A blank field, or text that UInt32.Parse rejects such as "12a" or "-5", leaves the
+			// quantity at 0.
 			uint quantity = 0;
 			try
 			{
 				if (!string.IsNullOrEmpty(win.txtQuantity.Text.Trim()))
-                    quantity = (uint) Int32.Parse(win.txtQuantity.Text);
+                    quantity = UInt32.Parse(win.txtQuantity.Text);
 			}
 			catch(Exception )
 			{
@@ -563,7 +565,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 			// The product group is taken only when the group option is checked, and is read from
 			// the box's SelectedValue.
 			if ( win.radioProductGroup.IsChecked == true)	
-				group = (ProductGroup)win.cboProductGroup.SelectedValue;
+				group = win.cboProductGroup.SelectedValue as ProductGroup;
 
 			SingleLicenseConsumptionMode cm = GetSingleConsumptionMode(win);
 
