@@ -2,7 +2,7 @@
  * Keeps two product group list boxes on the main form bound to the same array of groups, showing
  * every group or only custom ones depending on ShowAutoGroups. The full list arrives through
  * SetProductGroupList or from a provider, and a custom-only copy is cached in
- * _filteredProductGroups until SetProductGroupList clears it. After each rebind the selection is
+ * _filteredProductGroups until the full list is replaced. After each rebind the selection is
  * set again, preferring the group the product widget is filtering by. Keyboard search cycles
  * through name matches starting after the current selection. Add, edit and delete requests are
  * checked for a selection or confirmed, then passed to the controller.
@@ -109,9 +109,10 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 
         public void RefreshProductGroupListView(SuperProductGroup inProductSuperGroup, string inProductGroupName, IProductGroupProvider inProvider)
         {
-            // The provider's result replaces the full list, but the cached filtered list is
-            // rebuilt only if it is still null.
+            // The provider's result replaces the full list, so the cached filtered list is
+            // cleared and rebuilt from it.
             this._pGroups = inProvider.GetProductGroups(inProductSuperGroup);
+            this._filteredProductGroups = null;
 
             if (_filteredProductGroups == null)
             {
@@ -147,10 +148,9 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
                 }
             }
 
-            if (productGroup == null)
+            if (productGroup == null && _RefreshPGroups.Length > 0)
             {
-                // Falls back to the first shown group, so the shown array must hold at least one
-                // group here.
+                // Falls back to the first shown group; with no shown groups nothing is selected.
                 productGroup = _RefreshPGroups[0];
                 
             }
@@ -171,8 +171,11 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
             // Selection and scrolling come after both bindings, since the group must already be
             // among the items before it can be selected or scrolled to.
             this.SetSelectionToProductGroup(productGroup);
-            UIbase.ProductGroupListBox.ScrollIntoView(productGroup);
-            UIbase.ProductGroupListBox1.ScrollIntoView(productGroup);
+            if (productGroup != null)
+            {
+                UIbase.ProductGroupListBox.ScrollIntoView(productGroup);
+                UIbase.ProductGroupListBox1.ScrollIntoView(productGroup);
+            }
 
         }
 
