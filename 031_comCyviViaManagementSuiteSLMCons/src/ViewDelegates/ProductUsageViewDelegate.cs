@@ -684,7 +684,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
         /// </summary>
         public void ExpandProductUsageItem(ComputerUsage inComputerUsage, PerspectiveEnum inPerspective)
         {
-            if (inComputerUsage == null)
+            if (inComputerUsage == null || inComputerUsage.ChildComputerUsageList == null)
             {
                 return;
             }
