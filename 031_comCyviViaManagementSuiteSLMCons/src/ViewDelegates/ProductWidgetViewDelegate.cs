@@ -443,7 +443,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 						ChevronFromSuperGroupToGroup(currentNavigator as SuperProductGroup);
 						break;
 					case ProductPanelEnum.Products:
-						ChevronFromElementToGroup(currentNavigator as ProductGroup);
+						ChevronFromElementToGroup2(currentNavigator as SuperProductGroup);
 						break;
 				}
 
@@ -860,12 +860,12 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 		{
 			// _pglvd receives the current super group even when it is null. Only a non-null super
 			// group becomes the selection, clears the deeper columns and recomputes the buttons.
-			_pglvd.superGroup = _currentProductSuperGroup;
-			if (null == _currentProductSuperGroup)
+			_pglvd.superGroup = superProductGroup;
+			if (null == superProductGroup)
 			{
 				return;
 			}
-			SetProductSuperGroupSelection(_currentProductSuperGroup);
+			SetProductSuperGroupSelection(superProductGroup);
 			SetEnablings();
 		}
 		#endregion
@@ -1278,6 +1278,10 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View.ViewDelegates
 		public void HandleNavigationItemClick(object sender, MouseButtonEventArgs e)
 		{
 			object item = (sender as ListBox).SelectedItem;
+			if (null == item)
+			{
+				return;
+			}
 			Type type = item.GetType();
 
 			// Dispatches on the clicked breadcrumb's runtime type, checked in order: root, then
