@@ -153,6 +153,8 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
         {
             // Setting DialogResult throws unless the window was opened with ShowDialog; when it
             // was, ShowDialog returns true.
+            if (!this.saveButton.IsEnabled)
+                return;
             this.DialogResult = true;
             this.Close();
         }
@@ -202,9 +204,9 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
                     this.ShowProductDetection(true);
                 }
                 // Validation reruns because the wildcard rule depends on whether Dynamic is
-                // checked; this only restyles the version box and does not recompute the Save
-                // button's state.
+                // checked; this restyles the version box and recomputes the Save button's state.
                 this.ValidateVersion();
+                this.SetButtonState();
             }
             
         }
@@ -223,6 +225,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
                     this.ShowRightSidePanel(false);
                 }
                 this.ValidateVersion();
+                this.SetButtonState();
             }
         }
 
@@ -240,6 +243,7 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
                     this.ShowProductDetection(false);
                 }
                 this.ValidateVersion();
+                this.SetButtonState();
             }
         }
 
