@@ -55,7 +55,10 @@ namespace com.CyviVia.ManagementSuite.SLM.Console.View
 			CommandBindings.Add(new CommandBinding(ApplicationCommands.Save,
 			delegate(Object sender, ExecutedRoutedEventArgs args)
 			{
-				SaveAndClose();
+				if (saveButton.IsEnabled)
+				{
+					SaveAndClose();
+				}
 			}));
 
 			CommandBindings.Add ( new CommandBinding ( ApplicationCommands.Help,
