@@ -40,7 +40,7 @@ namespace CyviVia.ManagementSuite.Controls
         public static readonly DependencyProperty BreadCrumbTextProperty = DependencyProperty.Register("BreadCrumbText", typeof(string), typeof(Breadcrumb), null);
         public string BreadCrumbText
         {
-            get { return this.GetValue(Breadcrumb.BreadCrumbTextProperty).ToString(); }
+            get { return Convert.ToString(this.GetValue(Breadcrumb.BreadCrumbTextProperty)); }
             set { this.SetValue(Breadcrumb.BreadCrumbTextProperty, value); }
         }
 
