@@ -58,8 +58,13 @@ namespace CyviVia.ManagementSuite.Controls
             _treeview.Items.Clear();
             if (_dictionary != null)
             {
+                foreach (PanelObject pnlObject in _dictionary.Values)
+                {
+                    _panelPresenter.Children.Remove(pnlObject);
+                }
                 _dictionary.Clear();
             }
+            _previousSelectedNode = string.Empty;
         }
         /// <summary>
         /// Builds the tree recursively: a null parent puts nodes at the top level, otherwise under
@@ -479,9 +484,9 @@ namespace CyviVia.ManagementSuite.Controls
         public void onHelp()
         {
 
-            PanelObject pnlObject = _dictionary[_previousSelectedNode];
+            PanelObject pnlObject;
 
-            if (pnlObject != null)
+            if (_dictionary.TryGetValue(_previousSelectedNode, out pnlObject) && pnlObject != null)
             {
                 pnlObject.Help();
             }
