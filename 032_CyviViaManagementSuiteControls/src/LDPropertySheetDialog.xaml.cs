@@ -249,6 +249,7 @@ namespace CyviVia.ManagementSuite.Controls
             else
             {
                 DialogResult = null;
+                return;
             }
 
             DialogResult = false;
