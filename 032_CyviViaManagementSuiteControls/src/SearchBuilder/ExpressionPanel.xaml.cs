@@ -362,7 +362,7 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
                     // date string, an enum contributes its Id.
                     if (txtBoxStringValue.Visibility == Visibility.Visible)
                     {
-                        sb.Append("\"" + txtBoxStringValue.Text + "\"");
+                        sb.Append("\"" + EscapeLiteral(txtBoxStringValue.Text) + "\"");
                     }
                     else if (datePickerSingle.Visibility == Visibility.Visible)
                     {
@@ -382,7 +382,7 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
                         {
                             // Contains and DoesNotContain both wrap in percent signs, so abc
                             // becomes "%abc%"; only the condition's Value tells them apart.
-                            sb.Append("\"%" + txtBoxStringValue.Text + "%\"");
+                            sb.Append("\"%" + EscapeLiteral(txtBoxStringValue.Text) + "%\"");
                         }
 
                         break;
@@ -392,7 +392,7 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
                         if (txtBoxStringValue.Visibility == Visibility.Visible)
                         {
                             // abc becomes "abc%" here and "%abc" for EndsWith below.
-                            sb.Append("\"" + txtBoxStringValue.Text + "%\"");
+                            sb.Append("\"" + EscapeLiteral(txtBoxStringValue.Text) + "%\"");
                         }
 
                         break;
@@ -401,7 +401,7 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
                     {
                         if (txtBoxStringValue.Visibility == Visibility.Visible)
                         {
-                            sb.Append("\"%" + txtBoxStringValue.Text + "\"");
+                            sb.Append("\"%" + EscapeLiteral(txtBoxStringValue.Text) + "\"");
                         }
 
                         break;
@@ -443,6 +443,14 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
             }
 
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Doubles any double quote so the text stays inside its quoted literal.
+        /// </summary>
+        private static string EscapeLiteral(string text)
+        {
+            return text.Replace("\"", "\"\"");
         }
 
         public string Expression
