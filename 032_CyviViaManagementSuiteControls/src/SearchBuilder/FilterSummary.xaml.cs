@@ -84,7 +84,9 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
 
         private void btnClearCriteria_Click(object sender, RoutedEventArgs e)
         {
-            OnClearCriteria(this);
+            ClearCriteria handler = OnClearCriteria;
+            if (handler != null)
+                handler(this);
         }
     }
 }
