@@ -531,12 +531,16 @@ namespace CyviVia.ManagementSuite.Controls.SearchBuilder
         }
 
         /// <summary>
-        /// The return value is ignored; a failed validation simply leaves the criteria view as it
-        /// is.
+        /// A successful apply switches to the summary view; a failed validation simply leaves the
+        /// criteria view as it is.
         /// </summary>
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
-            ApplySearch();
+            if (ApplySearch())
+            {
+                pnlSearchBuilder.Visibility = Visibility.Collapsed;
+                pnlSearchSummary.Visibility = Visibility.Visible;
+            }
         }
 
         /// <summary>
