@@ -65,7 +65,9 @@ namespace CyviVia.ManagementSuite
                 if (key == null)
                     return;
 
-                object value = key.GetValue("LdmainPath");
+                object value;
+                using (key)
+                    value = key.GetValue("LdmainPath");
                 if (value == null)
                     return;
 
