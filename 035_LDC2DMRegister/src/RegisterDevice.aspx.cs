@@ -31,7 +31,7 @@ namespace LDC2DMRegister
                 //Set queue name
                 try
                 {
-                    msgQueueName = ConfigurationManager.AppSettings["WELVAVEX-Queue"];
+                    msgQueueName = ConfigurationManager.AppSettings["WELVAVEX-Queue"] ?? @".\Private$\CyviVia";
                 }
                 catch
                 {
@@ -179,6 +179,12 @@ namespace LDC2DMRegister
                             m.Dispose();
                             m = null;
                         }
+
+                        if (msgQueue != null)
+                        {
+                            msgQueue.Dispose();
+                            msgQueue = null;
+                        }
                     }
 
                     String eas_deviceid = String.Empty;
@@ -269,7 +275,7 @@ namespace LDC2DMRegister
                         command.Parameters.Add("@DeviceID", VistaDBType.NChar, 100);
                         command.Parameters["@DeviceID"].Value = deviceid;
 
-                        Result = (String)command.ExecuteScalar();
+                        Result = command.ExecuteScalar() as String ?? String.Empty;
 
                     }
                     catch (VistaDBDataTableException dbEx)
