@@ -176,7 +176,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 			{
 				try
 				{
-					viewImageList.Images.Add(new Bitmap(path + bmp));
+					using(Bitmap image = new Bitmap(path + bmp))
+					{
+						viewImageList.Images.Add(new Bitmap(image));
+					}
 				}
 				catch(Exception exception)
 				{
@@ -199,11 +202,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 				// Clearing first keeps repeated calls from appending duplicates. One failing
 				// bitmap aborts the rest of the block, so every image after it is missing.
 				toolBarImageList.Images.Clear();
-				toolBarImageList.Images.Add(new Bitmap(path + "swdNewPackage.bmp"));	//NewPackage
-				toolBarImageList.Images.Add(new Bitmap(path + "delete.bmp"));			//Delete
-				toolBarImageList.Images.Add(new Bitmap(path + "Properties.bmp"));		//Properties
-				toolBarImageList.Images.Add(new Bitmap(path + "refresh.bmp"));			//Refresh
-				toolBarImageList.Images.Add(new Bitmap(path + "help.bmp"));			//Help
+				using(Bitmap image = new Bitmap(path + "swdNewPackage.bmp")) toolBarImageList.Images.Add(new Bitmap(image));	//NewPackage
+				using(Bitmap image = new Bitmap(path + "delete.bmp")) toolBarImageList.Images.Add(new Bitmap(image));			//Delete
+				using(Bitmap image = new Bitmap(path + "Properties.bmp")) toolBarImageList.Images.Add(new Bitmap(image));		//Properties
+				using(Bitmap image = new Bitmap(path + "refresh.bmp")) toolBarImageList.Images.Add(new Bitmap(image));			//Refresh
+				using(Bitmap image = new Bitmap(path + "help.bmp")) toolBarImageList.Images.Add(new Bitmap(image));			//Help
 			}
 			catch(Exception exception)
 			{
@@ -680,36 +683,40 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 				DeliveryMethodManager manager	= new DeliveryMethodManager( method );
 
 				ldPropertySheetDialog propertySheet = new ldPropertySheetDialog();
-				manager.Dialog					= propertySheet;
-				propertySheet.panelManager		= manager;
-				propertySheet.Text				= (DeliveryMethodTypes.MethodPropertySheetTitle( manager.Type ));
-				// The sheet's title and its XML page layout both depend on the manager's delivery
-				// method type.
-				propertySheet.LoadXMLFile(Application.StartupPath + "\\resources\\SoftwareDistribution\\" + DeliveryMethodTypes.DeliveryMethodXMLFile( manager.Type ));
-				propertySheet.SheetTitle		= L10n.GetString( "Label.DeliveryMethodProperties" );
-				propertySheet.SetSheetTitleImage( Application.StartupPath + "\\resources\\SoftwareDistribution\\swdHeader696.bmp" );
-
-				if (DialogResult.OK == propertySheet.ShowDialog())
+				try
 				{
-					// Only an OK result refreshes the tree and reselects the item; a cancel leaves
-					// the tree as it was.
-					_rootNode.Refresh(); //Because the hierarcy might change by changing the owner we refresh the entire root tree
-					
-					if(method.ConsoleUserIdn != manager.ConsoleUserIdn)
+					manager.Dialog					= propertySheet;
+					propertySheet.panelManager		= manager;
+					propertySheet.Text				= (DeliveryMethodTypes.MethodPropertySheetTitle( manager.Type ));
+					// The sheet's title and its XML page layout both depend on the manager's delivery
+					// method type.
+					propertySheet.LoadXMLFile(Application.StartupPath + "\\resources\\SoftwareDistribution\\" + DeliveryMethodTypes.DeliveryMethodXMLFile( manager.Type ));
+					propertySheet.SheetTitle		= L10n.GetString( "Label.DeliveryMethodProperties" );
+					propertySheet.SetSheetTitleImage( Application.StartupPath + "\\resources\\SoftwareDistribution\\swdHeader696.bmp" );
+
+					if (DialogResult.OK == propertySheet.ShowDialog())
 					{
-						// An owner change moves the method to another group, so the old path is
-						// dropped and null is passed instead.
-						fullPath = null;
+						// Only an OK result refreshes the tree and reselects the item; a cancel leaves
+						// the tree as it was.
+						_rootNode.Refresh(); //Because the hierarcy might change by changing the owner we refresh the entire root tree
+						
+						if(method.ConsoleUserIdn != manager.ConsoleUserIdn)
+						{
+							// An owner change moves the method to another group, so the old path is
+							// dropped and null is passed instead.
+							fullPath = null;
+						}
+
+						_rootNode.SelectDeliveryMethod(   fullPath, manager );
+						
 					}
-
-					_rootNode.SelectDeliveryMethod(   fullPath, manager );
-					
 				}
-
-				// Runs after both OK and cancel. If an exception is thrown earlier, control jumps
-				// to HandleException and these two lines are skipped.
-				manager.Dialog = null;
-				propertySheet.CloseDialog();
+				finally
+				{
+					// Runs after OK, cancel or an exception, before HandleException is reached.
+					manager.Dialog = null;
+					propertySheet.CloseDialog();
+				}
 			}
 			catch (Exception e)
 			{
