@@ -408,8 +408,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 					}
 
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					DeliveryMethodForm.HandleException( ex );
 				}
 			}
 			// A node that throws is skipped by the catch above. Afterwards this group is selected
