@@ -4,7 +4,7 @@
  * cancel. The Dialog property must be set before any of these calls, and OnLoad must run before
  * OnApply, because OnLoad caches the typed settings pages and builds the title control that
  * OnApply reads. OnApply checks edit rights, copies the title text into Name, runs each page's own
- * validation, selects the first failing page and commits, showing any error in a message box. OnOk
+ * validation, selects the first failing page or else commits, showing any error in a message box. OnOk
  * closes the dialog only when OnApply succeeds.
  */
 using System;
@@ -197,6 +197,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 				if(firstInvalidPanel != null)
 				{
 					_dialog.SelectPanel(firstInvalidPanel);
+					return false;
 				}
 				
 				// A failed commit is turned into an exception so that the catch below reports it
