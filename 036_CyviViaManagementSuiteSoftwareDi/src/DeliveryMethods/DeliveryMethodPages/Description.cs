@@ -511,12 +511,6 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 					{
 						ownerComboBox.SelectedIndex = nSelItem;
 					}
-					// For a non-admin the loop ends at their own entry, so users listed after it
-					// are never added.
-					if(!bIsAdmin)
-					{
-						break;
-					}
 				}
 				else if(bIsAdmin || CyviVia.ManagementSuite.Data.DBConsoleUser.IsMine(userInfo1.ConsoleUserIdn))
 				{
