@@ -271,6 +271,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
                 AddToInventory("SettingsApplied", this.SettingsApplied);
                 this.ListView.UpdateItem(this);
             }
+            replicatorForm.Dispose();
         }
 
         public override void ShowContextMenu(WinConsoleContextMenu menu)

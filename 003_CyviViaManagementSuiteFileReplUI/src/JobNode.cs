@@ -597,6 +597,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 						Parent.Refresh();
 					}
 				}
+				frm.Dispose();
 			}
 		}
 
