@@ -55,5 +55,18 @@ namespace Tests.PlatformDataAccess002
             Assert.Empty(info.ProfileRemovals);
             Assert.Empty(info.ProfileInstalls);
         }
+
+        [Fact]
+        public void SignedProfileWithoutCertificates_AfterCertificatesWereCached_GetsNoCertificateProfile()
+        {
+            var store = new FakeDeviceStore();
+            // An earlier device's call left a certificate in the store's cache.
+            store.Certificates["cert1"] = new ProfilePayload { PayloadIdentifier = "cert1", PayloadUUID = "cert1" };
+            store.Wanted["wifi"] = FakeDeviceStore.Profile("wifi", null, true, "w1");
+
+            DevicePolicyUpdateInfo info = store.GetDevicePolicyUpdates(Device);
+
+            Assert.Equal("wifi", Assert.Single(info.ProfileInstalls).ProfileIdentifier);
+        }
     }
 }
