@@ -537,5 +537,47 @@ namespace Tests.FileReplUI
                 System.IO.File.WriteAllLines(htpasswd, System.IO.File.ReadAllLines(htpasswd).Where(l => !l.StartsWith(account + ":")));
             }
         }
+
+        private class Statuses : IStatusCallback
+        {
+            public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+
+            public void StatusMessage(string message, int index)
+            {
+                Messages.Add(message);
+            }
+        }
+
+        /// <summary>
+        /// The target path test of a preferred server on a source path whose first folder is on the share already and the
+        /// folder below it is not; the share is a temporary folder of this machine in its UNC form.
+        /// </summary>
+        [Fact]
+        public void ThePathTestRemovesTheFolderItMadeAndKeepsTheOneThatWasThere()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unc" + _tag);
+            string share = "/" + dir + "/share";
+            System.IO.Directory.CreateDirectory(share);
+            System.IO.Directory.CreateDirectory(share + @"\kept");
+            System.IO.File.WriteAllText(share + @"\kept\notes.txt", _tag);
+            try
+            {
+                Statuses statuses = new Statuses();
+                UNCWriteContainer container = new UNCWriteContainer("ps-" + _tag, new UNCShareInfo(@"\\src\share\kept\new", "", ""), 0, statuses);
+                Assert.Equal(@"kept\new", container.UNCDerivedPath);
+                container.UNCDerivedShare = share;
+
+                new UNCPathProcessor(container, new object()).Process();
+
+                Assert.Equal("OK", statuses.Messages.Last());
+                Assert.False(System.IO.Directory.Exists(share + @"\kept\new"));
+                Assert.True(System.IO.Directory.Exists(share + @"\kept"));
+                Assert.True(System.IO.File.Exists(share + @"\kept\notes.txt"));
+            }
+            finally
+            {
+                System.IO.Directory.Delete(dir, true);
+            }
+        }
     }
 }
