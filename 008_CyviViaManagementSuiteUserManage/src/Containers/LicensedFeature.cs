@@ -26,7 +26,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Common.Containers
         #region Overrides
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Idn.GetHashCode();
         }
 
         public override bool Equals(object obj)

@@ -82,7 +82,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Common.Containers
         #region Overrides
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Idn.GetHashCode();
         }
 
         /// <summary>

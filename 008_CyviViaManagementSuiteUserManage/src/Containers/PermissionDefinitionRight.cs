@@ -35,7 +35,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Common.Containers
         #region Overrides
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Idn.GetHashCode();
         }
 
         public override bool Equals(object obj)

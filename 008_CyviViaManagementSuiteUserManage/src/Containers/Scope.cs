@@ -110,7 +110,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Common.Containers
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return Idn.GetHashCode();
 		}
 
 		public override bool Equals(object obj)
