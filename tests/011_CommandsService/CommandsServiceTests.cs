@@ -69,6 +69,24 @@ namespace Tests.CommandsServicePart
         }
 
         [Fact]
+        public void A_router_file_without_a_router_list_leaves_the_other_routers_loaded()
+        {
+            string file = CommandsChain.RegisterRouter("Mobile.Handlers.CancelWipe.BES5");
+            string empty = Path.Combine(RouterLoader.GetDefaultRouterDir(), "t27-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(empty, "<Routers />");
+            try
+            {
+                IRouterLoader loader = new RouterLoader();
+                Assert.Contains("Mobile.CancelWipeDevice.BES5", loader.GetCommandTypes());
+            }
+            finally
+            {
+                File.Delete(empty);
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void Service_starts_under_mono_service_polls_and_stops_on_SIGTERM()
         {
             string dir = TempDir(), lockFile = Path.Combine(dir, "Commands.Service.lock");
