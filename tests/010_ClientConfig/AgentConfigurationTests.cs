@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.IO;
+using System.Xml;
 using ClientConfig;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
@@ -147,6 +148,37 @@ namespace Tests.ClientConfig
         }
 
         [Fact]
+        public void OkOnAServerConfigurationDeletedMeanwhileReportsItUnsaved()
+        {
+            string name = Unique("i24d_srv");
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "010_ClientConfig", "src"))) root = Path.GetDirectoryName(root);
+            int idn = CyviViaDatabase.Get().ExecuteInsertP("ClientConfig", new[] { "Name", "Settings", "DefaultConfig", "OsType" }, name,
+                File.ReadAllText(Path.Combine(root, "010_ClientConfig", "src", "DefaultServer.xml")), 0, (int)OSType.WinServer);
+            ServerCfgPanelManager pm = new ServerCfgPanelManager();
+            pm.Idn = idn;
+            pm.Name = name;
+            Assert.True(pm.OnLoad(new Hashtable()));
+            // Another console deletes it while its sheet is open.
+            Delete(name);
+
+            Assert.False(pm.OnOk(new Hashtable()));
+            Assert.Equal(-1, ClientCfgPanelManager.GetConfigurationIdnFromName(name));
+        }
+
+        [Fact]
+        public void OlderSchedulerSettingsKeepTheirLoginAndIpChangeTasks()
+        {
+            XmlDocument settings = new XmlDocument();
+            settings.LoadXml("<ClientConfig><APMLocalSchedulerSettings StartTime=\"2024-01-01 08:00\" RunSilently=\"true\" OnIpChange=\"true\" /></ClientConfig>");
+            ApmLocalSchedulerDataObject scheduler = new ApmLocalSchedulerDataObject();
+
+            Assert.True(scheduler.OnLoad(settings));
+            Assert.True(scheduler.UserLoggedIn);
+            Assert.True(scheduler.IPCheck);
+        }
+
+        [Fact]
         public void ALinuxConfigurationWritesItsAgentsSettingsAndInstallScript()
         {
             string name = Unique("i24lnx");
@@ -213,6 +245,22 @@ namespace Tests.ClientConfig
                 File.Delete(ini);
                 if (ownTemplate)
                     File.Delete(template);
+            }
+        }
+
+        [Fact]
+        public void AWideReadGivesALongValueWhole()
+        {
+            string ini = Path.GetTempFileName();
+            string value = new string('f', 300);
+            File.WriteAllText(ini, "[Forms]\r\nFormName=" + value + "\r\n");
+            try
+            {
+                Assert.Equal(value, new INIParser(ini, "Forms").csGetPrivateProfileStringW("FormName"));
+            }
+            finally
+            {
+                File.Delete(ini);
             }
         }
 
