@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IdentityModel.Tokens;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
@@ -60,6 +61,31 @@ namespace Tests.CommandsWSProxyPart
             Assert.Equal(SecurityMode.Message, binding.Security.Mode);
             Assert.Equal(MessageCredentialType.Certificate, binding.Security.Message.ClientCredentialType);
             Assert.Equal(TimeSpan.FromMinutes(Settings.Get().TimeoutMinutes), binding.SendTimeout);
+        }
+
+        [Fact]
+        public void TrustsAsTheCommandServerOnlyTheCertificateThisMachineHolds()
+        {
+            EnsureClientCertificate();
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(CommandsWSProxy).TypeHandle);
+            var factory = (ChannelFactory<ICommandsWS>)typeof(CommandsWSProxy)
+                .GetField("_channelFactory", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var validator = factory.Credentials.ServiceCertificate.Authentication.CustomCertificateValidator;
+
+            // The server's certificate is the one both ends hold in the machine's personal store.
+            validator.Validate(factory.Credentials.ClientCertificate.Certificate);
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                OpenSsl("req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=" + Constants.WebServiceCertName + " -keyout k.pem -out c.pem", dir);
+                var other = new X509Certificate2(Path.Combine(dir, "c.pem"));
+                Assert.Throws<SecurityTokenValidationException>(() => validator.Validate(other));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
