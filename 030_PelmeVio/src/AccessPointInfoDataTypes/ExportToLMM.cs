@@ -20,9 +20,8 @@ namespace PelmeVio.AccessPointInfoDataTypes
         public static void LogAccessPointInfo(Sample[] logData)
         {
             // A null array, which ReadAccessPointInfo returns after logging a parse failure, is
-            // skipped. An empty array throws IndexOutOfRangeException on the next line, before any
-            // try.
-            if (logData != null)
+            // skipped. An empty array is skipped as well.
+            if (logData != null && logData.Length > 0)
             {
                 string uuid = logData[0].DeviceID;
                 // Check the common settings file to see what the policy is for computing the deviceID

@@ -21,12 +21,12 @@ namespace PelmeVio.MemoryInfoDataTypes
    public static class ExportToLMM
    {
       /// <summary>
-      /// A null array returns silently. A non-null array needs at least one element, since element
-      /// 0 supplies the identifier and the status-line details.
+      /// A null or empty array returns silently. Element 0 supplies the identifier and the
+      /// status-line details.
       /// </summary>
       public static void LogMemoryInfo(Sample[] logData)
       {
-         if (logData != null)
+         if (logData != null && logData.Length > 0)
          {
             string sampledeviceuuid = logData[0].DeviceID;
             try

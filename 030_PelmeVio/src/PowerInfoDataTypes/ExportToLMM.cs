@@ -20,10 +20,8 @@ namespace PelmeVio.PowerInfoDataTypes
         /// </summary>
         public static void LogPowerInfo(Sample[] logData)
         {
-            // A null array is skipped with no status entry. An empty array reaches logData[0]
-            // outside both try blocks, so IndexOutOfRangeException goes to the caller with nothing
-            // logged.
-            if (logData != null)
+            // A null or empty array is skipped with no status entry.
+            if (logData != null && logData.Length > 0)
             {
                 // Only the first sample decides the identifier, and the same uuid is then used for
                 // every sample. The DeviceID, OEMID and AlternateID of later samples are never

@@ -14,7 +14,7 @@ namespace PelmeVio.ServiceInfoDataTypes
     {
         public static void LogServiceInfo(Sample[] logData)
         {
-            if (logData != null)
+            if (logData != null && logData.Length > 0)
             {
                 // Falls back to DeviceID whenever the preferred field is null or empty.
                 String uuid = logData[0].DeviceID;

@@ -27,14 +27,14 @@ namespace PelmeVio.SystemInfoDataTypes
     public static class ExportToLMM
     {
         /// <summary>
-        /// A null array means nothing to export, and the method returns without logging. A non-null
-        /// array must hold at least one element, because the identifier, MAC address, IP address
-        /// and group name used in every status line are all read from element 0.
+        /// A null or empty array means nothing to export, and the method returns without logging.
+        /// The identifier, MAC address, IP address and group name used in every status line are all
+        /// read from element 0.
         /// </summary>
         public static void LogSystemInfo(Sample[] logData)
         {
             StringBuilder sb = new StringBuilder();
-            if (logData != null)
+            if (logData != null && logData.Length > 0)
             {
                 // Default identifier, kept whenever neither setting selects another ID or the
                 // selected ID is empty.
