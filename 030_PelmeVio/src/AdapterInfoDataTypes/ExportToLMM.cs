@@ -378,7 +378,7 @@ namespace PelmeVio.AdapterInfoDataTypes
                     sb.Append("ApMac=\"" + XmlAttr(adapter.WLAN_ApMacAddress) + "\" ");
                     sb.Append("Ssid=\"" + XmlAttr(adapter.WLAN_SSID) + "\" ");
                     sb.Append("NetType=\"" + XmlAttr(adapter.WLAN_NetworkType) + "\" ");
-                    sb.Append("Freq=\"" + Convert.ToDouble(adapter.WLAN_Frequency) + "\" ");
+                    sb.Append("Freq=\"" + Convert.ToDouble(adapter.WLAN_Frequency).ToString(CultureInfo.InvariantCulture) + "\" ");
                     sb.Append("Channel=\"" + Convert.ToInt32(adapter.WLAN_Channel) + "\" ");
                     sb.Append("OpMode=\"" + XmlAttr(adapter.WLAN_OperatingMode) + "\" ");
                     sb.Append("AntCount=\"" + Convert.ToInt32(adapter.WLAN_AntennaCount) + "\" ");
