@@ -39,7 +39,7 @@ namespace PelmeVio.BBModuleInfoDataTypes
                             "Information",
                             "100",
                             "Success BB-FileInfo",
-                            logData[0].DevicePin, deviceName, "FILEINFO");
+                            entry.DevicePin, deviceName, "FILEINFO");
 
                     }
                 }

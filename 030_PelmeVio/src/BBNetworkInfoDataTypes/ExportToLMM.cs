@@ -40,7 +40,7 @@ namespace PelmeVio.BBNetworkInfoDataTypes
                         // Runs once per sample and only after all of that sample's messages were
                         // handed off without an exception, so a batch of three samples that all
                         // succeed writes three success entries.
-                        Exporting.LogStatus(sUUID, "Information", "100", "Success BB-NetworkInfo", logData[0].DevicePin, sPin, "NETWORKINFO");
+                        Exporting.LogStatus(sUUID, "Information", "100", "Success BB-NetworkInfo", info.DevicePin, sPin, "NETWORKINFO");
                     }
                 }
                 catch (Exception ex2)

@@ -65,7 +65,7 @@ namespace PelmeVio.BBSystemInfoDataTypes
                         // Registration and posting for this sample must finish before the success
                         // status is logged. A throw from it skips that log and goes to the catch.
                         SaveInformation(bodyNode, sumUuid, DeviceName);
-                        Exporting.LogStatus(sumUuid, "Information", "100", "Success BB-SystemInfo", logData[0].DevicePin, DeviceName, "SYSTEMINFO");
+                        Exporting.LogStatus(sumUuid, "Information", "100", "Success BB-SystemInfo", bodyNode.DevicePin, DeviceName, "SYSTEMINFO");
                     }
                 }
                 catch (Exception serror)
