@@ -138,7 +138,7 @@ namespace PelmeVio.EASDataTypes
 			}
 			else if (sample.DeviceType == "WP")
 			{
-				Os_FullNameString = sample.DeviceOS;
+				Os_FullNameString = sample.DeviceOS ?? string.Empty;
 			}
 			else if (sample.DeviceUserAgent == null || sample.DeviceUserAgent == "")
 			{
