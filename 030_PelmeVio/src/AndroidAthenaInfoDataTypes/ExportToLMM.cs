@@ -285,7 +285,7 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
                                 // The type is upper-cased before matching, so "RecordAppList" and
                                 // "RECORDAPPLIST" reach the same case. Column 1 holds the
                                 // compressed payload that each Save method decodes.
-                                switch (vistaDbDataReader.GetString(0).ToUpper())
+                                switch (vistaDbDataReader.GetString(0).ToUpperInvariant())
                                 {
                                     case "RECORDSYSTEMINFORMATION":
                                         SaveSystemInformation(sample.DeviceID, vistaDbDataReader.GetString(1), bnf);

@@ -349,7 +349,7 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                             // The row type is upper-cased before matching, so any letter case of a
                             // known name selects its handler. Each handler receives the compressed
                             // payload from the second column and appends to the same builder.
-                            switch (vistaDBDataReader.GetString(0).ToUpper())
+                            switch (vistaDBDataReader.GetString(0).ToUpperInvariant())
                             {
                                 case "DEVICEINFORMATION":
                                     SaveSystemInformation(sample.DeviceID, vistaDBDataReader.GetString(1),sb);
