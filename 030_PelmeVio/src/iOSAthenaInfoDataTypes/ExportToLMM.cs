@@ -123,8 +123,7 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                 // without an IOSENROLL label that value is the only address-like field written.
                 Exporting.AppendBnf(sb, "Mobile Device Attributes - SMTP Address", sample.UserID);
                 Exporting.AppendBnf(sb, "OS - Name", oSNAME.ToUpper());
-                // The raw osVersion goes out here, not the letter-stripped version computed above.
-                Exporting.AppendBnf(sb, "OS - Version", sample.InventoryData.osVersion);
+                Exporting.AppendBnf(sb, "OS - Version", version);
                 if(sample.InventoryData.ipAddr == "0.0.0.0")
                 {
                     Exporting.AppendBnf(sb, "Network - TCPIP - Address", sample.InventoryData.wanIp);
