@@ -81,8 +81,9 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
                                 deviceRecord.Domain = drReader.GetString(3);
                                 deviceRecord.PlatformType = drReader.GetInt32(4);
                                 deviceRecord.ManagementServer = drReader.GetString(5);
-                                // Enrolled, AgentToken and AuthToken are the only columns checked
-                                // for DBNull here. The other columns are read directly.
+                                // Enrolled, AgentToken, AuthToken, InventoryData and Email are the
+                                // only columns checked for DBNull here. The other columns are read
+                                // directly.
                                 if (drReader.IsDBNull(6))
                                 {
                                     deviceRecord.Enrolled = 0;
@@ -114,8 +115,8 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
                                 // LoadInventory returns null when parsing fails. That leaves
                                 // InventoryData null while the rest of the record is still filled
                                 // and returned.
-                                deviceRecord.InventoryData = LoadInventory(drReader.GetString(11));
-                                deviceRecord.Email = drReader.GetString(12);
+                                deviceRecord.InventoryData = drReader.IsDBNull(11) ? null : LoadInventory(drReader.GetString(11));
+                                deviceRecord.Email = drReader.IsDBNull(12) ? null : drReader.GetString(12);
                             }
                         }
                         catch (VistaDBDataTableException sex)
