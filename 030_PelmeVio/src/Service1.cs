@@ -506,7 +506,7 @@ namespace PelmeVio
                 // reaches the first branch and "IOSTOKENUPDATE" the second. Only a label
                 // containing none of those but containing "IOS-" reaches the third, and likewise
                 // "ANDROIDENROLL" is caught before "ANDROID-".
-                string messageType = msg.Label.ToUpper();
+                string messageType = msg.Label.ToUpperInvariant();
 
                 // Starts as success; each branch clears it when RegisterDevice returns false.
                 msgProcessed = true;

@@ -34,7 +34,7 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
             Service1.WriteLog(Service1.LogType.DEBUG, "Android Agent RegisterDevice: " + sample.DeviceID,System.Diagnostics.EventLogEntryType.Information, 1001);
                 // Both strings hold the same text, but they are used differently. Manufacturer and
                 // Description receive "Android" as written, while OS - Name receives
-                // platformLower.ToUpper(), which is "ANDROID".
+                // platformLower.ToUpperInvariant(), which is "ANDROID".
                 string platform = "Android";
                 string platformLower = "Android";
                 // success is set to true here and nothing later changes it, so the block below
@@ -137,7 +137,7 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
                         Exporting.AppendBnf(bnf, "Mobile Device Attributes - SMTP Address", sample.UserID);
 
                         //OS Name
-                        Exporting.AppendBnf(bnf, "OS - Name", platformLower.ToUpper());
+                        Exporting.AppendBnf(bnf, "OS - Name", platformLower.ToUpperInvariant());
                         //OS Version
                         Exporting.AppendBnf(bnf, "OS - Version", deviceOSVersNumber);
                         //IP address

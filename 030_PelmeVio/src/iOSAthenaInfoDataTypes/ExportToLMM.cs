@@ -122,7 +122,7 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                 // The user ID also fills the SMTP address and the primary owner, so for records
                 // without an IOSENROLL label that value is the only address-like field written.
                 Exporting.AppendBnf(sb, "Mobile Device Attributes - SMTP Address", sample.UserID);
-                Exporting.AppendBnf(sb, "OS - Name", oSNAME.ToUpper());
+                Exporting.AppendBnf(sb, "OS - Name", oSNAME.ToUpperInvariant());
                 Exporting.AppendBnf(sb, "OS - Version", version);
                 if(sample.InventoryData.ipAddr == "0.0.0.0")
                 {

@@ -551,7 +551,7 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                             // The name is upper-cased before comparing, so "wifi", "WiFi" and
                             // "WIFI" all match. Elements whose name is neither WIFI nor WWAN are
                             // skipped.
-                            if (networks[i].Attributes["name"].InnerText.Trim().ToUpper() == "WIFI")
+                            if (networks[i].Attributes["name"].InnerText.Trim().ToUpperInvariant() == "WIFI")
                             {
                                 inventoryData.ipAddr = networks[i].Attributes["ip"].InnerText.Trim();
                                 inventoryData.ssid = networks[i].Attributes["ssid"].InnerText.Trim();
