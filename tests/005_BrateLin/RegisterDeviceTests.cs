@@ -29,10 +29,10 @@ namespace Tests.BrateLin
         }
 
         /// <summary>Walks a device through the three stages (credentials, EULA, enrolment).</summary>
-        public static void Enrol(string deviceId)
+        public static void Enrol(string deviceId, string version = "2.3.6")
         {
-            Request(deviceId, "&custom_username=jdoe&custom_password=pw");
-            Assert.Equal("success", Request(deviceId, "&custom_eula=1").Name.LocalName);
+            Request(deviceId, "&custom_username=jdoe&custom_password=pw", version: version);
+            Assert.Equal("success", Request(deviceId, "&custom_eula=1", version: version).Name.LocalName);
         }
 
         static string Inventory(string deviceId)

@@ -92,6 +92,30 @@ namespace Tests.PelmeVio
             Assert.DoesNotContain("Owner Email", scan);
         }
 
+        /// <summary>An Android version with letters is posted as the version left once they are taken out.</summary>
+        [Fact]
+        public void Android_os_version_is_posted_without_its_letters()
+        {
+            string id = "05" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            RegisterDeviceTests.Enrol(id, "2.3R");
+            AssetInventoryServiceTests.RecordAll(id);
+            string scan = Process(id);
+            Assert.NotNull(scan);
+            Assert.Contains("OS - Version = 2.3\r\n", scan);
+        }
+
+        /// <summary>A device row whose Email is NULL is still read, and its scan posted.</summary>
+        [Fact]
+        public void Ios_device_row_without_email_is_posted()
+        {
+            string id = "04" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Tests.SelraRia.RegisterDeviceTests.Enrol(id);
+            DeviceServices.Query("UPDATE Device SET Email = NULL WHERE DeviceID = @DeviceID", id, 0);
+            string scan = Process(id);
+            Assert.NotNull(scan);
+            Assert.Contains("Model = iPhone 4\r\n", scan);
+        }
+
         /// <summary>The message 019 queued, moved to the started service's own inbound queue, is taken by its loop.</summary>
         [Fact]
         public void Ios_enrolment_queued_for_the_started_service_is_posted_with_owner_and_computed_enrolment()
