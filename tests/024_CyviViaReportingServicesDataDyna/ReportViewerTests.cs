@@ -176,6 +176,17 @@ namespace Tests.ReportingServicesDataDynamics
         }
 
         [Fact]
+        public void AScopeListHoldingTheAllComputersScopeExportsEveryRow()
+        {
+            string layout = SaveLayout(Generate("All devices"));
+            string xml = TempFile(".xml");
+
+            Host("layout=" + layout, "name=All devices", "scope=" + _scope + ", 2", "export=" + xml);
+
+            Assert.Equal(new[] { new[] { _prefix + "-A", "Workstation" }, new[] { _prefix + "-B", "Server" } }, ExportedRows(xml));
+        }
+
+        [Fact]
         public void AReportGeneratedFromSqlHoldsItsQueryATableGroupedOnTheFieldAndAChart()
         {
             XElement rdl = XElement.Parse(System.Text.Encoding.UTF8.GetString(Generate("Devices by type", "chart=Bar3D", "group=TYPE")));
@@ -190,6 +201,17 @@ namespace Tests.ReportingServicesDataDynamics
             Assert.Equal("=Fields.Item(\"TYPE\").Value", (string)table.Descendants("GroupExpression").Single(), StringComparer.OrdinalIgnoreCase);
             Assert.Equal(new[] { "Devices by type", "Devices by type", "Made by the example reporting host" },
                 rdl.Descendants("Textbox").Where(t => ((string)t.Attribute("Name")).Contains("PlaceHolder")).Select(t => (string)t.Element("Value")));
+        }
+
+        [Fact]
+        public void AReportOfOneFieldGroupedOnItHasOneCellInEachRow()
+        {
+            string layout = TempFile(".rdlx");
+            Host("sql=SELECT C.TYPE FROM COMPUTER C WHERE C.DEVICENAME LIKE '" + _prefix + "-%'", "name=Types", "group=TYPE", "save=" + layout, "export=" + TempFile(".xml"));
+
+            XElement table = XElement.Load(layout).Descendants("Table").Single();
+            Assert.Single(table.Element("TableColumns").Elements("TableColumn"));
+            Assert.All(table.Descendants("TableRow"), row => Assert.Single(row.Element("TableCells").Elements("TableCell")));
         }
 
         [Fact]
