@@ -91,6 +91,15 @@ namespace Tests.SLMDAO
         }
 
         [Fact]
+        public void AFileIsFoundByItsNameInAnyCase()
+        {
+            int file = MainFile(Product("Cased "));
+
+            Assert.Equal(file, new FileDAO().GetFileIdn("app" + run + ".exe", 100));
+            Assert.Equal(file, Convert.ToInt32(new FileDAO().GetFile("App" + run + ".EXE").Rows.Cast<DataRow>().Single()[FileInfoTable.FileInfo_Idn]));
+        }
+
+        [Fact]
         public void DiscoveryLinksTheComputersTheProductsFilesAreOn()
         {
             int pc1 = Computer("D1-"), pc2 = Computer("D2-");
@@ -124,6 +133,26 @@ namespace Tests.SLMDAO
 
             Assert.True(new ProductUsageResetDAO().ResetUsageCore(pc2, file));
             Assert.Equal(new[] { 5, 0 }, runs());
+        }
+
+        /// <summary>A page of a product group's usage is taken over all the group's products, not over its first few.</summary>
+        [Fact]
+        public void UsageOfAProductGroupIsPagedOverAllItsProducts()
+        {
+            int pc = Computer("P1-");
+            int unused = Product("Unused "), used = Product("Paged ");
+            int group = db.ExecuteInsert("CustomGroup", new[] { "Name" }, new object[] { "Products " + run });
+            foreach (int member in new[] { unused, used })
+                db.ExecuteInsert(ProdGroupingRefTable.TableName, new[] { ProdGroupingRefTable.CustomGroup_Idn, ProdGroupingRefTable.Element_Idn }, new object[] { group, member });
+            var usage = new ProductUsageDAO();
+            usage.InsertProductUsage(new[] { ProductUsageResultTable.Product_Idn, ProductUsageResultTable.Computer_Idn, ProductUsageResultTable.LaunchCount },
+                new object[] { used, pc, 2 });
+            var filter = new UsageFilter { ProductGroupId = group };
+            filter.PagingCriteria.RecordsPerPage = 1;
+
+            DataRow row = usage.GetUsageResult(filter, 1, null, null).Rows.Cast<DataRow>().Single();
+
+            Assert.Equal(used, Convert.ToInt32(row[ProductUsageResultTable.Product_Idn]));
         }
 
         [Fact]
