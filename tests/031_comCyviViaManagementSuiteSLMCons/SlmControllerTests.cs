@@ -90,6 +90,18 @@ namespace Tests.SLMConsoleView
             Assert.Equal(new object[] { false, true, false }, signIn(viewer.Username));
         }
 
+        /// <summary>A sign-in the core refuses is reported as such, and the console is not filled as if signed in.</summary>
+        [Fact]
+        public void ARefusedSignInIsReportedAndStopsTheStart()
+        {
+            BoilerPlate.GetBoilerPlate().Credentials = new SiloCredentials("nobody" + run, "secret", "core", "");
+            View view = new View();
+
+            new SlmController(view).Initialize();
+
+            Assert.IsType<UnauthorizedAccessException>(Assert.Single(view.Errors));
+        }
+
         /// <summary>Usage worked out from the main file's counters lists each computer by its name.</summary>
         [Fact]
         public void CalculatedUsageNamesTheComputers()
