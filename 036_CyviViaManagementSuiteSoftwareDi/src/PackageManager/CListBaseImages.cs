@@ -131,7 +131,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 				{
                     try
                     {
-                        viewImageList.Images.Add(new Bitmap(path + bitmap));
+                        using(Bitmap image = new Bitmap(path + bitmap)) viewImageList.Images.Add(new Bitmap(image));
                     }
                     catch (Exception ex)
                     {

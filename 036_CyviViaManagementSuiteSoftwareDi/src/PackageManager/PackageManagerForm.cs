@@ -191,31 +191,31 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 				toolBarImageList.Images.Clear();
 				
 				// New Package
-				toolBarImageList.Images.Add(new Bitmap(ResourcePath + "swdNewPackage.bmp"));
+				using(Bitmap image = new Bitmap(ResourcePath + "swdNewPackage.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
 
 				// Delete Package
-				toolBarImageList.Images.Add(new Bitmap(ResourcePath + "delete.bmp" ));
+				using(Bitmap image = new Bitmap(ResourcePath + "delete.bmp" )) toolBarImageList.Images.Add(new Bitmap(image));
 
                 // Copy Package
-				toolBarImageList.Images.Add(new Bitmap(ResourcePath + "CopyfromClipboard.bmp" ));
+				using(Bitmap image = new Bitmap(ResourcePath + "CopyfromClipboard.bmp" )) toolBarImageList.Images.Add(new Bitmap(image));
                 
                 // Properties
-				toolBarImageList.Images.Add(new Bitmap(ResourcePath + "Properties.bmp" ));
+				using(Bitmap image = new Bitmap(ResourcePath + "Properties.bmp" )) toolBarImageList.Images.Add(new Bitmap(image));
 
                 //Refresh
-				toolBarImageList.Images.Add(new Bitmap(ResourcePath + "refresh.bmp" ));
+				using(Bitmap image = new Bitmap(ResourcePath + "refresh.bmp" )) toolBarImageList.Images.Add(new Bitmap(image));
 
                 //Remove Hashes
-                toolBarImageList.Images.Add(new Bitmap(ResourcePath + "clearHash.bmp"));
+                using(Bitmap image = new Bitmap(ResourcePath + "clearHash.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
                 
                 //Create Scheduled Task
-                toolBarImageList.Images.Add(new Bitmap(ResourcePath + "createnewtask.bmp"));
+                using(Bitmap image = new Bitmap(ResourcePath + "createnewtask.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
 
                 //Return Code Mapping Templates
-                toolBarImageList.Images.Add(new Bitmap(ResourcePath + "ReturnCodeTemplateManager.bmp"));
+                using(Bitmap image = new Bitmap(ResourcePath + "ReturnCodeTemplateManager.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
                 
                 //Help
-                toolBarImageList.Images.Add(new Bitmap(ResourcePath + "help.bmp"));
+                using(Bitmap image = new Bitmap(ResourcePath + "help.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
             }
             catch(Exception e)
             {

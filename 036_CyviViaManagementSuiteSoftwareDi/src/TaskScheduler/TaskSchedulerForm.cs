@@ -147,7 +147,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 				{
 					try
 					{
-						viewImageList.Images.Add(new Bitmap(resourcePath + bitmap));
+						using(Bitmap image = new Bitmap(resourcePath + bitmap)) viewImageList.Images.Add(new Bitmap(image));
 					}
 					catch (Exception ex)
 					{
@@ -173,22 +173,22 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 			try
 			{
 				toolBarImageList.Images.Clear();
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "refresh.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "delete.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "rename.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "Properties.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "exporttocsv.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "schedulecustomscript.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "schedulehandheldtask.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "swdNewPackage.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "paste.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "cancel.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "log.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "agentconfiguration.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "customdataforms.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "schedule scan.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "retry_task.bmp"));
-				toolBarImageList.Images.Add(new Bitmap(resourcePath + "help.bmp"));
+				using(Bitmap image = new Bitmap(resourcePath + "refresh.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "delete.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "rename.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "Properties.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "exporttocsv.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "schedulecustomscript.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "schedulehandheldtask.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "swdNewPackage.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "paste.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "cancel.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "log.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "agentconfiguration.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "customdataforms.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "schedule scan.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "retry_task.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
+				using(Bitmap image = new Bitmap(resourcePath + "help.bmp")) toolBarImageList.Images.Add(new Bitmap(image));
 			}
 			catch (Exception ex)
 			{
