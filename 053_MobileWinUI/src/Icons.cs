@@ -46,7 +46,8 @@ namespace Mobile.WinUI
 
                     // Image.FromFile throws on unreadable files, which the catch also turns into a
                     // blank.
-                    _imageList.Images.Add(Image.FromFile(imagePath));
+                    using (Image image = Image.FromFile(imagePath))
+                        _imageList.Images.Add(new Bitmap(image));
                 }
                 catch (Exception)
                 {
