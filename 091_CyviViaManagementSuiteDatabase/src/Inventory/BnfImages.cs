@@ -119,7 +119,9 @@ namespace CyviVia.ManagementSuite.Database.Inventory
 			{
 				// Magenta pixels become transparent. The file name keeps its .BMP extension and is
 				// upper-cased so it matches the upper-cased values from the database.
-				int index = imageList.Images.Add( System.Drawing.Image.FromFile( filePath ), Color.Magenta );
+				int index;
+				using( System.Drawing.Image image = System.Drawing.Image.FromFile( filePath ) )
+					index = imageList.Images.Add( new Bitmap( image ), Color.Magenta );
 				string fileName = Path.GetFileName( filePath ).ToUpper();
 				imageTable.Add( fileName, index );
 			}
