@@ -243,6 +243,7 @@ namespace _DiscDll
 				if ( ldmSetup != null )
 				{
 					Object path = ldmSetup.GetValue("LdmainPath");
+					ldmSetup.Close();
 					if ( path != null )
 					{
 						string dll = path.ToString() + "ndeCMM.dll";

@@ -318,6 +318,7 @@ namespace _DiscDll
 				if(SettingsKey != null)
 				{
 					object oValue = SettingsKey.GetValue("LdmainPath");
+					SettingsKey.Close();
 					if(oValue != null)
 					{
 						string LibLocation = oValue.ToString() + @"ndeIPMI.dll";
