@@ -315,7 +315,7 @@ namespace SelraRia
 
 			try
 			{
-				msgQueueName = System.Configuration.ConfigurationManager.AppSettings["WELVAVEX-Queue"];
+				msgQueueName = System.Configuration.ConfigurationManager.AppSettings["WELVAVEX-Queue"] ?? @".\Private$\CyviVia";
 			}
 			catch
 			{
@@ -987,6 +987,12 @@ namespace SelraRia
 								{
 									mq.Dispose();
 									mq = null;
+								}
+
+								if (msgQueue != null)
+								{
+									msgQueue.Dispose();
+									msgQueue = null;
 								}
 							}
 
