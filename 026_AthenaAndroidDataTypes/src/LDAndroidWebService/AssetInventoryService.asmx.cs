@@ -159,6 +159,11 @@ namespace LDAndroidWebService
                                         msg.Dispose();
                                         msg = null;
                                     }
+
+                                    if (msgQueue != null) {
+                                        msgQueue.Dispose();
+                                        msgQueue = null;
+                                    }
                                 }
                             }
                         }
@@ -283,6 +288,11 @@ namespace LDAndroidWebService
                                     if (msg != null) {
                                         msg.Dispose();
                                         msg = null;
+                                    }
+
+                                    if (msgQueue != null) {
+                                        msgQueue.Dispose();
+                                        msgQueue = null;
                                     }
                                 }
                             }
@@ -409,6 +419,11 @@ namespace LDAndroidWebService
                                         msg.Dispose();
                                         msg = null;
                                     }
+
+                                    if (msgQueue != null) {
+                                        msgQueue.Dispose();
+                                        msgQueue = null;
+                                    }
                                 }
                             }
                         }
@@ -533,6 +548,11 @@ namespace LDAndroidWebService
                                     if (msg != null) {
                                         msg.Dispose();
                                         msg = null;
+                                    }
+
+                                    if (msgQueue != null) {
+                                        msgQueue.Dispose();
+                                        msgQueue = null;
                                     }
                                 }
                             }
@@ -673,7 +693,7 @@ namespace LDAndroidWebService
             string msqQueueName = null;
 
             try {
-                msqQueueName = ConfigurationManager.AppSettings["WELVAVEX-Queue"];
+                msqQueueName = ConfigurationManager.AppSettings["WELVAVEX-Queue"] ?? @".\Private$\CyviVia";
             }
             catch {
                 msqQueueName = @".\Private$\CyviVia";
