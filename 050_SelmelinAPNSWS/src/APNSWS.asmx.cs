@@ -80,6 +80,10 @@ namespace Selmelin.APNSWS
 					message.Dispose();
 				}
 				message = null;
+				if (queue != null)
+				{
+					queue.Dispose();
+				}
 			}
 
 			return result;
