@@ -39,8 +39,8 @@ namespace Selmelin.CommandWS
             try
             {
                 DemandCommand_2 cmd = new DemandCommand_2( platformtype, deviceid, commandid, args );
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -72,8 +72,8 @@ namespace Selmelin.CommandWS
             {
                 String [] argList = ArgSplit( args );
                 DemandCommand_2 cmd = new DemandCommand_2(platformtype, deviceid, commandid, argList);
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -126,8 +126,8 @@ namespace Selmelin.CommandWS
                 Log( LogLevel.Trace, "Lock(UDID[ {0} ], Token[ {1} ], Magic[ {2}] )",
                     UDID, Token, Magic );
                 DemandCommand cmd = new DemandCommand(UDID, Token, Magic, "RealTime", "Lock");
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -146,8 +146,8 @@ namespace Selmelin.CommandWS
             try
             {
                 DemandCommand cmd = new DemandCommand(UDID, Token, Magic, "RealTime", "Wipe");
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -166,8 +166,8 @@ namespace Selmelin.CommandWS
             try
             {
                 DemandCommand cmd = new DemandCommand(UDID, Token, Magic, UnlockToken, "RealTime", "RemovePasscode");
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -185,8 +185,8 @@ namespace Selmelin.CommandWS
             try
             {
                 DemandCommand cmd = new DemandCommand(UDID, Token, Magic, "UnManage", string.Empty);
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -204,8 +204,8 @@ namespace Selmelin.CommandWS
             try
             {
                 DemandCommand cmd = new DemandCommand(UDID, Token, Magic, "DeleteAll", string.Empty);
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -228,8 +228,8 @@ namespace Selmelin.CommandWS
                     Magic,
                     "Inventory",
                     InventoryCommandSubType);
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -252,8 +252,8 @@ namespace Selmelin.CommandWS
                     Magic,
                     "Policy",
                     string.Empty);
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
@@ -277,8 +277,8 @@ namespace Selmelin.CommandWS
                     Magic,
                     "Poke",
                     string.Empty);
-                MessageQueue queue = GetMessageQueue();
-                queue.Send(cmd);
+                using (MessageQueue queue = GetMessageQueue())
+                    queue.Send(cmd);
             }
             catch (Exception e)
             {
