@@ -54,6 +54,21 @@ namespace Tests.ManagementSuiteControls
         }
 
         [Fact]
+        public void Search_button_shows_the_summary_of_the_criteria_it_applied()
+        {
+            var builder = new SearchBuilder { SearchCriteria = Criteria() };
+            var row = (ExpressionPanel)((Controls.ItemsControl)builder.FindName("itemsControlCriteria")).Items[0];
+            ((Controls.TextBox)row.FindName("txtBoxStringValue")).Text = "web";
+
+            ((Controls.Button)builder.FindName("btnSearch")).PerformClick();
+
+            Assert.Equal(Visibility.Collapsed, ((FrameworkElement)builder.FindName("pnlSearchBuilder")).Visibility);
+            Assert.Equal(Visibility.Visible, ((FrameworkElement)builder.FindName("pnlSearchSummary")).Visibility);
+            var summary = Assert.Single(((Controls.Panel)builder.FindName("pnlFilters")).Children.Cast<FilterSummary>());
+            Assert.Equal("Name", ((Controls.TextBlock)summary.FindName("txtBlkFilterName")).Text);
+        }
+
+        [Fact]
         public void Row_without_a_value_stops_the_search()
         {
             var builder = new SearchBuilder { SearchCriteria = Criteria() };
