@@ -188,6 +188,34 @@ namespace Tests.SoftwareDistributionTools
         }
 
         [Fact]
+        public void ANonAdministratorMayGiveAMethodToATeamListedAfterThemselves()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
+            // The owner list follows the console users by name; this team's comes after the user's.
+            DBConsoleUser team = DBConsoleUser.GetOrCreate(Tools.Unique(@"CORE\team"));
+            DB.db.ExecuteNonQueryP("INSERT INTO ConsoleUserGroup (User_Idn, Group_Idn) VALUES (?, ?)", main.User.ID, team.ID);
+            // The signed-in user, as the console's start names it, whose teams are their own.
+            Exportable.CurrentUserName = main.NTUser.UserName;
+            try
+            {
+                DeliveryMethod method = new DeliveryMethod(DB.ConnectionString);
+                method.Type = DELIVERY_METHODS.PUSH;
+                method.ConsoleUserIdn = main.User.ID;
+                method.SetDefaultName();
+                Edit(method, sheet =>
+                {
+                    ComboBox owners = Find<ComboBox>(Page<Description>(sheet), "ownerComboBox");
+                    Assert.Contains(team.ID, owners.Items.Cast<UserInfo>().Select(user => user.ConsoleUserIdn));
+                    Press(sheet, "cancelButton");
+                });
+            }
+            finally
+            {
+                Exportable.CurrentUserName = null;
+            }
+        }
+
+        [Fact]
         public void AMulticastMethodsLimitsAreSavedAndShownAgain()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
