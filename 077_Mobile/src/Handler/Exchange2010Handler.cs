@@ -173,6 +173,10 @@ namespace Mobile.Handler
 
                         log.ErrorFormat("Exchange2010:AddActiveSyncDevicesToWhiteList white list contains {0}", device.DeviceID);
                         var currentDevices = new HashSet<string>();
+                        if (mailboxActiveSyncDeviceWhiteList != null)
+                        {
+                            currentDevices.UnionWith(mailboxActiveSyncDeviceWhiteList);
+                        }
                         currentDevices.Add(device.DeviceID);
                         mailboxesToWhiteList[device.SMTPAddress] = currentDevices;
                            
