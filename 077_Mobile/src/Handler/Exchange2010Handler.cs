@@ -914,9 +914,9 @@ namespace Mobile.Handler
             }
             try
             {
-                if (removePartnershipCmds.Count > 0)
+                foreach (Command removePartnershipCmd in removePartnershipCmds)
                 {
-                    InvokeCommands(runspace, removePartnershipCmds, false);
+                    InvokeCommand(runspace, removePartnershipCmd, false);
                 }
             }
             catch (Exception e)
