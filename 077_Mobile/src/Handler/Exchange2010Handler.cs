@@ -1233,7 +1233,7 @@ namespace Mobile.Handler
             Command cmd = new Command("Remove-ActiveSyncDevice");
             cmd.Parameters.Add(new CommandParameter("Identity", identity));
             cmd.Parameters.Add(new CommandParameter("Confirm", false));
-            ICollection<PSObject> results = InvokeCommand(serverName, userName, password, cmd, false);
+            ICollection<PSObject> results = InvokeCommand(serverName, userName, password, cmd, true);
         }
 
         private static Device WipeDeviceImpl(WipeDeviceCommandData data, bool cancel)
