@@ -17,7 +17,7 @@ namespace CyviVia.ManagementSuite.Authentication
             {
                 CyviVia.ManagementSuite.UserManagement.Business.LDConsoleUser.ClearDBInstance();
                 service = GetSDK(((global::CyviVia.ManagementSuite.Database.Database)CyviVia.ManagementSuite.Data.DB.db).CoreName, 900000);
-                List<String> requestRaw = new List<string>(service.GetRights(true));
+                List<String> requestRaw = new List<string>(service.GetRights(true) ?? new string[0]);
                 permissions = CyviVia.ManagementSuite.UserManagement.Common.Containers.Container.FromStringList<global::CyviVia.ManagementSuite.UserManagement.Common.Containers.PermissionDefinition>(requestRaw);
                 
                 // if we don't get any rights then the console has no rights available for it to use.
