@@ -74,7 +74,7 @@ namespace Tests.GlobalSchedulerSynchronization
             string sql = formatter.Format(Sql.QueryId.DeleteTaskMachines, formatter.BuildQuestionMarkStringByNumber(2));
             Assert.Matches(@"^DELETE FROM \[LINK1\]\.\[[^\]]+\]\.\[[^\]]+\]\.DELEGATEDTASKMACHINES WHERE DELEGATEDTASK_IDN IN \(\?,\?\)$", sql);
             Assert.Equal("1,2,3", formatter.BuildCommaDelimmetedStringFromArray(new[] { 1, 2, 3 }));
-            Assert.Throws<NullReferenceException>(() => formatter.BuildQuestionMarkStringByNumber(0));
+            Assert.Equal("", formatter.BuildQuestionMarkStringByNumber(0));
         }
     }
 }

@@ -80,7 +80,7 @@ namespace Tests.DirectoryServiceData
             Assert.Equal("010500000000000515000000E8030000D0070000B80B00004D040000",
                 DSSyntaxConverter.Converters.HexString.GetFirstSearchResultEntryValue("objectSid", alice));
             Assert.Null(new DSSyntaxConv().GetFirstSearchResultEntryValue("mail", alice));
-            Assert.Equal(new string[] { null }, new DSSyntaxConv().GetSearchResultEntryValuesAsStringArray("sAMAccountName", alice));
+            Assert.Equal(new[] { "alice" }, new DSSyntaxConv().GetSearchResultEntryValuesAsStringArray("sAMAccountName", alice));
             Assert.Same(DSSyntaxConverter.Converters.HexString, DSSyntaxConverter.Converter["objectGuid"]);
             Assert.Same(DSSyntaxConverter.Converters.Dft, DSSyntaxConverter.Converter["objectGUID"]);
             Assert.Null(DSSyntaxConverter.Converters.HexString.GetAsByteArray("ABC"));

@@ -108,7 +108,7 @@ namespace Tests.MasterPolicyEditorLibValues
             Assert.Equal(-1, a.CompareTo((MPEString)"b"));
             Assert.Equal(1, setA.CompareTo(new MPEString()));
             Assert.Equal(0, setA.CompareTo((object)a));
-            Assert.False(new MPEString().Equals((object)new MPEString()));
+            Assert.True(new MPEString().Equals((object)new MPEString()));
             Assert.True(setA.Equals((object)new MPEString(setA)));
         }
     }

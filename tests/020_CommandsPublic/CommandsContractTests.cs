@@ -46,7 +46,7 @@ namespace Tests.CommandsPublicPart
             Assert.Equal(1, a.CompareTo("a"));
             Assert.Equal(1, a.CompareTo(null));
             Assert.Equal(-1, new Command().CompareTo(a));
-            Assert.Equal(-1, new Command().CompareTo(new Command()));
+            Assert.Equal(0, new Command().CompareTo(new Command()));
         }
 
         // What a router hands to SaveUIString travels as a data contract; a client rebuilds the message from it.
