@@ -67,6 +67,32 @@ namespace Tests.GlobalSchedulerSynchronization
             }
         }
 
+        // Fails the first link it is given and passes every later one.
+        class FirstLinkFails : DefaultSynchronizer
+        {
+            int calls;
+
+            protected override bool DoWork(DataRow linkInfoRow, CyviViaDatabase rollupDatabase, IQueryFormatter queryFormatter) { return calls++ > 0; }
+
+            protected override bool DoWork(DataRow linkInfoRow, CyviViaDatabase rollupDatabase, IQueryFormatter queryFormatter, int[] taskIds) { return calls++ > 0; }
+        }
+
+        [Fact]
+        public void AFailedLinkFailsTheSyncEvenWhenTheLastLinkSucceeds()
+        {
+            DB.db.ExecuteNonQueryP("INSERT INTO METASYSTEMS (SYSTEM_IDN, CONNECTINFO, LINKNAME) VALUES (?,?,?)", LinkId, ConnectionString, "LINK1");
+            DB.db.ExecuteNonQueryP("INSERT INTO METASYSTEMS (SYSTEM_IDN, CONNECTINFO, LINKNAME) VALUES (?,?,?)", 2 * LinkId, ConnectionString, "LINK2");
+            try
+            {
+                Assert.False(new FirstLinkFails().Synchronize(ConnectionString));
+                Assert.False(new FirstLinkFails().Synchronize(ConnectionString, new[] { 901 }));
+            }
+            finally
+            {
+                DB.db.ExecuteNonQueryP("DELETE FROM METASYSTEMS WHERE SYSTEM_IDN IN (?,?)", LinkId, 2 * LinkId);
+            }
+        }
+
         [Fact]
         public void SqlServerFormatterPutsLinkDatabaseAndOwnerFirst()
         {

@@ -48,6 +48,15 @@ namespace Tests.DirectoryServiceData
         }
 
         [Fact]
+        public void AServerGivenAsAnLdapUrlConnectsToItsHost()
+        {
+            DSSearch search = DSSearch.MakeInstance(Url, Admin, AdminPassword);
+
+            Assert.Equal(new object[] { Url, "127.0.0.1" }, new object[] { search.LdapUrl, search.ServerDNS });
+            Assert.Equal(3, search.SendSearchRequest(People()).Entries.Count);
+        }
+
+        [Fact]
         public void ADirectoryIdConnectsWithTheStoredServerAndItsDecryptedPassword()
         {
             int id = AddServer(Url);
@@ -81,6 +90,7 @@ namespace Tests.DirectoryServiceData
                 DSSyntaxConverter.Converters.HexString.GetFirstSearchResultEntryValue("objectSid", alice));
             Assert.Null(new DSSyntaxConv().GetFirstSearchResultEntryValue("mail", alice));
             Assert.Equal(new[] { "alice" }, new DSSyntaxConv().GetSearchResultEntryValuesAsStringArray("sAMAccountName", alice));
+            Assert.Equal("alice", new DSSyntaxConv().GetFirstSearchResultEntryValue("sAMAccountName", alice));
             Assert.Same(DSSyntaxConverter.Converters.HexString, DSSyntaxConverter.Converter["objectGuid"]);
             Assert.Same(DSSyntaxConverter.Converters.Dft, DSSyntaxConverter.Converter["objectGUID"]);
             Assert.Null(DSSyntaxConverter.Converters.HexString.GetAsByteArray("ABC"));

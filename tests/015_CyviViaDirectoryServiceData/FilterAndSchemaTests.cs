@@ -35,5 +35,23 @@ namespace Tests.DirectoryServiceData
             Assert.Equal("group", map.GetConcreteName("group", true));
             Assert.Null(new DSSchemaMap().GetAbstractName("user"));
         }
+
+        [Fact]
+        public void AnEntryIdKeepsItsDnThroughXmlAndUrlsAndItsFilterFollowsTheEntry()
+        {
+            DSEntryId alice = new DSEntryId("cn=alice,ou=People,dc=suite,dc=test", DSEntryType.ENTRY_UNKNOWN, "suite.test", DSNamespaceType.AD_TREE_BY_DNS_NAME);
+            DSEntryId read = new DSEntryId();
+
+            Assert.True(read.FromXml(alice.ToXML(new System.Xml.XmlDocument())));
+            Assert.Equal(DSEntryType.GENERIC_DN, read.entryIdType);
+            Assert.Equal("LDAP://suite.test/cn=alice,ou=People,dc=suite,dc=test", read.AsUrl(null));
+            Assert.Equal("LDAP://127.0.0.1/cn=alice,ou=People,dc=suite,dc=test", alice.AsUrl("LDAP://127.0.0.1"));
+            Assert.Equal("(distinguishedName=cn=alice,ou=People,dc=suite,dc=test)", alice.AsFilter);
+            alice.EntryId = "cn=bob,ou=People,dc=suite,dc=test";
+            Assert.Equal("(distinguishedName=cn=bob,ou=People,dc=suite,dc=test)", alice.AsFilter);
+            Assert.False(new DSEntryId("", DSEntryType.GENERIC_DN, "suite.test", DSNamespaceType.AD_TREE_BY_DNS_NAME).Valid);
+            Assert.False(DSEntryId.ActiveDirectoryTemplate.Valid);
+            Assert.Equal("", DSEntryId.NewFromUrl("LDAP://suite.test/").EntryId);
+        }
     }
 }

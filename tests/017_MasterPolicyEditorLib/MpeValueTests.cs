@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
 using MasterPolicyEditorLib;
@@ -96,6 +97,20 @@ namespace Tests.MasterPolicyEditorLibValues
             Assert.Equal(1, setFalse.CompareTo((object)null));
             Assert.Throws<ArgumentException>(() => setFalse.CompareTo((object)false));
             Assert.Throws<InvalidOperationException>(() => setFalse == (bool?)null);
+        }
+
+        [Fact]
+        public void EqualWrappers_FindEachOtherInHashSets_AndCompareBothWays()
+        {
+            Assert.True(new HashSet<MPEInt> { new MPEInt(5) { Utilized = true } }.Contains(new MPEInt(5) { Utilized = true }));
+            Assert.True(new HashSet<MPEString> { "vpn" }.Contains("vpn"));
+            Assert.True(new HashSet<MPEBool> { true }.Contains(true));
+            Assert.True(new HashSet<MPEEnum<colors>> { colors.blue }.Contains(colors.blue));
+
+            Assert.True(new MPEInt(5) { Utilized = true } != (MPEInt)5);
+            Assert.Equal(1, new MPEBool(false).CompareTo(new MPEBool(false) { Utilized = true }));
+            Assert.False(new MPEString("a").Equals((object)null));
+            Assert.Equal(0, new MPEString().CompareTo(new MPEString()));
         }
 
         [Fact]
