@@ -176,6 +176,27 @@ namespace Tests.MobilePart
         }
 
         /// <summary>
+        /// A device first synced within the span is added to its mailbox's allowed devices, beside
+        /// the ones the mailbox already allowed.
+        /// </summary>
+        [Fact]
+        public void Whitelisting_a_newly_synced_device_keeps_the_ones_the_mailbox_allowed()
+        {
+            using (var mailbox = new ExchangeMailbox())
+            {
+                string id = DeviceId(), kept = DeviceId();
+                Exchange.Run("set-casmailbox", "Identity", mailbox.Smtp, "ActiveSyncAllowedDeviceIDs", new ArrayList { kept });
+                DateTime start = DateTime.UtcNow.AddSeconds(-1);
+                mailbox.Sync(id, "iPhone", IPhone);
+
+                new Exchange2010Handler().AddActiveSyncDevicesToWhiteList(new AddToWhiteListData(start, DateTime.UtcNow.AddSeconds(1) - start, CommandsChain.ExchangeCredentials()));
+
+                var allowed = (ICollection)((System.Management.Automation.PSObject)mailbox.CasMailbox().Properties["ActiveSyncAllowedDeviceIDs"].Value).BaseObject;
+                Assert.Equal(new[] { id, kept }.OrderBy(d => d), allowed.Cast<string>().OrderBy(d => d));
+            }
+        }
+
+        /// <summary>
         /// The Exchange 2007 router's permission change goes through Mobile.HandlerService.exe,
         /// which the launcher starts as the run-as account (CreateProcessWithLogonW): a refused
         /// logon ends it there; with the account's password the service is started, and under Mono
