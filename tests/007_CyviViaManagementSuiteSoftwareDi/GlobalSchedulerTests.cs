@@ -35,5 +35,16 @@ namespace Tests.SoftwareDistributionBusiness
             api.SetTaskStatus(DB.ConnectionString, taskId, (int)STATUS.DONEALL);
             Assert.True(api.IsTaskCanceled(DB.ConnectionString, taskId));
         }
+
+        [Fact]
+        public void ADeviceWithoutNetworkInventoryEndsTheRegistrationList()
+        {
+            string deviceId;
+            int computer = TaskTests.NewComputer(Tools.Unique("PC"), out deviceId);
+            GlobalSchedulerComputers computers = new GlobalSchedulerComputers();
+            Assert.True(computers.LoadMachines(DB.ConnectionString, new[] { computer }));
+            MACHINE_DATA machine;
+            Assert.False(computers.GetNextMachine(out machine));
+        }
     }
 }
