@@ -3,8 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Threading;
+using System.Xml.Linq;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
 using Xunit;
@@ -96,6 +98,31 @@ namespace Tests.SoftwareDistributionBusiness
                 server.Stop();
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void ADetectionDefinitionKeepsAnAmpersandInThePackageNameAndFilePath()
+        {
+            Package package = new Package(DB.ConnectionString);
+            package.Name = Tools.Unique("R&D tools");
+            package.Description = "Probe setup";
+            package.Type = TYPES.GENERIC_EXE;
+            package.PrimaryFile = typeof(PackageTests).Assembly.Location.Replace(".dll", ".exe");
+            package.ConsoleUserIdn = Tools.NewOwner();
+            package.DetectableItems = new[] { PackageDetection.GetFileExistsCheck("/opt/R&D/tool", false) };
+            package.CommitNoValidate();
+
+            XElement definition = XElement.Parse(new Package(DB.ConnectionString, package.Id).GetPackageVulnerabilityDefinition());
+            Assert.Equal(package.Name, (string)definition.Attribute("Vul_ID"));
+            Assert.Equal("/opt/R&D/tool", (string)definition.Descendants("Path").Single());
+        }
+
+        [Fact]
+        public void RemovingTheLogOptionKeepsTheOptionsAndPropertiesAfterIt()
+        {
+            Assert.Equal("/i app.msi /qn INSTALLDIR=\"C:\\Probe App\"",
+                MSIOptionsHelper.LogMatcher.RemoveMatchedOptions("/i app.msi /l*v \"C:\\logs\\app.log\" /qn INSTALLDIR=\"C:\\Probe App\""));
+            Assert.Equal(new List<string> { "/qn", "/norestart" }, MSIOptionsHelper.OptionsMatcher.GetMatchedOptions("/qn /norestart"));
         }
     }
 }
