@@ -84,5 +84,34 @@ namespace Tests.SoftwareDistributionBusiness
             Assert.Equal((int)MACSTATUS.FAILED, Status(task.Id, second));
             Assert.Equal((int)MACSTATUS.FAILED, Status(task.Id, third));
         }
+
+        private static DeliveryMethod NewMethod(int owner, int peerDelay, int sourceDelay, TIMEOUT_PERIOD period)
+        {
+            DeliveryMethod method = new DeliveryMethod(DB.ConnectionString);
+            method.Name = Tools.Unique("push");
+            method.Type = DELIVERY_METHODS.PUSH;
+            method.ConsoleUserIdn = owner;
+            method.PeerPacketDelay = peerDelay;
+            method.SourcePacketDelay = sourceDelay;
+            method.CustomMessageTimeout = 5;
+            method.CustomMessageTimeoutPeriod = period;
+            return method;
+        }
+
+        [Fact]
+        public void TheTimeoutsUnitCountsWhenAMethodIsMatchedOrCloned()
+        {
+            int owner = Tools.NewOwner();
+            Random random = new Random();
+            int peerDelay = random.Next(2, 1000), sourceDelay = random.Next(2, 1000);
+            DeliveryMethod hours = NewMethod(owner, peerDelay, sourceDelay, TIMEOUT_PERIOD.HOURS);
+            hours.Commit();
+            DeliveryMethod minutes = NewMethod(owner, peerDelay, sourceDelay, TIMEOUT_PERIOD.MINUTES);
+            Assert.NotEqual(hours.Id, minutes.FindSimilarDeliveryMethod().Id);
+
+            DeliveryMethod stored = new DeliveryMethod(DB.ConnectionString, hours.Id);
+            stored.CustomMessageTimeoutPeriod = TIMEOUT_PERIOD.MINUTES;
+            Assert.Equal(5 * 60, stored.Clone().GetCustomMessageTimeoutInSeconds());
+        }
     }
 }
