@@ -1497,9 +1497,10 @@ namespace SelraRia
 		/// <returns></returns>
 		public ArrayList AttributeValuesMultiString(string attributeName, string objectDn, ArrayList valuesCollection, bool recursive)
 		{
+			DirectoryEntry ent = null;
 			try
 			{
-				DirectoryEntry ent = new DirectoryEntry(objectDn);
+				ent = new DirectoryEntry(objectDn);
 
 				PropertyValueCollection ValueCollection = ent.Properties[attributeName];
 
@@ -1533,6 +1534,11 @@ namespace SelraRia
 			catch (Exception e)
 			{
 				LogException(e, deviceid, "Warning", "1900", "(AttributeValuesMultiString)Invalid User: " + objectDn, deviceName, udid);
+			}
+			finally
+			{
+				if (ent != null)
+					ent.Dispose();
 			}
 			return valuesCollection;
 		}
@@ -1571,7 +1577,7 @@ namespace SelraRia
 
 			string DomainName = System.Configuration.ConfigurationManager.AppSettings["WELVAVEX-DomainName"];
 
-			if (securityGroups != "")
+			if (!string.IsNullOrEmpty(securityGroups))
 			{
 				try
 				{
