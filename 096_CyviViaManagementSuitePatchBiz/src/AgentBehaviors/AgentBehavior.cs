@@ -790,8 +790,9 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
 						}
 					}
 				}
-				catch (Exception )
+				catch (Exception e)
 				{
+					RollingLog.Log(e.ToString());
 				}
 			}
 			return s;
