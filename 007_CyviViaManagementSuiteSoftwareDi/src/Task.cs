@@ -2113,13 +2113,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
         [Obsolete("IsDbQueryTargeted is obsolete, use the TargetedDbQueries method instead.", false)]
         public bool IsDbQueryTargeted(int queryId)
         {
-            return 0 != TargetedDbQueries().Length;
+            return null != FindQuery(TargetedQueriesMap(), (int)ETask.QueryType.sqlsrv, queryId);
         }
 
         [Obsolete("IsDeviceGroupTargeted is obsolete, use the TargetedDeviceGroups method instead.", false)]
         public bool IsDeviceGroupTargeted(int deviceGroupId)
         {
-            return 0 != TargetedDeviceGroups().Length;
+            return null != FindQuery(TargetedQueriesMap(), (int)ETask.QueryType.devicegroup, deviceGroupId);
         }
 
 		/// <summary>
