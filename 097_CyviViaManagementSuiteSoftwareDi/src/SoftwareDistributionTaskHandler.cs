@@ -903,9 +903,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			// build the file
             pullCmdsScriptPath += pullCmdsFileName;
 			// CreateText replaces any earlier file with the same name.
-			StreamWriter scriptWriter = File.CreateText(pullCmdsScriptPath);
-			scriptWriter.Write( snippet );
-			scriptWriter.Close();
+			using( StreamWriter scriptWriter = File.CreateText(pullCmdsScriptPath) )
+			{
+				scriptWriter.Write( snippet );
+			}
 
 			// build the hash
 			using( Hasherizer hasher = new Hasherizer() )
