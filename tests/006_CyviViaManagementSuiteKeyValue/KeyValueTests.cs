@@ -51,5 +51,15 @@ namespace Tests.ManagementSuiteKeyValue
             Assert.Throws<KeyValueException>(() => _keyValue.GetIntValue(_connectionString, _application, "Gone"));
             Assert.Throws<KeyValueException>(() => _keyValue.GetStringValueFromCache(_connectionString, _application, "Never"));
         }
+
+        [Fact]
+        public void AKeyDeletedAfterItWasCachedIsGoneFromCachedReads()
+        {
+            _keyValue.SetIntValue(_connectionString, _application, "Dropped", 1);
+            Assert.Equal(1, _keyValue.GetIntValueFromCache(_connectionString, _application, "Dropped"));
+            _keyValue.DeleteValue(_connectionString, _application, "Dropped");
+
+            Assert.Throws<KeyValueException>(() => _keyValue.GetIntValueFromCache(_connectionString, _application, "Dropped"));
+        }
     }
 }
