@@ -113,5 +113,27 @@ namespace Tests.SoftwareDistributionBusiness
             stored.CustomMessageTimeoutPeriod = TIMEOUT_PERIOD.MINUTES;
             Assert.Equal(5 * 60, stored.Clone().GetCustomMessageTimeoutInSeconds());
         }
+
+        [Fact]
+        public void APrerequisiteQueryWhoseDevicesLieOutsideTheOwnersScopeAllowsNoDevice()
+        {
+            int owner = Tools.NewOwner();
+            string d1, d2;
+            string queried = Tools.Unique("PCQ");
+            int inScope = NewComputer(Tools.Unique("PCS"), out d1);
+            NewComputer(queried, out d2);
+            int scope = DB.db.ExecuteInsertP("Scope", new[] { "NAME", "SCOPETYPE" }, new object[] { Tools.Unique("scope"), 2 });
+            DB.db.ExecuteNonQueryP("insert into ScopeComputer (Scope_Idn, Computer_Idn) values (?, ?)", -1, scope, inScope);
+            DB.db.ExecuteNonQueryP("insert into ConsoleUserScope (ConsoleUser_Idn, Scope_Idn) values (?, ?)", -1, owner, scope);
+            int query = DB.db.ExecuteInsertP("Query", new[] { "Name", "ConsoleUser_Idn", "Filter" }, new object[] { Tools.Unique("query"), owner, "\"Computer\".\"Device Name\" = \"" + queried + "\"" });
+
+            int task = Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests.NewTask(owner);
+            Package package = new SoftwareDistributionTask(task, DB.ConnectionString, owner).Package;
+            package.PrereqQueryId = query;
+            package.CommitNoValidate();
+            DB.db.ExecuteNonQueryP("update LD_TASK set ScopeUser_Idn = ? where LD_TASK_IDN = ?", -1, owner, task);
+
+            Assert.Equal(new int[0], TaskAllowedMachines.GetAllowedMachinesList(DB.ConnectionString, task));
+        }
     }
 }
