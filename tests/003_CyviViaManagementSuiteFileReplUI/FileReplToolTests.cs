@@ -373,6 +373,28 @@ namespace Tests.FileReplUI
         }
 
         [Fact]
+        public void APreferredServerLoadedWithoutItsSourcePathsKeepsTheirLinksWhenCommitted()
+        {
+            Rows();
+            PreferredServer server = PreferredServer.GetAllForReplicator(_replicator, DBLoadSaveLevel.Shallow).Single();
+            server.Description = "edited";
+            server.Commit();
+            Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM FileReplJob WHERE FileReplSourcePath_Idn = ? AND PreferredServer_Idn = ?", _source, _server));
+        }
+
+        [Fact]
+        public void APreferredServersNewPasswordIsKeptWhenItHasNoWriteAccount()
+        {
+            Rows();
+            PreferredServer server = PreferredServer.Get(_server);
+            server.Username = @"CORE\probe";
+            server.Password = "pw-" + _tag;
+            Assert.Equal("", server.WriteUsername);
+            server.Commit();
+            Assert.Equal("pw-" + _tag, PreferredServer.Get(_server).Password);
+        }
+
+        [Fact]
         public void ADoubleClickOnAServerOfTheTargetPathsPageMovesItAndOpensNoSheet()
         {
             Rows();
