@@ -53,7 +53,7 @@ namespace CyviVia.ManagementSuite.KeyValue
 			//Creates a cache instance.  Since CoreServer uses a different cache of the same name, it has to
 			//be initalized here.
 			get{
-				// Created on first use so LoadCache, SetTimeStamp and every reader share the same
+				// Created on first use so LoadCache and every reader share the same
 				// instance.
 				if(_cache == null)
 					_cache = new HybridDictionary();
@@ -142,26 +142,6 @@ namespace CyviVia.ManagementSuite.KeyValue
 
 		}
 		
-
-		/// <summary>
-		/// Sets the local cache value to the current tiemstamp of the db
-		/// </summary>
-		/// <param name="connectionString"></param>
-		private static void SetTimeStamp(string connectionString)
-		{
-			// Asks the server for its current time and stores it as a DateTime under the entry
-			// that CheckTimestamp and GetTimeStamp look up.
-			using(IDatabase db = DBProvider.GetDatabaseInstance(new OleDbConnection(connectionString),CoreName))
-			{
-				DataRow row = db.ExecuteRow(IsOracle(connectionString)?Sql.loadTimeStampOracle:Sql.loadTimeStampSql);
-
-				if(Cache.Contains(GetArrayKey("KEYVALUE","TIMESTAMP")))
-					Cache[GetArrayKey("KEYVALUE","TIMESTAMP")] = Convert.ToDateTime(row["TIMESTAMP"]);
-				else
-					Cache.Add(GetArrayKey("KEYVALUE","TIMESTAMP"), Convert.ToDateTime(row["TIMESTAMP"]));
-			}
-		}
-
 
 		/// <summary>
 		/// Retrieves a string representation of the cachce's time stamp
