@@ -350,6 +350,8 @@ namespace core.secure
 
 		private bool HasRemoteExecRights()
 		{
+			//  Note that these credentials are creds for a pseudo user.  This is not ideal and we may
+			// want to use Anonymous instead, but that will involve additional testing on client types.
 			DefaultCredential creds = new DefaultCredential();
 			creds.UserName = WindowsIdentity.GetCurrent().User.ToString();
 			ResolutionFactory.authPlugin = CyviVia.ManagementSuite.Authentication.AuthFactory.GetAuthPlugin("CyviVia Default Unattended Authentication", creds);
@@ -418,16 +420,7 @@ namespace core.secure
             Result ires = new Result();
             try
             {
-                //  Note that these credentials are creds for a pseudo user.  This is not ideal and we may
-                // want to use Anonymous instead, but that will involve additional testing on client types.
-              
-                DefaultCredential creds = new DefaultCredential();
-                creds.UserName = WindowsIdentity.GetCurrent().User.ToString(); 
-                CyviVia.ManagementSuite.UserManagement.Common.IAuthPlugin authBase = CyviVia.ManagementSuite.Authentication.AuthFactory.GetAuthPlugin("CyviVia Default Unattended Authentication", creds);
-                ResolutionFactory.authPlugin = authBase;
-                DALSALORRights[] rights = { DALSALORRights.Inventory_Agent_ExecuteRemoteCommands };
-
-                if (ResolutionFactory.CheckRights(rights))
+                if (HasRemoteExecRights())
                 {
                     return LaunchSomething(clientPath, parameters, computerID, async);
                 }
