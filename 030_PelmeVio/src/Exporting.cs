@@ -186,6 +186,14 @@ namespace PelmeVio
         }
 
         /// <summary>
+        /// HTML-encodes device text and encodes line breaks so it stays on one record line.
+        /// </summary>
+        public static string EncodeText(string value)
+        {
+            return (System.Web.HttpUtility.HtmlEncode(value) ?? string.Empty).Replace("\r", "&#13;").Replace("\n", "&#10;");
+        }
+
+        /// <summary>
         /// A null value adds nothing, so an optional timestamp leaves no line. Otherwise the value
         /// is written as epoch seconds through AppendBnf.
         /// </summary>

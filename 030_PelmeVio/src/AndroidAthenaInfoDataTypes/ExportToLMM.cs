@@ -468,7 +468,7 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
                         // "9.1", label is "Maps-com.example.maps" and productCode is
                         // "Android-Maps-com.example.maps-9.1". Two apps with the same name and
                         // package share a label, so their package and program keys repeat.
-                        string productCode = "Android" + '-' + EncodeText(label) + '-' + EncodeText(Convert.ToString(sample.VersionName));
+                        string productCode = "Android" + '-' + Exporting.EncodeText(label) + '-' + Exporting.EncodeText(Convert.ToString(sample.VersionName));
 
                         // This block bypasses AppendBnf. It writes the definition line, then
                         // _BeginProdDef, a Product element holding one File element, and
@@ -476,10 +476,10 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
                         sb.Append("Product - (Hash:" + productCode + ") - Definition ID=" + productCode + "\r\n");
                         sb.Append("_BeginProdDef" + "\r\n");
 
-                        sb.Append("<Product Name=\"" + EncodeText(Convert.ToString(sample.AppName)) + "\" Version=\"" + EncodeText(Convert.ToString(sample.VersionName)) + "\" Company=\"" + EncodeText(Convert.ToString(sample.PackageName)) + "\" productcode=\"" + productCode + "\" > \r\n");
+                        sb.Append("<Product Name=\"" + Exporting.EncodeText(Convert.ToString(sample.AppName)) + "\" Version=\"" + Exporting.EncodeText(Convert.ToString(sample.VersionName)) + "\" Company=\"" + Exporting.EncodeText(Convert.ToString(sample.PackageName)) + "\" productcode=\"" + productCode + "\" > \r\n");
                         // The package name goes into the Company attribute, and the label into the
                         // File element's Desc attribute.
-                        sb.Append("<File Name=\"" + EncodeText(Convert.ToString(sample.AppName)) + "\" Version=\"" + EncodeText(Convert.ToString(sample.VersionName)) + "\" Size=\"" + sample.DataSize.ToString() + "\" Desc=\"" + EncodeText(label) + "\" />" + "\r\n");
+                        sb.Append("<File Name=\"" + Exporting.EncodeText(Convert.ToString(sample.AppName)) + "\" Version=\"" + Exporting.EncodeText(Convert.ToString(sample.VersionName)) + "\" Size=\"" + sample.DataSize.ToString() + "\" Desc=\"" + Exporting.EncodeText(label) + "\" />" + "\r\n");
 
                         sb.Append("</Product>" + "\r\n");
                         sb.Append("_EndContents" + "\r\n");
@@ -693,14 +693,6 @@ namespace PelmeVio.AndroidAthenaInfoDataTypes
             int num;
 
             return int.TryParse(value, out num);
-        }
-
-        /// <summary>
-        /// HTML-encodes device text and encodes line breaks so it stays on one record line.
-        /// </summary>
-        static string EncodeText(string value)
-        {
-            return (HttpUtility.HtmlEncode(value) ?? string.Empty).Replace("\r", "&#13;").Replace("\n", "&#10;");
         }
     }
 }

@@ -630,8 +630,8 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                     // and the product hash "iOS-Notes-com.example.notes-2.1". Two versions of the
                     // same app therefore share program and package keys but get separate product
                     // hashes.
-                    modelid = EncodeText(Convert.ToString(iosApp.Name)) + "-" + EncodeText(Convert.ToString(iosApp.Identifier));
-                    huid = "iOS-" + modelid + "-" + EncodeText(System.Convert.ToString(iosApp.Version));
+                    modelid = Exporting.EncodeText(Convert.ToString(iosApp.Name)) + "-" + Exporting.EncodeText(Convert.ToString(iosApp.Identifier));
+                    huid = "iOS-" + modelid + "-" + Exporting.EncodeText(System.Convert.ToString(iosApp.Version));
                     Exporting.AppendBnf(sb, "Mobile iOS Program - (Program Name:" + modelid + ") - Version", System.Convert.ToString(iosApp.Version));
                     Exporting.AppendBnf(sb, "Mobile iOS Program - (Program Name:" + modelid + ") - Identifier", System.Convert.ToString(iosApp.Identifier));
                     Exporting.AppendBnf(sb, "Mobile iOS Program - (Program Name:" + modelid + ") - Bundle Size", iosApp.BundleSize.ToString());
@@ -644,8 +644,8 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
                     sb.Append("_BeginProdDef\r\n");
                     // The company attribute carries the bundle identifier, and the product code
                     // carries the same hash as the header line.
-                    sb.Append("<Product Name=\"" + EncodeText(Convert.ToString(iosApp.Name)) + "\" Version=\"" + EncodeText(Convert.ToString(iosApp.Version)) + "\" Company=\"" + EncodeText(Convert.ToString(iosApp.Identifier)) + "\" productcode=\"" + huid + "\" > \r\n");
-                    sb.Append("<File Name=\"" + EncodeText(Convert.ToString(iosApp.Name)) + "\" Version=\"" + EncodeText(Convert.ToString(iosApp.Version)) + "\" Size=\"" + iosApp.DynamicSize.ToString() + "\" Desc=\"" + modelid + "\" />\r\n");
+                    sb.Append("<Product Name=\"" + Exporting.EncodeText(Convert.ToString(iosApp.Name)) + "\" Version=\"" + Exporting.EncodeText(Convert.ToString(iosApp.Version)) + "\" Company=\"" + Exporting.EncodeText(Convert.ToString(iosApp.Identifier)) + "\" productcode=\"" + huid + "\" > \r\n");
+                    sb.Append("<File Name=\"" + Exporting.EncodeText(Convert.ToString(iosApp.Name)) + "\" Version=\"" + Exporting.EncodeText(Convert.ToString(iosApp.Version)) + "\" Size=\"" + iosApp.DynamicSize.ToString() + "\" Desc=\"" + modelid + "\" />\r\n");
                     sb.Append("</Product>\r\n");
                     sb.Append("_EndContents\r\n");
                     // Package fields reuse the program key as their Path, and the bundle
@@ -955,14 +955,6 @@ namespace PelmeVio.iOSAthenaInfoDataTypes
             int x = 0;
 
             return int.TryParse(value, out x);
-        }
-
-        /// <summary>
-        /// HTML-encodes device text and encodes line breaks so it stays on one record line.
-        /// </summary>
-        private static string EncodeText(string value)
-        {
-            return (HttpUtility.HtmlEncode(value) ?? string.Empty).Replace("\r", "&#13;").Replace("\n", "&#10;");
         }
     }
 }
