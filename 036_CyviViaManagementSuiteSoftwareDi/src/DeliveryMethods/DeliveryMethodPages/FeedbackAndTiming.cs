@@ -99,7 +99,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
             if (FeedbackEnabled)
             {
                 allowPreDeployPopupCheckbox.Checked = !delayUntilLoginCheck.Checked;
-                allowPreDownloadPopupCheckbox.Checked = !delayUntilLoginCheck.Checked;
+                allowPreDownloadPopupCheckbox.Checked = !delayUntilLoginCheck.Checked && !((DeliveryMethodManager)PanelManager).MulticastEnabled;
             }
             else
             { //feedback is not enabled
