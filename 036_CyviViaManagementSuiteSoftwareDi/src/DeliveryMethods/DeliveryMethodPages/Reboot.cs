@@ -242,10 +242,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 			int colon;
 
 			// Strip off any trailing ":" since the label seems to want to add that itself.
-			colon = rebootOptions.IndexOf(':');
-			// Cuts at the first colon found, so "Reboot options:" becomes "Reboot options", and
-			// for "A: b:" everything from the first colon on is dropped, leaving "A".
-			if (colon >= 0) rebootOptionGroup.Text = rebootOptions.Substring(0,colon);
+			colon = rebootOptions.LastIndexOf(':');
+			// Cuts only a colon at the very end, so "Reboot options:" becomes "Reboot options", and
+			// "A: b:" becomes "A: b".
+			if (colon >= 0 && colon == rebootOptions.Length - 1) rebootOptionGroup.Text = rebootOptions.Substring(0,colon);
 			else rebootOptionGroup.Text = rebootOptions;
 
             rebootOptionsLabel.Text = L10n.GetString("DeliveryMethodPages.Reboot");
