@@ -60,6 +60,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 			// refreshed, so all of the work below falls inside it.
 			TreeRefresh tf = new TreeRefresh(TreeView, DeliveryMethodsRootNode.RootNode);
 			tf.BeginRefresh();
+			try
+			{
 
 			// Types are read again on every call, using the global connection string.
 			_methodTypes = SoftwareDistribution.Business.DeliveryMethodTypes.GetTypes(Global.ConnectionString);
@@ -79,7 +81,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 				methodGroup.Refresh();
 			}
 			
-			tf.EndRefresh();
+			}
+			finally
+			{
+				tf.EndRefresh();
+			}
 		}
 
 		/// <summary>
