@@ -269,8 +269,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.Errors
 		
 		public static void ShowError(Exception ex, string msg)
 		{
-			ErrorForm form = new ErrorForm(ex, msg);
-			form.ShowDialog();
+			using(ErrorForm form = new ErrorForm(ex, msg))
+			{
+				form.ShowDialog();
+			}
 		}
 
 		private void ErrorForm_Load(object sender, System.EventArgs e)
@@ -280,25 +282,29 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.Errors
 
 		private void exportButton_Click(object sender, System.EventArgs e)
 		{
-			SaveFileDialog saveFileDialog = new SaveFileDialog();
-			saveFileDialog.Filter = L10n.GetString("Error.ExportFileFilter");
-			if(saveFileDialog.ShowDialog(this) == DialogResult.OK)
+			using(SaveFileDialog saveFileDialog = new SaveFileDialog())
 			{
-				try
+				saveFileDialog.Filter = L10n.GetString("Error.ExportFileFilter");
+				if(saveFileDialog.ShowDialog(this) == DialogResult.OK)
 				{
-					// Writes the time, the current core, the message and the exception text, with
-					// blank lines between them. Any failure to create or write the file is
-					// swallowed, and the user is not told.
-					StreamWriter writer = File.CreateText(saveFileDialog.FileName);
-					writer.WriteLine("Time: {0}", DateTime.Now.ToString());
-					writer.WriteLine("Core: {0}", WinConsole.Global.MainForm.CurrentCore);
-					writer.WriteLine("");
-					writer.WriteLine("{0}", this._msg.ToString());
-					writer.WriteLine("");
-					writer.WriteLine("{0}", this._exception.ToString());
-					writer.Close();
+					try
+					{
+						// Writes the time, the current core, the message and the exception text, with
+						// blank lines between them. Any failure to create or write the file is
+						// swallowed, and the user is not told.
+						using(StreamWriter writer = File.CreateText(saveFileDialog.FileName))
+						{
+							writer.WriteLine("Time: {0}", DateTime.Now.ToString());
+							writer.WriteLine("Core: {0}", WinConsole.Global.MainForm.CurrentCore);
+							writer.WriteLine("");
+							writer.WriteLine("{0}", this._msg.ToString());
+							writer.WriteLine("");
+							writer.WriteLine("{0}", this._exception.ToString());
+							writer.Close();
+						}
+					}
+					catch(Exception){}
 				}
-				catch(Exception){}
 			}
 
 		}
