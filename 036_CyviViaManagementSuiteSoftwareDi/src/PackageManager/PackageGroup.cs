@@ -275,7 +275,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 					if (CanDelete)
 						buttonList.Add("Delete");
 					buttonList.Add("New");
-					buttonList.Add("Return code template manager");
+					if (!buttonList.Contains("Return code template manager"))
+						buttonList.Add("Return code template manager");
 				}
 
 				return (string[]) buttonList.ToArray(typeof(string));
@@ -759,6 +760,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 				UpdateMembers(this);
 				Refresh();
 			}
+			addMemberForm.Dispose();
 		}
     }
 }
