@@ -546,7 +546,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 
 				foreach(string location in sourceLocations)
 				{
-					browseComboBox.Items.Add(location);
+					if(!browseComboBox.Items.Contains(location))
+					{
+						browseComboBox.Items.Add(location);
+					}
 				}
 
 				browseComboBox.MaxLength = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package.MaxPrimaryFileLength;
@@ -636,7 +639,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 		{
 			// Uses FocusedItem rather than the selection, so the focused item decides between
 			// navigating and adding.
-			if (IsDirectory(availableFilesListView.FocusedItem))
+			if (null != availableFilesListView.FocusedItem && IsDirectory(availableFilesListView.FocusedItem))
 			{
 				// set the Text index to include the previous path name so that it works
 				// then go into that directory
