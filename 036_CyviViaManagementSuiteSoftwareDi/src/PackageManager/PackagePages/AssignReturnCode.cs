@@ -414,7 +414,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
         {
             // The tooltip is created here rather than in InitializeComponent, so the hover
             // handlers depend on OnLoad having run.
-            toolTip = new ToolTip(new System.ComponentModel.Container());
+            if (toolTip == null)
+            {
+                toolTip = new ToolTip(this.components);
+            }
 
             // The order matters. The list and SelectedID must be loaded before the labels are set
             // and the buttons enabled, and the rows must exist before AutoSelectTemplate can
