@@ -364,9 +364,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 						
 			TreeNode childNode = null;
 
-			// Before the first ShowPanel completes, packages come from the database, are filtered,
-			// and are cached with their group. After that, every cached entry for the group is
-			// added without filtering again.
+			// Before the first ShowPanel completes, packages come from the database, are cached
+			// with their group, and are filtered. After that, every cached entry for the group is
+			// filtered again against the current dependency tree.
 			if (!this.Loaded)
 			{
 
@@ -378,6 +378,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 				ArrayList pkglist = packages.GetPackages(Global.ConnectionString);
 				foreach (Package item in pkglist)
 				{
+					PackageCache.AddCacheEntry (new PackageCacheItem (item.Name, item.Id, item.Type, group, user));
+
 					// Don't add nodes that are already in the dependency list, or that are of incompatible type
 					if (!CanAddPackageToAvailableList(item))
 						continue;
@@ -385,15 +387,16 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 					childNode = parentNode.Nodes.Add(item.Name);
 					childNode.SelectedImageIndex = childNode.ImageIndex = PackageImages.ImageIndexFromType (item.Type);
 					childNode.Tag = item.Id;
-                
-					PackageCache.AddCacheEntry (new PackageCacheItem (item.Name, item.Id, item.Type, group, user));
 				}
 			}
 			else
 			{
+				Business.Package parent = this.PanelManager as Business.Package;
 				foreach (PackageCacheItem item in PackageCache.GetByGroupFromCache(group))
 				{
-					
+					if (item.PackageID == parent.Id || IsPackageInDependencyList(item.PackageID, _rootnode)
+						|| !PackageTypes.AreTypesCompatible(parent.Type, item.PackageType))
+						continue;
 					childNode = parentNode.Nodes.Add (item.PackageName);
 					childNode.SelectedImageIndex = childNode.ImageIndex = PackageImages.ImageIndexFromType (item.PackageType);
 					childNode.Tag = item.PackageID;
