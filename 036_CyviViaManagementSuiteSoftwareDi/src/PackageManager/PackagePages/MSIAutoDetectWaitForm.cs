@@ -1,8 +1,8 @@
 /*
  * Shows a fixed dialog while a thread-pool worker parses the given installer package and closes
  * itself once the worker is done. The worker polls the parser every 100 ms, stores the parsed
- * results in MSIFiles, sets DialogResult to OK or Abort, and then clears Processing. A UI timer
- * polls Processing and closes the form when it turns false, so the caller gets the result the
+ * results in MSIFiles, records OK or Abort as the result, and then clears Processing. A UI timer
+ * polls Processing, applies that result and closes the form when it turns false, so the caller gets the result the
  * worker chose. The animation starts on the first paint; each frame change invalidates the form,
  * and the repaint draws the current frame where the hidden panel sits.
  */
@@ -29,6 +29,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 		private bool animating = false;
 		private string _msifile;
 		private bool _processing;
+		private DialogResult _result = DialogResult.None;
 
 		/// <summary>
 		/// Shared by the worker, which clears it when parsing ends, and the UI timer, which reads
@@ -150,6 +151,15 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 				{
 					components.Dispose();
 				}
+				if(animatedImage != null)
+				{
+					if(animating)
+					{
+						ImageAnimator.StopAnimate(animatedImage,new EventHandler(this.OnFrameChanged));
+					}
+					animatedImage.Dispose();
+					animatedImage = null;
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -256,6 +266,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 			if (!this.Processing)
 			{
 				backgroundTimer.Stop();
+				if(animating)
+				{
+					ImageAnimator.StopAnimate(animatedImage,new EventHandler(this.OnFrameChanged));
+				}
+				this.DialogResult = _result;
 				Close();
 			}
 		}
@@ -283,18 +298,18 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 				if(parseMsi.ParseMsiGetStatus() == Business.ParseMsi.ParseMsiState.ParseMsiSuccess)
 				{
 					f.MSIFiles = (parseMsi.ParseMsiGetResults());
-					f.DialogResult = DialogResult.OK;
+					f._result = DialogResult.OK;
 				}
 				else
 				{
 					Trace.WriteLine("Business.ParseMsi returned FAILED");
-					f.DialogResult = System.Windows.Forms.DialogResult.Abort;
+					f._result = System.Windows.Forms.DialogResult.Abort;
 				}
 
 			} catch (System.Exception productDetectionException)
 			{
 				Trace.WriteLine("Exception in AutoDetectMSI" + productDetectionException.Message);
-				f.DialogResult = System.Windows.Forms.DialogResult.Abort;
+				f._result = System.Windows.Forms.DialogResult.Abort;
 			}
 			// Reached on success, failure and exception alike, so the timer always closes the
 			// dialog.
