@@ -752,6 +752,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 				if (width < itemWidth)
 					width = itemWidth;
 			}
+			g.Dispose();
 			senderComboBox.DropDownWidth = width;
 		
 		}
