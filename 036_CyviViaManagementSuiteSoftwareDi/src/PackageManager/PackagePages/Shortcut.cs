@@ -231,8 +231,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 
         private bool ValidatePanel()
         {
-            // Each check runs even after one fails, so every failing control shows its icon at the
-            // same time.
+            // Each check runs even after one fails, except that the folder check is skipped when
+            // the path check has already marked the folder box, so every failing control shows its
+            // icon at the same time.
             bool valid = true;
 
             // PanelManager must be a Package; otherwise package is null and the calls below throw.
@@ -241,13 +242,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
             if (!DoesControlValidate(this.shortcutNameTextBox, package.ValidateShortcutName(), ErrorIconAlignment.MiddleRight))
                 valid = false;
 
-            if (!DoesControlValidate(this.shortcutLocationPathTextBox, package.ValidateShortcutStartMenuPath(), ErrorIconAlignment.MiddleRight))
+            bool pathValid = DoesControlValidate(this.shortcutLocationPathTextBox, package.ValidateShortcutStartMenuPath(), ErrorIconAlignment.MiddleRight);
+            if (!pathValid)
                 valid = false;
 
             if (!DoesControlValidate(this.shortcutLocationDesktopCheckBox, package.ValidateShortcutSelection(), ErrorIconAlignment.MiddleLeft))
                 valid = false;
 
-            if (!DoesControlValidate(this.shortcutLocationPathTextBox, ValidateProgramFolder(), ErrorIconAlignment.MiddleRight))
+            if (pathValid && !DoesControlValidate(this.shortcutLocationPathTextBox, ValidateProgramFolder(), ErrorIconAlignment.MiddleRight))
                 valid = false;
 
             return valid;
