@@ -498,7 +498,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager {
 		}
 		
 		private void InitializeControls() {
-			toolTip = new System.Windows.Forms.ToolTip(new System.ComponentModel.Container());
+			this.components = new System.ComponentModel.Container();
+			toolTip = new System.Windows.Forms.ToolTip(this.components);
 
 			if (this.IsDefaultTemplate) {
 				this.textBoxTemplateName.Enabled = false;
@@ -743,6 +744,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager {
 			item.RawReturnCodeString = this.RawCode;
 			item.Integrate();
 			
+			this.ModifyingIndex = this.SelectedIndex;
 			if (this.CollisionCheck(item)) {
 				MessageBox.Show(L10n.GetString("MessageBox.OverlappingReturnCodesEntered"), L10n.GetString("ToolBar.EditReturnCodeMappings"), MessageBoxButtons.OK);
 				return;
@@ -875,12 +877,18 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager {
 		/// </summary>
 		private void LoadColumnImages() {
 			string sImagePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resources", "SoftwareDistribution") + System.IO.Path.DirectorySeparatorChar;
-			ImageList imageList = new ImageList();
-			imageList.Images.Add(new System.Drawing.Bitmap(sImagePath + "up_arrow.bmp"));
-			imageList.Images.Add(new System.Drawing.Bitmap(sImagePath + "down_arrow.bmp"));
+			ImageList imageList = new ImageList(this.components);
+			System.Drawing.Bitmap upArrow = new System.Drawing.Bitmap(sImagePath + "up_arrow.bmp");
+			System.Drawing.Bitmap downArrow = new System.Drawing.Bitmap(sImagePath + "down_arrow.bmp");
+			imageList.Images.Add(upArrow);
+			imageList.Images.Add(downArrow);
 
 			imageList.TransparentColor = System.Drawing.Color.Red;
 			imageList.ImageSize = new System.Drawing.Size(8, 8);
+			// Creating the handle copies the bitmaps into the image list, so they can be released
+			IntPtr imageListHandle = imageList.Handle;
+			upArrow.Dispose();
+			downArrow.Dispose();
 	
 			this.listViewReturnCodeMappings.SmallImageList = imageList;	
 			
@@ -950,6 +958,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager {
 			}
 			
 			this.ModifyingIndex = this.ListHandler.SelectedItemIndex;
+			// Force SelectedItem to read the row again, as its content or position may have changed
+			this.CurrentIndex = -1;
 			
 			// ClearFieldsBeforeLoadingNew
 			this.ClearEditFields();
@@ -1508,8 +1518,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager {
 		private System.Windows.Forms.GroupBox groupBoxDefaultBehavior;
 		private System.Windows.Forms.GroupBox groupBoxReturnCodeMappings;
 		/// <summary>
-		/// Created in InitializeControls with its own container rather than the designer's
-		/// components.
+		/// Created in InitializeControls inside the components container, which Dispose
+		/// releases.
 		/// </summary>
 		private ToolTip toolTip;
 	}
