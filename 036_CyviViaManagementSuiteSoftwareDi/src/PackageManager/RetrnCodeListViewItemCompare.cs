@@ -67,12 +67,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 
 					if(_bSortAscend)
 					{
-						// The sign of the difference gives the order, so 5 and 12 give -7.
-						return xInx - yInx;
+						// The sign of the comparison gives the order, so 5 and 12 give a negative value.
+						return xInx.CompareTo(yInx);
 					}
 					else
 					{
-						return yInx - xInx;
+						return yInx.CompareTo(xInx);
 					}
 				}
 				catch
