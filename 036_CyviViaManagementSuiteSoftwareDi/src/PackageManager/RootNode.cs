@@ -169,6 +169,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 			{
 				if(node is UserPackagesGroup)
 				{
+					if(node.ID == userId)
+					{
+						return node;
+					}
 					rv = FindUserNode(node, userId);
 					if(rv != null)
 					{
