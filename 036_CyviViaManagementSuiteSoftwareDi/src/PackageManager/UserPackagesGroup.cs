@@ -47,7 +47,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager
 				// example "Zip" against "Acrobat".
 				if (String.Compare(this.Nodes[i].Text, packageNode.Name) > 0)
 				{
-					this.Nodes.Insert(i,this.Nodes[i]);
+					this.Nodes.Insert(i,packageNode.Name);
 					break;
 				}				
 			}
