@@ -1025,6 +1025,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI
         {
             PackageReturnCodeMapping returnCode = null;
 
+            if (SelectedTemplate == null) return;
+
             // After an import, the editor gets a fresh instance built from the selected ID and
             // flagged as modified, so the row's own Tag object is not flagged. _lastImport is
             // never cleared in this form, so every later edit in this dialog takes this path.
