@@ -79,7 +79,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI
                 return false;
             }
 
-            return MainForm.NTUser.CheckRights(DALSALORRights.DEPLOY_CUSTOM_DATA, DALSALORRights.ADMINISTRATOR);
+            return MainForm.NTUser.CheckRights(DALSALORRights.DEPLOY_MANAGE_SCRIPTS, DALSALORRights.ADMINISTRATOR);
         }
 
         public static bool CanDeployHandHeld()
