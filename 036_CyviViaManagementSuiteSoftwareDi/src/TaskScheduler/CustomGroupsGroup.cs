@@ -312,6 +312,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
                     string.Format(L10n.GetString("Error.Group.Rename.DuplicateName"), 255)
                     , L10n.GetString("ScheduledTaskForm.Title"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 RootNode.RefreshAll(true);
+                return false;
             }
 
             this.Text = text;
