@@ -372,15 +372,15 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
 
         /// <summary>
         /// Only SUPPORTEDPUSH and POLICY can enable grouping. For those two types the selected
-        /// method's APMType value is read, and a value of 1 turns grouping off, so a method must be
-        /// selected.
+        /// method's APMType value is read, and a value of 1 or no selected method turns grouping
+        /// off.
         /// </summary>
         private bool IsPortalGroupingEnabled()
         {
             if (this.curDeliveryMethod == DELIVERY_METHODS.SUPPORTEDPUSH ||
 				this.curDeliveryMethod == DELIVERY_METHODS.POLICY)
             {
-                if (1 == ((CyviVia.ManagementSuite.Data.EAgentBehavior)DeliveryMethod._eDeliveryMethod).GetIntValue("APMType"))
+                if (DeliveryMethod == null || 1 == ((CyviVia.ManagementSuite.Data.EAgentBehavior)DeliveryMethod._eDeliveryMethod).GetIntValue("APMType"))
                 {
                     return false;
                 }
