@@ -437,7 +437,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
             string message = "";
 
             // if pre/post tasks not enabled, then reset
-            if (!PrePostTaskEnabled)
+            if (!PrePostTaskEnabled && !(PanelManager is LinkPropertiesManager))
             {
                 // Dropping the pre and post packages here keeps a task whose delivery method takes
                 // a single package from saving ones chosen earlier.
@@ -764,7 +764,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
         {
             // The tooltip is created here, not in InitializeComponent, so the label hover handlers
             // rely on OnLoad having run.
-            this._toolTip = new ToolTip(new System.ComponentModel.Container());
+            this._toolTip = new ToolTip(this.components);
             // Shows names and descriptions of packages already on the task or link, so editing an
             // existing item opens with its current choice.
             SetPackageNamesAndLabels();
@@ -936,7 +936,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
 
             CyviVia.ManagementSuite.SoftwareDistribution.Business.Package package = GetPackageByName(selectedNode.Text);
             // A null Name is treated as a lookup that found no package, so no slot changes; the
-            // labels are still refreshed below.
+            // labels are left as they are.
             if (package.Name != null)
             {
                 // The checked radio button decides which slot the package fills, with main as the
@@ -959,7 +959,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
 
 
             // Only the labels of the checked slot are refreshed here.
-            SetPackageData();
+            if (package.Name != null)
+                SetPackageData();
         }
 
         private void SetPackageData()
