@@ -43,6 +43,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
         private Hashtable _items = new Hashtable();
 
         /// <summary>
+        /// The index given to the next added item.
+        /// </summary>
+        private int _nextIndex;
+
+        /// <summary>
         /// Initializes a new instance of the
         /// <see cref="SelectionListView"/> class.
         /// </summary>
@@ -61,6 +66,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
             // Both collections are cleared together so ContainsItem stops reporting items that are
             // no longer shown.
             _items.Clear();
+            _nextIndex = 0;
         }
 
         /// <summary>
@@ -71,9 +77,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
         /// <returns></returns>
         public SelectionItem AddItem(DataRow row, bool isChecked)
         {
-            // The index is the item count before adding, so the first item gets 0, the second 1,
-            // and so on.
-            SelectionItem item = new SelectionItem(Items.Count);
+            // The index counts items added since the last Reset, so the first item gets 0, the
+            // second 1, and so on.
+            SelectionItem item = new SelectionItem(_nextIndex++);
             // Added before Initialize because Initialize returns at once while the item has no
             // ListView, which would leave it without text or sub-items.
             Items.Add(item);
@@ -246,7 +252,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
 
             // Values are compared as strings with a culture-aware comparison, so numeric fields
             // order as text: "10" sorts before "9".
-            string str1 = Convert.ToString(_row[list.SortDataColumn]);
+            string str1 = _row == null ? string.Empty : Convert.ToString(_row[list.SortDataColumn]);
             SelectionItem item = (SelectionItem) obj;
 
             // An item without a row counts as an empty string, which sorts before any non-empty
