@@ -673,8 +673,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
 		#region Smtp Section
 
 		/// <summary>
-		/// Only the host reaches the UI here. If the text matches a listed host, the combo selects
-		/// that item and host_SelectedIndexChanged loads the remaining fields.
+		/// Shows the stored host, then fills the remaining fields from this task's own settings,
+		/// replacing any values host_SelectedIndexChanged loaded for the matching host. A task
+		/// without stored settings (no host read) keeps the panel's defaults.
 		/// </summary>
 		private void InitializeSmtp()
 		{
@@ -687,6 +688,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
 			smtp.Password = EncryptionHelper.Decrypt(smtp.Password);
 
 			host.Text = smtp.Host;
+
+			if (smtp.Host != null)
+				InitializeSmtp(Task.Id);
 		}
 
 		/// <summary>
