@@ -408,17 +408,19 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler.Sched
 			}
 
 			// With owner id 0, the index recorded for a user whose id is 0 is used; otherwise the
-			// finished item list is searched and the first matching id is selected. With no match,
-			// nothing stays selected.
+			// finished item list is searched and the first matching id is selected, a task without
+			// an owner showing the console user, as GetSelectedUserId assumes without this page.
+			// With no match, nothing stays selected.
 			if (Task.OwnerId == 0 && taskOwnerIndex != -1)
 			{
 				_ownerComboBox.SelectedIndex = taskOwnerIndex;
 			}
 			else
 			{
+				int ownerId = Task.OwnerId != 0 ? Task.OwnerId : Global.MainForm.User.ID;
 				for (i = 0; i < _ownerComboBox.Items.Count; i++)
 				{
-					if (Task.OwnerId == ((UserInfo)_ownerComboBox.Items[i]).ConsoleUserIdn)
+					if (ownerId == ((UserInfo)_ownerComboBox.Items[i]).ConsoleUserIdn)
 					{
 						_ownerComboBox.SelectedIndex = i;
 						break;
