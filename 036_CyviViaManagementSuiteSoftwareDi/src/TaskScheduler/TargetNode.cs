@@ -249,7 +249,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 				// The log text is read by task id and target object id, then written to a
 				// temporary .txt file so the shell opens it in the default text viewer.
 				string strBuffer = tLog.ReadLog(Global.ConnectionString, this.Target.TaskId, this.Target.ObjId);
-				string strTempFile = Path.GetTempFileName() + ".txt";
+				string strTempBase = Path.GetTempFileName();
+				string strTempFile = strTempBase + ".txt";
+				File.Move(strTempBase, strTempFile);
 
 				// Open the stream and write it out.
 				StreamWriter sw = File.CreateText(strTempFile);
