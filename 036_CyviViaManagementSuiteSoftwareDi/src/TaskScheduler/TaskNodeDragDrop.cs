@@ -198,9 +198,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 			}
             if( nodes[ 0 ] is TargetNode )
             {
-                foreach( TargetNode node in nodes )
+                foreach( TreeListNode node in nodes )
                 {
-                    if( node.Target.ObjId != 0 )
+                    if( node is TargetNode && ( (TargetNode)node ).Target.ObjId != 0 )
                         return true;
                 }
             }
