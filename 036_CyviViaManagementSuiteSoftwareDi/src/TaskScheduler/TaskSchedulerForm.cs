@@ -702,6 +702,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 				{
 					RollingLog.Log("Failed to commit task {0} to the database, error was {1}", task.Name, ex.ToString());
 					Cursor.Current = oldCursor;
+					ErrorForm.ShowError(ex, ex.Message);
 				}
 			}
 			else
@@ -950,9 +951,15 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 		public void SelectTask(int taskID)
 		{
 			_rootNode.BeginUpdate();
-			RootNode.RefreshAll(true);
-			_rootNode.ExpandTreeUsingTask(taskID);
-			_rootNode.EndUpdate();
+			try
+			{
+				RootNode.RefreshAll(true);
+				_rootNode.ExpandTreeUsingTask(taskID);
+			}
+			finally
+			{
+				_rootNode.EndUpdate();
+			}
 			if (_rootNode.TreeView.SelectedNode != null)
 			{
 				_rootNode.TreeView.SelectedNode.EnsureVisible();
