@@ -391,6 +391,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
                             _sr.Close();
                             _sr = null;
                         }
+                        _decoder = null;
 
                         _lastWrittenFile = lastRead;
 
@@ -427,7 +428,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 						string s = FileList.CodePageFromCulture;
 						// An empty code page name falls back to the system default code page.
 						Encoding e = (s == string.Empty) ? Encoding.Default : Encoding.GetEncoding(s);
-						string str = e.GetString(buffer, 0, numBytesRead);
+						if (_decoder == null)
+						{
+							_decoder = e.GetDecoder();
+						}
+						char[] chars = new char[_decoder.GetCharCount(buffer, 0, numBytesRead)];
+						Int32 numChars = _decoder.GetChars(buffer, 0, numBytesRead, chars, 0);
+						string str = new string(chars, 0, numChars);
 						LogText.AppendText(str);
 						LogText.ScrollToCaret();
 					}
@@ -533,6 +540,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 
 			try
 			{
+				_task = _taskTable.GetTask(_taskid);
 				TaskStatus.Text	  = _task.Status;
 
 				// Only an active task enables cancel and abort; every other state disables both.
@@ -708,6 +716,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.TaskScheduler
 		/// Allocated on first use and reused for every 2048-byte read.
 		/// </summary>
 		private byte[]				buffer;
+		/// <summary>
+		/// Keeps partial multi-byte characters between reads of the current log file.
+		/// </summary>
+		private Decoder				_decoder;
 		private System.Windows.Forms.Button CancelTask;
 		private System.Windows.Forms.Button AbortTask;
 		private System.Windows.Forms.TextBox LogFileName;
