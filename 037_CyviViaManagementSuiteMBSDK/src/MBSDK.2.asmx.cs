@@ -172,6 +172,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 						catch(Exception ex)
 						{
 							_database.RollbackTransaction ();
+							computer_Idn = -1;
                             this.Log(DateTime.Now.ToString() + " - Exception in  Add computer, Message = "+ex.Message);
 						}
 					}
@@ -882,6 +883,9 @@ namespace CyviVia.ManagementSuite.MBSDK
 
 					retId = method.Id;
 				}
+
+				if (retId == 11)
+					break;
 			}
 			
 			if (retId == 0)
