@@ -387,7 +387,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 			try 
 			{
 				//Verify user is authenticated			
-				if( AuthenticateUser() != null )
+				if( AuthenticateUser() != null && CheckPermission(PERMISSIONS.SECURITY, PERMISSIONS.WRITE) )
 				{
 					CustomVulnerabilityGroup cg = PatchBiz.CustomVulnerabilityGroup.Find(groupName);					
 					if (cg == null)
@@ -399,8 +399,10 @@ namespace CyviVia.ManagementSuite.MBSDK
 
 					string parms = string.Format(@"/patches /group={0} /noui", cg.ID);
 					Log(@GetLDInstallPath() + @"\vaminer.exe " + parms);
-					Process p = Process.Start(@GetLDInstallPath() + @"\vaminer.exe", parms);
-					p.WaitForExit();
+					using (Process p = Process.Start(@GetLDInstallPath() + @"\vaminer.exe", parms))
+					{
+						p.WaitForExit();
+					}
 					retString = "SUCCEEDED";
 				}
 			}
@@ -499,8 +501,9 @@ namespace CyviVia.ManagementSuite.MBSDK
 					result.AgentBehaviors = wsAgentBehaviors;
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Log("Exception in GetAgentBehaviors: " + ex.Message + " \n\n" + ex.StackTrace);
 			}
 
 			return result;
@@ -609,7 +612,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 			string [] statuses = status.Split(',');
 			foreach (string _status in statuses)
 			{
-				result = result + "," + ((int) this.GetVulStatus(_status)).ToString();
+				result = result + "," + ((int) this.GetVulStatus(_status.Trim())).ToString();
 			}
 
 			if(result.StartsWith(","))
