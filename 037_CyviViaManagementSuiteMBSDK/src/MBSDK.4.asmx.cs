@@ -110,6 +110,8 @@ namespace CyviVia.ManagementSuite.MBSDK
 							System.Net.IPAddress[] IP = hostEntry.AddressList;
 							string strTargetIP = IP[0].ToString();
 							RAXfer.Initialize();
+							try
+							{
 
 							Log("RAXfer.PutFile(" + strTargetIP.ToString() + " , \"\", " + LdLogInfo + ", " + ldclientDirectory + ")" );
 							if( (rc = RAXfer.PutFile(strTargetIP, "", LdLogInfo, ldclientDirectory)) == 0 )
@@ -127,7 +129,11 @@ namespace CyviVia.ManagementSuite.MBSDK
 								log.ReturnVal = RAXferStatus.GetStatusString(log.ExitCode);
 							}
 
-							RAXfer.Terminate();
+							}
+							finally
+							{
+								RAXfer.Terminate();
+							}
 						}
 						else
 						{
@@ -199,7 +205,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 				item = parts[i].Trim();
 				if (item.StartsWith("\"") && (!item.EndsWith("\"") || item.Length == 1))
 				{
-					while (parts[i + 1] != null)
+					while (i + 1 < parts.Length && parts[i + 1] != null)
 					{
 						item += ".";
 						item += parts[i + 1];
