@@ -48,6 +48,10 @@ namespace CyviVia.ManagementSuite.MBSDK
 		{
 			//CODEGEN: This call is required by the ASP.NET Web Services Designer
 			InitializeComponent();
+		}
+
+		static MBSDK()
+		{
 			// Sends Trace output to the process's standard output; AutoFlush writes each message
 			// out at once instead of buffering it.
 			System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(Console.Out));
@@ -336,13 +340,13 @@ namespace CyviVia.ManagementSuite.MBSDK
                 // A null XmlResolver stops the parser from fetching any external DTD or entity
                 // that the input refers to.
                 doc.XmlResolver = null;
-                doc.PreserveWhitespace = true;
+                doc.PreserveWhitespace = false;
                 doc.LoadXml(ColumnDefXML);
-                // The document's first child is the column container and each of its children's
+                // The document element is the column container and each of its children's
                 // InnerText is one BNF path:
                 // <Columns><Column>Computer.OS.Name</Column><Column>Computer.Network.TCPIP.Address</Column></Columns>
                 // yields two columns and colcount 2.
-                XmlNode root = doc.FirstChild;
+                XmlNode root = doc.DocumentElement;
                 XmlNodeList children = root.ChildNodes;
                 colcount = children.Count;
                 string[] cols = new string[children.Count];
@@ -819,9 +823,8 @@ namespace CyviVia.ManagementSuite.MBSDK
 			for (int i = 0, colPtr = 0; i < deviceList.Count; i++)
 			{
 				data[i].Column = columns[colPtr];
-				// Each value is trimmed, and &, < and > are replaced with entity text before the
-				// value is stored in the pair.
-				data[i].Value = deviceList[i].ToString().Trim().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+				// Each value is trimmed before it is stored in the pair; the serializer escapes it.
+				data[i].Value = deviceList[i].ToString().Trim();
 				if ((i + 1) % columns.Length != 0) // this allows for columns wrapping back to beginning from end.
 				{
 					colPtr++;
@@ -953,7 +956,7 @@ namespace CyviVia.ManagementSuite.MBSDK
                                 {
                                     lastParent = CreateChildNode(doc, lastParent, tmpColData.parsedColItems[j].Replace(" ", ""), "", "");
                                 }
-                                lastParent.InnerText = deviceList[i].ToString().Trim().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+                                lastParent.InnerText = deviceList[i].ToString().Trim();
 
                                 if ((i + 1) % queryColList.Count != 0) // this allows for columns wrapping back to beginning from end.
                                 {
