@@ -91,13 +91,16 @@ using CyviVia.ManagementSuite.Data;
 			{
 				Log("Exception in ScanForVulnerabilities jobName = {0}, Message = " + ex.Message, jobName);
 				CyviViaDatabase _database = AuthenticateUser();
-				CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskTable taskTable =
-					new CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskTable(_database.ConnectionString, _database.IDal.UserID);
-				CyviVia.ManagementSuite.SoftwareDistribution.Business.Task task = taskTable.GetTask(taskid);
-				task.Delete();
-				task.Commit();
-				string iniFile = GetLdPath();
-				iniFile = iniFile + "\\scripts\\" + scriptName + ".ini";
+				if (taskid != -1 && _database != null)
+				{
+					CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskTable taskTable =
+						new CyviVia.ManagementSuite.SoftwareDistribution.Business.TaskTable(_database.ConnectionString, _database.IDal.UserID);
+					CyviVia.ManagementSuite.SoftwareDistribution.Business.Task task = taskTable.GetTask(taskid);
+					task.Delete();
+					task.Commit();
+				}
+				string iniFile = GetLdMainPath();
+				iniFile = Path.Combine(iniFile, "Scripts\\" + scriptName + ".ini");
 				if (File.Exists(iniFile) && scriptWritten)
 				{
 					File.Delete(iniFile);
@@ -245,6 +248,7 @@ using CyviVia.ManagementSuite.Data;
 			string script = "";
 			string scriptName = Regex.Replace(VulId ?? "", @"[^\w\.@_-]", "");
 			string vulArg = (VulId ?? "").Replace("\r", "").Replace("\n", "");
+			Option = Option ?? "";
 			ScheduledData sd = new ScheduledData();
 			try
 			{
@@ -271,7 +275,7 @@ using CyviVia.ManagementSuite.Data;
 					{
 						buf.Append(" /l");  // Giving /l makes VulScan.exe go to peers.
 					}
-					else if ( Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER" )
+					if ( Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER" )
 					{
 						buf.Append(" /stageOnly");
 					}
@@ -285,7 +289,7 @@ using CyviVia.ManagementSuite.Data;
 					{
 						buf.Append(" /l");
 					}
-					else if ( Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER" )
+					if ( Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER" )
 					{
 						buf.Append(" /stageOnly");
 					}
