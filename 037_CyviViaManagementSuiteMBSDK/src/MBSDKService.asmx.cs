@@ -132,7 +132,7 @@ namespace CyviVia.ManagementSuite.MBSDK {
             targetsDoc.PreserveWhitespace = true;
             targetsDoc.LoadXml(targets );
 
-            XmlNode machines = targetsDoc.FirstChild; // <MACHINES> or <DEVICES>
+            XmlNode machines = targetsDoc.DocumentElement; // <MACHINES> or <DEVICES>
             XmlNodeList computers = machines.ChildNodes;            
            
             // do the iteration and get dataset as well
@@ -206,6 +206,7 @@ namespace CyviVia.ManagementSuite.MBSDK {
             catch 
             {                                
                 _database.RollbackTransaction();
+                throw;
             }            
         }
 
@@ -489,7 +490,7 @@ namespace CyviVia.ManagementSuite.MBSDK {
                             {
                                 ret_task.ScriptName = taskTable.GetTaskScriptName( task.Id );
                             }
-                            else
+                            else if( task.IsSoftwareDistribution )
                             {
                                 SoftwareDistributionTask swd_task = (SoftwareDistributionTask)taskTable.GetSoftwareDistributionTask( task.Id );
                                 ret_task.PackageName = swd_task.Package.Name;
@@ -751,6 +752,9 @@ namespace CyviVia.ManagementSuite.MBSDK {
                             ret_task.DeliveryMethodName = sd_task.DeliveryMethod.Name;
                         }
 
+                        ret_task.AllTargetCount = task.AllTargetsCount;
+                        ret_task.CompletedTargetCount = task.CompletedTargetsCount;
+                        ret_task.FailedTargetCount = task.FailedTargetsCount;
                         ret_task.Recurring = GetRecurring( task );
                         ret_task.StartTime = task.StartTime.ToString();
                     }
