@@ -426,7 +426,7 @@ namespace CyviVia.ManagementSuite.MBSDK
                             }
                         }
 
-                        if (task.Id > 0)
+                        if (taskID > 0)
                         {
                             if (bIsBnfMachines)
                             {
@@ -527,6 +527,12 @@ namespace CyviVia.ManagementSuite.MBSDK
 	        string reserved
         )
         {
+			CyviViaDatabase cyviviaDb;
+			if ((cyviviaDb = AuthenticateUser()) == null || !(CheckPermission(18,2) || CheckPermission(19,2) || CheckPermission(14,2) || CheckPermission(27,2)))
+			{
+				return new ScheduledData();
+			}
+
 			//first create the script
 			string scriptsDir = Path.GetFullPath(GetLdPath() + "scripts\\");
 			string scriptPath = Path.GetFullPath(scriptsDir + ScriptName + ".ini");
