@@ -80,7 +80,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
             protected string    _pkgFullPath;
             protected string    _pkgHash;
             /// <summary>
-            /// Set per policy in FillPackageAndMethod for non-Mac packages. When it is true,
+            /// Set per policy in FillPackageAndMethod, and false for Mac packages. When it is true,
             /// UpgradeOne skips CompleteMethod, so the method keeps no legacy type or frequency
             /// values.
             /// </summary>
@@ -451,7 +451,10 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 // Mac packages take neither parse path, so _pkgFullPath is neither read nor
                 // written for them.
                 if(IsMacPackage(cfg))
+                {
+                    _bLegacy = false;
                     SetMacPackageAttributes(cfg, pkg);
+                }
                 else
                 {
                     _bLegacy = IsLegacyExe(cfg.cmdLine);                    // SDClient take the /DPROMPT param legacy commande line must specify much more
@@ -462,7 +465,10 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                         method.HideAllFeedback = true;                      // For push policies, client should display no UI
                     }
                     else
+                    {
+                        _pkgFullPath = null;
                         ParseSDClientCmdLine(cfg.cmdLine, ref pkg, ref method);
+                    }
 
                     pkg.PrimaryFile  = _pkgFullPath;
                 }
@@ -536,7 +542,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                 {
                     taskData.taskName    = polCfgName;
                 }
-                else if (polTGData.szPolName.IndexOf(polCfgName) >= 0)       
+                else if ((polTGData.szPolName != null) && (polTGData.szPolName.IndexOf(polCfgName) >= 0))       
                 {
                     taskData.taskName    = string.Format("{0}", polTGData.szPolName);
                 }
@@ -966,7 +972,7 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
                             UpdateLegacyApmInformation(pkg.Id, cfg.polguid, cfg.polCfgName, cfg.cmdLine);
 
                             bPackageCreated = true;
-                            if (cfg.cmdLine.Contains("%taskid%")) {
+                            if (cfg.cmdLine != null && cfg.cmdLine.Contains("%taskid%")) {
                                 methodCreated = true;
                             }
                         }
