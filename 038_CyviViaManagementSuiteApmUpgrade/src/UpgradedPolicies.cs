@@ -44,8 +44,14 @@ namespace CyviVia.ManagementSuite.ApmUpgrade
 					}
 
 					database.ApplyTranslations = false;
-					database.Create( assemPath );
-					database.ApplyTranslations = true;
+					try
+					{
+						database.Create( assemPath );
+					}
+					finally
+					{
+						database.ApplyTranslations = true;
+					}
 					_bSchemaCreated = true;
 				}
 				catch( Exception ex )
