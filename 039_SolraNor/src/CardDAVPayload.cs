@@ -102,7 +102,7 @@ namespace SolraNor
                 // as -1 raises FormatException here instead of reaching Convert.ToUInt16.
                 int port = GetIntValue("CardDAVPort");
 
-                if (port < 0 || port > 65536)
+                if (port < 0 || port > 65535)
                 {
                     throw new FormatException("Port number must be between 1 and 65535 inclusive.");
                 }
