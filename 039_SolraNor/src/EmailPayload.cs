@@ -210,7 +210,7 @@ namespace SolraNor
             get
             {
                 int i1 = Convert.ToInt32(this.GetCustomValue("IncomingMailServerPortNumber"));
-                if (i1 < 0 || i1 > 65536)
+                if (i1 < 1 || i1 > 65535)
                     throw new FormatException("Port number must be between 1 and 65535 inclusive.");
                 else
                     return Convert.ToUInt16(i1);
@@ -294,7 +294,7 @@ namespace SolraNor
             get
             {
                 int i1 = Convert.ToInt32(this.GetCustomValue("OutgoingMailServerPortNumber"));
-                if (i1 < 0 || i1 > 65536)
+                if (i1 < 1 || i1 > 65535)
                     throw new FormatException("Port number must be between 1 and 65535 inclusive.");
                 else
                     return Convert.ToUInt16(i1);
