@@ -248,8 +248,8 @@ namespace SolraNor
 		protected int GetIntValue(string key) { this.CheckKeySet(key); return Int32.Parse(this.GetStringValue(key)); }
 		protected void SetIntValue(string key, int value) { this.SetCustomValue(key, "integer", value.ToString()); }
 
-		protected double GetDoubleValue(string key) { this.CheckKeySet(key); return Double.Parse(this.GetStringValue(key)); }
-		protected void SetDoubleValue(string key, double value) { this.SetCustomValue(key, "real", value.ToString()); }
+		protected double GetDoubleValue(string key) { this.CheckKeySet(key); return Double.Parse(this.GetStringValue(key), System.Globalization.CultureInfo.InvariantCulture); }
+		protected void SetDoubleValue(string key, double value) { this.SetCustomValue(key, "real", value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 		
 		protected string GetCustomValue(string key) { this.CheckKeySet(key); return this.GetStringValue(key); }
 		
@@ -410,7 +410,7 @@ namespace SolraNor
 			new public int GetIntValue(string key) { return base.GetIntValue(key); }
 			new public void SetIntValue(string key, int value) { this.SetCustomValue(key, "integer", value.ToString()); }
 
-			new public void SetDoubleValue(string key, double value) { this.SetCustomValue(key, "real", value.ToString()); }
+			new public void SetDoubleValue(string key, double value) { this.SetCustomValue(key, "real", value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 			new public double GetDoubleValue(string key) { return base.GetDoubleValue(key); }
 
 			new public string GetCustomValue(string key) { return base.GetCustomValue(key); }
