@@ -408,6 +408,7 @@ namespace SolraNor
             {
                 // The key holds a lower-case region name; it is upper-cased before Enum.Parse,
                 // which throws ArgumentException when the text matches no Region member.
+                if (!this.KeyPresent("ratingRegion")) return Region.None;
                 return (Region)Enum.Parse(typeof(Region), GetStringValue("ratingRegion").ToUpper());
             }
             set
