@@ -161,7 +161,10 @@ namespace SolraNor
                 if (IconImage.Size.Height == 60 && IconImage.Size.Width == 59 && IconImage.RawFormat.Guid == System.Drawing.Imaging.ImageFormat.Png.Guid)
                     return IconImage;
                 else
+                {
+                    IconImage.Dispose();
                     throw new FormatException("Icon contains an invalid value. Only images in PNG format with a height of 60 pixels and a width of 59 pixels are supported.");
+                }
             }
             set
             {
