@@ -219,6 +219,10 @@ namespace CyviVia.DataServices.Upgrade
                     case "UNIQUEIDENTIFIER":
                     case "FLOAT":
                     case "TIMESTAMP":
+                    case "SMALLINT":
+                    case "MONEY":
+                    case "DATETIME2":
+                    case "NTEXT":
                     // These types are copied as they are, without length or precision.
                     case "BIGINT":
                         // identity is only for numbers
@@ -244,7 +248,8 @@ namespace CyviVia.DataServices.Upgrade
                         columnSQL += string.Format("{0} NTEXT", columnName);
                         break;
                     case "NUMERIC":
-                        // Every NUMERIC column gets precision 17 and scale 2, whatever its source
+                    case "DECIMAL":
+                        // Every NUMERIC or DECIMAL column gets precision 17 and scale 2, whatever its source
                         // precision and scale were.
                         dataType += "(17,2)";
                         columnSQL += string.Format("{0} {1}", columnName, dataType);
@@ -384,7 +389,7 @@ namespace CyviVia.DataServices.Upgrade
             object[] parameters = null;
             if (oleDbHelper.IsOracle)
             {
-                sql = "SELECT a.constraint_name as \"Index_Name\", b.position as \"ID\", b.column_name as \"Name\" FROM user_constraints a, user_cons_columns b WHERE a.CONSTRAINT_TYPE = ? AND a.TABLE_NAME = ? and a.constraint_name = b.constraint_name";
+                sql = "SELECT a.constraint_name as \"Index_Name\", b.position as \"ID\", b.column_name as \"Name\" FROM user_constraints a, user_cons_columns b WHERE a.CONSTRAINT_TYPE = ? AND a.TABLE_NAME = ? and a.constraint_name = b.constraint_name order by b.position";
                 parameters = new object[] { "P", tableName };
             }
             else
@@ -431,7 +436,7 @@ namespace CyviVia.DataServices.Upgrade
                 // Left-joins the table's primary-key constraint so that the index having the
                 // constraint's name is left out. A table without a primary key has a null
                 // b.table_name, so all of its indexes pass.
-                sql = "select a.index_name as \"Index_Name\", a.column_position as \"ID\", a.column_name AS \"Name\" from user_ind_columns a LEFT outer join user_constraints b on a.table_name = b.table_name AND b.constraint_type = ? where a.table_name = ? and (a.index_name != b.constraint_name or b.table_name is null)";
+                sql = "select a.index_name as \"Index_Name\", a.column_position as \"ID\", a.column_name AS \"Name\" from user_ind_columns a LEFT outer join user_constraints b on a.table_name = b.table_name AND b.constraint_type = ? where a.table_name = ? and (a.index_name != b.constraint_name or b.table_name is null) order by a.index_name, a.column_position";
                 parameters = new object[] { "P", tableName };
             }
             else
@@ -503,7 +508,7 @@ namespace CyviVia.DataServices.Upgrade
             {
                 // Pairs each local column with the referenced column at the same position. The
                 // cascade flags are fixed at 0, so Oracle keys never get cascade clauses.
-                sql = "select a.constraint_name as \"constname\", a.column_name as \"colname\", c.table_name as \"tablename\", c.column_name as \"fkcolname\", 0 as \"delcascade\", 0 as \"upcascade\" " + "from user_cons_columns a, user_constraints b, user_cons_columns c where a.table_name = ? and a.constraint_name = b.constraint_name " + "and b.constraint_type = ? and b.r_constraint_name = c.constraint_name and a.position = c.position order by a.position";
+                sql = "select a.constraint_name as \"constname\", a.column_name as \"colname\", c.table_name as \"tablename\", c.column_name as \"fkcolname\", 0 as \"delcascade\", 0 as \"upcascade\" " + "from user_cons_columns a, user_constraints b, user_cons_columns c where a.table_name = ? and a.constraint_name = b.constraint_name " + "and b.constraint_type = ? and b.r_constraint_name = c.constraint_name and a.position = c.position order by a.constraint_name, a.position";
                 parameters = new object[] {tableName, "R"};
             }
             else
@@ -622,7 +627,7 @@ namespace CyviVia.DataServices.Upgrade
             {
                 // script to get unique constraint and constraint column information for the specified table
                 // includes unique constraint name, column name
-                sql = "select a.name, col_name(b.id, d.column_id) as colname from sys.sysobjects a, sys.sysobjects b, sys.indexes c, sys.index_columns d " + "where a.xtype = ? AND a.parent_obj = b.id and b.name = ? and a.name = c.name and c.index_id = d.index_id and c.object_id = d.object_id";
+                sql = "select a.name, col_name(b.id, d.column_id) as colname from sys.sysobjects a, sys.sysobjects b, sys.indexes c, sys.index_columns d " + "where a.xtype = ? AND a.parent_obj = b.id and b.name = ? and a.name = c.name and c.object_id = b.id and c.index_id = d.index_id and c.object_id = d.object_id";
                 parameters = new object[] {"UQ", tableName};
             }
 
