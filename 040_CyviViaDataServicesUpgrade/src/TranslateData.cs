@@ -939,10 +939,6 @@ namespace CyviVia.DataServices.Upgrade
             while (--i >= 0)
             {
                 string tableName = dependencies[i].ToString();
-                if (tableName.ToUpper().Equals("METASYSTEMS"))
-                {
-                    success = true;
-                }
                 if (!ShouldIgnoreTable(tableName))
                 {
                     ArrayList sqlList;
@@ -1135,6 +1131,11 @@ namespace CyviVia.DataServices.Upgrade
                 {
 
                 }
+            }
+
+            if (registryKey != null)
+            {
+                registryKey.Close();
             }
 
             DataRow dr = OleDBHelper.ExecuteDataRow(String.Format("SELECT MIN({0}_IDN), MAX({0}_IDN) FROM {1}", tableName, OleDBHelper.ApplyLinkToTable(tableName)));
