@@ -150,8 +150,18 @@ namespace CyviVia.DataServices.Upgrade
                     try { unicodeDB.Timeout = int.Parse(key.GetValue("Timeout").ToString()); }
                     catch (Exception) { }
                 }
+                if (key != null) { key.Close(); }
 
-                DoLegacyUpgrade(unicodeDB, legacyDB, legacyLanguage);
+                try
+                {
+                    DoLegacyUpgrade(unicodeDB, legacyDB, legacyLanguage);
+                }
+                catch
+                {
+                    unicodeDB.Dispose();
+                    legacyDB.Dispose();
+                    throw;
+                }
             }
             // Both helpers are disposed on every path, including when a connection failed to open.
             unicodeDB.Dispose();
@@ -281,6 +291,7 @@ namespace CyviVia.DataServices.Upgrade
             password = key == null ? null : key.GetValue("Password");
             passwordEncrypted = key == null ? 0 : key.GetValue("PWD Encrypted");
             rollup = key == null ? 0 : key.GetValue("Rollup");
+            if (key != null) { key.Close(); }
             return (key != null);
         }
 
@@ -295,12 +306,13 @@ namespace CyviVia.DataServices.Upgrade
             if (key != null)
             {
                 key.SetValue("IsOracle", oracle == null ? 0 : oracle);
-                key.SetValue("Server", server);
+                key.SetValue("Server", server == null ? "" : server);
                 key.SetValue("Database", database == null ? "" : database);
-                key.SetValue("User", user);
+                key.SetValue("User", user == null ? "" : user);
                 key.SetValue("Password", password == null ? "" : password);
                 key.SetValue("PWD Encrypted", password == null ? 1 : passwordEncrypted);
                 key.SetValue("Rollup", rollup == null ? 0 : rollup);
+                key.Close();
             }
             return (key != null);
         }
@@ -317,6 +329,7 @@ namespace CyviVia.DataServices.Upgrade
             {
                 Log.Info("Deleting Unicode key");
                 key.DeleteSubKeyTree("Unicode");
+                key.Close();
             }
         }
 
