@@ -669,10 +669,18 @@ namespace Selmelin.CommandWS
                     catch (SQLiteException e)
                     {
                         LogException(LogLevel.Error, string.Format("InsertCommands() : SQLiteException."), e);
+                        if (failedCmdList != null)
+                        {
+                            failedCmdList = new List<iOSCommand>(CommandList);
+                        }
                     }
                     catch (Exception e)
                     {
                         LogException(LogLevel.Error, string.Format("InsertCommands() : Exception."), e);
+                        if (failedCmdList != null)
+                        {
+                            failedCmdList = new List<iOSCommand>(CommandList);
+                        }
                     }
                     finally
                     {
