@@ -251,10 +251,13 @@ namespace Mobile.Business.Database
 
 				foreach (DataRow result in results.Rows)
 				{
-					// GetCommandFromRow returns null for a row it cannot map, and that null is
-					// added, so the array can contain null entries.
+					// GetCommandFromRow returns null for a row it cannot map, and such a row is
+					// skipped, so the array contains no null entries.
 					Command command = GetCommandFromRow(result);
-					commands.Add(command);
+					if (command != null)
+					{
+						commands.Add(command);
+					}
 				}
 
 				return commands.ToArray();
