@@ -221,8 +221,8 @@ namespace Mobile.Business.Database
 
 		/// <summary>
 		/// Returns the key of the first row the query yields, read as a string and converted with
-		/// Convert.ToInt32. With no rows the loop never runs and 1 is returned, so a setter called
-		/// before any getter only updates a row whose key is 1.
+		/// Convert.ToInt32. With no rows the default row is inserted first and the query repeated,
+		/// as the getters do, so a setter called before any getter updates that row.
 		/// </summary>
 		private int GetConnectionRuleIDN()
 		{
@@ -231,6 +231,11 @@ namespace Mobile.Business.Database
 			{
 				string sql = "Select MobileConnectionRule_Idn FROM MobileConnectionRule";
 				DataTable rawDataTable = db.ExecuteDataTable(sql);
+				if (rawDataTable == null || rawDataTable.Rows.Count == 0)
+				{
+					InsertDefaultRule2DB();
+					rawDataTable = db.ExecuteDataTable(sql);
+				}
 				foreach (DataRow rawData in rawDataTable.Rows)
 				{
 					DataRowHelper data = new DataRowHelper(rawData);
