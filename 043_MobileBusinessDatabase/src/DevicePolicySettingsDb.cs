@@ -416,7 +416,7 @@ namespace Mobile.Business.Database
                     }
                 }
                 // All iOS settings changes are written in a single UpdateIOSSettings call, which
-                // opens its own connection and catches its own exceptions.
+                // opens its own connection and passes its exceptions on.
                 if (didChangeIOSSetting)
                 {
                     UpdateIOSSettings(iosSettings);
@@ -715,8 +715,8 @@ namespace Mobile.Business.Database
         /// <summary>
         /// Upserts settings by Name. A null or empty Name targets the global row (Name IS NULL),
         /// and any other name targets the row with that name. An ID above 0 is updated; otherwise a
-        /// new row is inserted. Any exception is caught and discarded, so the call returns normally
-        /// whether or not the write happened.
+        /// new row is inserted. Any exception is passed on to the caller, so a normal return means
+        /// the write happened.
         /// </summary>
         public void UpdateIOSSettings(iOSSettings settings)
         {
@@ -761,6 +761,7 @@ namespace Mobile.Business.Database
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
@@ -858,7 +859,7 @@ namespace Mobile.Business.Database
         /// <summary>
         /// Upserts the enrollment row. ID 0 targets whichever row the unfiltered query returns
         /// first, and any other ID targets that row if it still exists. When no row matches, a new
-        /// one is inserted. Exceptions are caught and dropped, as in UpdateIOSSettings.
+        /// one is inserted. Exceptions are passed on to the caller, as in UpdateIOSSettings.
         /// </summary>
         public void UpdateIOSEnrollmentSettings(iOSEnrollmentSettings settings)
         {
@@ -897,6 +898,7 @@ namespace Mobile.Business.Database
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
