@@ -34,11 +34,22 @@ namespace Mobile.Business.Database
 
 			if (db != null)
 			{
-				String sql = "INSERT INTO LD_SCHEDULE_EXE (EXE_NAME, EXE_UNC) VALUES (?, ?)";
-				RollingLog.Log("RegisterTaskSnapin: {0}", sql);
-				int rv = db.ExecuteNonQuery(System.Data.CommandType.Text, sql, exeName, exeUnc);
-				RollingLog.Log("RegisterTaskSnapin rv = {0}", rv);
-				return (rv > 0) ? true : false;
+				try
+				{
+					String sql = "INSERT INTO LD_SCHEDULE_EXE (EXE_NAME, EXE_UNC) VALUES (?, ?)";
+					RollingLog.Log("RegisterTaskSnapin: {0}", sql);
+					int rv = db.ExecuteNonQuery(System.Data.CommandType.Text, sql, exeName, exeUnc);
+					RollingLog.Log("RegisterTaskSnapin rv = {0}", rv);
+					return (rv > 0) ? true : false;
+				}
+				finally
+				{
+					IDisposable disposableDb = db as IDisposable;
+					if (disposableDb != null)
+					{
+						disposableDb.Dispose();
+					}
+				}
 			}
 			else
 			{
@@ -271,7 +282,14 @@ namespace Mobile.Business.Database
 					rv = UpdateTaskByName(task, taskapi);
 					// AddTaskConfiguration apparently can only have one machine
 					// so add it to the task...
-					taskapi.AddMachineToTaskWithObjid(rv, findFirstMachine(taskapi));
+					if (rv != -1)
+					{
+						int objid = findFirstMachine(taskapi);
+						if (objid != -1)
+						{
+							taskapi.AddMachineToTaskWithObjid(rv, objid);
+						}
+					}
 				}
 			}
 			else
