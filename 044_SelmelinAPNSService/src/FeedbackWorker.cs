@@ -139,6 +139,7 @@ namespace Selmelin.APNSService
                             store.Certificates.Find(
                               X509FindType.FindByThumbprint,
                               cleanedThumbPrint, false);
+                        store.Close();
 
                         #endregion
 
@@ -152,10 +153,13 @@ namespace Selmelin.APNSService
                             // The constructor resolves the host and connects; a failure throws
                             // into the outer catch.
                             TcpClient client = new TcpClient(m_APNSFeedbackHost, m_APNSFeedbackPort);
+                            SslStream ssl = null;
+                            try
+                            {
                             Log(LogLevel.Trace, "Client created");
                             // Passing false for leaveInnerStreamOpen means closing the SslStream
                             // also closes the underlying network stream.
-                            SslStream ssl = new SslStream(client.GetStream(), false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null);
+                            ssl = new SslStream(client.GetStream(), false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null);
                             Log(LogLevel.Trace, "SSL Stream created");
                             // Passing the certificate collection supplies the client certificate
                             // the gateway asks for. SslProtocols.Default allows SSL 3.0 and TLS
@@ -177,7 +181,7 @@ namespace Selmelin.APNSService
                             Log(LogLevel.Trace, "Read first tuple");
                             // Read returns 0 once the server closes the connection; in that case
                             // no record is parsed and the loop is skipped.
-                            int iRead = ssl.Read(buf0, 0, 4);
+                            int iRead = ReadFully(ssl, buf0, 4);
                             // The loop keeps going only while every read returns data. A zero-byte
                             // read of the length or the token leaves iRead at 0 and ends it.
                             while (iRead > 0)
@@ -191,7 +195,7 @@ namespace Selmelin.APNSService
                                 }
                                 // read the second tuple
                                 Log(LogLevel.Trace, "Read second tuple");
-                                iRead = ssl.Read(buf1, 0, 2);
+                                iRead = ReadFully(ssl, buf1, 2);
                                 if (iRead > 0)
                                 {
                                     try
@@ -220,7 +224,7 @@ namespace Selmelin.APNSService
                                     byte[] buf2 = new byte[iLength];
                                     // read the third tuple using length identifer from tuple two
                                     Log(LogLevel.Trace, "Read third tuple");
-                                    iRead = ssl.Read(buf2, 0, iLength);
+                                    iRead = ReadFully(ssl, buf2, iLength);
                                     if (iRead > 0)
                                     {
                                         try
@@ -249,7 +253,7 @@ namespace Selmelin.APNSService
                                         // Reading the next timestamp here drives the outer while;
                                         // once the server closes the stream this returns 0 and
                                         // reading ends.
-                                        iRead = ssl.Read(buf0, 0, 4);
+                                        iRead = ReadFully(ssl, buf0, 4);
                                     }
                                     else
                                     {
@@ -271,6 +275,13 @@ namespace Selmelin.APNSService
                                 // This also closes the network stream, because
                                 // leaveInnerStreamOpen was false.
                                 ssl.Close(); // disconnect
+                            }
+                            }
+                            finally
+                            {
+                                if (ssl != null)
+                                    ssl.Close();
+                                client.Close();
                             }
                         }
                         else
@@ -317,11 +328,13 @@ namespace Selmelin.APNSService
                                     // Each file holds two lines: the Base64 device token and the
                                     // timestamp formatted with the current culture. Passing false
                                     // for append overwrites any file with the same name.
-                                    System.IO.StreamWriter sw = new StreamWriter(fbpath, false);
-                                    sw.WriteLine(fb.DeviceToken);
-                                    sw.WriteLine(fb.Timestamp.ToString());
-                                    sw.Flush();
-                                    sw.Close();
+                                    using (System.IO.StreamWriter sw = new StreamWriter(fbpath, false))
+                                    {
+                                        sw.WriteLine(fb.DeviceToken);
+                                        sw.WriteLine(fb.Timestamp.ToString());
+                                        sw.Flush();
+                                        sw.Close();
+                                    }
                                 }
                             }
                             else
@@ -357,6 +370,22 @@ namespace Selmelin.APNSService
             // Aborting the current thread raises ThreadAbortException, which ends the thread here,
             // and OnStop's Join then returns.
             Thread.CurrentThread.Abort();
+        }
+
+        /// <summary>
+        /// Reads exactly count bytes into buffer; returns count, or 0 if the stream ends first.
+        /// </summary>
+        private static int ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            int total = 0;
+            while (total < count)
+            {
+                int n = stream.Read(buffer, total, count - total);
+                if (n <= 0)
+                    break;
+                total += n;
+            }
+            return total == count ? total : 0;
         }
 
         /// <summary>
