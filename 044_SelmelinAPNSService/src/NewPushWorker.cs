@@ -114,6 +114,7 @@ namespace Selmelin.APNSService
             // Passing false for validOnly means certificates that fail chain validation, such as
             // expired ones, still match.
             m_certColl = store.Certificates.Find(X509FindType.FindByThumbprint, clean, false);
+            store.Close();
 
             // Check the certificate found
             if (m_certColl.Count > 0)
@@ -312,7 +313,24 @@ namespace Selmelin.APNSService
                                     null);
 
                         // Authenticate using the cert we chose foce the Host matches the Host specified.
-                        m_ssl.AuthenticateAsClient(m_APNSHost, m_certColl, System.Security.Authentication.SslProtocols.Default, false);
+                        try
+                        {
+                            m_ssl.AuthenticateAsClient(m_APNSHost, m_certColl, System.Security.Authentication.SslProtocols.Default, false);
+                        }
+                        catch
+                        {
+                            try
+                            {
+                                m_ssl.Close();
+                                m_client.Close();
+                            }
+                            catch
+                            {
+                            }
+                            m_ssl = null;
+                            m_client = null;
+                            throw;
+                        }
                         Log(LogLevel.Trace, "... after AuthenticateAsClient");
                     }
 
