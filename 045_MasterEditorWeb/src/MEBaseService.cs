@@ -200,7 +200,7 @@ namespace MasterEditor.Web
 
         /// <summary>
         /// Upserts bp by PayloadUUID in one SQL batch and returns the count ExecuteNonQuery
-        /// reports. A failing statement is logged at Debug level and 0 is returned. bp itself is
+        /// reports. A failing statement is logged at Debug level and ends in a FaultException. bp itself is
         /// changed: its PayloadIdentifier is overwritten before saving.
         /// </summary>
         public int UpdatePayload(T bp)
@@ -264,12 +264,14 @@ namespace MasterEditor.Web
                     catch (Exception ex)
                     {
                         LogToErrorFile("Error:" + ex.Message, DebugLevel.Debug);
+                        throw;
                     }
                 }
             }
             catch (System.Data.SqlClient.SqlException ex)
             {
-                o_db.RollbackTransaction();
+                if (o_db != null)
+                    o_db.RollbackTransaction();
                 // Key violations get a fixed message asking for a unique name; other SQL errors
                 // pass through GetFormattedError.
                 if (ex.Message.StartsWith("Violation of PRIMARY KEY constraint") || ex.Message.StartsWith("Violation of UNIQUE KEY constraint"))
@@ -286,7 +288,8 @@ namespace MasterEditor.Web
             }
             catch (Exception ex)
             {
-                o_db.RollbackTransaction();
+                if (o_db != null)
+                    o_db.RollbackTransaction();
                 updateCount = -1;
                 LogToErrorFile("Update IosProfileConfig: ", ex);
                 throw new FaultException(GetFormattedError(ex));
@@ -318,7 +321,8 @@ namespace MasterEditor.Web
             }
             catch (Exception ex)
             {
-                o_db.RollbackTransaction();
+                if (o_db != null)
+                    o_db.RollbackTransaction();
                 updateCount = -1;
                 LogToErrorFile("Error in Delete: ", ex);
                 throw new FaultException(GetFormattedError(ex));
