@@ -62,8 +62,8 @@ namespace MasterEditor.Web
                         try
                         {
                             LogToErrorFile("Trying execute command", DebugLevel.Debug);
-                            // A query failure is written to the event log and swallowed; dt stays
-                            // null and the method returns an empty dictionary rather than a fault.
+                            // A query failure is written to the event log and rethrown, so the
+                            // caller receives a fault rather than an empty dictionary.
                             dt = db.ExecuteDataTable(sqlCmd, p.PayloadType + "%");
                             LogToErrorFile("execute command succeeded", DebugLevel.Debug);
                         
@@ -71,6 +71,7 @@ namespace MasterEditor.Web
                         catch (Exception ee)
                         {
                             System.Diagnostics.EventLog.WriteEntry("Application", "error:" + ee.Message);
+                            throw;
                         }
 
 
@@ -110,6 +111,7 @@ namespace MasterEditor.Web
                                 // parses lands in exactly one of the two lists.
                                 if (tempCert.HasPrivateKey )                                
                                     returnDict.Add(toProcess.PayloadUUID, toProcess.PayloadDisplayName);                                
+                                tempCert.Reset();
                             }
                         }
                     }
@@ -170,6 +172,7 @@ namespace MasterEditor.Web
                         catch (Exception ee)
                         {
                             System.Diagnostics.EventLog.WriteEntry("Application", "error:" + ee.Message);
+                            throw;
                         }
 
 
@@ -231,13 +234,15 @@ namespace MasterEditor.Web
         {
             int retVal = 0;
             IDatabase db = null;
+            X509Certificate2 cert = null;
+            bool transactionStarted = false;
             
             try
             {
                 db = DBProvider.GetDatabaseInstance();
                 // The certificate is opened before any transaction starts, so a bad password or
                 // bad data reaches the CryptographicException handler with nothing to roll back.
-                X509Certificate2 cert = new X509Certificate2(bp.Certificate, bp.Password, X509KeyStorageFlags.MachineKeySet);
+                cert = new X509Certificate2(bp.Certificate, bp.Password, X509KeyStorageFlags.MachineKeySet);
                 if (db != null)
                 {
                     StringBuilder sqlCmd = new StringBuilder("UPDATE O_MobileProfileConfigItem SET PayloadIdentifier=?, PayloadDisplayName =?, ");
@@ -256,6 +261,7 @@ namespace MasterEditor.Web
                     // Every step after this point runs inside the transaction; the SqlException
                     // and general handlers roll it back.
                     db.BeginTransaction();
+                    transactionStarted = true;
                     DateTime modifiedDate = DateTime.UtcNow;
                     // remove milliseconds to match database
                     modifiedDate = modifiedDate.AddMilliseconds(-modifiedDate.Millisecond);
@@ -320,7 +326,8 @@ namespace MasterEditor.Web
             }
             catch (SqlException e)
             {
-                db.RollbackTransaction();
+                if (transactionStarted)
+                    db.RollbackTransaction();
                 // A primary key clash is recognised by the text of the server message and gets -3;
                 // any other SQL error gets -2 and is logged.
                 if (e.Message.StartsWith("Violation of PRIMARY KEY constraint"))
@@ -337,10 +344,16 @@ namespace MasterEditor.Web
             }
             catch (Exception e)
             {
-                db.RollbackTransaction();
+                if (transactionStarted)
+                    db.RollbackTransaction();
                 retVal = -1;
                 LogToErrorFile("Update IosProfileConfig: ", e);
                 throw new FaultException(GetFormattedError(e));
+            }
+            finally
+            {
+                if (cert != null)
+                    cert.Reset();
             }
 
             return retVal;
