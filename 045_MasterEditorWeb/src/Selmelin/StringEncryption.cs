@@ -61,9 +61,12 @@ namespace Selmelin {
              * then read the encrypted result back from the stream.
              */
             #region Write the decrypted value to the encryption stream
-            CryptoStream cs = new CryptoStream(memoryStream, EncryptorTransform, CryptoStreamMode.Write);
-            cs.Write(bytes, 0, bytes.Length);
-            cs.FlushFinalBlock();
+            CryptoStream cs;
+            lock (EncryptorTransform) {
+                cs = new CryptoStream(memoryStream, EncryptorTransform, CryptoStreamMode.Write);
+                cs.Write(bytes, 0, bytes.Length);
+                cs.FlushFinalBlock();
+            }
             #endregion
 
             #region Read encrypted value back out of the stream
@@ -94,9 +97,11 @@ namespace Selmelin {
         private static string DecryptFromBytes(Byte[] EncryptedValue) {
             #region Write the encrypted value to the decryption stream
             MemoryStream encryptedStream = new MemoryStream();
-            CryptoStream decryptStream = new CryptoStream(encryptedStream, DecryptorTransform, CryptoStreamMode.Write);
-            decryptStream.Write(EncryptedValue, 0, EncryptedValue.Length);
-            decryptStream.FlushFinalBlock();
+            lock (DecryptorTransform) {
+                CryptoStream decryptStream = new CryptoStream(encryptedStream, DecryptorTransform, CryptoStreamMode.Write);
+                decryptStream.Write(EncryptedValue, 0, EncryptedValue.Length);
+                decryptStream.FlushFinalBlock();
+            }
             #endregion
 
             #region Read the decrypted value from the stream.
