@@ -30,7 +30,7 @@ namespace SyvoNix
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             if (dtable != null && dtable.Rows.Count > 0)
@@ -59,7 +59,7 @@ namespace SyvoNix
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             if (dtable != null && dtable.Rows.Count > 0 && start < dtable.Rows.Count)
@@ -98,7 +98,7 @@ namespace SyvoNix
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             if (dtable != null && dtable.Rows.Count > 0)
@@ -170,7 +170,7 @@ namespace SyvoNix
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             if (dtable != null && dtable.Rows.Count > 0)
