@@ -94,8 +94,11 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
                         _lock = new object();
                     lock (_lock)
                     {
-                        RollingLog.LogDebug("ContainerDataAdapter created new database object");
-                        _database = CyviViaDatabase.GetFresh();
+                        if (_database == null)
+                        {
+                            RollingLog.LogDebug("ContainerDataAdapter created new database object");
+                            _database = CyviViaDatabase.GetFresh();
+                        }
                     }
                 }
                 return _database;
@@ -179,9 +182,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
                 {
                     // Reading Database here may create the connection on first use. The lock keeps
                     // other threads off it for the duration of the insert.
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
-                        newIdn = Database.ExecuteInsertP(TableName, aryCols, aryNoIdn);
+                        newIdn = db.ExecuteInsertP(TableName, aryCols, aryNoIdn);
                     }
 
                     break;		// success
@@ -245,10 +249,11 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
                         // Returns every column of every row, in whatever order the database gives.
-                        dt = Database.ExecuteDataTable(string.Format(selectAllSql, TableName));
+                        dt = db.ExecuteDataTable(string.Format(selectAllSql, TableName));
                     }
                     break;		// success
                 }
@@ -288,10 +293,11 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             System.Data.DataTable dt = new DataTable();
             // Runs once, without the retry loop the other methods use, so any database error goes
             // straight to the caller.
-            lock (Database)
+            CyviViaDatabase db = Database;
+            lock (db)
             {
                 // The value 1 fills the placeholder, so only the row whose key is 1 is left out.
-                dt = Database.ExecuteDataTableP(string.Format(selectNonDefaultIdnSql, TableName, IdnColumnName), new object[] { 1 });
+                dt = db.ExecuteDataTableP(string.Format(selectNonDefaultIdnSql, TableName, IdnColumnName), new object[] { 1 });
             }
 
             return new T().PopulateFromTable<T>(dt);
@@ -305,11 +311,12 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
                         // The key is sent as its text form, for example 42 as "42", while the
                         // other calls pass object arguments.
-                        dr = Database.ExecuteRowP(string.Format(selectByIdnSql, TableName, IdnColumnName), new string[] { idn.ToString() });
+                        dr = db.ExecuteRowP(string.Format(selectByIdnSql, TableName, IdnColumnName), new string[] { idn.ToString() });
                     }
                     break;		// success
                 }
@@ -344,11 +351,12 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
                         // IdnColumnName is not passed here, so which column the keys are matched
                         // against is decided inside ExecuteDelete.
-                        Database.ExecuteDelete(TableName, idns);
+                        db.ExecuteDelete(TableName, idns);
                     }
                     break;		// success
                 }
@@ -393,9 +401,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
-                        Database.ExecuteUpdateP(TableName, aryCols, aryNoIdn, idn, IdnColumnName);
+                        db.ExecuteUpdateP(TableName, aryCols, aryNoIdn, idn, IdnColumnName);
                     }
                     break;		// success
                 }
@@ -467,11 +476,12 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
                         // Runs the assembled text without parameters; the clause was checked above
                         // only by its allowed characters.
-                        dt = Database.ExecuteDataTable(getAll.ToString());
+                        dt = db.ExecuteDataTable(getAll.ToString());
                     }
                     break;		// success
                 }
@@ -513,12 +523,13 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
                         // Only this one column is written, and the row is chosen by IdnColumnName
                         // = idn. The column name is not checked against Columns here; value is
                         // passed as a parameter.
-                        Database.ExecuteUpdateP(TableName, new string[] { column }, new object[] { value }, idn, IdnColumnName);
+                        db.ExecuteUpdateP(TableName, new string[] { column }, new object[] { value }, idn, IdnColumnName);
                     }
                     break;		// success
                 }
@@ -561,12 +572,13 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
                         // sql and args go to the database unchanged; TableName and Columns are not
                         // applied. The selected columns have to be ones that T's PopulateFromTable
                         // can read.
-                        dt = Database.ExecuteDataTableP(sql, args);
+                        dt = db.ExecuteDataTableP(sql, args);
                     }
                     break;		// success
                 }
@@ -605,11 +617,12 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
             {
                 try
                 {
-                    lock (Database)
+                    CyviViaDatabase db = Database;
+                    lock (db)
                     {
                         // Same lock and retry pattern as ExecuteTableP, but only one DataRow is
                         // kept.
-                        dr = Database.ExecuteRowP(sql, args);
+                        dr = db.ExecuteRowP(sql, args);
                     }
                     break;		// success
                 }
@@ -643,9 +656,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Data.Containers
         public static DateTime GetDBDate()
         {
             DateTime time = DateTime.Now;
-            lock (Database)
+            CyviViaDatabase db = Database;
+            lock (db)
             {
-                time = Database.DatabaseDateNow;
+                time = db.DatabaseDateNow;
             }
             return time;
         }
