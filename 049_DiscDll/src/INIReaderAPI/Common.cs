@@ -20,13 +20,14 @@ namespace INIReaderAPI
 			try
 			{
 				// The length has to fit in the single prefix byte, so text longer than 255
-				// characters is cut to its first 255.
+				// characters is cut to its first 255, and its encoded bytes to at most 255.
 				if (input.Length > MAXLEN)
 					input = input.Substring(0, MAXLEN);
-				byte temp = Convert.ToByte(input.Length);
+				byte[] encoded = System.Text.Encoding.Default.GetBytes(input);
+				byte temp = Convert.ToByte(Math.Min(encoded.Length, MAXLEN));
 				byte[] ret = new byte[temp+1];
                 ret[0] = temp;
-                System.Text.Encoding.Default.GetBytes(input).CopyTo(ret, 1);
+                Array.Copy(encoded, 0, ret, 1, temp);
                 return ret;
 			}
 			catch {}
