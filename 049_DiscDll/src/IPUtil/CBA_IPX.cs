@@ -33,6 +33,7 @@ namespace IPUtil
 			nBufLen = buf.Length;
 			if(pBUF==null || pBUF.Length < Math.Max(nBufLen, nHeaderLen))
 				pBUF = new byte[Math.Max(nBufLen, nHeaderLen)];
+			Array.Clear(pBUF,0,pBUF.Length);
 			buf.CopyTo(pBUF,0);
 			int nOffset=0;
 			this.ipxNet = BitConverter.ToUInt32(pBUF,nOffset);
