@@ -165,7 +165,8 @@ namespace IPUtil
 			if(index == 6)
 			{
 				buf = new byte[34];
-				rr_name.CopyTo(buf,0);
+				for(int c=0;c<Math.Min(34,rr_name.Length);c++)
+					buf[c]=(byte)rr_name[c];
 			}
 			if(index == 7)
 				buf=BitConverter.GetBytes(this.nbstat);
@@ -176,14 +177,14 @@ namespace IPUtil
 			if(index == 10)
 				buf=BitConverter.GetBytes(this.rd_length);
 			if(index == 11)
-				buf=BitConverter.GetBytes((short)this.num_names);
+				buf=new byte[]{this.num_names};
 			if(index == 12)
 			{
 				int num =18;
 				buf = new byte[num*this.num_names];
 				for(int i=0;i<this.num_names;i++)
 				{
-					name_array aname=new name_array();
+					name_array aname=(namearray!=null && i<namearray.Length && namearray[i]!=null) ? namearray[i] : new name_array();
 					aname.Format();
 					Array.Copy(aname.pBUF,0,buf,num*i,num);
 				}
