@@ -220,7 +220,7 @@ namespace NetBIOSUtils
 		private void GetMachineDeviceNameByDNS()
 		{
 			//获得IP 地址
-			string addr = machineinfo.strIPAddress;
+			string addr = netbiosparameter.target;
 			string hostname = string.Empty;
 			
 			//解析主机名
@@ -363,7 +363,7 @@ namespace NetBIOSUtils
 			}
 			catch(Exception e)
 			{
-				Console.WriteLine("{1}::RecvTimeout{1} caught {0}", e.ToString(), this.GetType().Name, fromAddr);					
+				Console.WriteLine("{1}::RecvTimeout {2} caught {0}", e.ToString(), this.GetType().Name, fromAddr);					
 			}
 
 			return 0;
