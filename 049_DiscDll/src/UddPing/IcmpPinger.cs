@@ -210,6 +210,7 @@ namespace UddPing
 				throw new InvalidOperationException("targetAddress not set");
 			}
 			_canceled = false;
+			count = 0;
 			string target = targetAddress.ToString();
 			SendPingAsync(target);
 		}
@@ -255,10 +256,20 @@ namespace UddPing
 			if (userState.GetType() == typeof(IcmpPinger))
 			{
 				IcmpPinger pinger = (IcmpPinger)userState;
-				pinger.HandlePingCallback(e.Reply.Status, (uint)e.Reply.RoundtripTime);
+				if (null == e.Reply)
+				{
+					pinger.FirePingCompleted(IPStatus.Unknown, IcmpPinger.timedOut);
+				}
+				else
+				{
+					pinger.HandlePingCallback(e.Reply.Status, (uint)e.Reply.RoundtripTime);
+				}
 			}
 			Ping s = (Ping)sender;
-			s.Dispose();
+			if (!ReferenceEquals(s, _pinger))
+			{
+				s.Dispose();
+			}
 		}
 
 		protected void HandlePingCallback(IPStatus status, uint roundTripTimeMS)
