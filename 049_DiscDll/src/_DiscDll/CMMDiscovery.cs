@@ -278,6 +278,7 @@ namespace _DiscDll
 			{
 				return;
 			}
+			_discoveredNodes = null;
 			if ( LoadDiscoveryDLL() )
 			{
 				// A GUID in the name makes each run's event unique; the event is manual-reset,
@@ -347,7 +348,10 @@ namespace _DiscDll
 				addr += (UInt32)( Convert.ToByte( addrBits[1] ) << 16 );
 				addr += (UInt32)( Convert.ToByte( addrBits[0] ) << 24 );
 			}
-			catch{}
+			catch
+			{
+				return 0;
+			}
 			return addr;
 		}
 	}
