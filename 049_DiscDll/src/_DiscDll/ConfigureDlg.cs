@@ -405,7 +405,7 @@ namespace _DiscDll
 			{
 				if(ConfrimAdd(errmsg) ==false)
 				{
-					Cursor.Current =Cursors.WaitCursor  ;
+					Cursor.Current =Cursors.Default  ;
 					return ;
 				}
 
@@ -414,7 +414,7 @@ namespace _DiscDll
 			{
 				if(ConfrimAdd(rm.GetString("NT_DOMAINNOTFOUND"))==false)
 				{
-					Cursor.Current =Cursors.WaitCursor  ;
+					Cursor.Current =Cursors.Default  ;
 					return ;
 				}
 
@@ -499,7 +499,7 @@ namespace _DiscDll
 			if(b==true)
 				return ;
 
-			int lviewCount =5 ;
+			int lviewCount =ConfigureDlg.MAX_ENTRY -1 ;
 			if(ntsettingList.Count >lviewCount)
 				return;
 
