@@ -28,7 +28,7 @@ namespace _DiscDll
             DESCryptoServiceProvider objDES = new DESCryptoServiceProvider();
             byte[] strEncryptEncodeBytes;
             byte[] bytes;
-            string strEncrypt_enc = System.Convert.ToBase64String(objASCIIEncoder.GetBytes(strEncrypt));
+            string strEncrypt_enc = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(strEncrypt));
             int iMod = strEncrypt_enc.Length % 8;
             if (iMod != 0)
                 strEncrypt_enc += padding[iMod - 1];
@@ -74,7 +74,9 @@ namespace _DiscDll
 
             // 복호화될 문자열의 크기를 메모리스트림의 크기로 지정하고 복호화 수행.
             strDecryptByte = new byte[strDecryptEncodeBytes.Length];
-            objCryptoStream.Read(strDecryptByte, 0, strDecryptByte.Length);
+            int iRead = 0, iCount;
+            while (iRead < strDecryptByte.Length && (iCount = objCryptoStream.Read(strDecryptByte, iRead, strDecryptByte.Length - iRead)) > 0)
+                iRead += iCount;
 
             // 복호화작업이 끝난 바이트 배열을 texpass에 인코딩하여 저장.
             string texPass = objASCIIEncoder.GetString(strDecryptByte);
@@ -89,7 +91,7 @@ namespace _DiscDll
 
             byte[] asd = System.Convert.FromBase64String(texPass);
 
-            return objASCIIEncoder.GetString(asd);
+            return System.Text.Encoding.UTF8.GetString(asd);
         }
     }
 }
