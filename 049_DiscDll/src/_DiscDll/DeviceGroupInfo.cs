@@ -579,8 +579,8 @@ namespace _DiscDll
                             {
                                 if ( dgInfo.szGROUPID != OTHERID)
                                 {
-                                    DelSubtreenodeDeviceFromTable(dgInfo.szGROUPID);
-                                    DelTableByConditons(dginfo_data,SEL_MODE.WHERE);
+                                    _database.ExecuteNonQueryP("DELETE FROM UNMANAGEDNODES WHERE DEVICEGROUPINFO_IDN = ?", new object[1]{dgInfo.id});
+                                    _database.ExecuteNonQueryP("DELETE FROM " + DEVICEGROUPINFO_TBNAME + " WHERE DEVICEGROUPINFO_IDN = ?", new object[1]{dgInfo.id});
                                 }
                             }
                             catch
@@ -2220,14 +2220,14 @@ namespace _DiscDll
         {
             try
             {
-                // Upper-cases the command line, splits it on '=', and reads the piece after the
-                // first piece equal to '/TASKID'. The key must be an entire '='-separated piece,
-                // and the next piece must convert to an integer. So '/taskid=42' gives 42, but
-                // '/x=1 /taskid=42' gives -1, as does any parse failure.
+                // Upper-cases the command line, splits it on '=' and spaces, and reads the piece
+                // after the first piece equal to '/TASKID'. The key must be an entire separated
+                // piece, and the next piece must convert to an integer. So '/taskid=42' and
+                // '/x=1 /taskid=42' both give 42, while any parse failure gives -1.
                 cmdpara = cmdpara.ToUpper();
                 string substring = "/TASKID";
 
-                string [] cmdparaArray = cmdpara.Split('=');
+                string [] cmdparaArray = cmdpara.Split(new char[] { '=', ' ' });
                 for(int i=0;i<cmdparaArray.Length;i++)
                 {
                     if (cmdparaArray[i] == substring && (i+1<cmdparaArray.Length) )
