@@ -57,6 +57,7 @@ namespace _DiscDll
             {
                 // Only direct children of the domain entry are visited, not nested containers.
                 foreach (DirectoryEntry child in entry.Children)
+                using (child)
                 {
                     if (child.SchemaClassName == "Computer")
                     {
