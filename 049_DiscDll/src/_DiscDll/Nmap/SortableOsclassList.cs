@@ -131,7 +131,7 @@ namespace _DiscDll.Nmap
 		/// and osfamily "embedded" give " 88%: type[router], vendor[V], osfamily[embedded]", and an
 		/// osgen of "3.X" would append ", osgen[3.X]".
 		/// </summary>
-		public String ToString()
+		public override String ToString()
 		{
 			System.Text.StringBuilder outstring = new System.Text.StringBuilder();
 			outstring.AppendFormat("{3,3}%: type[{0}], vendor[{1}], osfamily[{2}]",
