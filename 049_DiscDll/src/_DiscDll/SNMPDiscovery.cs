@@ -140,7 +140,7 @@ namespace _DiscDll
         {
             // Slashes in the OS text become #, and the change is also written back into the query
             // object.
-            snmpQuery.OSDescription = snmpQuery.OSDescription.Replace("/", "#");
+            snmpQuery.OSDescription = (snmpQuery.OSDescription ?? "").Replace("/", "#");
             // Each field is copied only when non-empty, so a later query that returns nothing
             // leaves the earlier value in place.
             if ("" != snmpQuery.OSDescription)
