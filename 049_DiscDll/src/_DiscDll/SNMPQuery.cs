@@ -293,9 +293,13 @@ namespace _DiscDll
 
                 if (null != localRegKey)
                 {
+                    try
+                    {
                     Microsoft.Win32.RegistryKey UDDScanTimeoutValue = localRegKey.OpenSubKey(SCANT_IMEOUT_PATH);
                     if (null != UDDScanTimeoutValue)
                     {
+                        try
+                        {
                         object timeout = UDDScanTimeoutValue.GetValue(SCAN_TIMEOUT_KEYNAME);
                         if (null != timeout)
                         {
@@ -314,10 +318,17 @@ namespace _DiscDll
                             }
                         }
 
-                        UDDScanTimeoutValue.Close();
+                        }
+                        finally
+                        {
+                            UDDScanTimeoutValue.Close();
+                        }
                     }
-
-                    localRegKey.Close();
+                    }
+                    finally
+                    {
+                        localRegKey.Close();
+                    }
                 }
             }
             catch
