@@ -159,8 +159,12 @@ namespace _DiscDll
                     //delete last user
                     SnmpV3DeleteUsmUser(currentSnmpParam.userName);
                 }
-                SNMPV3Query.currentSnmpParam = snmpParam;
-                return _cyviviasnmpapiinvoker.csSnmpV3AddUsmUser(snmpParam);
+                errorList addResult = _cyviviasnmpapiinvoker.csSnmpV3AddUsmUser(snmpParam);
+                if (errorList.Success == addResult)
+                {
+                    SNMPV3Query.currentSnmpParam = snmpParam;
+                }
+                return addResult;
             }
             else
             {
