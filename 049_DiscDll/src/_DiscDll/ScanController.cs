@@ -40,11 +40,13 @@ namespace _DiscDll
         {
             // Returns the CoreServer value from the suite's key under HKLM, or an empty string
             // when either the key or the value is missing.
-            RegistryKey subKey = Registry.LocalMachine.OpenSubKey("Software\\CyviVia\\ManagementSuite");
-            if (null != subKey)
+            using (RegistryKey subKey = Registry.LocalMachine.OpenSubKey("Software\\CyviVia\\ManagementSuite"))
             {
-                object s = subKey.GetValue("CoreServer");
-                if (null != s) return s.ToString();
+                if (null != subKey)
+                {
+                    object s = subKey.GetValue("CoreServer");
+                    if (null != s) return s.ToString();
+                }
             }
             return String.Empty;
         }
