@@ -233,7 +233,8 @@ namespace _DiscDll
 				_workThread.Abort();
 				// Waits at most one minute; a derived SearchProc may catch and reset the abort so
 				// it can end on its own.
-				_workThread.Join(new TimeSpan(0, 1, 0)); // yield 1 minutes to thread finish up
+				if ((_workThread.ThreadState & ThreadState.Unstarted) == 0)
+					_workThread.Join(new TimeSpan(0, 1, 0)); // yield 1 minutes to thread finish up
 				CyviVia.ManagementSuite.Database.RollingLog.Log("Stop: _workThread either aborted or timeed-out");
 			}
 
@@ -446,8 +447,10 @@ namespace _DiscDll
 				_mut.ReleaseMutex();
 			}
 
-			// Blocks until the last callback signals. On Stop, this thread is aborted instead of
-			// being released here.
+			// Blocks until the last callback signals, or passes at once when no thread was started.
+			// On Stop, this thread is aborted instead of being released here.
+			if (_listThreads.Count == 0 && _nTotal == 0)
+				allDone.Set();
 			allDone.WaitOne();
 		}
 		
