@@ -268,7 +268,7 @@ namespace _DiscDll
                     DeleteFromDeviceMonitorUnmanagedTable(0);
                     Database.ExecuteNonQuery("DELETE FROM UNMANAGEDNODES");
                 }
-                catch { }
+                catch { throw; }
                 UNMANAGEDNODES_DATA unmanaged = new UNMANAGEDNODES_DATA();
                 FireDBOperOverEvent(unmanaged);
                 return true;
@@ -322,7 +322,7 @@ namespace _DiscDll
                     string sqlString = "DELETE FROM UNMANAGEDNODES where UNMANAGEDNODES.DeviceGroupInfo_IDN = " + unmanagedGroupId;
                     Database.ExecuteNonQuery(sqlString);
                 }
-                catch { }
+                catch { throw; }
                 return true;
             }
             catch (Exception err)
@@ -727,6 +727,7 @@ namespace _DiscDll
         #region UPDATE/ADD UNMANAGED DEVICE
         protected bool UpdateUnmanagedDeviceTableByMacAddress(UNMANAGEDNODES_DATA unmgrnode)
         {
+            int countBefore = unmanagedmachinesadded + unmanagedmachinesupdated;
             try
             {
                 int objIdOfOwnedUnmgdNode = -1;
@@ -759,8 +760,12 @@ namespace _DiscDll
                         AddUnmanagedNodes(unmgrnode);                         
                 }
             }
-            catch { }
-            return true;
+            catch (Exception err)
+            {
+                ProcessException(err);
+                return false;
+            }
+            return (unmanagedmachinesadded + unmanagedmachinesupdated) > countBefore;
         }
 
         public bool UpdateUnmanagedDeviceTable(UNMANAGEDNODES_DATA unmgrnode)
@@ -956,7 +961,7 @@ namespace _DiscDll
                 if (machDataCls.HostName != null)
                 {
                     queryBuilder.Append("UPPER(TCP.HostName) LIKE ?  AND ");
-                    parameters.Add (machDataCls.HostName);
+                    parameters.Add (machDataCls.HostName.ToUpper());
                 }
                 if (machDataCls.IpAddress != null)
                 {
@@ -992,7 +997,7 @@ namespace _DiscDll
                     string.Format("{0} = ? AND ", column) :
                     string.Format ("UPPER({0}) = ? AND ", column);
                 
-                parameters.Add (Value);
+                parameters.Add ((column == "Computer.DeviceId") ? Value : Value.ToUpper());
             }
             else if (Value == null && bExact)
                 clause = string.Format("{0} AND ", SqlNullClause (column));
