@@ -1975,20 +1975,27 @@ namespace _DiscDll
             // False keeps the device in the list; that includes every exception, which the empty
             // catch swallows.
             bool bNullDevice = false;
+            bool bOwned = false;
 
             try
             {
                 int iTimeOut = 5000;
                 // wait for the mutex to free or 5 seconds
-                g_Mutex.WaitOne( iTimeOut, true );
+                bOwned = g_Mutex.WaitOne( iTimeOut, true );
                 // The named mutex serializes this database call with any thread or process that
                 // opens a mutex of the same name.
                 bNullDevice = unmanagednodesapi.UpdateUnmanagedDeviceInformation( machinfo );
-                // release mutex so other threads can access
-                g_Mutex.ReleaseMutex();
             }
             catch
             {}
+            finally
+            {
+                // release mutex so other threads can access
+                if ( bOwned )
+                {
+                    g_Mutex.ReleaseMutex();
+                }
+            }
 
             return bNullDevice;
         }
@@ -2053,7 +2060,7 @@ namespace _DiscDll
                             // case-insensitive substring test. Example: keywords "PRINT" and "MFP"
                             // mark "Network Print Server" as a printer. Setting i to the length
                             // ends the loop at the first hit.
-                            if ( machinfo.strOSDescr.ToUpper().IndexOf( valuesReturned[i]) > -1 )
+                            if ( valuesReturned[i].Length > 0 && machinfo.strOSDescr.ToUpper().IndexOf( valuesReturned[i]) > -1 )
                             {
                                 machinfo.strDeviceType = IPUtil._MachineInfo.strPRNT;
                                 machinfo.nDeviceTypeId = IPUtil._MachineInfo.groupIdn_Printer;
@@ -2126,7 +2133,9 @@ namespace _DiscDll
                                     }
                                 }
                             }
+                            subkey.Close();
                         }
+                        regkey.Close();
                     }
                 }
                 catch
@@ -4383,6 +4392,7 @@ namespace _DiscDll
             // Without a usable nmap executable no scan is started.
             if ( !nmapper.haveValidExecutable )
             {
+                RefreshScanStatusUIPrepareNextScanningOperation(this.ProgressBar_MAX, 13);
                 return;
             }
             nmapIpSubnetLookup = new System.Collections.Generic.Dictionary<string,string>();
@@ -4988,7 +4998,7 @@ namespace _DiscDll
                     _AMTConfig.AMTDiscovery.NodeInfo[] discoveredNodes = null;
                     // get IP addresses from this subnet
                     System.Collections.ArrayList addresses = new System.Collections.ArrayList();
-                    for (string ip = this.GetNextTargetIP(); !string.Empty.Equals(ip); ip = this.GetNextTargetIP())
+                    for (string ip = this.CurrentScanOfSubnet.GetNextAddress(); !string.IsNullOrEmpty(ip); ip = this.CurrentScanOfSubnet.GetNextAddress())
                     {
                         addresses.Add(ip);
                     }
@@ -5361,7 +5371,7 @@ namespace _DiscDll
             for ( int i = 0 ,count = machineInfoList.Count; i < count; i ++)
             {
                 IPUtil._MachineInfo machinfo = (IPUtil._MachineInfo)machineInfoList[i];
-                if ( machinfo.strDeviceName.ToUpper() == name.ToUpper() )
+                if ( name.Length > 0 && machinfo.strDeviceName.ToUpper() == name.ToUpper() )
                 {
                     ScanController.MergeOSDecription( osdescr , bCOMP , ref machinfo);
                     bSame = true;
