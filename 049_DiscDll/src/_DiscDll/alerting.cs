@@ -53,9 +53,11 @@ namespace _DiscDll
 		}
 		private bool IsMachineCore()
 		{
-			CyviViaDatabase db = CyviViaDatabase.GetFresh();
-			// Compares the names case-insensitively by upper-casing both.
-			return ( db.CoreName.ToUpper() == System.Windows.Forms.SystemInformation.ComputerName.ToUpper() );
+			using (CyviViaDatabase db = CyviViaDatabase.GetFresh())
+			{
+				// Compares the names case-insensitively by upper-casing both.
+				return ( db.CoreName.ToUpper() == System.Windows.Forms.SystemInformation.ComputerName.ToUpper() );
+			}
 		}
 		/// <summary>
 		/// Off the core, num = 3 gives "-p NumberDevices=3" followed by the alert id and "1". On
@@ -75,11 +77,12 @@ namespace _DiscDll
 		{
 			try
 			{
-				Process proc = new Process();
+				using (Process proc = new Process())
+				{
 				proc.StartInfo.FileName = SharedFilesPath + "alert.exe";
 				proc.StartInfo.Arguments = CommandLine( num );
 				proc.StartInfo.UseShellExecute = false;
-				proc.StartInfo.RedirectStandardOutput = true;
+				proc.StartInfo.RedirectStandardOutput = false;
                 proc.StartInfo.CreateNoWindow = true;
 
 				// True means only that the process started; the method neither waits for it nor
@@ -91,6 +94,7 @@ namespace _DiscDll
 				}
 				else
 					RollingLog.Log( "UDD failed Process.Start for " + proc.StartInfo.FileName );
+				}
 			}
 			catch(Exception e)
 			{
