@@ -20,12 +20,16 @@ namespace CyviVia.ManagementSuite.FileReplBiz
     {
         /// <summary>
         /// The steps run in order, and the task ID comes from ScriptTask.Create; if the script
-        /// write failed, the task is still created with an empty script name.
+        /// write failed, an IOException is thrown and no task is created.
         /// </summary>
         public int CreateFileReplTask(int behaviorID, List<int> computers)
         {
             string screptcontent = GenerateScriptContent(behaviorID);
             string scriptname = CreateScript(screptcontent);
+            if (string.IsNullOrEmpty(scriptname))
+            {
+                throw new IOException("The deployment script could not be written.");
+            }
             return CreateRealTask(computers, scriptname);
         }
 
