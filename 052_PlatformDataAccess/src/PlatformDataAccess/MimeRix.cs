@@ -56,7 +56,7 @@ namespace PlatformDataAccess
 
 		public override int GetDeviceCount(string siteserverid, int platformtype)
 		{
-			int count = 1;
+			int count = 0;
 			string connectionString = GetDBConnectionString();
 			if (!String.IsNullOrEmpty(connectionString))
 			{
@@ -130,8 +130,17 @@ namespace PlatformDataAccess
 							{
 								if (dr.HasRows)
 								{
+									int index = 0;
 									while (dr.Read())
 									{
+										if (index++ < start)
+										{
+											continue;
+										}
+										if (devices.Count >= count)
+										{
+											break;
+										}
 										DeviceInfo dInfo = new DeviceInfo();
 										dInfo.DeviceId = dr.GetString(0);
 										dInfo.DeviceType = platformtype;
@@ -640,6 +649,7 @@ namespace PlatformDataAccess
 			}
 			catch (Exception ex)
 			{
+				cInfo = null;
 				LogException(NLog.LogLevel.Error, "GetConfigurationProfile Failed.", ex);
 			}
 
