@@ -159,8 +159,10 @@ namespace Mobile.WinUI.Commands
                 IMobileTreeListNode[] nodes = _services.GetTreeNodes(wceArgs).ToArray();
                 if (nodes.Length > 0)
                 {
-                    var dialog = new PoliciesForm(_services, nodes[0].Name);
-                    dialog.ShowDialog();
+                    using (var dialog = new PoliciesForm(_services, nodes[0].Name))
+                    {
+                        dialog.ShowDialog();
+                    }
                     _services.RefreshMobilePoliciesWindow();
                 }
             }
