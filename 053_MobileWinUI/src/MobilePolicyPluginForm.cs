@@ -260,7 +260,7 @@ namespace Mobile.WinUI
                 {
                     toolStripConfigsSplitButton.DropDown.Items.Add(_services.GetLocalizedString("ContextMenu_ViewSelmelinPayloads"), null, new EventHandler(toolStripConfigsSplitButton_ButtonClick));
                     handler = PAYLOADHANDLERS.General;
-                    toolStripConfigsSplitButton.Click += new EventHandler(toolStripConfigsSplitButton_ButtonClick);
+                    toolStripConfigsSplitButton.ButtonClick += new EventHandler(toolStripConfigsSplitButton_ButtonClick);
                 }
                 else
                 {
@@ -273,7 +273,7 @@ namespace Mobile.WinUI
                     // not.
                     if (handler == PAYLOADHANDLERS.ThinkPad)
                     {
-                        toolStripConfigsSplitButton.Click += new EventHandler(thinkSlateToolStripMenuItem_Click);
+                        toolStripConfigsSplitButton.ButtonClick += new EventHandler(thinkSlateToolStripMenuItem_Click);
                     }
                 }
             }
@@ -377,6 +377,7 @@ namespace Mobile.WinUI
             // the same pattern is used by the other toolbar dialogs.
             Policies.UserPoliciesForm userPolicyForm = new Policies.UserPoliciesForm(_services);
             userPolicyForm.ShowDialog(this);
+            userPolicyForm.Dispose();
             RefreshForm();
         }
 
@@ -384,6 +385,7 @@ namespace Mobile.WinUI
         {
             Policies.PoliciesForm policiesForm = new Policies.PoliciesForm(_services);
             policiesForm.ShowDialog(this);
+            policiesForm.Dispose();
             RefreshForm();
         }
 
@@ -391,6 +393,7 @@ namespace Mobile.WinUI
         {
             Policies.ConfigurationsForm configurationsForm = new Policies.ConfigurationsForm(_services);
             configurationsForm.ShowDialog(this);
+            configurationsForm.Dispose();
             RefreshForm();
         }
 
@@ -453,6 +456,7 @@ namespace Mobile.WinUI
         {
             Policies.Athena.AthenaContainerForm edForm = new Policies.Athena.AthenaContainerForm(_services);
             edForm.ShowDialog();
+            edForm.Dispose();
             RefreshForm();
             
         }
@@ -461,6 +465,7 @@ namespace Mobile.WinUI
         {
             Policies.ConfigurationsForm configurationsForm = new Policies.ConfigurationsForm(_services);
             configurationsForm.ShowDialog(this);
+            configurationsForm.Dispose();
             RefreshForm();
         }
 	}
