@@ -156,6 +156,7 @@ namespace Mobile.WinUI.Policies
 			// finished node back to OnNodesChanged.
 			_worker.DoWork += new DoWorkEventHandler(ReadEntryProperties);
 			_worker.ProgressChanged += new ProgressChangedEventHandler(ProgressChanged);
+			_worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(WorkerCompleted);
 		}
 
 		// I wish I could just do something like:
@@ -311,6 +312,8 @@ namespace Mobile.WinUI.Policies
 		private void ReadEntryProperties(object sender, DoWorkEventArgs e)
 		{
 			_workerDoneEvent.Reset();
+			try
+			{
 			// The DN-to-policy map is fetched once per run and fetched again only when
 			// _refreshDNCache is set.
 			Dictionary<string, int> dnToPolicy = _webService.GetDistinguishedNameToPolicyMap();
@@ -326,6 +329,7 @@ namespace Mobile.WinUI.Policies
 				// check after each item if a CancelWorkerThread() call is outstanding
 				if ( _worker.CancellationPending )
 				{
+					e.Cancel = true;
 					_workerDoneEvent.Set();
 					return;
 				}
@@ -383,7 +387,22 @@ namespace Mobile.WinUI.Policies
 					todo = _itemsToRead.Count;
 				}
 			}
-			_workerDoneEvent.Set();
+			}
+			finally
+			{
+				_workerDoneEvent.Set();
+			}
+		}
+
+		private void WorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			lock (_itemsToRead)
+			{
+				if ( e.Error == null && !e.Cancelled && !_worker.IsBusy && _itemsToRead.Count > 0 )
+				{
+					_worker.RunWorkerAsync();
+				}
+			}
 		}
 
 		private void ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -715,14 +734,16 @@ namespace Mobile.WinUI.Policies
 			{
 				// An empty DN binds to the domain root.
 				string path = "LDAP://" + _domainServer + (String.IsNullOrEmpty(startADNode.DistinguishedName) ? string.Empty : "/" + startADNode.DistinguishedName);
-				DirectoryEntry child = new DirectoryEntry(path, _userName, _decryptedPassword);
-				DirectorySearcher searcher = new DirectorySearcher(child);
-				string escapedText = EscapeLdapFilter(findText);
-				// For the text "ab", the filter is "(|(cn=*ab*)(dn=*ab*)(ou=*ab*))".
-				// DirectorySearcher searches the whole subtree by default, so any match below the
-				// start counts.
-				searcher.Filter = "(|(cn=*" + escapedText + "*)(dn=*" + escapedText + "*)(ou=*" + escapedText + "*))";
-				result = searcher.FindOne();	// positions to first matching child, at least for our purposes
+				using ( DirectoryEntry child = new DirectoryEntry(path, _userName, _decryptedPassword) )
+				using ( DirectorySearcher searcher = new DirectorySearcher(child) )
+				{
+					string escapedText = EscapeLdapFilter(findText);
+					// For the text "ab", the filter is "(|(cn=*ab*)(dn=*ab*)(ou=*ab*))".
+					// DirectorySearcher searches the whole subtree by default, so any match below the
+					// start counts.
+					searcher.Filter = "(|(cn=*" + escapedText + "*)(dn=*" + escapedText + "*)(ou=*" + escapedText + "*))";
+					result = searcher.FindOne();	// positions to first matching child, at least for our purposes
+				}
 			}
 			return result;
 		}
@@ -753,10 +774,10 @@ namespace Mobile.WinUI.Policies
 						searchResult = FindADObject( (ADTreeNodeData)node.Tag, searchFor );
 						if ( searchResult != null )
 						{
-							// This test is case-sensitive. When the sibling's own DN does not
+							// This test ignores case. When the sibling's own DN does not
 							// contain the text, the match is somewhere below it, so the search
 							// walks sequentially from that sibling.
-							if ( ((ADTreeNodeData)node.Tag).DistinguishedName.Contains(searchFor) )
+							if ( ((ADTreeNodeData)node.Tag).DistinguishedName.IndexOf(searchFor, StringComparison.OrdinalIgnoreCase) >= 0 )
 							{
 								result = GetPath((ADTreeNodeData)node.Tag);
 							}
@@ -792,11 +813,14 @@ namespace Mobile.WinUI.Policies
 							{
 								result = GetPath(nextNodeData);
 							}
-							if ( nextNode == stopAfterNode )
+							else if ( nextNode == stopAfterNode )
 							{
                                 throw new EncounteredStartAfter();
 							}
-							result = FindNextMatchAD(nextNode, stopAfterNode, searchFor);
+							else
+							{
+								result = FindNextMatchAD(nextNode, stopAfterNode, searchFor);
+							}
 						}
 					}
 				}
