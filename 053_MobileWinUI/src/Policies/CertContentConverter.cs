@@ -98,7 +98,7 @@ namespace Mobile.WinUI.Policies
                 byte[] data = null;
                 // FileMode.Open requires the chosen file to exist. The using block closes the file
                 // after the single ReadBytes call reads its whole length.
-                using (System.IO.FileStream sourceStream = new System.IO.FileStream(openFileDialog.FileName, System.IO.FileMode.Open))
+                using (System.IO.FileStream sourceStream = new System.IO.FileStream(openFileDialog.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
                     System.IO.BinaryReader source = new System.IO.BinaryReader(sourceStream);
                     // Convert.ToInt32 throws OverflowException for a file longer than
