@@ -133,7 +133,7 @@ namespace Mobile.WinUI.Policies
                             configPair.Value.UserCertificate = null;
                             configsToModify.Add(new KeyValuePair<int, DeviceConfig>(configPair.Key, configPair.Value));
                         }
-                        else if (configPair.Value.CACertificate != null
+                        if (configPair.Value.CACertificate != null
                             && configPair.Value.CACertificate.ChosenIndex == configToDelete)
                         {
                             configPair.Value.CACertificate = null;
@@ -152,7 +152,7 @@ namespace Mobile.WinUI.Policies
                             configPair.Value.CredentialsInfo.UserCertificateIndex = -1;
                             configsToModify.Add(new KeyValuePair<int, DeviceConfig>(configPair.Key, configPair.Value));
                         }
-                        else if (configPair.Value.CredentialsInfo.CACertificateIndex == configToDelete)
+                        if (configPair.Value.CredentialsInfo.CACertificateIndex == configToDelete)
                         {
                             configPair.Value.CredentialsInfo.CACertificateIndex = -1;
                             configsToModify.Add(new KeyValuePair<int, DeviceConfig>(configPair.Key, configPair.Value));
@@ -164,6 +164,38 @@ namespace Mobile.WinUI.Policies
             // Also returns true, with an empty list, when no config referenced the certificate and
             // no prompt was shown.
             return true;
+        }
+
+        /// <summary>
+        /// Clears every certificate reference in config that points at one of the given IDs.
+        /// </summary>
+        private static void ClearCertReferences(DeviceConfig config, List<object> configIDs)
+        {
+            var l2tp = config as L2TP_IPSecCRTConfig;
+            if (l2tp != null)
+            {
+                if (l2tp.UserCertificate != null && configIDs.Contains(l2tp.UserCertificate.ChosenIndex))
+                {
+                    l2tp.UserCertificate = null;
+                }
+                if (l2tp.CACertificate != null && configIDs.Contains(l2tp.CACertificate.ChosenIndex))
+                {
+                    l2tp.CACertificate = null;
+                }
+            }
+
+            var w8021x = config as W8021xConfig;
+            if (w8021x != null && w8021x.CredentialsInfo != null)
+            {
+                if (configIDs.Contains(w8021x.CredentialsInfo.UserCertificateIndex))
+                {
+                    w8021x.CredentialsInfo.UserCertificateIndex = -1;
+                }
+                if (configIDs.Contains(w8021x.CredentialsInfo.CACertificateIndex))
+                {
+                    w8021x.CredentialsInfo.CACertificateIndex = -1;
+                }
+            }
         }
 
         /// <summary>
@@ -325,7 +357,7 @@ namespace Mobile.WinUI.Policies
                             // in it is also being deleted, which includes a policy left with no
                             // entries. Example: policy {A, B} while deleting {A, B} is offered
                             // after A's pass, because B remains and B is in the list.
-                            foreach (int id in policy.ConfigurationIDs)
+                            foreach (var id in policy.ConfigurationIDs)
                             {
                                 if (!configIDs.Contains(id))
                                 {
@@ -364,6 +396,7 @@ namespace Mobile.WinUI.Policies
             // then policies, then the empty-policy dialog runs, and the configs are deleted last.
             foreach (var configPair in certificateConfigsToModify)
             {
+                ClearCertReferences(configPair.Value, configIDs);
                 _webService.OverwriteDeviceConfig(configPair.Key, configPair.Value);
             }
 
