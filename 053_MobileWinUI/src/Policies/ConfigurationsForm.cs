@@ -30,6 +30,8 @@ namespace Mobile.WinUI.Policies
 
         private System.ComponentModel.IContainer components;
 
+        private static bool _typesRegistered;
+
         private Label label1;
         private Button addBtn;
         private Button renameBtn;
@@ -41,7 +43,7 @@ namespace Mobile.WinUI.Policies
 
         /// <summary>
         /// Shared by both constructors, which differ only in the name to select; the registrations
-        /// run again each time a form is constructed.
+        /// run only for the first form constructed.
         /// </summary>
         private void Initialize(Framework.IMobileServices services, string selectedConfig)
         {
@@ -56,6 +58,10 @@ namespace Mobile.WinUI.Policies
             // these attributes static. By invoking AddAttribute with an instance of
             // attribute type, the attributes will belong to the local type descriptor
             // rather than the global type descriptor for the specified type.
+
+            if (_typesRegistered)
+                return;
+            _typesRegistered = true;
 
             TypeDescriptor.AddAttributes(typeof(Base64CertificateData),
                 new EditorAttribute(typeof(UICertificateDataEditor), typeof(UITypeEditor)),
@@ -218,7 +224,7 @@ namespace Mobile.WinUI.Policies
         {
             try
             {
-                NewConfigForm form = new NewConfigForm(_services);
+                using (NewConfigForm form = new NewConfigForm(_services))
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
                     // The new item carries the prototype it was created from, so selecting it
