@@ -64,20 +64,20 @@ namespace Mobile.WinUI.Policies
             return true;
         }
         /// <summary>
-        /// This checks only that each src item occurs somewhere in dest, so ["A","A","B"] and
-        /// ["A","B","B"] compare as equal. The inner scan over dest continues after a match.
+        /// This checks that each src item occurs as often in dest as in src, so ["A","A","B"] and
+        /// ["A","B","B"] compare as unequal. The inner scan over dest continues after a match.
         /// </summary>
         static private bool IsEqualStringList(String[] src, String[] dest)
         {
             foreach(string tempItem in src)
             {
-                bool found = false;
+                int found = 0;
                 foreach(string tempCopy in dest)
                 {
                     if(tempItem.Equals(tempCopy))
-                        found = true;
+                        found++;
                 }
-                if(!found)
+                if(found != src.Count(s => tempItem.Equals(s)))
                     return false;
             }
             return true;
