@@ -582,6 +582,7 @@ namespace Mobile.WinUI.Policies
         {
             if (_initialized)
             {
+                PolicyListBoxItem addedToPolicyItem = null;
                 try
                 {
                     PolicyListBoxItem selectedPolicyItem = (PolicyListBoxItem)policiesLB.SelectedItem;
@@ -669,6 +670,7 @@ namespace Mobile.WinUI.Policies
                             // The cached policy is edited in place and then sent whole, so the
                             // list item and the stored policy hold the same IDs.
                             selectedPolicyItem.Policy.ConfigurationIDs.Add(e.Item.Tag);
+                            addedToPolicyItem = selectedPolicyItem;
                         }
                         else
                         {
@@ -683,6 +685,10 @@ namespace Mobile.WinUI.Policies
                     // On failure the tick is reverted with _initialized cleared, so the revert
                     // does not re-enter this handler and send another write; the flag is then put
                     // back as it was.
+                    if (addedToPolicyItem != null)
+                    {
+                        addedToPolicyItem.Policy.ConfigurationIDs.Remove(e.Item.Tag);
+                    }
                     bool wasInitialized = _initialized;
                     _initialized = false;
                     e.Item.Checked = !e.Item.Checked;
