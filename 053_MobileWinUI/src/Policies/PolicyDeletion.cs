@@ -124,12 +124,12 @@ namespace Mobile.WinUI.Policies
                 }
             }
 
-            // Example: IDs {3, 5, 7} with only 5 in use; 5 is deleted by name, which prompts
+            // Example: IDs {3, 5, 7} with only 5 in use; 5 is deleted by ID, which prompts
             // through DeletePolicy(int), then {3, 7} recurse, find nothing in use and are deleted;
             // declining returns false with none deleted.
             if (policyNamesInUse.Count == 1)
             {
-                if (DeletePolicy(policyNamesInUse.First()))
+                if (DeletePolicy(defaultPolicyID))
                 {
                     var adjustedPolicies = new List<int>();
 
