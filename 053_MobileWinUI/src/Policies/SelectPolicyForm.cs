@@ -98,8 +98,10 @@ namespace Mobile.WinUI.Policies
 
         private void policyMgrBtn_Click(object sender, EventArgs e)
         {
-            var policyDialog = new PoliciesForm(_services);
-            policyDialog.ShowDialog(this);
+            using (var policyDialog = new PoliciesForm(_services))
+            {
+                policyDialog.ShowDialog(this);
+            }
             // The argument is evaluated before RefreshComboBox clears the items, so the old
             // selection's name survives to pick it again. A policy renamed in the dialog matches
             // nothing, so selection falls back to the first item.
