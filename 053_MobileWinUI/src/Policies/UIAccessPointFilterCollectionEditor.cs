@@ -48,9 +48,11 @@ namespace Mobile.WinUI.Policies
                     filterCollection = new AccessPointFilterCollection();
                     filterCollection.Filters = dialog.Filters;
                 }
+                dialog.Dispose();
                 return filterCollection;
             }
             // Cancel returns the value passed in, unchanged.
+            dialog.Dispose();
             return value;
         }
     }
