@@ -22,7 +22,8 @@ namespace Mobile.WinUI.Policies
         System.IServiceProvider provider,
         object value)
         {
-            ProxyInfoForm proxyInfoForm = new ProxyInfoForm();
+            using (ProxyInfoForm proxyInfoForm = new ProxyInfoForm())
+            {
             if (value != null)
             {
                 // A non-null value must be a W8021xConfig.Proxy; any other type throws
@@ -44,6 +45,7 @@ namespace Mobile.WinUI.Policies
                 // Handing back the incoming value means closing the form without OK leaves the
                 // property as it was.
                 return value;
+            }
             }
         }
     }
