@@ -22,10 +22,12 @@ namespace Mobile.WinUI.Policies
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             // The current value is not handed to the dialog.
-            CertLocationForm dialog = new CertLocationForm();
-            if (dialog.ShowDialog() == DialogResult.OK)
+            using (CertLocationForm dialog = new CertLocationForm())
             {
-                return dialog.CertLocationData;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    return dialog.CertLocationData;
+                }
             }
             return value;
         }
