@@ -376,6 +376,7 @@ namespace Mobile.WinUI.Policies
                 policyMgr = new PoliciesForm(_services, nodeData.PolicyName);
             }
             policyMgr.ShowDialog(this);
+            policyMgr.Dispose();
             // Policies may have been renamed or deleted in the dialog, so the whole model is
             // rebuilt for the current server rather than refreshed per node.
             ComboBoxItem domain = (ComboBoxItem)domainServerCB.SelectedItem;
@@ -429,15 +430,17 @@ namespace Mobile.WinUI.Policies
         /// </summary>
         private void ChangePolicy(ADTreeNodeData node)
         {
-            SelectPolicyForm assignPolicy = new SelectPolicyForm(node.PolicyName, _services);
-            assignPolicy.ShowDialog(this);
-            if (assignPolicy.DialogResult == DialogResult.OK)
+            using (SelectPolicyForm assignPolicy = new SelectPolicyForm(node.PolicyName, _services))
             {
-                _webService.SetADEntryPolicy(new ADEntry(node._data.DomainServer, node.DistinguishedName, node.Name, node._data.EntryType), assignPolicy.SelectedPolicy);
-                ADBrowserModel model = (ADBrowserModel)treeView.Model;
-                // Called after the server write so that the refreshed policy and inherited values
-                // come from the stored assignment.
-                model.RefreshPolicyEvaluations(node);
+                assignPolicy.ShowDialog(this);
+                if (assignPolicy.DialogResult == DialogResult.OK)
+                {
+                    _webService.SetADEntryPolicy(new ADEntry(node._data.DomainServer, node.DistinguishedName, node.Name, node._data.EntryType), assignPolicy.SelectedPolicy);
+                    ADBrowserModel model = (ADBrowserModel)treeView.Model;
+                    // Called after the server write so that the refreshed policy and inherited values
+                    // come from the stored assignment.
+                    model.RefreshPolicyEvaluations(node);
+                }
             }
         }
 
@@ -476,8 +479,10 @@ namespace Mobile.WinUI.Policies
         /// </summary>
         private void ManageDirs(IWin32Window owner)
         {
-            CyviVia.DirectoryService.UI.DirectoryManager dirManager = new CyviVia.DirectoryService.UI.DirectoryManager();
-            dirManager.ShowDialog(owner);
+            using (CyviVia.DirectoryService.UI.DirectoryManager dirManager = new CyviVia.DirectoryService.UI.DirectoryManager())
+            {
+                dirManager.ShowDialog(owner);
+            }
             ResetDirs();
         }
         private void manageDirBtn_Click(object sender, EventArgs e)
@@ -645,7 +650,7 @@ namespace Mobile.WinUI.Policies
 
                             if (mbresult == DialogResult.Yes)
                             {
-                                FindNextImpl(this.treeView.AllNodes.First<TreeNodeAdv>(), data.workerThreadData.startAfterNode);
+                                FindNextImpl(null, data.workerThreadData.startAfterNode);
                             }
                         }
                         else
