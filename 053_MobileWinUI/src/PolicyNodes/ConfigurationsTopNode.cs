@@ -113,8 +113,8 @@ namespace Mobile.WinUI.PolicyNodes
                 nodel = _services.GetTreeNodes(we);
                 if (nodel.Length > 0)
                 {
-                    Policies.Athena.AthenaContainerForm edForm = new Policies.Athena.AthenaContainerForm(_services);
-                    edForm.ShowDialog();
+                    using (Policies.Athena.AthenaContainerForm edForm = new Policies.Athena.AthenaContainerForm(_services))
+                        edForm.ShowDialog();
                 }
             }
         }
@@ -131,8 +131,8 @@ namespace Mobile.WinUI.PolicyNodes
                 {
                     // Only the first resolved node's Name is passed to the dialog; any further
                     // selected nodes are ignored.
-                    Policies.ConfigurationsForm edForm = new Policies.ConfigurationsForm(_services, nodel[0].Name);
-                    edForm.ShowDialog();
+                    using (Policies.ConfigurationsForm edForm = new Policies.ConfigurationsForm(_services, nodel[0].Name))
+                        edForm.ShowDialog();
                 }
             }
 
