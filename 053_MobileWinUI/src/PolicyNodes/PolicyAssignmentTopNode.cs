@@ -101,8 +101,10 @@ namespace Mobile.WinUI.PolicyNodes
                 IMobileTreeListNode[] nodes = _services.GetTreeNodes(args);
                 if (nodes.Length > 0)
                 {
-                    UserPoliciesForm form = new UserPoliciesForm(_services);
-                    form.ShowDialog();
+                    using (UserPoliciesForm form = new UserPoliciesForm(_services))
+                    {
+                        form.ShowDialog();
+                    }
                 }
             }
         }
