@@ -104,9 +104,8 @@ namespace Mobile.WinUI.Settings
         {
             if (this.Dirty)
             {
-                // The user name and password are passed exactly as typed; OnTest trims the user
-                // name, but this call does not.
-                _services.GetMobileWSInstance().StoreExchange2007Credentials(_userNameTextBox.Text, _passwordTextBox.Text);
+                // The user name is trimmed as in OnTest; the password is passed exactly as typed.
+                _services.GetMobileWSInstance().StoreExchange2007Credentials(_userNameTextBox.Text.Trim(), _passwordTextBox.Text);
             }
             // This runs even when nothing was saved, so the handler always hears a false state
             // after a save.
