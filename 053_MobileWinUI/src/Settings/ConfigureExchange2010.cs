@@ -10,6 +10,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -387,9 +388,9 @@ namespace Mobile.WinUI.Settings
                 // afterwards.
                 _blockType = _webService.GetBlockType();
                _grandFatherSetting = _webService.GetGrandfather();
-               // Only the exact strings true or Done check the box; Done also disables it so the
-               // setting cannot be changed here.
-               grandfatherChk.Checked = _grandFatherSetting.Equals("true") || _grandFatherSetting.Equals("Done");
+               // Only true (in any case) or the exact string Done check the box; Done also disables
+               // it so the setting cannot be changed here.
+               grandfatherChk.Checked = _grandFatherSetting.Equals("true", StringComparison.OrdinalIgnoreCase) || _grandFatherSetting.Equals("Done");
                grandfatherChk.Enabled = !_grandFatherSetting.Equals("Done");
                _mdmServer = _webService.GetMDMServer();
 
@@ -586,10 +587,11 @@ namespace Mobile.WinUI.Settings
            if (!allAllowRBtn.Checked && allAllowRBtn.Enabled && _deviceRules != null)
            {
 
-                //alpahbatize the grid using the SortedList
-                var sorted = new SortedList<string, ActiveSyncDeviceTypeAccessData>();
+                //alpahbatize the grid using a stable sort by key
+                var keyed = new List<KeyValuePair<string, ActiveSyncDeviceTypeAccessData>>();
                 foreach (var item in _deviceRules.DeviceTypeRules)
-                    sorted.Add(Column == DeviceTypeColumns.Name ? item.Name : item.Description + item.Name, item);
+                    keyed.Add(new KeyValuePair<string, ActiveSyncDeviceTypeAccessData>(Column == DeviceTypeColumns.Name ? item.Name : item.Description + item.Name, item));
+                var sorted = keyed.OrderBy(p => p.Key).ToList();
 
                 // Refills the same list instance in key order, so both the grid and the list
                 // OnSave sends see the sorted entries.
