@@ -42,6 +42,11 @@ namespace Mobile.WinUI.Settings
         /// </summary>
         private List<Credentials> m_badCredentials;
 
+        /// <summary>
+        /// True from a start click until its credential check has re-enabled the button.
+        /// </summary>
+        private volatile bool _checkRunning;
+
         #region IMobileConfigurationPage
 
         public TreeNode Node
@@ -492,7 +497,10 @@ namespace Mobile.WinUI.Settings
             // check ends; locking the button matches the lock taken in startDiscoveryBtn_Click.
             lock (startDiscoveryBtn)
             {
-                startDiscoveryBtn.Enabled = true;
+                if (startDiscoveryBtn.IsHandleCreated)
+                    startDiscoveryBtn.BeginInvoke((MethodInvoker)delegate { _checkRunning = false; startDiscoveryBtn.Enabled = true; });
+                else
+                    _checkRunning = false;
             }
         }
 
@@ -502,6 +510,7 @@ namespace Mobile.WinUI.Settings
             {
                 // The button stays disabled until displayBadCredentials finishes, which blocks
                 // repeated starts while a check is running.
+                _checkRunning = true;
                 startDiscoveryBtn.Enabled = false;
             }
 
@@ -537,7 +546,7 @@ namespace Mobile.WinUI.Settings
             else
             {
                 textBoxMessage.Text = "";
-                startDiscoveryBtn.Enabled = true; 
+                startDiscoveryBtn.Enabled = !_checkRunning;
             }
         }
 
