@@ -138,7 +138,7 @@ namespace Mobile.WinUI.Settings
             descriptionTB.Text = _enrollmentSettings.Description;
             organizationTB.Text = _enrollmentSettings.Organization;
             // When no subject is stored, the box shows a localized prompt that is not copied into
-            // _enrollmentSettings, but OnSave saves whatever text the box then holds.
+            // _enrollmentSettings; OnSave saves an empty subject while the box still holds it.
             pushCertSubjectTB.Text = string.IsNullOrEmpty(_enrollmentSettings.PushCertSubject)
                 ? _services.GetLocalizedString("IOS_Enrollment_Default_PushCertPrompt")
                 : _enrollmentSettings.PushCertSubject;
@@ -246,7 +246,7 @@ namespace Mobile.WinUI.Settings
                               Name = profileNameTB.Text,
                               Description = descriptionTB.Text,
                               Organization = organizationTB.Text,
-                              PushCertSubject = pushCertSubjectTB.Text,
+                              PushCertSubject = pushCertSubjectTB.Text == _services.GetLocalizedString("IOS_Enrollment_Default_PushCertPrompt") ? String.Empty : pushCertSubjectTB.Text,
                               UseDevAPNS = developmentChk.Checked,
                               CryptoCredentialUUID = cryptoCredentialCB.SelectedIndex != -1 ? (cryptoCredentialCB.SelectedItem as PayloadInfo).UUID : String.Empty,
                               Payloads = new List<GeneralDeviceConfigInfo>()
@@ -368,6 +368,7 @@ namespace Mobile.WinUI.Settings
         {
             Mobile.WinUI.Policies.Athena.AthenaContainerForm AthenaForm = new Mobile.WinUI.Policies.Athena.AthenaContainerForm(_services);
             AthenaForm.ShowDialog();
+            AthenaForm.Dispose();
             _services.GetMobileWSInstance().CheckupOnSelmelin();
             Configure_Dialog.DirtyHandler oldDirtyHand = _dirtyHandler;
             this._initialized = false;
