@@ -48,8 +48,8 @@ namespace Mobile.WinUI.Settings
         /// </summary>
         bool _dirty;
         /// <summary>
-        /// False until the first SetupData, so UpdateUI ignores the change events fired while the
-        /// controls are first filled.
+        /// False until SetupData has filled the controls, so UpdateUI ignores the change events
+        /// fired while they are filled.
         /// </summary>
         bool _initialized;
         Configure_Dialog.DirtyHandler _dirtyHandler;
@@ -88,6 +88,7 @@ namespace Mobile.WinUI.Settings
         public ConfigureiOSSettings( )
         {
             InitializeComponent( );
+            rootCertCB.SelectedIndexChanged += rootCertCB_Click;
         }
         #endregion
 
@@ -202,6 +203,7 @@ namespace Mobile.WinUI.Settings
             signCertCB.Items.Clear( );
             encryptCertCB.Items.Clear( );
             rootCertCB.Items.Clear( );
+            _initialized = false;
 
 
 
@@ -369,8 +371,8 @@ namespace Mobile.WinUI.Settings
 
 
         /// <summary>
-        /// The root certificate box is wired to Click, not SelectedIndexChanged, so opening it
-        /// counts as an edit.
+        /// The root certificate box is wired to Click and to SelectedIndexChanged, so opening it
+        /// or changing its selection counts as an edit.
         /// </summary>
         private void rootCertCB_Click(object sender, EventArgs e)
         {
@@ -387,6 +389,7 @@ namespace Mobile.WinUI.Settings
         {
             AthenaContainerForm af = new AthenaContainerForm( _services );
             af.ShowDialog( );
+            af.Dispose( );
 
             // we now need to refresh
             _services.GetMobileWSInstance( ).CheckupOnSelmelin( );
