@@ -355,6 +355,14 @@ namespace Mobile.WinUI.UserTree
                     s.WriteObject(m, post);
                     // ToArray holds exactly the bytes written, so the whole JSON text is decoded.
                     string jsonString = Encoding.UTF8.GetString(m.ToArray(), 0, (int)m.Length);
+                    c.UploadStringCompleted += (o, args) =>
+                    {
+                        if (args.Error != null)
+                        {
+                            MessageBox.Show(args.Error.Message);
+                            _log.FatalFormat("Executing a right click {1} option failed for device {2} : {0}", args.Error.ToString(), m_itemContext, deviceIdentity);
+                        }
+                    };
                     c.UploadStringAsync(new Uri(uri), jsonString);
                 }
                 catch (System.Exception x)
@@ -404,12 +412,14 @@ namespace Mobile.WinUI.UserTree
                 string uri = string.Format("{0}/GetRightClickMenu?deviceId={1}", MDMDeviceCommandServer.GetMDMCommandServer(deviceIdentity), deviceIdentity);
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
                 request.Method = "GET";
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                Stream resStream = response.GetResponseStream();
-                DataContractJsonSerializer mySer = new DataContractJsonSerializer(typeof(Dictionary<string, KeyValuePair<int, bool>>));
-                JsonParse = mySer.ReadObject(resStream) as Dictionary<string, KeyValuePair<int, bool>>;
-                resStream.Close();
-                response.Close();
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (Stream resStream = response.GetResponseStream())
+                {
+                    DataContractJsonSerializer mySer = new DataContractJsonSerializer(typeof(Dictionary<string, KeyValuePair<int, bool>>));
+                    JsonParse = mySer.ReadObject(resStream) as Dictionary<string, KeyValuePair<int, bool>>;
+                    resStream.Close();
+                    response.Close();
+                }
             }
             catch (System.Exception x)
             {
