@@ -62,9 +62,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 				// Lazy load: when the cache is null, every visible delivery method of every type
 				// is read from the database into one flat list. Setting the property to null
 				// forces a reload on the next read.
-				if (_dmCache == null)
+				List<DeliveryMethod> cache = _dmCache;
+				if (cache == null)
 				{
-                    _dmCache = new List<DeliveryMethod>();
+                    cache = new List<DeliveryMethod>();
 
                     DeliveryMethodTypes[] dmTypes = DeliveryMethodTypes.GetTypes(Data.DB.db.ConnectionString);
                     foreach (DeliveryMethodTypes dmt in dmTypes)
@@ -75,11 +76,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 						
 						foreach (DeliveryMethod dm in dmt.GetMethods())
 						{
-                            _dmCache.Add(dm);
+                            cache.Add(dm);
 						}
 					}
+					_dmCache = cache;
 				}
-				return _dmCache;
+				return cache;
 			}
             set
             {
@@ -582,7 +584,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 				" T.REMOTE_OBJECT_HASH, T.REMOTE_OBJECT_NAME, ? as TASK_NAME" +
 				" from DelegatedLDAPTargets LD, DelegatedTask T " +
 				" where LD.APM_POLICY_USERS_IDN in ({0}) and T.DelegatedTask_IDN = LD.DelegatedTask_IDN and T.TaskStatus = ? " +
-				" and (T.LimitByAllowedMachines = 0 or T.DelegatedTask_IDN in ( " +
+				" and (T.LimitByAllowedMachines = 0 or T.LimitByAllowedMachines is null or T.DelegatedTask_IDN in ( " +
 					" select DelegatedTask_IDN " +
 					" from DelegatedAllowedMachines " +
 					" where COMPUTER_IDN = " + computerId + ")) ";
