@@ -61,7 +61,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 				}
 				commandLine = cmdLineGetter.GetCommandLineByVersion(database, taskId, versionOfCommandLine);
 
-				if ( SWDVersions.NO_VERSION == versionOfCommandLine )
+				if ( !String.IsNullOrEmpty(commandLine) || SWDVersions.NO_VERSION == versionOfCommandLine )
 				{
 					break;
 				}
