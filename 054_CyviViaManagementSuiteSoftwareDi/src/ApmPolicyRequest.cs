@@ -144,11 +144,17 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 			using ( DatabaseAccessor accessor = DatabaseAccessor.GetInstance() )
 			{
 				accessor.Access();
-				int computerId = FindComputer(DB.db, inventoryId);
+				try
+				{
+					int computerId = FindComputer(DB.db, inventoryId);
 
-				GetMachinePolicies(DB.db, computerId, inventoryId);
-				GetLdapPolicies(DB.db, computerId, ldapUser, ldapUserGroups, ldapMachine, ldapMachineGroups);
-				accessor.Release();
+					GetMachinePolicies(DB.db, computerId, inventoryId);
+					GetLdapPolicies(DB.db, computerId, ldapUser, ldapUserGroups, ldapMachine, ldapMachineGroups);
+				}
+				finally
+				{
+					accessor.Release();
+				}
 			}
 
 			return (RemoteOperationInformation[])_remoteOperations.ToArray(typeof(RemoteOperationInformation));
