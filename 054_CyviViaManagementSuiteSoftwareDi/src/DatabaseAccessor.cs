@@ -10,8 +10,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 		{
 			if (null == _accessSemaphore)
 			{
-				_accessSemaphore = new Semaphore(0, 5);
-				_accessSemaphore.Release(5);
+				Semaphore semaphore = new Semaphore(0, 5);
+				semaphore.Release(5);
+				if (null != Interlocked.CompareExchange(ref _accessSemaphore, semaphore, null))
+					semaphore.Close();
 			}
 		}
 
