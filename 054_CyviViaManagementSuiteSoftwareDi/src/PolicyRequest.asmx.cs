@@ -119,10 +119,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.ApmService
 		{
 			byte[] nonce = new byte[RandomNonceBytes];
 
-			System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create();
-
-			// Fill the buffer with the generated data
-			rng.GetBytes( nonce );
+			using ( System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create() )
+			{
+				// Fill the buffer with the generated data
+				rng.GetBytes( nonce );
+			}
 
 			return Convert.ToBase64String(nonce);
 		}
