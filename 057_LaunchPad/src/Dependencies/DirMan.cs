@@ -117,7 +117,16 @@ namespace LaunchPad.Dependencies
                         DirectorySearcher searcher = new DirectorySearcher(ldapServer) { Filter = filter };
                         // FindOne returns the first match or null; null falls through to the next
                         // server.
-                        SearchResult result = searcher.FindOne();
+                        SearchResult result;
+                        try
+                        {
+                            result = searcher.FindOne();
+                        }
+                        finally
+                        {
+                            searcher.Dispose();
+                            ldapServer.Dispose();
+                        }
                         if (result != null)
                         {
                             var distinguishedName = (string)result.Properties["distinguishedname"][0];
@@ -225,6 +234,8 @@ namespace LaunchPad.Dependencies
             }
             catch (DirectoryServicesCOMException e)
             {
+                userDirectoryEntry.Close();
+                userDirectoryEntry.Dispose();
                 // Bad chars in the user account, go to the next one
                 if (e.ErrorCode == unchecked((int)0x80072030))
                 {
