@@ -136,7 +136,8 @@ namespace ObtainAuthToken
             try
             {
                 //create local machine key
-                RegistryKey key = Registry.LocalMachine.CreateSubKey(regkey, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(regkey, RegistryKeyPermissionCheck.ReadWriteSubTree))
+                {
                 // The value is named after the e-mail address, so storing a second account under
                 // the same path keeps the first account's token. The default value then switches
                 // to the newer address.
@@ -144,6 +145,7 @@ namespace ObtainAuthToken
                 
                 //set the default value to the username that we're connecting with
                 key.SetValue("", emailAddress, RegistryValueKind.String);
+                }
             }
             catch (Exception ex)
             {
@@ -197,7 +199,8 @@ namespace ObtainAuthToken
                 googleAuthStream.Close();
 
                 //Get the response from Google for the Auth Token Request POST
-                WebResponse wrResponse = wrGoogleAuth.GetResponse(); //this is the status from google on our auth token request...
+                using (WebResponse wrResponse = wrGoogleAuth.GetResponse()) //this is the status from google on our auth token request...
+                {
 
                 //If the response for the auth token request was good(200), download response stream
                 if (((HttpWebResponse)wrResponse).StatusCode.Equals(HttpStatusCode.OK))
@@ -233,6 +236,7 @@ namespace ObtainAuthToken
 
                 //Close the WebResponses
                 wrResponse.Close();
+                }
 
                 #endregion
             }//end try
@@ -290,7 +294,8 @@ namespace ObtainAuthToken
             {
                 //clean up regkey for PowerShell
                 regKey = regKey.Trim(@"\".ToCharArray());
-                if (regKey.ToLower().Contains("hklm") || regKey.ToLower().Contains("hkey_local_machine"))
+                string hive = regKey.Split('\\')[0].ToLower();
+                if (hive.Contains("hklm") || hive.Contains("hkey_local_machine"))
                 {
                     int idx = regKey.IndexOf('\\');
                     // When the hive name has no backslash after it, as in "HKLM", IndexOf gives -1
