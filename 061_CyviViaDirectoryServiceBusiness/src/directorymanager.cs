@@ -384,10 +384,11 @@ namespace CyviVia.DirectoryService.Business
             bool result = false;
             try
             {
-                PrincipalContext ctx = new PrincipalContext(ContextType.Domain, url, userName, password);
-
-                Principal.FindByIdentity(ctx, IdentityType.SamAccountName, userName);
-                result = true;
+                using (PrincipalContext ctx = new PrincipalContext(ContextType.Domain, url, userName, password))
+                {
+                    Principal.FindByIdentity(ctx, IdentityType.SamAccountName, userName);
+                    result = true;
+                }
             }
             catch (Exception ex)
             {
@@ -1536,6 +1537,7 @@ namespace CyviVia.DirectoryService.Business
                         apmServerIdn = lds.id;
                         return p;
                     }
+                    context.Dispose();
                 }
                 catch (Exception ex)
                 {
