@@ -62,9 +62,10 @@ namespace CyviVia.ManagementSuite.PatchManagement
 			TaskSettingsBase objTaskSettings = TaskSettings.InterpretTaskSettings( strConfig );
 			_strCmdLine = objTaskSettings.GetCommandLine();
 			int numThreads = DEFAULT_THREADS;
+			RegistryKey rkMSS = null;
 			try
 			{
-				RegistryKey rkMSS = Registry.LocalMachine.OpenSubKey( "Software\\CyviVia\\ManagementSuite", false );
+				rkMSS = Registry.LocalMachine.OpenSubKey( "Software\\CyviVia\\ManagementSuite", false );
 				// Out-of-range values fall back to the default rather than being clamped, and a
 				// small job never gets more threads than machines. For example, 300 becomes 180, 0
 				// becomes 180, and 180 with 50 machines becomes 50.
@@ -81,6 +82,11 @@ namespace CyviVia.ManagementSuite.PatchManagement
 			}
 			catch
 			{
+			}
+			finally
+			{
+				if (rkMSS != null)
+					rkMSS.Close();
 			}
 
 			return true;
