@@ -287,6 +287,7 @@ namespace CyviVia.DataServices
                             // returned even if it is empty too.
                             if (EmptyKey(key))
                             {
+                                if (key != null) { key.Close(); }
                                 Log.Debug(string.Format("Trying the x32 registry: {0}{1}", RootRegistryKey, which_connection));
                                 key = remote.OpenSubKey(RootRegistryKey + which_connection);
                             }
@@ -522,6 +523,7 @@ namespace CyviVia.DataServices
 
                 isRollup = ((key.GetValue("Rollup") != null) && ((int)key.GetValue("Rollup") == 1));
                 Log.Debug(string.Format("isRollup = {0}", isRollup.ToString()));
+                key.Close();
 			}
         }
 
