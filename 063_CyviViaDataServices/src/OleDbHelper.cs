@@ -1577,7 +1577,7 @@ namespace CyviVia.DataServices
 			{
 				if (0 < columna.Length)
 				{
-					columna += ",";
+					columna += " AND ";
 				}
 				columna += parameter.ParameterName + " = ?";
 			}
@@ -1710,12 +1710,12 @@ namespace CyviVia.DataServices
 
             if (this.IsOracle)
             {
-                return ExecuteScalar(transaction, commandType, String.Format("SELECT {0}SEQ.CURRVAL FROM DUAL", tableName), commandParameters);
+                return ExecuteScalar(transaction, CommandType.Text, String.Format("SELECT {0}SEQ.CURRVAL FROM DUAL", tableName), (object[]) null);
             }
             else
             {
                 // Query the identity of that insert operation...
-                return ExecuteScalar(transaction, commandType, "SELECT @@IDENTITY", commandParameters);
+                return ExecuteScalar(transaction, CommandType.Text, "SELECT @@IDENTITY", (object[]) null);
             }
 		}
 
