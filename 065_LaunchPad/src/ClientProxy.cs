@@ -60,7 +60,7 @@ namespace LaunchPad
 				var credentialCache = new CredentialCache() { { uri, "NTLM", credential } };
 				request.Credentials = credentialCache;
 
-				ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
+				request.ServerCertificateValidationCallback = (sender, certificate, chain, sslPolicyErrors) =>
 				{
 					if (sslPolicyErrors == SslPolicyErrors.None)
 						return true;
@@ -102,7 +102,8 @@ namespace LaunchPad
 			catch (WebException we)
 			{
 				var r = WebOperationContext.Current.OutgoingResponse;
-				r.StatusCode = HttpStatusCode.Unauthorized;
+				var failed = we.Response as HttpWebResponse;
+				r.StatusCode = failed != null ? failed.StatusCode : HttpStatusCode.BadGateway;
 				
 				Logging.Log("Unknown exception", we, r.StatusCode);
 				return null;
