@@ -55,6 +55,10 @@ namespace CertPerms {
                 }
 
                 string keyloc = FindKeyLocation(rsa.CspKeyContainerInfo.UniqueKeyContainerName);
+                if (keyloc == null) {
+                    Console.WriteLine("Private key exists but is not accessible");
+                    return;
+                }
 
                 FileInfo fi = new FileInfo(keyloc + "\\" + rsa.CspKeyContainerInfo.UniqueKeyContainerName);
                 FileSecurity fileSecurity = fi.GetAccessControl();
@@ -87,7 +91,7 @@ namespace CertPerms {
             var appDataLoc = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             var appDataPath = $"{appDataLoc}\\Microsoft\\Crypto\\RSA\\";
 
-            files = Directory.GetDirectories(appDataPath);
+            files = Directory.Exists(appDataPath) ? Directory.GetDirectories(appDataPath) : new string[0];
 
             if (files.Length > 0) {
                 foreach (var file in files) {
@@ -97,7 +101,7 @@ namespace CertPerms {
                 }
             }
 
-            return "Private key exists but is not accessible";
+            return null;
         }
     }
 }
