@@ -64,7 +64,8 @@ namespace LaunchPad.Console.Plugin
             string uri;
             try
             {
-                coreName = new Database().CoreName;
+                using (Database coreDb = new Database())
+                    coreName = coreDb.CoreName;
                 // For example, "pages/{0}/start" with core name "main" gives "pages/main/start". A
                 // bad format or a failed read is rethrown as the NoCoreName error.
                 uri = string.Format(e.Args[0], coreName);
