@@ -91,10 +91,18 @@ namespace CyviVia.DataServices.SLM
                 if(string.IsNullOrEmpty(_connectionString) && (_database == null))
                 {
                     _database = DBProvider.GetDatabaseInstance();
-                    _database.Connect(Environment.MachineName);
-                    // The cast throws InvalidCastException if the database instance does not
-                    // implement ITemporary.
-                    _connectionString = ((ITemporary)_database).ConnectionString;
+                    try
+                    {
+                        _database.Connect(Environment.MachineName);
+                        // The cast throws InvalidCastException if the database instance does not
+                        // implement ITemporary.
+                        _connectionString = ((ITemporary)_database).ConnectionString;
+                    }
+                    catch
+                    {
+                        _database = null;
+                        throw;
+                    }
                 }
                 return _connectionString; 
             }
