@@ -213,8 +213,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 		{
 			// The first Read steps past the node the reader starts on, before cmdLines is
 			// expected. Items are then read until cmdLines closes, and the final ReadEndElement
-			// consumes only that closing tag. Keys are parsed from the names that WriteXml emits.
+			// calls consume that closing tag and then the enclosing one. Keys are parsed from the names that WriteXml emits.
 			r.Read();
+			r.MoveToContent();
+			bool emptyList = r.IsEmptyElement;
 			r.ReadStartElement("cmdLines");
 			
 			while (r.NodeType != XmlNodeType.EndElement)
@@ -232,6 +234,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 				r.MoveToContent();
 			}
 			r.ReadEndElement();
+			if (!emptyList)
+				r.ReadEndElement();
 		}
 	}
 }
