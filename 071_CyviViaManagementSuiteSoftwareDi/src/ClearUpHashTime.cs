@@ -42,7 +42,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
         public string ConnectionString
         {
             get{ return _provider.ConnectionString;}
-            set{_provider.ConnectionString = value;}
+            set{ if( _provider == null ) SetConnectionString( value ); else _provider.ConnectionString = value; }
         }
 
         #endregion
