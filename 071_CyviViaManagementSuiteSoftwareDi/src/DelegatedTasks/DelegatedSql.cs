@@ -19,12 +19,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data.DelegatedTasks
 			{
 				if(_sqlMap == null)
 				{
-					_sqlMap = new Hashtable();
-					_sqlMap.Add(Sql.TaskLogGetByTaskId, Sql.DelegatedTaskLogGetByTaskId);
-					_sqlMap.Add(Sql.TaskLogDeleteEntry, Sql.DelegatedTaskLogDeleteEntry);
-					_sqlMap.Add(Sql.ComputersWithLogsByTaskId, Sql.DelegatedComputersWithLogsByTaskId);
-					_sqlMap.Add(Sql.TaskLogUpdateByTaskId, Sql.DelegatedTaskLogUpdateByTaskId);
-					_sqlMap.Add(Sql.TaskLogInsertByTaskId, Sql.DelegatedTaskLogInsertByTaskId);
+					Hashtable map = new Hashtable();
+					map.Add(Sql.TaskLogGetByTaskId, Sql.DelegatedTaskLogGetByTaskId);
+					map.Add(Sql.TaskLogDeleteEntry, Sql.DelegatedTaskLogDeleteEntry);
+					map.Add(Sql.ComputersWithLogsByTaskId, Sql.DelegatedComputersWithLogsByTaskId);
+					map.Add(Sql.TaskLogUpdateByTaskId, Sql.DelegatedTaskLogUpdateByTaskId);
+					map.Add(Sql.TaskLogInsertByTaskId, Sql.DelegatedTaskLogInsertByTaskId);
+					System.Threading.Thread.MemoryBarrier();
+					_sqlMap = map;
 				}
 
 				return _sqlMap;
