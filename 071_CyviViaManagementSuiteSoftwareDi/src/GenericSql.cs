@@ -373,7 +373,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 			"AND SQT.TARGET_IDN NOT IN (SELECT TARGET_IDN FROM SCHEDULEDQUERIESTEMP SQT, SCHEDULEDQUERIES SQ, " +
 			"LD_TASK_MACHINE TM WHERE SQT.QUERY_TYPE = SQ.QUERY_TYPE and SQ.QUERY_TYPE = TM.SOURCE_TYPE and " +
 			"SQT.QUERY_IDN = SQ.QUERY_IDN and SQ.QUERY_IDN = TM.SOURCE_IDN and " +
-			"SQT.TARGET_IDN = TM.APM_POLICY_USERS_IDN and SQ.LD_TASK_IDN = ? and SQ.LD_TASK_IDN = TM.LD_TASK_IDN)";
+			"SQT.TARGET_IDN = TM.COMPUTER_IDN and SQ.LD_TASK_IDN = ? and SQ.LD_TASK_IDN = TM.LD_TASK_IDN)";
 
 		/// <summary>
 		/// This is the query used to update the previously targeted machines that serve LDAP queries as well as normal queries
