@@ -106,7 +106,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
                 RollingLog.Log("Exception: {0}\n", exception.ToString());
             }
 
-            return (true);
+            return (false);
         }
 
         public bool IsNameUnique(string name, int id, int consoleUserId)
@@ -130,7 +130,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
                 RollingLog.Log("Exception: {0}\n", exception.ToString());
             }
 
-            return (true);
+            return (false);
         }
     }
 }
