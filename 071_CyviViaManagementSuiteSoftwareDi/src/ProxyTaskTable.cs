@@ -38,7 +38,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 		public ProxyTaskTable(string core, string connectionString) 
 		{
 			CommonInit(connectionString);
-			_databaseLinkInfo = Task.GetLinkInfo(_provider.Database, core);
+			using (CyviViaDatabase ldDatabase = _provider.Database)
+			{
+				_databaseLinkInfo = Task.GetLinkInfo(ldDatabase, core);
+			}
 		}
 		public ProxyTaskTable()
 		{
