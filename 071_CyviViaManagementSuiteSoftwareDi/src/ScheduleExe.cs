@@ -58,8 +58,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
             {
                 swdExeData = Schedule.FindSnapin(database, SoftwareDistributionExeName);
 
-                // Registration runs whenever the first lookup returns an exeid of zero or more.
-                if (0 <= swdExeData.exeid)
+                // Registration runs only when the first lookup finds no handler (an exeid of zero).
+                if (0 >= swdExeData.exeid)
                 {
                     Schedule.RegisterTaskSnapin(database, SoftwareDistributionExeName, "ScheduledTaskHandler.exe", "{AADE4449-9843-4f47-B2CB-BF2FDBB3A9C2}");
                 }
