@@ -536,7 +536,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 		{
 			drmanapiclassClass c = new drmanapiclassClass();
 			c.PutSourceTypeEx((int)SECURITY_TYPE.SECURITY_TYPE_USERPASS, userName, password);
-			return c.ListOptionalColumns(queryRoot, queryRoot);
+			return c.ListOptionalColumns(LDAPConnectionString, queryRoot);
 		}
 
 
