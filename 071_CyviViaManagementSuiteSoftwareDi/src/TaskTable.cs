@@ -334,7 +334,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
             DatabaseProvider provider = new DatabaseProvider(connectionString);
             using (Database.CyviViaDatabase db = provider.Database)
             {
-                return DB.db.ExecuteScalarP(
+                return db.ExecuteScalarP(
                     sql,
                     taskId);
             }
