@@ -63,7 +63,7 @@ namespace Tests.LaunchPadServices
                 Assert.Equal(new[] { androidApp, handbook }, android.Contents.Select(c => c.ID).Where(ids.Contains).OrderBy(i => i));
                 Assert.Equal("en-us", iPhone.Lang);
                 Assert.Contains(iPhone.Categories, c => c.ID == docs);
-                Assert.Equal(new[] { handbook, unpublished }, iPhone.CategoryContents.Single(c => c.CategoryID == docs).ContentIDs.OrderBy(i => i));
+                Assert.Equal(new[] { handbook }, iPhone.CategoryContents.Single(c => c.CategoryID == docs).ContentIDs.OrderBy(i => i));
 
                 Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(@"SUITE\nobody"), new string[0]);
                 Package stranger = service.GetContentForiOSiPhone("5.0");

@@ -74,9 +74,9 @@ namespace LaunchPad.Business.Client
                 var categoryContents = new List<CategoryContents>();
                 foreach (Category category in package.Categories)
                 {
-                    // These ids come from all links of the category, so they can include contents
-                    // that are not in package.Contents for this user or platform.
-                    List<int> contentIds = _categoryDb.GetContentIdnsByCategory(category);
+                    // The ids from all links of the category are narrowed to the contents in
+                    // package.Contents for this user and platform.
+                    List<int> contentIds = _categoryDb.GetContentIdnsByCategory(category).Where(id => idns.Contains(id)).ToList();
                     var categoryContent = new CategoryContents() { CategoryID = category.ID, ContentIDs = contentIds };
                     categoryContents.Add(categoryContent);
                 }
