@@ -54,8 +54,8 @@ namespace LaunchPad.Business.Database
 
         /// <summary>
         /// Inserts the catalog row and then one link row per content and per user, all in one
-        /// transaction, so either every row is written or none is. The link rows use catalog.ID as
-        /// it was passed in. Returns the value of the last ExecuteInsert performed; for example,
+        /// transaction, so either every row is written or none is. The link rows use the ID that
+        /// the catalog insert returns. Returns the value of the last ExecuteInsert performed; for example,
         /// with contents but no users it is the result of the last content insert.
         /// </summary>
         public int CreateCatalogLibraryAndUsers( LaunchPad.Common.DataContracts.CatalogInfo catalog )
@@ -75,6 +75,7 @@ namespace LaunchPad.Business.Database
                     {
                         throw new ArgumentNullException( "Database insertion of a new catalog failed." );
                     }
+                    int catalogId = rows;
 
                     if ( catalog.Contents != null && catalog.Contents.Count > 0 )
                     {
@@ -84,7 +85,7 @@ namespace LaunchPad.Business.Database
                         string[] ColumnNames = new string[] { "Catalog_Idn", "Content_Idn" };
                         foreach ( var content in catalog.Contents )
                         {
-                            rows = database.ExecuteInsert( tableName, ColumnNames, new object[] { catalog.ID, content.ID } );
+                            rows = database.ExecuteInsert( tableName, ColumnNames, new object[] { catalogId, content.ID } );
                             if ( rows <= 0 )
                             {
                                 throw new ArgumentNullException( "Database insersion of table LaunchPad_CatalogContents failed." );
@@ -99,7 +100,7 @@ namespace LaunchPad.Business.Database
                         {
                             // IsUserGroup is written to the UserType column, which GetUsers later
                             // reads back as a UserType value.
-                            rows = database.ExecuteInsert( tableName, ColumnNames, new object[] { catalog.ID, user.DistinguishedName, user.IsUserGroup } );
+                            rows = database.ExecuteInsert( tableName, ColumnNames, new object[] { catalogId, user.DistinguishedName, user.IsUserGroup } );
                             if ( rows <= 0 )
                             {
                                 throw new ArgumentNullException( "Database insersion of table LaunchPad_UserCatalogs failed." );
