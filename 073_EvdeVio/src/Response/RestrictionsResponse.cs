@@ -218,15 +218,12 @@ namespace EvdeVio.Response
                 // single fragment.
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(this.GetXmlString());
-                // Selects every dictionary two levels below the root, in document order. This
-                // covers the children of GlobalRestrictions as well as those of
-                // ProfileRestrictions.
-                XmlNodeList dicts = doc.SelectNodes("/dict/dict/dict");
-                // Selects the keys at the same depth, also in document order, and pairs dicts[i]
-                // with keys[i]. The pairing holds only while every key at this depth is followed
-                // by a dictionary value. A key with a string or integer value shifts every later
-                // pair, and fewer keys than dictionaries makes keys[i] throw.
-                XmlNodeList keys = doc.SelectNodes("/dict/dict/key");
+                // Selects every dictionary value directly inside the ProfileRestrictions
+                // dictionary, in document order.
+                XmlNodeList dicts = doc.SelectNodes("/dict/key[.='ProfileRestrictions']/following-sibling::*[1][self::dict]/dict[preceding-sibling::*[1][self::key]]");
+                // Selects the keys in that dictionary whose value is a dictionary, also in
+                // document order, so dicts[i] pairs with keys[i].
+                XmlNodeList keys = doc.SelectNodes("/dict/key[.='ProfileRestrictions']/following-sibling::*[1][self::dict]/key[following-sibling::*[1][self::dict]]");
                 List<ProfileRestriction> retVal = new List<ProfileRestriction>();
 
                 for (int i = 0; i < dicts.Count; i++)
