@@ -110,7 +110,7 @@ namespace CyviVia.SWD.Package.Data
 				throw new HashtableEmptyException ();
 
 			foreach (string key in detectableItem.Keys)
-				InsertItem (database, key, detectableItem[key].ToString (), packageId, order);
+				InsertItem (database, key, Convert.ToString (detectableItem[key]), packageId, order);
 		}
 
 		public void InsertItem (CyviViaDatabase database, string name, string value, int packageId, uint order)
