@@ -101,8 +101,8 @@ namespace CyviVia.SWD.Package.Data
         EQuery _prereqQuery;
         /// <summary>
         /// The getter completes any pending lazy load, which replaces this value whenever
-        /// PrereqQueryIdn is positive; that is why the setter warns. OnSaveToDB reads the backing
-        /// field rather than this property, so saving does not trigger the load.
+        /// PrereqQueryIdn is positive; that is why the setter warns. OnSaveToDB completes any
+        /// pending load at References level and then reads the backing field.
         /// </summary>
         public EQuery PrereqQuery
         {
@@ -426,11 +426,13 @@ namespace CyviVia.SWD.Package.Data
                         ProgressEvent.TriggerEvent(ProgressEventTypes.Error, String.Format("@@Failed to get package ID for dependent package {0} ({1})", depPack.Name, depPack.Guid));
                 }
 
-                // All relationship rows for this ID are deleted and the collected IDs written back
-                // as Dependent. A dependent package without an ID is reported through
+                // All relationship rows for this ID are deleted, the collected IDs written back
+                // as Dependent and the existing conflict IDs written back as Conflict. A dependent package without an ID is reported through
                 // ProgressEvent and left out rather than stopping the save.
+                List<int> conflictIds = PackageConflicts;
                 packDep.DeletePackageRelationships(ID);
                 packDep.Commit(ID, depIds, Convert.ToInt32(PackageRelationships.Relationships.Dependent));
+                packDep.Commit(ID, conflictIds, Convert.ToInt32(PackageRelationships.Relationships.Conflict));
 
                 // The flag is only cleared when the relationships were actually rewritten.
                 _bResetPackageDependencies = false;
@@ -550,6 +552,7 @@ namespace CyviVia.SWD.Package.Data
         {
             List<Hashtable> ts = new List<Hashtable>();
 
+            if (__DetectableItemsForSerializing != null)
             foreach (var kvp in __DetectableItemsForSerializing)
             {
                 // Pads with empty hashtables up to the pair's Order. A lone pair with Order 2
@@ -942,6 +945,7 @@ namespace CyviVia.SWD.Package.Data
             if (whatToSave >= DBLoadSaveLevel.References)
             {
                 // To save our references, we need to invoke the save on them before us
+                LazyLoad();
                 if (_prereqQuery == null)
                     PrereqQueryIdn = null;
                 else
