@@ -222,9 +222,9 @@ namespace CyviVia.SWD.Package.Data
                 {
                     this.Add(packageId, relationshipId, relationshipType);
                 }
-                // The child id is removed from the master list, and whatever remains afterwards is
-                // passed to Delete one id at a time.
-                masterList.Remove(childId);
+                // The id of this child's link row is removed from the master list, and whatever
+                // remains afterwards is passed to Delete one id at a time.
+                masterList.Remove(this.GetParentRelationshipId(packageId, childId, relationshipType));
             }
             foreach (int deletePackageIdn in masterList)
             {
