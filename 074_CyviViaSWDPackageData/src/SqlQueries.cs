@@ -23,13 +23,18 @@ namespace CyviVia.SWD.Package.Data
 		/// </summary>
 		protected static Hashtable _queries;
 
+		private static readonly object _queriesLock = new object ();
+
 		public static string GetQuery (SqlCompatibility compatibility, Sql sqlIndex)
 		{
 			// The table is built once, on first use, and every query in it is registered for
 			// SqlCompatibility.Generic only.
-			if (_queries == null)
+			lock (_queriesLock)
 			{
-				BuildQueryTable ();
+				if (_queries == null)
+				{
+					BuildQueryTable ();
+				}
 			}
 
 			int key = GetHashTableKey (compatibility, sqlIndex);
