@@ -33,6 +33,7 @@ namespace VAMiner
 		[System.Security.Permissions.SecurityPermissionAttribute(System.Security.Permissions.SecurityAction.Demand, Flags=System.Security.Permissions.SecurityPermissionFlag.ControlAppDomain)]
 		static void Main(string []original_args)
 		{
+			bool shouldUI = true;
 			try
 			{
 				// The log file sits in a log folder beside the executable, so logging does not
@@ -51,7 +52,6 @@ namespace VAMiner
 				// The arguments are copied into an ArrayList so that task parameters can be
 				// appended and parsed by the same loop.
 				ArrayList args = new ArrayList(original_args);
-				bool shouldUI = true;
 
 				// Intercept special requests
 				if (DoSpecialQueryRequest(args))
@@ -238,9 +238,12 @@ namespace VAMiner
 			}
 			catch (Exception ex)
 			{
-				// Any exception from setup or parsing ends the run with its full text shown in a
-				// message box.
-				System.Windows.Forms.MessageBox.Show( ex.ToString() );
+				// Any exception from setup or parsing ends the run as a failure, with its full text
+				// logged and, unless no UI was requested, shown in a message box.
+				Environment.ExitCode = 3;
+				RollingLog.Log(ex.ToString());
+				if (shouldUI)
+					System.Windows.Forms.MessageBox.Show( ex.ToString() );
 			}
 		}
 
@@ -376,7 +379,11 @@ namespace VAMiner
 				if (PromptForSettings)
 				{
 					if (Login() == false)
+					{
+						if (uncStatus == UNCUtils.ConnectResult.Connected)
+							UNCUtils.Disconnect(PatchSources.Sources.PatchDir);
 						return;
+					}
 
 					PatchSourcesForm sourceOptions = new PatchSourcesForm(0);
 					if (sourceOptions.ShowDialog() != DialogResult.OK)
@@ -384,9 +391,9 @@ namespace VAMiner
 				}
 			}
 
-			// The default is success. StatusResult later replaces it, and it also stays 5 when the
-			// settings dialog is cancelled and no job runs.
-			Environment.ExitCode = 5;
+			// The default is success. StatusResult later replaces it; when the settings dialog is
+			// cancelled and no job runs, the cancelled code 6 is used instead.
+			Environment.ExitCode = cancelled ? 6 : 5;
 
 			ProgressForm progress = new ProgressForm(
 				PatchResources.GetStringNoMessage("VAMiner.Title"),
@@ -441,7 +448,7 @@ namespace VAMiner
 						Environment.ExitCode = 15;
 						// A fatal error while waiting ends the process at once, with exit code 15
 						// set beforehand.
-						Process.GetCurrentProcess().Kill();
+						Environment.Exit(15);
 					}
 				}
 			}
