@@ -647,13 +647,13 @@ namespace Mobile.Handler
                             bool isPendingValue = ipr.killHandheldPending;
                             IsKillHandheldPendingReturnStatus ipr2 = ipr.isKillHandheldPendingReturnStatus;
 
-                            // Each poll that reports a pending wipe with a code other than FAILURE
-                            // sets WipeState to Wiped and Ownership to Corporate; any other answer
-                            // leaves the Pending state set above.
-                            if (ipr.killHandheldPending && (ipr2.code != IsKillHandheldPendingReturnStatusEnumType.FAILURE))
+                            // A poll that reports the wipe is no longer pending, with a code other than
+                            // FAILURE, sets WipeState to Wiped and Ownership to Corporate and ends the
+                            // polling; any other answer leaves the Pending state set above.
+                            if (!ipr.killHandheldPending && (ipr2.code != IsKillHandheldPendingReturnStatusEnumType.FAILURE))
                             {
                                 RollingLog.Log("BES5Handler:WipeDevice device has been wiped");
-                                isPending = true;
+                                isPending = false;
 
                                 returnDevice.WipeState = DeviceWipeState.Wiped;
                                 returnDevice.Ownership = DeviceOwnership.Corporate;
