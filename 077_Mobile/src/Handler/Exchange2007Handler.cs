@@ -215,16 +215,19 @@ namespace Mobile.Handler
 					// The Global\ prefix places both names in the machine-wide kernel namespace,
 					// so a process in another session can open them.
 					var readyEvent = CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceReadyEvent-" + _eventSuffix, credentials);
-					CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceQuitEvent-" + _eventSuffix, credentials);
+					var quitEvent = CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceQuitEvent-" + _eventSuffix, credentials);
 					// WaitOne has no timeout, so the constructor blocks until the service signals
 					// ready.
 					readyEvent.WaitOne();
+					readyEvent.Dispose();
+					quitEvent.Dispose();
 				}
 				else
 				{
 					Win32.AddPrivileges();
 
 					EventWaitHandle readyEvent = null;
+					EventWaitHandle quitEvent = null;
 					// The path is quoted so a folder with spaces stays one argument. The callback
 					// receives the new process id and creates both events; readyEvent is assigned
 					// only there, so the callback must have run before CreateProcessForUser
@@ -232,10 +235,12 @@ namespace Mobile.Handler
 					Win32.CreateProcessForUser(credentials, "\"" + serviceLocation + "\"", processId =>
 					{
 						_eventSuffix = processId.ToString();
-						CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceQuitEvent-" + _eventSuffix, credentials);
+						quitEvent = CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceQuitEvent-" + _eventSuffix, credentials);
 						readyEvent = CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceReadyEvent-" + _eventSuffix, credentials);
 					});
 					readyEvent.WaitOne();
+					readyEvent.Dispose();
+					quitEvent.Dispose();
 				}
 			}
 
@@ -306,6 +311,7 @@ namespace Mobile.Handler
 				{
 					var quitEvent = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\CyviVia-Mobility-HandlerServiceQuitEvent-" + _eventSuffix);
 					quitEvent.Set();
+					quitEvent.Dispose();
 					_disposed = true;
 				}
 			}
@@ -379,16 +385,19 @@ namespace Mobile.Handler
 				catch (FaultException<FaultInfo> ex)
 				{
 					_client = null;
+					_serviceLauncher.Dispose();
 					throw new FaultInfoException(ex.Detail);
 				}
 				catch (FaultException<ExceptionDetail> ex)
 				{
 					_client = null;
+					_serviceLauncher.Dispose();
 					throw new Exception(ex.Detail.Message);
 				}
 				catch
 				{
 					_client = null;
+					_serviceLauncher.Dispose();
 					throw;
 				}
 			}
