@@ -228,7 +228,7 @@ namespace Mobile.Handler
             getCasMailboxCmd.Parameters.Add(new CommandParameter("ResultSize", "unlimited"));
             getCasMailboxCmd.Parameters.Add(new CommandParameter("Filter", "-not DisplayName -like \"CAS_{*\""));
 
-            Runspace runspace = GetRunspace(creds.ServerName, creds.UserName, creds.SecurePassword);
+            Runspace runspace = GetRunspace(creds.ServerName, creds.CombinedUserName, creds.SecurePassword);
             try
             {
                 ICollection<PSObject> casMailboxResults = InvokeCommand(runspace, getCasMailboxCmd, true);
@@ -290,6 +290,7 @@ namespace Mobile.Handler
             catch (Exception ex)
             {
                 log.ErrorFormat("Failed to determine ActiveSync white list for mailbox {0}. Reason: {1}", data.MailboxInfo.SMTPAddress, ex.Message);
+                throw;
             }
             log.InfoFormat("Exchange2010:AddActiveSyncDevicesToWhiteList Exit");
         }
@@ -327,6 +328,7 @@ namespace Mobile.Handler
             catch (Exception ex)
             {
                 log.ErrorFormat("Failed to determine ActiveSync white list for mailbox {0}. Reason: {1}", data.MailboxInfo.SMTPAddress, ex.Message);
+                throw;
             }
 
             log.InfoFormat("Exchange2010:RemoveActiveSyncDevicesFromWhiteList Exit");
@@ -858,12 +860,12 @@ namespace Mobile.Handler
                 return true;
             }
 
-            if (device.LastSyncTime == null && device.WipeAckTime == null && device.FirstSyncTime != null)
+            if (device.LastSyncTime == _defaultTime && device.WipeAckTime == _defaultTime && device.FirstSyncTime != _defaultTime)
             {
                 List<Device> deviceList = devicesByOwner[device.SMTPAddress];
                 foreach (Device candidateDevice in deviceList)
                 {
-                    if (candidateDevice.FirstSyncTime != null && candidateDevice.LastSyncTime != null)
+                    if (candidateDevice.FirstSyncTime != _defaultTime && candidateDevice.LastSyncTime != _defaultTime)
                     {
                         TimeSpan span = (candidateDevice.FirstSyncTime.Value - device.FirstSyncTime.Value).Duration();
                         if (span <= firstSyncTimeCloseEnough)
@@ -1331,7 +1333,7 @@ namespace Mobile.Handler
                         continue;
                     }
 
-                    var currentDevices = new HashSet<string>();
+                    var currentDevices = mailboxActiveSyncDeviceWhiteList != null ? new HashSet<string>(mailboxActiveSyncDeviceWhiteList) : new HashSet<string>();
                     currentDevices.Add(device.EASID);
                     mailboxesToWhiteList[device.Owner] = currentDevices;
                 }
