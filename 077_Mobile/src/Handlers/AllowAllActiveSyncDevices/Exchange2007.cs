@@ -29,7 +29,15 @@ namespace Mobile.Handlers.AllowAllActiveSyncDevices
 
             try
             {
-                AllowAllActiveSyncDevicesHelper.Run(handler, commandServices, MobileWSProxy.GetMobileWebClientFromLocalRegistry());
+                var webClient = MobileWSProxy.GetMobileWebClientFromLocalRegistry();
+                try
+                {
+                    AllowAllActiveSyncDevicesHelper.Run(handler, commandServices, webClient);
+                }
+                finally
+                {
+                    MobileWSProxy.CloseClient(webClient);
+                }
             }
             finally
             {
