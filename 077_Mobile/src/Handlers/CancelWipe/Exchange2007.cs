@@ -26,7 +26,15 @@ namespace Mobile.Handlers.CancelWipe
 
             try
             {
-                CancelWipeDeviceHelper.Run(handler, commandServices, MobileWSProxy.GetMobileWebClientFromLocalRegistry());
+                var webClient = MobileWSProxy.GetMobileWebClientFromLocalRegistry();
+                try
+                {
+                    CancelWipeDeviceHelper.Run(handler, commandServices, webClient);
+                }
+                finally
+                {
+                    MobileWSProxy.CloseClient(webClient);
+                }
             }
             finally
             {
