@@ -322,10 +322,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods.Del
 		{
 			// remove ':' from the end of the label since it's redundant
 			string text = L10n.GetString("Label.FeedbackOptions");
-			// Cuts the text at the first colon, so "Feedback options:" becomes "Feedback options".
-			// IndexOf returns -1 when there is no colon, and the text is then kept whole.
-			int length = text.IndexOf(':');
-			this.feedBackOptionGroup.Text = (length >= 0) ? text.Substring(0, length) : text;
+			// Cuts only a colon at the very end, so "Feedback options:" becomes "Feedback options";
+			// any other text, with a colon elsewhere or none, is kept whole.
+			this.feedBackOptionGroup.Text = text.EndsWith(":") ? text.Substring(0, text.Length - 1) : text;
 
             this.showProgressLable.Text = L10n.GetString("Label.ShowProgressLable");
 			this.allowCancelCheckBox.Text = L10n.GetString("CheckBox.AllowUserCancel");
