@@ -179,6 +179,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 		{
 			TreeRefresh refresher = new TreeRefresh(TreeView, _rootNode);
 			refresher.BeginRefresh();
+			try
+			{
 
 			// Public is built with owner ID 1 and All with -1; the -1 is what lets
 			// SelectDeliveryMethod use All as its catch-all. The order of the Nodes.Add calls
@@ -209,7 +211,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.DeliveryMethods
 			// BeginRefresh/EndRefresh bracket.
 			foreach(TreeListNode node in this.Nodes)
 				node.Refresh();
-			refresher.EndRefresh();
+			}
+			finally
+			{
+				refresher.EndRefresh();
+			}
 		}
 
 		public static void RefreshAll()
