@@ -238,5 +238,26 @@ namespace Tests.SoftwareDistributionTools
                 Press(sheet, "cancelButton");
             });
         }
+
+        [Fact]
+        public void AMulticastMethodsPreDownloadPopupStaysOffWhenDelayUntilLoginIsCheckedAndClearedAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DeliveryMethods, CannedRights.View, CannedRights.Edit));
+            string progressShown = L10n.GetString("ListItem.DisplayProgress");
+            int id = SaveNew(DELIVERY_METHODS.MULTICAST, main.User.ID, sheet =>
+            {
+                FeedbackAndTiming feedback = Page<FeedbackAndTiming>(sheet);
+                ComboBox progress = Find<ComboBox>(feedback, "packageProgressDropDown");
+                progress.SelectedItem = progress.Items.Cast<object>().Single(item => progress.GetItemText(item) == progressShown);
+                Find<RadioButton>(feedback, "allowDelayRButton").PerformClick();
+                // Clicked twice as a user does: the box checks itself, then clears itself, and its handler runs each time.
+                CheckBox delay = Find<CheckBox>(feedback, "delayUntilLoginCheck");
+                for (int click = 0; click < 2; click++)
+                    typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(delay, new object[] { EventArgs.Empty });
+                Assert.False(delay.Checked);
+            });
+            DeliveryMethod saved = new DeliveryMethod(DB.ConnectionString, id);
+            Assert.Equal(new[] { true, false }, new[] { saved.AllowPreDeployPopup, saved.AllowPreDownloadPopup });
+        }
     }
 }
