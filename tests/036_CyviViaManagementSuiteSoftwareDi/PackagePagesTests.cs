@@ -114,6 +114,29 @@ namespace Tests.SoftwareDistributionTools
         }
 
         [Fact]
+        public void APackageAddedAsADependencyIsNoLongerAvailableWhenItsPageIsShownAgain()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            FormMain.GetTool("PackageManagerForm", false, true).Dispose();
+            string file = System.IO.Path.Combine(Tools.NewFolder(), "setup.bat");
+            System.IO.File.WriteAllText(file, "echo probe");
+            var seen = new System.Collections.Generic.List<string>();
+            PackagePanelManager other = SaveBatch(main.User.ID, file, seen, sheet => { });
+            other.AddToGroup(CyviVia.ManagementSuite.SoftwareDistribution.Business.CustomGroup.GetMyPackagesGroupId(DB.ConnectionString, main.User.ID));
+            string[] available = null;
+            SaveBatch(main.User.ID, file, seen, sheet =>
+            {
+                TreeView tree = Find<TreeView>(Page<Dependencies>(sheet), "availablePackagesView");
+                tree.SelectedNode = Flatten(tree.Nodes).Single(n => n.Text == other.Name);
+                Find<Button>(Page<Dependencies>(sheet), "addButton").PerformClick();
+                Page<PackageInformation>(sheet);
+                available = Flatten(Find<TreeView>(Page<Dependencies>(sheet), "availablePackagesView").Nodes).Select(n => n.Text).ToArray();
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.DoesNotContain(other.Name, available);
+        }
+
+        [Fact]
         public void ABatchPackagesBrowserListsItsFilesAndItsDetectionUninstallPackageAndClientQueueAreSavedAndShownWhenItIsOpenedAgain()
         {
             FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
