@@ -689,5 +689,29 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(1, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM ReturnCodeTemplate WHERE Guid = ?", copy[1]));
             Assert.Equal(new[] { "0" }, ReturnCodeTemplateItem.GetInstance(Convert.ToInt32(copy[0])).ReturnCodeMappings.Select(m => m.ReturnCode));
         }
+
+        [Fact]
+        public void TheMappingEditorLoadsARowChangedWithSetWhenTheRowIsSelectedAgain()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            ReturnCodeTemplateItem template = ReturnCodeTemplateItem.GetInstance();
+            template.Name = Tools.Unique("template");
+            template.Type = TYPES.MSI;
+            template.ReturnCodeMappings = new[] { "10", "20" }.Select(code =>
+                ReturnCodeMappingItem.GetInstance(new DBReturnCodeMapping { ReturnCode = code, MapToCode = (int)MACSTATUS.DONE, EnuDescription = "Code " + code })).ToList();
+            using (Form editor = PackageReturnCodeMapping.GetInstance(template, false))
+            {
+                editor.Show();
+                ListView list = (ListView)editor.Controls.Find("listViewReturnCodeMappings", true)[0];
+                Func<string, Control> find = name => editor.Controls.Find(name, true)[0];
+                list.Items[0].Selected = true;
+                find("textBoxSingle").Text = "15";
+                find("textBoxMessage").Text = "Code 15";
+                ((Button)find("buttonSet")).PerformClick();
+                Assert.Equal("15", list.Items[0].Text);
+                list.Items[0].Selected = true;
+                Assert.Equal(new[] { "15", "Code 15" }, new[] { "textBoxSingle", "textBoxMessage" }.Select(name => find(name).Text));
+            }
+        }
     }
 }
