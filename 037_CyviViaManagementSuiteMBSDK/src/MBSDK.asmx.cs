@@ -1004,7 +1004,7 @@ namespace CyviVia.ManagementSuite.MBSDK
                                         // reuses the existing one, and j = 2 adds Name beneath it.
                                         if (j == col.parsedColItems.Length - 2) // This is one level up from the last item
                                         {
-                                            lastParent = CreateChildNode(doc, lastParent, col.parsedColItems[j].Replace(" ", ""), col.strPrimaryKey.Replace(" ", "").Trim(new char[] { '\\', '\"' }), row[0].ToString().Trim().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"));            
+                                            lastParent = CreateChildNode(doc, lastParent, col.parsedColItems[j].Replace(" ", ""), col.strPrimaryKey.Replace(" ", "").Trim(new char[] { '\\', '\"' }), row[0].ToString().Trim());            
                                         }
                                         else
                                         {
@@ -1014,7 +1014,7 @@ namespace CyviVia.ManagementSuite.MBSDK
                                     // The last segment's element holds the value; when two rows
                                     // share both key and path, the later row's text replaces the
                                     // earlier one.
-                                    lastParent.InnerText = row[1].ToString().Trim().Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+                                    lastParent.InnerText = row[1].ToString().Trim();
                                 }
                             }
                         }
