@@ -350,6 +350,7 @@ using CyviVia.ManagementSuite.Data;
 
 			string groupScript = "";
             string scriptName = "";
+			Option = Option ?? "";
 			ScheduledData sd = new ScheduledData();
 
 			try
@@ -402,7 +403,7 @@ using CyviVia.ManagementSuite.Data;
 						{
 							buf.Append(" /l");
 						}
-						else if ( Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER" )
+						if ( Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER" )
 						{
 							buf.Append(" /stageOnly");
 						}
@@ -424,7 +425,7 @@ using CyviVia.ManagementSuite.Data;
                         {
                             buf.Append(" /l");
                         }
-                        else if (Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER")
+                        if (Option.ToUpper() == "STAGE" || Option.ToUpper() == "STAGEFROMPEER")
                         {
                             buf.Append(" /stageOnly");
                         }
