@@ -540,7 +540,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 			string [] types = type.Split(',');
 			foreach (string typexx in types)
 			{
-				result = result + "," + ((int) this.GetVulType(typexx)).ToString();
+				result = result + "," + ((int) this.GetVulType(typexx.Trim())).ToString();
 			}
 			
 			if(result.StartsWith(","))
