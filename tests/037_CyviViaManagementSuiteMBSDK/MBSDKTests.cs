@@ -189,6 +189,31 @@ namespace Tests.MBSDK
         }
 
         [Fact]
+        public void AStageFromPeerPatchScriptStagesFromPeersOnly()
+        {
+            ConsoleUser user = SignedInUser("mbsdkstage", UmData.Definition(CannedPermissions.PatchAndCompliance, CannedRights.View, CannedRights.Deploy));
+            string vulId = "MBSDK-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+            Soap(user, "ApplyPatchToMachines", "VulId", vulId, "Option", "STAGEFROMPEER", "Filter", "\"Computer\".\"Device Name\" = \"" + vulId + "\"", "reserved", "");
+
+            string ini = System.IO.Path.Combine("/" + DB.db.CoreName, "ldmain", "scripts", vulId + ".ini");
+            Assert.Contains("<qt/> /l /stageOnly /agentbehavior", File.ReadAllText(ini));
+            File.Delete(ini);
+        }
+
+        [Fact]
+        public void MachineDataOfIndentedColumnsCarriesAnAmpersandOnce()
+        {
+            ConsoleUser user = SignedInUser("mbsdkdata", UmData.Definition(CannedPermissions.PatchAndCompliance, CannedRights.View));
+            string deviceId, name = UmData.Unique("MBSDK R&D");
+            Tests.SoftwareDistributionBusiness.TaskTests.NewComputer(name, out deviceId);
+
+            var data = Soap(user, "GetMachineData", "GUID", deviceId, "ColumnDefXML", "<?xml version=\"1.0\"?>\n<Columns>\n  <Column>\"Computer\".\"Device Name\"</Column>\n</Columns>");
+
+            Assert.Equal(name, Value(data, "Value"));
+        }
+
+        [Fact]
         public void AUserSchedulesAPackagesDistributionCreatesATaskAndRunsAScript()
         {
             ConsoleUser user = SignedInUser("mbsdkswd", UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Deploy),
