@@ -114,6 +114,15 @@ namespace Tests.SolraNorPayloads
         }
 
         [Fact]
+        public void RatingRegionNone_ReadsBackAsNone()
+        {
+            RestrictionPayload restrictions = new RestrictionPayload();
+            restrictions.RatingRegion = Region.None;
+
+            Assert.Equal(Region.None, restrictions.RatingRegion);
+        }
+
+        [Fact]
         public void PasscodeGracePeriod_StoredAsMinutes_NoneLeavesKeyOut()
         {
             PasscodePayload passcode = new PasscodePayload();
