@@ -76,6 +76,25 @@ namespace Tests.DataServicesUpgrade
         }
 
         [Fact]
+        public void GetCreateTableSqlKeepsASmallintColumnsType()
+        {
+            OleDbHelper helper = new OleDbHelper();
+            using (IUpgrade upgrade = DBProvider.GetUpgradeInstance())
+            {
+                Assert.True(helper.Initialize(ConnectionString()));
+                helper.ExecuteNonQuery("DROP TABLE IF EXISTS GENSMALL");
+                helper.ExecuteNonQuery("CREATE TABLE GENSMALL (LEVEL smallint)");
+                Type generation = upgrade.GetType().Assembly.GetType("CyviVia.DataServices.Upgrade.SchemaGeneration");
+
+                ArrayList statements = (ArrayList)generation.GetMethod("GetCreateTableSQL").Invoke(Activator.CreateInstance(generation, true), new object[] { helper, "GenSmall" });
+
+                Assert.Equal("CREATE TABLE GenSmall (LEVEL smallint)", statements[0]);
+                helper.ExecuteNonQuery("DROP TABLE GENSMALL");
+            }
+            helper.Dispose();
+        }
+
+        [Fact]
         public void UpgradeStopsWhenTheLegacyDatabaseCannotBeOpened()
         {
             using (IUpgrade upgrade = DBProvider.GetUpgradeInstance())
