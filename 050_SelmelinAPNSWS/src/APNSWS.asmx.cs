@@ -119,10 +119,11 @@ namespace Selmelin.APNSWS
                 try
                 {
                     Feedback fb = new Feedback();
-                    StreamReader file = new StreamReader(files[i].FullName);
-                    fb.Token = file.ReadLine();
-                    fb.Timestamp = DateTime.Parse(file.ReadLine());
-                    file.Close();
+                    using (StreamReader file = new StreamReader(files[i].FullName))
+                    {
+                        fb.Token = file.ReadLine();
+                        fb.Timestamp = DateTime.Parse(file.ReadLine());
+                    }
                     feedbacks.Add(fb);
                     File.Delete(files[i].FullName);
                 }
