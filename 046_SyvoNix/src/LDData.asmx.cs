@@ -133,7 +133,7 @@ namespace SyvoNix
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             if (dtable != null && dtable.Rows.Count > 0)
@@ -209,7 +209,7 @@ namespace SyvoNix
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             if (dtable != null && dtable.Rows.Count > 0)
@@ -245,7 +245,7 @@ namespace SyvoNix
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             if (dtable != null && dtable.Rows.Count > 0)
