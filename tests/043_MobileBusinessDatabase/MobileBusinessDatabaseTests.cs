@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using Commands.Public;
+using CyviVia.DataServices;
 using Mobile.Business.Database;
 using Mobile.Public;
 using Mobile.Public.AndroidOem;
@@ -158,6 +160,27 @@ namespace Tests.MobileBusinessDatabasePart
             Assert.Equal(tenantId, new TenantDb(tenant, "mdm2").id);
             Assert.Same(TenantsDb.getTenant(tenant, "mdm1"), TenantsDb.getTenant(tenant, "mdm1"));
             MobileDb.Execute("DELETE FROM MobileTenant WHERE TenantName = ?", tenant);
+        }
+
+        [Fact]
+        public void A_setting_made_before_any_read_is_stored()
+        {
+            IDatabase db = DBProvider.GetDatabaseInstance();
+            DataTable saved = db.ExecuteDataTable("SELECT * FROM MobileConnectionRule");
+            db.ExecuteNonQuery("DELETE FROM MobileConnectionRule");
+            try
+            {
+                IConnectionRuleDb rules = ConnectionRuleDb.GetInstance();
+                Assert.True(rules.SetMDMServer("mdm.suite.test"));
+                Assert.Equal("mdm.suite.test", rules.GetMDMServer());
+            }
+            finally
+            {
+                db.ExecuteNonQuery("DELETE FROM MobileConnectionRule");
+                foreach (DataRow row in saved.Rows)
+                    db.ExecuteNonQuery("INSERT INTO MobileConnectionRule VALUES (?, ?, ?, ?, ?)", row.ItemArray);
+                db.Dispose();
+            }
         }
 
         [Fact]
