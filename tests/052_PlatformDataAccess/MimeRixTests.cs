@@ -29,5 +29,19 @@ namespace Tests.AthenaPlatformData052
                 Assert.Null(store.GetDeviceByDeviceId("nope"));
             }
         }
+
+        [Fact]
+        public void GetDevices_ReturnsOnlyTheAskedPage()
+        {
+            using (var stores = new MdmStores())
+            {
+                foreach (int i in new[] { 1, 2, 3 })
+                    stores.AddDevice("dev" + i, "udid-" + i, 4, 1);
+                var store = new MimeRix();
+                var all = store.GetDevices("", 4, 0, int.MaxValue).Select(d => d.Udid).ToList();
+                Assert.Equal(3, all.Count);
+                Assert.Equal(all.Skip(1).Take(1), store.GetDevices("", 4, 1, 1).Select(d => d.Udid));
+            }
+        }
     }
 }
