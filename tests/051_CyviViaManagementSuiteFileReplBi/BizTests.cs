@@ -51,5 +51,18 @@ namespace Tests.FileReplBiz
             Assert.InRange(Database.TimeTToDateTime(task.timeNextStart), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             Assert.False(biz.ScheduleTaskToStartNow(-1));
         }
+
+        class NoScriptDirBiz : Biz
+        {
+            protected override string GetScriptDir() { return "/missing-" + Guid.NewGuid().ToString("N") + "/scripts"; }
+        }
+
+        [Fact]
+        public void NoTaskIsMadeWhenItsScriptCannotBeWritten()
+        {
+            Biz biz = new NoScriptDirBiz();
+            Assert.Throws<IOException>(() => biz.CreateFileReplTask(5, null));
+            Assert.Equal(0, Convert.ToInt32(DB.db.ExecuteScalarP("SELECT COUNT(*) FROM LD_TASK WHERE TASK_NAME = ?", "FileRepl_" + biz.ID)));
+        }
     }
 }
