@@ -199,6 +199,7 @@ namespace MasterEditor.Web
                                 X509Certificate2 tempCert = new X509Certificate2(toProcess.Certificate, toProcess.Password);
                                 if (!tempCert.HasPrivateKey)
                                     returnDict.Add(toProcess.PayloadUUID, toProcess.PayloadDisplayName);
+                                tempCert.Reset();
                             }
                         }
                     }
