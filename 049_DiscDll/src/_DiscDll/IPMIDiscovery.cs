@@ -382,7 +382,7 @@ namespace _DiscDll
 							nodeInfo = new NodeInfo();
 							// Record i starts i record sizes past the buffer start; for example,
 							// the third record is at base plus two sizes.
-							pCurNode = (IntPtr)(pNodes.ToInt32()+ (nodeInfoSize * i));
+							pCurNode = (IntPtr)(pNodes.ToInt64()+ ((long)nodeInfoSize * i));
 							tmpNode = (umNodeInfo)Marshal.PtrToStructure(pCurNode,
 								typeof(umNodeInfo));
 							nodeInfo.hostCaps.rawBits=tmpNode.ndeHostCaps;
@@ -422,7 +422,7 @@ namespace _DiscDll
 				retVal += (uint)Convert.ToByte(addrParts[1]) << 16;
 				retVal += (uint)Convert.ToByte(addrParts[0]) << 24;
 			}
-			catch{}
+			catch{retVal = 0;}
 			return retVal;
 		}
 
