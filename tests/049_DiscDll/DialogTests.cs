@@ -161,5 +161,23 @@ namespace Tests.DiscDllPart
             Assert.True(IPUtil.subnetInfo.AdjustEndingIP("10.0.0.9", "255.255.255.0", ref endIp));
             Assert.Equal("10.0.0.255", endIp);
         }
+
+        [Fact]
+        public void ADirectorySettingWithNonAsciiTextIsPackedAndReadBack()
+        {
+            LDAPSettings stored = new LDAPSettings { servername = "127.0.0.1", username = "cn=Jürgen", password = "pw", orgainzeunit = "LDAP://127.0.0.1/ou=Büro" };
+            LDAPSettings read = new LDAPSettings();
+            int offset = 0;
+            read.unFormatElement(stored.FormatElement(), ref offset);
+            Assert.Equal(new[] { "127.0.0.1", "cn=Jürgen", "pw", "LDAP://127.0.0.1/ou=Büro" }, new[] { read.servername, read.username, read.password, read.orgainzeunit });
+        }
+
+        [Fact]
+        public void TheScheduledRunFindsItsTaskIdBesideOtherSwitches()
+        {
+            DeviceGroupInfo groups = new DeviceGroupInfo(null);
+            Assert.Equal(42, groups.UnformatCMDPARAM("/taskid=42 /x=1"));
+            Assert.Equal(42, groups.UnformatCMDPARAM("/x=1 /TASKID=42"));
+        }
     }
 }

@@ -239,6 +239,39 @@ namespace Tests.DiscDllPart
         }
 
         [Fact]
+        public void LoadingTheTreeKeepsOneOfTwoGroupRowsOfTheSameIdWithItsNode()
+        {
+            Discovery.OpenDatabase();
+            CyviViaDatabase db = CyviViaDatabase.Get();
+            string[] ips = { "127.49.0.8", "127.49.0.9" };
+            Discovery.DeleteNodes(ips);
+            db.ExecuteNonQueryP("DELETE FROM DeviceGroupInfo WHERE GroupName = ?", "0049 twin");
+            using (TreeView tree = new TreeView())
+            {
+                try
+                {
+                    DeviceGroupInfo groups = new DeviceGroupInfo(tree);
+                    Assert.True(groups.GetTreeNodeFromTable());
+                    string twin = groups.GetNextChildNodeId(groups.GetNodeByConditions(IPUtil._MachineInfo.COMPID, SRCH_CON.ID));
+                    foreach (string ip in ips)
+                    {
+                        int group = db.ExecuteInsert("DeviceGroupInfo", new[] { "GroupName", "GroupID", "DeviceGroupComment" }, new object[] { "0049 twin", twin, "" });
+                        db.ExecuteInsert("UnManagedNodes", new[] { "NodeName", "IPAddress", "DeviceGroupInfo_IDN" }, new object[] { "DISC049TWIN", UnManagedNodesApi.TaskApiUtility.PadIPAddress(ip), group });
+                    }
+                    tree.Nodes.Clear();
+                    Assert.True(new DeviceGroupInfo(tree).GetTreeNodeFromTable());
+                    DataRow kept = db.ExecuteDataTableP("SELECT DeviceGroupInfo_IDN FROM DeviceGroupInfo WHERE GroupID = ?", twin).Rows.Cast<DataRow>().Single();
+                    Assert.Equal(1, db.ExecuteScalarP("SELECT COUNT(*) FROM UnManagedNodes WHERE DeviceGroupInfo_IDN = ?", kept[0]));
+                }
+                finally
+                {
+                    Discovery.DeleteNodes(ips);
+                    db.ExecuteNonQueryP("DELETE FROM DeviceGroupInfo WHERE GroupName = ?", "0049 twin");
+                }
+            }
+        }
+
+        [Fact]
         public void AScheduledTaskScansHiddenStoresItsNodesAndRaisesItsAlert()
         {
             const string ip = "127.49.0.7";
