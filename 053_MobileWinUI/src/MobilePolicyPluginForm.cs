@@ -403,6 +403,7 @@ namespace Mobile.WinUI
             // refresh.
             Settings.Configure_Dialog configure = new Settings.Configure_Dialog();
             configure.ShowDialog();
+            configure.Dispose();
         }
 
         private void toolStripDeleteBtn_Click(object sender, EventArgs e)

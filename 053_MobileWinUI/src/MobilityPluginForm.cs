@@ -312,6 +312,7 @@ namespace Mobile.WinUI
             // Modal, and its result is ignored; the tree is not refreshed after it closes.
             Settings.Configure_Dialog dlg = new Mobile.WinUI.Settings.Configure_Dialog();
             dlg.ShowDialog();
+            dlg.Dispose();
         }
 
         /// <summary>
