@@ -1338,6 +1338,11 @@ namespace CyviVia.DirectoryService.Business
                 {
                     RollingLog.Log("Exception in GetUserDomain: " + ex.Message + Environment.NewLine + ex.StackTrace);
                 }
+                finally
+                {
+                    if (context != null)
+                        context.Dispose();
+                }
 
             }
             return 0;
@@ -1552,6 +1557,7 @@ namespace CyviVia.DirectoryService.Business
             {
                 return machinep;
             }
+            machinectx.Dispose();
 
             return null;
         }
@@ -1690,6 +1696,7 @@ namespace CyviVia.DirectoryService.Business
                     {
                         return p;
                     }
+                    context.Dispose();
                 }
                 catch (Exception ex)
                 {
