@@ -152,5 +152,23 @@ namespace Tests.ApmService
             Assert.Equal("task" + task + ".xml", (string)operation.Element(Tempuri + "filename"));
             Assert.Equal(user, (string)operation.Element(Tempuri + "target"));
         }
+
+        [Fact]
+        public void ADelegatedTaskForADirectoryUserWithNoMachineLimitSetReachesItsRemoteOperation()
+        {
+            string deviceId;
+            TaskTests.NewComputer(Tools.Unique("APM"), out deviceId);
+            string user = "CN=" + Tools.Unique("dave") + ",OU=Probe";
+            int ldapUser = DB.db.ExecuteInsertP("APM_POLICY_USERS", new[] { "USER_NAME", "OBJECT_TYPE" }, new object[] { user, (int)CyviVia.ManagementSuite.Database.LDAP_OBJECT_TYPE.USER });
+            // A delegated task as a rollup core stores it: LimitByAllowedMachines left unset.
+            int delegated = DB.db.ExecuteInsertP("DelegatedTask", new[] { "TaskStatus", "PackageName", "PackageType", "APMType", "APMFrequency", "APMPeriodicPeriod", "REMOTE_OBJECT_NAME", "REMOTE_OBJECT_HASH" },
+                new object[] { 12, Tools.Unique("delegated"), 0, 0, 0, 0, "delegated.xml", "D1" });
+            DB.db.ExecuteNonQueryP("INSERT INTO DelegatedLDAPTargets (DelegatedTask_IDN, APM_POLICY_USERS_IDN) VALUES (?, ?)", delegated, ldapUser);
+
+            XElement operation = Call("PolicyRequest.asmx", "RequestRemoteOperations", "<nonce>n</nonce><inventoryId>" + deviceId + "</inventoryId><ldapUser>" + user + "</ldapUser>")
+                .Descendants(Tempuri + "RemoteOperationInformation").Single();
+            Assert.Equal("delegated.xml", (string)operation.Element(Tempuri + "filename"));
+            Assert.Equal(user, (string)operation.Element(Tempuri + "target"));
+        }
     }
 }
