@@ -30,9 +30,9 @@ namespace Tests.LaunchPadCloud
         {
             Package package = LaunchPadData.Read<Package>(Device().DownloadString(Cloud("ClientProxy.svc/platform/android/2.3/tablet")));
             Assert.Equal("en-us", package.Lang);
-            // A platform the core does not serve comes back refused.
+            // A platform the core does not serve comes back with the core's Not Found.
             var e = Assert.Throws<WebException>(() => Device().DownloadString(Cloud("ClientProxy.svc/platform/windows/7/pc")));
-            Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)e.Response).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)e.Response).StatusCode);
         }
 
         [Fact]
