@@ -61,6 +61,13 @@ namespace Tests.ObtainAuthTokenPart
         }
 
         [Fact]
+        public void APathWithTheHiveLettersInALaterKeyKeepsAllItsKeys()
+        {
+            Assert.Equal(0, Run(out string output, Email, Password, @"SOFTWARE\Tests\HKLMTokens"));
+            Assert.True(File.Exists(Path.Combine(registry, "LocalMachine", "software", "tests", "hklmtokens", "values.xml")));
+        }
+
+        [Fact]
         public void RefusedSignInStoresNothing()
         {
             Assert.Equal(Failed, Run(out string output, Email, "wrong", @"SOFTWARE\Tests\C2DM"));
