@@ -285,8 +285,7 @@ namespace CyviVia.DirectoryService.Data
 		{
 			drmanapiclassClass drmanAPIObj = new drmanapiclassClass();
 			drmanAPIObj.PutSourceTypeEx(1, userName, password);
-			// Uses queryRoot for both arguments of ListOptionalColumns.
-			return drmanAPIObj.ListOptionalColumns(queryRoot, queryRoot);
+			return drmanAPIObj.ListOptionalColumns(LDAPConnectionString, queryRoot);
 		}
 	
         /// <summary>
