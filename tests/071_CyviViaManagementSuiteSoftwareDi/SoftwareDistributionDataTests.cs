@@ -99,6 +99,21 @@ namespace Tests.SoftwareDistributionData
             Assert.Throws<ArgumentException>(() => store.CommitCmdLines(DB.ConnectionString, task, new ApmCommandLines()));
         }
 
+        public class LinesAndNote { public XmlCommandLines Lines; public string Note; }
+
+        [Fact]
+        public void CommandLinesInsideADocumentLeaveWhatFollowsThemReadable()
+        {
+            XmlCommandLines lines = new XmlCommandLines();
+            lines[SWDVersions.DALSALOR8] = "setup /s";
+            StringWriter xml = new StringWriter();
+            XmlSerializer serializer = new XmlSerializer(typeof(LinesAndNote));
+            serializer.Serialize(xml, new LinesAndNote { Lines = lines, Note = "after" });
+            LinesAndNote read = (LinesAndNote)serializer.Deserialize(new StringReader(xml.ToString()));
+            Assert.Equal("setup /s", read.Lines[SWDVersions.DALSALOR8]);
+            Assert.Equal("after", read.Note);
+        }
+
         [Fact]
         public void ADelegatedTaskIsFoundByItsDelegatorAndKeepsEachMachinesStatus()
         {
