@@ -64,5 +64,29 @@ namespace Tests.LaunchPadBusiness
                 Sql("delete from LaunchPad_Content where LP_Content_Idn = ?", content.ID);
             }
         }
+
+        [Fact]
+        public void ANewCatalogKeepsTheContentsAndUsersItIsCreatedWith()
+        {
+            var container = UnityInstanceProvider.GetContainer();
+            var contents = container.Resolve<IContentDb>();
+            var catalogs = container.Resolve<ICatalogDb>();
+            var content = new Content { Name = Unique("Guide"), GroupType = GroupType.Docs, platform = new Platform() };
+            contents.Save(content);
+            var catalog = new CatalogInfo { Name = Unique("Field"), Contents = new List<Content> { content },
+                Users = new List<User> { new User("cn=Helpdesk,ou=Groups,dc=suite,dc=test", UserType.Group) } };
+            catalogs.CreateCatalogLibraryAndUsers(catalog);
+            int id = Convert.ToInt32(Scalar("select LP_Catalog_Idn from LaunchPad_Catalog where Name = ?", catalog.Name));
+            try
+            {
+                Assert.Equal(content.ID, Assert.Single(catalogs.GetContentsByCatalogIdAndContentType(id, "")).ID);
+                Assert.True(Assert.Single(catalogs.GetUsers(id)).IsUserGroup);
+            }
+            finally
+            {
+                catalogs.Delete(id);
+                contents.Delete(content.ID);
+            }
+        }
     }
 }
