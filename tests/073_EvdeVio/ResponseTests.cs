@@ -53,6 +53,16 @@ namespace Tests.MdmProtocol073
         }
 
         [Fact]
+        public void OnlyTheDictionariesOfProfileRestrictionsAreProfiles()
+        {
+            RestrictionsResponse r = new RestrictionsResponse(Plist(
+                "<key>GlobalRestrictions</key><dict><key>restrictedBool</key><dict/><key>restrictedValue</key><dict/>" +
+                "<key>intersection</key><dict/></dict>" +
+                "<key>ProfileRestrictions</key><dict><key>com.example.mail</key><dict><key>restrictedBool</key><dict/></dict></dict>"));
+            Assert.Equal("com.example.mail", Assert.Single(r.ProfileRestrictions).Identifier);
+        }
+
+        [Fact]
         public void ResponseOfAnotherKindIsRejected()
         {
             Response profileList = new Response(Plist("<key>ProfileList</key><array/>"));
