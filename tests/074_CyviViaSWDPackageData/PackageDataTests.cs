@@ -77,6 +77,25 @@ namespace Tests.SWDPackageData
         }
 
         [Fact]
+        public void APackageSavedAgainKeepsItsConflictsAndReturnCodeTemplate()
+        {
+            int owner = NewOwner();
+            EPackage other = NewPackage(owner, Unique("other"), "/srv/packages/" + Unique("other") + ".msi");
+            other.SaveToDB();
+            EPackage package = NewPackage(owner, Unique("main"), "/srv/packages/" + Unique("main") + ".msi");
+            package.ReturnCodeTemplate = new EReturnCodeTemplate { Type = 1, EnuName = Unique("codes") };
+            package.SaveToDB();
+            int conflict = (int)PackageRelationships.Relationships.Conflict;
+            PackageRelationships relations = new PackageRelationships(DB.ConnectionString);
+            relations.Commit(package.ID, new List<int> { other.ID }, conflict);
+
+            ((EPackage)Exportable.LoadFromDB(typeof(EPackage), package.ID)).SaveToDB();
+
+            Assert.Equal(new[] { other.ID }, relations.LoadPackageRelationshipTargetPackageIdns(package.ID, conflict));
+            Assert.Equal(package.ReturnCodeTemplate.ID, ((EPackage)Exportable.LoadFromDB(typeof(EPackage), package.ID)).ReturnCodeTemplate_Idn);
+        }
+
+        [Fact]
         public void FilesWithoutAHashAreListedUntilTheirHashIsStored()
         {
             int owner = NewOwner();
