@@ -196,6 +196,21 @@ namespace Tests.MobilePart
             }
         }
 
+        /// <summary>A BlackBerry wipe the handheld has not taken yet stays pending.</summary>
+        [Fact]
+        public void A_BlackBerry_wipe_not_yet_taken_by_the_handheld_is_pending()
+        {
+            using (var handheld = new BlackBerryHandheld())
+            {
+                var data = new WipeDeviceCommandData(new Device(handheld.Pin) { DeviceID = handheld.Pin, ManagmentServer = CommandsChain.BesServer }, "admin@suite.test")
+                {
+                    Creds = new Credentials(CommandsChain.BesServer, CommandsChain.BesServer, CommandsChain.BesUser, CommandsChain.Secure(CommandsChain.BesPassword))
+                };
+                Assert.Equal(DeviceWipeState.PendingWipe, ((IHandler)new BES5Handler()).WipeDevice(data).WipeState);
+                Assert.Equal("KillHandheld", handheld.Contact());
+            }
+        }
+
         /// <summary>
         /// The Exchange 2007 router's permission change goes through Mobile.HandlerService.exe,
         /// which the launcher starts as the run-as account (CreateProcessWithLogonW): a refused
