@@ -326,6 +326,32 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal((int)STATUS.CANCEL_REQUESTED, Status(task.Id));
         }
 
+        [Fact]
+        public void TheStatusWindowShowsATaskThatFinishesWhileItIsOpenAsFinishedAtItsNextTick()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            Task task = CustomScripts.ScheduleInventoryScan(DB.ConnectionString, main.User.ID);
+            DB.db.ExecuteNonQueryP("UPDATE LD_TASK SET TASK_STATUS = ? WHERE LD_TASK_IDN = ?", (int)STATUS.WORKING, task.Id);
+            using (TaskStatusForm form = new TaskStatusForm(task.Id))
+            {
+                form.Show();
+                Button cancel = (Button)form.Controls.Find("CancelTask", true)[0];
+                Assert.True(cancel.Enabled);
+                DB.db.ExecuteNonQueryP("UPDATE LD_TASK SET TASK_STATUS = ? WHERE LD_TASK_IDN = ?", (int)STATUS.DONE, task.Id);
+                typeof(TaskStatusForm).GetMethod("refreshTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.Equal(new Task(task.Id, DB.ConnectionString, main.User.ID).Status, form.Controls.Find("TaskStatus", true)[0].Text);
+                Assert.False(cancel.Enabled);
+            }
+        }
+
+        [Fact]
+        public void AUserWithOnlyTheScriptsDeployRightMayScheduleScripts()
+        {
+            ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ManageScripts, CannedRights.View, CannedRights.Deploy));
+            Assert.True(RightsHelper.CanDeployManagedScripts());
+            Assert.False(RightsHelper.CanDeployCustomDataForm());
+        }
+
         /// <summary>Answers the first dialog of that name, and closes (and names in seen) any other that stays open.</summary>
         internal static Timer Answer(string formName, Action<Form> action, System.Collections.Generic.List<string> seen)
         {

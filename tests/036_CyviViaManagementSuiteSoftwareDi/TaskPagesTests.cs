@@ -118,5 +118,30 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(later.ToString(), startTime);
             Assert.Equal(new[] { n1, n2 }, devices);
         }
+
+        [Fact]
+        public void ATaskWithoutAnOwnerShowsTheConsoleUserAsItsOwnerAndIsSaved()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit, CannedRights.Deploy));
+            int taskId = NewTask(main.User.ID);
+            // As a task saved before owners were kept (owner id 0).
+            DB.db.ExecuteNonQueryP("UPDATE LD_TASK SET CONSOLEUSER_IDN = 0 WHERE LD_TASK_IDN = ?", taskId);
+            var seen = new System.Collections.Generic.List<string>();
+            object owner = null;
+            ScheduledTaskPanelManager manager = Sheet(new TaskNode(new TaskSummary("t", main.User.ID), new SoftwareDistributionTask(taskId, DB.ConnectionString, main.User.ID)));
+            using (Answer("ldPropertySheetDialog", dialog =>
+            {
+                owner = Find<ComboBox>(Page<SummaryPanel>((ldPropertySheetDialog)dialog), "_ownerComboBox").SelectedItem;
+                ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                if (dialog.DialogResult == DialogResult.None)
+                    dialog.DialogResult = DialogResult.Cancel;
+            }, seen))
+                manager.ShowDialog();
+            manager.CloseDialog();
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Assert.True(manager.ChangesCommitted);
+            Assert.Equal(main.User.ID, ((CyviVia.ManagementSuite.SoftwareDistribution.Business.UserInfo)owner).ConsoleUserIdn);
+            Assert.Equal(main.User.ID, DB.db.ExecuteScalarP("SELECT CONSOLEUSER_IDN FROM LD_TASK WHERE LD_TASK_IDN = ?", taskId));
+        }
     }
 }
