@@ -845,7 +845,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI
 
         private void InitializeControls()
         {
-            toolTip = new ToolTip(new System.ComponentModel.Container());
+            // Held in the form's container, so Dispose releases the tooltip with the form.
+            this.components = new System.ComponentModel.Container();
+            toolTip = new ToolTip(this.components);
 
             // Entries are added in the order All, MSI, PowerShell, Other. FilterType resolves them
             // by their text, not by their index.
