@@ -24,17 +24,22 @@ namespace Mobile.Handlers.GetDevices
         {
             IHandler handler = new Exchange2010Handler();
             handler.Initialize();
-
-            // Created outside the try block; the finally block closes it before uninitializing the
-            // handler, whether discovery succeeds or throws.
-            var mobileWS = MobileWSProxy.GetMobileWebClientFromLocalRegistry();
             try
             {
-                GetDevicesHelper.Run(handler, commandServices, mobileWS);
+                // Created inside the outer try block; the inner finally block closes it before the
+                // outer one uninitializes the handler, whether discovery succeeds or throws.
+                var mobileWS = MobileWSProxy.GetMobileWebClientFromLocalRegistry();
+                try
+                {
+                    GetDevicesHelper.Run(handler, commandServices, mobileWS);
+                }
+                finally
+                {
+                    MobileWSProxy.CloseClient(mobileWS);
+                }
             }
             finally
             {
-                MobileWSProxy.CloseClient(mobileWS);
                 handler.Uninitialize();
             }
         }
