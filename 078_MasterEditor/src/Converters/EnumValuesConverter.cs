@@ -116,6 +116,7 @@ namespace Converters
 
             // region code
             string sRegionCode = string.Empty;
+            EnumValueCache.GetValues(typeof(RestrictionsPayload.Region));
             // sRegionCode needs at least two characters for the Substring below, so
             // sSelectedRegion must equal one of the Region display strings.
             foreach (string key in EnumValueCache.Cache[typeof(RestrictionsPayload.Region)].Lookup.Keys)
@@ -179,6 +180,7 @@ namespace Converters
             string sRegionCode = string.Empty;
             if (parameter != null)
             {
+                EnumValueCache.GetValues(typeof(RestrictionsPayload.Region));
                 foreach (string key in EnumValueCache.Cache[typeof(RestrictionsPayload.Region)].Lookup.Keys)
                 {
                     if (EnumValueCache.Cache[typeof(RestrictionsPayload.Region)].Lookup[key].Equals(parameter.ToString()))
