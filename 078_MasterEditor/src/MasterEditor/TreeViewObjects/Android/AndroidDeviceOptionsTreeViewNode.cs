@@ -94,7 +94,7 @@ namespace MasterEditor.TreeViewObjects.Android
                 // Subscribing for each call and detaching in the handler means one subscription
                 // serves exactly one completion.
                 pes.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -103,7 +103,7 @@ namespace MasterEditor.TreeViewObjects.Android
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
 
@@ -114,7 +114,7 @@ namespace MasterEditor.TreeViewObjects.Android
                 pes.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
                 // Sends the payload held in the Tag context; without a Tag nothing is sent and
                 // OnNodeUpdated is not raised.
-                pes.UpdatePayloadAsync((AndroidDeviceOptionsPayload)((TreeViewNodeContext)this.Tag).Payload);
+                pes.UpdatePayloadAsync((AndroidDeviceOptionsPayload)((TreeViewNodeContext)this.Tag).Payload, this);
             }
         }
 
@@ -147,6 +147,10 @@ namespace MasterEditor.TreeViewObjects.Android
 
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
             MERemovePayloadCompletedEventArgs mpec;
@@ -165,6 +169,10 @@ namespace MasterEditor.TreeViewObjects.Android
 
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.UpdatePayloadCompleted -= new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             MEUpdatePayloadCompletedEventArgs mpec;
@@ -181,6 +189,11 @@ namespace MasterEditor.TreeViewObjects.Android
 
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            // Replies for other nodes sharing the client are ignored; this node waits for its own.
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.GetPayloadCompleted -= new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             // Wrapped to be converted into the generic type
             MEGetPayloadCompletedEventArgs mpec = null;
