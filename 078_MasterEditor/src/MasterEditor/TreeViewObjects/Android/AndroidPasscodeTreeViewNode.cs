@@ -101,7 +101,7 @@ namespace MasterEditor.TreeViewObjects.Android
             if (!String.IsNullOrEmpty(Name))
             {
                 pes.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(Name);
+                pes.RemovePayloadAsync(Name, this);
             }
         }
 
@@ -111,7 +111,7 @@ namespace MasterEditor.TreeViewObjects.Android
             {
                 
                 pes.GetPayloadCompleted +=new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(Name);                                
+                pes.GetPayloadAsync(Name, this);                                
             }
         }
 
@@ -122,7 +122,7 @@ namespace MasterEditor.TreeViewObjects.Android
             if(Tag != null)
             {
                 pes.UpdatePayloadCompleted += new EventHandler<MasterEditor.AndroidPasscodeService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                pes.UpdatePayloadAsync((AndroidPasscodePayload)((TreeViewNodeContext)Tag).Payload);
+                pes.UpdatePayloadAsync((AndroidPasscodePayload)((TreeViewNodeContext)Tag).Payload, this);
             }
             
         }
@@ -157,6 +157,10 @@ namespace MasterEditor.TreeViewObjects.Android
 
         private void pes_RemovePayloadCompleted(object sender, MasterEditor.AndroidPasscodeService.RemovePayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+            {
+                return;
+            }
             pes.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
             MERemovePayloadCompletedEventArgs e1;
             if (e.Error == null)
@@ -173,6 +177,10 @@ namespace MasterEditor.TreeViewObjects.Android
 
         private void pes_UpdatePayloadCompleted(object sender, MasterEditor.AndroidPasscodeService.UpdatePayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+            {
+                return;
+            }
             pes.UpdatePayloadCompleted -= new EventHandler<MasterEditor.AndroidPasscodeService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
             MEUpdatePayloadCompletedEventArgs e1;
             if (e.Error == null)
@@ -193,6 +201,10 @@ namespace MasterEditor.TreeViewObjects.Android
         /// </summary>
         private void pes_GetPayloadCompleted(object sender, MasterEditor.AndroidPasscodeService.GetPayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+            {
+                return;
+            }
             pes.GetPayloadCompleted -= new EventHandler<MasterEditor.AndroidPasscodeService.GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             MEGetPayloadCompletedEventArgs e1 = null;
             try
