@@ -98,7 +98,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.RemovePayloadCompleted += new EventHandler<MasterEditor.CardDAVService.RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -109,7 +109,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<MasterEditor.CardDAVService.GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
 
         }
@@ -122,7 +122,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (this.Tag != null)
             {
                 pes.UpdatePayloadCompleted += new EventHandler<MasterEditor.CardDAVService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                pes.UpdatePayloadAsync((MasterEditor.CardDAVService.CardDAVPayload)((TreeViewNodeContext)Tag).Payload);
+                pes.UpdatePayloadAsync((MasterEditor.CardDAVService.CardDAVPayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -161,6 +161,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_RemovePayloadCompleted(object sender, MasterEditor.CardDAVService.RemovePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.RemovePayloadCompleted -= new EventHandler<MasterEditor.CardDAVService.RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
             MERemovePayloadCompletedEventArgs args;
@@ -180,6 +184,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_UpdatePayloadCompleted(object sender, MasterEditor.CardDAVService.UpdatePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.UpdatePayloadCompleted -= new EventHandler<MasterEditor.CardDAVService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             MEUpdatePayloadCompletedEventArgs args;
@@ -199,6 +207,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_GetPayloadCompleted(object sender, MasterEditor.CardDAVService.GetPayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.GetPayloadCompleted -= new EventHandler<MasterEditor.CardDAVService.GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             
             MEGetPayloadCompletedEventArgs args = null;
