@@ -120,7 +120,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 // when the request completes.
                 pes.RemovePayloadCompleted += 
                     new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
         /// <summary>
@@ -136,7 +136,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             {
                 pes.GetPayloadCompleted += new 
                     EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
         /// <summary>
@@ -153,7 +153,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                     new EventHandler<UpdatePayloadCompletedEventArgs>
                         (pes_UpdatePayloadCompleted);
                 pes.UpdatePayloadAsync
-                    ((CredentialsPayload)((TreeViewNodeContext)this.Tag).Payload);
+                    ((CredentialsPayload)((TreeViewNodeContext)this.Tag).Payload, this);
             }
         }
         /// <summary>
@@ -202,6 +202,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+                return;
+
             //Remove the event handler once the operation is completed
             pes.RemovePayloadCompleted -= 
                 new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
@@ -229,6 +232,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+                return;
+
             //Remove the event handler once the operation is completed
             pes.UpdatePayloadCompleted -= 
                 new EventHandler<UpdatePayloadCompletedEventArgs>
@@ -258,6 +264,10 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            // Replies to other nodes' requests on the shared client are left for those nodes.
+            if (!ReferenceEquals(e.UserState, this))
+                return;
+
             pes.GetPayloadCompleted -= 
                 new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
 
