@@ -106,7 +106,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -116,7 +116,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
 
@@ -129,7 +129,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 pes.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
                 TreeViewNodeContext tag = (TreeViewNodeContext)this.Tag;
                 EASPayload payload = (EASPayload)tag.Payload;
-                pes.UpdatePayloadAsync(payload);
+                pes.UpdatePayloadAsync(payload, this);
             }
         }
 
@@ -164,6 +164,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
             MERemovePayloadCompletedEventArgs newEventArgs;
@@ -183,6 +187,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.UpdatePayloadCompleted -= new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             MEUpdatePayloadCompletedEventArgs newEventArgs;
@@ -202,6 +210,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.GetPayloadCompleted -= new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
 
             MEGetPayloadCompletedEventArgs newEventArgs = null;
