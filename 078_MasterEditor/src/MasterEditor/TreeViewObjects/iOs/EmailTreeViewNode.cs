@@ -143,7 +143,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 // pes_RemovePayloadCompleted, so it does not pile up across requests.
                 pes.RemovePayloadCompleted += 
                     new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
         /// <summary>
@@ -159,7 +159,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             {
                 pes.GetPayloadCompleted += new 
                     EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
         /// <summary>
@@ -176,7 +176,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                     new EventHandler<UpdatePayloadCompletedEventArgs>
                         (pes_UpdatePayloadCompleted);
                 pes.UpdatePayloadAsync
-                    ((EmailPayload)((TreeViewNodeContext)this.Tag).Payload);
+                    ((EmailPayload)((TreeViewNodeContext)this.Tag).Payload, this);
             }
         }
         /// <summary>
@@ -227,6 +227,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+                return;
+
             //Remove the event handler once the operation is completed
             pes.RemovePayloadCompleted -= 
                 new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
@@ -254,6 +257,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+                return;
+
             //Remove the event handler once the operation is completed
             pes.UpdatePayloadCompleted -= 
                 new EventHandler<UpdatePayloadCompletedEventArgs>
@@ -283,6 +289,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+                return;
+
             pes.GetPayloadCompleted -= 
                 new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
 
