@@ -102,7 +102,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -111,7 +111,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
 
@@ -124,7 +124,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 pes.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
                 TreeViewNodeContext tag = (TreeViewNodeContext)this.Tag;
                 LDAPPayload payload = (LDAPPayload)tag.Payload;
-                pes.UpdatePayloadAsync(payload);
+                pes.UpdatePayloadAsync(payload, this);
             }
         }
 
@@ -159,6 +159,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
             MERemovePayloadCompletedEventArgs newEventArgs;
@@ -178,6 +182,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.UpdatePayloadCompleted -= new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             MEUpdatePayloadCompletedEventArgs newEventArgs;
@@ -197,6 +205,10 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
             pes.GetPayloadCompleted -= new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
 
             MEGetPayloadCompletedEventArgs newEventArgs = null;
