@@ -125,7 +125,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 // repeated calls on this node don't pile up subscriptions that would raise the
                 // event more than once.
                 pes.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -134,7 +134,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(this.Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
 
@@ -145,7 +145,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (this.Tag != null)
             {
                 pes.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                pes.UpdatePayloadAsync((MDMPayload)((TreeViewNodeContext)this.Tag).Payload);
+                pes.UpdatePayloadAsync((MDMPayload)((TreeViewNodeContext)this.Tag).Payload, this);
             }
         }
 
@@ -176,6 +176,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
             MERemovePayloadCompletedEventArgs re;
@@ -193,6 +198,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.UpdatePayloadCompleted -= new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             MEUpdatePayloadCompletedEventArgs re;
@@ -210,6 +220,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.GetPayloadCompleted -= new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             MEGetPayloadCompletedEventArgs re = null;
             // There are three outcomes. A payload from the service is passed on. A null result
