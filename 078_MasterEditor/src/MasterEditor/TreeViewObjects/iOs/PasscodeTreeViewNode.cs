@@ -116,7 +116,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.RemovePayloadCompleted += new EventHandler<MasterEditor.PasscodeService.RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -128,7 +128,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!string.IsNullOrEmpty(this.Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<MasterEditor.PasscodeService.GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
 
         }
@@ -141,7 +141,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (this.Tag != null)
             {
                 pes.UpdatePayloadCompleted += new EventHandler<MasterEditor.PasscodeService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                pes.UpdatePayloadAsync((MasterEditor.PasscodeService.PasscodePayload)((TreeViewNodeContext)Tag).Payload);
+                pes.UpdatePayloadAsync((MasterEditor.PasscodeService.PasscodePayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -183,6 +183,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_RemovePayloadCompleted(object sender, MasterEditor.PasscodeService.RemovePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.RemovePayloadCompleted -= new EventHandler<MasterEditor.PasscodeService.RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
             MERemovePayloadCompletedEventArgs args;
@@ -204,6 +209,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_UpdatePayloadCompleted(object sender, MasterEditor.PasscodeService.UpdatePayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.UpdatePayloadCompleted -= new EventHandler<MasterEditor.PasscodeService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             MEUpdatePayloadCompletedEventArgs args;
@@ -225,6 +235,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_GetPayloadCompleted(object sender, MasterEditor.PasscodeService.GetPayloadCompletedEventArgs e)
         {
+            if (!object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.GetPayloadCompleted -= new EventHandler<MasterEditor.PasscodeService.GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             
             MEGetPayloadCompletedEventArgs args = null;
