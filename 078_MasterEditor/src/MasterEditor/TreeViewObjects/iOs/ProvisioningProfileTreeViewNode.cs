@@ -91,7 +91,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(this.Name))
             {
                 pes.RemovePayloadCompleted += new EventHandler<MasterEditor.ProvisioningProfileService.RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -99,6 +99,8 @@ namespace MasterEditor.TreeViewObjects.iOs
         {
             // Since the client is shared, each handler removes itself so a later call by another
             // node does not run it again.
+            if (e.UserState != this)
+                return;
             pes.RemovePayloadCompleted -= new EventHandler<MasterEditor.ProvisioningProfileService.RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
             MERemovePayloadCompletedEventArgs args;
@@ -128,7 +130,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(this.Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<MasterEditor.ProvisioningProfileService.GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
 
@@ -141,7 +143,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (Tag != null)
             {
                 pes.UpdatePayloadCompleted += new EventHandler<MasterEditor.ProvisioningProfileService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                pes.UpdatePayloadAsync((ProvisioningProfileService.ProvisioningProfilePayload)((TreeViewNodeContext)Tag).Payload);
+                pes.UpdatePayloadAsync((ProvisioningProfileService.ProvisioningProfilePayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -175,6 +177,8 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_UpdatePayloadCompleted(object sender, MasterEditor.ProvisioningProfileService.UpdatePayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+                return;
             pes.UpdatePayloadCompleted -= new EventHandler<MasterEditor.ProvisioningProfileService.UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             MEUpdatePayloadCompletedEventArgs args;
@@ -199,6 +203,8 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         private void pes_GetPayloadCompleted(object sender, MasterEditor.ProvisioningProfileService.GetPayloadCompletedEventArgs e)
         {
+            if (e.UserState != this)
+                return;
             pes.GetPayloadCompleted -= new EventHandler<MasterEditor.ProvisioningProfileService.GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
 
             MEGetPayloadCompletedEventArgs args = null;
