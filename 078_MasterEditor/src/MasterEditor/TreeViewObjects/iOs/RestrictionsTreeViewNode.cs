@@ -124,7 +124,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if(!String.IsNullOrEmpty(Name))
             {
                 PES.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                PES.RemovePayloadAsync(Name);
+                PES.RemovePayloadAsync(Name, this);
             }
         }
 
@@ -135,7 +135,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 PES.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                PES.GetPayloadAsync(Name);
+                PES.GetPayloadAsync(Name, this);
             }
         }
 
@@ -145,7 +145,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (Tag != null)
             {
                 PES.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                PES.UpdatePayloadAsync((RestrictionsService.RestrictionsPayload)((TreeViewNodeContext)Tag).Payload);
+                PES.UpdatePayloadAsync((RestrictionsService.RestrictionsPayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -184,6 +184,7 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this)) return;
             PES.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
             MERemovePayloadCompletedEventArgs args;
             
@@ -202,6 +203,7 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this)) return;
             PES.UpdatePayloadCompleted -= new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
             MEUpdatePayloadCompletedEventArgs args;
             
@@ -221,6 +223,7 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this)) return;
             PES.GetPayloadCompleted -= new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             MEGetPayloadCompletedEventArgs args = null;
 
