@@ -130,7 +130,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 // completion handler, so it does not stay attached between requests.
                 pes.RemovePayloadCompleted += 
                     new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
         /// <summary>
@@ -146,7 +146,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             {
                 pes.GetPayloadCompleted += new 
                     EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
         /// <summary>
@@ -163,7 +163,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                     new EventHandler<UpdatePayloadCompletedEventArgs>
                         (pes_UpdatePayloadCompleted);
                 pes.UpdatePayloadAsync
-                    ((SubscribedCalsPayload)((TreeViewNodeContext)this.Tag).Payload);
+                    ((SubscribedCalsPayload)((TreeViewNodeContext)this.Tag).Payload, this);
             }
         }
         /// <summary>
@@ -214,6 +214,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+                return;
+
             //Remove the event handler once the operation is completed
             pes.RemovePayloadCompleted -= 
                 new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
@@ -241,6 +244,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+                return;
+
             //Remove the event handler once the operation is completed
             pes.UpdatePayloadCompleted -= 
                 new EventHandler<UpdatePayloadCompletedEventArgs>
@@ -271,6 +277,9 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this))
+                return;
+
             pes.GetPayloadCompleted -= 
                 new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
 
