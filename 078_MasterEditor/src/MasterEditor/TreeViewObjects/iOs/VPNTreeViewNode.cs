@@ -196,7 +196,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 pes.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
                 // The handler is attached before the call starts, so the completion cannot arrive
                 // unhandled.
-                pes.RemovePayloadAsync(this.Name);
+                pes.RemovePayloadAsync(this.Name, this);
             }
         }
 
@@ -211,7 +211,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             {
                 //do the async call to get it all
                 pes.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(this.Name);
+                pes.GetPayloadAsync(this.Name, this);
             }
         }
         /// <summary>
@@ -224,7 +224,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (Tag != null)
             {
                 pes.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                pes.UpdatePayloadAsync(((TreeViewNodeContext)this.Tag).Payload as VPNPayload);
+                pes.UpdatePayloadAsync(((TreeViewNodeContext)this.Tag).Payload as VPNPayload, this);
             }
         }
 
@@ -269,6 +269,8 @@ namespace MasterEditor.TreeViewObjects.iOs
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
             //unregister event
+            if (e.UserState != this)
+                return;
             pes.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
 
 
@@ -294,6 +296,8 @@ namespace MasterEditor.TreeViewObjects.iOs
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
             //unregister event
+            if (e.UserState != this)
+                return;
             pes.UpdatePayloadCompleted -= new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
 
             //Declare new event args
@@ -319,6 +323,8 @@ namespace MasterEditor.TreeViewObjects.iOs
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
             //unregister event
+            if (e.UserState != this)
+                return;
             pes.GetPayloadCompleted -= new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             MEGetPayloadCompletedEventArgs pcea = null;
 
