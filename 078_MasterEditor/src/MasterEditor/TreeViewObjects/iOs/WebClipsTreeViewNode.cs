@@ -19,7 +19,7 @@ namespace MasterEditor.TreeViewObjects.iOs
     {
         /// <summary>
         /// Static, so every web-clip node shares one client, and only the first constructor call
-        /// builds it.
+        /// builds it; each call passes its node as userState, so a node handles only its own replies.
         /// </summary>
         static MEWebClipsServiceClient PES;
 
@@ -103,7 +103,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 PES.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                PES.RemovePayloadAsync(Name);
+                PES.RemovePayloadAsync(Name, this);
             }
         }
 
@@ -112,7 +112,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 PES.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                PES.GetPayloadAsync(Name);
+                PES.GetPayloadAsync(Name, this);
             }
         }
 
@@ -123,7 +123,7 @@ namespace MasterEditor.TreeViewObjects.iOs
                 PES.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
                 // Sends the payload held in Tag, including any edits made to it since it was
                 // created or populated.
-                PES.UpdatePayloadAsync((WebClipsService.WebClipsPayload)((TreeViewNodeContext)Tag).Payload);
+                PES.UpdatePayloadAsync((WebClipsService.WebClipsPayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -161,6 +161,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             PES.RemovePayloadCompleted -= new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
             MERemovePayloadCompletedEventArgs args;
 
@@ -179,6 +184,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             PES.UpdatePayloadCompleted -= new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
             MEUpdatePayloadCompletedEventArgs args;
 
@@ -197,6 +207,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             PES.GetPayloadCompleted -= new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
             MEGetPayloadCompletedEventArgs args = null;
 
