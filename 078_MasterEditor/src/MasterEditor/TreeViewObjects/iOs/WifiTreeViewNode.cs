@@ -121,7 +121,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 pes.RemovePayloadCompleted += new EventHandler<RemovePayloadCompletedEventArgs>(pes_RemovePayloadCompleted);
-                pes.RemovePayloadAsync(Name);
+                pes.RemovePayloadAsync(Name, this);
             }
         }
 
@@ -130,7 +130,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 pes.GetPayloadCompleted += new EventHandler<GetPayloadCompletedEventArgs>(pes_GetPayloadCompleted);
-                pes.GetPayloadAsync(Name);
+                pes.GetPayloadAsync(Name, this);
             }
         }
 
@@ -143,7 +143,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (Tag != null)
             {
                 pes.UpdatePayloadCompleted += new EventHandler<UpdatePayloadCompletedEventArgs>(pes_UpdatePayloadCompleted);
-                pes.UpdatePayloadAsync((WifiPayload)((TreeViewNodeContext)Tag).Payload);
+                pes.UpdatePayloadAsync((WifiPayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -179,6 +179,11 @@ namespace MasterEditor.TreeViewObjects.iOs
         }
         private void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.RemovePayloadCompleted -= pes_RemovePayloadCompleted;
 
             MERemovePayloadCompletedEventArgs args;
@@ -196,6 +201,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.UpdatePayloadCompleted -= pes_UpdatePayloadCompleted;
 
             MEUpdatePayloadCompletedEventArgs args;
@@ -213,6 +223,11 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!Object.ReferenceEquals(e.UserState, this))
+            {
+                return;
+            }
+
             pes.GetPayloadCompleted -= pes_GetPayloadCompleted;
 
             // When the service returns nothing and reports no error, the node's own payload is
