@@ -200,7 +200,14 @@ namespace MasterPolicyEditor
                 // The parent is read while the selected node is still in the tree.
                 TreeViewNode tvnParent = tvTree.SelectedNode.ParentNode;
 
-                tvTree.Items.Remove(tvTree.SelectedNode);
+                if (tvnParent != null)
+                {
+                    tvnParent.Items.Remove(tvTree.SelectedNode);
+                }
+                else
+                {
+                    tvTree.Items.Remove(tvTree.SelectedNode);
+                }
                 SetPageDirty(false);
                 tvTree.SelectedNode = tvnParent;
             }
@@ -244,8 +251,14 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            this.btnSave.Click -= new RoutedEventHandler(this.btnSave_Click);
-            this.btnCancel.Click -= new RoutedEventHandler(this.btnCancel_Click);
+            if (this.btnSave != null)
+            {
+                this.btnSave.Click -= new RoutedEventHandler(this.btnSave_Click);
+            }
+            if (this.btnCancel != null)
+            {
+                this.btnCancel.Click -= new RoutedEventHandler(this.btnCancel_Click);
+            }
         }
                                                         
         /// <summary>
