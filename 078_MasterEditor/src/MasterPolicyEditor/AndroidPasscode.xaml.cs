@@ -82,7 +82,7 @@ namespace MasterPolicyEditor
                 //present to user 1-5 but we save from 3-7, if it is zero we set the dropdown to reflect no selection
                 if (payload.MaxFailedAttempts == 0)
                 {
-                    comboBoxMaxFailedAtt.SelectedIndex = 0;
+                    comboBoxMaxFailedAtt.SelectedIndex = -1;
                 }
                 else
                 {
