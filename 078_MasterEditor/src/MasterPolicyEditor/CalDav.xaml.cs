@@ -323,8 +323,14 @@ namespace MasterPolicyEditor
 
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= btnSave_Click;
-            btnCancel.Click -= btnCancel_Click;
+            if (btnSave != null)
+            {
+                btnSave.Click -= btnSave_Click;
+            }
+            if (btnCancel != null)
+            {
+                btnCancel.Click -= btnCancel_Click;
+            }
         }
 
         /// <summary>
