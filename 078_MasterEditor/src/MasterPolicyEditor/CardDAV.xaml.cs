@@ -291,7 +291,10 @@ namespace MasterPolicyEditor
 
                 // remove from tree
 
-                treeView.Items.Remove(treeView.SelectedNode);
+                if (null != newSelectedNode)
+                    newSelectedNode.Items.Remove(treeView.SelectedNode);
+                else
+                    treeView.Items.Remove(treeView.SelectedNode);
 
                 SetPageDirty(false);
 
@@ -368,8 +371,8 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
-            btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            if (null != btnSave) btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            if (null != btnCancel) btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
 
         }
 
