@@ -148,6 +148,7 @@ namespace MasterPolicyEditor
                     // The buffer is sized from the file length and filled in a single Read call.
                     byte[] filecontents = new byte[openFile.File.Length];
                     fs.Read(filecontents, 0, (int)fs.Length);
+                    fs.Close();
 
                     // Cuts the name at the last dot, so "device.p12" gives "device".
                     if (!openFile.File.Extension.Equals(string.Empty))
@@ -223,7 +224,7 @@ namespace MasterPolicyEditor
         {
             List<string> detailsList = new List<string>();
             
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 wdwDetails.Width = 400;
                 wdwDetails.Height = 290;
@@ -405,8 +406,10 @@ namespace MasterPolicyEditor
         {
             // Removing the handlers stops a page that is no longer shown from reacting to the
             // shared buttons.
-            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
-            btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            if (btnSave != null)
+                btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            if (btnCancel != null)
+                btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
         }
 
         #region IsDirty Checks
