@@ -155,7 +155,7 @@ namespace MasterPolicyEditor
             p.Host = tbEasHost.Text;
             p.SSL.Utilized = p.SSL != cbEasSSL.IsChecked || p.SSL.Utilized;
             p.SSL = cbEasSSL.IsChecked;
-            p.UserName.Utilized = p.UserName != tbEasUser.Text || p.UserName.Utilized;
+            p.UserName.Utilized = p.UserName != tbEasDomain.Text.Trim().Replace("\\", "") + "\\" + tbEasUser.Text.Trim().Replace("\\", "") || p.UserName.Utilized;
             
             // Backslashes are stripped from both parts because one is inserted as the separator
             // below; a domain typed as " CORP\ " becomes CORP.
@@ -380,18 +380,20 @@ namespace MasterPolicyEditor
             bool? filePicked = fod.ShowDialog();
             if (filePicked != null && filePicked.Value)
             {
-                // The extension test is exact and case-sensitive.
-                if (fod.File.Extension.Equals(".pfx") || fod.File.Extension.Equals(".p12"))
+                // The extension test ignores case.
+                if (fod.File.Extension.Equals(".pfx", StringComparison.OrdinalIgnoreCase) || fod.File.Extension.Equals(".p12", StringComparison.OrdinalIgnoreCase))
                 {
                     ccCredentials.IsEnabled = true;
-                    FileStream fs = fod.File.OpenRead();
-                    // The whole file goes into one buffer sized by the file length, then the
-                    // passphrase window opens; the service check waits for its OK button.
-                    byte[] bytes = new byte[fod.File.Length];
+                    using (FileStream fs = fod.File.OpenRead())
+                    {
+                        // The whole file goes into one buffer sized by the file length, then the
+                        // passphrase window opens; the service check waits for its OK button.
+                        byte[] bytes = new byte[fod.File.Length];
 
-                    fs.Read(bytes, 0, (int)fs.Length);
-                                       
-                    certFile = bytes;
+                        fs.Read(bytes, 0, (int)fs.Length);
+
+                        certFile = bytes;
+                    }
                     wdwCredPswd.IsOpen = true;
                 }
             }
@@ -421,7 +423,7 @@ namespace MasterPolicyEditor
             }
             else
             {
-                certFile = null;
+                certFile = new byte[0];
                 sCertPswd = string.Empty;
             }
         }
