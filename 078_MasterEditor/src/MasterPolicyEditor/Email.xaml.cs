@@ -382,7 +382,10 @@ namespace MasterPolicyEditor
                 // The parent is read before the node is removed, because it is the node that gets
                 // selected once this one is gone.
                 TreeViewNode newSelectedTreeViewNode = parentTreeView.SelectedNode.ParentNode;
-                parentTreeView.Items.Remove(parentTreeView.SelectedNode);
+                if (newSelectedTreeViewNode != null)
+                    newSelectedTreeViewNode.Items.Remove(parentTreeView.SelectedNode);
+                else
+                    parentTreeView.Items.Remove(parentTreeView.SelectedNode);
                 // The page is marked clean before the selection changes, so moving to the parent
                 // does not leave it counted as having unsaved changes.
                 SetPageDirty(false);
