@@ -234,7 +234,10 @@ namespace MasterPolicyEditor
                 // back to it afterwards.
                 TreeView tv = context.AssociatedNode.ParentTreeView;
                 TreeViewNode tvn = tv.SelectedNode.ParentNode;
-                tv.Items.Remove(tv.SelectedNode);
+                if (tvn != null)
+                    tvn.Items.Remove(tv.SelectedNode);
+                else
+                    tv.Items.Remove(tv.SelectedNode);
                 SetPageDirty(false);
                 tv.SelectedNode = tvn;
             }
@@ -286,8 +289,10 @@ namespace MasterPolicyEditor
         #region OnNavigatedFrom
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= btnSave_Click;
-            btnCancel.Click -= btnCancel_Click;
+            if (btnSave != null)
+                btnSave.Click -= btnSave_Click;
+            if (btnCancel != null)
+                btnCancel.Click -= btnCancel_Click;
         }
         #endregion
 
