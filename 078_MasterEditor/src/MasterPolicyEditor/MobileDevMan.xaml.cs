@@ -59,6 +59,8 @@ namespace MasterPolicyEditor
 
         private Window loadingWindow = null;
 
+        private bool credListFailed = false;
+
         /// <summary>
         /// Maps the display text shown in the combo box to the certificate UUID stored in the
         /// payload. Both service results arrive as UUID-to-name pairs and are stored reversed: an
@@ -103,6 +105,7 @@ namespace MasterPolicyEditor
                     //Open the loading window
                     loadingWindow.IsOpen = true;
                 }
+                bool wasDirty = context.StateController.IsDirty;
 
                 //Set the fields of the page to their corresponding values.  We use the property version of the fields to get the value of the 
                 //MPE fields, otherwise we get the object back (such as MPEString)
@@ -149,9 +152,9 @@ namespace MasterPolicyEditor
                 credService.GetIdentityCertListAsync();
 
                 // Setting the controls above fired change handlers that marked the page dirty, so
-                // the state kept by the node's controller is applied again. A payload that was
+                // the state the node's controller held before they were set is applied again. A payload that was
                 // unchanged when the page opened therefore shows disabled Save and Cancel buttons.
-                SetPageDirty(context.StateController.IsDirty);
+                SetPageDirty(wasDirty);
             }
         }
 
@@ -231,6 +234,7 @@ namespace MasterPolicyEditor
         /// </summary>
         private void credService_GetIdentityCertListCompleted(object sender, CredService.GetIdentityCertListCompletedEventArgs e)
         {
+            credListFailed = e.Error != null || e.Result == null;
             if( e.Error == null && e.Result != null )
             {
                 // Credential entries go in first and SCEP entries are added after them, so the
@@ -322,7 +326,7 @@ namespace MasterPolicyEditor
 
              // Nothing is selected even though the payload names a UUID, so neither list contains
              // it. Marking the page dirty enables Save, and saving stores an empty UUID.
-             if( comboBoxMobileDevManIdentity.SelectedValue == null && !string.IsNullOrEmpty((string)thePayload.IdentityCertificateUUID) )
+             if( !credListFailed && comboBoxMobileDevManIdentity.SelectedValue == null && !string.IsNullOrEmpty((string)thePayload.IdentityCertificateUUID) )
              {
                  StringBuilder warningBuilder= new StringBuilder("The Credential or SCEP server with UUID of ");
                  warningBuilder.Append( (string)thePayload.IdentityCertificateUUID );
