@@ -253,7 +253,14 @@ namespace MasterPolicyEditor
                 TreeView tvTree = this.context.AssociatedNode.ParentTreeView;
                 TreeViewNode tvnParent = tvTree.SelectedNode.ParentNode;
 
-                tvTree.Items.Remove(tvTree.SelectedNode);
+                if (tvnParent != null)
+                {
+                    tvnParent.Items.Remove(tvTree.SelectedNode);
+                }
+                else
+                {
+                    tvTree.Items.Remove(tvTree.SelectedNode);
+                }
                 SetPageDirty(false);
                 tvTree.SelectedNode = tvnParent;
             }
