@@ -47,6 +47,7 @@ namespace MasterPolicyEditor
         /// Raw bytes of the chosen file, written unchanged into the payload's FileContents on save.
         /// </summary>
         private byte[] ProfileContents = null;
+        private bool uuidUpdateFailed = false;
 
         public ProvisioningProfile()
         {
@@ -128,9 +129,12 @@ namespace MasterPolicyEditor
             // the payload or from a newly picked file.
             List<MPEString> lstProvUDIDS = new List<MPEString>();
 
-            foreach (MPEString udidStr in dgProvDevices.ItemsSource)
+            if (dgProvDevices.ItemsSource != null)
             {
-                lstProvUDIDS.Add(udidStr);
+                foreach (MPEString udidStr in dgProvDevices.ItemsSource)
+                {
+                    lstProvUDIDS.Add(udidStr);
+                }
             }
             provProfile.ProvisionedDevices = new ObservableCollection<MPEString>(lstProvUDIDS);
 
@@ -169,6 +173,10 @@ namespace MasterPolicyEditor
             // Order matters: the node is first renamed to the new PayloadUUID, then updated, and
             // UpdateName finds the node by PayloadUUID, so it only works after the rename.
             UpdateUUID();
+            if (uuidUpdateFailed)
+            {
+                return;
+            }
             ((MasterEditorTreeViewNode)context.AssociatedNode).UpdateNode();
             UpdateName();
         }
@@ -207,7 +215,14 @@ namespace MasterPolicyEditor
                 // tree's selection.
                 TreeViewNode parentNode = tv.SelectedNode.ParentNode;
 
-                tv.Items.Remove(tv.SelectedNode);
+                if (parentNode != null)
+                {
+                    parentNode.Items.Remove(tv.SelectedNode);
+                }
+                else
+                {
+                    tv.Items.Remove(tv.SelectedNode);
+                }
                 SetPageDirty(false);
                 tv.SelectedNode = parentNode;
             }
@@ -231,6 +246,7 @@ namespace MasterPolicyEditor
         private void UpdateUUID()
         {
             BasicPayload basicProfile = (BasicPayload)context.Payload;
+            uuidUpdateFailed = false;
 
             try
             {
@@ -246,6 +262,7 @@ namespace MasterPolicyEditor
             {
                 // Don't allow the exception to prevent resetting the DirtyPage, but at least log it.
                 System.Diagnostics.Debug.WriteLine("UpdateUUID " + exc.Message);
+                uuidUpdateFailed = true;
                 // Any failure in the lookup or rename lands here: the user sees a warning, the
                 // node counts as unsaved again and Cancel is re-enabled so it can be backed out.
                 context.LogErrorToUser("Sorry, this profile has already been added!", MainPage.ZENBEVIAErrorType.Warning);
@@ -299,14 +316,16 @@ namespace MasterPolicyEditor
 
             if (ofd.ShowDialog() == true)
             {
-                FileStream fs = ofd.File.OpenRead();
                 byte[] fileContents = new byte[ofd.File.Length];
-                // The whole file is read into memory; its raw bytes are kept later for saving.
-                fs.Read(fileContents, 0, (int)fs.Length);
+                using (FileStream fs = ofd.File.OpenRead())
+                {
+                    // The whole file is read into memory; its raw bytes are kept later for saving.
+                    fs.Read(fileContents, 0, (int)fs.Length);
+                }
 
                 // The file is decoded as UTF-8 only to find the XML plist embedded in it; bytes
                 // outside the plist are ignored.
-                string strFileContents = System.Text.Encoding.UTF8.GetString(fileContents, 0, (int)fs.Length);
+                string strFileContents = System.Text.Encoding.UTF8.GetString(fileContents, 0, fileContents.Length);
                 int plistIndexEnd = strFileContents.IndexOf("</plist>");
                 int plistindex = strFileContents.IndexOf("<plist");
 
