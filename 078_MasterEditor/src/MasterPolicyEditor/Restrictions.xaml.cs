@@ -250,7 +250,10 @@ namespace MasterPolicyEditor
             TreeViewNode parent = tv.SelectedNode.ParentNode;
 
             //remove from view 
-            tv.Items.Remove(tv.SelectedNode);
+            if (null != parent)
+               parent.Items.Remove(tv.SelectedNode);
+            else
+               tv.Items.Remove(tv.SelectedNode);
             SetPageDirty(false);
 
             // Now Select the Parent Node
