@@ -292,8 +292,14 @@ namespace MasterPolicyEditor
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
             // Undoes the subscriptions made in OnNavigatedTo.
-            btnSave.Click -= btnSave_Click;
-            btnCancel.Click -= btnCancel_Click;
+            if (btnSave != null)
+            {
+                btnSave.Click -= btnSave_Click;
+            }
+            if (btnCancel != null)
+            {
+                btnCancel.Click -= btnCancel_Click;
+            }
         }
 
         private void tbName_LostFocus(object sender, RoutedEventArgs e)
