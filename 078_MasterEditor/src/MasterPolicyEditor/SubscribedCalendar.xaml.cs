@@ -202,8 +202,8 @@ namespace MasterPolicyEditor
 
 
         /// <summary>
-        /// A saved node is refreshed; an unsaved one is removed from the tree's Items, and its
-        /// parent, read beforehand, becomes the selection.
+        /// A saved node is refreshed; an unsaved one is removed from its parent's Items (or the
+        /// tree's when it has no parent), and its parent, read beforehand, becomes the selection.
         /// </summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
@@ -221,7 +221,10 @@ namespace MasterPolicyEditor
 
                 // remove from tree
 
-                treeView.Items.Remove(treeView.SelectedNode);
+                if (null != newSelectedNode)
+                    newSelectedNode.Items.Remove(treeView.SelectedNode);
+                else
+                    treeView.Items.Remove(treeView.SelectedNode);
 
                 SetPageDirty(false);
 
@@ -274,8 +277,10 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
-            btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            if (null != btnSave)
+                btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            if (null != btnCancel)
+                btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
 
         }
 
