@@ -186,6 +186,8 @@ namespace MasterPolicyEditor
 
             // Starts the lookup chain. The identity certificate callback fills identityBank and
             // then requests the SCEP list, and the SCEP callback closes the loading window.
+            identityBank.Clear();
+            credService.GetIdentityCertListCompleted -= new EventHandler<GetIdentityCertListCompletedEventArgs>(credService_GetIdentityCertListCompleted);
             credService.GetIdentityCertListCompleted += new EventHandler<GetIdentityCertListCompletedEventArgs>(credService_GetIdentityCertListCompleted);
             credService.GetIdentityCertListAsync();
 
@@ -504,7 +506,7 @@ namespace MasterPolicyEditor
                     evpn.AuthName.Utilized = true;
                     evpn.AuthPassword.Utilized = true;
                     evpn.RemoteAddress.Utilized = true;
-                    if (comboBoxUserAuth.SelectedItem.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
+                    if (userAuthMethod.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
                     {
                         evpn.PayloadCertificateUUID.Utilized = true;
                         evpn.OnDemandEnabled.Utilized = true;
@@ -544,7 +546,7 @@ namespace MasterPolicyEditor
                     evpn.AuthName.Utilized = true;
                     evpn.AuthPassword.Utilized = true;
                     evpn.RemoteAddress.Utilized = true;
-                    if (comboBoxUserAuth.SelectedItem.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
+                    if (userAuthMethod.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
                     {
                         evpn.PayloadCertificateUUID.Utilized = true;
                         evpn.OnDemandEnabled.Utilized = true;
@@ -596,7 +598,7 @@ namespace MasterPolicyEditor
                     ipsec.RemoteAddress.Utilized = true;
                     ipsec.XAuthEnabled.Utilized = true;
                     ipsec.XAuthName.Utilized = true;
-                    if (comboBoxMachineAuthType.SelectedItem.Equals(VPNPayload.IPSecPayload.AuthenticationMethods.Certificate))
+                    if (machineAuthMethod.Equals(VPNPayload.IPSecPayload.AuthenticationMethods.Certificate))
                     {
                         ipsec.PayloadCertificateUUID.Utilized = true;
                         ipsec.PromptForVPNPIN.Utilized = true;
@@ -644,7 +646,7 @@ namespace MasterPolicyEditor
                     evpn.AuthName.Utilized = true;
                     evpn.AuthPassword.Utilized = true;
                     evpn.RemoteAddress.Utilized = true;
-                    if (comboBoxUserAuth.SelectedItem.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
+                    if (userAuthMethod.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
                     {
                         evpn.PayloadCertificateUUID.Utilized = true;
                         evpn.OnDemandEnabled.Utilized = true;
@@ -722,7 +724,7 @@ namespace MasterPolicyEditor
                     evpn.AuthName.Utilized = true;
                     evpn.AuthPassword.Utilized = true;
                     evpn.RemoteAddress.Utilized = true;
-                    if (comboBoxUserAuth.SelectedItem.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
+                    if (userAuthMethod.Equals(VPNPayload.EVPNPayload.AuthenticationMethods.Certificate))
                     {
                         evpn.PayloadCertificateUUID.Utilized = true;
                         evpn.OnDemandEnabled.Utilized = true;
@@ -882,6 +884,7 @@ namespace MasterPolicyEditor
             }
 
             //gather SCEP servers
+            scepService.GetPayloadListCompleted -= new EventHandler<GetPayloadListCompletedEventArgs>(scepService_GetPayloadListCompleted);
             scepService.GetPayloadListCompleted += new EventHandler<GetPayloadListCompletedEventArgs>(scepService_GetPayloadListCompleted);
             // The SCEP request is chained here so that the two lists load one after the other, and
             // the SCEP callback, which closes the loading window, always comes last.
