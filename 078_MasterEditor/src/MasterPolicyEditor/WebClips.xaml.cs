@@ -164,11 +164,13 @@ namespace MasterPolicyEditor
                     // The file is read into result; these bytes, not the bitmap, are what later
                     // reach the payload.
                     fileStream.Read(result, 0, (int)fileStream.Length);
+                    fileStream.Position = 0;
 
                     // check the image size - set as a valid image if the size is correct
                     ImageSource imgSource = new BitmapImage();
                     ((BitmapSource)imgSource).SetSource(fileStream);
                     BitmapImage img = ((BitmapImage)imgSource);
+                    fileStream.Close();
 
                     if (img.PixelWidth == 59 && img.PixelHeight == 60)
                     {
@@ -273,7 +275,14 @@ namespace MasterPolicyEditor
                 TreeView tree = context.AssociatedNode.ParentTreeView;
                 TreeViewNode parent = tree.SelectedNode.ParentNode;
                 // Removes the selected node, which is taken to be the node this page edits.
-                tree.Items.Remove(tree.SelectedNode);
+                if (parent != null)
+                {
+                    parent.Items.Remove(tree.SelectedNode);
+                }
+                else
+                {
+                    tree.Items.Remove(tree.SelectedNode);
+                }
 
                 // Dirty state is cleared before the selection moves to the parent.
                 SetPageDirty(false);
@@ -322,8 +331,14 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
-            btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            if (btnSave != null)
+            {
+                btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            }
+            if (btnCancel != null)
+            {
+                btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            }
         }
 
         /// <summary>
