@@ -100,7 +100,7 @@ namespace MasterPolicyEditor
         /// <summary>
         /// Maps display name to UUID for the identity combo box, whose items are the keys; both the
         /// identity certificate list and the SCEP payload list add to it, so a name may appear only
-        /// once across both lists, since Dictionary.Add throws on a repeated key.
+        /// once across both lists; a SCEP payload whose name is already listed is skipped.
         /// </summary>
         Dictionary<string, string> identityBank = new Dictionary<string, string>();
 
@@ -282,7 +282,7 @@ namespace MasterPolicyEditor
             //Identity
             if (comboBoxWifiAuthCert.SelectedValue != null)
             {
-                payload.PayloadCertificateUUID.Utilized = (payload.PayloadCertificateUUID != comboBoxWifiAuthCert.SelectedValue.ToString() ||
+                payload.PayloadCertificateUUID.Utilized = (payload.PayloadCertificateUUID != identityBank[comboBoxWifiAuthCert.SelectedValue.ToString()] ||
                                                              payload.PayloadCertificateUUID.Utilized);
                 payload.PayloadCertificateUUID = identityBank[comboBoxWifiAuthCert.SelectedValue.ToString()];
             }
@@ -335,7 +335,7 @@ namespace MasterPolicyEditor
         /// </summary>
         void credService_GetRootCertListCompleted(object sender, GetRootCertListCompletedEventArgs e)
         {
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 WifiPayload thePayLoad = (WifiPayload)context.Payload;
                 foreach (KeyValuePair<string, string> certItem in e.Result)
@@ -368,7 +368,7 @@ namespace MasterPolicyEditor
         /// </summary>
         void credService_GetIdentityCertListCompleted(object sender, GetIdentityCertListCompletedEventArgs e)
         {
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 foreach (KeyValuePair<string, string> item in e.Result)
                 {
@@ -424,7 +424,10 @@ namespace MasterPolicyEditor
             {
                 foreach (KeyValuePair<string, string> item in e.Result)
                 {
-                    identityBank.Add(item.Value, item.Key);
+                    if (!identityBank.ContainsKey(item.Value))
+                    {
+                        identityBank.Add(item.Value, item.Key);
+                    }
                 }
                 comboBoxWifiAuthCert.ItemsSource = null;
                 comboBoxWifiAuthCert.ItemsSource = identityBank.Keys;
@@ -583,7 +586,14 @@ namespace MasterPolicyEditor
                 TreeView tv = context.AssociatedNode.ParentTreeView;
                 TreeViewNode parentNode = tv.SelectedNode.ParentNode;
 
-                tv.Items.Remove(tv.SelectedNode);
+                if (parentNode != null)
+                {
+                    parentNode.Items.Remove(tv.SelectedNode);
+                }
+                else
+                {
+                    tv.Items.Remove(tv.SelectedNode);
+                }
                 SetPageDirty(false);
                 tv.SelectedNode = parentNode;
             }
@@ -635,8 +645,11 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= btnSave_Click;
-            btnCancel.Click -= btnCancel_Click;
+            if (btnSave != null)
+            {
+                btnSave.Click -= btnSave_Click;
+                btnCancel.Click -= btnCancel_Click;
+            }
         }
 
         /// <summary>
