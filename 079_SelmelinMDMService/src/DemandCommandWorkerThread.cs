@@ -6,8 +6,8 @@
  * command id. Android requests become a single C2dmCommand sent to a message queue held by
  * DemandCommandThreadManager. Apple requests become iOSCommand records that replace queued
  * commands of the same kind, followed by a push through the APNS web service;
- * _iOSProfileEvaluation is created only by the DemandCommand path and read by both POLICY
- * branches.
+ * _iOSProfileEvaluation is created by the DemandCommand path and by the DemandCommand_2 POLICY
+ * branch, and read by both POLICY branches.
  */
 using System;
 using System.Collections.Generic;
@@ -205,7 +205,7 @@ namespace Selmelin.MDM.Service
                                 {
                                     // POKE makes no database change; it only sends an updater poll
                                     // message to the agent.
-                                    athenaCommand = PlatformDataAccess.AthenaCommandType.unmanage.ToString();
+                                    athenaCommand = PlatformDataAccess.AthenaCommandType.updater.ToString();
                                     athenaCommandArgs = "updater poll";
                                     c2dmCommand = new C2dmCommand(device.DeviceId, idToken, athenaCommand, athenaCommandArgs, null);
                                 }
@@ -330,6 +330,8 @@ namespace Selmelin.MDM.Service
                                     subType = string.Empty;
                                     // A null result is treated the same as an empty list: nothing
                                     // is queued and no push is sent.
+                                    _iOSProfileEvaluation = new ProfileEvaluation(DemandCommandThreadManager.DemandLogger);
+                                    _iOSProfileEvaluation.DataAccess = PlatformDataAccessClass.NewDataAccessClass();
                                     List<iOSCommand> pcList = _iOSProfileEvaluation.CreateProfileCommandsForDevice(device.Udid);
                                     if (pcList != null)
                                     {
@@ -525,7 +527,8 @@ namespace Selmelin.MDM.Service
                     else
                     {
                         cmd = CreateInventoryCommandForDevice(request.UDID, request.CommandSubType);
-                        cmdlist.Add(cmd);
+                        if (cmd != null)
+                            cmdlist.Add(cmd);
                     }
                     // A push is sent whenever the list is non-empty, that is, whenever any
                     // inventory command was produced.
