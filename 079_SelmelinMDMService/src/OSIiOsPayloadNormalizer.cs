@@ -597,11 +597,13 @@ namespace Selmelin.MDM.Service
                         // exactly one element and the issuer and subject names are equal. For
                         // example, a self-signed CA gives count 1 with matching names, while a
                         // leaf whose issuer can be located gives a count of 2 or more.
-                        var chain = new X509Chain();
-                        chain.Build(cert);
-                        var issuerName = cert.IssuerName;
-                        var subjectName = cert.SubjectName;
-                        isRootCert = chain.ChainElements.Count == 1 && issuerName.Name.Equals(subjectName.Name);
+                        using (var chain = new X509Chain())
+                        {
+                            chain.Build(cert);
+                            var issuerName = cert.IssuerName;
+                            var subjectName = cert.SubjectName;
+                            isRootCert = chain.ChainElements.Count == 1 && issuerName.Name.Equals(subjectName.Name);
+                        }
                     }
                     catch (CryptographicException)
                     {
@@ -880,8 +882,8 @@ namespace Selmelin.MDM.Service
             normalizedProxiesPayload.HTTPSEnable = payload.Proxies.HTTPSEnable;
             if (payload.Proxies.HTTPSEnable)
             {
-                normalizedProxiesPayload.HTTPSPort = (ushort)payload.Proxies.HTTPPort;
-                normalizedProxiesPayload.HTTPSProxy = payload.Proxies.HTTPProxy;
+                normalizedProxiesPayload.HTTPSPort = (ushort)payload.Proxies.HTTPSPort;
+                normalizedProxiesPayload.HTTPSProxy = payload.Proxies.HTTPSProxy;
             }
             // Both auto flags are copied as they stand. The auto-config URL is taken only for the
             // Auto configuration type.
