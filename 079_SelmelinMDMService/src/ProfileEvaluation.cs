@@ -129,6 +129,15 @@ namespace Selmelin.MDM.Service
                     }
                 }
 
+                foreach (string profileUUID in dpInfo.ProvisioningProfileRemovals)
+                {
+                    var command = GenerateRemoveProvisionProfile(dInfo.Udid, profileUUID);
+                    if (command != null)
+                    {
+                        commands.Add(command);
+                    }
+                }
+
                 // Provisioning profile installs are resolved by UUID against
                 // DataAccess.ProvisioningProfiles. A UUID missing from that lookup is skipped
                 // silently, with no log entry.
@@ -320,11 +329,12 @@ namespace Selmelin.MDM.Service
                     if (profile.Signed)
                     {
                         priority = (int)Enums.CommandPriorityLevel.SecureInstallProfiles;
+                        X509Store certStore = null;
                         try
                         {
                             // Certificates are looked up in the local machine's personal (My)
                             // store, opened read-only.
-                            X509Store certStore = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+                            certStore = new X509Store(StoreName.My, StoreLocation.LocalMachine);
                             certStore.Open(OpenFlags.ReadOnly);
 
                             // validOnly is false, so certificates match by thumbprint even when
@@ -399,6 +409,13 @@ namespace Selmelin.MDM.Service
                             addCommand = false;
                             Log(LogLevel.Error, "Error signing or encrypting command for {0}. Message: {1} StackTrace: {2}",
                                                                     profile.ProfileIdentifier, esigning.Message, esigning.StackTrace.ToString());
+                        }
+                        finally
+                        {
+                            if (certStore != null)
+                            {
+                                certStore.Close();
+                            }
                         }
                     }
                     else
