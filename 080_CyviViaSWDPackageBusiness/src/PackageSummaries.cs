@@ -156,13 +156,16 @@ namespace CyviVia.SWD.Package.Business
                 table.DependencyType = 0;
             }
 
-			// Both MY_PACKAGES filters query only the caller's id. The public-and-teams filter
-			// adds id 1 but not the caller's teams. Unlisted filters fall through to all packages.
+			// VIEW_MY_PACKAGES queries only the caller's id; the my-and-public filter adds id 1. The
+			// public-and-teams filter adds id 1 but not the caller's teams. Unlisted filters fall
+			// through to all packages.
 			switch( _filter )
 			{
 				case VIEW_FILTERS.VIEW_MY_PACKAGES:
-				case VIEW_FILTERS.VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES:
 					return table.LoadUserPackages(new[]{_consoleUserIdn},_customGroupIdn);
+
+				case VIEW_FILTERS.VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES:
+					return table.LoadUserPackages(new[]{_consoleUserIdn, 1},_customGroupIdn);   // ADMIN IDN
 
 				case CyviVia.ManagementSuite.SoftwareDistribution.Business.VIEW_FILTERS.VIEW_PUBLIC_PACKAGES:
 					return table.LoadUserPackages(new[] { 1 }, _customGroupIdn);   // ADMIN IDN
