@@ -165,8 +165,8 @@ namespace ClientConfig
 
         /// <summary>
         /// The getter returns the selected BehaviorValue as text, or an empty string when nothing
-        /// is selected. The setter selects the first entry for a null or empty value, which needs
-        /// the combo box to hold at least one item; otherwise it selects by value.
+        /// is selected. The setter selects the first entry for a null or empty value when the
+        /// combo box holds at least one item; otherwise it selects by value.
         /// </summary>
         public string AVBehavior
         {
@@ -180,7 +180,8 @@ namespace ClientConfig
             {
                 if (value == null || value == "")
                 {
-                    comboBoxSettings.SelectedIndex = 0;
+                    if (comboBoxSettings.Items.Count > 0)
+                        comboBoxSettings.SelectedIndex = 0;
                     return;
                 }
                 comboBoxSettings.SelectedValue = value;
