@@ -39,11 +39,11 @@ namespace ClientConfig
         public bool LaunchPadShowOneTab { get { return checkShowOneTab.Checked; } set { checkShowOneTab.Checked = value; } }
         public bool LaunchPadShowDefaultCategory { get { return checkDefaultCategory.Checked; } set { checkDefaultCategory.Checked = value; } }
         /// <summary>
-        /// The getter calls ToString on SelectedItem, which throws when nothing is selected; OnOk
-        /// turns that exception into a false return. The setter goes through Text on a DropDownList
+        /// The getter returns an empty string when nothing is selected, otherwise the selected
+        /// item's text. The setter goes through Text on a DropDownList
         /// combo, which can only select an existing item, so Items must be filled first.
         /// </summary>
-        public string LaunchPadDefaultCategory { get { return comboCategory.SelectedItem.ToString(); } set { comboCategory.Text = value; } }
+        public string LaunchPadDefaultCategory { get { return comboCategory.SelectedItem == null ? string.Empty : comboCategory.SelectedItem.ToString(); } set { comboCategory.Text = value; } }
 
 		#region Variables		
 
@@ -74,8 +74,8 @@ namespace ClientConfig
 
 		/// <summary>
 		/// Copies every setting to the manager's data object and also stamps it with this panel's
-		/// component and the manager itself. Any exception, such as a failed PanelManager cast or
-		/// an empty category selection, returns false and leaves the earlier fields already
+		/// component and the manager itself. Any exception, such as a failed PanelManager cast,
+		/// returns false and leaves the earlier fields already
 		/// written.
 		/// </summary>
 		public override bool OnOk()
@@ -109,6 +109,7 @@ namespace ClientConfig
                     // or clears the dock box before the stored docking value is applied.
                     this.LaunchPadAllowSizing = ((ClientCfgPanelManager)this.PanelManager).apmLocalSchedulerDataObject.LaunchPadAllowSizing;
 					this.LaunchPadAllowDocking = ((ClientCfgPanelManager)this.PanelManager).apmLocalSchedulerDataObject.LaunchPadAllowDocking;
+					checkBoxAllowSizing_CheckedChanged(this, EventArgs.Empty);
 					this.LaunchPadShowFavorites = ((ClientCfgPanelManager)this.PanelManager).apmLocalSchedulerDataObject.LaunchPadShowFavorites;
 					this.LaunchPadShowOneTab = ((ClientCfgPanelManager)this.PanelManager).apmLocalSchedulerDataObject.LaunchPadShowOneTab;
 					this.LaunchPadShowDefaultCategory = ((ClientCfgPanelManager)this.PanelManager).apmLocalSchedulerDataObject.LaunchPadShowDefaultCategory;
