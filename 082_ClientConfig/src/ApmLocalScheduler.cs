@@ -94,6 +94,10 @@ namespace ClientConfig
         /// </summary>                
         protected override void Dispose( bool disposing )
         {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
             base.Dispose( disposing );
         }
         #endregion
@@ -381,6 +385,7 @@ namespace ClientConfig
                 GetLocalSchedulerCommandFormData(dlg);
                 SetDescriptionText(this.textBoxSchedulerItems);
             }
+            dlg.Dispose();
         }
         #endregion
    
