@@ -270,7 +270,7 @@ namespace ClientConfig
 		{
 			int currentSelectedIndex = _currentListBox.SelectedIndex;
 			
-			if ( currentSelectedIndex == 0 )
+			if ( currentSelectedIndex <= 0 )
 			{
 				_upButton.Enabled = false;
 				_downButton.Enabled = false;
