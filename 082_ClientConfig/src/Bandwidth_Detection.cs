@@ -265,8 +265,8 @@ namespace ClientConfig
 
 				if ((txt == null) || (txt.Text.Trim().Length == 0))
 					return errorMessage;
-				int threshold = int.Parse(txt.Text);
-				if( txt.Text.Trim().Length== 0 || threshold < txt.Min || threshold > txt.Max )
+				int threshold;
+				if( !int.TryParse(txt.Text, out threshold) || txt.Text.Trim().Length== 0 || threshold < txt.Min || threshold > txt.Max )
 					return errorMessage;
 			}
 			return "";
