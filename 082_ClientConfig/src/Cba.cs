@@ -576,6 +576,7 @@ namespace ClientConfig
                         System.Net.Dns.GetHostEntry(coreNameValue);                       
                     }
                     OK = true;
+                    errorprovider.SetError((Control)coreNameControl, "");
                 }
                 catch
                 {
