@@ -123,9 +123,9 @@ namespace ClientConfig
 			}
 
 			EnableValidateServerControls(_dataObj.PeapValidateServer);					
-			// Runs after EnableValidateServerControls, so the stored connect-server flag decides
-			// whether the name box is enabled.
-			connServerTextBox.Enabled = _dataObj.PeapConnServer;	
+			// Runs after EnableValidateServerControls, so the stored validate-server and
+			// connect-server flags together decide whether the name box is enabled.
+			connServerTextBox.Enabled = _dataObj.PeapValidateServer && _dataObj.PeapConnServer;	
 		}
 
 		//Get the folder path to selected trusted root certificate
@@ -168,7 +168,7 @@ namespace ClientConfig
 				_dataObj.PeapTrustedRootCertThumbPrint = x509Cert.Thumbprint;
 			}
 			catch(Exception){
-
+				throw;
 			}
 		}
 		#endregion UI event handler
@@ -186,11 +186,21 @@ namespace ClientConfig
 			{
 				// The path, share copy, name and thumbprint are all written here, before OK or
 				// Cancel is pressed.
+				string previousCertPath = _dataObj.PeapTrustedRootCertPath;
 				_dataObj.PeapTrustedRootCertPath = pBrowsDlg.FileName;
-				CopyCertToLDLogonFolder();
-				GetCertNameAndThumbPrint();
+				try
+				{
+					CopyCertToLDLogonFolder();
+					GetCertNameAndThumbPrint();
+				}
+				catch(Exception ex)
+				{
+					_dataObj.PeapTrustedRootCertPath = previousCertPath;
+					MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				}
 				certNamesTextBox.Text = _dataObj.PeapTrustedRootCertName;
 			}			
+			pBrowsDlg.Dispose();
 		}
 
 		void validateServercheckBox_Click(object sender, System.EventArgs e)
