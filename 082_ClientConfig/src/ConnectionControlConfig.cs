@@ -457,6 +457,7 @@ namespace ClientConfig
 				GetLocalSchedulerCommandFormData(frm);
 				SetDescriptionText(this.textBoxSchedulerItems);
 			}
+			frm.Dispose();
 		}
 	}
 }
