@@ -1,8 +1,9 @@
 /*
  * Shows a drop-down of custom-variable behaviours that the tool registered as "PatchForm"
- * supplies, and saves the chosen one with its local schedule. OnLoad fills the list through
- * SetEndUserSettings, then copies the behaviour and schedule from the panel manager's shared data
- * object into the panel. OnOk writes them back to that object. The configure button opens the
+ * supplies, and saves the chosen one with its local schedule. OnLoad copies the schedule from the
+ * panel manager's shared data object, fills the list through SetEndUserSettings, then selects the
+ * stored behaviour. OnOk writes them back to that object, keeping the stored behaviour when the
+ * list never loaded. The configure button opens the
  * behaviour editor, rebuilds the list and then selects either the editor's returned behaviour or
  * the earlier one.
  */
@@ -234,7 +235,9 @@ namespace ClientConfig
 				CustomVariablesDataObject dataObject = ((ClientCfgPanelManager)PanelManager).customVariablesDataObject;
 				dataObject.Component = component;
 				dataObject.Pm = (ClientCfgPanelManager)PanelManager;
-				dataObject.CVBehavior = CVBehavior;
+				// A list that never loaded keeps the stored behaviour.
+				if (comboBoxSettings.DataSource != null)
+					dataObject.CVBehavior = CVBehavior;
 				dataObject.SchedulerItem = this.SchedulerItem;
 				result = true;
 			} 
@@ -252,12 +255,13 @@ namespace ClientConfig
 			{
 				try
 				{
+					// The schedule is loaded first, so a list that fails to load leaves it shown.
 					// The list must be bound before CVBehavior is set, or the stored value has no
 					// item to select.
-					SetEndUserSettings();
 					CustomVariablesDataObject dataObject = ((ClientCfgPanelManager)PanelManager).customVariablesDataObject;
-					this.CVBehavior = dataObject.CVBehavior;
 					this.SchedulerItem = dataObject.SchedulerItem;
+					SetEndUserSettings();
+					this.CVBehavior = dataObject.CVBehavior;
 					return (true);
 				}
 				catch(Exception)
@@ -325,6 +329,7 @@ namespace ClientConfig
 			}
 			catch(Exception)
 			{
+				throw;
 			}
 		}
 
