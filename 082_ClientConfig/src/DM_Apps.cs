@@ -90,7 +90,7 @@ namespace ClientConfig
                     }
                     dmDataObj.xAppletList = m_AppletList;
                 }
-                return true;
+                retValue = true;
             }
             catch (Exception)
             {
