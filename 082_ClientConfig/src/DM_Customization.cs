@@ -80,6 +80,7 @@ namespace ClientConfig
                 dmDataObj.RunOnLogon = checkBoxRunOnLogon.Checked;
                 dmDataObj.AllowToLockDown = checkBoxAllowLockDown.Checked;
                 
+                Cursor.Current = Cursors.Default;
                 return true;
             }
             catch (Exception)
