@@ -110,7 +110,7 @@ namespace ClientConfig
             resources.ApplyResources(this.listBoxEventConfigs, "listBoxEventConfigs");
             this.listBoxEventConfigs.Name = "listBoxEventConfigs";
             this.listBoxEventConfigs.SelectionMode = System.Windows.Forms.SelectionMode.MultiExtended;
-            this.listBoxEventConfigs.Sorted = true;
+            this.listBoxEventConfigs.Sorted = false;
             // 
             // buttonAdd
             // 
@@ -282,6 +282,7 @@ namespace ClientConfig
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
