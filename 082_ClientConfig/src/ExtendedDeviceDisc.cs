@@ -566,6 +566,7 @@ namespace ClientConfig
                 UpdateConfigList(arpComboBox, ARPDiscoverySettings.ConfigurationNames, arpComboBox.SelectedItem == null ? string.Empty : arpComboBox.SelectedItem.ToString());
             }
             errorProvider.SetError(arpComboBox, "");
+            settingsDialog.Dispose();
         }
 
         /// <summary>
@@ -584,6 +585,7 @@ namespace ClientConfig
                 UpdateConfigList(wapComboBox, WAPDiscoverySettings.ConfigurationNames, wapComboBox.SelectedItem == null ? string.Empty : wapComboBox.SelectedItem.ToString());
             }
             errorProvider.SetError(wapComboBox, "");
+            settingsDialog.Dispose();
         }
     }
 }
