@@ -410,12 +410,11 @@ namespace ClientConfig
             groupBoxFirewall.Enabled = this.checkBoxFirewall.Checked;
 
             // If the user does not have the rights to view endpoint firewall rules, grey out
-            if (this.buttonConfigure.Enabled)
+            if (!Global.MainForm.NTUser.CheckRights(new DALSALORRights[2] { DALSALORRights.ViewEndpointFirewallRules, DALSALORRights.ControlEndpointsFirewall }))
             {
-                // This step can only narrow access. A button that already reports disabled, for
-                // instance because its group box is disabled, stays disabled; an enabled one stays
-                // enabled only if CheckRights accepts the two listed rights.
-                this.buttonConfigure.Enabled = Global.MainForm.NTUser.CheckRights(new DALSALORRights[2] { DALSALORRights.ViewEndpointFirewallRules, DALSALORRights.ControlEndpointsFirewall });
+                // This step can only narrow access. The button's own state is turned off unless
+                // CheckRights accepts the two listed rights, whatever the group box state.
+                this.buttonConfigure.Enabled = false;
             }
         }
 
