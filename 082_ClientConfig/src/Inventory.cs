@@ -404,6 +404,7 @@ namespace ClientConfig
 				GetLocalSchedulerCommandFormData(localSchedulerCommandForm);
 				SetDescriptionText(this.textBoxSchedulerItems);
 			}
+			localSchedulerCommandForm.Dispose();
 
 		}
 
