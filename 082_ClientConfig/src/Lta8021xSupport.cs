@@ -359,8 +359,8 @@ namespace ClientConfig
 					PeapTrustedRootCertName = dataObject.PeapTrustedRootCertName;
 					PeapTrustedRootCertPath = dataObject.PeapTrustedRootCertPath;
 					PeapTrustedRootCertThumbPrint = dataObject.PeapTrustedRootCertThumbPrint;
-					return true;
-				}		
+				}
+				return true;
 			}
 			catch 
 			{
@@ -478,6 +478,7 @@ namespace ClientConfig
 				"CyviVia.ManagementSuite.ScanAndBlock.Winconsole.Remediation8021xForm");
 			System.Windows.Forms.Form configDialog = o.Unwrap() as System.Windows.Forms.Form;
 
+			using (configDialog)
 			if (configDialog != null && configDialog.ShowDialog() == DialogResult.OK)
 			{
 				Lta8021xDataObject dataObject = ((ClientCfgPanelManager)PanelManager).lta8021xDataObject;
@@ -569,6 +570,7 @@ namespace ClientConfig
 
 			 dlg.StartPosition = FormStartPosition.CenterParent;
 			dlg.ShowDialog();
+			dlg.Dispose();
 		}
         #endregion
 
