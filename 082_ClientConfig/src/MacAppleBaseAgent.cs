@@ -431,6 +431,7 @@ namespace ClientConfig
 				GetLocalSchedulerCommandFormData(lscrf);								
 				SetDescriptionText(textBoxSchedulerItems);
 			}
+			lscrf.Dispose();
 		}
 	}
 }
