@@ -479,6 +479,7 @@ namespace ClientConfig
 						System.Net.Dns.GetHostEntry(hostName);
 					}
 					returnValue = true;
+					errorprovider.SetError((System.Windows.Forms.Control)coreNameControl, string.Empty);
 				}			
 				catch //failed translation!
 				{
