@@ -162,6 +162,7 @@ namespace ClientConfig
                 GetLocalSchedulerCommandFormData(aForm);
                 SetDescriptionText(textBox);
             }
+            aForm.Dispose();
         }
         public void SetDescriptionText(Control textBox)
         {
