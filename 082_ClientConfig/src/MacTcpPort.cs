@@ -346,6 +346,7 @@ namespace ClientConfig
 				SetDescriptionText(this.textBoxSchedulerItems);
 
 			}
+			localSchedulerCommandForm.Dispose();
 
 		}
 	}
