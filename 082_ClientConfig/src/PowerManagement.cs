@@ -390,6 +390,7 @@ namespace ClientConfig
             try
             {
                 // Update info.
+                StartMonitorProgram = false;
                 SelectedPolicyGuid = (policyComboBox.SelectedIndex == 0) ? null : GetPolicyGuid();
 
                 // Dump the new data into the object
@@ -542,6 +543,7 @@ namespace ClientConfig
             {
                 // The dialog opens on the current combo box text, which is the "None" entry when
                 // no policy is chosen.
+                SelectedPolicyGuid = GetPolicyGuid();
                 ManagePWMBehaviors mpb = new ManagePWMBehaviors(policyComboBox.Text);
                 if (mpb.ShowDialog() == DialogResult.OK)
                 {
@@ -557,8 +559,10 @@ namespace ClientConfig
                 // reload power policies info.
                 LoadPowerPolicies(SelectedPolicyName);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                CyviVia.ManagementSuite.Database.RollingLog.Log("PowerManagement buttonConfigure_Click() Exception: " + ex.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
