@@ -525,6 +525,7 @@ namespace ClientConfig
 				listBoxMembers.Items.RemoveAt(listBoxMembers.SelectedIndex);
 				selectNextItem(listBoxMembers, selectedIndex);
 			}
+			EnableSubControls();
 		}
 
 	    /// <summary>
@@ -648,7 +649,10 @@ namespace ClientConfig
             if (-1 == this.listBoxMembers.SelectedIndex)
             {
                 this.listBoxViewOnly.SelectedIndex = -1;
-                this.listBoxMembers.SelectedIndex = 0;
+                if (0 != this.listBoxMembers.Items.Count)
+                {
+                    this.listBoxMembers.SelectedIndex = 0;
+                }
                 this.EnableSubControls();
                 return;
             }
@@ -674,7 +678,10 @@ namespace ClientConfig
             if (-1 == this.listBoxViewOnly.SelectedIndex)
             {
                 this.listBoxMembers.SelectedIndex = -1;
-                this.listBoxViewOnly.SelectedIndex = 0;
+                if (0 != this.listBoxViewOnly.Items.Count)
+                {
+                    this.listBoxViewOnly.SelectedIndex = 0;
+                }
                 this.EnableSubControls();
                 return;
             }
