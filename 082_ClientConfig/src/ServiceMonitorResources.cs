@@ -786,6 +786,7 @@ namespace ClientConfig
         protected bool ValidateCoreName(ErrorProvider errorprovider, object coreNameControl)
         {
             bool isValid = false;
+            errorprovider.SetError((Control) coreNameControl, "");
 
             // The name is always read from textBoxCoreName whatever control is passed in;
             // coreNameControl only decides where the error icon appears.
