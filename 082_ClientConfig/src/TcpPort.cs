@@ -85,7 +85,7 @@ namespace ClientConfig
             {
                 // Wraps the incoming collection in a new ArrayList, so adding to or removing from
                 // this list does not change the manager's ClientSettings list.
-                _swdregsettings = new System.Collections.ArrayList(value);
+                _swdregsettings = value == null ? null : new System.Collections.ArrayList(value);
             }
         }
         /// <summary>
@@ -331,6 +331,7 @@ namespace ClientConfig
             rf.SettingsList = SWDRegSettings;
             // The dialog result is not checked.
             rf.ShowDialog();
+            rf.Dispose();
         }
 		#endregion
 	}
