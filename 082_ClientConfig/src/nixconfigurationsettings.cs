@@ -163,7 +163,7 @@ namespace ClientConfig
       this.cb64bit.Checked = this.Data.Is64bit;
       // A box is ticked only when monitoring is licensed and the stored flag is set. For example,
       // stored true but unlicensed leaves it unchecked.
-      checkBoxMonitoring.Checked = MonitoringEnabled && this.Data.InstallMonitoring;
+      checkBoxMonitoring.Checked = MonitoringEnabled && this.Data.InstallMonitoring && !this.Data.Is64bit;
 
       return true;
     }
