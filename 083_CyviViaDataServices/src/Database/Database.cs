@@ -431,6 +431,8 @@ namespace CyviVia.DataServices.Database
 
 			ArrayList parms = new ArrayList();
 
+			Monitor.Enter(this);
+
 			try
 			{
 				for (int i = 0; i < identities.Length; i++)
@@ -464,6 +466,10 @@ namespace CyviVia.DataServices.Database
 				this.OleDBHelper.RollbackTransaction();
 
 				throw ex; 
+			}
+			finally
+			{
+				Monitor.Exit(this);
 			}
 		}
 
@@ -500,11 +506,12 @@ namespace CyviVia.DataServices.Database
 
 			string valuesclause = " VALUES ( ";
 
-			// Stays -1 when the table has no identity column or the exception path below is
-			// swallowed.
+			// Stays -1 when the table has no identity column.
 			int ret_identity = -1;
 
 			ArrayList parms = new ArrayList();
+
+			Monitor.Enter(this);
 
 			try
 			{
@@ -548,13 +555,16 @@ namespace CyviVia.DataServices.Database
             }
 			catch (InvalidOperationException ioe)
 			{
-                // When the helper reports that it re-established the connection, the exception is
-                // dropped and the flag reset, and neither commit nor rollback runs; the method
-                // then returns ret_identity.
+                // When the helper reports that it re-established the connection, the flag is
+                // reset before the transaction is rolled back and the exception rethrown.
                 if (this.OleDBHelper.ConnectionReestablished)
                 {
-                    // ignore the exception this time we've retested the connection and it was live
+                    // the connection was retested and is live again, so clear the flag
                     this.OleDBHelper.ConnectionReestablished = false;
+
+                    this.OleDBHelper.RollbackTransaction();
+
+                    throw ioe;
                 }
                 else
                 {
@@ -569,6 +579,10 @@ namespace CyviVia.DataServices.Database
 				this.OleDBHelper.RollbackTransaction();
 
 				throw ex; 
+			}
+			finally
+			{
+				Monitor.Exit(this);
 			}
 
 			return ret_identity;
@@ -616,6 +630,8 @@ namespace CyviVia.DataServices.Database
 
 			ArrayList parms = new ArrayList();
 
+			Monitor.Enter(this);
+
 			try
 			{
 				int i;
@@ -652,6 +668,10 @@ namespace CyviVia.DataServices.Database
 				this.OleDBHelper.RollbackTransaction();
 
 				throw ex; 
+			}
+			finally
+			{
+				Monitor.Exit(this);
 			}
 		}
 		/// <summary>
@@ -1376,7 +1396,7 @@ namespace CyviVia.DataServices.Database
 			{
 				string sql = "";
 
-				this.ConnectionString = connectionString;
+				SetConnectionString(connectionString, true);
 				IOleDbHelper helper = this.OleDBHelper;
 
 				if (helper.IsOracle)
@@ -1446,7 +1466,7 @@ namespace CyviVia.DataServices.Database
                     // Reads ConnectInfo for system_idn 0 through the params ExecuteScalar, on the
                     // helper's current transaction, and any exception becomes an empty string.
                     string query = "select ConnectInfo from MetaSystems where system_idn = ?";
-                    connectionString = Convert.ToString(this.ExecuteScalar(query, new object[] { 0 }));
+                    connectionString = (this.ExecuteScalar(query, new object[] { 0 }) as string) ?? string.Empty;
                     connectionString = connectionString.Trim();
 				}
 				catch (Exception)
@@ -1505,7 +1525,7 @@ namespace CyviVia.DataServices.Database
 					string[] parts = value.Split(';');
 					foreach (string part in parts)
 					{
-						string[] innerParts = part.Split('=');
+						string[] innerParts = part.Split(new char[] { '=' }, 2);
 
 						switch (innerParts[0].ToLower())
 						{
