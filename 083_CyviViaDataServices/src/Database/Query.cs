@@ -160,8 +160,8 @@ namespace CyviVia.DataServices.Database
 		/// <returns></returns>
 		private int Do2LongText(string strSQL, ArrayList parameterList, string strIdentitySQL)
 		{
-			// Stays 0 when no identity SQL is given or when any step throws, so 0 is the result
-			// both for an update and for an insert whose statement or identity read failed.
+			// Stays 0 when no identity SQL is given, so 0 is the result for an update; a failed
+			// statement or identity read throws to the caller.
 			int retVal = 0;
 			try
 			{
@@ -173,15 +173,21 @@ namespace CyviVia.DataServices.Database
 					// The identity function returns an Int32 value. In SQL if the call to identity is successful the result 
 					// will never be null regardless of the information returned by the provider. In Oracle if the call to
 					// identity is not successful it can return a null value, so we have to check the returned value.
-					retVal = Convert.ToInt32(this.Database.ExecuteScalar(strIdentitySQL, null));
+					object identity = this.Database.ExecuteScalar(strIdentitySQL, null);
+					// The database answers a null value with 0, so 0 means no identity was read too.
+					if (null == identity || DBNull.Value == identity || 0 == Convert.ToInt32(identity))
+					{
+						throw new InvalidOperationException("The identity of the inserted row could not be read.");
+					}
+					retVal = Convert.ToInt32(identity);
 				}
 			}
 			catch (Exception e)
 			{
-				// Any exception from the statement or the identity read ends here and the current
-				// retVal is returned; the identity assignment is the only step that sets it, so a
-				// failure gives 0.
+				// Any exception from the statement or the identity read is passed on to the
+				// caller, so no identity is returned for a failed insert.
 				string s = e.Message;
+				throw;
 			}
 			return retVal;
 		}
@@ -515,8 +521,8 @@ namespace CyviVia.DataServices.Database
 				CheckLicensing = true;
 			}
 			
-			// The id of the saved query, -1 when the filter or name is null, or 0 when the insert
-			// or its identity read failed.
+			// The id of the saved query, or -1 when the filter or name is null or the save
+			// failed.
 			return nRetVal;
 		}
 
@@ -690,7 +696,7 @@ namespace CyviVia.DataServices.Database
 				}
 				finally
 				{
-					Database.Dispose();
+					database.Dispose();
 				}
 			}
 
@@ -760,8 +766,8 @@ namespace CyviVia.DataServices.Database
 
 			try
 			{
-				// For an insert this is the new query id, or 0 if the insert or the identity read
-				// failed; for an update it is 0 and is not used.
+				// For an insert this is the new query id, and a failed insert or identity read
+				// throws; for an update it is 0 and is not used.
 				int returnValue = Do2LongText( strCommand, parameterList, strIdentitySQL );
 
 				if( bInsert )
@@ -808,21 +814,20 @@ namespace CyviVia.DataServices.Database
 				DoBNFArrays(Fields, strFields , retCode , i_id , DisplayNames , false );
 				
 				// Now insert Sorts
-				if(Sort.Count > 0)
+				if(Sort != null && Sort.Count > 0)
 				{
 					// Sort rows have no display names or qualifiers, so null and the sort flag are
-					// passed. With Sort null, the Count check throws after the field rows are
-					// written, the catch below ends processing, and the id is still returned with
-					// no sort rows.
+					// passed. With Sort null, no sort rows are written.
 					DoBNFArrays(Sort, strSort , retCode , iSortID , null , true );
 				}
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 
-			// Returned even when a later step failed, so a positive value means only that the
-			// QUERY row was written, not that every field and sort row was.
+			// Returned only when the QUERY row and every field and sort row were written; a
+			// failure throws to the caller.
 			return retCode;
 		}
 		
@@ -846,9 +851,9 @@ namespace CyviVia.DataServices.Database
 		/// <returns></returns>
 		public int SaveQueryForExportable(string conStr, string TableName, string[] columnNames, object[] objects, int ID)
 		{
-			// Starts at 0 and takes the index of the first column named Filter, compared without
+			// Starts at -1 and takes the index of the first column named Filter, compared without
 			// regard to case.
-			int nfilterIndex = 0;
+			int nfilterIndex = -1;
 			using (IDatabase database = DBProvider.GetDatabaseInstance())
 			{			
 				if( columnNames != null )
@@ -866,7 +871,7 @@ namespace CyviVia.DataServices.Database
 
 				// objects must have an entry at that index; a null value there is written
 				// unchanged.
-				if(objects[nfilterIndex] != null)
+				if(nfilterIndex >= 0 && objects[nfilterIndex] != null)
 				{
 					try
 					{
@@ -1504,9 +1509,10 @@ namespace CyviVia.DataServices.Database
 				{
 					if (! tableValue.tableName.ToUpper().Equals("AMP_REPORTING"))
 					{
-						// Insert failures are logged, except for AMP_REPORTING, and are not
-						// rethrown; idnTableIdn stays null, so no children are processed.
+						// Insert failures are logged and rethrown, except for AMP_REPORTING, whose
+						// idnTableIdn stays null, so no children are processed.
 						Log.Error("ERROR", e);
+						throw;
 					}
 				}
 			}
@@ -1663,18 +1669,19 @@ namespace CyviVia.DataServices.Database
 			{
 				if(_translations == null)
 				{
-					_translations = new XmlDocument();
+					XmlDocument translations = new XmlDocument();
 					// With no resolver, loading does not fetch external resources such as a DTD
 					// the file refers to.
-					_translations.XmlResolver = null;
+					translations.XmlResolver = null;
 					// The file sits next to coredbutil.exe when the process is that program, and
 					// otherwise on the LDMAIN share of the local machine.
 					string strPath = String.IsNullOrEmpty( ModulePath ) ? String.Format("\\\\{0}\\LDMAIN\\", System.Environment.MachineName) : ModulePath;
 					// The file name is the provider's language code in lower case followed by
 					// translations.xml, so language ABC gives abctranslations.xml. The document is
-					// stored before Load runs, so if Load throws, the exception reaches the caller
-					// and the empty document stays cached for later reads.
-					_translations.Load(string.Format("{0}{1}translations.xml", strPath, OleDBHelper.Language.ToLower()));
+					// stored only after Load succeeds, so if Load throws, the exception reaches the
+					// caller and a later read tries again.
+					translations.Load(string.Format("{0}{1}translations.xml", strPath, OleDBHelper.Language.ToLower()));
+					_translations = translations;
 				}
 				return _translations;
 			}
@@ -1689,6 +1696,19 @@ namespace CyviVia.DataServices.Database
 		//		SLM_License_Consumption.SERVICETYPE_1001
 		//		SLM_LicenseData.ITEMDEFINITION
 		//		LPM_Data.FIELDCONTEXT
+
+		private static string XPathLiteral(string value)
+		{
+			if (!value.Contains("\""))
+			{
+				return "\"" + value + "\"";
+			}
+			if (!value.Contains("'"))
+			{
+				return "'" + value + "'";
+			}
+			return "concat(\"" + value.Replace("\"", "\", '\"', \"") + "\")";
+		}
 
 		private string GetTranslatedValue(string tableName, string attribute)
 		{
@@ -1706,7 +1726,7 @@ namespace CyviVia.DataServices.Database
 					// Looks up a valuei18n entry whose table and name attributes equal the table
 					// name and the value exactly, with case; with no entry the value is returned
 					// unchanged. A matched entry must carry a value attribute.
-					node = TranslationFile.SelectSingleNode(string.Format(@"/schema/translations/valuei18n[@table=""{0}"" and @name=""{1}""]", tableName, attribute));
+					node = TranslationFile.SelectSingleNode(string.Format(@"/schema/translations/valuei18n[@table=""{0}"" and @name={1}]", tableName, XPathLiteral(attribute)));
 					result =  (node != null) ?  node.Attributes["value"].Value : attribute;
 				}
 				else
