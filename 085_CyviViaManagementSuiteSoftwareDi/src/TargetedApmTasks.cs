@@ -563,6 +563,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Apm
 					foreach (int ldapId in apmUserIds)
 					{
 						GetTasksForPolicyByLdapId( database, ldapId, name, consoleUserFilter,string.Empty, ref tasks);
+						GetDelegatedTasksForPolicyByLdapId( database, ldapId, name, consoleUserFilter, ref tasks);
 					}
 				}
 
