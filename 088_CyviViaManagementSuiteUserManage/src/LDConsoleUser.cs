@@ -48,6 +48,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// GetGroups applies to groups matched by IsGroupLDSecurity.
         /// </summary>
         static Dictionary<DateTime, int> cachedLDGroupCacheTimeout = null;
+        /// <summary>
+        /// Guards reads and writes of cachedMemberSids across concurrent GetGroups calls.
+        /// </summary>
+        private static readonly object memberSidsLock = new object();
 
         /// <summary>
         /// Recreates the dictionary if the backing field has been set to null, so GetGroups can
@@ -622,42 +626,46 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             int lockDownTimeToUseCache = 60; // seconds
             // Unlike the group Cache, this cache is keyvalue driven because it puts stress on the network so we only do this every X minutes
 
-            if (cachedGroupCacheTimeout == null || cachedGroupCacheTimeout.Keys.Count != 1 || (DateTime.Now.Subtract(new List<DateTime>(cachedGroupCacheTimeout.Keys)[0]).TotalMinutes > 1))
+            Dictionary<DateTime, int> groupCacheTimeout = cachedGroupCacheTimeout;
+            if (groupCacheTimeout == null || groupCacheTimeout.Keys.Count != 1 || (DateTime.Now.Subtract(new List<DateTime>(groupCacheTimeout.Keys)[0]).TotalMinutes > 1))
             {
                 // The TTL value itself is cached for one minute: the dictionary is replaced with a
                 // fresh one keyed by the read time, so a changed setting takes effect within about
                 // a minute.
-                cachedGroupCacheTimeout = new Dictionary<DateTime,int>();
+                groupCacheTimeout = new Dictionary<DateTime,int>();
                 timeToUseCache = GetGroupCacheFromKeyValue();
-                lock( cachedGroupCacheTimeout )
+                lock( groupCacheTimeout )
                 {
                     DateTime key = DateTime.Now;
-                    if( !cachedGroupCacheTimeout.ContainsKey(key))
-                        cachedGroupCacheTimeout.Add(key, timeToUseCache);
+                    if( !groupCacheTimeout.ContainsKey(key))
+                        groupCacheTimeout.Add(key, timeToUseCache);
                 }
+                cachedGroupCacheTimeout = groupCacheTimeout;
             }
             else
             {
                 // Within the minute, the stored value is reused without reading the settings.
-                timeToUseCache = new List<int>(cachedGroupCacheTimeout.Values)[0];
+                timeToUseCache = new List<int>(groupCacheTimeout.Values)[0];
             }
 
-            if (cachedLDGroupCacheTimeout == null || cachedLDGroupCacheTimeout.Keys.Count != 1 || (DateTime.Now.Subtract(new List<DateTime>(cachedLDGroupCacheTimeout.Keys)[0]).TotalMinutes > 1))
+            Dictionary<DateTime, int> ldGroupCacheTimeout = cachedLDGroupCacheTimeout;
+            if (ldGroupCacheTimeout == null || ldGroupCacheTimeout.Keys.Count != 1 || (DateTime.Now.Subtract(new List<DateTime>(ldGroupCacheTimeout.Keys)[0]).TotalMinutes > 1))
             {
                 // Same one-minute refresh for the TTL applied to groups that IsGroupLDSecurity
                 // matches.
-                cachedLDGroupCacheTimeout = new Dictionary<DateTime, int>();
+                ldGroupCacheTimeout = new Dictionary<DateTime, int>();
                 lockDownTimeToUseCache = GetLDGroupCacheFromKeyValue();
-                lock (cachedLDGroupCacheTimeout)
+                lock (ldGroupCacheTimeout)
                 {
                     DateTime key = DateTime.Now;
-                    if( !cachedLDGroupCacheTimeout.ContainsKey(key))
-                        cachedLDGroupCacheTimeout.Add(key, lockDownTimeToUseCache);
+                    if( !ldGroupCacheTimeout.ContainsKey(key))
+                        ldGroupCacheTimeout.Add(key, lockDownTimeToUseCache);
                 }
+                cachedLDGroupCacheTimeout = ldGroupCacheTimeout;
             }
             else
             {
-                lockDownTimeToUseCache = new List<int>(cachedLDGroupCacheTimeout.Values)[0];
+                lockDownTimeToUseCache = new List<int>(ldGroupCacheTimeout.Values)[0];
             }
 
             // A HashSet makes the membership tests below constant-time. When the directory call
@@ -668,29 +676,31 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             List<ConsoleUser> groups = new List<ConsoleUser>();
 
             // NOTE: We basically cache all groups in the console for 10 seconds.
-            if (cachedGroups == null || cachedGroups.Keys.Count != 1 || (DateTime.Now.Subtract(new List<DateTime>(cachedGroups.Keys)[0]).TotalSeconds > timeToUseCache))
+            Dictionary<DateTime, List<ConsoleUser>> groupsCache = cachedGroups;
+            if (groupsCache == null || groupsCache.Keys.Count != 1 || (DateTime.Now.Subtract(new List<DateTime>(groupsCache.Keys)[0]).TotalSeconds > timeToUseCache))
             {
                 // Both directory group types are reloaded once the cached list is older than
                 // timeToUseCache. With the minimum of 10, a call 11 seconds after the last load
                 // reads the database again.
-                cachedGroups = new Dictionary<DateTime, List<ConsoleUser>>();
+                groupsCache = new Dictionary<DateTime, List<ConsoleUser>>();
                 groups = new List<ConsoleUser>();
                 groups.AddRange(GetByType(ConsoleUserType.ActiveDirectoryGroup));
                 groups.AddRange(GetByType(ConsoleUserType.DirectoryGroup));
               
-                lock( cachedGroups )
+                lock( groupsCache )
                 {
                     DateTime key = DateTime.Now;
-                    if( !cachedGroups.ContainsKey(key))
-                        cachedGroups.Add(key, groups);
+                    if( !groupsCache.ContainsKey(key))
+                        groupsCache.Add(key, groups);
                 }
+                cachedGroups = groupsCache;
             }
             else
             {
                 // Within the TTL, every caller shares the same list and the same ConsoleUser
                 // objects. GetGroupMemberSids sets Lastlogin on these shared objects, which is
                 // what keeps later calls on the cache path.
-                groups = new List<List<ConsoleUser>>(cachedGroups.Values)[0];
+                groups = new List<List<ConsoleUser>>(groupsCache.Values)[0];
             }
 
             DateTime rightNow = DateTime.Now;
@@ -746,6 +756,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 List<ConsoleUser> dirSetGroupMembers = LDConsoleUser.GetBySids(new List<string>(members));
 
                                 // Remember this caching. This can shave as much as an hour off login time.
+                                lock (memberSidsLock)
+                                {
                                 if (CachedMemberSids.ContainsKey(group.Idn))
                                 {
                                     // Replaces the stored set, so cache-path calls within the TTL
@@ -756,10 +768,13 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 {
                                     CachedMemberSids.Add(group.Idn, members);
                                 }
+                                }
                             }
                             else
                             {
                                 RollingLog.LogDebug("Getting " + group.Username + " members from cache (TTL " + timeToUseCache.ToString() + " seconds)");
+                                lock (memberSidsLock)
+                                {
                                 if (CachedMemberSids.ContainsKey(group.Idn))
                                 {
                                     // In-memory hit: no database or directory read.
@@ -770,7 +785,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                     // After a process restart the set is rebuilt from the group's
                                     // stored member rows and then kept in memory.
                                     members = new HashSet<string>(GetGroupMemberSidsFromDBCache(group));
-                                    CachedMemberSids.Add(group.Idn, members);
+                                    CachedMemberSids[group.Idn] = members;
+                                }
                                 }
                             }
                         }
