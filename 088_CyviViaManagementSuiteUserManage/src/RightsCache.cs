@@ -49,9 +49,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         {
             // A cached entry is returned as is, so callers share the same list object the cache
             // holds.
-            if (RightsCache.Instance.createdUsers.ContainsKey(objectSid))
+            ConsoleUser cached = GetCached(objectSid);
+            if (cached != null)
             {
-                return RightsCache.Instance.createdUsers[objectSid].RightsList;
+                return cached.RightsList;
             }
             else
             {
@@ -67,9 +68,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// <returns>List of groups as provided by the database</returns>
         public static List<ConsoleUser> GetGroups(string objectSid)
         {
-            if (RightsCache.Instance.createdUsers.ContainsKey(objectSid))
+            ConsoleUser cached = GetCached(objectSid);
+            if (cached != null)
             {
-                return RightsCache.Instance.createdUsers[objectSid].GroupsList;
+                return cached.GroupsList;
             }
             else
             {
@@ -83,9 +85,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// </summary>
         public static List<ConsoleUser> GetTeams(string objectSid)
         {
-            if (RightsCache.Instance.createdUsers.ContainsKey(objectSid))
+            ConsoleUser cached = GetCached(objectSid);
+            if (cached != null)
             {
-                return RightsCache.Instance.createdUsers[objectSid].Teams;
+                return cached.Teams;
             }
             else
             {
@@ -98,9 +101,10 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// </summary>
         public static ConsoleUser GetUser(string objectSid)
         {
-            if (RightsCache.Instance.createdUsers.ContainsKey(objectSid))
+            ConsoleUser cached = GetCached(objectSid);
+            if (cached != null)
             {
-                return RightsCache.Instance.createdUsers[objectSid];
+                return cached;
             }
             else
             {
@@ -158,6 +162,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         public static void RemoveRights(string objectSid)
         {
             // Removes the whole cached user, not just the rights, exactly as RemoveUser does.
+            lock (RightsCache.Instance.createdUsers)
             if (RightsCache.Instance.createdUsers.ContainsKey(objectSid))
             {
                 RightsCache.Instance.createdUsers.Remove(objectSid);
@@ -170,10 +175,24 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         /// <param name="objectSid">Security identifier of the ConsoleUser which should no longer be cached. </param>
         public static void RemoveUser(string objectSid)
         {
+            lock (RightsCache.Instance.createdUsers)
             if (RightsCache.Instance.createdUsers.ContainsKey(objectSid))
             {
                 RightsCache.Instance.createdUsers.Remove(objectSid);
             }   
+        }
+
+        /// <summary>
+        /// Returns the cached user for the identifier, or null when it is not cached.
+        /// </summary>
+        private static ConsoleUser GetCached(string objectSid)
+        {
+            lock (RightsCache.Instance.createdUsers)
+            {
+                ConsoleUser user;
+                RightsCache.Instance.createdUsers.TryGetValue(objectSid, out user);
+                return user;
+            }
         }
 
         /// <summary>
