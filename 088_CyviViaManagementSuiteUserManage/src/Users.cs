@@ -514,6 +514,19 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
         }
 
         /// <summary>
+        /// Moves the groups the new user now owns under each merged old group (key) onto the
+        /// group it was merged into (value), before the merged old groups are deleted.
+        /// </summary>
+        private static void ReparentMergedGroups(Dictionary<int, int> mergedgrps, int newidn)
+        {
+            CyviViaDatabase lddb = CyviViaDatabase.Get();
+            foreach (KeyValuePair<int, int> merged in mergedgrps)
+            {
+                lddb.ExecuteNonQueryP("UPDATE CustomGroup SET ParentCustomGroup_Idn = ? WHERE ParentCustomGroup_Idn = ? AND ConsoleUser_Idn = ?", merged.Value, merged.Key, newidn);
+            }
+        }
+
+        /// <summary>
         /// Merges device members from group oldidn into group newidn. For each member, if newidn
         /// lacks it, the link is repointed; otherwise the old link is deleted. Either way the old
         /// group ends with no CustomGroupComputer rows, and no member appears twice in the new
@@ -814,6 +827,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
                 // Children are visited parent by parent, so every non-root group of this Type is
                 // handled once, whatever its depth.
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(10, oldidn);
                 foreach (int subgrprows in subgrps)
                 {
@@ -834,6 +848,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 {
                                     int togrpidn = GetNewGroupIdn(10, newidn, rows["Name"].ToString());
                                     UpdatePackages(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                 }
                                 else
                                 {
@@ -848,6 +863,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 {
                                     int togrpidn = GetNewGroupIdn(10, newidn, rows["Name"].ToString());
                                     UpdatePackages(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                 }
                                 else
                                 {
@@ -860,6 +876,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+
+                ReparentMergedGroups(mergedgrps, newidn);
 
                 // Removes the old root and every child that was merged rather than moved. Those
                 // are the only Type 10 groups still owned by the old idn.
@@ -955,8 +973,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 }
                             }
                         }
+                        lddb.ExecuteScalarP("DELETE ReturnCodeMapping WHERE ReturnCodeTemplate_Idn = ?", Convert.ToInt32(rows1["ReturnCodeTemplate_Idn"]));
                     }
-                    lddb.ExecuteScalarP("DELETE ReturnCodeMapping WHERE ReturnCodeTemplate_Idn = ?", Convert.ToInt32(rows1["ReturnCodeTemplate_Idn"]));
                 }
                 // Removes the templates that matched an existing description at the new user; the
                 // moved ones no longer carry oldidn.
@@ -2110,7 +2128,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
                 // The second delete removes the old root and every child merged into an existing
                 // new-user group.
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 0);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 0);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 0);
             }
@@ -3006,6 +3024,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
             {
                 foreach (DataRow row in rows.Rows)
                 {
+                    chkFound = false;
                     if (chkrows != null)
                     {
                         foreach (DataRow chkrow in chkrows.Rows)
