@@ -20,8 +20,8 @@ namespace CyviVia.DataServices.Schema
 		#region Member Variables
 
 		/// <summary>
-		/// Shared by every instance and assigned only in the static constructor, so a later change
-		/// to LogPath does not reach this logger.
+		/// Shared by every instance. Assigned in the static constructor and again whenever LogPath
+		/// is set, so the logger follows the current LogPath.
 		/// </summary>
 		private static CyviVia.ManagementSuite.Diagnostics.ILog _log = null;
 
@@ -57,7 +57,8 @@ namespace CyviVia.DataServices.Schema
 		{
 			// Runs once before the first use of the type, and a first read or write of LogPath
 			// counts as such a use. The logger therefore takes the value _logPath held just before
-			// that use, which on a first write is the empty initial value.
+			// that use, which on a first write is the empty initial value. The LogPath setter
+			// then replaces the logger with one for the new path.
 			_log = CyviVia.ManagementSuite.Diagnostics.LogForNet.GetLogger("DataServices", LogPath);
 		}
 		
@@ -126,6 +127,7 @@ namespace CyviVia.DataServices.Schema
 			set
 			{
 				_logPath = value;
+				_log = CyviVia.ManagementSuite.Diagnostics.LogForNet.GetLogger("DataServices", _logPath);
 			}
 		}
 
