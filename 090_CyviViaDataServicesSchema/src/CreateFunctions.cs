@@ -28,11 +28,11 @@ namespace CyviVia.DataServices.Schema {
 			if (!isDatabaseSpecific || (isDatabaseSpecific && isOracle.Equals(IsOracle))) {
 				// Check for the existence of the function first	
 				int functionCount;
-				// The node's own isOracle flag chooses the catalog. SQL Server's SYS.SYSOBJECTS is
+				// The connection's database type chooses the catalog. SQL Server's SYS.SYSOBJECTS is
 				// searched for scalar ('FN') or table-valued ('TF') functions, and Oracle's
 				// USER_OBJECTS otherwise. Both compare upper-cased names, so the lookup ignores
 				// case.
-				if (!isOracle) {
+				if (!IsOracle) {
 					functionCount = Convert.ToInt32(OleDbHelper.ExecuteScalar("SELECT COUNT(NAME) FROM SYS.SYSOBJECTS WHERE UPPER(NAME) = ? AND TYPE IN('FN','TF')", name.ToUpper()));
 				} else {
 					functionCount = Convert.ToInt32(OleDbHelper.ExecuteScalar("SELECT COUNT(OBJECT_NAME) FROM USER_OBJECTS WHERE UPPER(OBJECT_NAME) = ? AND OBJECT_TYPE = ?", name.ToUpper(), "FUNCTION"));
@@ -51,7 +51,7 @@ namespace CyviVia.DataServices.Schema {
 					// For example, name GetX, parameters "@a INT" and returns INT give "CREATE
 					// FUNCTION GetX (@a INT) RETURNS INT AS BEGIN ... END". On Oracle the keyword
 					// is RETURN. The body is the node's inner text after macro expansion.
-					OleDbHelper.ExecuteNonQuery(string.Format("CREATE FUNCTION {0} ({1}) {2} {3} AS BEGIN {4} END", name, parameters, isOracle ? "RETURN" : "RETURNS", returns, sqlScript));
+					OleDbHelper.ExecuteNonQuery(string.Format("CREATE FUNCTION {0} ({1}) {2} {3} AS BEGIN {4} END", name, parameters, IsOracle ? "RETURN" : "RETURNS", returns, sqlScript));
 				} catch (Exception e) {
 					Log("ERROR", e.ToString());
 				}
