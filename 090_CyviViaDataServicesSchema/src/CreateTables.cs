@@ -644,12 +644,13 @@ namespace CyviVia.DataServices.Schema
 		}
 
         /// <summary>
-        /// Removal comes last, after the referenced tables are handled; EnsureTable logs its own
-        /// errors, so only a failure in EnsureIndexes' setup or EnsureValues can leave the entry in
-        /// place.
+        /// Removal comes first, before the referenced tables are handled, so a table that is
+        /// already being applied is never entered again.
         /// </summary>
         private void ExecuteCreateTable(Table table)
         {
+            _tables.Remove(table.Name.ToUpper());
+
             //we have to make sure our foreign tables are created first and
             //we need this way to make sure the validity of db
             this.EnsureForeignTables(table);
@@ -659,7 +660,6 @@ namespace CyviVia.DataServices.Schema
             this.EnsureIndexes(table);
 
             this.EnsureValues(table);
-            _tables.Remove(table.Name.ToUpper());
 
 
         }
@@ -854,14 +854,13 @@ namespace CyviVia.DataServices.Schema
                                     if (column.dataType.ToLower().IndexOf("char") >= 0 || column.dataType.ToLower().IndexOf("text") >= 0)
                                     {
                                         // Character and text defaults go through Prep; a datetime
-                                        // default other than getdate() is reparsed with
-                                        // DateTime.Parse and written as a short date in the
-                                        // current culture.
+                                        // default already holds its SQL literal and is used as it
+                                        // is.
                                         defaultValue = this.OleDbHelper.Prep(column.defaultValue);
                                     }
                                     else if (column.dataType.ToLower().IndexOf("datetime") >= 0)
                                     {
-                                        defaultValue = column.defaultValue.ToLower().Equals("getdate()") ? column.defaultValue : DateTime.Parse(column.defaultValue).ToShortDateString();
+                                        defaultValue = column.defaultValue;
                                     }
 
                                     sql = this.PrepSql(string.Format("Update {0} set {1} = {2}", table.Name, column.Name, defaultValue));
@@ -991,13 +990,9 @@ namespace CyviVia.DataServices.Schema
                             }
                             else
                             {
-                                InputLanguage currentInputLanguage = InputLanguage.CurrentInputLanguage;
-                                CultureInfo myCultureInfo = new CultureInfo(currentInputLanguage.Culture.Name, true);
-                                // Uses the same short-date parsing as FormatDateValue, so a
-                                // default in another format throws here.
-                                DateTime dtDefault = DateTime.ParseExact(column.defaultValue, myCultureInfo.DateTimeFormat.ShortDatePattern, myCultureInfo.DateTimeFormat);
-
-                                sql = string.Format("ALTER TABLE {0} MODIFY {1} DATE DEFAULT TO_DATE('{2}', 'YYYY-MM-DD HH24:MI:SS')", tableName, column.Name, dtDefault.ToString("yyyy'-'MM'-'dd' 'HH':'mm':'ss"));
+                                // The default already holds the TO_DATE literal built by
+                                // FormatDateValue.
+                                sql = string.Format("ALTER TABLE {0} MODIFY {1} DATE DEFAULT {2}", tableName, column.Name, column.defaultValue);
                             }
                         }
                     }
@@ -1103,14 +1098,14 @@ namespace CyviVia.DataServices.Schema
                                 sql += ";";
 
                             // GETDATE() and SYSDATE are added unquoted; any other date default is
-                            // quoted as it appears in the XML.
+                            // already a formatted literal.
                             if (column.defaultValue.ToUpper() == "GETDATE()" || column.defaultValue.ToUpper().Equals("SYSDATE"))
                             {
                                 sql += string.Format("ALTER TABLE {0} ADD DEFAULT {1} FOR {2}", tableName, column.defaultValue, column.Name);
                             }
                             else
                             {
-                                sql += string.Format("ALTER TABLE {0} ADD DEFAULT '{1}' FOR {2}", tableName, column.defaultValue, column.Name);
+                                sql += string.Format("ALTER TABLE {0} ADD DEFAULT {1} FOR {2}", tableName, column.defaultValue, column.Name);
                             }
                         }
                     }
