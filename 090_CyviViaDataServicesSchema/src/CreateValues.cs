@@ -165,7 +165,7 @@ namespace CyviVia.DataServices.Schema
 		protected void PushForeignKeyValue(XmlNode node) {
 			if(this._foreignKeyTable != null) {
 				ITableValue tableValue = CreateTableValue(node, this._foreignKeyTable);
-				if(tableValue != null) {
+				if(tableValue != null && this._tableValue != null) {
 					this._tableValue.foreignKeyValues.Add(tableValue);
 				}
 			}
