@@ -68,7 +68,7 @@ namespace CyviVia.DataServices.Schema {
 			using (OleDbConnection oleDbConnection = new OleDbConnection(this.ConnectionString)) {
 				OleDbHelper oleDbHelper = new OleDbHelper();
 				oleDbHelper.Initialize(oleDbConnection);
-				return oleDbHelper.ExecuteReader(sql);
+				return oleDbHelper.ExecuteDataTable(sql, null).CreateDataReader();
 			}
 		}
 
