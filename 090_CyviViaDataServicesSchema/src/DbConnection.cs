@@ -148,6 +148,7 @@ namespace CyviVia.DataServices.Schema {
 				System.Diagnostics.Trace.WriteLine(e);
 				throw;
 			} finally {
+				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 				if(key != null) {key.Close();}
 			}
 		}
