@@ -72,6 +72,10 @@ namespace CyviVia.DataServices.Schema
 		/// stays null until a matching file has been found.
 		/// </summary>
 		private XmlDocument _translations;
+		/// <summary>
+		/// Tables whose dependencies are being collected by AddDependencies at the moment.
+		/// </summary>
+		private readonly List<string> _visitingTables = new List<string>();
 
 		#region IDisposable Members
 		/// <summary>
@@ -110,6 +114,8 @@ namespace CyviVia.DataServices.Schema
         /// </summary>
         public void InitializeConnection(string connectionString)
         {
+            if (_oleDbHelper != null)
+                _oleDbHelper.Dispose();
             _oleDbHelper = new OleDbHelper();
             _oleDbHelper.Initialize(connectionString);
         }
@@ -294,6 +300,8 @@ namespace CyviVia.DataServices.Schema
 				throw new FileNotFoundException(String.Format("Can't find {0}", file));
 
             var oleDbHelper = new OleDbHelper();
+            try
+            {
             oleDbHelper.Initialize(connectionString);
 		    oleDbHelper.IsUnicode = IsUnicode;
 			var document = new XmlDocument();
@@ -308,7 +316,7 @@ namespace CyviVia.DataServices.Schema
             else if (Path.IsPathRooted(file))
                 TranslationsPath = Path.GetDirectoryName(file) + Path.DirectorySeparatorChar;
             else
-                TranslationsPath = Directory.GetCurrentDirectory();
+                TranslationsPath = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
 
             // For language ENU and the folder above this gives C:\src\LDMAIN\enutranslations.xml.
             string translationSchema = string.Format("{0}{1}translations.xml", TranslationsPath, CurrentLanguage.ToLower());
@@ -322,6 +330,11 @@ namespace CyviVia.DataServices.Schema
 			}
 
             CreateDatabase(oleDbHelper, document);
+            }
+            finally
+            {
+                oleDbHelper.Dispose();
+            }
 		}
 
         /// <summary>
@@ -439,10 +452,17 @@ namespace CyviVia.DataServices.Schema
         public void DropDatabase(String connectionString, String xmlFile)
         {
             var oleDbHelper = new OleDbHelper();
+            try
+            {
             oleDbHelper.Initialize(connectionString);
 
             if (!xmlFile.Equals(""))
                 LoadXMLData(xmlFile, oleDbHelper.IsOracle);
+            else
+            {
+                _xmlTables = null;
+                _xmlViews = null;
+            }
 
             DropFunctions(oleDbHelper);
             DropProcedures(oleDbHelper);
@@ -453,6 +473,11 @@ namespace CyviVia.DataServices.Schema
 
             DropTables(oleDbHelper);
             DropViews(oleDbHelper);
+            }
+            finally
+            {
+                oleDbHelper.Dispose();
+            }
         }
 
         /// <summary>
@@ -749,6 +774,7 @@ namespace CyviVia.DataServices.Schema
                 throw new Exception("You must call InitializeConnection first");
 
             Dictionary<string, string> tables = new Dictionary<string, string>();
+            _visitingTables.Clear();
             DataTable dataTable = _oleDbHelper.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, _oleDbHelper.SchemaOwner, null, "TABLE" });
 
             string tableName;
@@ -779,14 +805,16 @@ namespace CyviVia.DataServices.Schema
         {
             DataTable dependentTables = GetDependenciesForTable(tableName);
             string dependentTableName;
+            _visitingTables.Add(tableName.ToUpper());
 
             foreach (DataRow dataRow in dependentTables.Rows)
             {
                 dependentTableName = dataRow["NAME"].ToString().ToUpper();
-                if (!depends.ContainsKey(dependentTableName))
+                if (!depends.ContainsKey(dependentTableName) && !_visitingTables.Contains(dependentTableName))
                     AddDependencies(dependentTableName, depends);
             }
 
+            _visitingTables.Remove(tableName.ToUpper());
             depends.Add(tableName.ToUpper(), "");
         }
 
@@ -965,7 +993,11 @@ namespace CyviVia.DataServices.Schema
             ArrayList objects = SplitBNF(bnf);
 
             for (int i = 0; i + 1 < objects.Count; i++)
+            {
                 metaobjrelid = GetMetaObjRelID(metaobjrelid, objects[i].ToString());
+                if (metaobjrelid == 0)
+                    return 0;
+            }
 
             return GetMetaObjAttrRelID(metaobjrelid, objects[objects.Count-1].ToString());
 		}
