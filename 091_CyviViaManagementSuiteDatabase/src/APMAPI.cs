@@ -233,7 +233,8 @@ namespace CyviVia.ManagementSuite.Database
 			try
 			{
 				// Delete all policy targets for this cfg
-				PurgePolTargets( cfgid );
+				if ( !PurgePolTargets( cfgid ) )
+					return false;
 
 				// Now delete the configuration
 				Database.ExecuteNonQueryP( "DELETE from APM_POLICY_CFG WHERE APM_POLICY_CFG_IDN = ?",
@@ -1812,7 +1813,7 @@ namespace CyviVia.ManagementSuite.Database
 				int retVal = -1;
 
 				// -1 marks a new query. Any other id is treated as an existing row: ModifyQuery
-				// updates it and that same id is returned as the result.
+				// updates it and that same id is returned as the result when the update succeeds.
 				if ( queryData.queryid == -1 )
 				{
 					retVal =
@@ -1824,7 +1825,8 @@ namespace CyviVia.ManagementSuite.Database
 				}
 				else
 				{
-					ModifyQuery( queryData );
+					if ( !ModifyQuery( queryData ) )
+						return -1;
 					return queryData.queryid;
 				}
 				return retVal;
@@ -2833,6 +2835,7 @@ namespace CyviVia.ManagementSuite.Database
 				if ( _statusFromMachTable.Get().IsEnd )
 				{
 					polStatus = new POLICY_STATUS();
+					_statusFromMachTable.Release();
 					return false;
 				}
 
@@ -3078,7 +3081,8 @@ namespace CyviVia.ManagementSuite.Database
 				bool found = FindFirstTgUser( poltgid, out apmUserData );
 				while ( found )
 				{
-					DeleteTgUser( poltgid, apmUserData.user_dbid );
+					if ( DeleteTgUser( poltgid, apmUserData.user_dbid ) == false )
+						throw new Exception( "DeleteTgUser failed for APM_POLICY_USERS_IDN=" + apmUserData.user_dbid );
 					found = FindNextTgUser( out apmUserData );
 				}
 
