@@ -527,10 +527,10 @@ public class Bnf
 		decimal decScannedValue = Convert.ToDecimal(scannedValue);
 		// The first *digits* pair is a divisor: with mask "*1024*%.2f MB" and value "2048", the
 		// group is "1024" and the value becomes 2. "**" captures nothing and leaves the value
-		// alone. The divisor must fit Int16, or OverflowException is thrown.
+		// alone. The divisor must fit Int32, or OverflowException is thrown.
 		Match match = System.Text.RegularExpressions.Regex.Match(mask, @"\*(\d*?)\*");
 		if (match.Success && (match.Groups[1].Value.Length > 0))
-			decScannedValue /= Convert.ToInt16(match.Groups[1].Value);
+			decScannedValue /= Convert.ToInt32(match.Groups[1].Value);
 
 		string strFormat = "";
 		// A '%' means printf-style syntax, which is rewritten into a composite format string.
