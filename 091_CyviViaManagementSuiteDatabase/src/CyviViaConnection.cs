@@ -36,7 +36,7 @@ namespace CyviVia.ManagementSuite.Database
             {
                 // Each name=value segment is split at "=", and only the text after the first "="
                 // is kept as the value.
-                string[] MyItem = Item.Split("=".ToCharArray());
+                string[] MyItem = Item.Split("=".ToCharArray(), 2);
                 // Names are lower-cased so matching ignores case. Segments with an unrecognised
                 // name, including the empty one after a trailing ";", are ignored.
                 switch (MyItem[0].ToLower())
