@@ -65,7 +65,7 @@ namespace CyviVia.ManagementSuite.Database
 		{
 			// Before any First call the cursor is -1, so Next returns false with an empty server
 			// object without touching the array.
-			if (_currentPxeRep < 0 || _currentPxeRep >= _currentPxeReps.Length)
+			if (_currentPxeRep < 0 || _currentPxeReps == null || _currentPxeRep >= _currentPxeReps.Length)
 			{
 				hq = new PxeHoldingQueueServer();
 				return false;
@@ -132,7 +132,7 @@ namespace CyviVia.ManagementSuite.Database
 
 		public bool FindNextAvailablePxeRep(out PxeHoldingQueueServer hq)
 		{
-			if (_availablePxeRep < 0 || _availablePxeRep >= _availablePxeReps.Length)
+			if (_availablePxeRep < 0 || _availablePxeReps == null || _availablePxeRep >= _availablePxeReps.Length)
 			{
 				hq = new PxeHoldingQueueServer();
 				return false;
@@ -237,19 +237,24 @@ namespace CyviVia.ManagementSuite.Database
 				}
 			}
 
-			this.Database.DropTablesInXML(xmlFile);
-			this.Database.Create(xmlFile);
-
-			// Each child schema is recreated only if its file still exists at the stored path;
-			// missing files are skipped without notice.
-			foreach( string s in childSchemaFiles )
+			try
 			{
-				if( File.Exists( s ) )
-					this.Database.Create(s);
-			}
+				this.Database.DropTablesInXML(xmlFile);
+				this.Database.Create(xmlFile);
 
-			// Closes the database opened at the start of this method.
-			CyviViaDatabase.Close();
+				// Each child schema is recreated only if its file still exists at the stored path;
+				// missing files are skipped without notice.
+				foreach( string s in childSchemaFiles )
+				{
+					if( File.Exists( s ) )
+						this.Database.Create(s);
+				}
+			}
+			finally
+			{
+				// Closes the database opened at the start of this method.
+				CyviViaDatabase.Close();
+			}
 		}
 
 		#endregion
