@@ -381,6 +381,10 @@ namespace CyviVia.ManagementSuite.Database
                             if (EmptyKey(key))
                             {
                                 Log.Debug(String.Format("Trying the x32 registry: {0}{1}", RootRegistryKey, which_connection));
+                                if (key != null)
+                                {
+                                    key.Close();
+                                }
                                 // If this also yields nothing, null comes back; a 32-bit key that
                                 // exists but is empty is still returned.
                                 key = remoteKey.OpenSubKey(RootRegistryKey + which_connection);
@@ -425,7 +429,7 @@ namespace CyviVia.ManagementSuite.Database
                     pwd = System.Text.Encoding.Default.GetString(encryptedPwd);
                     pwd = pwd.Replace("\0", "");
                 }
-                else
+                else if (key.GetValue("Password") != null)
                 {
                     RegistryValueKind pwdValueType = key.GetValueKind("Password");
                     // Byte array
@@ -567,6 +571,10 @@ namespace CyviVia.ManagementSuite.Database
                     Log.Debug(String.Format("_linkName = {0}",_linkName));
 
                     password = GetPassword(key);
+                    if (password == null)
+                    {
+                        password = "";
+                    }
                     Log.Debug(String.Format("password = {0}", (0 < password.Length ? "Non-empty" : "Empty")));
 
                     // A stored ConnectionString takes precedence over the string that
@@ -681,6 +689,10 @@ namespace CyviVia.ManagementSuite.Database
                 }
                 Log.Debug(String.Format("unicodeUser = {0}", unicodeUser));
                 unicodePassword = GetPassword(key);
+                if (unicodePassword == null)
+                {
+                    unicodePassword = "";
+                }
                 Log.Debug(String.Format("unicodePassword = {0}", (0 < unicodePassword.Length ? "Non-empty" : "Empty")));
 
                 _unicodeConnectionString = (String)key.GetValue("ConnectionString");
@@ -844,6 +856,7 @@ namespace CyviVia.ManagementSuite.Database
                         // The password is stored as a string value; Link name and Rollup are not
                         // written.
                         sub.SetValue("Password", password);
+                        sub.DeleteValue("PWD Encrypted", false);
                         sub.SetValue("ConnectionString", _connectionString);
                     }
                 }
