@@ -559,6 +559,8 @@ namespace CyviVia.ManagementSuite.Database
 		/// </summary>
 		private DateTime m_lastWrite = DateTime.Now;
 
+		private bool m_closed = false;
+
 
 		/// <summary>
 		/// FileMode.Create truncates any existing log, and FileShare.Read lets another process read
@@ -588,6 +590,11 @@ namespace CyviVia.ManagementSuite.Database
 		/// </summary>
 		public override void	Close()
 		{
+			if (m_closed)
+			{
+				return;
+			}
+			m_closed = true;
 			WriteLine(LineType.End, LineType.End.ToString() );
 			base.Close();
 		}
