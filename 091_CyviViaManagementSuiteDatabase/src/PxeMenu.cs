@@ -71,7 +71,7 @@ namespace CyviVia.ManagementSuite.Database
         public bool FindFirstItem(string query, out PxeMenuItem item)
         {
             CyviViaDatabase database = CyviViaDatabase.Get();
-            string sqlQuery = String.Format(query);
+            string sqlQuery = query;
 
             try
             {
