@@ -555,7 +555,7 @@ namespace CyviVia.ManagementSuite.Database
                 }
 
                 string sql = "delete from eswd_heal_events where EVENT_TIME < ?";
-                database.ExecuteNonQueryP(sql, dateValue);
+                database.ExecuteNonQueryP(sql, purgeDate);
                 return true;
             }
             catch (System.Exception e)
@@ -3182,6 +3182,10 @@ namespace CyviVia.ManagementSuite.Database
 
                     DeleteScriptFromDB(CUSTOM_SCRIPT_IDN);
                 }
+                else
+                {
+                    return false;
+                }
 
 
                 return true;
@@ -3205,7 +3209,7 @@ namespace CyviVia.ManagementSuite.Database
         {
             try
             {
-                string FILE_NAME = FILE_PATH.Remove(0, FILE_PATH.LastIndexOf(@"/", 0));
+                string FILE_NAME = Path.GetFileName(FILE_PATH);
                 string SCRIPT_CONTENTS = ReadScriptFromDisk(FILE_PATH);
 
                 //just to make sure the file wasn't empty
@@ -3241,7 +3245,7 @@ namespace CyviVia.ManagementSuite.Database
 
                     while ((TEMP = readFile.ReadLine()) != null)
                     {
-                        CONTENTS += TEMP;
+                        CONTENTS += TEMP + Environment.NewLine;
                     }
 
                     return CONTENTS;
@@ -3960,7 +3964,7 @@ namespace CyviVia.ManagementSuite.Database
                         if (bnfCriteria[key] != null)
                         {
                             sqlSet.AppendFormat(" {0} = ?,", key);
-                            sqlWhere.AppendFormat(" AND {0} != ?", key);
+                            sqlWhere.AppendFormat(sqlWhere.Length == 0 ? " AND ({0} != ?" : " OR {0} != ?", key);
                             setValues.Add(bnfCriteria[key]);
                             whereValues.Add(bnfCriteria[key]);
                         }
@@ -3977,7 +3981,7 @@ namespace CyviVia.ManagementSuite.Database
                         parameters.Add(networkSoftwareId);
                         parameters.AddRange(whereValues);
 
-                        _db.ExecuteNonQueryP(string.Format("UPDATE TCP SET {0} WHERE NetworkSoftware_Idn = ? {1}", sqlSet, sqlWhere), parameters.ToArray());
+                        _db.ExecuteNonQueryP(string.Format("UPDATE TCP SET {0} WHERE NetworkSoftware_Idn = ? {1})", sqlSet, sqlWhere), parameters.ToArray());
 
                         return (_db.ExecuteScalarP("SELECT count(*) FROM Tcp WHERE NetworkSoftware_Idn = ?", networkSoftwareIdn) == 1);
                     }
