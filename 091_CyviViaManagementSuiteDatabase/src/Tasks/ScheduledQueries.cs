@@ -29,7 +29,7 @@ namespace CyviVia.ManagementSuite.Database.Tasks
         [MTAThread]
         public bool VerifyDatabaseConnected()
         {
-            string sql = "select count(*) from LD_TASK";
+            string sql = "select count(*) + 1 from LD_TASK";
 
             return 0 != this.Database.ExecuteScalar(sql);
 
