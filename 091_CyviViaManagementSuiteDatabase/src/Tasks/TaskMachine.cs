@@ -1215,6 +1215,10 @@ namespace CyviVia.ManagementSuite.Database.Tasks
                 }
             }
             string safeIds = string.Join(",", (string[])idValues.ToArray(typeof(string)));
+            if (safeIds.Length == 0)
+            {
+                return;
+            }
 
             FilterParams filterParams = new FilterParams();
             // The cleaned ids are written into the text, and the status and task id are bound to
