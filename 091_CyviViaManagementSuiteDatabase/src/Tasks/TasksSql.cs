@@ -57,7 +57,7 @@ namespace CyviVia.ManagementSuite.Database.Tasks
         // 1.) Database specific
         public class SqlServer
         {
-            public static string InsertMissingComputerCanonicalNames = "insert into APM_POLICY_MACH_NAMES select COMPUTER_IDN, COMPUTERLOCATION, DEVICENAME, UPPER(COMPUTERLOCATION + '/' + DEVICENAME) as CANONICAL_NAME from Computer where COMPUTER_IDN not in (select COMPUTER_IDN from APM_POLICY_MACH_NAMES)";
+            public static string InsertMissingComputerCanonicalNames = "insert into APM_POLICY_MACH_NAMES select COMPUTER_IDN, COMPUTERLOCATION, DEVICENAME, UPPER(RTRIM(COMPUTERLOCATION) + '/' + RTRIM(DEVICENAME)) as CANONICAL_NAME from Computer where COMPUTER_IDN not in (select COMPUTER_IDN from APM_POLICY_MACH_NAMES)";
         }
 
         public class TaskMachineSql
