@@ -184,7 +184,7 @@ namespace CyviVia.ManagementSuite.Database
 			}
 			catch(Exception e)
 			{
-				CyviViaDatabase.Get().RollbackTransaction();
+				database.RollbackTransaction();
 				RollingLog.Log("TranslateUnManagedIdts failed: " + e.Message);
 				return false;
 			}
