@@ -104,10 +104,11 @@ namespace CyviVia.ManagementSuite.Database.Utility
                     foreach( System.Data.DataRow row in children.Rows )
                         CleanComponentsByObjRel( Convert.ToInt32( row[ "METAOBJRELATIONS_IDN" ] ) );
                 }
+                canDelete = CanRemove( metaObjRelationsID );
             }
 
-            // The node itself is deleted only if it was removable when the call began. A node that
-            // had children is not deleted in this call, even after its children are cleaned.
+            // The node itself is deleted only if it is removable, judged again after its children
+            // have been cleaned.
             if( canDelete )
             {
                 GetParentRelationship( metaObjRelationsID );
