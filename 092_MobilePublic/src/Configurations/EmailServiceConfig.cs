@@ -33,7 +33,7 @@ namespace Mobile.Public.Configurations
         };
 
         /// <summary>
-        /// The defaults are an empty address, Exchange, no SSL and acceptance of all certificates,
+        /// The defaults are an empty address, Exchange, no SSL and certificates checked rather than all accepted,
         /// while UserID and Password stay null. XmlSerializer runs this before reading;
         /// DataContractSerializer does not.
         /// </summary>
@@ -43,7 +43,7 @@ namespace Mobile.Public.Configurations
             ServerAddress = "";
             ServerType = EmailServerType.Exchange;
             SSL = false;
-            AcceptAllCerts = true;
+            AcceptAllCerts = false;
         }
 
         [GlobalizedProperty("EmailServiceConfig_ServerAddress_Name", Description = "EmailServiceConfig_ServerAddress_Desc", Table = "DeviceConfigProperties")]
