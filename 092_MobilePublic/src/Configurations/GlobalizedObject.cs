@@ -1,9 +1,10 @@
 /*
  * Base for objects shown in a property grid with localized names. It answers TypeDescriptor
  * queries itself and wraps each real property in a GlobalizedPropertyDescriptor built with the
- * assembly given to SetResourceAssembly. The wrapped collection is built once, on the first
- * GetProperties call, and then reused, so the assembly must be set before anything asks for
- * properties. Subclasses override OnSetResourceAssembly to pass the assembly on to nested objects.
+ * assembly given to SetResourceAssembly. The unfiltered wrapped collection is built once, on the
+ * first GetProperties call without a filter, and then reused, so the assembly must be set before
+ * anything asks for properties. Subclasses override OnSetResourceAssembly to pass the assembly on
+ * to nested objects.
  */
 using System;
 using System.ComponentModel;
@@ -25,8 +26,8 @@ namespace Mobile.Public.Configurations
         private Assembly _resourceAssembly;
 
         /// <summary>
-        /// Cache filled by the first GetProperties call of either overload and returned by both
-        /// overloads afterwards.
+        /// Cache filled by the first GetProperties call without a filter and returned by such calls
+        /// afterwards.
         /// </summary>
         [XmlIgnore, IgnoreDataMember]
         private PropertyDescriptorCollection _globalizedProps;
@@ -98,18 +99,17 @@ namespace Mobile.Public.Configurations
 
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            if (_globalizedProps == null)
+            // No filter is the unfiltered view, which is cached. A real filter may differ between
+            // calls, so its collection is built on every call and not cached.
+            if (attributes == null || attributes.Length == 0)
+                return GetProperties();
+            PropertyDescriptorCollection rawProps = TypeDescriptor.GetProperties(this, attributes, true);
+            PropertyDescriptorCollection filteredProps = new PropertyDescriptorCollection(null);
+            foreach (PropertyDescriptor pd in rawProps)
             {
-                // The attributes filter is applied only on the first call. Later calls return the
-                // cached collection whatever filter they pass.
-                PropertyDescriptorCollection rawProps = TypeDescriptor.GetProperties(this, attributes, true);
-                _globalizedProps = new PropertyDescriptorCollection(null);
-                foreach (PropertyDescriptor pd in rawProps)
-                {
-                    _globalizedProps.Add(new GlobalizedPropertyDescriptor(pd, _resourceAssembly));
-                }
+                filteredProps.Add(new GlobalizedPropertyDescriptor(pd, _resourceAssembly));
             }
-            return _globalizedProps;
+            return filteredProps;
         }
 
         public PropertyDescriptorCollection GetProperties()
