@@ -42,7 +42,14 @@ namespace Mobile.Public
 
         public override Int32 GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                Int32 hash = 17;
+                hash = hash * 31 + (ServerName == null ? 0 : ServerName.GetHashCode());
+                hash = hash * 31 + (Domain == null ? 0 : Domain.GetHashCode());
+                hash = hash * 31 + (UserName == null ? 0 : UserName.GetHashCode());
+                return hash;
+            }
         }
 
         public Credentials(string serverName, string domain, string userName, SecureString password)
