@@ -55,6 +55,7 @@ namespace Mobile.Public
         {
             // The handler joins the process-wide ServicePointManager callback, so it affects every
             // HTTPS request made through that manager, not just this client.
+            ServicePointManager.ServerCertificateValidationCallback -= ValidateCertificate;
             ServicePointManager.ServerCertificateValidationCallback += ValidateCertificate;
 
             WebHttpBinding wsHttpBinding = new WebHttpBinding();
@@ -69,13 +70,13 @@ namespace Mobile.Public
             EndpointAddress endpointAddress = new EndpointAddress(endPointUrl);
             wsHttpBinding.Security.Mode = WebHttpSecurityMode.Transport;
             wsHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
-            _channelFactory = new ChannelFactory<IMobileWebService>(wsHttpBinding, endpointAddress);
-            _channelFactory.Endpoint.Behaviors.Add(new WebHttpBehavior());
+            ChannelFactory<IMobileWebService> channelFactory = new ChannelFactory<IMobileWebService>(wsHttpBinding, endpointAddress);
+            channelFactory.Endpoint.Behaviors.Add(new WebHttpBehavior());
 
             DataContractSerializerOperationBehavior opBehavior;
             // Raises the object-graph item limit on every operation's serializer so large replies
             // are not rejected by the default cap.
-            foreach (OperationDescription op in _channelFactory.Endpoint.Contract.Operations)
+            foreach (OperationDescription op in channelFactory.Endpoint.Contract.Operations)
             {
                 opBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
                 if (opBehavior != null)
@@ -85,9 +86,10 @@ namespace Mobile.Public
             }
 
             if (postConfigDelegate != null)
-                postConfigDelegate(_channelFactory);
+                postConfigDelegate(channelFactory);
 
-            return _channelFactory.CreateChannel(); ;
+            _channelFactory = channelFactory;
+            return channelFactory.CreateChannel(); ;
         }
 
         /// <summary>
