@@ -377,6 +377,8 @@ namespace CyviVia.ManagementSuite.WSVulnerabilityCore
 				{
 					RollingLog.Log("UpdateComputerRecord: Rows.Count was 0: {0}", sql);
 				}
+				if (rows == null || rows.Rows == null || rows.Rows.Count == 0)
+					return false;
 
 				// Does our data match what's in the db?  If so, don't bother updating, just set the last
 				// contact date and return.
