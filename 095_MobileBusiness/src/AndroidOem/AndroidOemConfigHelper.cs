@@ -104,8 +104,10 @@ namespace Mobile.Business.AndroidOem
                     // Get encrypted config
                     byte[] configData = System.Text.Encoding.UTF8.GetBytes(evritraConfig.TranslateToXml());
                     json.Hash = this.HashBytes(configData);
-                    ICryptoTransform config_encryptor = aesProvider.CreateEncryptor();
-                    json.ConfigBlob = config_encryptor.TransformFinalBlock(configData, 0, configData.Length);
+                    using (ICryptoTransform config_encryptor = aesProvider.CreateEncryptor())
+                    {
+                        json.ConfigBlob = config_encryptor.TransformFinalBlock(configData, 0, configData.Length);
+                    }
 
                     var jsonSerializer = new JavaScriptSerializer();
                     return jsonSerializer.Serialize(json);
@@ -129,9 +131,9 @@ namespace Mobile.Business.AndroidOem
         public virtual void GenerateKeyPair(out string privateXml, out string publicXml)
         {
             var keyGenSettings = new CspParameters();
-            keyGenSettings.KeyContainerName = "MobilityKeyContainerName";
+            keyGenSettings.KeyContainerName = "MobilityKeyContainerName" + Guid.NewGuid().ToString("N");
             keyGenSettings.Flags = CspProviderFlags.UseMachineKeyStore;
-            using (var rsaProvider = new RSACryptoServiceProvider(keyGenSettings))
+            using (var rsaProvider = new RSACryptoServiceProvider(2048, keyGenSettings))
             {
                 rsaProvider.PersistKeyInCsp = false;
                 rsaProvider.KeySize = 2048;
