@@ -179,6 +179,7 @@ namespace Mobile.Business.AndroidOem.Config
                         wirelessprofiletype wpa2ConfigType = new wirelessprofiletype();
                         wpa2ConfigType.version = "0.01";
                         wpa2ConfigType.type = wirelessnetworktype.WLAN;
+                        wpa2ConfigType.name = wpa2Config.DisplayName;
                         wpa2ConfigType.SSID = new ssidtype();
                         wpa2ConfigType.SSID.type = (ssidtypestype)(wpa2Config.SSIDHidden ? 1 : 0);
                         wpa2ConfigType.SSID.Value = wpa2Config.SSID;
