@@ -1,7 +1,7 @@
 /*
  * Calls a native library that fills fixed-size text buffers with the user's directory details,
  * then keeps only the user-name buffer, wrapped as an LdapObject in User. UpdateInfo must run
- * before User is read, because User stays null until the first call. HandleGroups is handed to the
+ * before User is read, because User stays null until the first successful call. HandleGroups is handed to the
  * native call as its callback, matching the LPGroupEnumCallback signature.
  */
 namespace Mobile.Business.AndroidOem {
@@ -71,7 +71,11 @@ namespace Mobile.Business.AndroidOem {
                 firstNameSB, firstNameSB.Capacity, lastNameSB, lastNameSB.Capacity, titleSB, titleSB.Capacity,
                 managerSB, managerSB.Capacity, phoneNumberSB, phoneNumberSB.Capacity, HandleGroups);
 
-            // User is replaced on every call and is always marked as a user. Its name is whatever
+            if (!b) {
+                return;
+            }
+
+            // User is replaced on every successful call and is always marked as a user. Its name is whatever
             // the native side wrote into the user buffer, or an empty string if nothing was
             // written.
             User = new LdapObject { IsUser = true, DistinguishedNameWithMonocle = userSB.ToString() };
