@@ -283,7 +283,7 @@ namespace Mobile.Business
 
         /// <summary>
         /// Reads the current credentials through the parameterless GetBESCredentials, then deletes
-        /// one key per credential, building each key from its Domain with GetBESKey.
+        /// one key per credential, building each key from its ServerName with GetBESKey.
         /// </summary>
         public static void DeleteAllBESCredentials()
         {
@@ -294,7 +294,7 @@ namespace Mobile.Business
 
             foreach (var cred in credentials)
             {
-                factory.CommandDb.DeleteSupportingData(GetBESKey(cred.Domain));
+                factory.CommandDb.DeleteSupportingData(GetBESKey(cred.ServerName));
             }
         }
 
@@ -325,6 +325,7 @@ namespace Mobile.Business
                 request = (HttpWebRequest)WebRequest.Create(uri);    
                 HttpWebResponse response =
                     (HttpWebResponse)request.GetResponse();
+                response.Close();
             }
             catch (Exception)
             {   
