@@ -50,7 +50,7 @@ namespace Mobile.Business {
             ServicePointManager.Expect100Continue = false;
         }
 
-        private bool ValidateCertificate(
+        private static bool ValidateCertificate(
           object sender,
           X509Certificate certificate,
           X509Chain chain,
@@ -63,9 +63,9 @@ namespace Mobile.Business {
             get {
                 if (_coreClient == null) {
                     // The callback is static, so this check is registered for the whole process,
-                    // once for every new core client.
-                    ServicePointManager.ServerCertificateValidationCallback = (ServicePointManager.ServerCertificateValidationCallback
-                                                                               + new RemoteCertificateValidationCallback(this.ValidateCertificate));
+                    // and only once however many core clients are built.
+                    ServicePointManager.ServerCertificateValidationCallback = ((ServicePointManager.ServerCertificateValidationCallback - new RemoteCertificateValidationCallback(ValidateCertificate))
+                                                                               + new RemoteCertificateValidationCallback(ValidateCertificate));
                     var wsHTTPBinding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
                     wsHTTPBinding.Security.Mode = BasicHttpSecurityMode.Transport;
                     wsHTTPBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
@@ -166,10 +166,29 @@ namespace Mobile.Business {
                 RollingLog.Log("BES5Handler:verifyCredentials: \n{0}\n{1}", enfe.ToString(), enfe.Message);
             } catch (MessageSecurityException mse) {
                 RollingLog.Log("BES5Handler:verifyCredentials: \n{0}\n{1}", mse.ToString(), mse.Message);
+            } finally {
+                CloseClient(service._coreClient);
+                CloseClient(service._utilityClient);
             }
 
             RollingLog.Log("BES5Handler:verifyCredentials: end");
             return retVal;
+        }
+
+        private static void CloseClient(ICommunicationObject client) {
+            if (client == null) {
+                return;
+            }
+
+            try {
+                if (client.State == CommunicationState.Faulted) {
+                    client.Abort();
+                } else {
+                    client.Close();
+                }
+            } catch (Exception) {
+                client.Abort();
+            }
         }
     }
 }
