@@ -63,7 +63,7 @@ namespace Mobile.Business
 
             protected virtual DateTime GetNow()
             {
-                return DateTime.Now;
+                return DateTime.UtcNow;
             }
 
             protected virtual void AppendBnf(StringBuilder accum, string bnf, string value)
