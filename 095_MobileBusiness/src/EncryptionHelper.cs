@@ -49,9 +49,11 @@ namespace Mobile.Business
             CryptoStream cryptoStream = new CryptoStream(memoryStream, des.CreateDecryptor(key, vector), CryptoStreamMode.Read);
 
             byte[] plainBytes = new byte[encryptedBytes.Length];
-            cryptoStream.Read(plainBytes, 0, plainBytes.Length);
+            int total = 0, read;
+            while ((read = cryptoStream.Read(plainBytes, total, plainBytes.Length - total)) > 0)
+                total += read;
 
-            return Encoding.ASCII.GetString(plainBytes).Replace('\0', ' ').Trim();
+            return Encoding.ASCII.GetString(plainBytes, 0, total);
         }
     }
 }
