@@ -29,6 +29,9 @@ namespace Mobile.Business
         [DllImport("advapi32.dll", SetLastError = true)]
         public static extern bool LogonUser(string lpszUsername, string lpszDomain, string lpszPassword, Int32 dwLogonType, Int32 dwLogonProvider, out IntPtr phToken);
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
         /// <summary>
         /// This function will retrieve the Exchange credentials from a supportingData Dictionary
         /// and return an object containing these credentials.
@@ -164,6 +167,7 @@ namespace Mobile.Business
                 return false;
             }
 
+            CloseHandle(phToken);
             return true;
         }
 
