@@ -225,6 +225,11 @@ namespace Mobile.Business
                 {
                     return false;
                 }
+                finally
+                {
+                    if (runspace != null)
+                        runspace.Dispose();
+                }
             }
             catch (Exception)
             {
