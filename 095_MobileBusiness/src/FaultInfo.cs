@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.Serialization;
 using Commands.Public;
 
@@ -64,6 +65,7 @@ namespace Mobile.Business
     [Serializable]
     public class FaultInfoException : Exception
     {
+        [NonSerialized]
         private FaultInfo _faultInfo;  
        
         /// <summary>
@@ -96,6 +98,44 @@ namespace Mobile.Business
             : base(info, context)
         {
             _faultInfo = faultInfo;
+        }
+
+        /// <summary>
+        /// constructor - restores the exception and its fault info from serialized data
+        /// </summary>
+        /// <param name="info">serialization info to send to the base constructor</param>
+        /// <param name="context">streaming context to send to the base constructor</param>
+        protected FaultInfoException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            byte[] data = (byte[])info.GetValue("FaultInfo", typeof(byte[]));
+            if (data != null)
+            {
+                using (MemoryStream stream = new MemoryStream(data))
+                {
+                    _faultInfo = (FaultInfo)new DataContractSerializer(typeof(FaultInfo)).ReadObject(stream);
+                }
+            }
+        }
+
+        /// <summary>
+        /// stores the exception and its fault info for serialization
+        /// </summary>
+        /// <param name="info">serialization info to fill</param>
+        /// <param name="context">streaming context</param>
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            byte[] data = null;
+            if (_faultInfo != null)
+            {
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    new DataContractSerializer(typeof(FaultInfo)).WriteObject(stream, _faultInfo);
+                    data = stream.ToArray();
+                }
+            }
+            info.AddValue("FaultInfo", data, typeof(byte[]));
+            base.GetObjectData(info, context);
         }
 
         /// <summary>
