@@ -55,15 +55,15 @@ namespace Mobile.Business {
         //   it will attempt to verify whether the number itself is NANP, and will not attempt to strip
         //   the extension.
         private static bool IsNANP(string phoneNumber) {
-            // Positions are counted from the end, so any prefix is allowed. Index Length-6 is the
+            // Positions are counted from the end, so any prefix is allowed. Index Length-7 is the
             // first exchange digit, and Length-10 and Length-9 are the first two area code digits.
-            // Example: 1800FLOWERS (length 11) has 'L' at Length-6, which maps to 5, then '8' and
+            // Example: 1800FLOWERS (length 11) has 'F' at Length-7, which maps to 3, then '8' and
             // '0' at the area code positions, so it is NANP. Characters before the last ten are
             // not checked.
             bool bIsNANP = false;
 
             if (phoneNumber != null && phoneNumber.Length >= 7) {
-                char next2LastDigit = MapNANPCharToNumber(phoneNumber.ToCharArray()[phoneNumber.Length - 6]);
+                char next2LastDigit = MapNANPCharToNumber(phoneNumber.ToCharArray()[phoneNumber.Length - 7]);
                 if (next2LastDigit >= '2' && next2LastDigit <= '9') {
                     // Seven to nine characters skip the area code check and count as NANP once the
                     // exchange digit passes.
@@ -132,7 +132,7 @@ namespace Mobile.Business {
         // (for North American Numbering Plan phone numbers), then strips non-dialable characters
         public static string GetStandardPhoneNumber(string phoneNumber) {
             // Returns null only for null input. Example: "555-ABC1" strips to 555ABC1 (length 7).
-            // Its Length-6 character is '5', so it counts as NANP and becomes 5552221.
+            // Its Length-7 character is '5', so it counts as NANP and becomes 5552221.
             string standardPhoneNumber = null; // evil default
 
             if (phoneNumber != null) {
