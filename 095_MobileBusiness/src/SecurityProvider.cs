@@ -8,6 +8,7 @@
  */
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
 using Mobile.Public;
@@ -83,10 +84,22 @@ namespace Mobile.Business
 
                 if (decryptedStr.Length > 0)
                 {
-                    for (int i = 0; i < actualLength; i++)
+                    GCHandle handle = GCHandle.Alloc(decryptedStr, GCHandleType.Pinned);
+                    try
                     {
-                        secureStr.AppendChar(decryptedStr.ToArray()[i]);
-                        decryptedStr.ToArray()[i] = '\0';
+                        for (int i = 0; i < actualLength; i++)
+                        {
+                            secureStr.AppendChar(decryptedStr[i]);
+                        }
+                    }
+                    finally
+                    {
+                        IntPtr ptr = handle.AddrOfPinnedObject();
+                        for (int i = 0; i < decryptedStr.Length; i++)
+                        {
+                            Marshal.WriteInt16(ptr, i * 2, 0);
+                        }
+                        handle.Free();
                     }
                 }
             }
