@@ -194,8 +194,8 @@ namespace Mobile.Business {
                         adUserName = ldapServerInfo.userName;
                         drmanapiclassClass drmanapiclassClass = new drmanapiclassClass();
                         adPassword = drmanapiclassClass.DecryptPassword(ldapServerInfo.password);
-                        PrincipalContext principalContext = new PrincipalContext(ContextType.Domain, adDomain, adUserName, adPassword);
-                        var userPrincipal = UserPrincipal.FindByIdentity(principalContext, (isUPNFormat ? IdentityType.UserPrincipalName : IdentityType.SamAccountName), userAccountNameTemp);
+                        using (PrincipalContext principalContext = new PrincipalContext(ContextType.Domain, adDomain, adUserName, adPassword))
+                        using (var userPrincipal = UserPrincipal.FindByIdentity(principalContext, (isUPNFormat ? IdentityType.UserPrincipalName : IdentityType.SamAccountName), userAccountNameTemp))
                         if (userPrincipal != null) {
                             distinguishedName = userPrincipal.DistinguishedName;
                             success = true;
@@ -349,6 +349,7 @@ namespace Mobile.Business {
                 // set seeds the level-by-level walk below.
                 if (!GetPolicyOfParents(domain, adUserName, adPassword, distinguishedName, distinguishedNameToPolicyMap, ref policyID, out inheritedFrom, out parents)) {
                     // We now need to go recursively (BFS order) finding groups of this user and seeing if any of these group is nested to groups with policies
+                    HashSet<string> visited = new HashSet<string>(parents, StringComparer.OrdinalIgnoreCase);
                     while (parents.Count != 0) { // Until ancestors does not have any parent group then only go to default policy
                         // At each level, each group's own parents are checked. Matches from all
                         // groups of the level are pooled by policy ID before ranking, and the
@@ -378,8 +379,11 @@ namespace Mobile.Business {
                             return true;
                         }
 
-                        // Moves to the next level. When no group at this level has parents, the
-                        // set is empty and the loop exits to the default policy.
+                        // Moves to the next level. Groups already seen at an earlier level are
+                        // skipped. When no group at this level has unseen parents, the set is
+                        // empty and the loop exits to the default policy.
+                        parentsTemp.ExceptWith(visited);
+                        visited.UnionWith(parentsTemp);
                         parents = parentsTemp;
                     }
 
