@@ -424,18 +424,21 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
 			bool found = false;
 			if (this.values == null)
 				return;
-			// Overwrites the first IPSecIssuer pair in place, or appends one when none exists, so
-			// repeated calls never add duplicates; a null values list is left alone.
+			// Every read of CACertName runs a database query.
+			string certName = CACertName;
+			// Overwrites the first IPSecIssuer pair in place when a name was read, or appends one
+			// when none exists, so repeated calls never add duplicates; a null values list is left
+			// alone.
 			foreach (NameValuePair pair in this.values)
 				if (CACertNVPName == pair.Name)
 				{
-					// Every read of CACertName runs a database query.
-					pair.Val = CACertName;
+					if (!string.IsNullOrEmpty(certName))
+						pair.Val = certName;
 					found = true;
 					break;
 				}
 			if (!found)
-				AddPair(CACertNVPName, CACertName);
+				AddPair(CACertNVPName, certName);
 		}
 
 		/// <summary>
@@ -1175,12 +1178,18 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
 				throw new Exception("SaveToDB failed");
 
 			if (Default)
-				SetDefaultBehaviorID(base.BehaviorType, Guid);
+			{
+				if (!SetDefaultBehaviorID(base.BehaviorType, Guid))
+					throw new Exception("SetDefaultBehaviorID failed");
+			}
 			else
 			{
 				string defaultID = GetDefaultBehaviorID(base.BehaviorType);
 				if (0 == string.Compare(defaultID, Guid, true))
-					SetDefaultBehaviorID(base.BehaviorType, "");
+				{
+					if (!SetDefaultBehaviorID(base.BehaviorType, ""))
+						throw new Exception("SetDefaultBehaviorID failed");
+				}
 			}
 		}
 
