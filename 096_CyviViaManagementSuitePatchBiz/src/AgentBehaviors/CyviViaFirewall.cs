@@ -244,7 +244,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                     {
                         using (MemoryStream idxStream = new MemoryStream())
                         {
-                            WriteConfigurationXML(tempStream, enableConfiguration);
+                            if (!WriteConfigurationXML(tempStream, enableConfiguration))
+                                return;
                             zipFile.AddFile(tempStream, String.Format("{0}{1}", folderName, "Firewall.xml"));
                             
                             // A list goes in at the front only when it has more files than the
@@ -496,8 +497,11 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
 
                 // Each rule writes its own Rule element under Rules; see FirewallRule.WriteToXml.
                 System.Xml.XmlElement rules = lists.AddElement(configuration, "Rules");
-                foreach (FirewallRule rule in Rules)
-                    rule.WriteToXml(lists, rules);
+                if (Rules != null)
+                {
+                    foreach (FirewallRule rule in Rules)
+                        rule.WriteToXml(lists, rules);
+                }
 
                 lists.Save(streamMem);
                 return true;
