@@ -271,7 +271,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                     pcDef.WriteIdxToMem(streamIdx);
                     DigitalSign digitalSign = new DigitalSign();
                     digitalSign.WriteToMem(m_arrVendorList, digitalSignStreamMem);
-                    WriteViguardXML(viguardMem, securityConfig, enableHIPS);
+                    if (!WriteViguardXML(viguardMem, securityConfig, enableHIPS))
+                        throw new Exception("WriteViguardXML failed");
                     Filewall.WriteToStream(FileWallStreamMem);
                     if (String.IsNullOrEmpty(folderName))
                     {
@@ -291,7 +292,10 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                     }
                 }
             }
-            catch (Exception ) {}
+            catch (Exception x)
+            {
+                RollingLog.Log("AddFilesToZip failed: " + x.ToString() );
+            }
         }
         public static FileWall GetDefaultFileWallRules()
         {
@@ -427,6 +431,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
             {
                 RollingLog.Log("GetViguardXML failed: " + x.ToString() );
                 String exceptionMessage = x.Message;
+                throw;
             }
 
             return newXmlFile;
