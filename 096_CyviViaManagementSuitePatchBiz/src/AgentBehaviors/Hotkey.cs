@@ -64,7 +64,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
 		{
 			// The strings are joined, not added: Control plus A gives "2" and "41", which parse as
 			// 0x241, or 577.
-			string intValue = ModifiersHex + KeyHex;
+			string intValue = ModifiersHex + (ModifiersHex.Length > 0 ? KeyHex.PadLeft(2, '0') : KeyHex);
 
 			//if there was no hot key supplied default to 0
 			if ( string.IsNullOrEmpty(intValue))
