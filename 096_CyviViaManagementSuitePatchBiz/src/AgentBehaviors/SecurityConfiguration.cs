@@ -514,8 +514,9 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                     
                 }
             }
-            catch(System.Exception)
+            catch(System.Exception e)
             {
+                RollingLog.Log("EndpointSecurity.SaveToZipFile failed: " + e.ToString());
             }
         }
 
