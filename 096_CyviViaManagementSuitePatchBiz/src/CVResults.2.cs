@@ -119,6 +119,9 @@ namespace CyviVia.ManagementSuite.PatchBiz
 
 		[XmlIgnore]
 		private int? Platform_Idn  = null;
+
+		// Set by Find when the stored results could not be read; Save then refuses to overwrite them.
+		private bool storedResultsUnreadable = false;
 		
 		/// <summary>
 		/// RequestDate of the newest PatchTask already applied; ExecuteTasks skips tasks at or
@@ -436,7 +439,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
 					results.Rows[0]["results"] = tbl.Rows[0]["results"];
 			}
 		
-			cvResults.Fill(results.Rows[0]);
+			if (!cvResults.Fill(results.Rows[0]) && results.Rows[0]["results"] != DBNull.Value)
+				cvResults.storedResultsUnreadable = true;
 
 			return cvResults;
 		}
@@ -546,7 +550,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 					if (e.Type == Vulnerability.VulnerabilityType.Blocker || e.Type == Vulnerability.VulnerabilityType.Spyware)
 						continue;
 
-					//Not storing the entry if the publish date of the vulnerability is later than the cutoff date.
+					//Not storing the entry if the vulnerability was published before the cutoff date (more than MaxPublishDaysOldToKeep days ago).
 					//This means an old agent may detect something that was supposedly fixed by a patch in the previous scan.
 					if (e.PublishDate < cutoff)
 					{
@@ -740,6 +744,11 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			if (Computer_Idn <= 0)
 			{
 				RollingLog.Log("CVResults.Save failed because Computer_Idn is not set");
+				return false;
+			}
+			if (storedResultsUnreadable)
+			{
+				RollingLog.Log("CVResults.Save failed because the stored results of computer idn {0} could not be read", Computer_Idn);
 				return false;
 			}
 
@@ -1236,7 +1245,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
 						}
 					}
 					computerResults.EntriesTable = newEntries;
-					computerResults.Save();
+					if (!computerResults.Save())
+						throw new Exception("CVResults.RemoveScanResults cannot save results for computer idn " + id);
 
 					ReferencedVulIdns newIdns = ReferencedVulIdns.Get(computerResults);
 					newIdns.SaveScanAndDetectedCounts(computerResults.Computer_Idn, oldIdns);
