@@ -226,9 +226,9 @@ namespace CyviVia.ManagementSuite.PatchBiz.Charts
 		/// </summary>
 		public static DataTable GetTopViruses(Filter filter)
 		{
-			string sql = string.Format(@"Select distinct f.Virus as ItemName, f.InfectedFiles_Idn,
+			string sql = string.Format(@"Select f.Virus as ItemName, min(f.InfectedFiles_Idn) as InfectedFiles_Idn,
 				(select count(distinct(f2.Computer_Idn)) from InfectedFiles f2 where f2.Virus = f.Virus {0}) as ItemValue 
-				from InfectedFiles f order by ItemValue desc", GetComputerScopeClause("f2"));
+				from InfectedFiles f group by f.Virus order by ItemValue desc", GetComputerScopeClause("f2"));
 			DataTable topviruses = DB.db.ExecuteDataTable(sql);
 
 			return topviruses;
