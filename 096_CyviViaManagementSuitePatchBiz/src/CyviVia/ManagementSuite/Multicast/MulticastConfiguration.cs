@@ -66,6 +66,13 @@ namespace CyviVia.ManagementSuite.Multicast
 				Console.Error.WriteLine("Error reading registry keys");
 #endif
 			}
+			finally
+			{
+				if ( regKey != null )
+				{
+					regKey.Close();
+				}
+			}
 		}
 
 		static public int DayToSec(int days)
