@@ -473,7 +473,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
 				// Rows arrive ordered by hash, then computer, so all rows for one hash are
 				// adjacent and fold into the first of them. For example, rows for hash H from
 				// computers 1, 1 and 2 produce one entry with a count of 2. A row from the same
-				// computer as the first adds nothing.
+				// computer as the row before it adds nothing.
+				int						lastComputer_Idn = -1;
 				foreach( DataRow dr in dt.Rows )
 				{
 					try
@@ -485,13 +486,15 @@ namespace CyviVia.ManagementSuite.PatchBiz
 							if( a.Hash == previousAction.Hash )
 							{
 								// the previous action is the same as this one
-								if( previousAction.Computer_Idn != a.Computer_Idn )
+								if( lastComputer_Idn != a.Computer_Idn )
 									previousAction.NumberOfComputersReporting++;
+								lastComputer_Idn = a.Computer_Idn;
 								continue;
 							}
 						}
 						// no, so we need to remember this action so it can be the same next time
 						previousAction = a;
+						lastComputer_Idn = a.Computer_Idn;
 						actions.Add( a );
 					}
 					catch( Exception e )
