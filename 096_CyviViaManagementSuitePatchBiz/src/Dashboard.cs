@@ -331,7 +331,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 
 			CreateCannedLayout1Columns(dst, 4);
 
-			for (i = 1; i < src.Rows.Count; i++)
+			for (i = 0; i < src.Rows.Count; i++)
 			{
 				DataRow srcRow = src.Rows[i];
 
