@@ -339,7 +339,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
             try 
             {
                 DeviceControlAction ignoreAction = new DeviceControlAction(computer_idn, action);                
-                ignoreAction.Save(database);
+                return ignoreAction.Save(database);
             }
             catch (Exception e)
             {
