@@ -44,15 +44,18 @@ namespace CyviVia.ManagementSuite.PatchBiz
 				uint nLen = 0;
 				uint* pBuf;
 
-				if ( !( VerQueryValue( buffer, "\\", out pBuf, out nLen ) ) )
-					return false; 
+				fixed ( byte* pinned = buffer )
+				{
+					if ( !( VerQueryValue( buffer, "\\", out pBuf, out nLen ) ) )
+						return false; 
 
-				// Entries 2 and 3 of the fixed version block hold the high and low 32-bit halves,
-				// each split into two 16-bit parts; for example, 0x00010002 becomes 1 and 2.
-				verArray[0] = *(pBuf+2) >> 16;
-				verArray[1] = *(pBuf+2) & ((uint)0x0000FFFF);
-				verArray[2] = *(pBuf+3) >> 16;
-				verArray [3] = *(pBuf+3) & ((uint)0x0000FFFF);
+					// Entries 2 and 3 of the fixed version block hold the high and low 32-bit halves,
+					// each split into two 16-bit parts; for example, 0x00010002 becomes 1 and 2.
+					verArray[0] = *(pBuf+2) >> 16;
+					verArray[1] = *(pBuf+2) & ((uint)0x0000FFFF);
+					verArray[2] = *(pBuf+3) >> 16;
+					verArray [3] = *(pBuf+3) & ((uint)0x0000FFFF);
+				}
 			}
 
 			catch
