@@ -225,7 +225,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
                     string dir = Path.GetDirectoryName(filename);
                     // Directory.CreateDirectory also creates any missing parent folders, so a deep
                     // output path needs no extra setup.
-                    if (!Directory.Exists(dir))
+                    if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
                     {
                         Directory.CreateDirectory(dir);
                     }
@@ -234,8 +234,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
                     // file.
                     using (FileStream fs = File.Create(filename))
                     {
-                        SerializeObjectToStream(fs, o);
-                        return true;
+                        return SerializeObjectToStream(fs, o);
                     }
                 }
                 catch (System.IO.FileNotFoundException)
