@@ -391,11 +391,14 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			foreach(string file in files)
 			{
 				string extension = Path.GetExtension(file).ToLower();
+				bool bSkipExtension = false;
 				foreach(string skipMe in Antivirus.ZipBuilder.extensionsToSkip)
 				{
 					if (extension == skipMe)
-						continue;
+						bSkipExtension = true;
 				}
+				if (bSkipExtension)
+					continue;
 
 				// File names are compared lower-cased, so these skips ignore case.
 				string filename = Path.GetFileName(file).ToLower();
