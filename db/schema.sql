@@ -1182,6 +1182,8 @@ CREATE TABLE IF NOT EXISTS hipsaction (
     fileversion    varchar(255),
     configguid     varchar(255)
 );
+-- The user named in a HIPS event: HipsAction.Save stores it and the reports read it.
+ALTER TABLE hipsaction ADD COLUMN IF NOT EXISTS username varchar(255);
 CREATE TABLE IF NOT EXISTS devicecontrolaction (
     devicecontrolaction_idn serial PRIMARY KEY,
     computer_idn   int,

@@ -252,6 +252,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 				DataTable table = database.ExecuteDataTable(sql);
 				ArrayList actions = new ArrayList();
 				HipsAction lastAction = null;
+				int lastComputer_Idn = -1;
 				foreach (DataRow row in table.Rows)
 				{
 					try
@@ -260,16 +261,18 @@ namespace CyviVia.ManagementSuite.PatchBiz
 						action.NumberOfComputersReporting = 1;
 						// A row with the same hash as the current group is folded into the group's
 						// first entry. The count grows only when the row's computer differs from
-						// that first entry's computer. Rows that fail to load are logged and
-						// skipped without ending the group.
+						// the previous row's computer in the group. Rows that fail to load are
+						// logged and skipped without ending the group.
 						if (lastAction != null && action.Hash == lastAction.Hash)
 						{
-							if (lastAction.Computer_Idn != action.Computer_Idn) // Don't count up the same computer twice.
+							if (lastComputer_Idn != action.Computer_Idn) // Don't count up the same computer twice.
 								lastAction.NumberOfComputersReporting++;
+							lastComputer_Idn = action.Computer_Idn;
 							continue;
 						}
 
 						lastAction = action;
+						lastComputer_Idn = action.Computer_Idn;
 						actions.Add(action);
 					}
 					catch (Exception E)
@@ -616,12 +619,12 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			{
 					// Inserts a new row every time; existing rows are never updated. A FileDate on
 					// or before 1970-01-01, such as MinValue after a failed parse, is stored as
-					// null. UserName is not among the saved columns.
+					// null. UserName is saved with the other columns.
 					HipsAction_Idn = database.ExecuteInsertP("HipsAction",
-						new string[11] {"Computer_Idn", "actionTaken", "ActionCode", "ActionDate", "Application", "Hash", 
-					"Type", "FileSize", "FileDate", "FileVersion", "ConfigGUID"}, 
-						new object[11] { Computer_Idn, ActionTaken, ActionCode, ActionDate, Application, Hash, Type, 
-						FileSize, FileDate > new DateTime(1970, 1, 1) ? (object)FileDate : (object)null, FileVersion, ConfigGUID} );
+						new string[12] {"Computer_Idn", "actionTaken", "ActionCode", "ActionDate", "Application", "Hash", 
+					"Type", "FileSize", "FileDate", "FileVersion", "UserName", "ConfigGUID"}, 
+						new object[12] { Computer_Idn, ActionTaken, ActionCode, ActionDate, Application, Hash, Type, 
+						FileSize, FileDate > new DateTime(1970, 1, 1) ? (object)FileDate : (object)null, FileVersion, UserName, ConfigGUID} );
                 return true;
 			}
 			catch(Exception e)
