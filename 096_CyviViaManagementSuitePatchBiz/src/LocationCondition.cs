@@ -189,7 +189,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
         /// bound and endIPaddressOfsubnet the upper bound.
         /// </summary>
         private byte[] startIPaddressOfsubnet = new byte[4];
-        private byte[] endIPaddressOfsubnet = new byte[4];
+        private byte[] endIPaddressOfsubnet = new byte[] { 255, 255, 255, 255 };
         /// <summary>
         /// Parsed octets of the start and end addresses checked last. IsValidEndingIP reads
         /// startIPaddressOfsubnetx, so the start must be checked first.
