@@ -245,19 +245,21 @@ namespace CyviVia.ManagementSuite.PatchBiz
                 // else, just update the date
             else
             {
+                int patchAuditTrail_Idn;
                 try
                 {
                     // If the key cannot be converted, the error is logged and the date is left
                     // unchanged, so suppression keeps using the old date.
-                    int patchAuditTrail_Idn = Convert.ToInt32(table.Rows[0]["PatchAuditTrail_Idn"]);
-                    UpdateAVOutbreakData(patchAuditTrail_Idn, datetime);
-                    RollingLog.Log(string.Format("AddAVOutbreakData: Updated the record of PatchAuditTrail_Idn = {0}, Message = {1}, EventDate = {2}", patchAuditTrail_Idn, virus, datetime.ToString()));
+                    patchAuditTrail_Idn = Convert.ToInt32(table.Rows[0]["PatchAuditTrail_Idn"]);
                 }
                 catch (Exception e)
                 {
                     RollingLog.Log(e.ToString());
                     RollingLog.Log(string.Format("AddAVOutbreakData: Failed to convert PatchAuditTrail_Idn data to integer, not updating EventDate for Message = {0}", virus));
+                    return;
                 }
+                UpdateAVOutbreakData(patchAuditTrail_Idn, datetime);
+                RollingLog.Log(string.Format("AddAVOutbreakData: Updated the record of PatchAuditTrail_Idn = {0}, Message = {1}, EventDate = {2}", patchAuditTrail_Idn, virus, datetime.ToString()));
             }
         }
 
