@@ -768,10 +768,10 @@ namespace CyviVia.ManagementSuite.PatchBiz
             switch (canRunSilent)
             {
                 case CanRunSilentEnum.NoPatchesExist:  return PatchResources.GetString("SilentStatus.NoPatches");
-                case CanRunSilentEnum.SomePatchesAreSilent: return PatchResources.GetString("ColumnValue.No");
-                case CanRunSilentEnum.NoPatchesAreSilent: return PatchResources.GetString("ColumnValue.No");
+                case CanRunSilentEnum.SomePatchesAreSilent: return PatchResources.GetString("ColumnValue.Yes");
+                case CanRunSilentEnum.NoPatchesAreSilent: return PatchResources.GetString("ColumnValue.Yes");
                 case CanRunSilentEnum.Custom_Unknown: return PatchResources.GetString("ColumnValue.Unknown");
-                case CanRunSilentEnum.AllPatchesAreSilent: return PatchResources.GetString("ColumnValue.Yes");
+                case CanRunSilentEnum.AllPatchesAreSilent: return PatchResources.GetString("ColumnValue.No");
                 default: return PatchResources.GetString("ColumnValue.Unknown");
 
             }
