@@ -131,6 +131,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		/// </summary>
 		public static bool RemoveRepairStatusForComputers(System.Collections.ArrayList ids, VulnerabilityType typeToRemove)
 		{
+			bool inTransaction = false;
 			try 
 			{
                 CyviViaDatabase db = DB.db;
@@ -142,6 +143,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 					// that commit.
 					CVDetected.RemoveRepairStatusForComputer(computer_idn, typeToRemove);
 					db.BeginTransaction();
+					inTransaction = true;
 					CVResults results = CVResults.Find(computer_idn);
 					if (results != null)
 					{
@@ -169,6 +171,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 					}
 					
 					db.CommitTransaction();
+					inTransaction = false;
 				}
 				return true;
 			}
@@ -176,6 +179,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			{
 				// Any exception ends the loop, so computers after the failing one are not
 				// processed and false is returned.
+				if (inTransaction)
+					DB.db.RollbackTransaction();
 				RollingLog.Log("RemoveRepairStatusForComputerIdn failed "+e.ToString());
 				return false;
 			}
