@@ -1035,7 +1035,7 @@ namespace CyviVia.ManagementSuite.PatchBiz {
 
 				XmlSerializer ser = new XmlSerializer (typeof(CommandsContainer));
 				ser.Serialize(ms, container);
-				return ms.GetBuffer();
+				return ms.ToArray();
 			}
 		}
 
@@ -1060,7 +1060,7 @@ namespace CyviVia.ManagementSuite.PatchBiz {
 				container.QueryFilter = QueryFilter;
 				XmlSerializer ser = new XmlSerializer (typeof(BlobDataContainer));
 				ser.Serialize(ms, container);
-				return ms.GetBuffer();
+				return ms.ToArray();
 			}
 		}
 
