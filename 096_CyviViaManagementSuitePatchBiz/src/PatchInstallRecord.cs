@@ -273,7 +273,6 @@ AND ph.Patch = p.UniqueFilename AND p.vulnerability_Idn = v.vulnerability_Idn AN
 					+ (minDate > DateTime.MinValue ? "AND ph.ActionDate > ? " : "" )
 					+ "ORDER by ph.PatchHistory_Idn"; 
 			ArrayList parms = new System.Collections.ArrayList();
-			parms.Add(groupIdn);
 			if(minDate > DateTime.MinValue)
 			{
 				parms.Add(minDate);
