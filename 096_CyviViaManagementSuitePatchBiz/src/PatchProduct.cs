@@ -390,7 +390,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 				XmlSerializer xSer = new XmlSerializer(typeof(BlobDataContainer));
 				xSer.Serialize(ms,pData);
 
-				byte[] vuln_xml = ms.GetBuffer();
+				byte[] vuln_xml = ms.ToArray();
 				return vuln_xml;
 			}
 		}//GetBlobAsBytes()
@@ -761,7 +761,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		{
 			PatchProduct newProd = new PatchProduct();
 			newProd.ID = ID;
-			newProd._gotBlobData = _gotBlobData;
+			newProd._gotBlobData = true;
 
 			try
 			{
@@ -846,7 +846,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			{
 				using (CyviViaDatabase db = DB.GetFresh())
 				{
-					return 1 + db.ExecuteScalar("select count(PatchProduct_Idn) from PatchProduct");
+					return db.ExecuteScalar("select count(PatchProduct_Idn) from PatchProduct");
 				}
 			}
 			catch (Exception e)
