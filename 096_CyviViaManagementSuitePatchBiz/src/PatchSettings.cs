@@ -46,8 +46,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		}
 
 		/// <summary>
-		/// id stays -1 when the name is absent or the query fails; SetStringValue uses this lookup
-		/// to choose between update and insert.
+		/// id stays -1 when the name is absent or the query fails.
 		/// </summary>
 		static public string GetStringValue(string valueName, out int id)
 		{
@@ -90,7 +89,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		{
 			try
 			{
-				if (GetStringValue(valueName, out id) == null)
+				DataRow row = DB.db.ExecuteRowP("SELECT PatchSettings_Idn FROM PatchSettings WHERE PatchSettings.Name = ?", valueName);
+				if (row == null)
 				{
 					//doesn't exist yet
 					id = DB.db.ExecuteInsertP("PatchSettings", new string[] {"Name", "Value"}, new object[] { valueName, val });
@@ -98,6 +98,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 				}
 				else
 				{
+					id = Convert.ToInt32(row["PatchSettings_Idn"]);
 					DB.db.ExecuteUpdateP("PatchSettings", new string[] { "Value" }, new object[] { val }, id);
 					return true;
 				}
