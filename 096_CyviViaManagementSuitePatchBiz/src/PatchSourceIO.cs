@@ -436,6 +436,11 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			{
 				if (x is System.Threading.ThreadAbortException)
 					System.Threading.Thread.ResetAbort();
+				else
+				{
+					RollingLog.Log("ERROR: {0}", x.ToString());
+					ProgressEvent.TriggerEvent(ProgressEventTypes.PROGRESS_ALL_DONE, PatchResources.GetString("Event.Failed"));
+				}
 			}
 		}
 
@@ -465,6 +470,11 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			{
 				if (x is System.Threading.ThreadAbortException)
 					System.Threading.Thread.ResetAbort();
+				else
+				{
+					ProgressEvent.TriggerEvent(ProgressEventTypes.PROGRESS_PRIMARY, x.Message);
+					ProgressEvent.TriggerEvent(ProgressEventTypes.PROGRESS_ALL_DONE, PatchResources.GetString("EventText.DownloadPatchesFailed"));
+				}
 			}
 		}
 
@@ -500,10 +510,16 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		{
 			ProgressEvent.TriggerEvent(ProgressEventTypes.PROGRESS_SECONDARY, PatchResources.GetString("EventText.CleaningUpPatches"));
 			UNCUtils.ConnectResult connectResult = UNCUtils.Connect(PatchSources.Sources.PatchDir, PatchSources.Sources.Username, PatchSources.Sources.Password);
-			CleanupPatchesRecursive(true, PatchSources.Sources.PatchDir);
-			if (connectResult == UNCUtils.ConnectResult.Connected)
+			try
 			{
-				UNCUtils.Disconnect(PatchSources.Sources.PatchDir);
+				CleanupPatchesRecursive(true, PatchSources.Sources.PatchDir);
+			}
+			finally
+			{
+				if (connectResult == UNCUtils.ConnectResult.Connected)
+				{
+					UNCUtils.Disconnect(PatchSources.Sources.PatchDir);
+				}
 			}
 		}
 
