@@ -174,9 +174,9 @@ namespace CyviVia.ManagementSuite.PatchBiz
 		{
 			get
 			{
-                // Writes the Base64 of the ASCII bytes, so ab becomes YWI=, and an empty password
+                // Writes the Base64 of the UTF-8 bytes, so ab becomes YWI=, and an empty password
                 // gives an empty string.
-                return Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(this.Password));
+                return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(this.Password));
 			}
             set
 			{
@@ -188,7 +188,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 					return;
 				}
 				byte[] decodedData = Convert.FromBase64String(value);
-                this.Password = System.Text.Encoding.ASCII.GetString(decodedData);
+                this.Password = System.Text.Encoding.UTF8.GetString(decodedData);
 			}
 		}
 
@@ -699,6 +699,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
                     {
                         sources = DeserializeFromString(reader.ReadToEnd());
                     }
+                    if (sources != null)
                     try
                     {
                         File.Delete(file);
