@@ -39,8 +39,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
         public DateTime RequestDate = DateTime.MinValue;
 
         /// <summary>
-        /// One list shared by all callers. GetTasks returns this same instance, so a later reload
-        /// clears and refills the list a caller is holding.
+        /// The cached list; GetTasks hands out copies of it, so a later reload leaves the list a
+        /// caller is holding as it was.
         /// </summary>
         private static List<PatchTask> _patchTasks = new List<PatchTask>();
         private static int _lastRequestIdn = 0;
@@ -94,7 +94,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
                 // Within 30 seconds of the last load or check, the cached list is returned without
                 // touching the database.
                 if (DateTime.Now - _lastGotPatchTasks < new TimeSpan(0, 0, 30))
-                    return _patchTasks;
+                    lock (_patchTasks)
+                        return new List<PatchTask>(_patchTasks);
 
                 // When the max Idn in the database of the PatchTask table does not
                 // change then we don't need to re-read the table's contents into memory because
@@ -111,7 +112,8 @@ namespace CyviVia.ManagementSuite.PatchBiz
                         if (idn == _lastRequestIdn)
                         {
                             _lastGotPatchTasks = DateTime.Now; //time was wasted in DB hit
-                            return _patchTasks;
+                            lock (_patchTasks)
+                                return new List<PatchTask>(_patchTasks);
                         }
                     }
                 }
@@ -134,7 +136,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
                     _patchTasks.Add(patchTask);
                 }
 
-                return _patchTasks;
+                return new List<PatchTask>(_patchTasks);
             }
         }
 
