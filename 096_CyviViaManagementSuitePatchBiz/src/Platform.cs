@@ -585,8 +585,9 @@ namespace CyviVia.ManagementSuite.PatchBiz
                     return table;
                 }
             }
-            catch
+            catch (Exception e)
             {
+                RollingLog.Log("Platform.GetAssociatedVulnerabilitiesByLanguageAndTypeDataTable failed: " + e.Message);
                 return null;
             }
         }
