@@ -295,7 +295,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 			string str = (multistr==null)?"":multistr;
 			if (str != null && str.Length > 0)
 			{
-				if (str.IndexOf("\r\n", str.Length - 2, 2) != -1)
+				if (str.EndsWith("\r\n", StringComparison.Ordinal))
 				{
 					str = str.TrimEnd(new Char[]{'\n'}).TrimEnd(new Char[]{'\r'});
 				}
@@ -315,7 +315,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 			if (str != null && str.Length > 0)
 			{
 				res = str.Replace(", ", "\r\n").Replace(",", "\r\n");	
-				if (str.IndexOf("\r\n", str.Length - 2, 2) == -1)
+				if (!str.EndsWith("\r\n", StringComparison.Ordinal))
 				{
 					res = res + "\r\n";
 				}
