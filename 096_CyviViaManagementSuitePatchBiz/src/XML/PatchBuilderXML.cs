@@ -163,6 +163,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
         {
             if (r == null)
                 return true;
+            if (regkey != r.regkey)
+                return true;
             if (regname != r.regname)
                 return true;
             if (minVersion != r.minVersion)
