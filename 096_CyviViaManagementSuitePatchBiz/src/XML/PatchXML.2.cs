@@ -69,9 +69,14 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 			}
 			try 
 			{
-				// Serializing first means a failure throws before LastSerialized is changed in
-				// memory or in the row.
+				// Serializing first means a failure stops the method before LastSerialized is
+				// changed in memory or in the row.
 				byte[] byteArray = SerializeToMemory();
+				if (byteArray == null)
+				{
+					Database.RollingLog.Log("Vulnerability.UpdateVulnerabilityLeanXML failed: serialization returned no data.");
+					return false;
+				}
 				CyviViaDatabase db = Data.DB.db;
 				// The timestamp comes from the database clock, and the same value goes into the
 				// column and into _v, so the Date attribute of later serializations matches the
