@@ -1,7 +1,7 @@
 /*
  * Answers Mobile.GetDevices.Exchange2007 through GetDevicesHelper with an Exchange2007Handler seen
- * only as IHandler; the web client is held in a local so the finally block can close it, before
- * the handler is uninitialized.
+ * only as IHandler; the web client is fetched inside the outer try block and closed by the inner
+ * finally block, before the outer one uninitializes the handler.
  */
 using Commands.Public;
 
@@ -22,14 +22,20 @@ namespace Mobile.Handlers.GetDevices
 		{
 			IHandler handler = new Exchange2007Handler();
 			handler.Initialize();
-			IMobileWebService mobileWS = MobileWSProxy.GetMobileWebClientFromLocalRegistry();
 			try
 			{
-				GetDevicesHelper.Run(handler, commandServices, mobileWS);
+				IMobileWebService mobileWS = MobileWSProxy.GetMobileWebClientFromLocalRegistry();
+				try
+				{
+					GetDevicesHelper.Run(handler, commandServices, mobileWS);
+				}
+				finally
+				{
+					MobileWSProxy.CloseClient(mobileWS);
+				}
 			}
 			finally
 			{
-				MobileWSProxy.CloseClient(mobileWS);
 				handler.Uninitialize();
 			}
 		}
