@@ -121,17 +121,34 @@ namespace MasterEditor
 
         public void GetPayloadAsync(string itemGuid)
         {
-            InvokeAsync<TGetArgs>("GetPayload", new object[] { itemGuid }, e => GetPayloadCompleted?.Invoke(this, e), null);
+            GetPayloadAsync(itemGuid, null);
+        }
+
+        /// <summary>userState comes back as the completion's UserState, telling the callers that
+        /// share this client which call ended.</summary>
+        public void GetPayloadAsync(string itemGuid, object userState)
+        {
+            InvokeAsync<TGetArgs>("GetPayload", new object[] { itemGuid }, e => GetPayloadCompleted?.Invoke(this, e), userState);
         }
 
         public void UpdatePayloadAsync(TPayload bp)
         {
-            InvokeAsync<TUpdateArgs>("UpdatePayload", new object[] { bp }, e => UpdatePayloadCompleted?.Invoke(this, e), null);
+            UpdatePayloadAsync(bp, null);
+        }
+
+        public void UpdatePayloadAsync(TPayload bp, object userState)
+        {
+            InvokeAsync<TUpdateArgs>("UpdatePayload", new object[] { bp }, e => UpdatePayloadCompleted?.Invoke(this, e), userState);
         }
 
         public void RemovePayloadAsync(string itemGuid)
         {
-            InvokeAsync<TRemoveArgs>("RemovePayload", new object[] { itemGuid }, e => RemovePayloadCompleted?.Invoke(this, e), null);
+            RemovePayloadAsync(itemGuid, null);
+        }
+
+        public void RemovePayloadAsync(string itemGuid, object userState)
+        {
+            InvokeAsync<TRemoveArgs>("RemovePayload", new object[] { itemGuid }, e => RemovePayloadCompleted?.Invoke(this, e), userState);
         }
     }
 }
