@@ -71,7 +71,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 pes.RemovePayloadCompleted += pes_RemovePayloadCompleted;
-                pes.RemovePayloadAsync(Name);
+                pes.RemovePayloadAsync(Name, this);
             }
         }
 
@@ -80,7 +80,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 pes.GetPayloadCompleted += pes_GetPayloadCompleted;
-                pes.GetPayloadAsync(Name);
+                pes.GetPayloadAsync(Name, this);
             }
         }
 
@@ -89,7 +89,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (Tag != null)
             {
                 pes.UpdatePayloadCompleted += pes_UpdatePayloadCompleted;
-                pes.UpdatePayloadAsync((AdvancedPayload)((TreeViewNodeContext)Tag).Payload);
+                pes.UpdatePayloadAsync((AdvancedPayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -107,12 +107,14 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this)) return;
             pes.RemovePayloadCompleted -= pes_RemovePayloadCompleted;
             OnNodeRemoved(new MERemovePayloadCompletedEventArgs(new object[] { e.Error == null ? (object)e.Result : null }, e.Error, e.Cancelled, e.UserState));
         }
 
         private void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this)) return;
             pes.UpdatePayloadCompleted -= pes_UpdatePayloadCompleted;
             OnNodeUpdated(new MEUpdatePayloadCompletedEventArgs(new object[] { e.Error == null ? (object)e.Result : null }, e.Error, e.Cancelled, e.UserState));
         }
@@ -123,6 +125,7 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         private void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this)) return;
             pes.GetPayloadCompleted -= pes_GetPayloadCompleted;
             object payload = null;
             if (e.Error == null)

@@ -81,7 +81,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 pes.RemovePayloadCompleted += pes_RemovePayloadCompleted;
-                pes.RemovePayloadAsync(Name);
+                pes.RemovePayloadAsync(Name, this);
             }
         }
 
@@ -90,7 +90,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (!String.IsNullOrEmpty(Name))
             {
                 pes.GetPayloadCompleted += pes_GetPayloadCompleted;
-                pes.GetPayloadAsync(Name);
+                pes.GetPayloadAsync(Name, this);
             }
         }
 
@@ -99,7 +99,7 @@ namespace MasterEditor.TreeViewObjects.iOs
             if (Tag != null)
             {
                 pes.UpdatePayloadCompleted += pes_UpdatePayloadCompleted;
-                pes.UpdatePayloadAsync((SCEPPayload)((TreeViewNodeContext)Tag).Payload);
+                pes.UpdatePayloadAsync((SCEPPayload)((TreeViewNodeContext)Tag).Payload, this);
             }
         }
 
@@ -117,12 +117,14 @@ namespace MasterEditor.TreeViewObjects.iOs
 
         private void pes_RemovePayloadCompleted(object sender, RemovePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this)) return;
             pes.RemovePayloadCompleted -= pes_RemovePayloadCompleted;
             OnNodeRemoved(new MERemovePayloadCompletedEventArgs(new object[] { e.Error == null ? (object)e.Result : null }, e.Error, e.Cancelled, e.UserState));
         }
 
         private void pes_UpdatePayloadCompleted(object sender, UpdatePayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this)) return;
             pes.UpdatePayloadCompleted -= pes_UpdatePayloadCompleted;
             OnNodeUpdated(new MEUpdatePayloadCompletedEventArgs(new object[] { e.Error == null ? (object)e.Result : null }, e.Error, e.Cancelled, e.UserState));
         }
@@ -133,6 +135,7 @@ namespace MasterEditor.TreeViewObjects.iOs
         /// </summary>
         private void pes_GetPayloadCompleted(object sender, GetPayloadCompletedEventArgs e)
         {
+            if (!ReferenceEquals(e.UserState, this)) return;
             pes.GetPayloadCompleted -= pes_GetPayloadCompleted;
             object payload = null;
             if (e.Error == null)
