@@ -31,5 +31,16 @@ namespace Tests.MasterEditorApp
             Assert.Equal("PG13", converter.Convert(RestrictionsPayload.MovieRestrictionRating.US_PG13, typeof(object), "United States", null));
             Assert.Equal("US_PG13", converter.ConvertBack("PG13", typeof(RestrictionsPayload.MovieRestrictionRating), "United States", null));
         }
+
+        [Fact]
+        public void Ratings_of_a_region_are_offered_and_read_back_before_any_region_was_shown()
+        {
+            var cache = (System.Collections.IDictionary)typeof(EnumValuesConverter).Assembly.GetType("Converters.EnumValueCache").GetField("Cache").GetValue(null);
+            cache.Remove(typeof(RestrictionsPayload.Region));
+            Assert.Equal(new object[] { "Allow All Movies", "Don't Allow Movies", "G", "NC17", "PG", "PG13", "R" },
+                RegionBasedEnumValuesConverter.GetValues(typeof(RestrictionsPayload.MovieRestrictionRating), "United States"));
+            cache.Remove(typeof(RestrictionsPayload.Region));
+            Assert.Equal("US_PG13", new RegionBasedEnumValuesConverter().ConvertBack("PG13", typeof(RestrictionsPayload.MovieRestrictionRating), "United States", null));
+        }
     }
 }
