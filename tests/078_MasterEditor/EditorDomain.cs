@@ -68,6 +68,20 @@ namespace Tests.MasterEditorApp
             while (UiThread.Queue.TryTake(out item)) item.Key(item.Value);
         }
 
+        /// <summary>Makes a request and waits, delivering nothing, until its reply is held: it ends
+        /// while the user makes the next one.</summary>
+        public static void Answered(Action request)
+        {
+            int held = UiThread.Queue.Count;
+            request();
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (UiThread.Queue.Count <= held)
+            {
+                if (DateTime.Now > end) throw new TimeoutException("the service did not answer");
+                Thread.Sleep(20);
+            }
+        }
+
         /// <summary>Starts the editor from its package address on the web host; returns its main page
         /// once the trees are built.</summary>
         public static MainPage Start()

@@ -82,6 +82,53 @@ namespace Tests.MasterEditorApp
             Assert.Equal("False", r[6]);
         }
 
+        /// <summary>
+        /// Two nodes of a kind share their service's client: saved, loaded and deleted one right
+        /// after the other, the first reply arriving before the second request is answered, each
+        /// gets its own reply.
+        /// </summary>
+        [Theory]
+        [MemberData(nameof(Nodes))]
+        public void Nodes_sharing_a_client_each_get_their_own_reply(string node)
+        {
+            string[] r = EditorDomain.Run<string[]>(name =>
+            {
+                EditorDomain.Start();
+                Type type = typeof(MasterEditorTreeViewNode).Assembly.GetType("MasterEditor.TreeViewObjects." + name, true);
+                Func<MasterEditorTreeViewNode> create = () => (MasterEditorTreeViewNode)Activator.CreateInstance(type);
+                MasterEditorTreeViewNode first = create(), second = create();
+                object[] saved = new object[2], loaded = new object[2], removed = new object[2];
+
+                first.NodeUpdated += (s, e) => saved[0] = e.Error ?? (object)e.Result;
+                second.NodeUpdated += (s, e) => saved[1] = e.Error ?? (object)e.Result;
+                EditorDomain.Answered(first.UpdateNode);
+                second.UpdateNode();
+                EditorDomain.Pump(() => saved[0] != null && saved[1] != null);
+
+                MasterEditorTreeViewNode a = create(), b = create();
+                a.Name = first.Name;
+                b.Name = second.Name;
+                a.NodePopoulated += (s, e) => loaded[0] = e.Error ?? e.Result;
+                b.NodePopoulated += (s, e) => loaded[1] = e.Error ?? e.Result;
+                EditorDomain.Answered(a.PopulateNode);
+                b.PopulateNode();
+                EditorDomain.Pump(() => loaded[0] != null && loaded[1] != null);
+
+                a.NodeRemoved += (s, e) => removed[0] = e.Error ?? (object)e.Result;
+                b.NodeRemoved += (s, e) => removed[1] = e.Error ?? (object)e.Result;
+                EditorDomain.Answered(a.RemoveNode);
+                b.RemoveNode();
+                EditorDomain.Pump(() => removed[0] != null && removed[1] != null);
+
+                Func<object, string> uuid = p => p is Exception ? p.ToString() : (string)p.GetType().GetProperty("PayloadUUID").GetValue(p, null);
+                return new[] { first.Name, second.Name, uuid(loaded[0]), uuid(loaded[1]), saved[0] + " " + saved[1] + " " + removed[0] + " " + removed[1] };
+            }, node);
+
+            Assert.Equal(r[0], r[2]);
+            Assert.Equal(r[1], r[3]);
+            Assert.Equal("1 1 1 1", r[4]);
+        }
+
         /// <summary>The payload as it goes over the wire, without the identifier the service assigns.</summary>
         static string Xml(object payload)
         {
