@@ -248,7 +248,10 @@ namespace MasterPolicyEditor
                 // node is gone.
                 TreeView tree = context.AssociatedNode.ParentTreeView;
                 TreeViewNode selectedParent = tree.SelectedNode.ParentNode; // grab selected tree parent
-                tree.Items.Remove(tree.SelectedNode); // use proper remove because we never saved this node, and our routed event will go looking for data incorrectly
+                if (selectedParent != null)
+                    selectedParent.Items.Remove(tree.SelectedNode); // use proper remove because we never saved this node, and our routed event will go looking for data incorrectly
+                else
+                    tree.Items.Remove(tree.SelectedNode);
                 SetPageDirty(false);
                 tree.SelectedNode = selectedParent; // reset tree view to past selected
             }

@@ -275,7 +275,10 @@ namespace MasterPolicyEditor
                 // be removed.
                 TreeViewNode tvnParent = tv.SelectedNode.ParentNode;
 
-                tv.Items.Remove(tv.SelectedNode);
+                if (tvnParent != null)
+                    tvnParent.Items.Remove(tv.SelectedNode);
+                else
+                    tv.Items.Remove(tv.SelectedNode);
                 SetPageDirty(false);
                 tv.SelectedNode = tvnParent;
             }

@@ -365,7 +365,10 @@ namespace MasterPolicyEditor
                 // this relies on the selected node being this page's node.
                 ComponentArt.Silverlight.UI.Navigation.TreeView Tree = this.context.AssociatedNode.ParentTreeView;
                 TreeViewNode ParentNode = Tree.SelectedNode.ParentNode;
-                Tree.Items.Remove(Tree.SelectedNode);
+                if (ParentNode != null)
+                    ParentNode.Items.Remove(Tree.SelectedNode);
+                else
+                    Tree.Items.Remove(Tree.SelectedNode);
                 SetPageDirty(false);
                 Tree.SelectedNode = ParentNode;                         
             }

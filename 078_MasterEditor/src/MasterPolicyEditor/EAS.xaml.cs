@@ -294,7 +294,10 @@ namespace MasterPolicyEditor
             {
                 ComponentArt.Silverlight.UI.Navigation.TreeView tv = context.AssociatedNode.ParentTreeView;
                 TreeViewNode parent = tv.SelectedNode.ParentNode;
-                tv.Items.Remove(tv.SelectedNode);
+                if (parent != null)
+                    parent.Items.Remove(tv.SelectedNode);
+                else
+                    tv.Items.Remove(tv.SelectedNode);
                 SetPageDirty(false);
                 tv.SelectedNode = parent;
             }

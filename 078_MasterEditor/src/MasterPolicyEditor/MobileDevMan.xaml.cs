@@ -483,7 +483,10 @@ namespace MasterPolicyEditor
                 // first because it cannot be reached once the node is removed.
                 TreeView currentTreeView = context.AssociatedNode.ParentTreeView;
                 TreeViewNode parentNode = currentTreeView.SelectedNode.ParentNode;
-                currentTreeView.Items.Remove(currentTreeView.SelectedNode);
+                if (parentNode != null)
+                    parentNode.Items.Remove(currentTreeView.SelectedNode);
+                else
+                    currentTreeView.Items.Remove(currentTreeView.SelectedNode);
                 SetPageDirty(false);
                 // Selecting the parent moves the editor away from the node that was just removed.
                 currentTreeView.SelectedNode = parentNode;

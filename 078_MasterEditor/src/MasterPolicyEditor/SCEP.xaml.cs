@@ -260,7 +260,10 @@ namespace MasterPolicyEditor
                 // The parent is read before the removal, so it can be selected once the node is
                 // gone.
                 TreeViewNode nodeToMakeSelected = parentTV.SelectedNode.ParentNode;
-                parentTV.Items.Remove(parentTV.SelectedNode);
+                if (nodeToMakeSelected != null)
+                    nodeToMakeSelected.Items.Remove(parentTV.SelectedNode);
+                else
+                    parentTV.Items.Remove(parentTV.SelectedNode);
                 SetPageDirty(false);
                 parentTV.SelectedNode = nodeToMakeSelected;
             }

@@ -1112,7 +1112,10 @@ namespace MasterPolicyEditor
                 // The parent is read before removal because the selected node is the one being
                 // removed. This relies on the selected tree node being the node this page edits.
                 TreeViewNode parent = tree_view.SelectedNode.ParentNode;
-                tree_view.Items.Remove(tree_view.SelectedNode);
+                if (parent != null)
+                    parent.Items.Remove(tree_view.SelectedNode);
+                else
+                    tree_view.Items.Remove(tree_view.SelectedNode);
                 SetPageDirty(false);
 
                 // Selecting the parent moves the tree away from the deleted node.
