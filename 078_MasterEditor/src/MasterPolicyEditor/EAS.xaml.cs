@@ -341,8 +341,8 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
-            btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            if (btnSave != null) btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            if (btnCancel != null) btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
         }
 
         /// <summary>

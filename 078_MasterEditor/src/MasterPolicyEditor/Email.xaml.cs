@@ -449,8 +449,8 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            btnSave.Click -= this.btnSave_Click;
-            btnCancel.Click -= this.btnCancel_Click;
+            if (btnSave != null) btnSave.Click -= this.btnSave_Click;
+            if (btnCancel != null) btnCancel.Click -= this.btnCancel_Click;
         }
 
         #region control events

@@ -543,9 +543,9 @@ namespace MasterPolicyEditor
             // Removing a new delegate works because delegates are equal when they have the same
             // target and method. Without this step, every visit would add another handler to the
             // shared buttons, and one click would also reach pages that are no longer shown.
-            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            if (btnSave != null) btnSave.Click -= new RoutedEventHandler(btnSave_Click);
 
-            btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            if (btnCancel != null) btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
         }
 
         /// <summary>

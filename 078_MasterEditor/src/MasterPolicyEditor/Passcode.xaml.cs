@@ -309,8 +309,8 @@ namespace MasterPolicyEditor
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
-            this.btnSave.Click -= new RoutedEventHandler(this.btnSave_Click);
-            this.btnCancel.Click -= new RoutedEventHandler(this.btnCancel_Click);
+            if (this.btnSave != null) this.btnSave.Click -= new RoutedEventHandler(this.btnSave_Click);
+            if (this.btnCancel != null) this.btnCancel.Click -= new RoutedEventHandler(this.btnCancel_Click);
         }
 
         /// <summary>

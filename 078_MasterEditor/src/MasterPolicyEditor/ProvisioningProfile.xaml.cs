@@ -284,8 +284,8 @@ namespace MasterPolicyEditor
         {
             // Removing a new delegate instance works because delegates compare equal by target and
             // method.
-            btnSave.Click -= (new RoutedEventHandler(this.btnSave_Click));
-            btnCancel.Click -= (new RoutedEventHandler(this.btnCancel_Click));
+            if (btnSave != null) btnSave.Click -= (new RoutedEventHandler(this.btnSave_Click));
+            if (btnCancel != null) btnCancel.Click -= (new RoutedEventHandler(this.btnCancel_Click));
         }
 
         private void tbTextBox_TextChanged(object sender, TextChangedEventArgs e)

@@ -305,8 +305,8 @@ namespace MasterPolicyEditor
       protected override void OnNavigatedFrom(NavigationEventArgs e)
       {
          //disconnect buttons
-         btnSave.Click -= btnSave_Click;
-         btnCancel.Click -= btnCancel_Click;
+         if (btnSave != null) btnSave.Click -= btnSave_Click;
+         if (btnCancel != null) btnCancel.Click -= btnCancel_Click;
       }
 
       /// <summary>

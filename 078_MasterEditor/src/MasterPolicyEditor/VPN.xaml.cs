@@ -1165,8 +1165,8 @@ namespace MasterPolicyEditor
         {
             // A new delegate for the same method on the same instance compares equal to the
             // attached one, so these lines detach the handlers added in OnNavigatedTo.
-            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
-            btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
+            if (btnSave != null) btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            if (btnCancel != null) btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
         }
 
         private void tbName_LostFocus(object sender, RoutedEventArgs e)
