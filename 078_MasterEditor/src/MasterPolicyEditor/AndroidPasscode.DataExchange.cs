@@ -19,8 +19,8 @@ namespace MasterPolicyEditor
             payload.MinLength = DataExchange.Setting(payload.MinLength, comboBoxMinPswdLen.SelectedIndex);
             payload.MaxPINAgeInSeconds = DataExchange.Setting(payload.MaxPINAgeInSeconds, int.Parse(tbMaxPswdAge.Text));
             payload.PINHistory = DataExchange.Setting(payload.PINHistory, int.Parse(tbPswdHistory.Text));
-            // Index 0 is no limit; index i stands for i + 3 attempts.
-            payload.MaxFailedAttempts = DataExchange.Setting(payload.MaxFailedAttempts, comboBoxMaxFailedAtt.SelectedIndex <= 0 ? 0 : comboBoxMaxFailedAtt.SelectedIndex + 3);
+            // No selection is no limit; index i stands for i + 3 attempts.
+            payload.MaxFailedAttempts = DataExchange.Setting(payload.MaxFailedAttempts, comboBoxMaxFailedAtt.SelectedIndex < 0 ? 0 : comboBoxMaxFailedAtt.SelectedIndex + 3);
             payload.MinPswdLetters = DataExchange.Setting(payload.MinPswdLetters, int.Parse(tbMinPswdLetters.Text));
             payload.MinPswdNums = DataExchange.Setting(payload.MinPswdNums, int.Parse(tbMinPswdNums.Text));
             payload.MinPswdSymbols = DataExchange.Setting(payload.MinPswdSymbols, int.Parse(tbMinPswdSymbols.Text));
