@@ -288,12 +288,18 @@ namespace MasterPolicyEditor
         }
 
         /// <summary>
-        /// A result of -100 is reported as a password mismatch and -9999 as an internal error. Both
-        /// hide the details button and mark the page dirty again so the save can be retried. Any
-        /// other result counts as success.
+        /// A failed call (reported by the main page), a result of -100, reported as a password
+        /// mismatch, and -9999, an internal error, all hide the details button and mark the page
+        /// dirty again so the save can be retried. Any other result counts as success.
         /// </summary>
         private void Credentials_NodeUpdated(object sender, MEUpdatePayloadCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                btnViewCertDetail.Visibility = Visibility.Collapsed;
+                SetPageDirty(true);
+                return;
+            }
             // Credential cannot be updated or added - Error 
             if (e.Result == -100)
             {

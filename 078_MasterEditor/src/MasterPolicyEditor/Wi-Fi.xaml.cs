@@ -420,7 +420,7 @@ namespace MasterPolicyEditor
         {
             WifiPayload thePayLoad = (WifiPayload)context.Payload;
 
-            if (e.Result != null)
+            if (e.Error == null && e.Result != null)
             {
                 foreach (KeyValuePair<string, string> item in e.Result)
                 {
