@@ -64,8 +64,8 @@ namespace MasterPolicyEditor
         /// <summary>
         /// Maps the display text shown in the combo box to the certificate UUID stored in the
         /// payload. Both service results arrive as UUID-to-name pairs and are stored reversed: an
-        /// entry {"1234", "My Cert"} becomes identityBank["My Cert"] = "1234". Dictionary.Add
-        /// throws if two entries share the same display text.
+        /// entry {"1234", "My Cert"} becomes identityBank["My Cert"] = "1234". A SCEP entry whose
+        /// display text is already listed is skipped.
         /// </summary>
         private Dictionary<string, string> identityBank = new Dictionary<string,string>();
 
@@ -290,7 +290,10 @@ namespace MasterPolicyEditor
             {
                 foreach (KeyValuePair<string, string> unit in e.Result)
                 {
-                    identityBank.Add(unit.Value, unit.Key);
+                    if (!identityBank.ContainsKey(unit.Value))
+                    {
+                        identityBank.Add(unit.Value, unit.Key);
+                    }
                 }
 
                 comboBoxMobileDevManIdentity.ItemsSource = null;

@@ -59,10 +59,9 @@ namespace MasterPolicyEditor
         PageStateControl pageState;
         /// <summary>
         /// Maps the display name shown in comboBoxIdentCert to the certificate or SCEP payload UUID
-        /// that is written into PayloadCertificateUUID. Both service callbacks fill it with
-        /// Dictionary.Add, so each display name can appear only once, and a repeated name throws
-        /// ArgumentException. Its Keys collection is the combo box source, and a reverse lookup by
-        /// value reselects the stored UUID on load.
+        /// that is written into PayloadCertificateUUID. Both service callbacks fill it, each display
+        /// name once; a SCEP name already listed is skipped. Its Keys collection is the combo box
+        /// source, and a reverse lookup by value reselects the stored UUID on load.
         /// </summary>
         private Dictionary<string, string> identityBank = new Dictionary<string, string>();
         /// <summary>
@@ -897,8 +896,7 @@ namespace MasterPolicyEditor
 
         /// <summary>
         /// Merges SCEP server payloads into the same identityBank, so certificates and SCEP servers
-        /// share one combo box and one set of names. A SCEP name equal to a certificate name throws
-        /// on Add.
+        /// share one combo box and one set of names. A SCEP name already listed is skipped.
         /// </summary>
         private void scepService_GetPayloadListCompleted(object sender, GetPayloadListCompletedEventArgs e)
         {
@@ -909,7 +907,8 @@ namespace MasterPolicyEditor
             if (e.Error == null)
             foreach (KeyValuePair<string, string> item in e.Result)
             {
-                identityBank.Add(item.Value, item.Key);
+                if (!identityBank.ContainsKey(item.Value))
+                    identityBank.Add(item.Value, item.Key);
             }
 
             comboBoxIdentCert.ItemsSource = null;
