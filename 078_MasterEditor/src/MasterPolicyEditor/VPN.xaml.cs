@@ -64,6 +64,7 @@ namespace MasterPolicyEditor
         /// source, and a reverse lookup by value reselects the stored UUID on load.
         /// </summary>
         private Dictionary<string, string> identityBank = new Dictionary<string, string>();
+        private bool credListFailed = false;
         /// <summary>
         /// Created on the first PopulatePage call and kept for the page's lifetime, with its
         /// endpoint address rewritten for the iOs device platform.
@@ -848,6 +849,7 @@ namespace MasterPolicyEditor
         /// </summary>
         private void credService_GetIdentityCertListCompleted(object sender, GetIdentityCertListCompletedEventArgs e)
         {
+            credListFailed = e.Error != null;
             if (e.Error == null)
             foreach (KeyValuePair<string, string> item in e.Result)
             {
@@ -944,7 +946,7 @@ namespace MasterPolicyEditor
                 // After both lists have loaded, a stored IPSec certificate UUID with nothing
                 // selected means no loaded entry has that UUID. The user gets a warning naming the
                 // UUID, and the page is left dirty.
-                if (comboBoxIdentCert.SelectedValue == null
+                if (!credListFailed && comboBoxIdentCert.SelectedValue == null
                 && !String.IsNullOrEmpty((String)pl.IPSec.PayloadCertificateUUID))
                 {
                     // The warning carries the UUID itself because no display name exists for it.

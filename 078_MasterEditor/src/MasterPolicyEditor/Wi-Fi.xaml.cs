@@ -103,6 +103,7 @@ namespace MasterPolicyEditor
         /// once across both lists; a SCEP payload whose name is already listed is skipped.
         /// </summary>
         Dictionary<string, string> identityBank = new Dictionary<string, string>();
+        bool credListFailed = false;
 
         #endregion
 
@@ -368,6 +369,7 @@ namespace MasterPolicyEditor
         /// </summary>
         void credService_GetIdentityCertListCompleted(object sender, GetIdentityCertListCompletedEventArgs e)
         {
+            credListFailed = e.Error != null || e.Result == null;
             if (e.Error == null && e.Result != null)
             {
                 foreach (KeyValuePair<string, string> item in e.Result)
@@ -463,7 +465,7 @@ namespace MasterPolicyEditor
                 // By now both sources of identities have been read, so a stored UUID that selected
                 // nothing refers to a credential that no longer exists. The page is marked dirty
                 // so the user can save, and DoDataExchange then clears the reference.
-                if (comboBoxWifiAuthCert.SelectedValue == null &&
+                if (!credListFailed && comboBoxWifiAuthCert.SelectedValue == null &&
                     !string.IsNullOrEmpty(thePayLoad.PayloadCertificateUUID))
                 {
                     StringBuilder errMsg = new StringBuilder("The Credential or SCEP server with UUID of ");
