@@ -140,9 +140,8 @@ namespace MasterPolicyEditor
 
             if (openFile.ShowDialog() == true) 
             {
-                // The match is exact and case-sensitive, so any other extension, ".CER" included,
-                // is ignored with no message.
-                if (openFile.File.Extension.Equals(".cer") || openFile.File.Extension.Equals(".pfx") || openFile.File.Extension.Equals(".p12"))
+                // The match ignores case; any other extension is ignored with no message.
+                if (openFile.File.Extension.Equals(".cer", StringComparison.OrdinalIgnoreCase) || openFile.File.Extension.Equals(".pfx", StringComparison.OrdinalIgnoreCase) || openFile.File.Extension.Equals(".p12", StringComparison.OrdinalIgnoreCase))
                 {
                     FileStream fs = openFile.File.OpenRead();
                     // The buffer is sized from the file length and filled in a single Read call.
@@ -158,7 +157,7 @@ namespace MasterPolicyEditor
 
                     // Only .cer files are parsed here, because they need no password; for .pfx and
                     // .p12 the password panel is shown.
-                    if (openFile.File.Extension.Equals(".cer"))
+                    if (openFile.File.Extension.Equals(".cer", StringComparison.OrdinalIgnoreCase))
                     {
                         X509Certificate cert = null;
                         try   
