@@ -75,6 +75,41 @@ namespace Tests.MasterEditorApp
             Assert.Equal(new[] { "True", "True", "False", "True" }, r);
         }
 
+        [Theory]
+        [InlineData("tvnAdvanced")]
+        [InlineData("tvnCalDav")]
+        [InlineData("tvnCardDav")]
+        [InlineData("tvnCredentials")]
+        [InlineData("tvnEAS")]
+        [InlineData("tvnEmail")]
+        [InlineData("tvnLDAP")]
+        [InlineData("tvnPasscode")]
+        [InlineData("tvnRestrictions")]
+        [InlineData("tvnSCEP")]
+        [InlineData("tvnSubscribedCalendar")]
+        [InlineData("tvnVPN")]
+        [InlineData("tvnWebClips")]
+        [InlineData("tvnWi_Fi")]
+        public void New_payload_cancelled_before_its_first_save_leaves_the_tree(string sectionName)
+        {
+            string[] r = EditorDomain.Run<string[]>(name =>
+            {
+                MainPage page = EditorDomain.Start();
+                TreeView ios = (TreeView)page.FindName("tviOs");
+                ((TextBox)New(page, name).FindName("tbName")).Text = "Not kept";
+                EditorDomain.Settle();
+                TreeViewNode node = ios.SelectedNode, section = node.ParentNode;
+
+                // Seen as the click leaves it, before the section's list comes back from the service.
+                ((Button)page.FindName("btnCancel")).PerformClick();
+                string[] left = { (ios.SelectedNode == section).ToString(), section.Items.Contains(node).ToString() };
+                EditorDomain.Pump(() => !((Window)page.FindName("wdwLoading")).IsOpen);
+                return left;
+            }, sectionName);
+
+            Assert.Equal(new[] { "True", "False" }, r);
+        }
+
         // A self-signed certificate without its private key, CN=Master Editor Page Test.
         const string RootCertificate =
             "MIICIjCCAYugAwIBAgIUcMeL4aUjCQuhMW7O9PbMhT0KeTQwDQYJKoZIhvcNAQELBQAwIjEgMB4GA1UEAwwXTWFzdGVyIEVkaXRv" +
