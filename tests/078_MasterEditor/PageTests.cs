@@ -198,6 +198,24 @@ namespace Tests.MasterEditorApp
         }
 
         [Fact]
+        public void Provisioning_profile_without_a_device_list_is_saved()
+        {
+            string uuid = Guid.NewGuid().ToString().ToUpperInvariant();
+            string plist = "<?xml version=\"1.0\"?>\n<plist version=\"1.0\">\n<dict>\n\t<key>application-identifier</key>\n\t<string>ABCDE12345.com.example.store</string>\n"
+                + "\t<key>Name</key>\n\t<string>Store Profile</string>\n\t<key>UUID</key>\n\t<string>" + uuid + "</string>\n</dict>\n</plist>\n";
+            string[] r = Import("store.mobileprovision", System.Text.Encoding.UTF8.GetBytes(plist), "iOs/MEProvisioningProfileService.svc", "IMEProvisioningProfileService", path => EditorDomain.Run<string[]>(name =>
+            {
+                Page editor = New(EditorDomain.Start(), "tvnProvisioningProfile");
+                OpenFileDialog.ChosenFile = name;
+                ((Button)editor.FindName("btnSelectProvProfile")).PerformClick();
+                return Save();
+            }, path), uuid);
+
+            Assert.Equal("1", r[0]);
+            Assert.Contains("<PayloadDisplayName>Store Profile</PayloadDisplayName>", r[1]);
+        }
+
+        [Fact]
         public void Exchange_identity_certificate_is_imported_with_its_passphrase()
         {
             string dir = Path.Combine(Path.GetTempPath(), "tests078-" + Guid.NewGuid().ToString("N"));
