@@ -249,6 +249,27 @@ namespace Tests.MasterEditorApp
             Assert.Contains("phrase", r[1]);
         }
 
+        [Fact]
+        public void Cisco_connection_with_certificate_authentication_keeps_its_on_demand_setting()
+        {
+            string[] r = EditorDomain.Run<string[]>(_ =>
+            {
+                Page editor = New(EditorDomain.Start(), "tvnVPN");
+                ((TextBox)editor.FindName("tbName")).Text = "Branch office";
+                ComboBox type = (ComboBox)editor.FindName("comboBoxVpnConnType"), auth = (ComboBox)editor.FindName("comboBoxUserAuth");
+                type.SelectedItem = "Cisco";
+                auth.SelectedItem = "Certificate";
+                ((CheckBox)editor.FindName("cbVpnVPNOnDemand")).IsChecked = true;
+                ((TextBox)editor.FindName("tbVpnProxyPort")).Text = "0";
+                return Save();
+            });
+            string stored = SoapClient.Result("iOs/MEVPNService.svc", "IMEVPNService", "GetPayload", "<itemGuid>" + r[1] + "</itemGuid>").ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+            SoapClient.Result("iOs/MEVPNService.svc", "IMEVPNService", "RemovePayload", "<itemGuid>" + r[1] + "</itemGuid>");
+
+            Assert.Equal("1", r[0]);
+            Assert.Matches("<OnDemandEnabled[^>]*><Utilized>true</Utilized><Value>true</Value>", System.Text.RegularExpressions.Regex.Replace(stored, @"<(/?)\w+:", "<$1"));
+        }
+
         static void OpenSsl(string dir, string args)
         {
             using (Process p = Process.Start(new ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true }))
