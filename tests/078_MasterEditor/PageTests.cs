@@ -270,6 +270,39 @@ namespace Tests.MasterEditorApp
             Assert.Matches("<OnDemandEnabled[^>]*><Utilized>true</Utilized><Value>true</Value>", System.Text.RegularExpressions.Regex.Replace(stored, @"<(/?)\w+:", "<$1"));
         }
 
+        [Fact]
+        public void Android_passcode_first_failed_attempts_item_is_saved_as_three()
+        {
+            string[] r = EditorDomain.Run<string[]>(_ =>
+            {
+                MainPage page = EditorDomain.Start();
+                ((NavBarItem)page.FindName("navBarAndroid")).IsSelected = true;
+                TreeView android = (TreeView)page.FindName("tvAndroid");
+                android.SelectedNode = android.Items.Cast<TreeViewNode>().Single(n => n.Name == "tvnAndroidPasscode");
+                EditorDomain.Pump(() => !((Window)page.FindName("wdwLoading")).IsOpen);
+                ((ToolBarItem)page.FindName("tbbNew")).PerformClick();
+                EditorDomain.Pump(() => !((Window)page.FindName("wdwLoading")).IsOpen);
+                EditorDomain.Settle();
+                ComboBox failed = (ComboBox)Shown(page).FindName("comboBoxMaxFailedAtt");
+                string shown = failed.SelectedIndex.ToString();
+
+                failed.SelectedIndex = 0;
+                ((TextBox)Shown(page).FindName("tbName")).Text = "Three tries";
+                EditorDomain.Settle();
+                var node = (MasterEditorTreeViewNode)android.SelectedNode;
+                object saved = null;
+                node.NodeUpdated += (s, e) => saved = e.Error ?? (object)e.Result;
+                ((Button)page.FindName("btnSave")).PerformClick();
+                EditorDomain.Pump(() => saved != null);
+                return new[] { shown, saved.ToString(), node.Name };
+            });
+            string stored = SoapClient.Result("Android/ME_AndroidPasscodeService.svc", "IME_AndroidPasscodeService", "GetPayload", "<itemGuid>" + r[2] + "</itemGuid>").ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+            SoapClient.Result("Android/ME_AndroidPasscodeService.svc", "IME_AndroidPasscodeService", "RemovePayload", "<itemGuid>" + r[2] + "</itemGuid>");
+
+            Assert.Equal(new[] { "-1", "1" }, r.Take(2));
+            Assert.Matches("<MaxFailedAttempts[^>]*><Utilized>\\w+</Utilized><Value>3</Value>", System.Text.RegularExpressions.Regex.Replace(stored, @"<(/?)\w+:", "<$1"));
+        }
+
         static void OpenSsl(string dir, string args)
         {
             using (Process p = Process.Start(new ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true }))
