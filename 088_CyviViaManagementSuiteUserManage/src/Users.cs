@@ -1118,7 +1118,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 5);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 5);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 5);
             }
@@ -1345,7 +1345,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
                 // The second statement removes the old root and any clashing children still owned
                 // by the old idn.
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 17);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 17);
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 17);
             }
 
@@ -1433,7 +1433,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                     }
                 }
 
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 13);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 13);
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 13);
             }
 
@@ -2252,7 +2252,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 1);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 1);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 1);
             }
@@ -2376,7 +2376,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 2);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 2);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 2);
             }
@@ -2499,7 +2499,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 3);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 3);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 3);
             }
@@ -2953,7 +2953,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                 // Vulnerability rows are repointed by owner, independent of which groups were
                 // merged or moved.
                 lddb.ExecuteScalarP("Update Vulnerability set ConsoleUser_Idn = ? where ConsoleUser_Idn = ?", newidn, oldidn);
-                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", oldidn, 16);
+                lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 16);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 16);
             }
