@@ -1080,6 +1080,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                 // which leaves the root empty for the final delete.
                 UpdateCGColSets(parentIdn, maingroupidn);
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(5, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -1095,6 +1096,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(5, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(5, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGColSets(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -1107,6 +1109,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(5, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(5, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGColSets(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -1118,6 +1121,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+                ReparentMergedGroups(mergedgrps, newidn);
+
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 5);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 5);
@@ -1304,6 +1309,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         maincustgrp[1], customgroupname, maincustgrp[3], newidn, maincustgrp[5], maincustgrp[6], maincustgrp[7], maincustgrp[8], maincustgrp[9], maincustgrp[10], maincustgrp[11], maincustgrp[12]);
                 }
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(17, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -1321,6 +1327,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(17, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(17, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                 }
                                 else
                                 {
@@ -1332,6 +1339,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(17, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(17, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                 }
                                 else
                                 {
@@ -1342,6 +1350,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+
+                ReparentMergedGroups(mergedgrps, newidn);
 
                 // The second statement removes the old root and any clashing children still owned
                 // by the old idn.
@@ -1394,6 +1404,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                 // re-parented or merged.
                 UpdateCGScripts(parentIdn, maingroupidn);
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(13, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -1409,6 +1420,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(13, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(13, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGScripts(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -1421,6 +1433,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(13, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(13, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGScripts(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -1432,6 +1445,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+
+                ReparentMergedGroups(mergedgrps, newidn);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 13);
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 13);
@@ -2088,6 +2103,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                 // repointed.
                 UpdateCustomGroupComputers(parentIdn, maingroupidn);
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(0, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -2102,6 +2118,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(0, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(0, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCustomGroupComputers(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2114,6 +2131,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(0, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(0, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCustomGroupComputers(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2125,6 +2143,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+
+                ReparentMergedGroups(mergedgrps, newidn);
 
                 // The second delete removes the old root and every child merged into an existing
                 // new-user group.
@@ -2214,6 +2234,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                 // Merges the query links held by the old root before its children are processed.
                 UpdateCGQueries(parentIdn, maingroupidn);
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(1, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -2229,6 +2250,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(1, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(1, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGQueries(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2241,6 +2263,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(1, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(1, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGQueries(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2252,6 +2275,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+                ReparentMergedGroups(mergedgrps, newidn);
+
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 1);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 1);
@@ -2338,6 +2363,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
                 UpdateCGReports(parentIdn, maingroupidn);
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(2, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -2353,6 +2379,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(2, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(2, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGReports(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2365,6 +2392,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(2, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(2, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGReports(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2376,6 +2404,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+                ReparentMergedGroups(mergedgrps, newidn);
+
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 2);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 2);
@@ -2461,6 +2491,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
                 UpdateCGScripts(parentIdn, maingroupidn);
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(3, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -2476,6 +2507,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(3, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(3, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGScripts(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2488,6 +2520,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(3, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(3, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGScripts(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2499,6 +2532,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                         }
                     }
                 }
+                ReparentMergedGroups(mergedgrps, newidn);
+
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 3);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 3);
@@ -2911,6 +2946,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
 
                 UpdateCGVul(parentIdn, maingroupidn);
 
+                Dictionary<int, int> mergedgrps = new Dictionary<int, int>();
                 List<int> subgrps = GetCustomGroupSubGroups(16, oldidn);
 
                 foreach (int subgrprows in subgrps)
@@ -2926,6 +2962,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(16, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(16, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGVul(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2938,6 +2975,7 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                                 if (GroupExistsInNewUserGroup(16, newidn, rows["Name"].ToString()))
                                 {
                                     int togrpidn = GetNewGroupIdn(16, newidn, rows["Name"].ToString());
+                                    mergedgrps[Convert.ToInt32(rows["CustomGroup_Idn"])] = togrpidn;
                                     UpdateCGVul(Convert.ToInt32(rows["CustomGroup_Idn"]), togrpidn);
                                 }
                                 else
@@ -2953,6 +2991,8 @@ namespace CyviVia.ManagementSuite.UserManagement.Business
                 // Vulnerability rows are repointed by owner, independent of which groups were
                 // merged or moved.
                 lddb.ExecuteScalarP("Update Vulnerability set ConsoleUser_Idn = ? where ConsoleUser_Idn = ?", newidn, oldidn);
+                ReparentMergedGroups(mergedgrps, newidn);
+
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ParentCustomGroup_Idn = ? AND Type = ?", parentIdn, 16);
 
                 lddb.ExecuteNonQueryP("DELETE FROM CustomGroup WHERE ConsoleUser_Idn = ? AND Type = ?", oldidn, 16);
