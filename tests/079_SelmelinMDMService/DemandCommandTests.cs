@@ -16,10 +16,10 @@ namespace Tests.SelmelinMDMService079
     public class DemandCommandTests
     {
         /// <summary>Runs one on-demand request through the service's worker, as its manager does.</summary>
-        static void RunWorker(object request)
+        static void RunWorker(object request, Type store = null)
         {
             // The type 002's loader finds beside the library (test runs shadow-copy each assembly apart).
-            PlatformDataAccessClass.PlatformDataAccessType = typeof(MimeRix);
+            PlatformDataAccessClass.PlatformDataAccessType = store ?? typeof(MimeRix);
             Type worker = typeof(InventoryThreadManager).Assembly.GetType("Selmelin.MDM.Service.DemandCommandWorkerThread");
             var done = new AutoResetEvent(false);
             object w = Activator.CreateInstance(worker, 1, done, request, "");
@@ -100,6 +100,72 @@ namespace Tests.SelmelinMDMService079
                 Assert.Equal(new[] { "udid-2|REALTIME|WIPE|10|QUEUED" }, stores.Commands());
                 Assert.Equal(2, stores.PushBodies().Count);
             }
+        }
+
+        /// <summary>A store whose one iOS device still has a profile its configuration no longer wants.</summary>
+        public class UnwantedProfileStore : FakeDeviceStore
+        {
+            public UnwantedProfileStore()
+            {
+                Devices.Add(new DeviceInfo { DeviceId = "ios-1", Udid = "udid-1", MdmToken = "tok", MdmMagic = "magic" });
+                Installed.Add(Profile("old", "Athena+LD+++old+1+0+t", false));
+            }
+        }
+
+        [Fact]
+        public void NumberedPolicyRequest_QueuesTheRemoval_AndPushesTheDevice()
+        {
+            PlatformDataAccessClass previous = PlatformDataAccessClass.Instance;
+            using (var stores = new MdmStores())
+            {
+                try
+                {
+                    PlatformDataAccessClass.Instance = new UnwantedProfileStore();
+                    RunWorker(new DemandCommand_2(4, "ios-1", 5, null), typeof(UnwantedProfileStore));
+                }
+                finally
+                {
+                    PlatformDataAccessClass.Instance = previous;
+                }
+
+                Assert.Contains("udid-1|POLICY|REMOVEPROFILE|50|QUEUED", stores.Commands());
+                Assert.Single(stores.PushBodies());
+            }
+        }
+
+        [Fact]
+        public void AndroidPoke_SendsTheAgentAnUpdaterPoll()
+        {
+            using (var stores = new MdmStores())
+            using (var pushes = new MessageQueue(@".\Private$\C2dmPokeTest079", QueueAccessMode.SendAndReceive))
+            {
+                try { while (true) pushes.Receive(TimeSpan.FromMilliseconds(300)).Dispose(); }
+                catch (MessageQueueException) { }
+                PlatformDataAccessClass.Instance = new MimeRix();
+                stores.AddDevice("and-1", "udid-and", 5, 1);
+                typeof(DemandCommandThreadManager).GetField("_mq_C2dmCommand", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, pushes);
+
+                RunWorker(new DemandCommand_2(5, "and-1", 9, null));
+
+                pushes.Formatter = new XmlMessageFormatter(new[] { typeof(C2dmCommand) });
+                var push = (C2dmCommand)pushes.Receive(TimeSpan.FromSeconds(20)).Body;
+                Assert.Equal(new[] { "updater", "updater poll" }, new[] { push.CollapseKey, push.Payload });
+            }
+        }
+
+        [Fact]
+        public void ProfileEvaluation_RemovesAProvisioningProfileNoLongerWanted()
+        {
+            var store = new FakeDeviceStore();
+            store.InstalledProvisioning.Add("prov-old");
+            Type type = typeof(InventoryThreadManager).Assembly.GetType("Selmelin.MDM.Service.ProfileEvaluation");
+            object evaluation = Activator.CreateInstance(type, new object[] { null });
+            type.GetProperty("DataAccess").SetValue(evaluation, store);
+
+            var commands = (List<CommandQueueAccess.iOSCommand>)type.GetMethod("CreateProfileCommandsForDevice", new[] { typeof(DeviceInfo) })
+                .Invoke(evaluation, new object[] { new DeviceInfo { DeviceId = "d1", Udid = "udid-1" } });
+
+            Assert.Contains(commands, c => c.CommandSubType == "REMOVEPROVISIONPROFILE" && c.Command.Contains("prov-old"));
         }
 
         [Fact]
