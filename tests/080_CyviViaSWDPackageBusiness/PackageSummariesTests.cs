@@ -46,6 +46,20 @@ namespace Tests.SWDPackageBusiness
         }
 
         [Fact]
+        public void MyAndPublicSummariesAddThePublicPackages()
+        {
+            int owner = NewUser();
+            EPackage own = NewPackage(owner, Unique("own"), TYPES.MSI);
+            EPackage shared = NewPackage(1, Unique("public"), TYPES.MSI);
+            EPackage foreign = NewPackage(NewUser(), Unique("foreign"), TYPES.MSI);
+
+            int[] ids = PackageSummaries.GetSummaries(DB.ConnectionString, new List<TYPES> { TYPES.MSI }, VIEW_FILTERS.VIEW_MY_PACKAGES_AND_PUBLIC_PACKAGES, owner, 0, true).Select(s => s.Id).ToArray();
+            Assert.Contains(own.ID, ids);
+            Assert.Contains(shared.ID, ids);
+            Assert.DoesNotContain(foreign.ID, ids);
+        }
+
+        [Fact]
         public void AnotherUsersAvailableSummariesAddTheirTeamsPackages()
         {
             int user = NewUser(), team = NewUser();
