@@ -19,5 +19,18 @@ namespace Tests.DataServicesDatabase
                 db.ExecuteNonQuery("DELETE FROM Computer WHERE Computer_Idn = ?", idn);
             }
         }
+
+        [Fact]
+        public void APasswordWithEqualsSignsIsKeptWhole()
+        {
+            using (IDatabase db = DBProvider.GetDatabaseInstance())
+            {
+                System.Reflection.PropertyInfo connectionString = db.GetType().GetProperty("ConnectionString");
+                connectionString.SetValue(db, "provider=SQLOLEDB;data source=core;initial catalog=suite;user id=sa;password=pa=ss=");
+
+                Assert.Equal("pa=ss=", db.GetType().GetProperty("Password").GetValue(db));
+                Assert.EndsWith(";password=pa=ss=", (string)connectionString.GetValue(db));
+            }
+        }
     }
 }
