@@ -48,8 +48,7 @@ namespace ClientConfig
 	
 		/// <summary>
 		/// Reads the selected BehaviorValue key rather than the display name. Assigning null or an
-		/// empty string selects the first entry; on an empty combo that assignment throws, and the
-		/// callers' catch blocks absorb it.
+		/// empty string selects the first entry when the combo holds one.
 		/// </summary>
 		public string Behavior
 		{
@@ -62,7 +61,8 @@ namespace ClientConfig
 			{
 				if ((value == null) || (value == ""))
 				{
-					comboBoxSettings.SelectedIndex = 0;
+					if (comboBoxSettings.Items.Count > 0)
+						comboBoxSettings.SelectedIndex = 0;
 				}
 				else
 				{
