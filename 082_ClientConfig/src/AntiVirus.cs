@@ -204,7 +204,9 @@ namespace ClientConfig
                     ((ClientConfigDataObject)antiVirusDataObject).Component = this.component;
                     ((ClientConfigDataObject)antiVirusDataObject).Pm = ((ClientCfgPanelManager)PanelManager);
 
-                    antiVirusDataObject.AVBehavior = AVBehavior;
+                    // A list that never loaded keeps the stored behavior.
+                    if (comboBoxSettings.DataSource != null)
+                        antiVirusDataObject.AVBehavior = AVBehavior;
                     ((ScheduleDataObject)antiVirusDataObject).SchedulerItem = this.SchedulerItem;
                     returnFlag = true;
                 }

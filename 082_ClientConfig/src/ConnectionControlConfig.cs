@@ -196,7 +196,9 @@ namespace ClientConfig
 				((ClientConfigDataObject)lDSecData).Component = base.component;
 				((ClientConfigDataObject)lDSecData).Pm = (ClientCfgPanelManager)PanelManager;
 				lDSecData.Enabled = ((ClientCfgPanelManager)PanelManager).startDataObject.EndpointSecurity;
-				lDSecData.Behavior = Behavior;
+				// A list that never loaded keeps the stored behavior.
+				if (comboBoxSettings.DataSource != null)
+					lDSecData.Behavior = Behavior;
 				lDSecData.SchedulerItem = SchedulerItem;
 				// The up-down has a maximum of 23 from its designer settings, so the conversion
 				// stays within int range.

@@ -229,7 +229,9 @@ namespace ClientConfig
 				data.Component = this.component;
 				data.Pm = (this.PanelManager as ClientCfgPanelManager);
 				data.EnableConfigureFirewall = EnableConfigureFirewall;
-				data.FirewallBehavior = FirewallBehavior;
+				// A list that never loaded keeps the stored behavior.
+				if (comboBoxSettings.DataSource != null)
+					data.FirewallBehavior = FirewallBehavior;
 
 				data.SchedulerItem = SchedulerItem;
 					
