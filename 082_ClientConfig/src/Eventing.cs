@@ -324,6 +324,7 @@ namespace ClientConfig
                 RefreshSelectedEventConfigListSettings();
                 UpdateButtonStatus();
             } 
+            form.Dispose();
         }
 
         /// <summary>

@@ -299,6 +299,7 @@ namespace ClientConfig
 				SetDescriptionText(this.textBoxSchedulerItems);
 
 			}
+			localSchedulerCommandForm.Dispose();
 
 		}
 		

@@ -555,6 +555,7 @@ namespace ClientConfig
                         SelectedPolicyName = mpb.SelectedPolicy;
                     }
                 }
+                mpb.Dispose();
 
                 // reload power policies info.
                 LoadPowerPolicies(SelectedPolicyName);

@@ -483,6 +483,7 @@ namespace ClientConfig
 				// before.
 				EnableSubControls();
 			}
+			rcOGroup.Dispose();
 		}
 
         /// <summary>
