@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using ClientConfig;
 using CyviVia.ManagementSuite.Database;
@@ -22,6 +23,63 @@ namespace Tests.ClientConfig
         private static T Control<T>(ldPropertySheetCtrl sheet, string page, string name) where T : Control
         {
             return (T)((Control)sheet.Panels["ClientConfig." + page]).Controls.Find(name, true)[0];
+        }
+
+        private static ldPropertySheetCtrl LoadedSheet()
+        {
+            ldPropertySheetCtrl sheet = new ldPropertySheetCtrl();
+            sheet.panelManager = new ClientCfgPanelManager();
+            sheet.LoadXMLFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientConfig.ClientCfgPanelManager.xml"));
+            Assert.True(sheet.LoadPanels());
+            return sheet;
+        }
+
+        [Fact]
+        public void AThresholdTooLargeForANumberGetsTheRangeMessage()
+        {
+            using (ldPropertySheetCtrl sheet = LoadedSheet())
+            {
+                ClientConfigPanelObject page = (ClientConfigPanelObject)sheet.Panels["ClientConfig.Bandwidth_Detection"];
+                sheet.SelectPanel(page);
+                // Typed digits, which the box checks against no range.
+                TextBox threshold = Control<TextBox>(sheet, "Bandwidth_Detection", "textBoxThreshold");
+                threshold.SelectAll();
+                threshold.SelectedText = "99999999999";
+                Assert.Equal("99999999999", threshold.Text);
+                string message;
+                Assert.False(page.ValidatePanel(out message));
+                Assert.NotEqual("", message);
+            }
+        }
+
+        [Fact]
+        public void ACoreNameCorrectedAfterAFailedCheckPassesWithoutTheOldMessage()
+        {
+            using (ldPropertySheetCtrl sheet = LoadedSheet())
+            {
+                ClientConfigPanelObject page = (ClientConfigPanelObject)sheet.Panels["ClientConfig.cba"];
+                TextBox coreName = Control<TextBox>(sheet, "cba", "textBoxCoreName");
+                string message;
+                coreName.Text = "";
+                Assert.False(page.ValidatePanel(out message));
+                coreName.Text = "localhost";
+                Assert.True(page.ValidatePanel(out message));
+                Assert.Equal("", message);
+            }
+        }
+
+        [Fact]
+        public void AMoveOnAnEmptyFullControlListDoesNothing()
+        {
+            using (ldPropertySheetCtrl sheet = LoadedSheet())
+            {
+                Control<RadioButton>(sheet, "RC_AgentSecure", "radioButtonNTSecurity").Checked = true;
+                ListBox members = Control<ListBox>(sheet, "RC_AgentSecure", "listBoxMembers");
+                members.Items.Clear();
+                typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(members, new object[] { EventArgs.Empty });
+                Assert.Equal(0, Control<ListBox>(sheet, "RC_AgentSecure", "listBoxViewOnly").Items.Count + members.Items.Count);
+                Assert.False(Control<Button>(sheet, "RC_AgentSecure", "buttonAddViewGroup").Enabled);
+            }
         }
 
         [Fact]
