@@ -83,6 +83,32 @@ namespace Tests.ClientConfig
         }
 
         [Fact]
+        public void AStored64BitChoiceKeepsMonitoringOffOnTheUnixPage()
+        {
+            LinuxClientCfgPanelManager pm = new LinuxClientCfgPanelManager();
+            pm.OnLoad(new Hashtable());
+            pm.NixConfigSettingsObject.Is64bit = true;
+            pm.NixConfigSettingsObject.InstallMonitoring = true;
+            using (NixConfigurationSettings page = new NixConfigurationSettings())
+            {
+                page.MonitoringEnabled = true;
+                page.PanelManager = pm;
+                Assert.True(page.OnLoad());
+                Assert.True(page.OnOk());
+                Assert.False(pm.NixConfigSettingsObject.InstallMonitoring);
+            }
+        }
+
+        [Fact]
+        public void TheLaunchPadPageSavesWithNoDefaultCategoryChosen()
+        {
+            using (ldPropertySheetCtrl sheet = LoadedSheet())
+            {
+                Assert.True(((ClientConfigPanelObject)sheet.Panels["ClientConfig.ApmLaunchpadPortal"]).OnOk());
+            }
+        }
+
+        [Fact]
         public void AChoiceMadeOnAPageIsSavedWithTheConfigurationAndShownAgain()
         {
             string name = "i24pages_" + Guid.NewGuid().ToString("N").Substring(0, 8);
