@@ -195,6 +195,31 @@ namespace Tests.ClientConfig
         }
 
         [Fact]
+        public void AUserWithoutFirewallRightsCannotConfigureBehaviorsAfterSwitchingTheFirewallOn()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.AgentConfiguration, CannedRights.View, CannedRights.Edit));
+            ClientConfigForm tool = (ClientConfigForm)FormMain.GetTool("ClientConfigForm", false, true);
+            try
+            {
+                using (ldPropertySheetDialog sheet = tool.CreateSheet(null))
+                {
+                    sheet.Show();
+                    PanelObject firewall = (PanelObject)sheet.Panels["ClientConfig.Firewall"];
+                    CheckBox on = (CheckBox)firewall.Controls.Find("checkBoxFirewall", true)[0];
+                    Assert.False(on.Checked);
+                    sheet.SelectPanel(firewall);
+                    on.Checked = true;
+                    Assert.False(firewall.Controls.Find("buttonConfigure", true)[0].Enabled);
+                }
+            }
+            finally
+            {
+                tool.Dispose();
+                main.Dispose();
+            }
+        }
+
+        [Fact]
         public void ADoubleClickOnAnEmptyPartOfTheListOpensNoSheet()
         {
             using (ClientConfigForm tool = new ClientConfigForm())
