@@ -14,8 +14,8 @@ using Mobile.Diagnostics;
 namespace Mobile.Business
 {
     /// <summary>
-    /// Both static factories return null, not a device, when the record is not agent-managed, so
-    /// callers must check the result.
+    /// Both static factories may return null, so callers must check the result: the id factory
+    /// when the record is not agent-managed, the device factory when no record id is found.
     /// </summary>
     public abstract class MobileDevice  : IMobileDevice
     {
