@@ -116,6 +116,18 @@ namespace Tests.MobileBusinessPart
         }
 
         [Fact]
+        public void BlackBerry_credentials_of_a_domain_other_than_the_server_are_deleted_too()
+        {
+            BESCredentials.StoreBESCredentials(new[] { new Credentials(BesHost, "SUITE", BesUser, BesPassword.ToSecureString()) });
+            try
+            {
+                BESCredentials.DeleteAllBESCredentials();
+                Assert.Empty(BESCredentials.GetBESCredentials());
+            }
+            finally { CommandsDb.GetInstance().DeleteSupportingData("BESCredentials_" + BesHost); }
+        }
+
+        [Fact]
         public void A_user_gets_the_policy_of_its_own_entry_else_of_its_group_else_the_default()
         {
             IDevicePolicySettingsDb policies = DevicePolicySettingsDb.GetInstance("Default", "Default");
@@ -187,6 +199,20 @@ namespace Tests.MobileBusinessPart
         }
 
         [Fact]
+        public void Secrets_keep_their_leading_and_trailing_spaces()
+        {
+            var provider = new SecurityProvider();
+            Assert.Equal(" pass word ", provider.DecryptString(provider.EncryptSecureString(" pass word ".ToSecureString())).ToUnsecureString());
+        }
+
+        [Fact]
+        public void North_American_numbers_are_checked_by_the_first_digit_of_their_exchange()
+        {
+            Assert.Equal("2122012255", PhoneNumber.GetStandardPhoneNumber("(212) 201-CALL"));
+            Assert.Equal("155CALL", PhoneNumber.GetStandardPhoneNumber("155-CALL"));
+        }
+
+        [Fact]
         public void A_device_is_written_to_the_core_inventory_as_a_scan()
         {
             string folder = Path.Combine(Path.GetTempPath(), Unique("scans"));
@@ -228,6 +254,27 @@ namespace Tests.MobileBusinessPart
             var later = json.Deserialize<JSONSubsequentConfig>(helper.GetSubsequentConfig(hash));
             Assert.Equal(blob.Config, Decrypt(rsa.Decrypt(later.EncKey, false), rsa.Decrypt(later.EncIV, false), later.ConfigBlob));
             MobileDbCleanup(hash);
+        }
+
+        [Fact]
+        public void Each_Android_OEM_key_pair_is_new_and_of_2048_bits()
+        {
+            var helper = new ConfigHelper();
+            string first, second, publicXml;
+            helper.GenerateKeyPair(out first, out publicXml);
+            helper.GenerateKeyPair(out second, out publicXml);
+            Assert.NotEqual(first, second);
+            var rsa = new RSACryptoServiceProvider();
+            rsa.FromXmlString(first);
+            Assert.Equal(2048, rsa.KeySize);
+        }
+
+        [Fact]
+        public void An_Android_OEM_WPA2_profile_carries_its_display_name()
+        {
+            var wifi = new Mobile.Public.Configurations.Wifi.WPA2Config { DisplayName = "Office", SSID = "office-net" };
+            string xml = new Mobile.Business.AndroidOem.Config.EvritraConfig("Lookup", new List<ConfigData> { new ConfigData { ConfigType = "ConfigType_Wifi_WPA2", Config = wifi } }).TranslateToXml();
+            Assert.Contains("<name>Office</name>", xml);
         }
 
         static string Decrypt(byte[] key, byte[] iv, byte[] data)
