@@ -84,6 +84,21 @@ namespace Tests.PatchBiz
             }
         }
 
+        [Fact]
+        public void EveryCoreOfTheVulnerabilitiesByCoreTableIsShown()
+        {
+            System.Data.DataTable counts = new System.Data.DataTable();
+            counts.Columns.Add("coreserver", typeof(string));
+            foreach (string column in new[] { "CriticalScannedCount", "CriticalDetectedCount", "HighScannedCount", "HighDetectedCount" })
+                counts.Columns.Add(column, typeof(int));
+            counts.Rows.Add("CoreA", 1, 1, 0, 0);
+            counts.Rows.Add("CoreB", 2, 1, 1, 0);
+
+            System.Data.DataTable shown = Dashboard.ConvertVulnerabilitiesByCore(counts);
+
+            Assert.Equal(new[] { "CoreA", "CoreB" }, shown.Rows.Cast<System.Data.DataRow>().Select(r => r["LabelName"].ToString()));
+        }
+
         static int InfectedToday()
         {
             var rows = Dashboard.GetVirusesOverLastXDays(DB.db, PatchReportUnit.Day, PatchLineGraphReport.ComputerInfected, true).Rows;
