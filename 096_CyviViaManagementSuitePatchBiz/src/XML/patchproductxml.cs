@@ -337,9 +337,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
                 using (MemoryStream ms = new MemoryStream())
                 {
                     Serialize(ms);
-                    // GetBuffer returns the stream's own array rather than a copy, and the array
-                    // remains usable after the using block disposes the stream.
-                    return ms.GetBuffer();
+                    // ToArray copies only the written bytes, not the stream's unused capacity.
+                    return ms.ToArray();
                 }
             }
             catch (Exception e)
