@@ -716,18 +716,19 @@ namespace CyviVia.ManagementSuite.PatchBiz {
 		}
 
 		/// <summary>
-		/// CRSYes shows Yes and CRSUnknown shows Unknown; every other CanRunSilent value shows No.
+		/// CRSYes (runs silently) shows No and CRSUnknown shows Unknown; every other CanRunSilent
+		/// value shows Yes.
 		/// </summary>
 		public string RequiresUserInterventionAsString {
 			get {
 				switch (CanRunSilent) 
 				{
 					case CanRunSilentEnum.CRSYes:
-						return PatchResources.GetString("ColumnValue.Yes");
+						return PatchResources.GetString("ColumnValue.No");
 					case CanRunSilentEnum.CRSUnknown:
 						return PatchResources.GetString("ColumnValue.Unknown");
 					default:
-						return PatchResources.GetString("ColumnValue.No");
+						return PatchResources.GetString("ColumnValue.Yes");
 				}
 			}
 		}
