@@ -59,6 +59,36 @@ namespace Tests.PatchBiz
         }
 
         [Fact]
+        public void ACopyOfASavedProductHoldsEachDetectionOnce()
+        {
+            string id = "K096-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            PatchProduct product = new PatchProduct(id, "Product " + id, "Vendor096", "1.0");
+            product.DetectedByFileXMLs.Add(new PatchProductFileXML { filename = "app096.exe", minVersion = "1.0", maxVersion = "2.0" });
+            Assert.True(product.Save());
+
+            PatchProduct copy = (PatchProduct)PatchProduct.Find(id).Clone();
+
+            Assert.Equal("app096.exe", ((PatchProductFileXML)Assert.Single(copy.DetectedByFileXMLs)).filename);
+        }
+
+        [Fact]
+        public void APatchSourcePasswordWithAccentsIsReadBackUnchanged()
+        {
+            StringWriter writer = new StringWriter();
+            new System.Xml.Serialization.XmlSerializer(typeof(PatchSources)).Serialize(writer, new PatchSources { Username = "patcher", Password = "Kennwört€" });
+
+            Assert.Equal("Kennwört€", PatchSources.DeserializeFromString(writer.ToString()).Password);
+        }
+
+        [Fact]
+        public void OnlyADefinitionWhosePatchesAllRunSilentlyNeedsNoUserIntervention()
+        {
+            Assert.Equal(PatchResources.GetString("ColumnValue.No"), Vulnerability.GetRequiresUserInterventionAsString(CanRunSilentEnum.AllPatchesAreSilent));
+            Assert.Equal(PatchResources.GetString("ColumnValue.Yes"), Vulnerability.GetRequiresUserInterventionAsString(CanRunSilentEnum.SomePatchesAreSilent));
+            Assert.Equal(PatchResources.GetString("ColumnValue.No"), new Patch { CanRunSilent = CanRunSilentEnum.CRSYes }.RequiresUserInterventionAsString);
+        }
+
+        [Fact]
         public void AnFtpPatchIsFetchedThroughTheSquidProxyOfTheSettings()
         {
             TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
