@@ -1073,9 +1073,9 @@ namespace MasterPolicyEditor
             if (!ZENBEVIAValidation.ValidateTextBoxNotEmpty(tbName, "Name cannot be left blank", context, tbDefaultBorderBrush))
                 valid = false;
 
-            // The port box is range-checked whatever proxy type is chosen, even while its panel is
-            // hidden.
-            if (!ZENBEVIAValidation.ValidateTextBoxEntryInIntRange(tbVpnProxyPort, "Port must be from 0 - 65535", context, tbDefaultBorderBrush))
+            // The port box is range-checked only while the manual proxy panel shows it; a hidden
+            // empty box is saved as "0".
+            if (spManualProxySetup.Visibility == Visibility.Visible && !ZENBEVIAValidation.ValidateTextBoxEntryInIntRange(tbVpnProxyPort, "Port must be from 0 - 65535", context, tbDefaultBorderBrush))
                 valid = false;
 
             // Any failed check blocks the save, and the page stays dirty.
