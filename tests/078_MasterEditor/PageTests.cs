@@ -260,7 +260,6 @@ namespace Tests.MasterEditorApp
                 type.SelectedItem = "Cisco";
                 auth.SelectedItem = "Certificate";
                 ((CheckBox)editor.FindName("cbVpnVPNOnDemand")).IsChecked = true;
-                ((TextBox)editor.FindName("tbVpnProxyPort")).Text = "0";
                 return Save();
             });
             string stored = SoapClient.Result("iOs/MEVPNService.svc", "IMEVPNService", "GetPayload", "<itemGuid>" + r[1] + "</itemGuid>").ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
