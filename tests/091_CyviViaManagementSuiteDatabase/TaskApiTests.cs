@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.IO;
 using System.Text;
 using CyviVia.ManagementSuite.Database;
 using Xunit;
@@ -243,6 +245,54 @@ namespace Tests.ManagementSuiteDatabase
             Assert.Equal(1, _db.ExecuteScalarP(targets, taskId, groupObject));
             Assert.Equal(1, _db.ExecuteScalarP(targets + " and COMPUTER_IDN = ?", taskId, groupObject, other));
             Assert.Equal(new List<int> { other }, Machines(taskId));
+        }
+
+        [Fact]
+        public void PurgingHealEventsDeletesOnlyThoseBeforeTheDate()
+        {
+            int device = DatabaseTests.NewDevice(_db, DatabaseTests.Unique("PC"), "Network");
+            string insert = "insert into eswd_heal_events (object_idn, event_code, event_time) values (?, 1, ?)";
+            _db.ExecuteNonQueryP(insert, device, new DateTime(1990, 1, 1));
+            _db.ExecuteNonQueryP(insert, device, new DateTime(2000, 1, 1));
+
+            Assert.True(_api.PurgeEvents(1, 1, 1995));
+
+            string count = "select count(*) from eswd_heal_events where object_idn = ?";
+            Assert.Equal(1, _db.ExecuteScalarP(count, device));
+            Assert.Equal(1, _db.ExecuteScalarP(count + " and event_time = ?", device, new DateTime(2000, 1, 1)));
+            _db.ExecuteNonQueryP("delete from eswd_heal_events where object_idn = ?", device);
+        }
+
+        [Fact]
+        public void AScriptStoredFromAFileKeepsItsNameAndLines()
+        {
+            string name = DatabaseTests.Unique("script") + ".ini";
+            string path = Path.Combine(Path.GetTempPath(), name);
+            File.WriteAllText(path, "[MACHINES]\nREMEXEC0=a.exe\nREMEXEC1=b.exe\n");
+
+            int id = _api.WriteScriptToDB(path);
+            Assert.True(id > 0);
+            DataSet ds;
+            Assert.True(_api.ReadScriptFromDB(id, out ds));
+            _db.ExecuteNonQueryP("delete from CUSTOM_SCRIPT where CUSTOM_SCRIPT_IDN = ?", id);
+
+            DataRow row = ds.Tables[0].Rows[0];
+            Assert.Equal(name, row["SCRIPT_FILENAME"].ToString());
+            Assert.Equal(new[] { "[MACHINES]", "REMEXEC0=a.exe", "REMEXEC1=b.exe" },
+                row["SCRIPT_CONTENTS"].ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public void AMachineUpdateWithANewAddressButTheSameHostNameStoresTheAddress()
+        {
+            string name = DatabaseTests.Unique("PC");
+            int device = DatabaseTests.NewDevice(_db, name, "Network");
+
+            MACHINE_DATA machine = new MACHINE_DATA { objid = device, szDisplayName = name, szHostName = name, szIP = "10.0.0.2" };
+            Assert.Equal(device, new TaskApi.MachineDataClass(machine).Update(_db));
+
+            Assert.Equal(1, _db.ExecuteScalarP("select count(*) from TCP where COMPUTER_IDN = ? and ADDRESS = ? and HOSTNAME = ?", device, "010.000.000.002", name));
         }
     }
 }
