@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using CyviVia.DataServices;
 using Microsoft.Win32;
@@ -77,6 +78,15 @@ namespace Tests.DataServicesSchema
                 Assert.False(schema.DoesTableExist("NoSuchTable"));
                 Assert.True(schema.DoesColumnExist("QueryFields", "BNFFields"));
                 Assert.False(schema.DoesColumnExist("QueryFields", "NoSuchColumn"));
+            }
+        }
+        [Fact]
+        public void AReaderFromTheSchemaDatabaseReadsItsRows()
+        {
+            using (IDataReader reader = new CyviVia.DataServices.Schema.Database(ConnectionString()).ExecuteReader("select 7"))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal(7, Convert.ToInt32(reader[0]));
             }
         }
     }
