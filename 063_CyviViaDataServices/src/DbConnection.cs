@@ -325,11 +325,11 @@ namespace CyviVia.DataServices
 	                returnResult = Encoding.Default.GetString(binaryPwd);
 	                returnResult = returnResult.Replace("\0", "");
 	            }
-	            else
+	            else if (key.GetValue("Password") != null)
 	            {
 	                // An unencrypted password may be stored as binary, decoded without stripping
-	                // NULs, or as a string; any other kind leaves the result null. GetValueKind
-	                // throws IOException when no Password value exists.
+	                // NULs, or as a string; any other kind, or no Password value, leaves the result
+	                // null.
 	                var regType = key.GetValueKind("Password");
 	                if (RegistryValueKind.Binary == regType)
 	                {
@@ -427,6 +427,7 @@ namespace CyviVia.DataServices
 						Log.Debug(string.Format("_linkName = {0}", _linkName));
 
 						password = GetPassword(key);
+						if (password == null) { password = ""; }
 						Log.Debug(string.Format("password = {0}", (0<password.Length ? "Non-empty" : "Empty")));
 
                         // A non-empty stored ConnectionString is what the ConnectionString getter
@@ -612,7 +613,8 @@ namespace CyviVia.DataServices
         /// <summary>
         /// Always goes through the remote registry API with core as the machine name and writes
         /// under the plain root path, never the Wow6432Node form. Only these six values are
-        /// written; Link name, Rollup and PWD Encrypted are left as they are.
+        /// written and PWD Encrypted is removed, as the password is written plain; Link name and
+        /// Rollup are left as they are.
         /// </summary>
         public void Write()
         {
@@ -629,6 +631,7 @@ namespace CyviVia.DataServices
 					key.SetValue( "Database", database );
 					key.SetValue( "User", user );
 					key.SetValue( "Password", password );	
+					key.DeleteValue( "PWD Encrypted", false );
 					// The stored field is written, not the built string, so an empty field stays
 					// empty and a later Read builds the string from the parts again.
 					key.SetValue( "ConnectionString", _connectionString );						
