@@ -394,9 +394,10 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 					return Difference.ScanDifference;
 
 			// Platforms are compared as sets. Example: with old {A,B} and new {A,B,C}, the counts
-			// differ and every old prefix is present, so MinorDifference is returned at once,
-			// skipping every later check. With old {A,B,C} and new {A,B}, C is missing, so the
+			// differ and every old prefix is present, so a minor difference is noted and the
+			// later checks still run. With old {A,B,C} and new {A,B}, C is missing, so the
 			// result is ScanDifference.
+			bool platformsAdded = false;
 			if(AssociatedPlatforms.Count !=  oldPatch.AssociatedPlatforms.Count)
 			{
 				bool differenceFound = false;
@@ -415,7 +416,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 				else
 				{
 					// The counts are different but every old platform is still present.
-					return Difference.MinorDifference;
+					platformsAdded = true;
 				}
 			}
 			else
@@ -519,6 +520,9 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 			// if we have customvariable differences which are minor, then return that difference rating.
 			if (custVarsDiff == Difference.MinorDifference)
 				return custVarsDiff;
+
+			if (platformsAdded)
+				return Difference.MinorDifference;
 
 			if (Size != oldPatch.Size)
 				return Difference.MinorDifference;
