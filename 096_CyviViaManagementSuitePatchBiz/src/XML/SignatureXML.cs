@@ -44,11 +44,17 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
         {
             var serializer = new XmlSerializer(typeof(SignatureXML));
             var reader = new System.Xml.XmlTextReader(xml);
-            reader.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
-            object o = serializer.Deserialize(reader);
-            var k = o as SignatureXML;
-            reader.Close();
-            return k;
+            try
+            {
+                reader.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
+                object o = serializer.Deserialize(reader);
+                var k = o as SignatureXML;
+                return k;
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
     }
 }
