@@ -414,6 +414,9 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
                             }
                             catch (Exception)
                             {
+                                // no address is no proxy, as for the definition updater
+                                if (!string.IsNullOrEmpty(PatchSources.Sources.ProxyServerAddress))
+                                    throw;
                             }
                         }
                         else
@@ -458,8 +461,10 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
                         WebException we = e as WebException;
                         if (we != null && we.Response != null)
                         {
-                            if (((HttpWebResponse)we.Response).StatusCode == HttpStatusCode.Forbidden
-                                || ((HttpWebResponse)we.Response).StatusCode == HttpStatusCode.Unauthorized)
+                            HttpStatusCode statusCode = ((HttpWebResponse)we.Response).StatusCode;
+                            we.Response.Close();
+                            if (statusCode == HttpStatusCode.Forbidden
+                                || statusCode == HttpStatusCode.Unauthorized)
                             {
                                 if (i == 0)
                                 {
@@ -483,7 +488,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
                                     return null;
                                 }
                             }
-                            else if (((HttpWebResponse)we.Response).StatusCode == HttpStatusCode.NotFound)
+                            else if (statusCode == HttpStatusCode.NotFound)
                             {
                                 _sLastErrorString = string.Format(PatchResources.GetStringNoMessage("Patch.Error404"), path);
                                 RollingLog.Log(_sLastErrorString);
@@ -656,6 +661,11 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
                 if (reader == null)
                 {
                     reader = GetStreamForPath(src, out length, out lastModifiedDateTime);
+                    if (reader == null)
+                    {
+                        RollingLog.Log("Error copying {0} to {1}: {2}", src, destdir, LastError);
+                        return false;
+                    }
                 }
                 using (BinaryWriter writer = new BinaryWriter(File.Create(destdir)))
                 {
@@ -727,7 +737,14 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
         /// <param name="dest"></param>
         public static bool DeleteFile(string dest)
         {
-            DeleteOldFiles(Path.GetDirectoryName(dest), "*.deleteme", 1);   //one minute...
+            try
+            {
+                DeleteOldFiles(Path.GetDirectoryName(dest), "*.deleteme", 1);   //one minute...
+            }
+            catch (Exception e)
+            {
+                RollingLog.Log("DeleteFile Warning: could not clean old files for {0}.  Error {1}", dest, e.Message);
+            }
 
             string  sDeleteMeFilename = "";
             if (!File.Exists(dest))
