@@ -387,7 +387,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 
 					try
 					{
-						Directory.Delete( dir );
+						Directory.Delete( dir, true );
 					}
 					catch{}
 				}
@@ -845,7 +845,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 		{
 			bool isSDK8 = filepath.ToLower().IndexOf("getbases.exe")>0;
 
-			System.Diagnostics.Process p = new System.Diagnostics.Process();
+			using (System.Diagnostics.Process p = new System.Diagnostics.Process())
+			{
 			p.StartInfo.FileName = filepath;
 			p.StartInfo.CreateNoWindow = true;
 			p.StartInfo.UseShellExecute = false;
@@ -942,7 +943,11 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 							throw e;
 						
 						if (e is System.IO.IOException)
+						{
+							if( p.HasExited )
+								break;
 							continue; // sometimes we get locking problems, we'll just keep trying
+						}
 
 						RollingLog.Log(e.ToString());
 						FailedPatchAlert.GetInstance().AVUpdateFailed(updateDescription);
@@ -996,6 +1001,7 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
 
 			ProgressEvent.TriggerEvent( ProgressEventTypes.SubStepEnd, null ); 
 			return DownloadStatus.Succeeded;
+			}
 		}
 
 		private DownloadStatus UpdateDefinitionsForSDK8(bool toPilot)
