@@ -98,6 +98,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
 			}
 			catch
 			{
+				throw;
 			}
 		}
 	}
