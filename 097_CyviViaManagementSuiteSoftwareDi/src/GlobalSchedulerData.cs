@@ -7,6 +7,7 @@
  * type used when building, and the same additional types must be given on both sides.
  */
 using System;
+using System.Collections;
 using System.IO;
 using System.Xml.Serialization;
 
@@ -29,6 +30,27 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
         protected static string DataTrailer()
         {
             return string.Format(@"</{0}>", "GlobalSchedulerData");
+        }
+
+        private static readonly Hashtable serializerCache = new Hashtable();
+
+        private static XmlSerializer GetSerializer(Type type, Type[] additionalTypes)
+        {
+            string key = type.AssemblyQualifiedName;
+            foreach (Type additionalType in additionalTypes)
+            {
+                key += "|" + additionalType.AssemblyQualifiedName;
+            }
+            lock (serializerCache)
+            {
+                XmlSerializer serializer = (XmlSerializer)serializerCache[key];
+                if (serializer == null)
+                {
+                    serializer = new XmlSerializer(type, additionalTypes);
+                    serializerCache[key] = serializer;
+                }
+                return serializer;
+            }
         }
 
 
@@ -89,7 +111,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
             }
             else
             {
-                xmlSerializer = new XmlSerializer(type, additionalTypes);
+                xmlSerializer = GetSerializer(type, additionalTypes);
             }
 
             // Content that does not fit the type makes Deserialize throw
@@ -140,7 +162,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
             }
             else
             {
-                xmlSerializer = new XmlSerializer(data.GetType(), includedTypes);
+                xmlSerializer = GetSerializer(data.GetType(), includedTypes);
             }
             xmlSerializer.Serialize(writer, data);
 
