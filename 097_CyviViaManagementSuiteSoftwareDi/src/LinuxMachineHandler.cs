@@ -34,7 +34,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 		const string sdclientPath="/usr/CyviVia/dalsalor/sdclient";	// client path for Linux
 		
 		[DllImportAttribute("kernel32.dll", EntryPoint="GetCurrentThreadId")]
-		public static extern long GetCurrentThreadId ();
+		public static extern uint GetCurrentThreadId ();
 
 		/// <summary>
 		/// Taken from the machine once at construction and used to build the per-task log path for
@@ -75,9 +75,18 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			// instead.
 			if (_handler.Processor.RemoteGetFile(_machine, remoteFilepath, tempFilename) == 0)
 			{
-				System.IO.StreamReader streamReader = System.IO.File.OpenText(tempFilename);
-				string taskResults = streamReader.ReadToEnd();
-				streamReader.Close();
+				string taskResults;
+				try
+				{
+					using (System.IO.StreamReader streamReader = System.IO.File.OpenText(tempFilename))
+					{
+						taskResults = streamReader.ReadToEnd();
+					}
+				}
+				finally
+				{
+					System.IO.File.Delete(tempFilename);
+				}
 				if (taskResults != null && taskResults.Length > 0) 
 				{
 					AppendToLog(taskResults);
