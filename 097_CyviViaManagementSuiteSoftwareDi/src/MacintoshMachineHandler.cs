@@ -99,6 +99,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			catch (System.FormatException)
 			{
 			}
+			catch (System.OverflowException)
+			{
+			}
 		}
 		
 		/// <summary>
@@ -221,6 +224,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			catch(Exception)
 			{
 				_handler.SetStatus( _machine, 3, 1077 );				
+				return false;
+			}
+			// A client that needs the download step fails with 1077 when this version has no
+			// download command, as when getting the command fails.
+			if ( 0 == macfiledownloadcmd.Length )
+			{
+				_handler.SetStatus( _machine, 3, 1077 );
 				return false;
 			}
 
