@@ -161,9 +161,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 		/// </summary>
 		public void ClearCachedCmdLines()
 		{
-			_cmdLineCache.Clear();
-			_dwnloadCache.Clear();
-			_reconnectCmdLineCache = "";
+			lock(this)
+			{
+				_cmdLineCache.Clear();
+				_dwnloadCache.Clear();
+				_reconnectCmdLineCache = "";
+			}
 		}
 	}
 }
