@@ -114,6 +114,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 		/// </summary>
 		public SoftwareDistributionTaskHandler( int taskId )
 		{
+			_taskId = taskId;
 			_task = new SoftwareDistributionTask( taskId, ConnectionString, 0 );
 			_task.Package.Hash();
 
@@ -545,11 +546,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 		        }
 
                 // Only the reported count is copied, which leaves out the terminating null, and
-                // those bytes are decoded as UTF-8.
-                byte[] bytes = new byte[returnedChars];
-                Marshal.Copy(hglobal, bytes, 0, returnedChars);
-
-                string value = System.Text.Encoding.UTF8.GetString(bytes);
+                // those bytes are decoded with the system ANSI code page.
+                string value = Marshal.PtrToStringAnsi(hglobal, returnedChars);
 
                 fileList.Add( value );
 		        retval++;
@@ -957,7 +955,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 		/// <summary>
 		/// The pulled status is written first. For tasks that are not delegated, the SWD
 		/// information is turned into a task policy and saved. Machines are prompted only when the
-		/// task is set to start now. The result is always pulled.
+		/// task is set to start now and machines are given. The result is always pulled.
 		/// </summary>
 		internal int HandlePull( ITargetMachine[] machines )
 		{
@@ -977,7 +975,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 				}
 			}
 
-			if (TaskInformation.apmStartNow)
+			if (TaskInformation.apmStartNow && null != machines)
 			{
 				TickleAllMachines( machines );
 			}
