@@ -662,7 +662,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler {
             }
             // in this case the package doesn't provide an overide with an alternate uninstall string
             // so the client will run whatever it wants to anyway
-            if (0 == Handler.Package.UninstallPackageID)
+            if (0 == SWDPackage.UninstallPackageID)
                 return "";
 
             if (Handler.Task.DeliveryMethod.ClientDowngrade == true)
@@ -995,7 +995,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler {
         {
             if (SWDPackage.DisableClientQueue)
             {
-                return "/disableclientqueue";
+                return "/disableclientqueue ";
             }
 
             return string.Empty;
