@@ -477,6 +477,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			TimeSpan deltaTime;
 			exitCode = -1;
 
+			try
+			{
 			do
 			{
 				Thread.Sleep(20000);
@@ -488,6 +490,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 					using (StreamReader sr = new StreamReader(tempFile))
 					{
 						string currentLine = sr.ReadLine();
+						if (currentLine == null)
+						{
+							currentLine = "";
+						}
 						_handler.VerboseLogMessage(_machine.Name()+targetStatusFile + " content: " + currentLine);
 						if (currentLine.StartsWith("Done"))
 						{
@@ -510,6 +516,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 				deltaTime = endTime.Subtract(startTime);
 				_handler.VerboseLogMessage(_machine.Name()+" Done "+bComplete.ToString()+" Delta "+deltaTime.ToString()+" minutes "+deltaTime.Minutes.ToString() +" startime "+startTime.ToString()+" exitcode "+exitCode.ToString());
 			}while (!bComplete && (deltaTime.Minutes < 5));
+			}
+			finally
+			{
+				File.Delete(tempFile);
+			}
 			return bComplete;
 		}
 	
