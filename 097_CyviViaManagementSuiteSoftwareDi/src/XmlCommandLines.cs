@@ -43,10 +43,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
             // Read steps past the element the serializer is positioned on, after which a cmdLines
             // start tag must follow or ReadStartElement throws.
             r.Read();
+            r.MoveToContent();
+            bool isEmpty = r.IsEmptyElement;
             r.ReadStartElement("cmdLines");
             // Each pass consumes one item. MoveToContent skips whitespace so the NodeType test
             // sees either the next item or the closing cmdLines tag.
-            while (r.NodeType != XmlNodeType.EndElement)
+            while (!isEmpty && r.NodeType != XmlNodeType.EndElement)
             {
                 r.ReadStartElement("item");
                 string key = r.ReadElementString("key");
@@ -58,7 +60,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
                 this.Add(version, val);
                 r.MoveToContent();
             }
-            r.ReadEndElement();
+            if (!isEmpty)
+                r.ReadEndElement();
+            // The enclosing element's end tag is consumed here unless more content follows
+            // cmdLines, as the return codes of a push object do.
+            r.MoveToContent();
+            if (r.NodeType == XmlNodeType.EndElement)
+                r.ReadEndElement();
         }
     }
 
@@ -102,6 +110,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
             //
             XmlSerializer retCodeSerializer = new XmlSerializer(typeof(ReturnCodes));
             ReturnCodes newRetCodes = (ReturnCodes)retCodeSerializer.Deserialize(r);
+            r.ReadEndElement();
             // Entries are merged into the existing table with Add instead of replacing it, so
             // RetCodes keeps its instance; a version already present makes Hashtable.Add throw.
             foreach (SWDVersions key in newRetCodes.Keys)
@@ -294,8 +303,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
             {
                 // Same layout as the command line reader, but with a codes element and int values.
                 r.Read();
+                r.MoveToContent();
+                bool isEmpty = r.IsEmptyElement;
                 r.ReadStartElement("codes");
-                while (r.NodeType != XmlNodeType.EndElement)
+                while (!isEmpty && r.NodeType != XmlNodeType.EndElement)
                 {
                     r.ReadStartElement("item");
                     string key = r.ReadElementString("key");
@@ -307,6 +318,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
                     retCodes.Add(version, retCode);
                     r.MoveToContent();
                 }
+                if (!isEmpty)
+                    r.ReadEndElement();
                 r.ReadEndElement();
             }
             #endregion
