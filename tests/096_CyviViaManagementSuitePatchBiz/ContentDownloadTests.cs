@@ -72,6 +72,15 @@ namespace Tests.PatchBiz
         }
 
         [Fact]
+        public void ANewPatchThatAddsAPlatformAndChangesItsProductIsAScanDifference()
+        {
+            PatchXML stored = new PatchXML { AssociatedPlatforms = new ArrayList { "winxp" }, AssociatedProducts = new ArrayList { "P096-a" } };
+            PatchXML downloaded = new PatchXML { AssociatedPlatforms = new ArrayList { "winxp", "win7" }, AssociatedProducts = new ArrayList { "P096-b" } };
+
+            Assert.Equal(Difference.ScanDifference, downloaded.Compare(stored));
+        }
+
+        [Fact]
         public void APatchSourcePasswordWithAccentsIsReadBackUnchanged()
         {
             StringWriter writer = new StringWriter();

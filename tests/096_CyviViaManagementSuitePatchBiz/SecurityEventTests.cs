@@ -87,5 +87,13 @@ namespace Tests.PatchBiz
                 Assert.Contains("<Rules", System.Text.Encoding.UTF8.GetString(xml.ToArray()));
             }
         }
+
+        [Fact]
+        public void AFirewallConfigurationThatCannotBeWrittenToItsStreamIsReportedAsFailed()
+        {
+            CyviViaFirewall firewall = new CyviViaFirewall { Name = "Firewall096" };
+
+            Assert.False(firewall.WriteConfigurationXML(new System.IO.MemoryStream(new byte[16]), true));
+        }
     }
 }
