@@ -42,7 +42,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                 {
                     using(Stream fileStream = File.Create(path))
                     {
-                        WriteConfigurationXML(memoryStream, enableConfiguration);
+                        if (!WriteConfigurationXML(memoryStream, enableConfiguration))
+                            return false;
                         byte[] b = memoryStream.GetBuffer();
                         fileStream.Write(b, 0, (int) memoryStream.Length);
                     }
@@ -431,7 +432,8 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                     // First save the endpoint security settings
                     //
                     string folder = "";
-                    WriteConfigurationXML(memOurXML, true);
+                    if (!WriteConfigurationXML(memOurXML, true))
+                        return;
                     szf.AddFile(memOurXML, "EndpointSecurity.xml");
 
                     if( UseLocationAwareness )
@@ -454,11 +456,11 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                         folder = "Trusted";
                         if( UntrustedDeviceControl != null )
                         {
-                            UntrustedDeviceControl.WriteConfigurationXML(memUntrustedDCM, UseUntrustedDeviceControl);
+                            if (!UntrustedDeviceControl.WriteConfigurationXML(memUntrustedDCM, UseUntrustedDeviceControl)) return;
                         }
                         else
                         {
-                            DeviceControl.GetDefaultBehavior().WriteConfigurationXML(memUntrustedDCM, UseUntrustedDeviceControl);
+                            if (!DeviceControl.GetDefaultBehavior().WriteConfigurationXML(memUntrustedDCM, UseUntrustedDeviceControl)) return;
                         }
                         szf.AddFile(memUntrustedDCM, "DCM.xml");
 
@@ -487,11 +489,11 @@ namespace CyviVia.ManagementSuite.PatchBiz.AgentBehaviors
                     //
                     if( TrustedDeviceControl != null )
                     {
-                        TrustedDeviceControl.WriteConfigurationXML(memTrustedDCM, UseTrustedDeviceControl);
+                        if (!TrustedDeviceControl.WriteConfigurationXML(memTrustedDCM, UseTrustedDeviceControl)) return;
                     }
                     else
                     {
-                        DeviceControl.GetDefaultBehavior().WriteConfigurationXML(memTrustedDCM, UseTrustedDeviceControl);
+                        if (!DeviceControl.GetDefaultBehavior().WriteConfigurationXML(memTrustedDCM, UseTrustedDeviceControl)) return;
                     }
                     szf.AddFile(memTrustedDCM, (folder == "" ? "DCM.xml" : folder + "\\DCM.xml"));
 
