@@ -98,6 +98,51 @@ namespace Tests.PatchBiz
         }
 
         [Fact]
+        public void ASourceThatCannotBeOpenedLeavesNoFileInThePatchFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "C096-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            PatchSources.Sources = new PatchSources { PatchDir = Path.Combine(folder, "patch") };
+            StreamHelper.ShouldCopy = true;
+            try
+            {
+                Assert.False(StreamHelper.CopyFile(Path.Combine(folder, "site", "missing.xml")));
+                Assert.Empty(Directory.GetFiles(folder, "*", SearchOption.AllDirectories));
+            }
+            finally
+            {
+                StreamHelper.ShouldCopy = false;
+                PatchSources.Sources = null;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void DeletingAFileOfAFolderNotYetMadeSucceeds()
+        {
+            Assert.True(StreamHelper.DeleteFile(Path.Combine(Path.GetTempPath(), "N096-" + Guid.NewGuid().ToString("N"), "fix.exe")));
+        }
+
+        [Fact]
+        public void SynchronizingRemovesADestinationSubfolderThatTheSourceNoLongerHas()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "S096-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "src"));
+            Directory.CreateDirectory(Path.Combine(folder, "dest", "old"));
+            File.WriteAllText(Path.Combine(folder, "src", "av.key"), "key");
+            File.WriteAllText(Path.Combine(folder, "dest", "old", "stale.avc"), "stale");
+            try
+            {
+                Assert.True(new UpdatesList().SynchronizeFolders(Path.Combine(folder, "src"), Path.Combine(folder, "dest")));
+                Assert.False(Directory.Exists(Path.Combine(folder, "dest", "old")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void AnFtpPatchIsFetchedThroughTheSquidProxyOfTheSettings()
         {
             TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
