@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Xml.Serialization;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.Database;
+using CyviVia.ManagementSuite.SoftwareDistribution.Apm;
 using CyviVia.ManagementSuite.SoftwareDistribution.Business;
+using CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler;
 using Xunit;
 using Xunit.Abstractions;
 using Package = CyviVia.ManagementSuite.SoftwareDistribution.Business.Package;
@@ -158,6 +162,50 @@ namespace Tests.SoftwareDistributionTaskHandler
             string line = PullCommandLine(task.Id);
             Assert.Contains("/taskid=" + task.Id + " ", line);
             Assert.DoesNotContain("/sad=", line);
+        }
+
+        [Fact]
+        public void TheClientQueueSwitchStaysApartFromTheDependencySwitch()
+        {
+            int owner;
+            SoftwareDistributionTask task = NewTask(DELIVERY_METHODS.PUSH_AND_PULL, Setup(), out owner);
+            Package dependency = new Package(DB.ConnectionString);
+            dependency.Name = Unique("runtime");
+            dependency.Type = TYPES.GENERIC_EXE;
+            dependency.PrimaryFile = Setup();
+            dependency.ConsoleUserIdn = owner;
+            dependency.CommitNoValidate();
+            task.Package.DisableClientQueue = true;
+            task.Package.PackageDependencies = new List<int> { dependency.Id };
+            task.Package.ResetPackageDependencies = true;
+            task.Package.CommitNoValidate();
+
+            Assert.True(CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler.SoftwareDistributionTaskHandler.RepublishPolicyTask(task.Id, false));
+
+            Assert.Contains("/disableclientqueue /depfile=", PullCommandLine(task.Id));
+        }
+
+        public class PushLinesAndNote { public PushCommandLines Lines; public string Note; }
+
+        [Fact]
+        public void PushCommandLinesInsideADocumentLeaveWhatFollowsThemReadable()
+        {
+            PushCommandLines lines = new PushCommandLines();
+            lines[SWDVersions.DALSALOR9] = "setup /s";
+            lines.RetCodes[SWDVersions.DALSALOR9] = 0;
+            StringWriter xml = new StringWriter();
+            XmlSerializer serializer = new XmlSerializer(typeof(PushLinesAndNote));
+            serializer.Serialize(xml, new PushLinesAndNote { Lines = lines, Note = "after" });
+            PushLinesAndNote read = (PushLinesAndNote)serializer.Deserialize(new StringReader(xml.ToString()));
+            Assert.Equal("setup /s", read.Lines[SWDVersions.DALSALOR9]);
+            Assert.Equal("after", read.Note);
+        }
+
+        [Fact]
+        public void PushCommandLinesWithoutLinesComeBackFromTheSchedulerData()
+        {
+            string snippet = GlobalSchedulerData.BuildXmlSnippet(new PushCommandLines());
+            Assert.Empty((PushCommandLines)GlobalSchedulerData.ExtractXmlSnippet(snippet, typeof(PushCommandLines)));
         }
     }
 }
