@@ -30,7 +30,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 		/// </summary>
 		protected string	_clientDir;
 		[DllImport("kernel32.dll")]
-		public static extern long GetCurrentThreadId();
+		public static extern uint GetCurrentThreadId();
 
 		protected int _maxRetries = 40;
 		protected int _maxSleepMS = 30000;
