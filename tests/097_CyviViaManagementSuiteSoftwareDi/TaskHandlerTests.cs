@@ -145,6 +145,17 @@ namespace Tests.SoftwareDistributionTaskHandler
             Assert.Contains("/cmds=\"/quiet\"", line);
         }
 
+        [Fact]
+        public void RepublishingAPolicyTaskWritesThePolicyOfThatTask()
+        {
+            int owner;
+            SoftwareDistributionTask task = NewTask(DELIVERY_METHODS.PUSH_AND_PULL, Setup(), out owner);
+
+            Assert.True(CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler.SoftwareDistributionTaskHandler.RepublishPolicyTask(task.Id, false));
+
+            Assert.Equal(1, Convert.ToInt32(DB.db.ExecuteScalarP("SELECT COUNT(*) FROM TaskPolicy WHERE LD_TASK_IDN = ?", task.Id)));
+        }
+
         private static string PullCommandLine(int taskId)
         {
             return DB.db.ExecuteDataTableP("SELECT CMDLINE FROM APMCOMMANDLINES WHERE LD_TASK_IDN = ? AND VERSION = ?", taskId,
