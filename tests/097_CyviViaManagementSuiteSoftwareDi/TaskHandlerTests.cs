@@ -103,6 +103,20 @@ namespace Tests.SoftwareDistributionTaskHandler
         }
 
         [Fact]
+        public void AMacintoshTargetWithoutADownloadCommandFailsWithTheDowngradeError()
+        {
+            int owner;
+            SoftwareDistributionTask task = NewTask(DELIVERY_METHODS.PUSH, Setup(), out owner);
+            int mac = NewDevice("Mac OS X", "127.0.0.1");
+            task.AddMachines(new[] { mac });
+
+            Run(task.Id);
+
+            // No agent version is found here, so the client needs the download step, which has no command.
+            Assert.Equal(1077, Convert.ToInt32(Machine(task.Id, mac, "MAC_RETCODE")));
+        }
+
+        [Fact]
         public void APolicyTaskBecomesTheRemoteOperationsOfItsMethodAndPackage()
         {
             int owner;
