@@ -208,6 +208,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.TaskHandler
 			catch (System.FormatException)
 			{
 			}
+			catch (System.OverflowException)
+			{
+			}
 		}
 
 		/// <summary>
