@@ -1,7 +1,7 @@
 -- Schema of the suite's database on PostgreSQL (applied by db/start-database.sh; idempotent).
--- Tables and columns are those the suite's jobs touch, in the plainest form the code reads.
+-- Tables and columns are those the suite's parts touch, in the plainest form the code reads.
 -- Names are unquoted, so they fold to lower case and match the code's SQL in any case.
--- Helpers append their tables below, each block headed by the parts that use it.
+-- The tables below come in blocks, each headed by the parts that use it.
 
 -- SQL Server's catalog views that the data layer reads (063 OleDbHelper.SchemaOwner and the
 -- existence checks, 090 Schema.GetIdentityColumn): sysobjects (tables U, views V, procedures P),
@@ -1297,7 +1297,7 @@ CREATE TABLE IF NOT EXISTS o_mobileiosprovisioningprofile (
 CREATE OR REPLACE VIEW o_profileconfigitem AS
     SELECT payloaduuid, payloadtype, payloaddisplayname FROM o_mobileprofileconfigitem;
 -- ===== end of 046
--- ===== 18: data layer and users
+-- ===== 091 data layer and 047/088 users
 -- 091 UnManagedApi (InsertUnmanagedDevice, ConvertToUnManagedDevice, TranslateUnManagedIds): devices
 -- found on the network but not managed, in device groups; group 000000 holds computers.
 CREATE TABLE IF NOT EXISTS devicegroupinfo (
@@ -1381,7 +1381,7 @@ ALTER TABLE apm_policy_query ADD COLUMN IF NOT EXISTS queryattr varchar(255);
 ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS skeletoncomplete int DEFAULT 0;
 ALTER TABLE delegatedtask ADD COLUMN IF NOT EXISTS processingcheckpoint timestamp;
 ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS processing_checkpoint timestamp;
--- ===== issue 21 (085 Apm, 071 SoftwareDistribution.Data, 074/080 SWD.Package, 038 ApmUpgrade)
+-- ===== 085 Apm, 071 SoftwareDistribution.Data, 074/080 SWD.Package, 038 ApmUpgrade
 -- 074 EPackage and its related rows: the package's columns, the file-hash rows its files point at,
 -- its additional files, detection items, dependency and conflict links, and the RPM libraries.
 ALTER TABLE package ADD COLUMN IF NOT EXISTS type int;
@@ -1713,7 +1713,7 @@ CREATE OR REPLACE FUNCTION ci_text_on_ddl() RETURNS event_trigger AS $$
 BEGIN
     PERFORM ci_text(ARRAY(SELECT objid FROM pg_event_trigger_ddl_commands() WHERE object_type = 'table'));
 END $$ LANGUAGE plpgsql;
--- ===== end of 18
+-- ===== end of 091 and 047/088
 -- ===== 027 SLM.DAO, 031 SLM console, 069 compliance (stubs/SLMComplianceLib): software licence monitoring.
 -- Products (Action, FileMatching, DataSourceType, DALSALORProduct as numbers) with their files, hashes and
 -- manufacturers; the computers they are found on and their usage; licences, their groups and the computer
@@ -2028,8 +2028,8 @@ ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS name varchar(255);
 ALTER TABLE deliverymethod ADD COLUMN IF NOT EXISTS multicastoptions_idn int;
 ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS taskcontent_idn serial;
 ALTER TABLE taskcontent ADD COLUMN IF NOT EXISTS contentorder int;
--- ===== end of issue 21
--- ===== issue 21, 007 SoftwareDistribution.Business (and its folder-watch queue, softwaredistribution.asmx)
+-- ===== end of 085/071/074/080/038
+-- ===== 007 SoftwareDistribution.Business (and its folder-watch queue, softwaredistribution.asmx)
 -- 007 SchedulerDirectoryQueue (through 071's SchedulerDirectoryQueueTable): the handler programs the
 -- scheduler starts when files arrive in a folder under its own.
 CREATE TABLE IF NOT EXISTS schedulerdirqueue (
@@ -2048,7 +2048,7 @@ ALTER TABLE scheduledqueriestemp ADD COLUMN IF NOT EXISTS target_idn int;
 -- ===== end of 007
 -- ===== 049 unmanaged-device discovery (_DiscDll): the device groups (GROUPID: three digits a level under the
 -- root '000'; the type groups 000000 computers ... 000009 wireless access points are added when first used), the
--- unmanaged nodes a scan stores (issue 18 adds UnManagedNodes too: the columns 049 reads and writes are added here
+-- unmanaged nodes a scan stores (091's block above makes UnManagedNodes too: the columns 049 reads and writes are added here
 -- where missing), and the two tables its node removal clears.
 CREATE TABLE IF NOT EXISTS devicegroupinfo (
     devicegroupinfo_idn  serial PRIMARY KEY,
@@ -2106,12 +2106,12 @@ INSERT INTO launchpad_platform VALUES (1, 1, 1, 1), (2, 2, 1, 1), (3, 2, 1, 2), 
 INSERT INTO launchpad_category (name, enname) SELECT n, n FROM (VALUES ('Business'), ('Productivity'), ('Communication'),
     ('Reference')) AS c(n) WHERE NOT EXISTS (SELECT 1 FROM launchpad_category WHERE enname = c.n);
 -- ===== end of 072
--- ===== issue 22, 054 (APM policy web services)
+-- ===== 054 APM policy web services
 -- Tasks limited to their allowed machines, and a delegated task's allowed machines.
 ALTER TABLE ld_task ADD COLUMN IF NOT EXISTS limitbyallowedmachines int DEFAULT 0;
 CREATE TABLE IF NOT EXISTS delegatedallowedmachines (delegatedtask_idn int, computer_idn int);
 -- ===== end of 054
--- ===== issue 22, 097 (software distribution task handler)
+-- ===== 097 software distribution task handler
 -- A policy task's package and delivery method (071's SWDTaskPolicyInfo) are read from DeliveryMethod by the
 -- task's method id: each delivery method saved (an agent behavior of a delivery method type, 100-103) is kept
 -- there with its id, name and policy settings.
