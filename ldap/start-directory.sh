@@ -1,5 +1,5 @@
 #!/bin/bash
-# Starts the LDAP directory server the suite's directory jobs use: Debian's slapd on
+# Starts the LDAP directory server the suite's directory code uses: Debian's slapd on
 # 127.0.0.1:389 (and the local ldapi socket), base dc=suite,dc=test, administrator
 # cn=admin,dc=suite,dc=test, with the account schema of ldap/schema.ldif and ldap/partitions.ldif
 # and the users, groups, computers and the domain's cross-reference of ldap/directory.ldif.
@@ -97,7 +97,7 @@ ldapadd -c -x -H "$URL" -D "$ADMIN" -w "$PASSWORD" -f "$HERE/directory.ldif" >/d
 
 # 6. The directory in the suite's database (APM_LDAP_SERVER), as 061's DirectoryManager.AddLDAPServer stores it:
 #    by its domain name, with the administrator and the password encrypted as the directory-manager API
-#    (stubs/DRMANAPILib) does. The directory jobs (057's catalogues, 095's policies, 088's groups, 061, 016)
+#    (stubs/DRMANAPILib) does. The parts that use the directory (057's catalogues, 095's policies, 088's groups, 061, 016)
 #    read it from there.
 REGISTERED="LDAP://$DOMAIN"
 ENCRYPTED="$(PASSWORD="$PASSWORD" perl -MMIME::Base64 -e 'my @k = unpack("C*", "drman-api/password");
