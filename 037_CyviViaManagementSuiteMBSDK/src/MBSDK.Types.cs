@@ -1,5 +1,5 @@
 // The web methods' result types that the part's files use and don't hold (the others are at the end of
-// MBSDK.4.asmx.cs), with the fields the web methods fill, in the same form (nested structs).
+// MBSDK.ProvisioningAndUsers.asmx.cs), with the fields the web methods fill, in the same form (nested structs).
 global using IContainer = System.ComponentModel.IContainer;
 
 namespace CyviVia.ManagementSuite.MBSDK
