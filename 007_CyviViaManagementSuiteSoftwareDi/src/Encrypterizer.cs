@@ -12,8 +12,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 	{
 		public static string EncryptString(string value)
 		{
-			byte[] key = CyviVia.ManagementSuite.Data.Encrypterizer.GetKey();
-			return Convert.ToBase64String(CyviVia.ManagementSuite.Data.Encrypterizer.Crypt(key, Encoding.UTF8.GetBytes(value ?? "")));
+			return Convert.ToBase64String(CyviVia.ManagementSuite.Data.Encrypterizer.Crypt(CyviVia.ManagementSuite.Data.Encrypterizer.GetKey(), Encoding.UTF8.GetBytes(value ?? "")));
 		}
 
 		/// <summary>
@@ -21,8 +20,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		/// </summary>
 		public static string DecryptString(string value)
 		{
-			byte[] key = CyviVia.ManagementSuite.Data.Encrypterizer.GetKey();
-			return Encoding.UTF8.GetString(CyviVia.ManagementSuite.Data.Encrypterizer.Crypt(key, Convert.FromBase64String(value ?? "")));
+			return Encoding.UTF8.GetString(CyviVia.ManagementSuite.Data.Encrypterizer.Crypt(CyviVia.ManagementSuite.Data.Encrypterizer.GetKey(), Convert.FromBase64String(value ?? "")));
 		}
 	}
 }
