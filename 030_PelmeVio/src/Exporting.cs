@@ -146,8 +146,7 @@ namespace PelmeVio
         /// </summary>
         public static string HttpPostEvent(string parameters, string deviceId, string ipAddr, String deviceName, string moduleName)
         {
-            string response = WriteDeviceInfoToInventory(parameters, deviceId, ipAddr, deviceName, moduleName);
-            return response;
+            return WriteDeviceInfoToInventory(parameters, deviceId, ipAddr, deviceName, moduleName);
         }
         /// <summary>
         /// Counts whole seconds from UnixEpoch; the cast drops the fraction, and the -1 starting
