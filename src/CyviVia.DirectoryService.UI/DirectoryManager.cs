@@ -55,7 +55,7 @@ namespace CyviVia.DirectoryService.UI
 
         private static string ConnectionString
         {
-            get { return ((Database)CyviViaDatabase.Get()).ConnectionString; }
+            get { return CyviViaDatabase.Get().ConnectionString; }
         }
 
         public void LoadServers()
