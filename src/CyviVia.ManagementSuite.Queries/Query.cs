@@ -72,7 +72,7 @@ namespace CyviVia.ManagementSuite.Queries
 		{
 			ArrayList list = new ArrayList();
 			using (CyviViaDatabase database = new DatabaseProvider(connectionString).Database)
-				foreach (DataRow row in database.ExecuteDataTableP("SELECT Query_Idn, Name FROM Query WHERE ConsoleUser_Idn = ? AND QueryType = ? ORDER BY Name", consoleUserIdn, 0).Rows)
+				foreach (DataRow row in database.ExecuteDataTableP("SELECT Query_Idn, Name FROM Query WHERE ConsoleUser_Idn = ? AND QueryType = ? ORDER BY Name", consoleUserIdn, (int)QueryType.Computer).Rows)
 					list.Add(new QueryInfo(Convert.ToString(row["Name"]), Convert.ToInt32(row["Query_Idn"])));
 			return (QueryInfo[])list.ToArray(typeof(QueryInfo));
 		}
