@@ -435,10 +435,9 @@ namespace CyviVia.ManagementSuite.SimpleMsi
 			return name == "WinServer" || name == "genericServerClientOS" || name == "DALSALOR_SERVER_CONSOLE" ? OSType.WinNT : OSType.All;
 		}
 
-		private static string Condition(Enum type)
+		private static string Condition(Enum osType)
 		{
-			OSType osType = ToMsiOSType(type);
-			switch (osType)
+			switch (ToMsiOSType(osType))
 			{
 				case OSType.WinNT: return "VersionNT";
 				case OSType.Win9x: return "Version9X";
