@@ -30,8 +30,7 @@ namespace ScheduledTaskHandler
 				Console.Error.WriteLine("usage: ScheduledTaskHandler.exe <task id>");
 				return 2;
 			}
-			int status = Run(taskId, Console.Out);
-			return status < 0 ? 1 : 0;
+			return Run(taskId, Console.Out) < 0 ? 1 : 0;
 		}
 
 		/// <summary>Runs the task; answers the status the handler gave it, or -1 when none could run it.</summary>
