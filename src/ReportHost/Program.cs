@@ -25,8 +25,6 @@ namespace ReportHost
 {
     internal static class Program
     {
-        private const string ViewerType = ReportService.ViewerType;
-
         [STAThread]
         private static int Main(string[] args)
         {
@@ -36,7 +34,7 @@ namespace ReportHost
             string scope = options.TryGetValue("scope", out value) ? value : "";
 
             IReportDataAccess dataAccess = ReportServiceProvider.GetReportDataAccessInstance(CyviViaDatabase.Get().CoreName);
-            IReportViewer viewer = (IReportViewer)Activator.CreateInstance(Type.GetType(ViewerType, true));
+            IReportViewer viewer = (IReportViewer)Activator.CreateInstance(Type.GetType(ReportService.ViewerType, true));
             viewer.Initialize(dataAccess, new ReportService(dataAccess));
 
             Report report = new Report { Name = name, Description = "Made by the example reporting host" };
