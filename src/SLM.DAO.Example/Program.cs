@@ -60,8 +60,7 @@ namespace SLM.DAO.Example
                 usage.InsertProductUsage(
                     new[] { ProductUsageResultTable.Product_Idn, ProductUsageResultTable.Computer_Idn, ProductUsageResultTable.LaunchCount, ProductUsageResultTable.MinutesUsed, ProductUsageResultTable.LastUsed },
                     new object[] { editor, row[ComputerTable.Computer_Idn], row["NumExecutions"], Convert.ToInt32(row["Duration"]), row["LastUsed"] });
-            var filter = new UsageFilter { ProductId = editor };
-            Console.WriteLine("usage results for the product: {0}", usage.GetUsageCount(filter, 1, null, null));
+            Console.WriteLine("usage results for the product: {0}", usage.GetUsageCount(new UsageFilter { ProductId = editor }, 1, null, null));
             new ProductUsageResetDAO().ResetUsageCore(pc2, file);
             ReportUsage(usage, editor);
 
