@@ -182,7 +182,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             {
                 if (base.Parent == null && _listParent != null)
                     return _listParent.FullyQualifiedPath;
-                TreeListNode parent = Parent as TreeListNode;
+                TreeListNode parent = Parent;
                 return parent == null ? UniqueQualifier : parent.FullyQualifiedPath + "\\" + UniqueQualifier;
             }
         }
@@ -284,7 +284,7 @@ namespace CyviVia.ManagementSuite.WinConsole
             bool ask = nodes.Count == 1 ? nodes[0].OnAskDeleteSingle() : nodes[0].OnAskDeleteMultiple(nodes);
             if (!ask)
                 return;
-            TreeListNode parent = nodes[0].Parent as TreeListNode;
+            TreeListNode parent = nodes[0].Parent;
             if (parent != null && parent.OnDeleteChildren(nodes))
             {
                 parent.Refresh();

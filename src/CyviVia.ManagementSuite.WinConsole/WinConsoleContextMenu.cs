@@ -86,7 +86,7 @@ namespace CyviVia.ManagementSuite.WinConsole
         {
             if (name == "-")
                 return MenuItems.Add("-");
-            return Add(name, (EventHandler)null, false, true);
+            return Add(name, null, false, true);
         }
 
         public WinConsoleMenuItem Add(string name, EventHandler handler)

@@ -102,7 +102,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 		/// <summary>How often the task repeats ("Every 2 hour"), empty when it does not.</summary>
 		public string FrequencyAsString
 		{
-			get { return FrequencyEnabled ? String.Format("Every {0} {1}", FrequencyValue, ((LocalSchedulerCommandForm.FrequencyTypeEnum)(int)FrequencyType).ToString().ToLower()) : ""; }
+			get { return FrequencyEnabled ? String.Format("Every {0} {1}", FrequencyValue, FrequencyType.ToString().ToLower()) : ""; }
 		}
 
 		/// <summary>The weekdays the task may run on ("Monday - Friday"), empty when any.</summary>
@@ -223,7 +223,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			_start.Value = _item.StartTime < _start.MinDate ? DateTime.Now : _item.StartTime;
 			_frequencyEnabled.Checked = _item.FrequencyEnabled;
 			_frequencyValue.Value = Math.Max(0, Math.Min(100000, _item.FrequencyValue));
-			_frequencyType.SelectedItem = Normal(_item.FrequencyType);
+			_frequencyType.SelectedItem = _item.FrequencyType;
 			_ipAddress.Checked = _item.IPAddressChangedEnabled;
 			_userLogin.Checked = _item.UserLoginEvent;
 			_randomDelay.Value = Math.Max(0, Math.Min(24, _item.RandomDelayHours));
@@ -258,11 +258,6 @@ namespace CyviVia.ManagementSuite.WinConsole.Tools.Scripts
 			Text = caption;
 			_helpID = helpID;
 			HelpRequested += delegate { HelpApi.Help.ShowHelp(_helpID); };
-		}
-
-		private static FrequencyTypeEnum Normal(FrequencyTypeEnum type)
-		{
-			return (FrequencyTypeEnum)(int)type;
 		}
 
 		private void AddRow(string label, Control control, ref int y)
