@@ -93,8 +93,7 @@ namespace CyviVia.ManagementSuite.WinConsole
 
         private TreeListNode DropTarget(DragEventArgs e)
         {
-            Point point = _treeView.PointToClient(new Point(e.X, e.Y));
-            return _treeView.GetNodeAt(point) as TreeListNode;
+            return _treeView.GetNodeAt(_treeView.PointToClient(new Point(e.X, e.Y))) as TreeListNode;
         }
 
         public WinConsoleTreeView TreeView

@@ -111,8 +111,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Groups
         /// <summary>A new subgroup of this one, stored and shown.</summary>
         public CustomGroup NewGroup(string name)
         {
-            ECustomGroup g = _eCustomGroup.NewGroup(name);
-            CustomGroup group = Make(g, _owner);
+            CustomGroup group = Make(_eCustomGroup.NewGroup(name), _owner);
             Nodes.Add(group);
             return group;
         }

@@ -39,11 +39,7 @@ namespace CyviVia.ManagementSuite.WinConsole.Users
         /// <summary>The teams the user belongs to, directly or through a group.</summary>
         public List<DBConsoleUser> Teams
         {
-            get
-            {
-                List<DBConsoleUser> teams = LDConsoleUser.ToDBConsoleUserList(_authPlugin.GetUser().Teams);
-                return teams ?? new List<DBConsoleUser>();
-            }
+            get { return LDConsoleUser.ToDBConsoleUserList(_authPlugin.GetUser().Teams) ?? new List<DBConsoleUser>(); }
         }
 
         /// <summary>The user's account for calls to the core; the sign-in gives no password here.</summary>
