@@ -260,8 +260,7 @@ namespace CyviVia.ManagementSuite.Data
 		{
 			get
 			{
-				DataRow row = DB.db.ExecuteRowP("SELECT Name FROM Package WHERE Package_Idn = ?", packageid);
-				return RowHelper.GetString(row, "Name");
+				return RowHelper.GetString(DB.db.ExecuteRowP("SELECT Name FROM Package WHERE Package_Idn = ?", packageid), "Name");
 			}
 		}
 
@@ -270,8 +269,7 @@ namespace CyviVia.ManagementSuite.Data
 		{
 			get
 			{
-				DataRow row = DB.db.ExecuteRowP("SELECT Name FROM AgentBehavior WHERE AgentBehavior_Idn = ?", deliverymethodid);
-				return RowHelper.GetString(row, "Name");
+				return RowHelper.GetString(DB.db.ExecuteRowP("SELECT Name FROM AgentBehavior WHERE AgentBehavior_Idn = ?", deliverymethodid), "Name");
 			}
 		}
 

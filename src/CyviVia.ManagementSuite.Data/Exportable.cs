@@ -87,10 +87,7 @@ namespace CyviVia.ManagementSuite.Data
 			get
 			{
 				if (_owner == null && OwnerID > 0)
-				{
-					DataRow row = DB.db.ExecuteRowP("SELECT UserName FROM ConsoleUser WHERE ConsoleUser_Idn = ?", OwnerID.Value);
-					_owner = RowHelper.GetString(row, "UserName", "");
-				}
+					_owner = RowHelper.GetString(DB.db.ExecuteRowP("SELECT UserName FROM ConsoleUser WHERE ConsoleUser_Idn = ?", OwnerID.Value), "UserName", "");
 				return _owner;
 			}
 			set { _owner = value; }
