@@ -207,7 +207,7 @@ namespace CyviVia.ManagementSuite.PatchBiz
                     bool detected, patchDetected;
                     if (!results.GetScanInfo(definition["Vul_ID"].ToString().Trim(), out detected, out patchDetected))
                         continue;
-                    int column = Convert.ToInt32(definition["Severity"]) == 1 ? 1 : 3;
+                    int column = Convert.ToInt32(definition["Severity"]) == (int)Vulnerability.SeverityEnum.SeverityCritical ? 1 : 3;
                     row[column] = (int)row[column] + 1;
                     if (detected)
                         row[column + 1] = (int)row[column + 1] + 1;
