@@ -3,17 +3,11 @@
  * other signatures: each hands on to the written one.
  */
 using System.Collections;
-using System.Data;
 
 namespace CyviVia.ManagementSuite.PatchBiz
 {
     internal static class DatabaseCalls
     {
-        public static DataRow ExecuteRow(this Database.Database db, string sql)
-        {
-            return db.ExecuteRowP(sql);
-        }
-
         /// <summary>The values of parms fill the ? markers in order; timeout is in seconds.</summary>
         public static int ExecuteNonQuery(this Database.Database db, string sql, int timeout, ArrayList parms)
         {
@@ -24,16 +18,6 @@ namespace CyviVia.ManagementSuite.PatchBiz
         public static string PrepToString(this Database.Database db, string value)
         {
             return "'" + (value ?? "").Replace("'", "''") + "'";
-        }
-
-        public static int GetIdentity(this Database.Database db, string tableName)
-        {
-            return db.ExecuteScalarP("select @@IDENTITY");
-        }
-
-        public static DataTable ExecuteDataTableWithOleDBParameters(this Database.Database db, string sql, ArrayList parms)
-        {
-            return db.ExecuteDataTableParameters(sql, parms);
         }
     }
 }
