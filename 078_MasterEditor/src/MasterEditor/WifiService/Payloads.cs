@@ -11,7 +11,7 @@ namespace MasterEditor.WifiService
     /// <summary>
     /// The members every payload contract of the services starts with (045's BasicPayload). The
     /// BasicPayload of each service reference written here derives from this one, so the editor
-    /// reads any of their payloads as a Wi-Fi BasicPayload, as MainPage does.
+    /// can read any of their payloads as a Wi-Fi BasicPayload.
     /// </summary>
     [DataContract(Name = "BasicPayload", Namespace = "http://schemas.datacontract.org/2004/07/MasterEditor.Web")]
     public class BasicPayload
