@@ -288,9 +288,9 @@ namespace MobilityServers
             if (value == null)
                 return new XElement("V", new XAttribute("T", "null"));
             if (value is bool)
-                return new XElement("V", new XAttribute("T", "bool"), (bool)value);
+                return new XElement("V", new XAttribute("T", "bool"), value);
             if (value is DateTime)
-                return new XElement("V", new XAttribute("T", "datetime"), (DateTime)value);
+                return new XElement("V", new XAttribute("T", "datetime"), value);
             if (value is uint)
                 return new XElement("V", new XAttribute("T", "UInt32"), value);
             if (value is List<string>)

@@ -372,7 +372,7 @@ namespace System.Management.Automation.Runspaces
         /// <summary>The non-terminating errors of the last Invoke, as PSObjects around their ErrorRecords.</summary>
         public PipelineReader<object> Error
         {
-            get { return new PipelineReader<object>(_streams.Error.Select(e => (object)new PSObject(e))); }
+            get { return new PipelineReader<object>(_streams.Error.Select(e => new PSObject(e))); }
         }
 
         public Collection<PSObject> Invoke()
@@ -618,9 +618,9 @@ namespace System.Management.Automation.Runspaces
             if (value is string)
                 return new XElement("V", new XAttribute("T", "string"), value);
             if (value is bool)
-                return new XElement("V", new XAttribute("T", "bool"), (bool)value);
+                return new XElement("V", new XAttribute("T", "bool"), value);
             if (value is DateTime)
-                return new XElement("V", new XAttribute("T", "datetime"), (DateTime)value);
+                return new XElement("V", new XAttribute("T", "datetime"), value);
             if (value is int || value is uint || value is long)
                 return new XElement("V", new XAttribute("T", value.GetType().Name), value);
             if (value is IEnumerable)
