@@ -63,8 +63,7 @@ namespace ApnsGateway
 
         public void Gateway(SslStream ssl)
         {
-            int command;
-            while ((command = ssl.ReadByte()) == 0)
+            while (ssl.ReadByte() == 0)
             {
                 byte[] token = ReadExactly(ssl, ReadLength(ssl));
                 string payload = Encoding.UTF8.GetString(ReadExactly(ssl, ReadLength(ssl)));

@@ -250,8 +250,7 @@ namespace System.DirectoryServices
             {
                 try
                 {
-                    SearchResponse r = (SearchResponse)conn.SendRequest(new SearchRequest(_dn, "(objectClass=*)", SearchScope.Base, attributes));
-                    return r.Entries[0];
+                    return ((SearchResponse)conn.SendRequest(new SearchRequest(_dn, "(objectClass=*)", SearchScope.Base, attributes))).Entries[0];
                 }
                 catch (DirectoryOperationException e)
                 {

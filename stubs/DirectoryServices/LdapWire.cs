@@ -143,8 +143,7 @@ namespace System.DirectoryServices.Protocols
             }
             _tcp.EndConnect(ar);
             _stream = _tcp.GetStream();
-            Thread reader = new Thread(ReadLoop) { IsBackground = true, Name = "LDAP reader" };
-            reader.Start();
+            new Thread(ReadLoop) { IsBackground = true, Name = "LDAP reader" }.Start();
         }
 
         public bool IsBroken { get { return _broken != null; } }

@@ -155,7 +155,6 @@ namespace SLMComplianceLib
                 "SELECT GroupType, DeviceGroupId, QueryId FROM SLM_ComputerGroup WHERE SLM_ComputerGroup_Idn = ?", group);
             if (group <= 0 || definition.Rows.Count == 0) return null;
             DataRow row = definition.Rows[0];
-            string sql;
             if (Number(row[0]) == StaticGroup)
                 return Ids(Query(connection, transaction, "SELECT Member_Idn FROM CustomGroupComputer WHERE CustomGroup_Idn = ?", Number(row[1])));
             if (Number(row[0]) != QueryGroup) return new HashSet<int>();
@@ -163,8 +162,7 @@ namespace SLMComplianceLib
             Array stored = idal.OpenQuery(ConnectionString, Number(row[2]));
             if (stored == null) return new HashSet<int>();
             object sort = null, types = null, fields = new object[0];
-            sql = idal.GetSQL(ConnectionString, Convert.ToString(stored.GetValue(1, 1)), ref sort, ref types, ref fields, 0);
-            return Ids(Query(connection, transaction, sql));
+            return Ids(Query(connection, transaction, idal.GetSQL(ConnectionString, Convert.ToString(stored.GetValue(1, 1)), ref sort, ref types, ref fields, 0)));
         }
 
         /// <summary>The computers (of the group, when it has members) the product is installed on or has been used on.</summary>

@@ -120,8 +120,7 @@ namespace WindowsAuthentication
 
         private static string Text(byte[] message, int at, bool unicode)
         {
-            byte[] value = Field(message, at);
-            return (unicode ? Encoding.Unicode : Encoding.ASCII).GetString(value);
+            return (unicode ? Encoding.Unicode : Encoding.ASCII).GetString(Field(message, at));
         }
 
         /// <summary>The NT response: the challenge encrypted with DES under three keys cut from the password hash.</summary>
