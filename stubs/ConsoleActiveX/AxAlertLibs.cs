@@ -139,13 +139,13 @@ namespace AxAlertFilterLib
                 dialog.AcceptButton = ok;
                 dialog.CancelButton = cancel;
                 if (dialog.ShowDialog() != DialogResult.OK)
-                    return 2;
+                    return (int)DialogResult.Cancel;
                 using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
                 {
                     key.SetValue("AlertName", name.Text.Trim());
                     key.SetValue("Days", (int)days.Value);
                 }
-                return 1;
+                return (int)DialogResult.OK;
             }
         }
     }

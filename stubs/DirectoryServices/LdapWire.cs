@@ -139,7 +139,7 @@ namespace System.DirectoryServices.Protocols
             if (!ar.AsyncWaitHandle.WaitOne(timeout))
             {
                 _tcp.Close();
-                throw new SocketException(10060);
+                throw new SocketException((int)SocketError.TimedOut);
             }
             _tcp.EndConnect(ar);
             _stream = _tcp.GetStream();
