@@ -172,8 +172,8 @@ namespace SqlServerOleDb
                         case "SCOPE_IDENTITY":
                             if ((m = EmptyCall.Match(sql, end)).Success)
                             {
-                                word = word.ToUpperInvariant() == "GETDATE" ? "LOCALTIMESTAMP"
-                                    : word.ToUpperInvariant() == "GETUTCDATE" ? "(now() AT TIME ZONE 'utc')" : "lastval()";
+                                word = upper == "GETDATE" ? "LOCALTIMESTAMP"
+                                    : upper == "GETUTCDATE" ? "(now() AT TIME ZONE 'utc')" : "lastval()";
                                 i += m.Length;
                             }
                             break;
