@@ -145,10 +145,10 @@ namespace nsoftware.IPWorks
                 {
                     for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
                     {
-                        string[] f = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] fields = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         long size;
-                        if (f.Length >= 9 && long.TryParse(f[4], out size) && OnDirList != null)
-                            OnDirList(this, new FtpDirListEventArgs { DirEntry = line, FileName = f[f.Length - 1], FileSize = size });
+                        if (fields.Length >= 9 && long.TryParse(fields[4], out size) && OnDirList != null)
+                            OnDirList(this, new FtpDirListEventArgs { DirEntry = line, FileName = fields[fields.Length - 1], FileSize = size });
                     }
                 }
             }
