@@ -9,7 +9,7 @@
 #include <strings.h>
 #include <ctype.h>
 
-typedef struct { char **l; int n; } Ini;
+typedef struct { char **lines; int count; } Ini;
 
 static void path(const char *in, char *out, size_t size)
 {
@@ -23,14 +23,14 @@ static void load(const char *file, Ini *ini)
 {
 	char p[4096], buf[8192];
 	FILE *f;
-	ini->l = NULL; ini->n = 0;
+	ini->lines = NULL; ini->count = 0;
 	path(file, p, sizeof p);
 	if (!(f = fopen(p, "r")))
 		return;
 	while (fgets(buf, sizeof buf, f)) {
 		buf[strcspn(buf, "\r\n")] = 0;
-		ini->l = realloc(ini->l, sizeof(char *) * (ini->n + 1));
-		ini->l[ini->n++] = strdup(buf);
+		ini->lines = realloc(ini->lines, sizeof(char *) * (ini->count + 1));
+		ini->lines[ini->count++] = strdup(buf);
 	}
 	fclose(f);
 }
@@ -43,8 +43,8 @@ static int save(const char *file, Ini *ini)
 	path(file, p, sizeof p);
 	if (!(f = fopen(p, "w")))
 		return 0;
-	for (i = 0; i < ini->n; i++)
-		fprintf(f, "%s\r\n", ini->l[i]);
+	for (i = 0; i < ini->count; i++)
+		fprintf(f, "%s\r\n", ini->lines[i]);
 	fclose(f);
 	return 1;
 }
@@ -52,14 +52,14 @@ static int save(const char *file, Ini *ini)
 static void drop(Ini *ini)
 {
 	int i;
-	for (i = 0; i < ini->n; i++)
-		free(ini->l[i]);
-	free(ini->l);
+	for (i = 0; i < ini->count; i++)
+		free(ini->lines[i]);
+	free(ini->lines);
 }
 
 static const char *skip(const char *s) { while (isspace((unsigned char)*s)) s++; return s; }
 
-/* The section's name when line i is a section header, else NULL (into name). */
+/* Whether the line is a section header; its name goes into name. */
 static int header(const char *line, char *name, size_t size)
 {
 	const char *s = skip(line), *e;
@@ -73,8 +73,8 @@ static int find_section(Ini *ini, const char *app)
 {
 	char name[1024];
 	int i;
-	for (i = 0; i < ini->n; i++)
-		if (header(ini->l[i], name, sizeof name) && !strcasecmp(name, app))
+	for (i = 0; i < ini->count; i++)
+		if (header(ini->lines[i], name, sizeof name) && !strcasecmp(name, app))
 			return i;
 	return -1;
 }
@@ -83,10 +83,10 @@ static int section_end(Ini *ini, int start)
 {
 	char name[1024];
 	int i;
-	for (i = start + 1; i < ini->n; i++)
-		if (header(ini->l[i], name, sizeof name))
+	for (i = start + 1; i < ini->count; i++)
+		if (header(ini->lines[i], name, sizeof name))
 			return i;
-	return ini->n;
+	return ini->count;
 }
 
 /* The line of the key in the section at start, -1 when absent; *value at its value. */
@@ -94,7 +94,7 @@ static int find_key(Ini *ini, int start, const char *key, const char **value)
 {
 	int i, end = section_end(ini, start);
 	for (i = start + 1; i < end; i++) {
-		const char *s = skip(ini->l[i]), *eq = strchr(s, '=');
+		const char *s = skip(ini->lines[i]), *eq = strchr(s, '=');
 		size_t k;
 		if (!eq || *s == ';')
 			continue;
@@ -110,19 +110,19 @@ static int find_key(Ini *ini, int start, const char *key, const char **value)
 
 static void insert(Ini *ini, int at, const char *text)
 {
-	ini->l = realloc(ini->l, sizeof(char *) * (ini->n + 1));
-	memmove(ini->l + at + 1, ini->l + at, sizeof(char *) * (ini->n - at));
-	ini->l[at] = strdup(text);
-	ini->n++;
+	ini->lines = realloc(ini->lines, sizeof(char *) * (ini->count + 1));
+	memmove(ini->lines + at + 1, ini->lines + at, sizeof(char *) * (ini->count - at));
+	ini->lines[at] = strdup(text);
+	ini->count++;
 }
 
 static void removeat(Ini *ini, int at, int count)
 {
 	int i;
 	for (i = 0; i < count; i++)
-		free(ini->l[at + i]);
-	memmove(ini->l + at, ini->l + at + count, sizeof(char *) * (ini->n - at - count));
-	ini->n -= count;
+		free(ini->lines[at + i]);
+	memmove(ini->lines + at, ini->lines + at + count, sizeof(char *) * (ini->count - at - count));
+	ini->count -= count;
 }
 
 /* Appends s and a NUL to out (size n, one place kept for the final NUL); the count written. */
@@ -151,8 +151,8 @@ static unsigned get_string(const char *app, const char *key, const char *def, ch
 	if (!app) {
 		char name[1024];
 		int i;
-		for (i = 0; i < ini.n; i++)
-			if (header(ini.l[i], name, sizeof name))
+		for (i = 0; i < ini.count; i++)
+			if (header(ini.lines[i], name, sizeof name))
 				pos = put(out, pos, n, name);
 		out[pos] = 0;
 		drop(&ini);
@@ -163,7 +163,7 @@ static unsigned get_string(const char *app, const char *key, const char *def, ch
 		int i, end;
 		if (s >= 0)
 			for (i = s + 1, end = section_end(&ini, s); i < end; i++) {
-				const char *l = skip(ini.l[i]), *eq = strchr(l, '=');
+				const char *l = skip(ini.lines[i]), *eq = strchr(l, '=');
 				if (eq && *l != ';') {
 					snprintf(value, sizeof value, "%.*s", (int)(eq - l), l);
 					pos = put(out, pos, n, value);
@@ -241,8 +241,8 @@ unsigned GetPrivateProfileSection(const char *app, char *out, unsigned n, const 
 	s = find_section(&ini, app);
 	if (s >= 0)
 		for (i = s + 1, end = section_end(&ini, s); i < end; i++)
-			if (*skip(ini.l[i]) && *skip(ini.l[i]) != ';')
-				pos = put(out, pos, n, skip(ini.l[i]));
+			if (*skip(ini.lines[i]) && *skip(ini.lines[i]) != ';')
+				pos = put(out, pos, n, skip(ini.lines[i]));
 	out[pos] = 0;
 	drop(&ini);
 	return pos;
@@ -267,16 +267,16 @@ int WritePrivateProfileString(const char *app, const char *key, const char *valu
 		snprintf(line, sizeof line, "%s=%s", key, value);
 		if (s < 0) {
 			snprintf(line, sizeof line, "[%s]", app);
-			insert(&ini, ini.n, line);
-			s = ini.n - 1;
+			insert(&ini, ini.count, line);
+			s = ini.count - 1;
 			snprintf(line, sizeof line, "%s=%s", key, value);
 		}
 		if ((k = find_key(&ini, s, key, NULL)) >= 0) {
-			free(ini.l[k]);
-			ini.l[k] = strdup(line);
+			free(ini.lines[k]);
+			ini.lines[k] = strdup(line);
 		} else {
 			int end = section_end(&ini, s);
-			while (end > s + 1 && !*skip(ini.l[end - 1])) end--;
+			while (end > s + 1 && !*skip(ini.lines[end - 1])) end--;
 			insert(&ini, end, line);
 		}
 	}
@@ -300,8 +300,8 @@ int WritePrivateProfileSection(const char *app, const char *data, const char *fi
 	s = find_section(&ini, app);
 	if (s < 0) {
 		snprintf(line, sizeof line, "[%s]", app);
-		insert(&ini, ini.n, line);
-		s = ini.n - 1;
+		insert(&ini, ini.count, line);
+		s = ini.count - 1;
 	}
 	removeat(&ini, s + 1, section_end(&ini, s) - s - 1);
 	for (p = data, at = s + 1; p && *p; p += strlen(p) + 1)
