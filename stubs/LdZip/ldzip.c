@@ -45,13 +45,13 @@ unsigned int LDCompressFile(const char *fileIn, const char *fileOut)
     if (!data || fread(data, 1, len, in) != (size_t)len) { fclose(in); free(data); return 0; }
     fclose(in);
     int size = (int)len;
-    unsigned char *z = CompressData(data, &size);
+    unsigned char *compressed = CompressData(data, &size);
     free(data);
-    if (!z) return 0;
+    if (!compressed) return 0;
     FILE *out = fopen(fileOut, "wb");
-    if (!out) { free(z); return 0; }
-    size_t written = fwrite(z, 1, size, out);
+    if (!out) { free(compressed); return 0; }
+    size_t written = fwrite(compressed, 1, size, out);
     fclose(out);
-    free(z);
+    free(compressed);
     return written == (size_t)size ? 1 : 0;
 }
