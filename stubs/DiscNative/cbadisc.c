@@ -28,20 +28,20 @@ static int copy_hex(const char *mac, char *out, int len)
 
 static int own_mac(const char *ip, char *out, int len)
 {
-	struct ifaddrs *list, *i;
+	struct ifaddrs *list, *it;
 	char path[300], mac[64] = "";
 	int found = 0;
 	if (getifaddrs(&list) != 0)
 		return 0;
-	for (i = list; i != NULL && !found; i = i->ifa_next) {
+	for (it = list; it != NULL && !found; it = it->ifa_next) {
 		char text[INET_ADDRSTRLEN];
 		FILE *f;
-		if (i->ifa_addr == NULL || i->ifa_addr->sa_family != AF_INET)
+		if (it->ifa_addr == NULL || it->ifa_addr->sa_family != AF_INET)
 			continue;
-		inet_ntop(AF_INET, &((struct sockaddr_in *)i->ifa_addr)->sin_addr, text, sizeof text);
+		inet_ntop(AF_INET, &((struct sockaddr_in *)it->ifa_addr)->sin_addr, text, sizeof text);
 		if (strcmp(text, ip) != 0 && !(strncmp(ip, "127.", 4) == 0 && strncmp(text, "127.", 4) == 0))
 			continue;
-		snprintf(path, sizeof path, "/sys/class/net/%s/address", i->ifa_name);
+		snprintf(path, sizeof path, "/sys/class/net/%s/address", it->ifa_name);
 		if ((f = fopen(path, "r")) != NULL) {
 			found = fgets(mac, sizeof mac, f) != NULL && copy_hex(mac, out, len);
 			fclose(f);

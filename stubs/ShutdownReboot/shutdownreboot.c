@@ -35,12 +35,12 @@ static unsigned int reach(const char *ip)
     struct in_addr address = ((struct sockaddr_in *)found->ai_addr)->sin_addr;
     freeaddrinfo(found);
     if ((ntohl(address.s_addr) >> 24) == 127) return 0;
-    struct ifaddrs *list, *i;
+    struct ifaddrs *list, *it;
     unsigned int result = E_RPC_UNAVAILABLE;
     if (getifaddrs(&list) != 0) return result;
-    for (i = list; i; i = i->ifa_next)
-        if (i->ifa_addr && i->ifa_addr->sa_family == AF_INET
-            && ((struct sockaddr_in *)i->ifa_addr)->sin_addr.s_addr == address.s_addr)
+    for (it = list; it; it = it->ifa_next)
+        if (it->ifa_addr && it->ifa_addr->sa_family == AF_INET
+            && ((struct sockaddr_in *)it->ifa_addr)->sin_addr.s_addr == address.s_addr)
             result = 0;
     freeifaddrs(list);
     return result;
