@@ -23,7 +23,7 @@ namespace CyviVia.DirectoryService.Data {
 	/// It supports synchronous and asynchronous search requests
 	/// through the LDAP protocol.
 	/// DSSearch objects are created lazily by MakeInstance() and cached,
-	/// one per server or per directory id.  Later calls to MakeInstance()
+	/// one per server and account or per directory id.  Later calls to MakeInstance()
 	/// with the same key receive the cached DSSearch object.
 	/// </summary>
 	public class DSSearch : IDSSearch {
@@ -68,13 +68,15 @@ namespace CyviVia.DirectoryService.Data {
             // Construction, including the network bind, runs inside the lock, so callers of either
             // overload wait. If the constructor throws, nothing is stored and the next call tries
             // again.
+            //Use the server and the caller's credentials as the key, so another account or password binds a connection of its own
+            string key = server + "\0" + user + "\0" + password;
             lock (_instanceMap) {
-                if (!_instanceMap.ContainsKey(server))
+                if (!_instanceMap.ContainsKey(key))
                 {
-                    _instanceMap[server] = new DSSearch(server, user, password);
+                    _instanceMap[key] = new DSSearch(server, user, password);
                 }
  
-                return _instanceMap[server];
+                return _instanceMap[key];
             }
 		}
 

@@ -22,7 +22,7 @@ namespace Tests.DirectoryServiceData
         public void ACachedConnectionPerServerRunsPagedAndAsynchronousSearches()
         {
             DSSearch search = DSSearch.MakeInstance("127.0.0.1", Admin, AdminPassword);
-            Assert.Same(search, DSSearch.MakeInstance("127.0.0.1", "ignored", "ignored"));
+            Assert.Same(search, DSSearch.MakeInstance("127.0.0.1", Admin, AdminPassword));
             Assert.Equal(new object[] { "LDAP://127.0.0.1", "127.0.0.1", -1 }, new object[] { search.LdapUrl, search.ServerDNS, search.DirectoryIdn });
 
             SearchRequest paged = People();
@@ -79,6 +79,15 @@ namespace Tests.DirectoryServiceData
 
             int wrong = AddServer(Url + "?" + Unique("wrong"), "wrong");
             Assert.Throws<DSDataException>(() => DSSearch.MakeInstance(ConnectionString, wrong));
+        }
+
+        [Fact]
+        public void ACachedServerStillRefusesAnotherCallersWrongPassword()
+        {
+            DSSearch search = DSSearch.MakeInstance(Url, Admin, AdminPassword);
+
+            Assert.Throws<DSDataException>(() => DSSearch.MakeInstance(Url, Admin, "wrong"));
+            Assert.Same(search, DSSearch.MakeInstance(Url, Admin, AdminPassword));
         }
 
         [Fact]
