@@ -155,6 +155,20 @@ namespace Tests.SLMDAO
             Assert.Equal(used, Convert.ToInt32(row[ProductUsageResultTable.Product_Idn]));
         }
 
+        /// <summary>The custom definition and the blocked application scan dates are each read from their own column.</summary>
+        [Fact]
+        public void TheUserDefinedAndBlockedScanDatesAreEachReadFromTheirOwnColumn()
+        {
+            DateTime userDefined = new DateTime(2020, 1, 2, 3, 4, 5), blocked = new DateTime(2021, 6, 7, 8, 9, 10);
+            int pc = db.ExecuteInsert("Computer", new[] { "DeviceName", "UserDefinedLastScanDate", "BlockedLastScanDate" }, new object[] { "S1-" + run, userDefined, blocked });
+
+            DataRow row = db.ExecuteDataTable(string.Format("select {0}, {1} from {2} where {3} = ?", ComputerTable.UserDefinedLastScanDate,
+                ComputerTable.BlockedLastScanDate, ComputerTable.TableName, ComputerTable.Computer_Idn), pc).Rows[0];
+
+            Assert.Equal(userDefined, Convert.ToDateTime(row[0]));
+            Assert.Equal(blocked, Convert.ToDateTime(row[1]));
+        }
+
         [Fact]
         public void ComplianceCountsTwoComputersAgainstTheLicencesSeats()
         {

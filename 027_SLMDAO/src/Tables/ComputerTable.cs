@@ -75,8 +75,8 @@ namespace SLM.DAO.Tables
         public static readonly string SpywareLastScanDate = "SpywareLastScanDate";
         public static readonly string SecurityLastScanDate = "SecurityLastScanDate";
         public static readonly string UpdateLastScanDate = "UpdateLastScanDate";
-        public static readonly string UserDefinedLastScanDate = "SWLastScanDate";
-        public static readonly string BlockedLastScanDate = "SWLastScanDate";
+        public static readonly string UserDefinedLastScanDate = "UserDefinedLastScanDate";
+        public static readonly string BlockedLastScanDate = "BlockedLastScanDate";
         public static readonly string PatchSWLastScanDate = "PatchSWLastScanDate";
         public static readonly string PatchDriversLastScanDate = "PatchDriversLastScanDate";
         public static readonly string PatchAVLastScanDate = "PatchAVLastScanDate";
