@@ -522,6 +522,7 @@ namespace CyviVia.ManagementSuite.MBSDK
 			while (true)
 			{  
 				TCScript script = TaskApi.GetNextScriptTableEntry (lastScriptIdn);
+				lastScriptIdn = script.Script_Idn;
 
 				if (-1 == lastScriptIdn)
 					break;

@@ -245,6 +245,17 @@ namespace Tests.MBSDK
         }
 
         [Fact]
+        public void ListingTheCustomScriptsDropsAStoredScriptWhoseFileIsGone()
+        {
+            ConsoleUser user = SignedInUser("mbsdkscripts", UmData.Definition(CannedPermissions.ManageScripts, CannedRights.View));
+            int script = DB.db.ExecuteInsertP("Script", new[] { "FileName", "ScriptType", "ConsoleUser_Idn", "Private" }, UmData.Unique("MBSDKgone"), 0, user.Idn, 0);
+
+            Soap(user, "ListCustomScripts");
+
+            Assert.Equal(0, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM Script WHERE Script_Idn = ?", script));
+        }
+
+        [Fact]
         public void AUserSchedulesATemplatesProvisioningReadsARemoteLogAndItsUserAndScopes()
         {
             ConsoleUser user = SignedInUser("mbsdkosd", UmData.Definition(CannedPermissions.OSDProvisioning, CannedRights.View, CannedRights.Deploy),
