@@ -549,7 +549,7 @@ namespace SLM.DAO
 			return _database.ExecuteDataTable(fullsql, new object[]{manufacturerIdn});
 		}
 
-		public DataTable GetComputersByMainExeAndManufacturer(int manufacturerIdn, int sourceTypeESIDApp)
+		public DataTable GetComputersByMainExeAndManufacturer(int manufacturerIdn, int sourceTypeESIDApp, int actionPredefine)
 		{
 			string sqlStart = GetUsageSQLSelectFromWithProduct ();
 			string sqlGroupBy = GetUsageSQLGroupByWithProduct ();
@@ -567,7 +567,7 @@ namespace SLM.DAO
 				ProductTable.Action);
 
 			string fullsql = sqlStart + sql + sqlGroupBy;
-			return _database.ExecuteDataTable(fullsql, new object[]{manufacturerIdn, sourceTypeESIDApp});
+			return _database.ExecuteDataTable(fullsql, new object[]{manufacturerIdn, sourceTypeESIDApp, actionPredefine});
 		}
 
 		public DataTable GetComputersByDefaultUsageFilesAndManufacturer(int manufacturerIdn)
