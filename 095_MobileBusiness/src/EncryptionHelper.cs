@@ -6,7 +6,7 @@ using System.Text;
 namespace Mobile.Business
 {
     /// <summary>
-    /// Helper to encrypt and decrypt ASCII strings to and from Base64 text
+    /// Helper to encrypt and decrypt strings (as UTF-8) to and from Base64 text
     /// </summary>
     public class EncryptionHelper
     {
@@ -20,7 +20,7 @@ namespace Mobile.Business
         /// <returns>The encrypted string as Base64 text</returns>
         public static string Encrypt(string original)
         {
-            ASCIIEncoding encoding = new ASCIIEncoding();
+            UTF8Encoding encoding = new UTF8Encoding();
             byte[] plainBytes = encoding.GetBytes(original);
 
             DES des = new DESCryptoServiceProvider();
@@ -53,7 +53,7 @@ namespace Mobile.Business
             while ((read = cryptoStream.Read(plainBytes, total, plainBytes.Length - total)) > 0)
                 total += read;
 
-            return Encoding.ASCII.GetString(plainBytes, 0, total);
+            return Encoding.UTF8.GetString(plainBytes, 0, total);
         }
     }
 }

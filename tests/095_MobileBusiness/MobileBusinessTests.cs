@@ -206,6 +206,13 @@ namespace Tests.MobileBusinessPart
         }
 
         [Fact]
+        public void Secrets_keep_their_accented_letters()
+        {
+            var provider = new SecurityProvider();
+            Assert.Equal("Passwört1", provider.DecryptString(provider.EncryptSecureString("Passwört1".ToSecureString())).ToUnsecureString());
+        }
+
+        [Fact]
         public void North_American_numbers_are_checked_by_the_first_digit_of_their_exchange()
         {
             Assert.Equal("2122012255", PhoneNumber.GetStandardPhoneNumber("(212) 201-CALL"));
