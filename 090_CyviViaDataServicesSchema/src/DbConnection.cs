@@ -191,7 +191,7 @@ namespace CyviVia.DataServices.Schema {
 		/// <summary>
 		/// Always opens HKLM through OpenRemoteBaseKey, even for the local machine. CreateSubKey
 		/// creates any missing keys. The stored connection string is written as held, which is
-		/// empty unless set.
+		/// empty unless set. The password is written plain, so PWD Encrypted is removed.
 		/// </summary>
 		public void Write() {
 			using (Microsoft.Win32.RegistryKey HKLM = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, core)) {
@@ -203,6 +203,7 @@ namespace CyviVia.DataServices.Schema {
 						key.SetValue("Database", database);
 						key.SetValue("User", user);
 						key.SetValue("Password", password);
+						key.DeleteValue("PWD Encrypted", false);
 						key.SetValue("ConnectionString", this._connectionString);
 					}
 				}
