@@ -8,6 +8,7 @@
  */
 using System;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 
 using CyviVia.ManagementSuite.WinConsole;
@@ -692,7 +693,7 @@ namespace CyviVia.ManagementSuite.FileReplUI
 			DialogResult pauseDr = DialogResult.None;
 			DialogResult multipleStartDr = DialogResult.None;
 
-			foreach(JobNode node in wargs.Nodes)
+			foreach(JobNode node in wargs.Nodes.OfType<JobNode>())
 			{
 				System.Collections.Generic.Dictionary<int, bool> targs;
 
