@@ -153,10 +153,10 @@ namespace CyviVia.ManagementSuite.FileReplUI
             buttonCheckAll.Enabled = enableAllRemove;
             buttonUncheckAll.Enabled = enableAllRemove;
 
-            // The duration radio buttons are derived from the spinner value. A value of 0 means
-            // run until finish. Because both server radio buttons call this method, switching
-            // server mode also resets the duration choice to match the spinner.
-            bool bHaltAfterInterval = numericUpDownTimeFrame.Value != 0;
+            // The duration radio buttons are derived from the spinner value until one is chosen,
+            // when the form loads. A value of 0 means run until finish. Both server radio buttons
+            // call this method too, so once chosen the duration choice is kept as it is.
+            bool bHaltAfterInterval = radioButtonEndAfter.Checked || (!radioButtonRunUntilFinish.Checked && numericUpDownTimeFrame.Value != 0);
             radioButtonEndAfter.Checked = bHaltAfterInterval;
             radioButtonRunUntilFinish.Checked = !bHaltAfterInterval;
         }
