@@ -181,9 +181,10 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
 				mutex.ReleaseMutex();
              }
-			// Completion is reported before the slot is released.
-			item.Pool.ProcessingComplete(item.Query);
+			// The slot is released before completion is reported, so the waiting caller closes
+			// the semaphore only after every worker has released it.
             item.Pool.ReleaseSemaphore();
+			item.Pool.ProcessingComplete(item.Query);
 		}
 		#endregion
 
