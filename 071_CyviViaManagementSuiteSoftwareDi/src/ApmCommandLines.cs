@@ -110,14 +110,22 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 			if (0 == taskId )
 				throw new ArgumentException();
 
+			Sql sqlDelete = Sql.CmdLineDeleteAll;
+
+			if (DelegatedTask.IsDelegatedTask(taskId))
+			{
+				// taskId itself is replaced, so the delegated id is the one bound to the query.
+				taskId = DelegatedTask.TaskIdToDelegatedTaskId(taskId);
+				sqlDelete = Sql.DelegatedCmdLineDeleteAll;
+			}
+
 			DatabaseProvider provider = new DatabaseProvider(connectionString);
 			string sql;
 			object [] parms = null;
 			using (CyviViaDatabase ldDatabase = provider.Database)
 			{
-				// Removes every stored version for the id exactly as given, using the regular
-				// CmdLineDeleteAll statement.
-				sql = string.Format(SqlLibrary.Get(ldDatabase, Sql.CmdLineDeleteAll));
+				// Removes every stored version for the id.
+				sql = string.Format(SqlLibrary.Get(ldDatabase, sqlDelete));
 				parms = new object [1] {(int) taskId};
 				
 				ldDatabase.ExecuteNonQueryP(sql, parms);

@@ -909,6 +909,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 		public static string DelegatedCmdLineSelectAll =
 			"select DelegatedApmCmds_Idn ApmCommandLines_Idn, version, cmdLine from DelegatedApmCmds where DelegatedTask_IDN = ?";
 
+		/// <summary>
+		/// Delete all command lines for a specific task from the DelegatedApmCmds table.
+		/// Parameters are ( DelegatedTask_IDN ).
+		/// </summary>
+		public static string DelegatedCmdLineDeleteAll =
+			"delete from DelegatedApmCmds where DelegatedTask_IDN = ?";
+
 		#endregion
 
 		#region Connection Manager

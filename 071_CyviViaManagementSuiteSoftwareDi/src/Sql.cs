@@ -209,5 +209,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 		/// unchanged.
 		/// </summary>
 		LostApmLDAPStatus,
+
+		DelegatedCmdLineDeleteAll,
 	}
 }
