@@ -137,6 +137,51 @@ namespace Tests.FileReplUI
                 main.Close();
             }
         }
+
+        [Fact]
+        public void ReplicateNowOnAJobSelectedWithAFolderSendsTheJobsReplicatorItsCommand()
+        {
+            Rows();
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.ContentReplication, CannedRights.View, CannedRights.Edit));
+            main.Show();
+            Timer ok = Answer(DialogResult.OK);
+            try
+            {
+                Form tool = (Form)main.OpenTool("CyviVia.ManagementSuite.FileReplUI.FileReplForm");
+                TreeListControl control = ConsoleSession.Find<TreeListControl>(tool);
+                control.TreeView.SelectedNode = Child(control, "All jobs");
+                WinConsoleListView list = ConsoleSession.Find<WinConsoleListView>(tool);
+                TreeListNode job = ((WinConsoleListViewItem)list.Items.Cast<ListViewItem>().Single(i => i.Text == @"\\vm\ldlogon\src-" + _tag)).TreeNode;
+                // The selection holds the job and a folder that is no job.
+                WinConsoleContextMenu menu = WinConsoleContextMenu.Create(new TreeListNodeCollection(job, Child(control, "Past jobs")), null);
+                Assert.True(menu.Execute("@Replicate Now"));
+                Assert.Equal("rep-" + _tag + " AgentControl /replicate /replicationbehavior=default /sources=\"" + _source + "\" /targets=\"" + _server + "\"", ShutdownRebootForm.LastCommand);
+                tool.Close();
+            }
+            finally
+            {
+                ok.Dispose();
+                main.Close();
+            }
+        }
+
+        [Fact]
+        public void RunUntilFinishStaysChosenWhenTheMaintenanceWindowSwitchesBetweenSelectedAndAllServers()
+        {
+            SinglePolicyEntryScheduleNode node = new SinglePolicyEntryScheduleNode(new LocalSchedulerMaintenanceSettings(),
+                () => new System.Collections.Generic.List<IndividualPreferredServerNode>(), "Schedule_1");
+            using (MaintenanceWindow window = new MaintenanceWindow(node))
+            {
+                window.Show();
+                Named<NumericUpDown>(window, "numericUpDownTimeFrame").Value = 2;
+                Named<RadioButton>(window, "radioButtonRunUntilFinish").Checked = true;
+                Named<RadioButton>(window, "radioButtonSelectedServers").Checked = true;
+                Named<RadioButton>(window, "radioButtonAllServers").Checked = true;
+                Assert.True(Named<RadioButton>(window, "radioButtonRunUntilFinish").Checked);
+                Assert.False(Named<RadioButton>(window, "radioButtonEndAfter").Checked);
+            }
+        }
+
             [Fact]
         public void AReplicateTaskForAPreferredServerRunsTheScannerWithItsTargetsOnItsReplicator()
         {
