@@ -99,6 +99,18 @@ namespace Tests.SoftwareDistributionData
             Assert.Throws<ArgumentException>(() => store.CommitCmdLines(DB.ConnectionString, task, new ApmCommandLines()));
         }
 
+        [Fact]
+        public void DeletingTheCommandLinesOfADelegatedTaskRemovesItsStoredLines()
+        {
+            DelegatedTask delegated = DelegatedTask.Insert(DB.ConnectionString, Unique("ROLLUP"), 6, "admin", "deploy", "", false);
+            int delegatedTaskId = DelegatedTask.DelegatedTaskIdToTaskId(delegated.Id);
+            ApmCommandLines store = new ApmCommandLines();
+            store.CommitCmdLines(DB.ConnectionString, delegatedTaskId, Lines("rollup /s", "rollup /s /v9"));
+            store.DeleteCmdLines(DB.ConnectionString, delegatedTaskId);
+            Assert.Equal(0, DB.db.ExecuteScalarP("SELECT COUNT(*) FROM DelegatedApmCmds WHERE DelegatedTask_Idn = ?", delegated.Id));
+            Assert.Null(store.GetCommandLines(DB.ConnectionString, delegatedTaskId));
+        }
+
         public class LinesAndNote { public XmlCommandLines Lines; public string Note; }
 
         [Fact]
