@@ -163,5 +163,16 @@ namespace Tests.AthenaAndroidDataTypes
             Assert.NotNull(DeviceServices.Mail("Device Data Missing -> RecordPolicyStatus() Exception", since));
             Assert.NotNull(DeviceServices.EventEntry("RecordPolicyStatus() Exception : Device Data Missing", since));
         }
+
+        [Fact]
+        public void Error_mail_goes_from_the_service_address_to_the_notify_address()
+        {
+            DateTime since = DateTime.UtcNow;
+            Record("RecordAppList", new AppListSample[0]);
+            string mail = DeviceServices.Mail("Device Data Missing -> RecordAppList() Exception", since);
+            Assert.NotNull(mail);
+            Assert.Contains("X-Envelope-From: <services@notifications.example>", mail);
+            Assert.Contains("X-Envelope-To: <athena-admin@localhost>", mail);
+        }
     }
 }

@@ -613,7 +613,7 @@ namespace LDAndroidWebService
                 if (ConfigurationManager.AppSettings["EmailNotify"] != "") {
                     System.Net.Mail.MailAddress toAddress = new System.Net.Mail.MailAddress(ConfigurationManager.AppSettings["EmailNotify"]);
                     System.Net.Mail.MailAddress fromAddress = new System.Net.Mail.MailAddress("services@notifications.example");
-                    System.Net.Mail.MailMessage mailMsg = new System.Net.Mail.MailMessage(toAddress, fromAddress);
+                    System.Net.Mail.MailMessage mailMsg = new System.Net.Mail.MailMessage(fromAddress, toAddress);
                     mailMsg.Subject = "Athena Error";
                     string emailBody = "<strong>Athena Error</strong><br>" + msg + " -> " + element + "<p><strong>Device</strong><br>" + device;
                     System.Net.Mail.AlternateView a1 = System.Net.Mail.AlternateView.CreateAlternateViewFromString(emailBody, null, "text/html");
