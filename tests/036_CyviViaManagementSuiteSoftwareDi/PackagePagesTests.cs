@@ -294,5 +294,26 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(new[] { "Probe App", "True", @"Tools\Probe" }, shown);
             Assert.Empty(outside);
         }
+
+        /// <summary>The texts of the list's first row.</summary>
+        private static string[] FirstRow(ListView list)
+        {
+            return list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
+        }
+
+        [Fact]
+        public void AShortcutRowUpdatedWithAChangedShortcutShowsItsNameAndPath()
+        {
+            using (ListView list = new ListView())
+            using (LaunchPadShortcutForm changed = new LaunchPadShortcutForm { DisplayName = "Probe tool", ApplicationPath = @"C:\Tools\probe2.exe" })
+            {
+                IShortcutListView view = ShortcutListViewAdapter.GetInstance(list);
+                view.AddShortcut("Probe", @"C:\Tools\probe.exe", null);
+                list.Items[0].Selected = true;
+                view.UpdateSelectedShortcut(changed);
+                Assert.Equal(new[] { "Probe tool", @"C:\Tools\probe2.exe" }, FirstRow(list));
+                Assert.Same(changed, list.Items[0].Tag);
+            }
+        }
     }
 }

@@ -51,14 +51,14 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 
         /// <summary>
         /// Works on the first selected item, so at least one item must be selected (see
-        /// ItemsSelected). It stores business in the Tag and empties the row text; SubItems[0] is
-        /// the row's own text, so the path subitem is left as it was.
+        /// ItemsSelected). It stores business (a shortcut form, as the mediator lists) in the Tag and
+        /// shows its display name and application path in the row, as AddShortcut does.
         /// </summary>
         public void UpdateSelectedShortcut(object business)
         {
             ListViewItem item = _view.SelectedItems[0];
-            item.Text = string.Empty;
-            item.SubItems[0].Text = string.Empty;
+            item.Text = ((ILaunchPadShortcutForm)business).DisplayName;
+            item.SubItems[1].Text = ((ILaunchPadShortcutForm)business).ApplicationPath;
             item.Tag = business;
         }
 
