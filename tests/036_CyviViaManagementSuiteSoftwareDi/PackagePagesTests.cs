@@ -301,6 +301,37 @@ namespace Tests.SoftwareDistributionTools
             return list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
         }
 
+        /// <summary>Fills the next shortcut dialog shown with that name and path and closes it with OK.</summary>
+        private static void WhenShortcutAsked(string name, string path)
+        {
+            ConsoleSession.WhenShown("LaunchPadShortcutForm", form =>
+            {
+                LaunchPadShortcutForm shortcut = (LaunchPadShortcutForm)form;
+                shortcut.DisplayName = name;
+                shortcut.ApplicationPath = path;
+                ((Button)form.AcceptButton).PerformClick();
+            });
+        }
+
+        [Fact]
+        public void TheShortcutsPanelsEditButtonPutsTheDialogsShortcutInTheSelectedRow()
+        {
+            using (Form host = new Form())
+            {
+                LaunchPadShortcutsPanel panel = new LaunchPadShortcutsPanel { Dock = DockStyle.Fill };
+                host.Controls.Add(panel);
+                host.Show();
+                ListView list = Find<ListView>(panel, "_shortcutsListView");
+                WhenShortcutAsked("Probe", @"C:\Tools\probe.exe");
+                Find<Button>(panel, "_addButton").PerformClick();
+                list.Items[0].Selected = true;
+                Application.DoEvents();
+                WhenShortcutAsked("Probe tool", @"C:\Tools\probe2.exe");
+                Find<Button>(panel, "_editButton").PerformClick();
+                Assert.Equal(new[] { "Probe tool", @"C:\Tools\probe2.exe" }, FirstRow(list));
+            }
+        }
+
         [Fact]
         public void AShortcutRowUpdatedWithAChangedShortcutShowsItsNameAndPath()
         {

@@ -63,6 +63,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 			resources.ApplyResources(this._editButton, "_editButton");
 			this._editButton.Name = "_editButton";
 			this._editButton.UseVisualStyleBackColor = true;
+			this._editButton.Click += new System.EventHandler(this._editButton_Click);
 			// 
 			// _deleteButton
 			// 
@@ -123,6 +124,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 			// Forwards only the number of selected rows, which may be zero, and not the items
 			// themselves.
 			_mediator.ShortcutSelectionItemCountChanged(_shortcutsListView.SelectedItems.Count);
+		}
+
+		private void _editButton_Click(object sender, System.EventArgs e)
+		{
+			// The edit button is enabled for exactly one selected row.
+			_mediator.EditShortcut(_shortcutsListView.SelectedItems[0].Tag);
 		}
 
 		private void _deleteButton_Click(object sender, System.EventArgs e)

@@ -1,7 +1,8 @@
 /*
  * Carries out the shortcut panel's actions: Add asks for a shortcut in a form from the factory and
- * lists it (the form's values ride in the row), the selection count enables edit (one row) and
- * delete (any rows), and DeleteShortcut removes a row.
+ * lists it (the form's values ride in the row), EditShortcut asks in such a form again and puts it in
+ * the selected row, the selection count enables edit (one row) and delete (any rows), and
+ * DeleteShortcut removes a row.
  */
 using System.Windows.Forms;
 
@@ -29,6 +30,13 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 			ILaunchPadShortcutForm form = _formFactory.Create(null);
 			if (form.ShowDialog(_panel as IWin32Window) == DialogResult.OK)
 				_panel.ShortcutsListView.AddShortcut(form.DisplayName, form.ApplicationPath, form);
+		}
+
+		public void EditShortcut(object business)
+		{
+			ILaunchPadShortcutForm form = _formFactory.Create(business);
+			if (form.ShowDialog(_panel as IWin32Window) == DialogResult.OK)
+				_panel.ShortcutsListView.UpdateSelectedShortcut(form);
 		}
 
 		public void ShortcutSelectionItemCountChanged(int count)
