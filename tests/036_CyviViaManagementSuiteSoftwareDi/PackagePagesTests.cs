@@ -335,9 +335,12 @@ namespace Tests.SoftwareDistributionTools
         [Fact]
         public void AShortcutRowUpdatedWithAChangedShortcutShowsItsNameAndPath()
         {
-            using (ListView list = new ListView())
+            using (Form host = new Form())
             using (LaunchPadShortcutForm changed = new LaunchPadShortcutForm { DisplayName = "Probe tool", ApplicationPath = @"C:\Tools\probe2.exe" })
             {
+                ListView list = new ListView();
+                host.Controls.Add(list);
+                host.Show();
                 IShortcutListView view = ShortcutListViewAdapter.GetInstance(list);
                 view.AddShortcut("Probe", @"C:\Tools\probe.exe", null);
                 list.Items[0].Selected = true;
