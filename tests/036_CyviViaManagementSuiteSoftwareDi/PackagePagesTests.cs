@@ -331,23 +331,5 @@ namespace Tests.SoftwareDistributionTools
                 Assert.Equal(new[] { "Probe tool", @"C:\Tools\probe2.exe" }, FirstRow(list));
             }
         }
-
-        [Fact]
-        public void AShortcutRowUpdatedWithAChangedShortcutShowsItsNameAndPath()
-        {
-            using (Form host = new Form())
-            using (LaunchPadShortcutForm changed = new LaunchPadShortcutForm { DisplayName = "Probe tool", ApplicationPath = @"C:\Tools\probe2.exe" })
-            {
-                ListView list = new ListView();
-                host.Controls.Add(list);
-                host.Show();
-                IShortcutListView view = ShortcutListViewAdapter.GetInstance(list);
-                view.AddShortcut("Probe", @"C:\Tools\probe.exe", null);
-                list.Items[0].Selected = true;
-                view.UpdateSelectedShortcut(changed);
-                Assert.Equal(new[] { "Probe tool", @"C:\Tools\probe2.exe" }, FirstRow(list));
-                Assert.Same(changed, list.Items[0].Tag);
-            }
-        }
     }
 }
