@@ -91,7 +91,7 @@ namespace Tests.ManagementSuiteData
             string config = Unique("script");
             int exe = DB.db.ExecuteInsertP("LD_SCHEDULE_EXE", new[] { "EXE_NAME" }, "Custom Job");
             int cfg = DB.db.ExecuteInsertP("LD_TASK_CONFIG", new[] { "LD_SCHEDULE_EXE_IDN", "CFG_NAME" }, exe, config);
-            DB.db.ExecuteNonQueryP("INSERT INTO Script (FileName, ScriptType) VALUES (?, ?)", config, 3);
+            DB.db.ExecuteNonQueryP("INSERT INTO Script (FileName, ScriptType, ConsoleUser_Idn) VALUES (?, ?, ?)", config, 3, owner);
             ERootTasksGroup root = (ERootTasksGroup)ECustomGroup.GetRoot(GroupMemberType.TaskUser, owner);
             ETaskUserGroup folder = (ETaskUserGroup)root.NewGroup(Unique("folder"));
 
