@@ -468,7 +468,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 		{
 			string sql = SqlLibrary.Get(DB.db, Sql.FindGroupByName);
 			int retVal;
-			retVal = CyviVia.ManagementSuite.Data.DB.db.ExecuteScalarP(sql, 0, name, parentId);
+			retVal = CyviVia.ManagementSuite.Data.DB.db.ExecuteScalarP(sql, 0, name, parentId, parentId);
 			return retVal;
 		}
 

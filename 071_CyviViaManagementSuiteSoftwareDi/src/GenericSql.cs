@@ -14,11 +14,11 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
 
 		/// <summary>
 		/// A sql statement to find the group with a specified name
-		/// and a specifed parentgroup id (null if it has no parent).  
+		/// and a specifed parentgroup id (0 if it has no parent, so that NULL is taken into account).  
 		/// </summary>
 		public static string FindGroupByName =
 			"SELECT CustomGroup_Idn FROM " +
-			"CustomGroup WHERE Name = ? AND ParentCustomGroup_Idn = ?";
+			"CustomGroup WHERE Name = ? AND (ParentCustomGroup_Idn = ? OR (? = 0 AND ParentCustomGroup_Idn IS NULL))";
 
 		/// <summary>
 		/// A sql statement to find the group with a specified name,

@@ -166,6 +166,7 @@ namespace Tests.SoftwareDistributionData
             DB.db.ExecuteInsertP("CustomGroupPackage", new[] { "CustomGroup_Idn", "Member_Idn" }, new object[] { netId, -NewComputer() });
 
             Assert.Equal(toolsId, CustomGroup.GetGroupIdnFromName(DB.ConnectionString, "Tools", rootId));
+            Assert.Equal(new[] { rootId, toolsId }, new[] { root.FindGroup(root.Name, 0), root.FindGroup("Tools", rootId) });
             Assert.Equal(new ArrayList { toolsId }, new CustomGroup(DB.ConnectionString) { Type = (int)GroupMemberType.Package, UserId = owner, ParentId = rootId }.ChildGroups());
             CustomGroup loaded = new CustomGroup(DB.ConnectionString, owner, netId);
             Assert.True(loaded.Load());
