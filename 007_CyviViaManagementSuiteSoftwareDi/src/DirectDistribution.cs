@@ -92,8 +92,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 
         public static TaskSummary[] GetAllTasks( int consoleUserIdn, int viewingUserId, string exeName, Task.ScriptType scriptType )
         {
-            // The console user's id and the filters go to the table query. The viewing user's id
-            // is used only for the access filter.
+            // The console user's id and the filters go to the table method, whose all-tasks query
+            // binds only the filters. The viewing user's id is used only for the access filter.
             return SummariesFromETasks( TaskSummaryTable.GetAllTasks( consoleUserIdn, exeName, scriptType ), viewingUserId );
         }
 

@@ -84,12 +84,8 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Data
         public static List<ETask> GetAllTasks(int consoleUserIdn, String exeName, Task.ScriptType scriptType)
         {
             ArrayList parameters = null;
-            // The console user id is bound only when no exe name is given. With a name, the exe
-            // name is the only parameter.
-            if (String.IsNullOrEmpty(exeName))
-            {
-                parameters = AddParameter(parameters, consoleUserIdn.ToString());
-            }
+            // The all-tasks clause has no user placeholder, so the console user id is not bound;
+            // only the filters add parameters.
             return GetTaskSummaries(Sql.AllTaskSummaryClause,
                 exeName, scriptType, parameters);
         }

@@ -62,6 +62,9 @@ namespace Tests.SoftwareDistributionData
             Assert.Equal(STATUS.STATUS_PENDING, tasks.FindTask(task).taskStatus);
             Assert.Equal(new[] { task }, TaskSummaryTable.GetUserTasks(owner, ScheduleExe.SoftwareDistributionExeName, CyviVia.ManagementSuite.Database.Tasks.Task.ScriptType.UNSET).Select(t => t.ID));
             Assert.Empty(TaskSummaryTable.GetUserTasks(owner, "Agent Configuration", CyviVia.ManagementSuite.Database.Tasks.Task.ScriptType.UNSET));
+            DB.db.ExecuteNonQueryP("INSERT INTO Script (FileName, ScriptType, ConsoleUser_Idn) SELECT CFG_NAME, ?, ? FROM LD_TASK_CONFIG WHERE LD_TASK_CONFIG_IDN = ?", -1, 1, owner, configuration);
+            Assert.Contains(task, TaskSummaryTable.GetAllTasks(owner, "", CyviVia.ManagementSuite.Database.Tasks.Task.ScriptType.SCRIPTTYPE_OSD).Select(t => t.ID));
+            DB.db.ExecuteNonQueryP("DELETE FROM Script WHERE ConsoleUser_Idn = ?", owner);
 
             tasks.DeleteTask(task);
             Assert.Throws<CyviVia.ManagementSuite.SoftwareDistribution.Data.TaskNotFoundException>(() => tasks.FindTask(task));
