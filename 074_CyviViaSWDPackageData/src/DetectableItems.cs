@@ -42,15 +42,26 @@ namespace CyviVia.SWD.Package.Data
 		public void Set (Hashtable[] items)
 		{
 			// Clearing first makes Set replace the stored items; a null array leaves the package
-			// with none.
-			Clear ();
-
-			if (items == null)
-				return;
-
-			for (uint i = 0; i < items.Length; i++)
+			// with none. The clear and the inserts share one transaction, so an item that fails
+			// leaves the stored items as they were.
+			try
 			{
-				InsertItem (_database, items[i], _packageId, i);
+				_database.BeginTransaction ();
+				Clear ();
+
+				if (items != null)
+				{
+					for (uint i = 0; i < items.Length; i++)
+					{
+						InsertItem (_database, items[i], _packageId, i);
+					}
+				}
+				_database.CommitTransaction ();
+			}
+			catch (Exception)
+			{
+				_database.RollbackTransaction ();
+				throw;
 			}
 		}
 

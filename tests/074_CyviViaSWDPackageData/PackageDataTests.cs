@@ -77,6 +77,20 @@ namespace Tests.SWDPackageData
         }
 
         [Fact]
+        public void DetectionItemsStayAsTheyWereWhenANewItemIsRefused()
+        {
+            EPackage package = NewPackage(NewOwner(), Unique("detect"), "/srv/packages/" + Unique("detect") + ".msi");
+            package.DetectableItems = new[] { new Hashtable { { "File", "app.exe" } } };
+            package.SaveToDB();
+            DetectableItems items = new DetectableItems(DB.ConnectionString, package.ID);
+
+            Assert.Throws<HashtableEmptyException>(() => items.Set(new[] { new Hashtable { { "File", "new.exe" } }, new Hashtable() }));
+
+            Assert.Equal("app.exe", Assert.Single(items.GetHashTables())["File"]);
+            package.DeleteFromDB();
+        }
+
+        [Fact]
         public void APackageSavedAgainKeepsItsConflictsAndReturnCodeTemplate()
         {
             int owner = NewOwner();
