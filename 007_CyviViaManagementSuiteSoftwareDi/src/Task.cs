@@ -594,12 +594,12 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
 		{
 			int oldOwnerId = _eTask.consoleuserid;
 
-			if (this.OwnerId	!= _eTask.consoleuserid && this.OwnerId != 0)
+			if (this.OwnerId	!= _taskTable.ConsoleUserIdn && this.OwnerId != 0)
 			{
 				this.UserGroupId = 0;
 			}
 
-			this.OwnerId = _eTask.consoleuserid;
+			this.OwnerId = _taskTable.ConsoleUserIdn;
 
 			if (oldOwnerId != _eTask.consoleuserid)
 			{

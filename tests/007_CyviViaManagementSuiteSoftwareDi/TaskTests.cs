@@ -135,5 +135,16 @@ namespace Tests.SoftwareDistributionBusiness
 
             Assert.Equal(new int[0], TaskAllowedMachines.GetAllowedMachinesList(DB.ConnectionString, task));
         }
+
+        [Fact]
+        public void UpdatingTheOwnerGivesTheTaskToTheUserWorkingOnIt()
+        {
+            int owner = Tools.NewOwner(), user = Tools.NewOwner();
+            int task = Tests.SoftwareDistributionTools.SoftwareDistributionToolsTests.NewTask(owner);
+
+            new Task(task, DB.ConnectionString, user).UpdateOwner();
+
+            Assert.Equal(user, DB.db.ExecuteScalarP("SELECT CONSOLEUSER_IDN FROM LD_TASK WHERE LD_TASK_IDN = ?", task));
+        }
     }
 }
