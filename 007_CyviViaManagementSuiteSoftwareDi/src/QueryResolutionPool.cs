@@ -172,15 +172,28 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
             // Blocks until a slot is free, so at most MaxResolutions queries resolve at once while
             // the other workers wait here.
             item.Pool.WaitForSemaphore();
-            DatabaseProvider dp = new DatabaseProvider(item.ConnectionString);			
-			using(CyviViaDatabase database = dp.Database)
+			// A failure, such as a database that cannot be opened, is logged as the resolver logs
+			// its own, so the mutex and the slot are still released and completion is reported.
+			try
 			{
-				Mutex mutex = item.Query.Lock();
-
-				item.Pool.ResolveQuery(database, item.Table, item.Query);
-
-				mutex.ReleaseMutex();
-             }
+				DatabaseProvider dp = new DatabaseProvider(item.ConnectionString);
+				using(CyviViaDatabase database = dp.Database)
+				{
+					Mutex mutex = item.Query.Lock();
+					try
+					{
+						item.Pool.ResolveQuery(database, item.Table, item.Query);
+					}
+					finally
+					{
+						mutex.ReleaseMutex();
+					}
+				}
+			}
+			catch(Exception ex)
+			{
+				CyviVia.ManagementSuite.Diagnostics.RollingLog.Log(System.Diagnostics.Process.GetCurrentProcess().Id.ToString()+", Exception resolving query: "+ex.ToString());
+			}
 			// The slot is released before completion is reported, so the waiting caller closes
 			// the semaphore only after every worker has released it.
             item.Pool.ReleaseSemaphore();

@@ -146,5 +146,15 @@ namespace Tests.SoftwareDistributionBusiness
 
             Assert.Equal(user, DB.db.ExecuteScalarP("SELECT CONSOLEUSER_IDN FROM LD_TASK WHERE LD_TASK_IDN = ?", task));
         }
+
+        [Fact]
+        public void AQueryPoolWhoseDatabaseCannotBeOpenedStillFinishes()
+        {
+            TaskQuery query = new TaskQuery(Tools.Unique("query"), GlobalQueryTypes.QUERY_DATABASE, 1);
+            QueryResolutionPool pool = new QueryResolutionPool(new ScheduledQueryResolution(), new[] { query },
+                new CyviVia.ManagementSuite.SoftwareDistribution.Data.ScheduledQueriesTempTable(DB.ConnectionString), "", 1);
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => pool.ResolveQueries()).Wait(TimeSpan.FromSeconds(60)));
+        }
     }
 }
