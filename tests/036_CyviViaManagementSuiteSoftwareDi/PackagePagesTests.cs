@@ -78,6 +78,28 @@ namespace Tests.SoftwareDistributionTools
             Assert.Equal(new[] { other.Name }, dependedOn);
         }
 
+        [Fact]
+        public void AnMsiPackageSetToUninstallBeforeItsDirectRunIsCheckedIsSavedWithTheUninstallSwitch()
+        {
+            FormMain main = ConsoleSession.SignIn(UmData.Definition(CannedPermissions.DistributionPackages, CannedRights.View, CannedRights.Edit));
+            var seen = new System.Collections.Generic.List<string>();
+            FormMain.GetTool("PackageManagerForm", false, true).Dispose();
+            PackagePanelManager manager = SaveMsiPackage(main.User.ID, Tools.BuildMsi(Tools.NewFolder(), Guid.NewGuid().ToString().ToUpper()), Tools.Unique("msi"), seen, sheet =>
+            {
+                InstallOptions options = Page<InstallOptions>(sheet);
+                CheckBox direct = Find<CheckBox>(options, "runMSIDirectlyCheckBox");
+                // Clicked as a user does: the box unchecks itself, uninstall is chosen, then the box is checked again.
+                System.Reflection.MethodInfo click = typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                click.Invoke(direct, new object[] { EventArgs.Empty });
+                Find<RadioButton>(options, "uninstallRadioButton").PerformClick();
+                click.Invoke(direct, new object[] { EventArgs.Empty });
+            });
+            Assert.True(seen.Count == 0, string.Join("|", seen));
+            Package stored = new Package(DB.ConnectionString, manager.Id);
+            Assert.Equal("/x /passive /norestart", stored.CommandLine);
+            Assert.False(stored.Install);
+        }
+
         /// <summary>
         /// The files the primary-file browser of the sheet's information page lists in that folder (as Go lists the typed
         /// folder); the primary file's path is then typed back.

@@ -528,7 +528,7 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 					}
 
 					// Parses the loaded command line into the option controls; with an empty line
-					// it first writes the default "/i /passive /norestart".
+					// it first writes the default "/i /passive /norestart" (/x when uninstall is chosen).
 					if (runMSIDirectlyCheckBox.Checked)
 					{
 						LoadMSIOptionsToUI();
@@ -604,15 +604,16 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.WinUI.PackageManager.Pack
 		}
 
 		/// <summary>
-		/// Writes the default direct-run command and checks the matching buttons; the UI level
-		/// panel is disabled because /passive is a display option, not a UI level.
+		/// Writes the default direct-run command, with /x when uninstall is chosen, and checks the
+		/// matching buttons; the UI level panel is disabled because /passive is a display option,
+		/// not a UI level.
 		/// </summary>
 		private void AddDefaultCmd()
 		{
 			unattendedModeRBtn.Checked = true;
 			noRestartRBtn.Checked = true;
 			UILevelPanel.Enabled = false;
-			cmdLineTextBox.Text = "/i /passive /norestart";
+			cmdLineTextBox.Text = (uninstallRadioButton.Checked ? "/x" : "/i") + " /passive /norestart";
 		}
 
 		/// <summary>
