@@ -12,6 +12,7 @@ using Mobile.Public.Configurations;
 using Mobile.Public.Configurations.VPN;
 using Mobile.Public.Profiles;
 using Mobile.WinUI;
+using Mobile.WinUI.Commands;
 using Mobile.WinUI.Framework;
 using Mobile.WinUI.Policies;
 using Mobile.WinUI.Settings;
@@ -162,6 +163,19 @@ namespace Tests.MobileWinUIPart
                 Assert.True(new PolicyDeletion(services).DeletePolicies(new[] { 3, 4 }));
             }
             Assert.Equal(new[] { 3, 4 }, deleted.OrderBy(i => i));
+        }
+
+        [Fact]
+        public void ADiscoveryCommandsRowShowsWhenItFinishedInAColumnOfTheList()
+        {
+            var columns = new List<string>();
+            GetDevicesListNode.AddDefaultColumns((key, width) => columns.Add(key));
+            DateTime finished = new DateTime(2024, 5, 6, 7, 8, 9);
+            var node = new GetDevicesListNode(new GetDevicesUIData { CommonData = new CommandUIData { DateCommandCreated = finished.AddMinutes(-5), DateCommandFinished = finished, CommandOwner = "admin" }, NumberDevicesDiscovered = 3 });
+            node.Initialize(Stand<IMobileServices>.Of((name, args) => name == "GetLocalizedDateTime" ? ((DateTime)args[0]).ToString("s") : name == "GetLocalizedString" ? args[0] : null));
+            var shown = new List<string>();
+            node.GetColumnData((key, data) => { if (columns.Contains(key)) shown.Add(data); });
+            Assert.Contains("2024-05-06T07:08:09", shown);
         }
 
         [Fact]

@@ -90,6 +90,7 @@ namespace Mobile.WinUI.Commands
             String[] columnsToAdd = 
             {
                 "Column_DateCreated",
+                "Column_DateFinished",
                 "Column_Status",
                 "Column_ServerType",
                 "Column_NumberDevicesDiscovered",
