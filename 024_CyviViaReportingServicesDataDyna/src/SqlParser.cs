@@ -178,14 +178,22 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 			return selects;
 		}
 
+		// An existing WHERE condition: it ends before a clause keyword such as ORDER BY, before a
+		// ")" it did not open, before ";" or at the end, outside brackets and quoted strings.
+		private const string conditionPattern = @"(?<condition>(?:'[^']*'|\((?<open>)|\)(?<-open>)|[^'()])*?)(?(open)(?!))(?=\s+(?:GROUP\s+BY|HAVING|ORDER\s+BY|UNION|INTERSECT|EXCEPT|MINUS|LIMIT|OFFSET|FETCH|FOR|OPTION)\b|\)|;|$)";
+
 		private static string AddScopeWhereClause(string scopeIds, string sql)
 		{
 			string tableAlias = GetTableAlias("SCOPECOMPUTER", sql);
 
-			// With alias SCOPECOMPUTER and ids "3,5", "WHERE X=1" becomes "WHERE
-			// SCOPECOMPUTER.SCOPE_IDN IN (3,5) AND X=1"; string.Replace rewrites every "WHERE " in
-			// the statement.
+			// With alias SCOPECOMPUTER and ids "3,5", "WHERE X=1 OR Y=2" becomes "WHERE
+			// SCOPECOMPUTER.SCOPE_IDN IN (3,5) AND (X=1 OR Y=2)"; string.Replace rewrites every
+			// "WHERE " in the statement.
 			string scopeWhereClause = string.Format("WHERE {0}.SCOPE_IDN IN ({1}) AND ", tableAlias, scopeIds);
+
+			// The existing condition is bracketed first, so that an OR in it stays under the scope
+			// filter.
+			sql = Regex.Replace(sql, "WHERE " + conditionPattern, "WHERE (${condition})");
 
 			// assume that any query will have a WHERE clause
 			string newSql = sql.Replace("WHERE ", scopeWhereClause);

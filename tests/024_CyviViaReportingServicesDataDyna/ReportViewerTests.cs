@@ -176,6 +176,18 @@ namespace Tests.ReportingServicesDataDynamics
         }
 
         [Fact]
+        public void AReportWhoseConditionHasAnOrExportsOnlyTheRowsOfItsScope()
+        {
+            string layout = TempFile(".rdlx"), xml = TempFile(".xml");
+            Host("sql=SELECT C.DEVICENAME, C.TYPE FROM COMPUTER C WHERE C.DEVICENAME = '" + _prefix + "-A' OR C.DEVICENAME = '" + _prefix + "-B' ORDER BY C.DEVICENAME",
+                "name=Either device", "save=" + layout, "export=" + TempFile(".xml"));
+
+            Host("layout=" + layout, "name=Either device", "scope=" + _scope, "export=" + xml);
+
+            Assert.Equal(new[] { new[] { _prefix + "-A", "Workstation" } }, ExportedRows(xml));
+        }
+
+        [Fact]
         public void AScopeListHoldingTheAllComputersScopeExportsEveryRow()
         {
             string layout = SaveLayout(Generate("All devices"));
