@@ -65,14 +65,16 @@ namespace Mobile.MDMSecureClient
             RegistryKey localKey = Registry.LocalMachine;
             // The key is opened read-only. Only the CoreServer string value under it is used.
             RegistryKey subKey = localKey.OpenSubKey(@"SOFTWARE\Intel\CyviVia\LDWM");  // 32Bit, regardless of 32 or 64 bit OS
+            if (null == subKey) {
+                subKey = localKey.OpenSubKey(@"SOFTWARE\Wow6432Node\Intel\CyviVia\LDWM"); // un-redirected 64 bit reg access
+            }
             if (null != subKey) {
                 // retrieve the CoreServer value
                 returnValue = (string)subKey.GetValue("CoreServer");
                 subKey.Close();
 
                 // A key that exists but has a missing or empty CoreServer value falls back to the
-                // Wow6432Node path. If the first key cannot be opened at all, the method throws at
-                // once without trying that path.
+                // Wow6432Node path, as does a first key that cannot be opened at all.
                 if (String.IsNullOrEmpty(returnValue)) {
                     subKey = localKey.OpenSubKey(@"SOFTWARE\Wow6432Node\Intel\CyviVia\LDWM"); // un-redirected 64 bit reg access
                     if (null != subKey) {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Messaging;
 using System.Net;
 using Microsoft.Win32;
@@ -120,6 +121,38 @@ namespace Tests.MDMSecureClientPart
                     command = m == null ? null : m.Body as DemandCommand;
             Assert.NotNull(command);
             Assert.Equal(new[] { "udid-" + deviceId, token, "UnManage" }, new[] { command.UDID, command.Token, command.CommandType });
+        }
+
+        [Fact]
+        public void The_core_name_is_found_under_Wow6432Node_when_only_that_key_is_there()
+        {
+            // A registry of its own, read by a domain of its own (Mono reads MONO_REGISTRY_PATH once a domain).
+            string registry = Path.Combine(Path.GetTempPath(), "wow64-" + Guid.NewGuid().ToString("N"));
+            string key = Path.Combine(registry, "LocalMachine", "software", "wow6432node", "intel", "cyvivia", "ldwm");
+            Directory.CreateDirectory(key);
+            File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"CoreServer\" type=\"string\">core64.suite.test</value></values>");
+            string before = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+            AppDomain domain = AppDomain.CreateDomain("Wow6432Node", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            try
+            {
+                domain.DoCallBack(CoreNameCaller.Read);
+                Assert.Equal("core64.suite.test", domain.GetData("core"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", before);
+                AppDomain.Unload(domain);
+                Directory.Delete(registry, true);
+            }
+        }
+
+        class CoreNameCaller : Caller
+        {
+            public static void Read()
+            {
+                AppDomain.CurrentDomain.SetData("core", new CoreNameCaller().GetCoreName());
+            }
         }
 
         [Fact]
