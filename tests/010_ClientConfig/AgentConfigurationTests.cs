@@ -264,6 +264,24 @@ namespace Tests.ClientConfig
             }
         }
 
+        [Fact]
+        public void ANumberedKeyFollowsTheSectionsHighestNumber()
+        {
+            string ini = Path.GetTempFileName();
+            File.WriteAllText(ini, "[Component Order]\r\n(WINNT)C1=Common Base Agent\r\n(WINNT)C3=Enhanced Software Distribution\r\n");
+            try
+            {
+                INIParser order = new INIParser(ini, "Component Order");
+                Assert.True(order.csWritePrivateProfileStringWithMaxKey("(WINNT)", "Watcher"));
+                Assert.Equal("Enhanced Software Distribution", order.csGetPrivateProfileString("(WINNT)C3"));
+                Assert.Equal("Watcher", order.csGetPrivateProfileString("(WINNT)C4"));
+            }
+            finally
+            {
+                File.Delete(ini);
+            }
+        }
+
         private static string Run(string file, string args)
         {
             System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo(file, args);

@@ -1252,10 +1252,9 @@ namespace ClientConfig
                     }
                     if (hasWatcher)
                     {
-                        // The key number is the current entry count plus one; for example, five
-                        // entries give (WINNT)C6.
-                        string key = string.Format("(WINNT)C{0}", (watcherSection.Count + 1));
-                        orderParser.csWritePrivateProfileString(key, "Watcher");
+                        // The key number is the highest key number plus one; for example, entries
+                        // up to (WINNT)C5 give (WINNT)C6.
+                        orderParser.csWritePrivateProfileStringWithMaxKey("(WINNT)", "Watcher");
                     }
                 }
             }
@@ -1289,9 +1288,16 @@ namespace ClientConfig
                 {
                     INIParser filesParser = new INIParser(file, "CyviVia 802.1x Support Files");
                     ArrayList filesSection = filesParser.csGetPrivateProfileSection();
-                    // The new key number is the current entry count of the section plus one; three
-                    // existing entries give FILE4.
-                    string key = string.Format("FILE{0}", (filesSection.Count + 1));
+                    // The new key number is the highest FILE number of the section plus one;
+                    // FILE1 and FILE3 give FILE4.
+                    int maxFile = 0;
+                    foreach (string entry in filesSection)
+                    {
+                        int number;
+                        if (int.TryParse(entry.Split('=')[0].ToUpper().Replace("FILE", ""), out number) && number > maxFile)
+                            maxFile = number;
+                    }
+                    string key = string.Format("FILE{0}", (maxFile + 1));
                     filesParser.csWritePrivateProfileString(key, lta8021xDataObject.PeapTrustedCertFileName);
                 }
             }

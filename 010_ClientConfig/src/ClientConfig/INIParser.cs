@@ -104,15 +104,23 @@ namespace ClientConfig
         }
 
         /// <summary>
-        /// The new key is partialKey, then C, then the section's entry count plus one: with three
-        /// entries and File, it writes FileC4. The count covers every key in the section, not only
-        /// those starting with partialKey, and an existing key with that name is overwritten.
+        /// The new key is partialKey, then C, then the highest number ending a key after a C in the
+        /// section plus one: with (WINNT)C1 and (WINNT)C3 and File, it writes FileC4. The numbers
+        /// of every key in the section count, not only of those starting with partialKey.
         /// </summary>
         public virtual bool csWritePrivateProfileStringWithMaxKey(string partialKey, string lpString)
         {
             //Read data get the max key number
             ArrayList data = this.csGetPrivateProfileSection();
-            string lpKeyName = partialKey + "C" + (data.Count+1);
+            int maxKey = 0;
+            foreach (string entry in data)
+            {
+                string key = entry.Split('=')[0];
+                int number;
+                if (int.TryParse(key.Substring(key.LastIndexOf('C') + 1), out number) && number > maxKey)
+                    maxKey = number;
+            }
+            string lpKeyName = partialKey + "C" + (maxKey+1);
             return WritePrivateProfileString(this.sectionName, lpKeyName, lpString, this.iniFileName);
         }
 
