@@ -561,8 +561,10 @@ namespace ClientConfig
 				KeyValue kv = new KeyValue();
 				using (CyviViaDatabase lan = DB.GetFresh())
 				{
-					// Create/Re-save the list of configurations
-					System.Collections.ArrayList alNames = AllConfigurationNames;
+					// Create/Re-save the list of configurations. The list is read here rather than
+					// through AllConfigurationNames, so a failed read fails the save instead of
+					// replacing the list with this name alone.
+					System.Collections.ArrayList alNames = new System.Collections.ArrayList(kv.GetStringArrayValue(lan.ConnectionString, keyValueApplicationName, "SavedSettings"));
 					// The name is added to the shared list only once, so saving an existing
 					// configuration again just overwrites its values.
 					if (!alNames.Contains(this.Name))
