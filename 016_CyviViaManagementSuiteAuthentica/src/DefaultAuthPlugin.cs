@@ -18,7 +18,7 @@ namespace CyviVia.ManagementSuite.Authentication
 {
     public class DefaultAuthPlugin : IAuthPlugin
     {
-        protected static List<PermissionDefinition> permissions;
+        protected List<PermissionDefinition> permissions;
         protected static readonly String Url = "https://{0}/mbsdkservice/msgsdk.asmx";
         private static readonly String Name = "CyviVia Default Authentication";
         protected bool authenticated = false;

@@ -64,6 +64,28 @@ namespace Tests.Authentication
         }
 
         [Fact]
+        public void TwoSignedInPluginsEachCheckTheRightsOfTheirOwnUser()
+        {
+            string other = "c016" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal(0, Ldap("ldapadd", "", string.Format("dn: cn={0},ou=People,dc=suite,dc=test\nobjectClass: user\ncn: {0}\nsn: {0}\nsAMAccountName: {0}\nuserPassword: {1}\n", other, Password)));
+            try
+            {
+                ConsoleUser reader = LDConsoleUser.Add(new ConsoleUser { Username = @"SUITE\" + other, Objectsid = UmData.NewSid(), Usertype = (int)ConsoleUserType.LocalUser });
+                LDRole.AddMember(UmData.NewRole("Report readers", UmData.Definition(CannedPermissions.Reports, CannedRights.View)), reader.Idn);
+
+                IAuthPlugin first = AuthFactory.GetAuthPlugin(FormMain.DefaultAuthenticationName, new DefaultCredential { UserName = @"SUITE\" + account, Password = Secure(Password) });
+                IAuthPlugin second = AuthFactory.GetAuthPlugin(FormMain.DefaultAuthenticationName, new DefaultCredential { UserName = @"SUITE\" + other, Password = Secure(Password) });
+
+                Assert.True(first.CheckRights(new DALSALORPermission(DALSALORRights.CustomDataFormsView)));
+                Assert.False(second.CheckRights(new DALSALORPermission(DALSALORRights.CustomDataFormsView)));
+            }
+            finally
+            {
+                Ldap("ldapdelete", "cn=" + other + ",ou=People,dc=suite,dc=test", null);
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordIsRefusedByTheDirectory()
         {
             Assert.False(FormMain.CreateFormMain().Login(@"SUITE\" + account, Secure("wrong")));
