@@ -71,6 +71,7 @@ namespace Mobile.Public
                 // Specifically skip and return empty when we get UnknownDirectoryServicesError on Entry.Parent
                 if (dsComEx.ErrorCode == -2147016656)
                 {
+                    entry.Dispose();
                     return new HashSet<string>();
                 }
 
@@ -321,6 +322,10 @@ namespace Mobile.Public
                 }
 
                 throw;
+            }
+            finally
+            {
+                entry.Dispose();
             }
         }
     }
