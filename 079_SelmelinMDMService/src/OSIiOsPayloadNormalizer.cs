@@ -829,6 +829,7 @@ namespace Selmelin.MDM.Service
             apnSettingList.Add(apnSetting);
             apnSettings.SetSearchSettings(apnSettingList);
             defaultsDataSetting.SetAPNSettingsPayload(apnSettings);
+            normalizedPayload.SetPayloadContent(defaultsDataSetting);
 
             return normalizedPayload;
         }

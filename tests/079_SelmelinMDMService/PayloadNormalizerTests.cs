@@ -29,5 +29,20 @@ namespace Tests.SelmelinMDMService079
             Assert.Equal(SolraNor.WiFiPayload.Encryption.None, none.EncryptionType);
             Assert.Throws<SolraNor.KeyNotValidInCurrentState>(() => none.Password);
         }
+
+        [Fact]
+        public void Advanced_AccessPointSettingsReachThePayloadContent()
+        {
+            var p = new Editor.AdvancedPayload();
+            p.PayloadUUID = "uuid-2"; p.PayloadIdentifier = "com.example.apn"; p.PayloadDisplayName = "Carrier";
+            p.PayloadDescription = "d"; p.PayloadOrganization = "o"; p.AccessPointName = "internet.example";
+            p.AccessPointUserName = "user"; p.AccessPointPassword = "pw"; p.ProxyServerURL = "proxy.example"; p.ProxyServerPort = 8080;
+
+            var apns = OSIiOsPayloadNormalizer.ConvertAdvanced(p).GetPayloadContent().GetAPNSettingsPayload().GetAPNSettings();
+            Assert.Single(apns);
+            Assert.Equal("internet.example", apns[0].AccessPointName);
+            Assert.Equal("user", apns[0].AccessPointUserName);
+            Assert.Equal((ushort)8080, apns[0].ProxyServerPort);
+        }
     }
 }
