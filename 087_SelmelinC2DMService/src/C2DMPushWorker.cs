@@ -313,8 +313,8 @@ namespace Selmelin.C2DMService {
 
         /// <summary>
         /// Posts one command and turns the reply into flags. Only a 503 reply sets the requeue
-        /// flag, while 503 and the quota errors set the back-off flag. Exceptions from the request
-        /// are not caught here and reach the caller.
+        /// flag, while 503 and the quota errors set the back-off flag. Exceptions from a request
+        /// that got no reply are not caught here and reach the caller.
         /// </summary>
         private bool PushMessage(C2dmCommand command, out bool bNeedsRequeue, out bool bNeedsBackOff)
         {
@@ -350,7 +350,23 @@ namespace Selmelin.C2DMService {
 
             Log(LogLevel.Debug, @"==> " + postData);
 
-            using (WebResponse response = request.GetResponse())
+            WebResponse webResponse;
+            try
+            {
+                webResponse = request.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                // A 401, 403 or 503 reply comes as a protocol error; its response is read below
+                // like any other, while a request that got no reply still reaches the caller.
+                if (ex.Response == null)
+                {
+                    throw;
+                }
+                webResponse = ex.Response;
+            }
+
+            using (WebResponse response = webResponse)
             {
                 // Check for availble or authentication returns
                 HttpStatusCode responseCode = ((HttpWebResponse)response).StatusCode;

@@ -32,8 +32,8 @@ namespace Tests.C2dmService
             return root ?? Environment.GetEnvironmentVariable("SUITE_ROOT");
         }
 
-        /// <summary>Starts the stand-in and the service, with the command on the service's queue.</summary>
-        void Start(C2dmCommand command)
+        /// <summary>Starts the stand-in (or the given server on its port) and the service, with the command on the service's queue.</summary>
+        void Start(C2dmCommand command, Action<int> server = null)
         {
             string bin = Path.Combine(Root(), "087_SelmelinC2DMService", "src", "bin", "Debug");
             Directory.CreateDirectory(dir);
@@ -46,7 +46,8 @@ namespace Tests.C2dmService
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            new C2dmSendServer(port, record, "NEW-TOKEN", gone).Start();
+            if (server != null) server(port);
+            else new C2dmSendServer(port, record, "NEW-TOKEN", gone).Start();
 
             string config = Path.Combine(dir, "SelmelinC2DMService.exe.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace(@".\Private$\C2dmQueue<", Queue + "<")
@@ -108,6 +109,39 @@ namespace Tests.C2dmService
             Assert.True(Within(30, () => File.Exists(log) && File.ReadAllLines(log).Any(l => l.Contains("\"POST /LDC2DMRegister/RegisterDevice.aspx?device_id=" + device + " HTTP/1.1\" 200 "))),
                 "no clearing of " + device + " reached 035");
             Assert.False(File.Exists(record) && File.ReadAllText(record).Contains("reg-gone"));
+        }
+
+        /// <summary>A push the C2DM server answers 503 with a Retry-After of 1 s is queued again and sent once more after that wait.</summary>
+        [Fact]
+        public void PushAnsweredServiceUnavailableIsSentAgainAfterRetryAfter()
+        {
+            string registration = "reg-" + Guid.NewGuid().ToString("N");
+            int posts = 0;
+            var busy = new HttpListener();
+            Start(new C2dmCommand("dev-1", registration, "collapse-1", "wipe now", null), port =>
+            {
+                busy.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                busy.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            HttpListenerContext c = busy.GetContext();
+                            if (new StreamReader(c.Request.InputStream).ReadToEnd().Contains(registration) && Interlocked.Increment(ref posts) == 1)
+                            {
+                                c.Response.StatusCode = 503;
+                                c.Response.AddHeader("Retry-After", "1");
+                            }
+                            c.Response.Close();
+                        }
+                    }
+                    catch (Exception) { } // the listener was closed
+                }) { IsBackground = true }.Start();
+            });
+            try { Assert.True(Within(30, () => posts >= 2), "the push answered 503 was not sent again"); }
+            finally { busy.Close(); }
         }
     }
 }
