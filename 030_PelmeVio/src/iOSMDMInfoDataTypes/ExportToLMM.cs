@@ -1249,75 +1249,75 @@ namespace PelmeVio.iOSMDMInfoDataTypes
                 Exporting.AppendBnf(inventorydata, "Mobile Device Attributes - Wipe State", "None");
 
                 // Each profile restriction adds its own Identifier, then the same keys as the
-                // global block, read from sample.GlobalRestrictions. All entries go into one
+                // global block, read from that profile's own restrictions. All entries go into one
                 // record, so the key names repeat once per entry.
                 foreach (EvdeVio.Response.RestrictionsResponse.ProfileRestriction data in sample.ProfileRestrictions)
                 {
                     Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Payload Identifier", Convert.ToString(data.Identifier));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Adding Game Center Friends", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowAddingGameCenterFriends)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow App Installation", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowAppInstallation)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Camera", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowCamera)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Explicit Content", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowExplicitContent)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Background Fetch", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowGlobalBackgroundFetchWhenRoaming)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow In App Purchases", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowInAppPurchases)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow iTunes", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowiTunes)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Multi-player Gaming", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowMultiplayerGaming)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Safari", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowSafari)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Screen Shot", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowScreenShot)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Simple", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowSimple)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Video Conferencing", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowVideoConferencing)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Voice Dialing", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowVoiceDialing)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow YouTube", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.AllowYouTube)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Force Encrypted Backup", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.ForceEncryptedBackup)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Force PIN", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.ForcePIN)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Require Alphanumeric", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.RequireAlphanumeric)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Allow Auto Fill", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.SafariAllowAutoFill)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Allow JavaScript", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.SafariAllowJavaScript)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Allow Popups", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.SafariAllowPopups)));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Force Fraud Warning", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedBools.SafariForceFraudWarning)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Adding Game Center Friends", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowAddingGameCenterFriends)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow App Installation", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowAppInstallation)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Camera", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowCamera)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Explicit Content", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowExplicitContent)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Background Fetch", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowGlobalBackgroundFetchWhenRoaming)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow In App Purchases", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowInAppPurchases)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow iTunes", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowiTunes)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Multi-player Gaming", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowMultiplayerGaming)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Safari", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowSafari)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Screen Shot", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowScreenShot)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Simple", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowSimple)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Video Conferencing", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowVideoConferencing)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow Voice Dialing", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowVoiceDialing)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Allow YouTube", Convert.ToString(Convert.ToInt32(data.RestrictedBools.AllowYouTube)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Force Encrypted Backup", Convert.ToString(Convert.ToInt32(data.RestrictedBools.ForceEncryptedBackup)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Force PIN", Convert.ToString(Convert.ToInt32(data.RestrictedBools.ForcePIN)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Require Alphanumeric", Convert.ToString(Convert.ToInt32(data.RestrictedBools.RequireAlphanumeric)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Allow Auto Fill", Convert.ToString(Convert.ToInt32(data.RestrictedBools.SafariAllowAutoFill)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Allow JavaScript", Convert.ToString(Convert.ToInt32(data.RestrictedBools.SafariAllowJavaScript)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Allow Popups", Convert.ToString(Convert.ToInt32(data.RestrictedBools.SafariAllowPopups)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Force Fraud Warning", Convert.ToString(Convert.ToInt32(data.RestrictedBools.SafariForceFraudWarning)));
 
                     // The same Int32.MinValue test as in the global block decides whether each
                     // limit key is written.
-                    if (sample.GlobalRestrictions.RestrictedValues.MaxFailedAttempts != Int32.MinValue)
+                    if (data.RestrictedValues.MaxFailedAttempts != Int32.MinValue)
                     {
-                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max Failed Attempts", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.MaxFailedAttempts));
+                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max Failed Attempts", Convert.ToString(data.RestrictedValues.MaxFailedAttempts));
                     }
 
-                    if (sample.GlobalRestrictions.RestrictedValues.MaxGracePeriod != Int32.MinValue)
+                    if (data.RestrictedValues.MaxGracePeriod != Int32.MinValue)
                     {
-                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max Grace Period", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.MaxGracePeriod));
+                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max Grace Period", Convert.ToString(data.RestrictedValues.MaxGracePeriod));
                     }
 
-                    if (sample.GlobalRestrictions.RestrictedValues.MaxInactivity != Int32.MinValue)
+                    if (data.RestrictedValues.MaxInactivity != Int32.MinValue)
                     {
-                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max Inactivity", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.MaxInactivity));
+                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max Inactivity", Convert.ToString(data.RestrictedValues.MaxInactivity));
                     }
 
-                    if (sample.GlobalRestrictions.RestrictedValues.MaxPINAgeInDays != Int32.MinValue)
+                    if (data.RestrictedValues.MaxPINAgeInDays != Int32.MinValue)
                     {
-                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max PIN Age In Days", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.MaxPINAgeInDays));
+                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Max PIN Age In Days", Convert.ToString(data.RestrictedValues.MaxPINAgeInDays));
                     }
 
-                    if (sample.GlobalRestrictions.RestrictedValues.MinComplexChars != Int32.MinValue)
+                    if (data.RestrictedValues.MinComplexChars != Int32.MinValue)
                     {
-                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Min Complex Characters", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.MinComplexChars));
+                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Min Complex Characters", Convert.ToString(data.RestrictedValues.MinComplexChars));
                     }
 
-                    if (sample.GlobalRestrictions.RestrictedValues.MinLength != Int32.MinValue)
+                    if (data.RestrictedValues.MinLength != Int32.MinValue)
                     {
-                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Min Length", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.MinLength));
+                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Min Length", Convert.ToString(data.RestrictedValues.MinLength));
                     }
 
-                    if (sample.GlobalRestrictions.RestrictedValues.PINHistory != Int32.MinValue)
+                    if (data.RestrictedValues.PINHistory != Int32.MinValue)
                     {
-                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - PIN History", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.PINHistory));
+                        Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - PIN History", Convert.ToString(data.RestrictedValues.PINHistory));
                     }
 
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating Apps", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.RatingApps));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating Movies", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.RatingMovies));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating Region", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.RatingRegion));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating TV Shows", Convert.ToString(sample.GlobalRestrictions.RestrictedValues.RatingTVShows));
-                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Accept Cookies", Convert.ToString(Convert.ToInt32(sample.GlobalRestrictions.RestrictedValues.SafariAcceptCookies)));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating Apps", Convert.ToString(data.RestrictedValues.RatingApps));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating Movies", Convert.ToString(data.RestrictedValues.RatingMovies));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating Region", Convert.ToString(data.RestrictedValues.RatingRegion));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Rating TV Shows", Convert.ToString(data.RestrictedValues.RatingTVShows));
+                    Exporting.AppendBnf(inventorydata, "Mobile iOS Restrictions - Safari Accept Cookies", Convert.ToString(Convert.ToInt32(data.RestrictedValues.SafariAcceptCookies)));
                 }
 
                 // One write carries every entry. A failure while building any entry drops the
