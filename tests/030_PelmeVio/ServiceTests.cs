@@ -273,6 +273,25 @@ namespace Tests.PelmeVio
             Assert.NotNull(DeviceServices.Mail(id, since));
         }
 
+        /// <summary>Each profile's entry in the restrictions scan carries that profile's own restrictions, not the global ones.</summary>
+        [Fact]
+        public void Ios_profile_restrictions_are_posted_with_their_own_values()
+        {
+            Assert.NotNull(service);
+            DateTime since = DateTime.UtcNow;
+            string id = Guid.NewGuid().ToString("N");
+            var report = new EvdeVio.Response.RestrictionsResponse("<plist version=\"1.0\"><dict><key>CommandUUID</key><string>c-1</string><key>Status</key><string>Acknowledged</string>" +
+                "<key>UDID</key><string>" + id + "</string><key>GlobalRestrictions</key><dict><key>restrictedBool</key><dict><key>allowCamera</key><dict><key>value</key><true/></dict></dict>" +
+                "<key>restrictedValue</key><dict><key>maxFailedAttempts</key><dict><key>value</key><integer>10</integer></dict></dict></dict>" +
+                "<key>ProfileRestrictions</key><dict><key>com.example." + id + "</key><dict><key>restrictedBool</key><dict><key>allowCamera</key><dict><key>value</key><false/></dict></dict>" +
+                "<key>restrictedValue</key><dict><key>maxFailedAttempts</key><dict><key>value</key><integer>4</integer></dict></dict></dict></dict></dict></plist>");
+            global::PelmeVio.iOSMDMInfoDataTypes.ExportToLMM.LogRestrictionInfo(report);
+            string scan = DeviceServices.Scan("Mobile iOS Restrictions - Payload Identifier = com.example." + id + "\r\n", since);
+            Assert.NotNull(scan);
+            Assert.Contains("Mobile iOS Restrictions - Allow Camera = 0\r\n", scan);
+            Assert.Contains("Mobile iOS Restrictions - Max Failed Attempts = 4\r\n", scan);
+        }
+
         [Fact]
         public void Adapter_export_without_adapter_results_is_logged_and_rethrown()
         {
