@@ -61,8 +61,8 @@ namespace PelmeVio
 
         public override void Install(System.Collections.IDictionary stateServer)
         {
-            // Any exception, including one from base.Install, is written to the console and not
-            // rethrown, so it does not make the installation fail.
+            // Any exception, including one from base.Install, is written to the console and
+            // rethrown, so the installation fails and is rolled back.
             try
             {
                 base.Install(stateServer);
@@ -83,6 +83,7 @@ namespace PelmeVio
             catch (Exception e)
             {
                 Console.WriteLine("An exception was thrown during service installation:\n" + e.ToString());
+                throw;
             }
         }
 

@@ -292,6 +292,13 @@ namespace Tests.PelmeVio
             Assert.Contains("Mobile iOS Restrictions - Max Failed Attempts = 4\r\n", scan);
         }
 
+        /// <summary>An install that finds no registry entry of the service to describe fails, so the installer rolls it back.</summary>
+        [Fact]
+        public void Install_without_the_services_registry_entry_fails()
+        {
+            Assert.ThrowsAny<Exception>(() => new global::PelmeVio.ProjectInstaller().Install(new System.Collections.Hashtable()));
+        }
+
         [Fact]
         public void Adapter_export_without_adapter_results_is_logged_and_rethrown()
         {
