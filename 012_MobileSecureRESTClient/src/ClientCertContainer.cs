@@ -111,7 +111,7 @@ namespace Mobile.SecureRESTClient
             try
                 {
                 StreamReader sr = new StreamReader(passwordFile);
-                sPass = sr.ReadToEnd();
+                sPass = sr.ReadToEnd().TrimEnd('\r', '\n');
                 sr.Close();
                 }
             catch

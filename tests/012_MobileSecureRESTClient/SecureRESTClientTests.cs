@@ -175,6 +175,31 @@ namespace Tests.SecureRESTClientPart
                 key.PersistKeyInCsp = false;
         }
 
+        /// <summary>A password file saved as a text line, ending in a line break, gives the password without it.</summary>
+        [Fact]
+        public void AddClientCertToStoreReadsAPasswordFileEndingInALineBreak()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "tests012-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            X509Store store = new X509Store("CyviVia Mobility", StoreLocation.LocalMachine);
+            try
+            {
+                File.WriteAllBytes(Path.Combine(dir, "client.p12"), ClientPfx);
+                File.WriteAllText(Path.Combine(dir, "pass.txt"), "secret\n");
+                new SecureRESTClient().AddClientCertToStore(Path.Combine(dir, "client.p12"), Path.Combine(dir, "pass.txt"));
+                store.Open(OpenFlags.ReadWrite);
+                Assert.Single(store.Certificates.Find(X509FindType.FindByThumbprint, Client.Thumbprint, false));
+            }
+            finally
+            {
+                store.Open(OpenFlags.ReadWrite);
+                store.Remove(Client);
+                DropKey(Client);
+                store.Close();
+                Directory.Delete(dir, true);
+            }
+        }
+
         [Fact]
         public void AddClientCertToStoreRefusesAMissingPasswordFile()
         {
