@@ -313,8 +313,8 @@ namespace Selmelin.C2DMService {
 
         /// <summary>
         /// Posts one command and turns the reply into flags. Only a 503 reply sets the requeue
-        /// flag, while 503 and the quota errors set the back-off flag. Exceptions from a request
-        /// that got no reply are not caught here and reach the caller.
+        /// flag, while 503 and the quota errors set the back-off flag. Exceptions from the request,
+        /// other than a 401, 403 or 503 reply, are not caught here and reach the caller.
         /// </summary>
         private bool PushMessage(C2dmCommand command, out bool bNeedsRequeue, out bool bNeedsBackOff)
         {
@@ -358,12 +358,15 @@ namespace Selmelin.C2DMService {
             catch (WebException ex)
             {
                 // A 401, 403 or 503 reply comes as a protocol error; its response is read below
-                // like any other, while a request that got no reply still reaches the caller.
-                if (ex.Response == null)
+                // like any other, while any other failure still reaches the caller.
+                HttpWebResponse errorResponse = ex.Response as HttpWebResponse;
+                if (errorResponse == null || !(errorResponse.StatusCode == HttpStatusCode.Unauthorized ||
+                    errorResponse.StatusCode == HttpStatusCode.Forbidden ||
+                    errorResponse.StatusCode == HttpStatusCode.ServiceUnavailable))
                 {
                     throw;
                 }
-                webResponse = ex.Response;
+                webResponse = errorResponse;
             }
 
             using (WebResponse response = webResponse)
