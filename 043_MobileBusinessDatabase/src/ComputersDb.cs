@@ -859,9 +859,10 @@ namespace Mobile.Business.Database
                 data.LastSyncTime = helper.GetDateTime("LastSyncTime");
                 data.ServerType = helper.GetEnum<Mobile.Public.ServerTypes>("ServerType", Mobile.Public.ServerTypes.Unknown);
                 // For rows whose ScanType equals "Mobile Agent" under the case-sensitive
-                // CompareTo, the stored ServerType is replaced by MDM and LastSyncTime by
-                // the LastUpdInvSvr scan time already read into LastScanned.
-                if ((helper.GetString("ScanType", null).CompareTo("Mobile Agent") == 0))
+                // String.Compare, the stored ServerType is replaced by MDM and LastSyncTime by
+                // the LastUpdInvSvr scan time already read into LastScanned; a NULL ScanType
+                // matches nothing.
+                if ((String.Compare(helper.GetString("ScanType", null), "Mobile Agent") == 0))
                 {
                     data.ServerType = Mobile.Public.ServerTypes.MDM;
                     data.LastSyncTime = data.LastScanned;

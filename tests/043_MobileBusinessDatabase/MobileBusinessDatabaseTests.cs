@@ -45,6 +45,18 @@ namespace Tests.MobileBusinessDatabasePart
         }
 
         [Fact]
+        public void A_device_without_a_scan_type_is_listed()
+        {
+            string owner = Unique("owner") + "@suite.test";
+            int device = MobileDb.AddDevice(Unique("dev"), "Android", owner, scanType: null);
+            try
+            {
+                Assert.Equal(new[] { device }, ComputersDb.GetInstance().GetDeviceDatasForUserName(owner).Select(d => d.Computer_Idn));
+            }
+            finally { MobileDb.DeleteDevice(device); }
+        }
+
+        [Fact]
         public void A_queued_command_goes_through_in_progress_to_finished()
         {
             ICommandsDb commands = CommandsDb.GetInstance();
