@@ -553,8 +553,8 @@ namespace CyviVia.DataServices
 
 		/// <summary>
 		/// Unlike RollbackTransaction, the executed path rolls back the whole transaction whatever
-		/// the depth, resets the depth to 0 and then releases one mutex acquisition; when no
-		/// transaction is open it only releases the mutex.
+		/// the depth, resets the depth to 0 and then releases the mutex acquisition of every begin
+		/// it ends; when no transaction is open it releases none.
 		/// </summary>
 		public void AbortTransaction()
 		{
@@ -565,6 +565,11 @@ namespace CyviVia.DataServices
 			}
 			else
 			{
+				// Taken as BeginTransaction takes it, so only the thread whose begins are open gets
+				// past while they are; this acquisition and one for each open begin are released.
+				this._transaction_mutex.WaitOne();
+				int acquisitions = this._transaction_count + 1;
+
 				// If a transaction exists, then rollback and mark the transaction as closed.  Otherwise, do nothing for abort!
 				if (null != this._transaction)
 				{
@@ -580,15 +585,15 @@ namespace CyviVia.DataServices
 					{
 						this.Log.Error("AbortTransaction failed: " + ex.Message);
 						
-						this._transaction_mutex.ReleaseMutex();
+						for (; 0 < acquisitions; acquisitions--) this._transaction_mutex.ReleaseMutex();
 
 						throw ex;
 					}
 					this._transaction = null;
 				}
 
-				// Releases one acquisition whether or not a transaction existed.
-				this._transaction_mutex.ReleaseMutex();
+				// Releases this call's acquisition and those of the begins it ended.
+				for (; 0 < acquisitions; acquisitions--) this._transaction_mutex.ReleaseMutex();
 			}
 		}
 

@@ -85,5 +85,24 @@ namespace Tests.CyviViaDataServices
             }
             finally { helper.Dispose(); }
         }
+
+        [Fact]
+        public void AbortEndsEveryNestedBeginSoAnotherThreadCanBegin()
+        {
+            OleDbHelper helper = OpenFromRegistry();
+            try
+            {
+                helper.AbortTransaction();
+                helper.BeginTransaction();
+                helper.BeginTransaction();
+                helper.AbortTransaction();
+                Assert.Null(helper.Transaction);
+
+                var other = new Thread(() => { helper.BeginTransaction(); helper.CommitTransaction(); }) { IsBackground = true };
+                other.Start();
+                Assert.True(other.Join(TimeSpan.FromSeconds(30)));
+            }
+            finally { helper.Dispose(); }
+        }
     }
 }
