@@ -5,6 +5,7 @@
  * CalculateAllCompliance.
  */
 using System;
+using System.Runtime.InteropServices;
 
 
 namespace CyviVia.DataServices.SLM
@@ -29,6 +30,22 @@ namespace CyviVia.DataServices.SLM
 		{
 			lock(this) 
 			{
+				// Only from Dispose(); the finalizer leaves both to their own finalizers.
+				if (disposing)
+				{
+					if (_database != null)
+					{
+						_database.Dispose();
+						_database = null;
+					}
+					// An engine supplied through the setter may be a plain object, which is only
+					// dropped.
+					if (_slmCOM != null && Marshal.IsComObject(_slmCOM))
+					{
+						Marshal.ReleaseComObject(_slmCOM);
+					}
+					_slmCOM = null;
+				}
 			}
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using CyviVia.DataServices;
 using Xunit;
 
@@ -32,6 +33,10 @@ namespace Tests.DataServicesSLM
             Assert.Equal("calculate 1", engine.Calls[1]);
             Assert.Equal(engine.Calls[0], engine.Calls[2]);
             Assert.Equal("calculate 0", engine.Calls[3]);
+
+            // Disposing lets go of the database the connection string was read through.
+            slm.Dispose();
+            Assert.Null(typeof(CyviVia.DataServices.SLM.SLM).GetField("_database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slm));
         }
     }
 }
