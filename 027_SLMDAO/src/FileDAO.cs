@@ -63,11 +63,11 @@ namespace SLM.DAO {
         public DataTable GetFiles(String partialName, int maxRows) {
             // maxRows is formatted into the text as TOP on SQL Server and as a ROWNUM limit on
             // Oracle. The filesize > 1 test drops fake files, and rows whose version is 'X' are
-            // dropped as well.
-            string strSelect = String.Format("select top {2} * from {0} where upper({1}) like ? and filesize > 1 and version != 'X' order by {1} asc, Version asc, FileSize asc",
+            // dropped as well; a NULL version (an empty one on Oracle) is kept.
+            string strSelect = String.Format("select top {2} * from {0} where upper({1}) like ? and filesize > 1 and (version is null or version != 'X') order by {1} asc, Version asc, FileSize asc",
                             FileInfoTable.TableName, FileInfoTable.FileName, maxRows);
             if ( _database.IsOracle ) {
-                strSelect = String.Format("select * from {0} where ROWNUM <= {2} and upper({1}) like ? and filesize > 1 and version != 'X' order by {1} asc, Version asc, FileSize asc",
+                strSelect = String.Format("select * from {0} where ROWNUM <= {2} and upper({1}) like ? and filesize > 1 and (version is null or version != 'X') order by {1} asc, Version asc, FileSize asc",
                             FileInfoTable.TableName, FileInfoTable.FileName, maxRows);
             }
             //This one will not extract the fake files, which is used by the file selector in date computer

@@ -97,6 +97,7 @@ namespace Tests.SLMDAO
 
             Assert.Equal(file, new FileDAO().GetFileIdn("app" + run + ".exe", 100));
             Assert.Equal(file, Convert.ToInt32(new FileDAO().GetFile("App" + run + ".EXE").Rows.Cast<DataRow>().Single()[FileInfoTable.FileInfo_Idn]));
+            Assert.Equal(file, Convert.ToInt32(new FileDAO().GetFiles("App" + run, 10).Rows.Cast<DataRow>().Single()[FileInfoTable.FileInfo_Idn]));
         }
 
         [Fact]
