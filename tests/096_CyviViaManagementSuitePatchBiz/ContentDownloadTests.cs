@@ -1,9 +1,12 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
+using System.Xml.XPath;
 using CyviVia.ManagementSuite.Data;
 using CyviVia.ManagementSuite.PatchBiz;
 using CyviVia.ManagementSuite.PatchBiz.XML;
@@ -69,6 +72,20 @@ namespace Tests.PatchBiz
             PatchProduct copy = (PatchProduct)PatchProduct.Find(id).Clone();
 
             Assert.Equal("app096.exe", ((PatchProductFileXML)Assert.Single(copy.DetectedByFileXMLs)).filename);
+        }
+
+        [Fact]
+        public void ASpywareListOrderedOldestCoreFirstNamesTheFilesOfItsNewestCore()
+        {
+            string list = "<CEAPI><Definitions>" +
+                "<File CoreVersion=\"1\" UpdateVersion=\"0\" URI=\"core.1.0.aawdef\"/><File CoreVersion=\"1\" UpdateVersion=\"1\" URI=\"core.1.1.aawdef\"/>" +
+                "<File CoreVersion=\"2\" UpdateVersion=\"0\" URI=\"core.2.0.aawdef\"/><File CoreVersion=\"2\" UpdateVersion=\"1\" URI=\"core.2.1.aawdef\"/>" +
+                "</Definitions></CEAPI>";
+            object version = typeof(CeapiAESpywareImporter).GetMethod("ParseVersion", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new CeapiAESpywareImporter(false, "", "Spyware"), new object[] { new XPathDocument(new StringReader(list)) });
+
+            Assert.Equal("2001", version.ToString());
+            Assert.Equal(new[] { "core.2.0.aawdef", "core.2.1.aawdef" }, ((ArrayList)version.GetType().GetProperty("FileNames").GetValue(version)).Cast<string>());
         }
 
         [Fact]

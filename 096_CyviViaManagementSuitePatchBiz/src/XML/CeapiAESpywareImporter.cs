@@ -327,13 +327,11 @@ namespace CyviVia.ManagementSuite.PatchBiz.XML
                     while (ReadOneVersion(nav, version))
                     {
                         // When the major rises, the names collected under the old major are
-                        // dropped and the navigator steps back one sibling before the next read.
-                        // On the first File element, MoveToPrevious has nowhere to go, so the same
-                        // element is read again under the new major and its URI is kept once.
+                        // dropped and the navigator stays where it is, so the same element is
+                        // read again under the new major and its URI is kept once.
                         if (version._majorVersion > majorVersion)
                         {
                             version.FileNames.Clear();
-                            nav.MoveToPrevious();
                             majorVersion = version._majorVersion;
                         }
                         else
