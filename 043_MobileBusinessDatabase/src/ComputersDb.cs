@@ -433,10 +433,8 @@ namespace Mobile.Business.Database
                 if (dataTable != null && dataTable.Rows.Count == 1)
                 {
                     DataRow dataRow = dataTable.Rows[0];
-                    // The direct cast needs a string value. A NULL column arrives as DBNull, so
-                    // the cast raises InvalidCastException, which the catch below logs and
-                    // rethrows.
-                    sType = (string)dataRow["ScanType"];
+                    // A NULL column arrives as DBNull and is read as null.
+                    sType = dataRow["ScanType"] as string;
                 }
             }
             catch (Exception ex)
@@ -666,18 +664,16 @@ namespace Mobile.Business.Database
                     {
                         DataRow row = dt.Rows[0];
                         data = new Mobile.Public.MobileDeviceData();
-                        // These direct casts need non-null values of the exact column type. Any
-                        // NULL column arrives as DBNull and throws InvalidCastException, which
-                        // nothing here catches.
-                        data.carrier = (string)row["Carrier"];
+                        // A NULL text column arrives as DBNull and is read as null.
+                        data.carrier = row["Carrier"] as string;
                         data.computerIdn = (int)row["computer_Idn"];
-                        data.deviceId = (string)row["DeviceID"];
-                        data.model = (string)row["Model"];
-                        data.os = (string)row["OSType"];
-                        data.owner = (string)row["SMTPAddress"];
-                        data.phoneNumber = (string)row["PhoneNumber"];
-                        data.scanType = (string)row["ScanType"];
-                        data.type = (string)row["Type"];
+                        data.deviceId = row["DeviceID"] as string;
+                        data.model = row["Model"] as string;
+                        data.os = row["OSType"] as string;
+                        data.owner = row["SMTPAddress"] as string;
+                        data.phoneNumber = row["PhoneNumber"] as string;
+                        data.scanType = row["ScanType"] as string;
+                        data.type = row["Type"] as string;
                     }
                 }
             }

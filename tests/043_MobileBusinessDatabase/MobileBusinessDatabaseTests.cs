@@ -57,6 +57,29 @@ namespace Tests.MobileBusinessDatabasePart
         }
 
         [Fact]
+        public void A_device_without_a_model_is_found_by_its_phone_number()
+        {
+            string phone = Unique("+1");
+            int device = MobileDb.AddDevice(Unique("dev"), "Android", Unique("owner") + "@suite.test", phone: phone);
+            try
+            {
+                Assert.Equal(device, ComputersDb.GetInstance().GetMobileDevicesForPhoneNumber(phone).computerIdn);
+            }
+            finally { MobileDb.DeleteDevice(device); }
+        }
+
+        [Fact]
+        public void A_device_without_a_scan_type_has_no_scan_type()
+        {
+            int device = MobileDb.AddDevice(Unique("dev"), "Android", Unique("owner") + "@suite.test", scanType: null);
+            try
+            {
+                Assert.Null(ComputersDb.GetInstance().GetScanType(device));
+            }
+            finally { MobileDb.DeleteDevice(device); }
+        }
+
+        [Fact]
         public void A_queued_command_goes_through_in_progress_to_finished()
         {
             ICommandsDb commands = CommandsDb.GetInstance();
