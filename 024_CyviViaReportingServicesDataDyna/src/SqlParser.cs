@@ -86,8 +86,8 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 
 				string newCommandSql = string.Empty;
 				// Upper-casing lets the plain case-sensitive keyword searches below match any
-				// casing, so the rebuilt command text is upper case throughout.
-				string oldCommandSql = ds.Query.CommandText.ToString().ToUpper();
+				// casing; quoted literals and identifiers keep their case.
+				string oldCommandSql = Regex.Replace(ds.Query.CommandText.ToString(), @"'[^']*'|""[^""]*""|[^'""]+", m => m.Value[0] == '\'' || m.Value[0] == '"' ? m.Value : m.Value.ToUpper());
 				IList<string> oldSelectStatements = GetSelectStatements(new List<string>(), oldCommandSql);
 					
 				foreach (string oldSelectStatement in oldSelectStatements)
@@ -187,9 +187,10 @@ namespace CyviVia.ReportingServices.DataDynamicsReports
 			string tableAlias = GetTableAlias("SCOPECOMPUTER", sql);
 
 			// With alias SCOPECOMPUTER and ids "3,5", "WHERE X=1 OR Y=2" becomes "WHERE
-			// SCOPECOMPUTER.SCOPE_IDN IN (3,5) AND (X=1 OR Y=2)"; string.Replace rewrites every
-			// "WHERE " in the statement.
-			string scopeWhereClause = string.Format("WHERE {0}.SCOPE_IDN IN ({1}) AND ", tableAlias, scopeIds);
+			// SCOPECOMPUTER.SCOPE_IDN = (lowest of the computer's scopes in 3,5) AND (X=1 OR Y=2)",
+			// so a computer in both scopes gives one row; string.Replace rewrites every "WHERE " in
+			// the statement.
+			string scopeWhereClause = string.Format("WHERE {0}.SCOPE_IDN = (SELECT MIN(ONESCOPE.SCOPE_IDN) FROM SCOPECOMPUTER ONESCOPE WHERE ONESCOPE.COMPUTER_IDN = {0}.COMPUTER_IDN AND ONESCOPE.SCOPE_IDN IN ({1})) AND ", tableAlias, scopeIds);
 
 			// The existing condition is bracketed first, so that an OR in it stays under the scope
 			// filter.
