@@ -188,6 +188,28 @@ namespace Tests.ReportingServicesDataDynamics
         }
 
         [Fact]
+        public void AScopedReportKeepsTheCaseOfItsLiterals()
+        {
+            string layout = TempFile(".rdlx"), xml = TempFile(".xml");
+            Host("sql=SELECT C.DEVICENAME, 'Desk' AS PLACE FROM COMPUTER C WHERE C.DEVICENAME = '" + _prefix + "-A'", "name=Placed device", "save=" + layout, "export=" + TempFile(".xml"));
+
+            Host("layout=" + layout, "name=Placed device", "scope=" + _scope, "export=" + xml);
+
+            Assert.Equal(new[] { new[] { _prefix + "-A", "Desk" } }, ExportedRows(xml));
+        }
+
+        [Fact]
+        public void AComputerInTwoOfTheScopesGivenIsExportedOnce()
+        {
+            string layout = SaveLayout(Generate("Twice scoped devices")), xml = TempFile(".xml");
+            _db.ExecuteNonQueryP("insert into ScopeComputer (Scope_Idn, Computer_Idn) values (?, ?)", _scope + 1, _scoped);
+            try { Host("layout=" + layout, "name=Twice scoped devices", "scope=" + _scope + "," + (_scope + 1), "export=" + xml); }
+            finally { _db.ExecuteNonQueryP("delete from ScopeComputer where Scope_Idn = ?", _scope + 1); }
+
+            Assert.Equal(new[] { new[] { _prefix + "-A", "Workstation" } }, ExportedRows(xml));
+        }
+
+        [Fact]
         public void AScopeListHoldingTheAllComputersScopeExportsEveryRow()
         {
             string layout = SaveLayout(Generate("All devices"));
