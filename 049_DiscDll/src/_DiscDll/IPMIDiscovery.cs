@@ -349,8 +349,9 @@ namespace _DiscDll
 
 		public void DoDiscover()
 		{
-			// Does nothing unless both addresses have been created through StartAddr and EndAddr
-			// and the library loads.
+			// Clears the results of any earlier run, then does nothing more unless both addresses
+			// have been created through StartAddr and EndAddr and the library loads.
+			_discoveredNodes = null;
 			if((_startAddr != null)&&
 				(_endAddr != null)&&
 				LoadDiscoveryDLLz())
@@ -358,8 +359,7 @@ namespace _DiscDll
 				// Tell the dll to do the actual work
 				int numOfNodes = DiscoverIPMI(_startAddr, _endAddr);
 
-				// If zero nodes are found, or GetIPMIInfo below fails, _discoveredNodes keeps
-				// whatever an earlier run stored.
+				// If zero nodes are found, or GetIPMIInfo below fails, no node is reported.
 				if(numOfNodes !=0)
 				{
 					// allocate memory to hold the data being returned
