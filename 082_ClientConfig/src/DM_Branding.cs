@@ -873,7 +873,8 @@ namespace ClientConfig
         /// Clears all three error markers and checks that the client executable exists in the local
         /// ldlogon folder. It then writes the preview config to the server share, closes or kills a
         /// running instance with the same process name, and starts a new one with "-preview -xml"
-        /// and the config path. Exceptions are only written to the console.
+        /// and the config path. Exceptions are only written to the console, and leave no preview
+        /// process for WndProc.
         /// </summary>
         private void buttonPreview_Click(object sender, EventArgs e)
         {
@@ -926,6 +927,7 @@ namespace ClientConfig
             }
             catch (Exception exp)
             {
+                desktopManager = null;
                 Console.WriteLine(exp.Message);
             }
         }
@@ -1040,8 +1042,8 @@ namespace ClientConfig
         #region External variables
 
         /// <summary>
-        /// Null until the first preview click; after that it refers to the last preview process
-        /// started, even after that process exits.
+        /// Null until a preview process starts and after a preview click that fails; otherwise it
+        /// refers to the last preview process started, even after that process exits.
         /// </summary>
         System.Diagnostics.Process desktopManager = null;
         #endregion
