@@ -720,8 +720,8 @@ namespace CyviVia.SWD.Package.Data
         }
 
         /// <summary>
-        /// Only the helper lists are cleared. The %corename% macros that BeforeExport wrote into
-        /// PrimaryFile and the file paths are not reverted here.
+        /// The helper lists are cleared, and the %corename% macros that BeforeExport wrote into
+        /// PrimaryFile and the file paths are turned back into the core name.
         /// </summary>
         public override void AfterExport()
         {
@@ -729,6 +729,14 @@ namespace CyviVia.SWD.Package.Data
 
             AdditionalFiles = null;
             AdditionalFilesInfo = null;
+
+            foreach (AdditionalFile additionalFile in _additionalFilesCollection.PackageFiles)
+            {
+                additionalFile.FullPath = additionalFile.FullPath.Replace("%corename%", DB.db.CoreName);
+            }
+
+            if (PrimaryFile != null)
+                _primaryFile = PrimaryFile.Replace("%corename%", DB.db.CoreName);
         }
 
         /// <summary>
@@ -752,10 +760,10 @@ namespace CyviVia.SWD.Package.Data
                 additionalFile.FullPath = InsertCorenameMacro(additionalFile.FullPath);
             }
 
-            // When the core name is found, this assignment also zeroes Package_Files_Hash_Idn
-            // through the PrimaryFile setter.
+            // The backing field is written, so Package_Files_Hash_Idn keeps its link while the
+            // macro is in place.
             if (PrimaryFile != null)
-                PrimaryFile = InsertCorenameMacro(PrimaryFile);
+                _primaryFile = InsertCorenameMacro(PrimaryFile);
 
             // Convert the DetectableItem hashtables to key/value pair helpers so they can be easily serialized
             DetectableItems_HashtablesToOrderedPairs();

@@ -77,6 +77,25 @@ namespace Tests.SWDPackageData
         }
 
         [Fact]
+        public void AnExportedPackageSavedAgainKeepsItsPathsAndHashRow()
+        {
+            string share = @"\\" + DB.db.CoreName + @"\packages\";
+            EPackage package = NewPackage(NewOwner(), Unique("export"), share + Unique("export") + ".msi");
+            package._additionalFilesCollection.AdditionalFiles = new[] { share + "setup.ini" };
+            package.SaveToDB();
+            EPackage loaded = (EPackage)Exportable.LoadFromDB(typeof(EPackage), package.ID);
+
+            loaded.ExportToByteArray();
+            loaded.SaveToDB();
+
+            EPackage saved = (EPackage)Exportable.LoadFromDB(typeof(EPackage), package.ID);
+            Assert.Equal(package.PrimaryFile, saved.PrimaryFile);
+            Assert.Equal(package.Package_Files_Hash_Idn, saved.Package_Files_Hash_Idn);
+            Assert.Equal(new[] { share + "setup.ini" }, saved._additionalFilesCollection.AdditionalFiles);
+            package.DeleteFromDB();
+        }
+
+        [Fact]
         public void DetectionItemsStayAsTheyWereWhenANewItemIsRefused()
         {
             EPackage package = NewPackage(NewOwner(), Unique("detect"), "/srv/packages/" + Unique("detect") + ".msi");
