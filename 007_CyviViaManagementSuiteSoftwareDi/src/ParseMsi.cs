@@ -132,7 +132,9 @@ namespace CyviVia.ManagementSuite.SoftwareDistribution.Business
                     localPath = srcPath;
                 }
 
-				GetMsiFilesInit(srcPath, localTemp, localPath, out msiHandle);
+				// A zero return means the package could not be read, and no handle was made.
+				if (0 == GetMsiFilesInit(srcPath, localTemp, localPath, out msiHandle))
+					throw new Exception("GetMsiFilesInit failed for " + srcPath);
 				StringBuilder path = new StringBuilder(1024);
 				int levels = 0;
 				// A zero return ends the enumeration. Each path is read from a 1024-character

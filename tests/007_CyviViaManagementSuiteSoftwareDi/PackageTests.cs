@@ -48,6 +48,16 @@ namespace Tests.SoftwareDistributionBusiness
             Directory.Delete(folder, true);
         }
     
+        [Fact]
+        public void AnMsiThatCannotBeOpenedFailsToParse()
+        {
+            ParseMsi parse = new ParseMsi();
+            Assert.True(parse.ParseMsiInit(Path.Combine(Path.GetTempPath(), Tools.Unique("missing") + ".msi")));
+            while (parse.ParseMsiGetStatus() == ParseMsi.ParseMsiState.WORKING)
+                Thread.Sleep(20);
+            Assert.Equal(ParseMsi.ParseMsiState.FAILED, parse.ParseMsiGetStatus());
+        }
+
         private static Package NewLinuxPackage(string url, int owner)
         {
             Package package = new Package(DB.ConnectionString);
