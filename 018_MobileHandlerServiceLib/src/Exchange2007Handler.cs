@@ -2,7 +2,7 @@
  * Exposes Exchange 2007 ActiveSync user and device management as a WCF handler by building
  * Exchange PowerShell commands and running them in a runspace that loads the Exchange admin
  * snap-in. Every query and action goes through InvokeCommands, which logs non-terminating errors
- * and turns them into a FaultException only when the caller requires output and none came back.
+ * and turns them into a FaultException only when the caller asks for that and no output came back.
  * Device discovery runs one script that returns device statistics and also writes each mailbox's
  * SMTP address and device count to a temporary file. That file is read back to pair owners with
  * results in order; results are then converted to Device objects, cleared of phantom entries
@@ -160,7 +160,7 @@ namespace Mobile.HandlerServiceLib
         /// along with the commands. Results are still returned in that case, except when
         /// failIfEmptyResults is true and nothing was output. For example, get-casmailbox on an
         /// unknown identity writes an error and outputs nothing, so with true it becomes a fault;
-        /// set-casmailbox outputs nothing even on success, so callers pass false.
+        /// set-casmailbox outputs nothing even on success, so with true only its errors do.
         /// </summary>
         internal static ICollection<PSObject> InvokeCommands(Runspace runSpace, IEnumerable<Command> commands, bool failIfEmptyResults)
         {
@@ -784,15 +784,15 @@ namespace Mobile.HandlerServiceLib
         }
 
         /// <summary>
-        /// Sets ActiveSyncEnabled to the given value. failIfEmptyResults is false because
-        /// set-casmailbox outputs nothing when it succeeds.
+        /// Sets ActiveSyncEnabled to the given value. failIfEmptyResults is true: set-casmailbox
+        /// outputs nothing, so any error it writes becomes a fault.
         /// </summary>
         void IMobileDeviceHandler.SetMailboxActiveSyncPermission(MailboxData data, bool allow)
         {
             Command cmd = new Command("set-casmailbox");
             cmd.Parameters.Add(new CommandParameter("Identity", data.SMTPAddress));
             cmd.Parameters.Add(new CommandParameter("ActiveSyncEnabled", allow));
-            InvokeCommand(cmd, false);
+            InvokeCommand(cmd, true);
         }
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace Mobile.HandlerServiceLib
             Command updateMbx = new Command("set-casmailbox");
             updateMbx.Parameters.Add(new CommandParameter("Identity", data.SMTPAddress));
             updateMbx.Parameters.Add(new CommandParameter("ActiveSyncAllowedDeviceIDs", arrayOfStrings));
-            InvokeCommand(updateMbx, false);
+            InvokeCommand(updateMbx, true);
         }
 
         /// <summary>

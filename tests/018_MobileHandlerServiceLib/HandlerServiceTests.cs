@@ -37,5 +37,14 @@ namespace Tests.MobileHandlerServiceLibPart
             Assert.Equal("ExchangeHandler_ErrorInvokingCommands", fault.Detail.PrettyMessage.ResxIdFormat);
             service.Uninitialize();
         }
+
+        [Fact]
+        public void Setting_the_permission_of_a_mailbox_the_server_does_not_have_is_a_fault()
+        {
+            Mobile.HandlerServiceLib.IMobileDeviceHandler service = new Exchange2007Handler();
+            service.Initialize();
+            Assert.Throws<FaultException<FaultInfo>>(() => service.SetMailboxActiveSyncPermission(new MailboxData("nobody-" + Guid.NewGuid().ToString("N") + "@suite.test", null), false));
+            service.Uninitialize();
+        }
     }
 }
