@@ -238,5 +238,15 @@ namespace Tests.MobilePart
                 Assert.True(SpinWait.SpinUntil(() => !RunsAs(LocalAccount.Name), 30000));
             }
         }
+
+        /// <summary>A handler service that exits before it is ready (here it cannot open its endpoint) ends the call.</summary>
+        [Fact]
+        public void Exchange_2007_call_ends_when_the_handler_service_exits_before_it_is_ready()
+        {
+            IExchange2007Handler handler = new Exchange2007Handler();
+            var call = System.Threading.Tasks.Task.Run(() => Record.Exception(() => handler.GetMailboxActiveSyncPermission(new MailboxData("nobody@suite.test", new Credentials()))));
+            Assert.True(call.Wait(60000));
+            Assert.Contains("exited before it was ready", call.Result.Message);
+        }
     }
 }

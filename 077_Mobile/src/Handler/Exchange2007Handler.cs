@@ -18,6 +18,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.Threading;
+using Microsoft.Win32.SafeHandles;
 
 using Mobile.Business;
 using Mobile.Diagnostics;
@@ -216,9 +217,11 @@ namespace Mobile.Handler
 					// so a process in another session can open them.
 					var readyEvent = CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceReadyEvent-" + _eventSuffix, credentials);
 					var quitEvent = CreatePermissionedEvent("Global\\CyviVia-Mobility-HandlerServiceQuitEvent-" + _eventSuffix, credentials);
-					// WaitOne has no timeout, so the constructor blocks until the service signals
-					// ready.
-					readyEvent.WaitOne();
+					// The wait ends when the service signals ready or when it exits without doing so.
+					if (WaitHandle.WaitAny(new WaitHandle[] { readyEvent, new ManualResetEvent(false) { SafeWaitHandle = new SafeWaitHandle(process.Handle, false) } }) != 0)
+					{
+						throw new Exception("Mobile.HandlerService.exe exited before it was ready");
+					}
 					readyEvent.Dispose();
 					quitEvent.Dispose();
 				}
