@@ -270,6 +270,21 @@ namespace Tests.MasterEditorApp
         }
 
         [Fact]
+        public void Delete_is_disabled_after_switching_platform_group()
+        {
+            string name = EditorDomain.Run<string>(_ =>
+            {
+                MainPage page = EditorDomain.Start();
+                MasterEditorTreeViewNode stored;
+                Select(page, Stored(page, "tvnCalDav", out stored));
+                ((NavBarItem)page.FindName("navBarAndroid")).IsSelected = true;
+                ((ToolBarItem)page.FindName("tbbDelete")).PerformClick();
+                return stored.Name;
+            });
+            SoapClient.Result("iOs/MECalDavService.svc", "IMECalDavService", "RemovePayload", "<itemGuid>" + name + "</itemGuid>");
+        }
+
+        [Fact]
         public void Android_passcode_first_failed_attempts_item_is_saved_as_three()
         {
             string[] r = EditorDomain.Run<string[]>(_ =>

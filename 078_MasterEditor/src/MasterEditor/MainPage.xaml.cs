@@ -488,6 +488,7 @@ namespace MasterEditor
         {
             tviOs.SelectedNode = null;
             tvAndroid.SelectedNode = null;
+            tbbDelete.IsEnabled = false;
             imgSmallPlatformLogo.Source = new BitmapImage(new Uri("", UriKind.Relative));
 
             // Removing the entry means a page that reads "context" finds none until a node is
