@@ -270,6 +270,24 @@ namespace Tests.MasterEditorApp
         }
 
         [Fact]
+        public void Juniper_connection_is_saved_with_the_Juniper_subtype()
+        {
+            string[] r = EditorDomain.Run<string[]>(_ =>
+            {
+                Page editor = New(EditorDomain.Start(), "tvnVPN");
+                ((TextBox)editor.FindName("tbName")).Text = "Branch office";
+                ((ComboBox)editor.FindName("comboBoxVpnConnType")).SelectedItem = "Juniper SSL";
+                ((ComboBox)editor.FindName("comboBoxUserAuth")).SelectedItem = "Password";
+                return Save();
+            });
+            string stored = SoapClient.Result("iOs/MEVPNService.svc", "IMEVPNService", "GetPayload", "<itemGuid>" + r[1] + "</itemGuid>").ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+            SoapClient.Result("iOs/MEVPNService.svc", "IMEVPNService", "RemovePayload", "<itemGuid>" + r[1] + "</itemGuid>");
+
+            Assert.Equal("1", r[0]);
+            Assert.Matches("<VPNSubType>Juniper</VPNSubType>", System.Text.RegularExpressions.Regex.Replace(stored, @"<(/?)\w+:", "<$1"));
+        }
+
+        [Fact]
         public void Delete_is_disabled_after_switching_platform_group()
         {
             string name = EditorDomain.Run<string>(_ =>

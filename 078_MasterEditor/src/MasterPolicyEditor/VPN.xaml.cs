@@ -618,7 +618,7 @@ namespace MasterPolicyEditor
                 // Juniper saves the common EVPN fields plus realm and role in VendorConfig.
                 case VPNPayload.VPNAllTypes.Juniper:
                     payload.VPNType = VPNPayload.VPNTypes.VPN;
-                    payload.VPNSubType = VPNPayload.VPNSubTypes.F5Edge;
+                    payload.VPNSubType = VPNPayload.VPNSubTypes.Juniper;
                     ipv4.OverridePrimary = true;
                     evpn.AuthName = tbVpnAcct.Text;
                     evpn.AuthPassword = tbVpnPswd.Password;
